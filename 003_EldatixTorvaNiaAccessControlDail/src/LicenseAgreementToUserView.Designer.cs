@@ -1,0 +1,27 @@
+namespace Eldatix.TorvaNia.AccessControl.DailyUse.Data
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class LicenseAgreementToUserView : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(LicenseAgreementToUserView));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201910040654562_LicenseAgreementToUserView"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class DefaultValueForTheCriticalLevel : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(DefaultValueForTheCriticalLevel));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201706251246203_DefaultValueForTheCriticalLevel"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System;
+    using System.Data.Entity.Migrations;
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class IsLockedRemovedFromDevice : DbMigration
+    {
+        public override void Up()
+        {
+            DropColumn("Stock.Device", "IsLocked");
+            DropColumn("Stock.Device", "LockedOn");
+        }
+        
+        public override void Down()
+        {
+            AddColumn("Stock.Device", "LockedOn", c => c.DateTimeOffset(precision: 7));
+            AddColumn("Stock.Device", "IsLocked", c => c.Boolean());
+        }
+    }
+}

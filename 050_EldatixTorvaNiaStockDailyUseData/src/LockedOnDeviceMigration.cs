@@ -1,0 +1,37 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed class LockedOnDeviceMigration : DbMigration, IMigrationMetadata
+    {
+        private readonly System.Resources.ResourceManager Resources = new System.Resources.ResourceManager(typeof(LockedOnDeviceMigration));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201612150916338_LockedOnDeviceMigration"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+        
+        public override void Up()
+        {
+            AddColumn("Stock.Device", "LockedOn", c => c.DateTimeOffset(precision: 7));
+        }
+        
+        public override void Down()
+        {
+            DropColumn("Stock.Device", "LockedOn");
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class ShowDocumentsOnSfi : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(ShowDocumentsOnSfi));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202210101057140_ShowDocumentsOnSfi"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

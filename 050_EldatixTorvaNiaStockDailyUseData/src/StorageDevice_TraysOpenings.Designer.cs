@@ -1,0 +1,28 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class StorageDevice_TraysOpenings : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(StorageDevice_TraysOpenings));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202104261243437_StorageDevice_TraysOpenings"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class TotalQuantityToItemActionQuantityAdded : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new global::System.Resources.ResourceManager(typeof(TotalQuantityToItemActionQuantityAdded));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201804251217002_TotalQuantityToItemActionQuantityAdded"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

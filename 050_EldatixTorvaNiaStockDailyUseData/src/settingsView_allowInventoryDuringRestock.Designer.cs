@@ -1,0 +1,28 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed partial class settingsView_allowInventoryDuringRestock : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(settingsView_allowInventoryDuringRestock));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202309121030318_settingsView_allowInventoryDuringRestock"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Eldatix.CD.PowerShell
+{
+    /// <summary>
+    /// The executor implements this and passes itself to the host interface.
+    /// </summary>
+    internal interface IMessageHandler
+    {
+        void OnMessage(MessageType type, string message);
+        void OnProgress(ProgressData progressData);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Eldatix.CD.PowerShell
+{
+    /// <summary>
+    /// Add receives text and whether it ends a line; Flush emits what remains.
+    /// </summary>
+    internal interface IMessageOutputter
+    {
+        void Add(string message, bool lineFinished);
+        void Flush();
+    }
+}

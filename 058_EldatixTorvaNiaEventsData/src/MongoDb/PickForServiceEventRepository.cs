@@ -1,0 +1,16 @@
+using Eldatix.TorvaNia.Events.Contracts.DailyUse;
+using Eldatix.TorvaNia.Events.Contracts.Repositories;
+using Eldatix.TorvaNia.Infrastructure.MongoDB;
+
+namespace Eldatix.TorvaNia.Events.Data.MongoDb
+{
+    /// <summary>
+    /// Adds no behavior; Add and Update get their timestamps from CustomerMongoEventRepository.
+    /// </summary>
+    class PickForServiceEventRepository : CustomerMongoEventRepository<PickForServiceEvent>, IPickForServiceEventRepository
+    {
+        public PickForServiceEventRepository(IMongoClient mongoClient) : base(mongoClient)
+        {
+        }
+    }
+}

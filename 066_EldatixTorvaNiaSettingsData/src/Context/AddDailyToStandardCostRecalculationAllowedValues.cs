@@ -1,0 +1,28 @@
+namespace Eldatix.TorvaNia.Settings.Data.Context
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class AddDailyToStandardCostRecalculationAllowedValues : DbMigration, IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(AddDailyToStandardCostRecalculationAllowedValues));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202107140944310_AddDailyToStandardCostRecalculationAllowedValues"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
+{
+    public enum DeployMode
+    {
+        Module,
+        NugetOnly
+    }
+}

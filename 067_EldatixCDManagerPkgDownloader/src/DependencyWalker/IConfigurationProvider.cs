@@ -1,0 +1,7 @@
+namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
+{
+    public interface IConfigurationProvider
+    {
+        bool IsServerMode { get; }
+    }
+}

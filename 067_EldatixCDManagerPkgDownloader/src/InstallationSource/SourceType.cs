@@ -1,0 +1,8 @@
+namespace Eldatix.CD.Manager.Pkg.Downloader.InstallationSource
+{
+    public enum SourceType
+    {
+        Folder,
+        Network
+    }
+}

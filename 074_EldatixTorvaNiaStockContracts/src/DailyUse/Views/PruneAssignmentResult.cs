@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views
+{
+	public class PruneAssignmentResult
+	{
+		public string DeviceAssignmentId { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace Eldatix.AP.Common.Threading
+{
+    internal class KeyHole
+    {
+    }
+}

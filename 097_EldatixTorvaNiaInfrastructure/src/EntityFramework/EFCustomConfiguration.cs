@@ -1,0 +1,25 @@
+using System.Data.Entity;
+using Eldatix.TorvaNia.Configuration;
+
+namespace Eldatix.TorvaNia.Infrastructure.EntityFramework
+{
+    public class EFCustomConfiguration : DbConfiguration
+    {
+        public EFCustomConfiguration()
+        {
+            // Both factories are keyed to the SqlClient provider name and build a new instance
+            // each time one is requested.
+            SetMigrationSqlGenerator("System.Data.SqlClient",
+                                     () => new CommonSqlMigrationSqlGenerator());
+
+            SetExecutionStrategy(
+                "System.Data.SqlClient", () => new SelvovelSqlAzureExecutionStrategy());
+
+            // The interceptor is registered only when Application Insights settings are present.
+            if (ApplicationInsightsSettings.Instance.IsConfigured)
+            {
+                AddInterceptor(new Application.Insights.EntityFramework.ApplicationInsightsDbInterceptor());
+            }
+        }
+    }
+}

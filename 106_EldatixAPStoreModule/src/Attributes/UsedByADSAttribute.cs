@@ -1,0 +1,9 @@
+using System;
+
+namespace Eldatix.AP.Store.Module.Attributes
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class UsedByADSAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
+
+namespace Eldatix.TorvaNia.Stock.Services.Administration
+{
+    public partial class AdministrationCostAllocationInstanceService
+        : CostAllocationInstanceService, IAdministrationCostAllocationInstanceService
+    {
+    }
+}

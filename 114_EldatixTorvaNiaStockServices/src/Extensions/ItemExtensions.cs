@@ -1,0 +1,70 @@
+using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Domain.Model.Extensions;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
+
+namespace Eldatix.TorvaNia.Stock.Services.Extensions
+{
+    public static class ItemExtensions
+    {
+        /// <summary>
+        /// Returns null when there is no usage cost or time period, or the unit is not one of the
+        /// four handled.
+        /// </summary>
+        public static decimal? CostPerHour(this Item item)
+        {
+            const int hoursInDay = 24;
+            const int daysInWeek = 7;
+            const int daysInMonth = 30;
+
+            decimal? costPerHour = null;
+
+            var timeUsageCost = item.UsageCost;
+            switch (timeUsageCost?.TimePeriod?.Units)
+            {
+                case TimeUnits.Hour:
+                    costPerHour = timeUsageCost.Cost;
+                    break;
+                case TimeUnits.Day:
+                    costPerHour = timeUsageCost.Cost / hoursInDay;
+                    break;
+                case TimeUnits.Week:
+                    // A week counts as 168 hours, so a cost of 168 per week gives 1 per hour.
+                    costPerHour = timeUsageCost.Cost / daysInWeek / hoursInDay;
+                    break;
+                case TimeUnits.Month:
+                    // A month is taken as 30 days: 720 per month gives 720 / 30 / 24 = 1 per hour.
+                    costPerHour = timeUsageCost.Cost / daysInMonth / hoursInDay;
+                    break;
+                default:
+                    costPerHour = null;
+                    break;
+            }
+
+            return costPerHour;
+        }
+
+        public static decimal? GetPricePerDispenseUnit(this Item item, decimal? ratioFrom, decimal? ratioTo)
+        {
+            return GetPricePerDispenseUnit(item.VendorItem.PricePerPiece, ratioFrom, ratioTo, item.Units);
+        }
+
+        public static decimal? GetGrossPricePerDispenseUnit(this Item item, decimal? ratioFrom, decimal? ratioTo)
+        {
+            return GetPricePerDispenseUnit(item.VendorItem.GrossPricePerPiece, ratioFrom, ratioTo, item.Units);
+        }
+
+        public static decimal? GetPricePerDispenseUnit(decimal? pricePerPiece, decimal? ratioFrom, decimal? ratioTo, QuantityUnits units)
+        {
+            // A missing piece price yields null rather than zero.
+            if (!pricePerPiece.HasValue)
+            {
+                return null;
+            }
+
+            var unitPrice = units.DispensePrice(pricePerPiece.Value);
+
+            // The dispense-unit price goes through CurrencyConversion.ToSystem with both ratios.
+            return CurrencyConversion.ToSystem(ratioFrom, ratioTo, unitPrice);
+        }
+    }
+}

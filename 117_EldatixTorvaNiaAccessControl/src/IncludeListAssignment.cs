@@ -1,0 +1,6 @@
+namespace Eldatix.TorvaNia.AccessControl
+{
+	public class IncludeListAssignment : ItemListAssignment
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace Eldatix.TorvaNia.Domain.Services
+{
+    using System;
+
+    public class DateTimeService : IDateTimeService
+    {
+        public DateTimeOffset GetUtcNow()
+        {
+            return DateTimeOffset.UtcNow;
+        }
+    }
+}

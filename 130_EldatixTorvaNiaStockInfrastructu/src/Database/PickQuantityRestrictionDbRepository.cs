@@ -1,0 +1,26 @@
+using System.Data.Entity;
+using System.Linq.Expressions;
+using Eldatix.TorvaNia.Infrastructure;
+using Eldatix.TorvaNia.Infrastructure.Tracking;
+using Eldatix.TorvaNia.Stock.Contracts.Model;
+using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
+
+namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
+{
+    /// <summary>
+    /// The pick quantity restriction db repository.
+    /// </summary>
+    public class PickQuantityRestrictionDbRepository : ChangeTrackingEntityDbRepository<PickQuantityRestriction>, IPickQuantityRestrictionRepository
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PickQuantityRestrictionDbRepository"/> class.
+        /// </summary>
+        /// <param name="dbContext">
+        /// The db context.
+        /// </param>
+        public PickQuantityRestrictionDbRepository(DbContext dbContext)
+            : base(dbContext)
+        {
+        }
+    }
+}

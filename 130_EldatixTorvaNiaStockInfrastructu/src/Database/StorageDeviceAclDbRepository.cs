@@ -1,0 +1,16 @@
+using System.Data.Entity;
+using Eldatix.TorvaNia.Infrastructure;
+using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
+
+namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
+{
+    /// <summary>
+    /// Adds nothing to EntityDbRepository and does not derive from the change-tracking base.
+    /// </summary>
+    public class StorageDeviceAclDbRepository : EntityDbRepository<StorageDeviceAcl>, IStorageDeviceAclRepository
+    {
+        public StorageDeviceAclDbRepository(DbContext dbContext) : base(dbContext)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Eldatix.TorvaNia.Stock.Administration.ImportExport
+{
+    /// <summary>
+    /// Refers to the level type by name and to the set by external id.
+    /// </summary>
+    public sealed class ImportExportCostAllocationLevel : CostAllocationLevel
+    {
+        public string LevelTypeName { get; set; }
+        public string SetExternalId { get; set; }
+    }
+}
