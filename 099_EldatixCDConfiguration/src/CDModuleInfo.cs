@@ -48,7 +48,8 @@ namespace Eldatix.CD.Configuration
         {
             get
             {
-                var path = Location.FullName;
+                // The patterns are written for '\' separators, so others are turned into '\' first.
+                var path = Location.FullName.Replace(Path.DirectorySeparatorChar, '\\');
                 // The trailing backslash lets a location ending in "\bin" match the bin pattern.
                 if (path.Last() != '\\')
                 {

@@ -136,9 +136,13 @@ namespace Eldatix.CD.ConsoleApplication
         protected static int Run<T>(string[] args) where T : CDConsoleApp, new()
         {
             // Must run before any window is created, including RequestDebug's message box. Null
-            // args are treated as no arguments.
-            Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
+            // args are treated as no arguments. Mono's WinForms needs an X display for this, so it
+            // is skipped on Unix, where it only changes how message boxes look.
+            if (Environment.OSVersion.Platform != PlatformID.Unix)
+            {
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+            }
             return new T().Run(args ?? new string[0]);
         }
         static CDConsoleAppEventSource Log => CDConsoleAppEventSource.Log;
