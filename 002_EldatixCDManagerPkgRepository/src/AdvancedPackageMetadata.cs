@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using Eldatix.CD.Manager.Pkg.Repository.Contracts;
 
 namespace Eldatix.CD.Manager.Pkg.Repository
 {

@@ -9,7 +9,7 @@ namespace Eldatix.CD.Manager.Pkg.Repository
             return new Package
             {
                 Id = packageMetadata.Id,
-                Version = packageMetadata?.Version?.ToString(),
+                VersionString = packageMetadata?.Version?.ToString(),
             };
         }
 
@@ -22,7 +22,7 @@ namespace Eldatix.CD.Manager.Pkg.Repository
             return new Package
             {
                 Id = declaredDependency.Id,
-                Version = declaredDependency?.MinVersion?.ToString(),
+                VersionString = declaredDependency?.MinVersion?.ToString(),
             };
         }
     }

@@ -3,7 +3,7 @@ using Eldatix.CD.Manager.Pkg.Repository;
 
 namespace Eldatix.CD.Manager.Pkg.Installer
 {
-    public interface IPackageInstaller
+    public partial interface IPackageInstaller
     {
         IPackageRepository LocalPackageRepository { get; }
         IPackageRepository SourcePackageRepository { get; }

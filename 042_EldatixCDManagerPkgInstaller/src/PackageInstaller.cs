@@ -7,7 +7,7 @@ using Eldatix.CD.Manager.Pkg.Repository;
 
 namespace Eldatix.CD.Manager.Pkg.Installer
 {
-    public class PackageInstaller : IPackageInstaller
+    public partial class PackageInstaller : IPackageInstaller
     {
         public IPackageRepository LocalPackageRepository { get; }
         public IPackageRepository SourcePackageRepository { get; }

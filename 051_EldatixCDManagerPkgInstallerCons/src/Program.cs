@@ -103,11 +103,11 @@ namespace Eldatix.CD.Manager.Pkg.Installer.Console
             {
                 Package package = packages[i];
 
-                System.Console.Out.WriteLine(string.Format("Installing module package {0}/{1}: {2}...", i+1, packages.Count,  package.GetIdWithVersion()));
+                System.Console.Out.WriteLine(string.Format("Installing module package {0}/{1}: {2}...", i+1, packages.Count,  package.IdWithVersion));
 
                 // An empty or absent version passes null; a malformed version string throws and
                 // ends the run with -2.
-                packageInstaller.Install(package.Id, string.IsNullOrEmpty(package.Version) ? null : new Version(package.Version), _options.Destination, _options.InstallPackageToSubfolder);
+                packageInstaller.Install(package.Id, string.IsNullOrEmpty(package.VersionString) ? null : new Version(package.VersionString), _options.Destination, _options.InstallPackageToSubfolder);
             }
         }
     }

@@ -1,4 +1,4 @@
-namespace Eldatix.CD.PowerShell
+namespace Eldatix.CD.PowerShell.Interfaces
 {
     using System.Collections.ObjectModel;
     using System.Management.Automation;

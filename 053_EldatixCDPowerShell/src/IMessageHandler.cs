@@ -1,4 +1,4 @@
-namespace Eldatix.CD.PowerShell
+namespace Eldatix.CD.PowerShell.Interfaces
 {
     /// <summary>
     /// The executor implements this and passes itself to the host interface.

@@ -1,4 +1,4 @@
-namespace Eldatix.CD.PowerShell
+namespace Eldatix.CD.PowerShell.Interfaces
 {
     /// <summary>
     /// Add receives text and whether it ends a line; Flush emits what remains.

@@ -1,6 +1,7 @@
 namespace Eldatix.CD.PowerShell
 {
     using Resources;
+    using Interfaces;
     using System;
     using System.Collections;
     using System.IO;
@@ -453,7 +454,7 @@ namespace Eldatix.CD.PowerShell
                 var message = GetErrorMessage(record, true, out scriptCallStack);
 
                 hostUserInterface.MessageHandler.AddErrorMessage(message,
-                    callStack: _printErrorCallStack ? scriptCallStack : null,
+                    scriptCallStack: _printErrorCallStack ? scriptCallStack : null,
                     lineFinished: true);
             };
 

@@ -44,6 +44,13 @@ namespace Eldatix.CD.Manager.ModuleScripts
             AddMemberMappingForElement<Manifest>("UninstallEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
             AddMemberMappingForElement<Manifest>("ValidateEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
             AddMemberMappingForElement<Manifest>("ReinstallEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("DeploymentEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("PrereqDetectionEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("PrereqInstallEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("PrereqRepairEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("PrereqUninstallEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("PrereqValidationEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
+            AddMemberMappingForElement<Manifest>("UpgradeEntryPoint", (obj, value) => obj.EntryPoints.Add((IEntryPoint)value));
             AddMemberMappingForElement<Manifest>("Alias", (obj, value) => obj.PackageAliases.Add((string)value));
 
             // Each entry-point element name needs both a member mapping above and a type mapping
@@ -61,6 +68,13 @@ namespace Eldatix.CD.Manager.ModuleScripts
             AddTypeMapping("SetupEntryPoint", () => new EntryPoint(ScriptType.Setup));
             AddTypeMapping("UninstallEntryPoint", () => new EntryPoint(ScriptType.Uninstall));
             AddTypeMapping("ValidateEntryPoint", () => new EntryPoint(ScriptType.Validate));
+            AddTypeMapping("DeploymentEntryPoint", () => new EntryPoint(ScriptType.Deployment));
+            AddTypeMapping("PrereqDetectionEntryPoint", () => new EntryPoint(ScriptType.PrereqDetection));
+            AddTypeMapping("PrereqInstallEntryPoint", () => new EntryPoint(ScriptType.PrereqInstall));
+            AddTypeMapping("PrereqRepairEntryPoint", () => new EntryPoint(ScriptType.PrereqRepair));
+            AddTypeMapping("PrereqUninstallEntryPoint", () => new EntryPoint(ScriptType.PrereqUninstall));
+            AddTypeMapping("PrereqValidationEntryPoint", () => new EntryPoint(ScriptType.PrereqValidation));
+            AddTypeMapping("UpgradeEntryPoint", () => new EntryPoint(ScriptType.Upgrade));
 
             // Parsed as an XML dateTime in local time. It serves only as the sort key for
             // execution order.

@@ -107,7 +107,7 @@ namespace Eldatix.CD.Manager.ModuleScripts
             var workingDirectory = Path.GetDirectoryName(scriptFile);
 
             var result = runner
-                .SetMessageOutput(MessageOutput.Host, true)
+                .SetMessageOutput(MessageOutput.CompleteLines, true)
                 .SetExecutionPolicy(PowerShell.ExecutionPolicy.Bypass)
                 .ImportModule(Path.Combine(executingAssemblyDirectory, Cmdlets.ModuleName ?? ""))
                 .SetWorkingDirectory(workingDirectory)

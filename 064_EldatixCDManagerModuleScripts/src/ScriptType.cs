@@ -20,6 +20,13 @@ namespace Eldatix.CD.Manager.ModuleScripts
         Repair,
         Setup,
         Uninstall,
-        Validate
+        Validate,
+        Deployment,
+        PrereqDetection,
+        PrereqInstall,
+        PrereqRepair,
+        PrereqUninstall,
+        PrereqValidation,
+        Upgrade
     }
 }

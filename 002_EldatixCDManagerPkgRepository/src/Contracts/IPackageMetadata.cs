@@ -13,7 +13,7 @@ namespace Eldatix.CD.Manager.Pkg.Repository.Contracts
     /// Deserialized as PackageMetadata. File size, modified time and AutoUpdateFrom are settable
     /// through the interface, unlike the identity members.
     /// </summary>
-    [JsonConverter(typeof(InterfaceToConcreteConverter<IPackageMetadata, PackageMetadata>))]
+    [JsonConverter(typeof(InterfaceToConcreteConverter<IPackageMetadata, Implementation.PackageMetadata>))]
     public interface IPackageMetadata
 	{
 		string Id { get; }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 
-using Eldatix.CD.Manager.Common.Versions;
 
 
 namespace Eldatix.CD.Manager.Pkg.Repository.Converters

@@ -42,7 +42,7 @@ namespace Eldatix.CD.Manager.Pkg.Repository.Implementation
         }
 
 
-        public PackageType PackageType { get; set; }
+        public Contracts.PackageType PackageType { get; set; }
 
 
         /// <summary>

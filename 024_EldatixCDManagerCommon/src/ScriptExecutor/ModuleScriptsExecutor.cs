@@ -139,7 +139,7 @@ namespace Eldatix.CD.Manager.Common.ScriptExecutor
 
                 // Each call yields a new PSExecutor, which routes script output to the console and
                 // the event log.
-                PowerShellExecutor factory() =>
+                CD.PowerShell.PowerShellExecutor factory() =>
                     new PSExecutor();
 
                 var moduleScriptExecutor = new ModuleScriptExecutor(factory, _checkResultAction,
@@ -201,7 +201,7 @@ namespace Eldatix.CD.Manager.Common.ScriptExecutor
         /// Error messages go to stderr and an error event; every other message type goes to stdout
         /// and an informational event.
         /// </summary>
-        private class PSExecutor : PowerShellExecutor
+        private class PSExecutor : CD.PowerShell.PowerShellExecutor
         {
             protected override void OnMessage(MessageType type, string message)
             {

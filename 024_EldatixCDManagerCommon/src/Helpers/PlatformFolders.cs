@@ -1,0 +1,56 @@
+namespace Eldatix.CD.Manager.Common.Helpers
+{
+    /// <summary>
+    /// Folders under the install root. Several names stand for the same folder.
+    /// </summary>
+    public enum PlatformFolders
+    {
+        [FolderName("")] InstallRoot,
+        [FolderName("")] Program,
+        [FolderName("BrameNia")] BrameNia,
+        [FolderName("Packages")] Packages,
+        [FolderName("Packages")] AppData,
+        [FolderName("LocalRepository")] LocalPackageRepository,
+        [FolderName("LocalRepository")] LocalApplicationData,
+        [FolderName("ApplicationStore")] ApplicationStore,
+        [FolderName("InstallerCache")] InstallerCache,
+        [FolderName("InstallationSourceCache")] InstallationSourceCache,
+        [FolderName("RepairDownload")] RepairDownloadLocation,
+        [FolderName("ModifySourceCache")] ModifySourceCache,
+        [FolderName("SafeDeleteTemp")] SafeDeleteTemp,
+        [FolderName("UtilityTemp")] UtilityTemp,
+        [FolderName("CdManager_PHS")] CdManager_PHS,
+        [FolderName("CdManager_PHS")] SelfUpdateCache,
+        [FolderName("CdManager_PHS")] ManagerInternalFolder,
+        [FolderName("Manager")] ManagerBin,
+        [FolderName("Backup")] Backup,
+        [FolderName("Backup")] BackupFolder,
+        [FolderName("Backup\\Database")] DbBackup,
+        [FolderName("Data")] Data,
+        [FolderName("Data")] DataFolder,
+        [FolderName("Data\\SQLServer")] SQLServerData,
+        [FolderName("Data")] ApplicationShared,
+        [FolderName("Data\\Shared")] SharedData,
+        [FolderName("Data\\Writable")] WritableFiles,
+        [FolderName("Server")] Hosts,
+        [FolderName("Server")] DesktopServerHost,
+        [FolderName("Server")] ApplicationData,
+        [FolderName("Client")] Client,
+        [FolderName("Client")] DesktopClientHost,
+        [FolderName("Modules")] Modules,
+        [FolderName("Modules")] ModulesFolder,
+        [FolderName("Modules")] ServerModules,
+        [FolderName("PrismModules")] PrismModules,
+        [FolderName("Prerequisites")] Prerequisites,
+        [FolderName("ModuleScripts")] ModuleScripts,
+        [FolderName("Platform")] Platform,
+        [FolderName("PlatformTools")] PlatformTools,
+        [FolderName("Environment")] Environment,
+        [FolderName("Repository")] Repository,
+        [FolderName("Logs")] Logs,
+        [FolderName("Common")] CommonApplicationData,
+        [FolderName("Common")] CommonDataFolder,
+        [FolderName("DeploymentSource")] DeploymentSource,
+        [FolderName("DeploymentSource")] DeploymentSourceProgramData
+    }
+}

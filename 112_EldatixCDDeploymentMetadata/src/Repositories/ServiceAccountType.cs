@@ -1,0 +1,8 @@
+namespace Eldatix.CD.Deployment.Metadata.Repositories
+{
+    public enum ServiceAccountType
+    {
+        Local,
+        Service
+    }
+}
