@@ -7,6 +7,7 @@ using CommandLine;
 using Newtonsoft.Json;
 using Eldatix.CD.Deployment.Contract;
 using Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker;
+using Eldatix.CD.Manager.Pkg.Downloader.Extensions;
 using Eldatix.CD.Manager.Pkg.Downloader.InstallationSource;
 using Eldatix.CD.Manager.Pkg.Downloader.PackageDownloader;
 using Eldatix.CD.Manager.Pkg.Repository;
@@ -45,11 +46,11 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.Console
 
                 // This is lazy, so missing versions are looked up only when Walk enumerates the
                 // sequence.
-                var packagesToDownload = packages.Select(x => GetPackageToDownload(installationSource, x));
+                var packagesToDownload = packages.Select(x => GetPackageToDownload(installationSource, x)).Select(x => PackageFactory.Default.Create(x.Id, x.Version));
 
-                var packageDependencyWalker = new PackageDependencyWalker(installationSource);
+                var packageDependencyWalker = new PackageDependencyWalker(PackageLocatorFactory.Default.Get(installationSource, PackageRepository.FromLocalPath(installationSource.LocalRepositoryCache), false), new ConfigurationProvider());
 
-                var downloadAndResolveResult = packageDependencyWalker.Walk(packagesToDownload,  _options.WithImplicitDependencies);
+                var downloadAndResolveResult = packageDependencyWalker.Walk(packagesToDownload, Enumerable.Empty<IPackage>(), _options.WithImplicitDependencies);
                 if (!downloadAndResolveResult.Success)
                     throw new Exception(
                         $@"Unsatisfied dependencies for {
@@ -73,7 +74,7 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.Console
                         var success = false;
                         try
                         {
-                            System.Console.Out.WriteLine($"Downloading package {packageMetadata.IdWithVersion}...");
+                            System.Console.Out.WriteLine($"Downloading package {packageMetadata.ToPackage().IdWithVersion}...");
                             packageDownloader.Download(new HashSet<Package> { packageMetadata.ToPackage() });
                             success = true;
                         }
@@ -84,7 +85,7 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.Console
                             lock (progressLock)
                             {
                                 // The count includes failed downloads.
-                                System.Console.Out.WriteLine($"{++processed}/{total} {packageMetadata.IdWithVersion} downloaded {(success ? "successfully" : "with error")}...");
+                                System.Console.Out.WriteLine($"{++processed}/{total} {packageMetadata.ToPackage().IdWithVersion} downloaded {(success ? "successfully" : "with error")}...");
                             }
                         }
                     });
@@ -114,12 +115,20 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.Console
             }
         }
 
-        private static Package GetPackageToDownload(IInstallationSource installationSource, Package package)
+        private static Package GetPackageToDownload(InstallationSource.InstallationSource installationSource, Package package)
         {
             // A package without a version is looked up by Id alone, and the source's match
             // replaces it.
-            if (string.IsNullOrEmpty(package.Version)) return installationSource.FindPackage(package.Id, null, null).ToPackage();
+            if (package.Version == null) return installationSource.FindPackage(package.Id, null, null).ToPackage();
             return package;
+        }
+    
+        /// <summary>
+        /// The console downloads for a client installation, so the server-only packages stay out.
+        /// </summary>
+        private class ConfigurationProvider : IConfigurationProvider
+        {
+            public bool IsServerMode => false;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Eldatix.CD.Manager.Pkg.Downloader
             return new Package
             {
                 Id = package.Id,
-                Version = package.Version?.ToString()
+                VersionString = package.Version?.ToString()
             };
         }
     }

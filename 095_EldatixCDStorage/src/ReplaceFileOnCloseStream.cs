@@ -35,6 +35,19 @@ namespace Eldatix.CD.Storage
             if (_closed) return;
             _closed = true;
 
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // kernel32 is absent on Unix (Mono); File.Replace makes the same swap there.
+                try { File.Replace(_tempFile.FullName, _destinationFile.FullName, null, true); }
+                catch
+                {
+                    try { _tempFile.Delete(); }
+                    catch { /* IGNORED */ }
+                    throw;
+                }
+                return;
+            }
+
             if (NativeMethods.ReplaceFile(
                 _destinationFile.FullName,
                 _tempFile.FullName,

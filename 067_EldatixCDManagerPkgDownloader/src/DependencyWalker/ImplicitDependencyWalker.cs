@@ -70,7 +70,7 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
 
                 switch (package.PackageType)
                 {
-                    case PackageType.Server:
+                    case PackageType.ServerModule:
                         AddImplicitDependencies(dependencies, PlatformPackages.DesktopServer, package.DeployMode, package.Applications);
                         AddImplicitDependencies(dependencies, PlatformPackages.DesktopManagement, package.DeployMode, package.Applications);
                         // In server mode the extra server packages are added as NugetOnly,
@@ -80,12 +80,8 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
                             AddImplicitDependencies(dependencies, PlatformPackages.AdditionalServerModePackages, DeployMode.NugetOnly, package.Applications);
                         }
                         break;
-                    case PackageType.Client:
+                    case PackageType.PrismModule:
                         AddImplicitDependencies(dependencies, PlatformPackages.DesktopClient, package.DeployMode, package.Applications);
-                        AddImplicitDependencies(dependencies, PlatformPackages.DesktopManagement, package.DeployMode, package.Applications);
-                        break;
-                    case PackageType.Library:
-                    case PackageType.Tool:
                         AddImplicitDependencies(dependencies, PlatformPackages.DesktopManagement, package.DeployMode, package.Applications);
                         break;
                     case PackageType.Application:
@@ -97,7 +93,12 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
                         break;
                     // Platform packages get no implicit dependencies; the early return also skips
                     // the Platform set added below.
-                    case PackageType.Platform:
+                    case PackageType.PlatformRuntime:
+                    case PackageType.PlatformTools:
+                    case PackageType.Manager:
+                    case PackageType.DesktopClientHost:
+                    case PackageType.DesktopServerHost:
+                    case PackageType.DesktopAdminClient:
                         return dependencies;
                 }
 

@@ -1,4 +1,3 @@
-using Eldatix.AP.Store.RESTContracts.Public.Publication;
 using Eldatix.CD.Deployment.Contract;
 using Eldatix.CD.Deployment.Metadata.Entities;
 using Eldatix.CD.Manager.Logging;

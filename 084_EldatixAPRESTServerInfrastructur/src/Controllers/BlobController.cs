@@ -142,9 +142,10 @@ namespace Eldatix.AP.RESTServer.Infrastructure.CDStorage.Controllers
 									int lastRead = 1;
 
 									stream.Seek(bytesFrom.Value, SeekOrigin.Begin);
-									// For an open-ended range such as bytes=100- on a 1000-byte
-									// blob, bytesLeft is 1000 - 100 = 900.
-									int bytesLeft = (int)((bytesTo - bytesFrom) ?? (contentLength - bytesFrom));
+									// Range ends are inclusive: bytes=100-199 is 100 bytes. For an
+									// open-ended range such as bytes=100- on a 1000-byte blob,
+									// bytesLeft is 1000 - 100 = 900.
+									int bytesLeft = (int)((bytesTo + 1 - bytesFrom) ?? (contentLength - bytesFrom));
 
 									while (bytesLeft > 0 && lastRead > 0)
 									{
@@ -156,7 +157,7 @@ namespace Eldatix.AP.RESTServer.Infrastructure.CDStorage.Controllers
 							}
 						}
 					}, new MediaTypeHeaderValue(contentType));
-					response.Content.Headers.ContentRange = new ContentRangeHeaderValue(bytesFrom.Value, bytesTo ?? contentLength);
+					response.Content.Headers.ContentRange = new ContentRangeHeaderValue(bytesFrom.Value, bytesTo ?? contentLength - 1);
 					response.Content.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment")
 					{
 						FileName = blobRef.Blob.Name

@@ -124,8 +124,8 @@ namespace Eldatix.CD.Storage.Blob
             if (blobName == null) throw new ArgumentNullException(nameof(blobName));
 
             CDStorageNameValidator.ValidateBlobName(blobName);
-            // Slashes become backslashes, so 'a/b.txt' maps to the file b.txt inside subfolder a.
-            return new CDBlobFileSystem(new FileInfo(Path.Combine(_directory.FullName, blobName.Replace('/', '\\'))), blobName);
+            // Slashes become path separators, so 'a/b.txt' maps to the file b.txt inside subfolder a.
+            return new CDBlobFileSystem(new FileInfo(Path.Combine(_directory.FullName, blobName.Replace('/', Path.DirectorySeparatorChar))), blobName);
         }
 
         public Task<CDResultSegment<ICDBlob>> ListBlobsSegmentedAsync(
@@ -178,7 +178,7 @@ namespace Eldatix.CD.Storage.Blob
         /// Drops the folder path and the separator after it. For example, C:\r\c\a\b.txt under
         /// C:\r\c gives a/b.txt.
         /// </summary>
-        private string GetBlobName(FileInfo blob) => blob.FullName.Remove(0, _directory.FullName.Length + 1).Replace('\\', '/');
+        private string GetBlobName(FileInfo blob) => blob.FullName.Remove(0, _directory.FullName.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
 
         private Func<FileInfo, bool> IsNotAfterContinuationToken(CDStorageContinuationToken token)
         {

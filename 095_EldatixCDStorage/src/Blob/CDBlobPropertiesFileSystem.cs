@@ -3,7 +3,7 @@ namespace Eldatix.CD.Storage.Blob
     using System;
     using System.IO;
     using System.Text;
-    using MimeSharp;
+    using HeyRed.Mime;
 
     /// <summary>
     /// Every property reads the file at the moment of access, not at construction.
@@ -33,7 +33,7 @@ namespace Eldatix.CD.Storage.Blob
                 {
                     // The type is looked up from the file name only. Any lookup failure falls back
                     // to application/octet-stream.
-                    return new Mime().Lookup(_blobFile.FullName);
+                    return MimeTypesMap.GetMimeType(_blobFile.FullName);
                 }
                 catch
                 {

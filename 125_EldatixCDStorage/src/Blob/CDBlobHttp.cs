@@ -27,7 +27,7 @@ namespace Eldatix.CD.Storage.Blob
         /// <summary>
         ///     Gets the blob type.
         /// </summary>
-        public CDBlobType BlobType => CDBlobType.Block;
+        public CDBlobType BlobType => CDBlobType.BlockBlob;
 
         /// <summary>
         ///     Gets the blob's properties.

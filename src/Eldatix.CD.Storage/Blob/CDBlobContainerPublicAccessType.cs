@@ -1,0 +1,11 @@
+namespace Eldatix.CD.Storage.Blob
+{
+    /// <summary>
+    /// Off: no anonymous access. Blob: anonymous read of blobs.
+    /// </summary>
+    public enum CDBlobContainerPublicAccessType
+    {
+        Off,
+        Blob,
+    }
+}

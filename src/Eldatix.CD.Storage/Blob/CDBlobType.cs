@@ -1,0 +1,8 @@
+namespace Eldatix.CD.Storage.Blob
+{
+    public enum CDBlobType
+    {
+        BlockBlob,
+        AppendBlob,
+    }
+}

@@ -1,0 +1,29 @@
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using Eldatix.CD.Storage;
+using Eldatix.CD.Storage.Blob;
+
+namespace CD.Storage.Tests
+{
+    internal static class Blobs
+    {
+        public static async Task WriteTextAsync(this ICDBlob blob, string text, CDAccessCondition condition = null)
+        {
+            using (var stream = await blob.OpenWriteAsync(true, condition))
+            {
+                var bytes = Encoding.UTF8.GetBytes(text);
+                stream.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        public static async Task<string> ReadTextAsync(this ICDBlob blob, CDAccessCondition condition = null)
+        {
+            using (var stream = await blob.OpenReadAsync(condition))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
