@@ -125,7 +125,8 @@ namespace Eldatix.AP.SingleInstanceApplication
 
             _channel = new IpcServerChannel(props, serverProv);
 
-            ChannelServices.RegisterChannel(_channel, true);
+            // Mono's IPC channel (a Unix socket) is not securable
+            ChannelServices.RegisterChannel(_channel, Environment.OSVersion.Platform != PlatformID.Unix);
             RemotingServices.Marshal(new IpcRemoteService(args =>
             {
                 // Exit message. This will only be sent if something goes wrong when launching the latest version.
@@ -161,7 +162,8 @@ namespace Eldatix.AP.SingleInstanceApplication
                 _notifyNewInstanceStartedFunc = notifyNewInstanceStartedFunc;
             }
 
-            public void NotifyNewInstanceStarted(string[] args)
+            // Virtual: the caller's "remote?." compiles to a non-virtual call, which Mono runs on the proxy itself
+            public virtual void NotifyNewInstanceStarted(string[] args)
             {
                 _notifyNewInstanceStartedFunc(args);
             }
@@ -196,6 +198,7 @@ namespace Eldatix.AP.SingleInstanceApplication
         {
             if (_mutex == null) return;
 
+            UnixInstanceLock.Release(_mutex);
             _mutex.Close();
             _mutex = null;
         }
@@ -229,6 +232,10 @@ namespace Eldatix.AP.SingleInstanceApplication
                 case SingleAppInstanceMode.UserWide:
                     uniqueAppName = uniqueAppName + "-" + Environment.UserName;
                     break;
+                case SingleAppInstanceMode.OnlyIfSameAppLocationRunning:
+                    uniqueAppName = uniqueAppName + "-" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/').ToLowerInvariant()
+                        .Replace('\\', '_').Replace('/', '_').Replace(':', '_');
+                    break;
                 case SingleAppInstanceMode.SessionWide:
                 default:
                     break;
@@ -246,7 +253,7 @@ namespace Eldatix.AP.SingleInstanceApplication
         {
             // Tell the first instance that this new instance was started
             // Register the client channel (on client side)
-            ChannelServices.RegisterChannel(new IpcClientChannel(), true);
+            ChannelServices.RegisterChannel(new IpcClientChannel(), Environment.OSVersion.Platform != PlatformID.Unix);
             var uri = "ipc://" + channelName + "/" + ServiceName;
 
             // Connect to remote service
@@ -256,6 +263,9 @@ namespace Eldatix.AP.SingleInstanceApplication
 
         private static bool IsFirstInstance(string uniqueAppName, bool initiallyOwnedMutex, out Mutex mutex)
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                return UnixInstanceLock.IsFirstInstance(uniqueAppName, initiallyOwnedMutex, out mutex);
+
             var mutexSecurity = new MutexSecurity();
             mutexSecurity.AddAccessRule(new MutexAccessRule(
                 new SecurityIdentifier(WellKnownSidType.WorldSid, null),
@@ -284,5 +294,11 @@ namespace Eldatix.AP.SingleInstanceApplication
 
         // New instances will only be visible to the current user, and new user sessions
         UserWide,
+
+        // Same as SessionWide
+        Default,
+
+        // New instances will only see an instance started from the same application folder
+        OnlyIfSameAppLocationRunning,
     }
 }

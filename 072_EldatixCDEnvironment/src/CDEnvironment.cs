@@ -94,6 +94,11 @@ namespace Eldatix.CD.Environment
                 // most once.
                 _startedEventWait = ThreadPool.RegisterWaitForSingleObject(_startedEvent, OnStartedEventSet, null, -1, true);
                 _modulesStartedEventWait = ThreadPool.RegisterWaitForSingleObject(_modulesStartedEvent, OnModulesStartedEventSet, null, -1, true);
+                if (Contracts.NamedEventMarker.IsUsed)
+                {
+                    Contracts.NamedEventMarker.Forward(GetEventName("CDEnvironmentStarted-{0:n}"), _startedEvent);
+                    Contracts.NamedEventMarker.Forward(GetEventName("CDModulesStarted-{0:n}"), _modulesStartedEvent);
+                }
 
                 _process = new System.Diagnostics.Process()
                 {
@@ -173,6 +178,10 @@ namespace Eldatix.CD.Environment
             // The host is asked to stop through the named event. The task completes only when the
             // process exits.
             _stopEvent.Set();
+            if (Contracts.NamedEventMarker.IsUsed)
+            {
+                Contracts.NamedEventMarker.Set(GetEventName("CDEnvironmentStop-{0:n}"));
+            }
             return _stoppedTcs.Task;
         }
 
@@ -249,6 +258,13 @@ namespace Eldatix.CD.Environment
 
             System.Threading.Thread.MemoryBarrier();
 
+            // Abort rather than Close because the host is gone. Nulling the client first makes
+            // Dispose skip Close. Cleanup ends before the tasks complete, so a caller that
+            // disposes once StopAsync completes does not run it a second time alongside.
+            _serviceClient?.Abort();
+            _serviceClient = null;
+            Dispose();
+
             if (((System.Diagnostics.Process)sender).ExitCode == 0)
             {
                 // TrySetResult is used because startup may already have completed.
@@ -261,11 +277,6 @@ namespace Eldatix.CD.Environment
                 _startedTcs.TrySetException(ex);
                 _stoppedTcs.SetException(ex);
             }
-            // Abort rather than Close because the host is gone. Nulling the client first makes
-            // Dispose skip Close.
-            _serviceClient?.Abort();
-            _serviceClient = null;
-            Dispose();
             Stopped?.Invoke(this, EventArgs.Empty);
         }
 
@@ -312,8 +323,18 @@ namespace Eldatix.CD.Environment
 
         private EventWaitHandle CreateManualResetEvent(string format)
         {
+            var name = GetEventName(format);
+            if (Contracts.NamedEventMarker.IsUsed)
+            {
+                Contracts.NamedEventMarker.Clear(name);
+            }
+            return new EventWaitHandle(false, EventResetMode.ManualReset, name);
+        }
+
+        private string GetEventName(string format)
+        {
             // InvariantCulture keeps the name identical to the one the host builds.
-            return new EventWaitHandle(false, EventResetMode.ManualReset, string.Format(System.Globalization.CultureInfo.InvariantCulture, format, InstanceId));
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, format, InstanceId);
         }
     }
 }

@@ -54,14 +54,14 @@ namespace Eldatix.CD.Environment
 
         public void Register()
         {
-            // Register first, then report ReadyToStart.
+            // Register first, then report Initialized, which lets the host call Start.
             Environment.Client.RegisterModuleDynamic(new ModuleRegistration()
             {
                 Name = Name,
                 EndpointId = _endpointId,
                 DebuggerAttached = Debugger.IsAttached
             });
-            Environment.Client.UpdateModuleStatus(Name, ModuleStatus.ReadyToStart);
+            Environment.Client.UpdateModuleStatus(Name, ModuleStatus.Initialized);
         }
 
         /// <summary>

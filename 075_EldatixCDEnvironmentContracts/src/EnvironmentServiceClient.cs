@@ -16,14 +16,14 @@ namespace Eldatix.CD.Environment.Contracts
             : base(
                 new ServiceEndpoint(
                     ContractDescription.GetContract(typeof(IEnvironmentService)),
-                    new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
+                    HostingBinding.Select(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
                     {
                         CloseTimeout = TimeSpan.FromMilliseconds(200)
-                    },
-                    new EndpointAddress(
+                    }),
+                    new EndpointAddress(HostingBinding.MapAddress(
                         EndpointConstants.EnvironmentServiceUri + (instanceId == Guid.Empty
                             ? string.Empty
-                            : instanceId.ToString("N")))))
+                            : instanceId.ToString("N"))))))
         {
         }
 

@@ -15,8 +15,8 @@ namespace Eldatix.CD.Environment.Contracts
             : base(
                 new ServiceEndpoint(
                     ContractDescription.GetContract(typeof (IModuleService)),
-                    CreateBinding(debuggerAttached),
-                    new EndpointAddress(EndpointConstants.ModuleServiceUri + endpointId)))
+                    HostingBinding.Select(CreateBinding(debuggerAttached)),
+                    new EndpointAddress(HostingBinding.MapAddress(EndpointConstants.ModuleServiceUri + endpointId))))
         {
         }
 

@@ -17,14 +17,14 @@ namespace Eldatix.CD.Environment.Contracts
                 throw new ArgumentNullException("instance");
             }
 
-            _serviceHost = new ServiceHost(instance, new Uri(EndpointConstants.ModuleServiceUri + endpointId));
+            _serviceHost = new ServiceHost(instance, new Uri(HostingBinding.MapAddress(EndpointConstants.ModuleServiceUri + endpointId)));
             // An unlimited ReceiveTimeout keeps idle client sessions from being dropped.
             _serviceHost.AddServiceEndpoint(
                 typeof(IModuleService),
-                new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
+                HostingBinding.Select(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue
-                },
+                }),
                 string.Empty);
 
             _serviceHost.Open();

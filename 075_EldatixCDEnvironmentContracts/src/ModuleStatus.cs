@@ -19,6 +19,12 @@ namespace Eldatix.CD.Environment.Contracts
         Stopped,
 
         Faulted,
-        RestartScheduled
+        RestartScheduled,
+
+        /// <summary>
+        /// The environment host's view: the module failed. From Failed a restart is scheduled
+        /// (Faulted) or the module stays down.
+        /// </summary>
+        Failed
     }
 }

@@ -16,7 +16,8 @@ namespace Eldatix.CD.Module.Runtime
 	internal static class ConfigurationExtension
 	{
 		/// <summary>
-		/// These names must match non-public fields of System.Configuration.
+		/// These names must match non-public fields of System.Configuration. Mono names the element
+		/// flag "readOnly" and has no separate collection flag.
 		/// </summary>
 		private static readonly FieldInfo CollectionReadOnly = typeof(ConfigurationElementCollection).GetField(
 			"bReadOnly",
@@ -24,6 +25,8 @@ namespace Eldatix.CD.Module.Runtime
 
 		private static readonly FieldInfo ElementReadOnly = typeof(ConfigurationElement).GetField(
 			"_bReadOnly",
+			BindingFlags.Instance | BindingFlags.NonPublic) ?? typeof(ConfigurationElement).GetField(
+			"readOnly",
 			BindingFlags.Instance | BindingFlags.NonPublic);
 
 		public static void SetReadOnly(
@@ -44,7 +47,7 @@ namespace Eldatix.CD.Module.Runtime
 			// A collection has its own read-only flag besides the one it inherits as an element,
 			// and both must be cleared before its entries can change.
 			ElementReadOnly.SetValue(collection, value);
-			CollectionReadOnly.SetValue(collection, value);
+			CollectionReadOnly?.SetValue(collection, value);
 		}
 	}
 

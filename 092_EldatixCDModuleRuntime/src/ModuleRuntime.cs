@@ -186,7 +186,7 @@ namespace Eldatix.CD.Module.Runtime
 		{
 			try
 			{
-				ValidateStatus("Start", ModuleStatus.Loaded);
+				ValidateStatus("Start", ModuleStatus.Initialized);
 				// Runs on its own thread because the entry point's Run may block for the module's
 				// lifetime. The caller returns once the thread starts, and later failures reach
 				// only AppendFaultReason.
@@ -194,7 +194,7 @@ namespace Eldatix.CD.Module.Runtime
 				{
 					Status = ModuleStatus.Starting;
 					_entryPoint.OnStart();
-					Status = ModuleStatus.Running;
+					Status = ModuleStatus.Started;
 					_entryPoint.Run();
 				});
 			}
@@ -209,7 +209,7 @@ namespace Eldatix.CD.Module.Runtime
 		{
 			try
 			{
-				ValidateStatus("Stop", ModuleStatus.Running);
+				ValidateStatus("Stop", ModuleStatus.Started);
 				// OnStop runs on the caller's thread. Reaching Stopped releases Run.
 				Status = ModuleStatus.Stopping;
 				_entryPoint.OnStop();
@@ -275,9 +275,9 @@ namespace Eldatix.CD.Module.Runtime
 		{
 			try
 			{
-				// Registration happens only from Unloaded. Its success moves the status to Loaded,
+				// Registration happens only from None. Its success moves the status to Initialized,
 				// which Start requires.
-				ValidateStatus("RegisterWithEnvironment", ModuleStatus.Unloaded);
+				ValidateStatus("RegisterWithEnvironment", ModuleStatus.None);
 
 				// The service host is created before registering, so the environment can call back
 				// at EndpointId as soon as it learns it.
@@ -307,7 +307,7 @@ namespace Eldatix.CD.Module.Runtime
 				else
 					_environmentClient.RegisterModule(registration);
 
-				Status = ModuleStatus.Loaded;
+				Status = ModuleStatus.Initialized;
 			}
 			catch (Exception error)
 			{

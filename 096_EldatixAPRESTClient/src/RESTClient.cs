@@ -357,7 +357,7 @@ namespace Eldatix.AP.RESTClient
         /// </summary>
         public Task<Stream> WriteStreamThrowUnsuccessfulAsync(string resourceUri, HttpMethod method, RESTAccessCondition accessCondition = null, HttpCompletionOption completionOption = HttpCompletionOption.ResponseContentRead, CancellationToken cancellationToken = default(CancellationToken))
         {
-            return HandleExceptions(async () =>
+            return HandleExceptions<Stream>(async () =>
             {
                 Task<HttpResponseMessage> sendTask;
                 var requestMessage = CreateRequest(resourceUri, method, accessCondition);

@@ -75,7 +75,7 @@ namespace Eldatix.CD.Environment.HostApp
             // ToImmutableDictionary throws on duplicate names. Names are compared ordinally, so
             // case matters.
             this._modules = this.EnvironmentInfo.Modules.Select( this.CreateModule ).ToImmutableDictionary(
-                keySelector: m => m.Name, comparer: StringComparer.Ordinal );
+                keySelector: m => m.Name, keyComparer: StringComparer.Ordinal );
 
             foreach ( var module in this._modules.Values )
             {
@@ -216,7 +216,7 @@ namespace Eldatix.CD.Environment.HostApp
 
         private static Boolean Is64BitProcess
         {
-            get { return Environment.Is64BitProcess; }
+            get { return System.Environment.Is64BitProcess; }
         }
 
         private static EnvironmentHostEventSource Log

@@ -146,6 +146,12 @@ namespace Eldatix.CD.Environment.HostApp
 
             Log.SettingEvent(name);
 
+            if (NamedEventMarker.IsUsed)
+            {
+                NamedEventMarker.Set(name);
+                return;
+            }
+
             using (var handle = EventWaitHandle.OpenExisting(name))
             {
                 handle.Set();
@@ -156,6 +162,12 @@ namespace Eldatix.CD.Environment.HostApp
         {
             String name = GetEventName(format);
             Log.WaitingForEvent(name);
+
+            if (NamedEventMarker.IsUsed)
+            {
+                NamedEventMarker.Wait(name);
+                return;
+            }
 
             using (var handle = EventWaitHandle.OpenExisting(name))
             {
@@ -178,6 +190,13 @@ namespace Eldatix.CD.Environment.HostApp
         private static void Main(String[] args)
         {
             Run<EnvironmentHostProgram>(args);
+
+            // Mono waits at exit for threads still inside an in-process module's AppDomain, which
+            // may wait on threads it has already stopped; ending the process here matches Windows.
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                System.Environment.Exit(System.Environment.ExitCode);
+            }
         }
     }
 }

@@ -16,19 +16,19 @@ namespace Eldatix.CD.Environment.HostApp
 
             // A non-empty instance id adds its own path segment, giving each environment instance
             // a separate pipe address.
-            var baseUri = new Uri(
+            var baseUri = new Uri(HostingBinding.MapAddress(
                 "net.pipe://localhost/Eldatix.CD.Hosting/" +
-                (instanceId == Guid.Empty ? String.Empty : instanceId.ToString("n")));
+                (instanceId == Guid.Empty ? String.Empty : instanceId.ToString("n"))));
 
             _serviceHost = new ServiceHost(instance, baseUri);
             // The empty relative address makes the endpoint listen at the base URI; the unlimited
             // receive timeout keeps idle client sessions open.
             _serviceHost.AddServiceEndpoint(
                 typeof(IEnvironmentService),
-                new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
+                HostingBinding.Select(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue
-                },
+                }),
                 String.Empty);
 
             _serviceHost.Open();

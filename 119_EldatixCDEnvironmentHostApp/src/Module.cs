@@ -6,7 +6,7 @@ using Eldatix.CD.Environment.Contracts;
 namespace Eldatix.CD.Environment.HostApp
 {
     /// <summary>
-    /// Base for one hosted module. It tracks status through a fixed sequence (NotRunning or
+    /// Base for one hosted module. It tracks status through a fixed sequence (None or
     /// Faulted, then Initialized, Starting, Started, Stopping, Stopped). Any other transition
     /// faults the module. Every change runs under _syncRoot.
     /// </summary>
@@ -104,7 +104,7 @@ namespace Eldatix.CD.Environment.HostApp
                         Log.ModuleRestartScheduled( this.Name, this.RestartCount, this.DelayBetweenRestarts.ToString() );
                     }
                 }
-                else if ( ( this.Status == ModuleStatus.NotRunning || this.Status == ModuleStatus.Faulted ) &&
+                else if ( ( this.Status == ModuleStatus.None || this.Status == ModuleStatus.Faulted ) &&
                           value == ModuleStatus.Initialized )
                 {
                     this.Status = value;
@@ -317,6 +317,11 @@ namespace Eldatix.CD.Environment.HostApp
             }
             catch ( Exception exception )
             {
+                // Mono closes the module's service host before the reply to Stop is sent, so there
+                // the call fails although the module has already reported Stopped.
+                if ( HostingBinding.UseTcp && this.Status == ModuleStatus.Stopped )
+                    return Task.CompletedTask;
+
                 Log.ModuleStoppingFailed( this.Name, exception.ToString() );
                 this.Fault( exception );
             }

@@ -160,7 +160,7 @@ namespace Eldatix.CD.Module.HostApp
                Log.DevelopmentHostStarted(CDDevelopmentHost.ExecutableFileName);
                return true;
             // A timeout still means the process was started, so it counts as success.
-            case CDDevelopmentHostStatus.Timeout:
+            case CDDevelopmentHostStatus.TimedOut:
                Log.DevelopmentHostTimedOut(CDDevelopmentHost.ExecutableFileName, DevelopmentHostReadyTimeout.ToString());
                return true;
             // Any other status is treated as not started.

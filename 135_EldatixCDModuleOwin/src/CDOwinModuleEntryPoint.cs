@@ -1,7 +1,7 @@
 namespace Eldatix.CD.Module.Owin;
 
 using Microsoft.Owin.Hosting;
-using Owin;
+using global::Owin;
 using System;
 using System.Web.Http;
 using System.Web.Http.Tracing;

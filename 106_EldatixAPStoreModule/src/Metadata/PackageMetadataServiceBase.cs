@@ -67,7 +67,7 @@ namespace Eldatix.AP.Store.Module.Metadata
             {
                 if (packageMetadata.PackageType.IsApplicationPackage())
                 {
-                    var manifest = packageStream.FindManifest<ApplicationManifest>();
+                    var manifest = PackageMetadataHelper.FindManifest<ApplicationManifest>(packageStream);
                     if (manifest != null)
                     {
                         // The stored application manifest takes its version from the package
@@ -79,7 +79,7 @@ namespace Eldatix.AP.Store.Module.Metadata
                 }
                 else if (packageMetadata.PackageType.IsModulePackage())
                 {
-                    var manifest = packageStream.FindManifest<ModuleManifest>();
+                    var manifest = PackageMetadataHelper.FindManifest<ModuleManifest>(packageStream);
                     if (manifest != null)
                     {
                         await AddOrUpdateManifestAsync(packageMetadata, manifest, cancellationToken);

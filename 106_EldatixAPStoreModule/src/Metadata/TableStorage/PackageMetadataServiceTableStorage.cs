@@ -108,7 +108,7 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
                 {
                     var operation = TableOperation.Retrieve<PackageMetadataTableEntity>(
                                     PackageMetadataTableEntity.GetPartitionKey(manifest.Id),
-                                    PackageMetadataTableEntity.GetRowKey(manifest.Version, isApplication: true));
+                                    PackageMetadataTableEntity.GetRowKey(manifest.Version, published: true));
 
                     // Execute is a blocking call inside the task, so the token only stops tasks
                     // that have not started yet; a row that is not found yields null and is
@@ -160,7 +160,7 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
             CloudTable table = await GetPackageMetadataTable(cancellationToken);
             // InsertOrReplace replaces the whole row with the same keys, so any property the new
             // entity does not set is dropped.
-            var entity = PackageMetadataTableEntity.Create(packageMetadata, metaDataOnly: true);
+            var entity = PackageMetadataTableEntity.Create(packageMetadata, published: publish);
             var updateOperation = TableOperation.InsertOrReplace(entity);
             await table.ExecuteAsync(updateOperation, cancellationToken);
         }
@@ -232,7 +232,7 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
             CloudTable table = await GetPackageMetadataTable(cancellationToken);
             // Each row is written as its own request, not as a batch, so a failure can leave some
             // rows written and others not.
-            var entities = PackageMetadataTableEntity.CreateList(packageMetadata, isFileNameOnly: false);
+            var entities = PackageMetadataTableEntity.CreateList(packageMetadata, includePublished: false);
             var tasks = new List<Task>();
             foreach (var entity in entities)
                 tasks.Add(table.ExecuteAsync(TableOperation.InsertOrReplace(entity), cancellationToken));
@@ -244,9 +244,9 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
             // Note: not sure about asynch parallel deletion here - races may be an issue
 
             CloudTable table = await GetPackageMetadataTable(cancellationToken);
-            // Built from the file-name-only entity list, the same row keys that were written when
-            // the package was added.
-            var entities = PackageMetadataTableEntity.CreateList(packageMetadata, isFileNameOnly: true);
+            // Built from the entity list with the published row, so every row key written for the
+            // package is removed.
+            var entities = PackageMetadataTableEntity.CreateList(packageMetadata, includePublished: true);
             var tasks = new List<Task>();
             foreach (var entity in entities)
             {
