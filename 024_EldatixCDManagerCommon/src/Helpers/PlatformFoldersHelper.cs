@@ -35,7 +35,7 @@ namespace Eldatix.CD.Manager.Common.Helpers
             typeof(PlatformFolders).GetField(folder.ToString())
                 .GetCustomAttributes()
                 .OfType<FolderNameAttribute>()
-                .Select(i => i.Name)
+                .Select(i => i.Name.Replace('\\', Path.DirectorySeparatorChar))
                 .First();
     }
 }
