@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.Tracing;
 
-using TorvaNia.Infrastructure.Logging.StorageEventListener;
+using static TorvaNia.Infrastructure.Logging.StorageEventListener;
 
 namespace Eldatix.TorvaNia.Security
 {

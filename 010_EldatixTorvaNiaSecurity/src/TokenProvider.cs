@@ -52,7 +52,7 @@ namespace Eldatix.TorvaNia.Security
                     .ConfigureAwait(false);
 
                 // Failed responses are thrown and are never cached.
-                if (tokenResponse.IsError || tokenResponse.IsHttpError)
+                if (tokenResponse.IsError || tokenResponse.ErrorType == ResponseErrorType.Http)
                 {
                     throw new TokenProviderException(tokenResponse);
                 }
@@ -76,7 +76,7 @@ namespace Eldatix.TorvaNia.Security
             // Errors are checked again here, so callers only ever receive an access token string.
             TokenResponse response = await GetTokenResponseAsync(client, scope, token);
 
-            return response.IsError || response.IsHttpError
+            return response.IsError || response.ErrorType == ResponseErrorType.Http
                 ? throw new TokenProviderException(response)
                 : response.AccessToken;
         }

@@ -14,10 +14,10 @@ namespace Eldatix.TorvaNia.Security
     {
         private readonly TokenResponse _response;
 
-        public HttpStatusCode HttpStatusCode => _response.HttpErrorStatusCode;
+        public HttpStatusCode HttpStatusCode => _response.HttpStatusCode;
 
         public TokenProviderException(TokenResponse response)
-            : base($"Error: {response.Error}, Error reason: {response.HttpErrorReason}, Error status code: {response.HttpErrorStatusCode}")
+            : base($"Error: {response.Error}, Error reason: {response.HttpErrorReason}, Error status code: {response.HttpStatusCode}")
         {
             _response = response;
         }

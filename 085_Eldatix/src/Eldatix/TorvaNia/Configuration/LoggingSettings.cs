@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 
-using Eldatix.TorvaNia.Client;
 
 namespace Eldatix.TorvaNia.Configuration
 {

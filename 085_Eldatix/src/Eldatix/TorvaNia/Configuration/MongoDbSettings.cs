@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Client;
 using Eldatix.TorvaNia.Configuration.Helpers;
 
 namespace Eldatix.TorvaNia.Configuration

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Eldatix.TorvaNia.Client;
 
 namespace Eldatix.TorvaNia.Configuration
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Eldatix.TorvaNia.Client;
 
 namespace Eldatix.TorvaNia.Configuration
 {

@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Client;
 
 namespace Eldatix.TorvaNia.Configuration
 {

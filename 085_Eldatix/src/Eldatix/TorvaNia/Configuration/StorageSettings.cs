@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Extensions.Configuration;
-using Eldatix.TorvaNia.Client;
 
 namespace Eldatix.TorvaNia.Configuration
 {

@@ -1,6 +1,5 @@
 using System;
 
-using Eldatix.TorvaNia.Client;
 
 namespace Eldatix.TorvaNia.Configuration
 {

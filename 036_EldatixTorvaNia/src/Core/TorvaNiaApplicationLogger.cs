@@ -1,0 +1,8 @@
+namespace Eldatix.TorvaNia.Core;
+
+/// <summary>
+/// Log category of the application's own logger.
+/// </summary>
+public sealed class TorvaNiaApplicationLogger
+{
+}

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Domain.Model
+{
+    public interface ICustomerType
+    {
+        int? CustomerId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.Domain.Model
+{
+    /// <summary>
+    /// A customer's entity: identified, versioned and limited to its customer.
+    /// </summary>
+    public interface IEntity : IIdentifyableType, IDbIdentifyableType, IModifyableType, ICustomerType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Domain.Model
+{
+    public interface ISoftDeleteEntity
+    {
+        bool IsDeleted { get; set; }
+    }
+}

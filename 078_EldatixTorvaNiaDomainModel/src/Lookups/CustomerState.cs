@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.Domain.Model.Lookups
+{
+    public enum CustomerState
+    {
+        Demo,
+        Transitioning,
+        Live,
+    }
+}

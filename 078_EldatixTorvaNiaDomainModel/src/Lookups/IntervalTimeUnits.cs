@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.Domain.Model.Lookups
+{
+    public enum IntervalTimeUnits
+    {
+        Minutes,
+        Hours,
+        Days,
+    }
+}

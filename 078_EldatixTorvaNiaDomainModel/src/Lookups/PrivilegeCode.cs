@@ -1,0 +1,34 @@
+namespace Eldatix.TorvaNia.Domain.Model.Lookups
+{
+    public enum PrivilegeCode
+    {
+        EditGeneral,
+        EditDiagnostics,
+        EditIntegrationSettings,
+        RunTasks,
+        ViewEventLog,
+        ViewDashboard,
+        Assign,
+        ExitApplication,
+        UpdateSfiApplication,
+        SeePrice,
+        Pick,
+        PickFromPredefinedPickLists,
+        PickPhaseInItems,
+        ChangeQuantityDuringPick,
+        CancelPick,
+        ConfirmPickReturn,
+        OverridePickRules,
+        OverrideCaRules,
+        SetupLocations,
+        PerformInventory,
+        PerformInventoryDuringRestock,
+        Restock,
+        RestockWithoutOrder,
+        ReturnAsUsed,
+        ReturnAsNotUsed,
+        ReturnForService,
+        ReturnAsScrap,
+        ReturnForRecycle,
+    }
+}

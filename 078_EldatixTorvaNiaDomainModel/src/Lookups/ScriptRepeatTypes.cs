@@ -1,0 +1,10 @@
+namespace Eldatix.TorvaNia.Domain.Model.Lookups
+{
+    public enum ScriptRepeatTypes
+    {
+        Once,
+        Daily,
+        Weekly,
+        Monthly,
+    }
+}

@@ -1,0 +1,35 @@
+namespace Eldatix.TorvaNia.Domain.Model.Lookups
+{
+    public enum UnitOfMeasure
+    {
+        Pieces,
+        Each,
+        Packages,
+        Boxes,
+        Bags,
+        Bales,
+        Barrels,
+        Bottles,
+        Bundles,
+        Cans,
+        Cartons,
+        Pallets,
+        Rolls,
+        Tubes,
+        Millimeters,
+        Centimeters,
+        Decimeters,
+        Meters,
+        Inches,
+        Feets,
+        Milliliters,
+        Centiliters,
+        Deciliters,
+        Liters,
+        Gallons,
+        Grams,
+        Hectograms,
+        Kilograms,
+        Pounds,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Domain.Model.Queries
+{
+    public enum SliceOperation
+    {
+        Take,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Eldatix.TorvaNia.Domain.Model.Queries
+{
+    public enum SortDirection
+    {
+        Ascending,
+        Descending,
+    }
+}
