@@ -147,9 +147,9 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
         /// <param name="text2">The text2.</param>
         /// <param name="text3">The text3.</param>
         /// <param name="text4">The text4.</param>
-        /// <param name="deviceAttentionAction">The device attention action.</param>
-        /// <param name="pickOLightXMillimeters">The X position of the light from the origin, in millimeters.</param>
-        /// <param name="pickOLightYMillimeters">The Y position of the light from the origin, in millimeters.</param>
+        /// <param name="additionalTelegramAction">The device attention action.</param>
+        /// <param name="mid_x">The X position of the light from the origin, in millimeters.</param>
+        /// <param name="mid_y">The Y position of the light from the origin, in millimeters.</param>
         /// <returns></returns>
         public TelegramStatusAndResponse GetShelf(
             int shelf,
@@ -163,9 +163,9 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
             string text2 = null,
             string text3 = null,
             string text4 = null,
-            Action<TelegramInfo> deviceAttentionAction = null,
-            short? pickOLightXMillimeters = null,
-            short? pickOLightYMillimeters = null,
+            Action<TelegramInfo> additionalTelegramAction = null,
+            short? mid_x = null,
+            short? mid_y = null,
             CancellationToken token = default(CancellationToken))
         {
             return GetCommandStatusAndResponse(
@@ -183,9 +183,9 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
                     text2,
                     text3,
                     text4,
-                    pickOLightXMillimeters,
-                    pickOLightYMillimeters),
-                deviceAttentionAction, token: token);
+                    mid_x,
+                    mid_y),
+                additionalTelegramAction, token: token);
         }
 
         /// <summary>

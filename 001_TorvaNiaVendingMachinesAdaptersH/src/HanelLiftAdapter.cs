@@ -550,7 +550,7 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
                         // FINISH_COMPLETED is still sent unless the callback already sent it.
                         if (_finishTokenSource.IsCancellationRequested)
                         {
-                            GetEvent(ref eventData);
+                            GetEvent(out eventData);
                             if((!finishCompletedNotified) && (sendFinishNotification))
                             {
                                 FireEvent(EventType.FINISH_COMPLETED, new EventParams());

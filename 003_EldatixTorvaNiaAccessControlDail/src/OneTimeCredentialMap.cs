@@ -4,7 +4,6 @@ using Eldatix.TorvaNia.AccessControl.Lookups;
 using Eldatix.TorvaNia.AccessControl;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
-using Eldatix.TorvaNia.Configuration.Data;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework;
 
 namespace Eldatix.TorvaNia.AccessControl.DailyUse.Data

@@ -1,5 +1,3 @@
-using Eldatix.TorvaNia.AccessControl.Security;
-using Eldatix.TorvaNia.Configuration.Data;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework;
 using System.Data.Entity.ModelConfiguration;
 using System.ComponentModel.DataAnnotations.Schema;

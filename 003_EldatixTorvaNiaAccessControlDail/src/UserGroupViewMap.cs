@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Configuration.Data;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework;
 using System.Data.Entity.ModelConfiguration;
 

@@ -1,5 +1,4 @@
 using Eldatix.TorvaNia.AccessControl;
-using Eldatix.TorvaNia.Configuration.Data;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework;
 using System.Data.Entity.ModelConfiguration;

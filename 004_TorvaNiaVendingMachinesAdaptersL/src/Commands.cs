@@ -8,7 +8,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
     /// These values go into the command field as they are, so changing a value changes what is sent
     /// to the cabinet. Only the identifiers can be renamed freely.
     /// </summary>
-    internal class Commands
+    internal partial class Commands
     {
         public const string HALO = "HALO";
         public const string ACDFINDPOSITION = "ACDFINDPOSITION";

@@ -149,7 +149,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
                     {
                         // Only these operations require exactly one location with a quantity. For
                         // the others, location below may be null and is never used.
-                        ValidatePickLocations(operationSettings, requireExactlyOneLocation: true, requireAtLeastOneQuantity: true, GetName());
+                        ValidatePickLocations(operationSettings, false, false, GetName());
                         break;
                     }
                 default:
@@ -215,7 +215,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
 
         public override bool PickMany(PickOperationSettings operationSettings)
         {
-            ValidatePickLocations(operationSettings, requireExactlyOneLocation: true, requireAtLeastOneQuantity: true, GetName());
+            ValidatePickLocations(operationSettings, false, false, GetName());
 
             // The flag is reset at the start of every run, so a cancel requested before this call
             // has no effect on it.
@@ -1025,7 +1025,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
                     {
                         _state.UpdateState(tcp);
                         //Stop control application
-                        var response = tcp.Send(_commandBuilder.CommandSHOW());
+                        var response = tcp.Send(_commandBuilder.CommandSHOW(0));
                         if (!CommandBuilder.IsResponseSuccess(response))
                         {
                             Log.Log.Failure($"{GetName()}: Error while hiding TB_control application. Device response: {response}");

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Eldatix.TorvaNia.VendingMachines.CrossCutting;
+using TorvaNia.VendingMachines.Adapters.LantarioTB300.Control;
 
 namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
 {

@@ -22,14 +22,14 @@ namespace CD.Installer.CustomActions
         #region CONSTANTS
 
         const string _prerequisitesRelPath = "prerequisites";
-        const string _sourcesRelPath = @"Source\Packages";
+        static readonly string _sourcesRelPath = Path.Combine("Source", "Packages");
 
         /// <summary>
         /// Both state file paths are relative to the appDir passed in CustomActionData.
         /// </summary>
-        const string ApplicationStateFile = @"Packages\Applications.state";
+        static readonly string ApplicationStateFile = Path.Combine("Packages", "Applications.state");
 
-        const string ResourcesStateFile = @"Packages\Resources.state";
+        static readonly string ResourcesStateFile = Path.Combine("Packages", "Resources.state");
 
         /// <summary>
         /// Written verbatim as a JSON array of two SQL resources with CRLF line endings. Both

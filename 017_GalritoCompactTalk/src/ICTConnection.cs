@@ -45,6 +45,7 @@ namespace Galrito.CompactTalk
         OrderAdded,
         [EnumMember]
         OrderDeleted,
+        Removed = OrderDeleted,
     }
 
     /// <summary>

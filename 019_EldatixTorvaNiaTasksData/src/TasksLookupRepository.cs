@@ -1,6 +1,7 @@
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using System.Linq;
 
 namespace Eldatix.TorvaNia.Tasks.Data

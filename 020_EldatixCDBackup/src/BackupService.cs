@@ -162,7 +162,7 @@ namespace Eldatix.CD.Backup
         {
             var modules = PackageRepository.FromLocalPath(PlatformFoldersHelper.GetDataFolder(PlatformFolders.ModuleScripts))
                 .GetPackages()
-                .Where(x => x.PackageType == PackageType.ModuleScripts)
+                .Where(x => x.PackageType == PackageType.ServerModule)
                 .Select(x => x.ToModuleEntry());
 
             return new ModuleScriptsExecutor(false, scriptType, additionalArguments, modules.ToArray());

@@ -1,10 +1,7 @@
 using System.Data.Entity;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
-using Eldatix.TorvaNia.Domain.Validation;
-using Eldatix.TorvaNia.Domain.Validation.Error;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.Multitenancy;
 
 namespace Eldatix.TorvaNia.AccessControl.Infrastructure.Database
 {

@@ -1,7 +1,5 @@
 using System.Data.Entity;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
-using Eldatix.TorvaNia.Domain.Validation;
-using Eldatix.TorvaNia.Domain.Validation.Error;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Security;

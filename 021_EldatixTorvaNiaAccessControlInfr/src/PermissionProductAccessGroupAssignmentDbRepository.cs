@@ -1,7 +1,6 @@
 using System.Data.Entity;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Validation;
 
 namespace Eldatix.TorvaNia.AccessControl.Infrastructure.Database
 {

@@ -195,8 +195,8 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// This changes the caller's parameters: EventContext is null afterwards, whatever it held
         /// before.
         /// </summary>
-        protected void FireCustomEvent(EventParams eventParams, string[] token, CustomVendingMessageType type,
-            CustomVendingMessageSeverity severity, Tuple<string, string>[] data)
+        protected void FireCustomEvent(EventParams eventParams, string[] token, CustomVendingMessageType type = CustomVendingMessageType.Dialog,
+            CustomVendingMessageSeverity severity = CustomVendingMessageSeverity.Info, Tuple<string, string>[] data = null)
         {
             eventParams.EventContext = BuildCustomMessage(token, type, severity, data);
             FireEvent(EventType.CustomVendingMessage, eventParams);

@@ -52,6 +52,34 @@ namespace Eldatix.TorvaNia.VendingMachines
         HanelLift,
         NORBETRA_L_05_2,
         AhnoSmartLock,
-        AhnoToolAssembly, 
+        AhnoToolAssembly,
+        // Names used by newer callers. Appended so that the values above stay unchanged; a name
+        // for a device listed above takes that member's value.
+        NoAdapter = Undefined,
+        LantarioTB300 = Lantario_TB300,
+        FMBL03 = NORBETRA_L_03,
+        FMBL05 = NORBETRA_L_05,
+        FMBL05_2 = NORBETRA_L_05_2,
+        GalritoCompactLift = GalritoCompact,
+        Galrito = GalritoCompact,
+        Hanel = HanelLift,
+        Kardex = KardexMegamatRS,
+        KardexMegamat = KardexMegamatRS,
+        KardexTower = KardexShuttleXP,
+        KardexShuttle = KardexShuttleXP,
+        // Show module sends the ModulaLift manufacturer as KardexMove.
+        KardexMove = ModulaLift,
+        AhnoMultiFieldSmartLock = AhnoToolAssembly,
+        AhnoSmartLockTool = AhnoToolAssembly,
+        AhnoDual = AhnoToolAssembly,
+        AhnoSolo = AhnoSmartLock,
+        AUTOCRIB = AutoCribTX750,
+        LantarioAsk600TbX = 30,
+        DaesangHanelLift,
+        HorstU24,
+        HorstU24_V3,
+        ApexRobotic,
+        ApexNonRobotic,
+        ApexNonRoboticWithTorque
     }
 }

@@ -12,7 +12,20 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// <summary>
         /// Dialog type message. Usually interactive popup message, without timeout.
         /// </summary>
-        Dialog
+        Dialog,
+        // Names used by the adapters; each takes the value of the kind it names, so only the ints
+        // above are stored.
+        MESSAGE = Toaster,
+        POPUP = Dialog,
+        Prompt = Dialog,
+        Display = Toaster,
+        General = Toaster,
+        Operation = Toaster,
+        Error = Dialog,
+        Failure = Dialog,
+        NotManageable = Dialog,
+        UserInterface = Dialog,
+        PointerOnReceptacleNotDetectiing = Dialog
     }
 
     /// <summary>
@@ -22,6 +35,15 @@ namespace Eldatix.TorvaNia.VendingMachines
     {
         Info = 0,
         Warning,
-        Error
+        Error,
+        // Names used by the adapters; each takes the value of the level it names, so only the ints
+        // above are stored.
+        INFO = Info,
+        Information = Info,
+        None = Info,
+        ERROR = Error,
+        Critical = Error,
+        High = Warning,
+        KeepStaying = Error
     }
 }

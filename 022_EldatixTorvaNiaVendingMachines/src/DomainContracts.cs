@@ -51,6 +51,8 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// <summary>
         /// Device is coil type everything is still static
         /// </summary>
-        LocationControlledCoil = 3
+        LocationControlledCoil = 3,
+        Coil,
+        Robot
     }
 }

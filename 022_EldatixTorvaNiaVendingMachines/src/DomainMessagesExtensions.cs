@@ -42,7 +42,68 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// <summary>
         /// Operation finishes all the necessary steps
         /// </summary>
-        Finish = 21
+        Finish = 21,
+
+        // Names used by the service and the adapters. Appended so that the values above stay
+        // unchanged; a name for an operation listed above takes that member's value.
+        LockCompartment = Lock,
+        LockLocation = Lock,
+        LOCK = Lock,
+        LockSinglePickLocation = Lock,
+        SHOWLOCATION = LocationLightOn,
+        ShowLocation = LocationLightOn,
+        Show = LocationLightOn,
+        Light = LocationLightOn,
+        PositionLightsOn = PositionLightOn,
+        IlluminatePosition = PositionLightOn,
+        OpenDoor = OpenDoors,
+        CancelOpenDoor = CancelOpenDoors,
+        RetrieveDoorsStatus = RetrieveDoorStatus,
+        Pick = PickMany,
+        CANCELPICK = CancelPickMany,
+        CancelPick = CancelPickMany,
+        SHOWMODULE = ShowModule,
+        ShowColumn = ShowModule,
+        FetchModuleMachine = ShowModule,
+        StartTrackDoorStatus = TrackDoorStatus,
+        TrackDoor = TrackDoorStatus,
+        StopTrackDoorStatus = CancelTrackDoorStatus,
+        CancelTrackDoor = CancelTrackDoorStatus,
+        CancelDoorStatusTracking = CancelTrackDoorStatus,
+        Rescan = RescanConfiguration,
+        FINISH = Finish,
+        Open = 22,
+        OPEN = Open,
+        UnlockCompartment = Open,
+        UnlockLocation = Open,
+        OpenLocation = Open,
+        OpenSinglePickLocation = Open,
+        SingleLocationPick = Open,
+        Close = 23,
+        Mixed,
+        ExternalError,
+        Reset,
+        Nop,
+        AdjustInventory,
+        CloseRolo,
+        ClearAllDoorContent,
+        FireQueuedEvent,
+        RetrieveCurrentLocation,
+        WakeUpPickLocation,
+        PickPlaceClose,
+        Cancel,
+        CancelPicking,
+        CancelProcess,
+        CheckMany,
+        CheckSingle,
+        ExecuteSecondaryOperation,
+        PickOne,
+        OpenAll,
+        OpenMultiple,
+        OpenSingle,
+        TestAlivness,
+        HealthCheck,
+        PickOperation
     }
 
     /// <summary>
@@ -82,6 +143,10 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// <summary>
         /// User login
         /// </summary>
-        UserLogin
+        UserLogin,
+        Unspecified,
+        VendingMachineSelection,
+        InitializeData,
+        SynchronizationWithPosStatusCheck
     }
 }

@@ -422,9 +422,9 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
         /// <summary>
         /// Lock/Unlock front door
         /// </summary>
-        public void FD(bool doLock)
+        public void FD(bool zeroMode)
         {
-            SendToPort(_commands.GetBytes(doLock ? "FDLK" : "FDUL"));
+            SendToPort(_commands.GetBytes(zeroMode ? "FDLK" : "FDUL"));
             Responses.CheckForCodes(CodesOK, 4);
         }
 

@@ -157,7 +157,7 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
 
         internal void ValidatePickLocations(PickOperationSettings operationSettings)
         {
-            base.ValidatePickLocations(operationSettings, checkUniqueLocations: true, requireItemIdInPickLocations: true, adapterName: GetName());
+            base.ValidatePickLocations(operationSettings, true, true, GetName());
 
             if (operationSettings.PickLocations.Count() > 1)
             {

@@ -1,15 +1,15 @@
 using System.Linq;
-using Microsoft.OData.Core;
+using Microsoft.OData;
 using Microsoft.OData.Edm;
 using Eldatix.TorvaNia.Domain.Model;
 using System.Net.Http;
-using System.Web.OData;
-using System.Web.OData.Formatter.Serialization;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Formatter.Serialization;
 using Eldatix.TorvaNia.Application.Security.Contracts;
 
 namespace Eldatix.TorvaNia.Application
 {
-    public class AuthorizedComplexTypeSerializer : ODataComplexTypeSerializer
+    public class AuthorizedComplexTypeSerializer : ODataResourceSerializer
     {
         /// <summary>
         /// Action name passed to CheckAccess; the single-argument constructor uses "Get".
@@ -34,15 +34,16 @@ namespace Eldatix.TorvaNia.Application
         /// referenced object. Graphs that are not IAuthorizedViewEntity, or that list no objects,
         /// are serialized without a check.
         /// </summary>
-        public override ODataComplexValue CreateODataComplexValue(
-            object graph, IEdmComplexTypeReference complexType, ODataSerializerContext writeContext)
+        public override ODataResource CreateResource(
+            SelectExpandNode selectExpandNode, ResourceContext resourceContext)
         {
-            IAuthorizedViewEntity complexValue = graph as IAuthorizedViewEntity;
-            if (complexValue != null && complexValue.GetAuthorizedViewInfo().Any(authorizedViewInfo => !System.Net.Http.HttpRequestMessageExtensions.CheckAccess(writeContext.Request, _getAction, authorizedViewInfo.Type.Name, authorizedViewInfo.Id)))
+            var writeContext = resourceContext.SerializerContext;
+            IAuthorizedViewEntity complexValue = resourceContext.ResourceInstance as IAuthorizedViewEntity;
+            if (complexValue != null && complexValue.GetAuthorizedViewInfo().Any(authorizedViewInfo => !writeContext.Request.CheckAccess(_getAction, authorizedViewInfo.Type.Name, authorizedViewInfo.Id)))
             {
                 return null;
             }
-            return base.CreateODataComplexValue(graph, complexType, writeContext);
+            return base.CreateResource(selectExpandNode, resourceContext);
         }
     }
 }

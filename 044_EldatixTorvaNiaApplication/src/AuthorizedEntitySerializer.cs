@@ -1,5 +1,5 @@
-using System.Web.OData;
-using System.Web.OData.Formatter.Serialization;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Formatter.Serialization;
 using Microsoft.OData.Edm;
 using Eldatix.TorvaNia.Application.Security.Contracts;
 using System.Net.Http;
@@ -9,7 +9,7 @@ namespace Eldatix.TorvaNia.Application
     /// <summary>
     /// Holds the action name and access-control provider for entity serialization.
     /// </summary>
-    public class AuthorizedEntitySerializer : ODataEntityTypeSerializer
+    public class AuthorizedEntitySerializer : ODataResourceSerializer
     {
         private const string GetAction = "Get";
 

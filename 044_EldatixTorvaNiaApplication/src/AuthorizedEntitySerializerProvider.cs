@@ -1,4 +1,5 @@
-using System.Web.OData.Formatter.Serialization;
+using System;
+using Microsoft.AspNet.OData.Formatter.Serialization;
 using Microsoft.OData.Edm;
 using Eldatix.TorvaNia.Application.Security.Contracts;
 
@@ -13,13 +14,15 @@ namespace Eldatix.TorvaNia.Application
         /// Both serializers are built once, receive this provider and are reused for every matching
         /// type. Both constructors give them the same action name.
         /// </summary>
-        public AuthorizedEntitySerializerProvider(IAccessControlProvider accessControlProvider)
+        public AuthorizedEntitySerializerProvider(IServiceProvider rootContainer, IAccessControlProvider accessControlProvider)
+            : base(rootContainer)
         {
             _authorizedEntitySerializer = new AuthorizedEntitySerializer(this, accessControlProvider);
             _authorizedComplexTypeSerializer = new AuthorizedComplexTypeSerializer(this);
         }
 
-        public AuthorizedEntitySerializerProvider(string getAction, IAccessControlProvider accessControlProvider)
+        public AuthorizedEntitySerializerProvider(IServiceProvider rootContainer, string getAction, IAccessControlProvider accessControlProvider)
+            : base(rootContainer)
         {
             _authorizedEntitySerializer = new AuthorizedEntitySerializer(this, getAction, accessControlProvider);
             _authorizedComplexTypeSerializer = new AuthorizedComplexTypeSerializer(this, getAction);

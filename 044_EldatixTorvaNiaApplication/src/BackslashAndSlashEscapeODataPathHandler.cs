@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData.Routing;
 using Microsoft.OData.Edm;
 
 /// <summary>
@@ -13,7 +13,7 @@ public class BackslashAndSlashEscapeODataPathHandler : DefaultODataPathHandler
     private const string EscapedQuote = "%27";
     private const string UnescapedQuote = "'";
 
-    public override ODataPath Parse(IEdmModel model, string serviceRoot, string odataPath)
+    public override ODataPath Parse(string serviceRoot, string odataPath, IServiceProvider requestContainer)
     {
         // Paths with no quote in either form skip the rewrite and go to the base parser unchanged.
         if (odataPath.Contains(EscapedQuote) || odataPath.Contains(UnescapedQuote))
@@ -32,10 +32,10 @@ public class BackslashAndSlashEscapeODataPathHandler : DefaultODataPathHandler
                 pathBuilder.Append(odataPath.Substring(queryStringIndex));
             }
 
-            return base.Parse(model, serviceRoot, pathBuilder.ToString());
+            return base.Parse(serviceRoot, pathBuilder.ToString(), requestContainer);
         }
 
-        return base.Parse(model, serviceRoot, odataPath);
+        return base.Parse(serviceRoot, odataPath, requestContainer);
     }
 
     /// <summary>

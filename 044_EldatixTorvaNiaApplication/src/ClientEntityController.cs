@@ -6,8 +6,8 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using Microsoft.AspNetCore.JsonPatch;
 using Microsoft.AspNetCore.JsonPatch.Exceptions;
 using Eldatix.TorvaNia.Application.Extensions;
@@ -363,7 +363,7 @@ namespace Eldatix.TorvaNia.Application
             return Transform(this.PutMany(EntityService, EntityValidationService, UnitOfWorkConfigurator,
                 massUpdates
                     .Where(x => x.Id != null)
-                    .Where(x => HttpRequestMessageExtensions.CheckAccess(Request, "Put", typeof(TEntity).Name, x.Id))
+                    .Where(x => Request.CheckAccess("Put", typeof(TEntity).Name, x.Id))
                     .ToList(), updateLogic, unitOfWorkExceptions));
         }
         /// <summary>

@@ -1,7 +1,6 @@
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Validation;
-using Eldatix.TorvaNia.Domain.Model.Validation.Enums;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Domain.Services.Validation;
@@ -19,7 +18,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Web.Http;
 using System.Web.Http.ModelBinding;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 
 namespace Eldatix.TorvaNia.Application
 {

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Model.ErrorReport;

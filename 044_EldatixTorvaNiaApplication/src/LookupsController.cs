@@ -8,8 +8,8 @@ using System.Net.Http;
 using System.Security.Principal;
 using System.Threading;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 
 namespace Eldatix.TorvaNia.Application 
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.OData.Builder;
+using Microsoft.AspNet.OData.Builder;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.ErrorReport;
 
@@ -26,7 +26,7 @@ namespace Eldatix.TorvaNia.Application
             var getByIds = entityConfig.Collection.Action("GetByIds");
             getByIds.ReturnsCollectionFromEntitySet<T>(entitySetName);
             getByIds.CollectionParameter<string>("keys");
-            getByIds.Parameter<bool>("includeRestricted").OptionalParameter = true;
+            getByIds.Parameter<bool>("includeRestricted").Optional();
 
             var deleteMany = entityConfig.Collection.Action("DeleteMany");
             deleteMany.CollectionParameter<string>("keys");
@@ -57,8 +57,8 @@ namespace Eldatix.TorvaNia.Application
 
             var downloadReport = entityConfig.Collection.Function("DownloadErrorReport");
             downloadReport.Returns<HttpResponseMessage>();
-            downloadReport.Parameter<string>("reportId").OptionalParameter = false;
-            downloadReport.Parameter<string>("fileName").OptionalParameter = false;
+            downloadReport.Parameter<string>("reportId").Required();
+            downloadReport.Parameter<string>("fileName").Required();
 
             return entityConfig;
         }
@@ -78,7 +78,7 @@ namespace Eldatix.TorvaNia.Application
             var getByIds = entityConfig.Collection.Action("GetByIds");
             getByIds.ReturnsCollectionFromEntitySet<T>(entitySetName);
             getByIds.CollectionParameter<string>("keys");
-            getByIds.Parameter<bool>("includeRestricted").OptionalParameter = true;
+            getByIds.Parameter<bool>("includeRestricted").Optional();
 
             return entityConfig;
         }

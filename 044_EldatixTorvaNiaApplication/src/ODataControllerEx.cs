@@ -7,7 +7,7 @@ namespace Eldatix.TorvaNia.Application
     using System.Net.Http;
     using System.Threading;
     using System.Web.Http;
-    using System.Web.OData;
+    using Microsoft.AspNet.OData;
     using Microsoft.AspNetCore.JsonPatch;
     using Microsoft.AspNetCore.JsonPatch.Exceptions;
     using Microsoft.AspNetCore.JsonPatch.Operations;

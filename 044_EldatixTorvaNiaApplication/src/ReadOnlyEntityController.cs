@@ -5,8 +5,8 @@ namespace Eldatix.TorvaNia.Application
     using System.Net;
     using System.Net.Http;
     using System.Web.Http;
-    using System.Web.OData;
-    using System.Web.OData.Query;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Query;
     using Eldatix.TorvaNia.Domain.Model;
     using Eldatix.TorvaNia.Domain.Services;
     using Eldatix.TorvaNia.Domain.Services.Validation;

@@ -3,7 +3,7 @@ namespace Eldatix.TorvaNia.Application
     using System.Net;
     using System.Net.Http;
     using System.Web.Http;
-    using System.Web.OData;
+    using Microsoft.AspNet.OData;
     using Eldatix.TorvaNia.Domain.Model;
     using Eldatix.TorvaNia.Domain.Services;
     using Eldatix.TorvaNia.Domain.Services.Validation;

@@ -502,14 +502,14 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
                 {
                     _cabinetHandler.cabinetKey = _cabinetKey;
 
-                    var status = await _actions.GetBackplaneStatusAsync(_cabinetHandler, drawer.Id);
+                    var status = await _actions.GetBackplaneStatusAsync(_cabinetHandler, (int)drawer.Id);
                     if (status != null)
                     {
                         LogInfo($"Drawer status check - status='{status}' (drawer {drawer.Id})");
                         _drawerStatuses.SetStatus(drawer.Id, status.IsOpen);
                     }
 
-                    var info = await _actions.GetBackplaneInfoAsync(_cabinetHandler, drawer.Id);
+                    var info = await _actions.GetBackplaneInfoAsync(_cabinetHandler, (int)drawer.Id);
                     if (info != null)
                     {
                         // LED data is refreshed only for the drawers queried above.

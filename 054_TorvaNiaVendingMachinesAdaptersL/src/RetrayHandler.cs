@@ -8,25 +8,25 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
     internal class RetrayHandler
     {
         /// <summary>
-        /// Calls the action up to tries times until it returns non-null. Waits grow linearly, e.g.
-        /// tries 3 and delay 200 wait 200 then 400 ms, with no wait after the last try. tries &lt;=
+        /// Calls the action up to retry times until it returns non-null. Waits grow linearly, e.g.
+        /// retry 3 and sleepMilliseconds 200 wait 200 then 400 ms, with no wait after the last try. retry &lt;=
         /// 0 returns null without calling. Thread.Sleep blocks the calling thread.
         /// </summary>
-        public static async Task<T> TryCommand<T>(int tries, int delay, Func<Task<T>> machineAction,
-            Action<string, bool> logger, [CallerMemberName] string method = null) where T : class
+        public static async Task<T> TryCommand<T>(int retry, int sleepMilliseconds, Func<Task<T>> action,
+            Action<string, bool> log, [CallerMemberName] string name = null) where T : class
         {
             int delayCount = 1;
-            while (tries > 0)
+            while (retry > 0)
             {
-                T value = await machineAction();
+                T value = await action();
                 if (value != null) return value;
 
-                tries--;
+                retry--;
 
-                if (tries > 0) //wait before next try
+                if (retry > 0) //wait before next try
                 {
-                    var sleep = delay * (delayCount++);
-                    logger?.Invoke($"Retrying '{method}' in {sleep}ms. Remaining tries: {tries}", false);
+                    var sleep = sleepMilliseconds * (delayCount++);
+                    log?.Invoke($"Retrying '{name}' in {sleep}ms. Remaining retry: {retry}", false);
                     Thread.Sleep(sleep);
                 }
             }
@@ -35,23 +35,23 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         }
 
         /// <summary>
-        /// Same rule for a bool result, returning false once all tries fail. Exceptions from the
+        /// Same rule for a bool result, returning false once all retry fail. Exceptions from the
         /// action are not retried.
         /// </summary>
-        public static async Task<bool> TryCommand(int tries, int delay, Func<Task<bool>> machineAction,
-            Action<string, bool> logger, [CallerMemberName] string method = null)
+        public static async Task<bool> TryCommand(int retry, int sleepMilliseconds, Func<Task<bool>> action,
+            Action<string, bool> log, [CallerMemberName] string name = null)
         {
             int delayCount = 1;
-            while (tries > 0)
+            while (retry > 0)
             {
-                if (await machineAction()) return true;
+                if (await action()) return true;
 
-                tries--;
+                retry--;
 
-                if (tries > 0) //wait before next try
+                if (retry > 0) //wait before next try
                 {
-                    var sleep = delay * (delayCount++);
-                    logger?.Invoke($"Retrying '{method}' in {sleep}ms. Remaining tries: {tries}", false);
+                    var sleep = sleepMilliseconds * (delayCount++);
+                    log?.Invoke($"Retrying '{name}' in {sleep}ms. Remaining retry: {retry}", false);
                     Thread.Sleep(sleep);
                 }
             }

@@ -4,7 +4,6 @@ namespace Eldatix.CD.Admin.Client
     using System.ComponentModel.Composition.Hosting;
     using System.ComponentModel.Composition.Primitives;
 
-    using Microsoft.Practices.Prism.Composition;
     using Microsoft.Practices.Prism.Modularity;
     using Microsoft.Practices.Prism.MefExtensions;
     using Microsoft.Practices.Prism.Regions;

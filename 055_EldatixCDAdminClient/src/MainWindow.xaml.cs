@@ -6,8 +6,8 @@ namespace Eldatix.CD.Admin.Client
 
     using Eldatix.CD.Admin.Client.ViewModels;
 
-    using WELTEDEX.Presentation.Help;
-    using WELTEDEX.Presentation.Skins;
+    using Eldatix.AP.Presentation.Help;
+    using Eldatix.AP.Presentation.Skins;
     using global::WELTEDEX.Presentation.UI.Utility;
 
     using Eldatix.CD.Admin.Client.Helpers;

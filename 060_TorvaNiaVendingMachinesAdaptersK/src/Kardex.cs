@@ -201,16 +201,16 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
         /// <summary>
         /// Takes a fresh host id. A null light position keeps the previous light coordinates.
         /// </summary>
-        public void PickTray(string address, int trayNo, string itemName, int quantity, LaserLightPosition lightPosition, int mPosition, int mPosition2, string reason, string description)
+        public void PickTray(string address, int trayId, string trayName, int quantity, LaserLightPosition lightPosition, int mPosition, int mPosition2, string orderId, string description)
         {
             _kb.CODE = 0;
             _kb.ADDR = address;
-            _kb.TRAY = trayNo;
-            _kb.ART = itemName;
+            _kb.TRAY = trayId;
+            _kb.ART = trayName;
             _kb.DESC = description;
-            _kb.ORDER = reason;
+            _kb.ORDER = orderId;
             _kb.QUANT = quantity;
-            _kb.TICTEXT = itemName;
+            _kb.TICTEXT = trayName;
             _kb.MPOS = mPosition;
             _kb.MPOS2 = mPosition2;
 
@@ -244,22 +244,22 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
         /// Only stages the change. The wait loop sends it when it sees _changeLocationInfo. Null or
         /// blank arguments keep the previous values, and TICTEXT follows ART.
         /// </summary>
-        public void ShowLocation(LaserLightPosition lightPosition, 
-                                 int? mPosition, 
-                                 int? mPosition2, 
-                                 string itemName, 
-                                 string description)
+        public void ShowLocation(LaserLightPosition lightPos = null, 
+                                 int? mPosition = null, 
+                                 int? mPosition2 = null, 
+                                 string addr = null, 
+                                 string description = null)
         {
             _kb.CODE = 0;
-            _kb.ART = string.IsNullOrWhiteSpace(itemName) ? _kb.ART : itemName;
+            _kb.ART = string.IsNullOrWhiteSpace(addr) ? _kb.ART : addr;
             _kb.DESC = description;
             _kb.TICTEXT = _kb.ART;
             _kb.MPOS = mPosition ?? _kb.MPOS;
             _kb.MPOS2 = mPosition2 ?? _kb.MPOS2;
-            if (lightPosition != null)
+            if (lightPos != null)
             {
-                _kb.LIGHTX = lightPosition.LightX;
-                _kb.LIGHTY = lightPosition.LightY;
+                _kb.LIGHTX = lightPos.LightX;
+                _kb.LIGHTY = lightPos.LightY;
             }
 
             _changeLocationInfo = true;

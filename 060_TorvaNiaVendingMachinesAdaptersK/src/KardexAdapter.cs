@@ -82,7 +82,7 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
         {
             KardexEventParams kardexEvent = null;
 
-            if (operationType == OperationType.Unlock ||
+            if (operationType == OperationType.Lock ||
                 operationType == OperationType.Open ||
                 operationType == OperationType.CancelPickMany ||
                 operationType == OperationType.ShowLocation)
@@ -93,7 +93,7 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
 
             switch (operationType)
             {
-                case OperationType.Unlock:
+                case OperationType.Lock:
                     return LockLocation(kardexEvent);
                 case OperationType.Open:
                     return OpenLocation(kardexEvent);

@@ -37,7 +37,7 @@ namespace TorvaNia.Installer
         public bool GetSmtpSettings(string secret, string customerId, string brandId, out AdminSmtpSettings adminSettings)
         {
             adminSettings = null;
-            TempLogger.Instance.Write("Getting SMTP settings from AP for customer " + customerId + ".", LogRecType.Information);
+            TempLogger.Instance.Write("Getting SMTP settings from AP for customer " + customerId + ".", LogRecType.Info);
             using (HttpClient client = HttpClientProxyFactory.Create(_proxySettings))
             {
                 var result = GetCustomerTokenAsync(secret, customerId, brandId);
@@ -63,12 +63,12 @@ namespace TorvaNia.Installer
                     adminSettings = JsonConvert.DeserializeObject<AdminSmtpSettings>(json);
                     if (adminSettings != null && adminSettings.IsValid())
                     {
-                        TempLogger.Instance.Write("SMTP settings for installer has successfully passed.", LogRecType.Information);
+                        TempLogger.Instance.Write("SMTP settings for installer has successfully passed.", LogRecType.Info);
                         return true;
                     }
                     else
                     {
-                        TempLogger.Instance.Write("SMTP settings from AP are not valid.", LogRecType.Information);
+                        TempLogger.Instance.Write("SMTP settings from AP are not valid.", LogRecType.Info);
                         return false;
                     }
                 }

@@ -44,7 +44,7 @@ namespace TorvaNia.Installer
         /// </summary>
         public bool GetSmtpSettings(string secret, string customerId, string brandId)
         {
-            TempLogger.Instance.Write("Getting SMTP settings from AP for customer " + customerId + ".", LogRecType.Information);
+            TempLogger.Instance.Write("Getting SMTP settings from AP for customer " + customerId + ".", LogRecType.Info);
             using (HttpClient client = HttpClientProxyFactory.Create(_proxySettings))
             {
                 var result = GetCustomerTokenAsync(secret, customerId, brandId);
@@ -64,7 +64,7 @@ namespace TorvaNia.Installer
 
         private bool ValidateCustomer(string secret, string deviceId, string customerId, string brandId, ref string customerShortName)
         {
-            TempLogger.Instance.Write("Customer validation starts for customer " + customerId + ".", LogRecType.Information);
+            TempLogger.Instance.Write("Customer validation starts for customer " + customerId + ".", LogRecType.Info);
             using (HttpClient client = HttpClientProxyFactory.Create(_proxySettings))
             {
                 var result = GetCustomerTokenAsync(secret, customerId, brandId);
@@ -89,7 +89,7 @@ namespace TorvaNia.Installer
                     customerShortName = customerShortName.Trim('"');
                     if (!string.IsNullOrWhiteSpace(customerShortName))
                     {
-                        TempLogger.Instance.Write("Customer validation has successfully passed.", LogRecType.Information);
+                        TempLogger.Instance.Write("Customer validation has successfully passed.", LogRecType.Info);
                         return true;
                     }
                     else

@@ -2,6 +2,7 @@ using System;
 using IdentityModel.Client;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using TorvaNia.Installer.Common.Proxy;
 
 namespace TorvaNia.Installer
@@ -12,11 +13,20 @@ namespace TorvaNia.Installer
     public class TokenClientCustom : TokenClient
     {
         /// <summary>
-        /// Replaces the base class's HttpClient with one built here, so the proxy settings apply to
-        /// the token request.
+        /// Hands the base class an HttpClient built here, so the proxy settings apply to the token
+        /// request.
         /// </summary>
         public TokenClientCustom(string address, string clientId, string secret, ProxySettings settings)
-        : base(address, clientId, secret, AuthenticationStyle.PostValues)
+        : base(CreateClient(address, settings), new TokenClientOptions { Address = address, ClientId = clientId, ClientSecret = secret, ClientCredentialStyle = ClientCredentialStyle.PostBody })
+        {
+        }
+
+        public Task<TokenResponse> RequestClientCredentialsAsync(string scope)
+        {
+            return RequestClientCredentialsTokenAsync(scope);
+        }
+
+        private static HttpClient CreateClient(string address, ProxySettings settings)
         {
             var httpClientHandler = new HttpClientHandler();
             // With null settings the handler keeps its defaults and no explicit proxy is set.
@@ -36,7 +46,7 @@ namespace TorvaNia.Installer
             // Accept is reset so that only JSON is requested from the token endpoint.
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            base.Client = client;
+            return client;
         }
     }
 }

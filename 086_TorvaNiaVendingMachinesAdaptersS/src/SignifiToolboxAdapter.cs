@@ -113,7 +113,7 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 
 		private void ValidatePickLocations(PickOperationSettings operationSettings)
 		{
-			base.ValidatePickLocations(operationSettings, pickLocationsAreRequired: true, locationShouldBeSet: false, name: GetName());
+			base.ValidatePickLocations(operationSettings, true, false, GetName());
 		}
 
 		public override bool PerformOperation(OperationType operationType, PickOperationSettings operationSettings)

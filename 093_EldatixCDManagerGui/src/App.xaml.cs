@@ -47,7 +47,7 @@ namespace Eldatix.CD.Manager.Gui
 			MessageBox,
 		};
 
-		protected override int OtherInstanceRunningExitCode => (int)ExitCode.InstallUiAlreadyRunning;
+		protected override int OtherInstanceRunningExitCode => ManagerApplication.OtherInstanceRuningExitCode;
 
 		bool _elevationRequired;
 		bool _isElevated;
@@ -260,7 +260,7 @@ namespace Eldatix.CD.Manager.Gui
 			if (_elevationRequired && !_isElevated)
 			{
 				_navigationService.Value.ShowError(LocalizedStrings.Error, Eldatix.CD.Manager.Localization.LocalizedStrings.ProcessNotElevatedError);
-				_singletonApplication.Exit((int)Eldatix.CD.Manager.ExitCode.InstallUiNotElevatedWhenItShouldBe);
+				_singletonApplication.Exit(ManagerApplication.NotElevatedExitCode);
 			}
 		}
 

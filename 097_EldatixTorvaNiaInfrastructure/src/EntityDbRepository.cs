@@ -10,7 +10,7 @@ namespace Eldatix.TorvaNia.Infrastructure
     /// Provides implementation of IRepository for Entity Framework.
     /// </summary>
     /// <typeparam name="TEntity">The type of the t entity.</typeparam>
-    public abstract class EntityDbRepository<TEntity> : EntityDbRepositoryBase<TEntity>
+    public abstract class EntityDbRepository<TEntity> : EntityDbRepositoryBase<TEntity>, IFindSupportRepository<TEntity>
         where TEntity : EntityBase
     {
         protected EntityDbRepository(System.Data.Entity.DbContext dbContext)

@@ -161,7 +161,7 @@ namespace Eldatix.CD.SystemTools
                 // written first and then filled in through Shell32.
                 File.WriteAllBytes(LinkLocation, new Byte[0]);
 
-                var link = (Shell32.ShellLinkObject)GetShell32Folder(folder).Items().Item(Path.GetFileName(LinkLocation)).GetLink;
+                dynamic link = GetShell32Folder(folder).Items().Item(Path.GetFileName(LinkLocation)).GetLink;
                 link.Path = this._targetPath;
                 link.Arguments = this._arguments;
                 link.Description = this._linkDescription;
@@ -181,13 +181,13 @@ namespace Eldatix.CD.SystemTools
             }
         }
 
-        private static Shell32.Folder GetShell32Folder(string folderPath)
+        private static dynamic GetShell32Folder(string folderPath)
         {
             // Shell.Application is created late-bound by ProgID, and NameSpace returns the Folder
             // for the given path.
             var shellType = Type.GetTypeFromProgID("Shell.Application");
             object shellInstance = Activator.CreateInstance(shellType);
-            return (Shell32.Folder)shellType.InvokeMember("NameSpace",
+            return shellType.InvokeMember("NameSpace",
                 BindingFlags.InvokeMethod, null, shellInstance, new object[] {folderPath}
             );
         }
@@ -234,7 +234,7 @@ namespace Eldatix.CD.SystemTools
 
             try
             {
-                var link = (Shell32.ShellLinkObject)GetShell32Folder(System.IO.Path.GetDirectoryName(filename))
+                dynamic link = GetShell32Folder(System.IO.Path.GetDirectoryName(filename))
                     .Items().Item(System.IO.Path.GetFileName(filename)).GetLink;
 
                 string iconLocation;

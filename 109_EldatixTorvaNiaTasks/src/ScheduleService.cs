@@ -11,6 +11,7 @@ using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Settings;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Tasks.Services.Extensions;
 
 namespace Eldatix.TorvaNia.Tasks

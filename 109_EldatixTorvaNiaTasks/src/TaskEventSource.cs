@@ -4,7 +4,7 @@ using System.Threading;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.EventSource;
 using Eldatix.TorvaNia.Security;
-using TorvaNia.Infrastructure.Logging.StorageEventListener;
+using static TorvaNia.Infrastructure.Logging.StorageEventListener;
 
 namespace Eldatix.TorvaNia.Tasks
 {

@@ -41,6 +41,11 @@ namespace TorvaNia.Installer.Common
             }
         }
 
+        public void Write(string message)
+        {
+            Write(message, LogRecType.Info);
+        }
+
         public void Write(string message, LogRecType recordType)
         {
             var line = $"{DateTime.Now.ToString(_timeFormat)} # {recordType} # {message}";

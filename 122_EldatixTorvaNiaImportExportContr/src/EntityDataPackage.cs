@@ -1,6 +1,7 @@
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using System.Collections.Generic;
+using Eldatix.TorvaNia.Domain.Services.Contracts;
 
 namespace Eldatix.TorvaNia.ImportExport.Contracts
 {

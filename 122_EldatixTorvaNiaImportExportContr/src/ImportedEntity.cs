@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Eldatix.TorvaNia.Domain.Services.Contracts;
 
 namespace Eldatix.TorvaNia.ImportExport.Contracts
 {

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Eldatix.CD.Storage.Blob;
-using Eldatix.TorvaNia.Infrastructure.Contracts;
 
 namespace Eldatix.TorvaNia.Infrastructure.Storage
 {

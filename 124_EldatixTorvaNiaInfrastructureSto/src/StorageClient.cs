@@ -1,6 +1,5 @@
 using Eldatix.CD.Storage;
 using Eldatix.CD.Storage.Blob;
-using Eldatix.CD.Storage.RetryPolicies;
 using System;
 using System.Collections.Generic;
 using System.IO;

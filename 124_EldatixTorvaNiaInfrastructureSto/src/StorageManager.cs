@@ -1,6 +1,5 @@
 using Eldatix.CD.Storage;
 using Eldatix.TorvaNia.Configuration;
-using Eldatix.TorvaNia.Infrastructure.Storage.Providers.Azure;
 using Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem;
 using System;
 
@@ -25,7 +24,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage
                 switch (storage.Type)
                 {
                     case "Azure":
-                        return new StorageAccountAzure(storage.ConnectionString);
+                        return new CDStorageAccountAzure(storage.ConnectionString);
 
                     case "FileSystem":
                         return new StorageAccountFileSystem(storage.ConnectionString);

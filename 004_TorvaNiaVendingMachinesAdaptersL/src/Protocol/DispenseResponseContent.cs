@@ -1,4 +1,4 @@
-using TorvaNia.VendingMachines.ControlServices.TB300.Modules.Controll;
+using TorvaNia.VendingMachines.Adapters.LantarioTB300.ControlSocket;
 using System.Xml.Serialization;
 
 namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol

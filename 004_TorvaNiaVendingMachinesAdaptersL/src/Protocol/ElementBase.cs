@@ -6,8 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
-using TorvaNia.VendingMachines.ControlServices.TB300.Assembly;
-using TorvaNia.VendingMachines.Configuration;
 
 namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
 {
@@ -124,7 +122,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
             {
                 // Nullable types are unwrapped, so "5" converts to int and is stored in an int?
                 // property.
-                Type type = Nullable.GetUnderlyingType(property.Property.PropertyType) ?? property.Property.PropertyType;
+                System.Type type = Nullable.GetUnderlyingType(property.Property.PropertyType) ?? property.Property.PropertyType;
 
                 if (typeof(IConvertible).IsAssignableFrom(type))
                 {
@@ -178,7 +176,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
             if (GetProperties().ContainsKey(reader.Name))
             {
                 PropertyInfo property = this.Properties[reader.Name];
-                Type type = Nullable.GetUnderlyingType(property.Property.PropertyType) ?? property.Property.PropertyType;
+                System.Type type = Nullable.GetUnderlyingType(property.Property.PropertyType) ?? property.Property.PropertyType;
 
                 if (typeof(IConvertible).IsAssignableFrom(type))
                     if (!String.IsNullOrWhiteSpace(reader.Value) || type == typeof(string))
@@ -443,7 +441,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
         {
             #region Constructors
 
-            public PropertiesDictionary(Type type) : base(StringComparer.OrdinalIgnoreCase)
+            public PropertiesDictionary(System.Type type) : base(StringComparer.OrdinalIgnoreCase)
             {
                 if (type != null)
                 {

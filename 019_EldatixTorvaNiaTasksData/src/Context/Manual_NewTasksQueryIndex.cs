@@ -1,6 +1,7 @@
 namespace Eldatix.TorvaNia.Tasks.Data.Context
 {
     using System.Data.Entity.Migrations;
+    using Eldatix.TorvaNia.Tasks.Contracts;
 
     public partial class Manual_NewTasksQueryIndex: DbMigration
     {

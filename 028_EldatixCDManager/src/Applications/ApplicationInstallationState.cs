@@ -19,6 +19,8 @@ namespace Eldatix.CD.Manager.Applications
         [Description("Uninstallation")]
         ToBeRemoved,
         [Description("Modification")]
-        ToBeModified
+        ToBeModified,
+        [Description("Staged")]
+        Staged
     }
 }

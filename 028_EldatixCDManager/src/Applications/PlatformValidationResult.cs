@@ -30,7 +30,7 @@ namespace Eldatix.CD.Manager.Applications
             AppPlatform            = applicationManifest.Platform;
             // A 64-bit OS counts as Any and accepts x86, x64 and Any applications. A 32-bit OS
             // accepts only x86 or Any.
-            OsPlatform             = Environment.Is64BitOperatingSystem ? PlatformEnum.Any : PlatformEnum.x86;
+            OsPlatform             = Environment.Is64BitOperatingSystem ? PlatformEnum.Any : PlatformEnum.X86;
             MinRequiredOsVersion = applicationManifest.MinRequiredOsVersion;
             OsVersion              = Environment.OSVersion.Version;
         }

@@ -229,7 +229,7 @@ namespace Eldatix.CD.Manager.Configuration
 
             foreach (var p in packageTypes)
             {
-                ManagerEventSource.Log.ConfigurationPrintSetting($"Folder for '{p}'", p.GetDestinationLocation());
+                ManagerEventSource.Log.ConfigurationPrintSetting($"Folder for '{p}'", ModuleDeployment.GetDestinationLocation(p));
             }
         }
 

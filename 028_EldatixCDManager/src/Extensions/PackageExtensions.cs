@@ -1,5 +1,5 @@
 using Eldatix.CD.Deployment.Metadata;
-using Eldatix.CD.Manager.Common.ScriptExecutor.ModuleScriptsExecutor;
+using static Eldatix.CD.Manager.Common.ScriptExecutor.ModuleScriptsExecutor;
 using Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker;
 using Eldatix.CD.Manager.Pkg.Repository.Contracts;
 using Eldatix.CD.Manager.Pkg.Repository.Extensions;
@@ -25,7 +25,7 @@ namespace Eldatix.CD.Manager.Extensions
         /// </summary>
         public static bool IsDeployedInDestination(this IPackageMetadata packageMetadata)
         {
-            var destinationFolder = Path.Combine(packageMetadata.PackageType.GetDestinationLocation() ?? string.Empty, packageMetadata.IdWithVersion);
+            var destinationFolder = Path.Combine(ModuleDeployment.GetDestinationLocation(packageMetadata.PackageType) ?? string.Empty, packageMetadata.IdWithVersion);
             return Directory.Exists(destinationFolder) && Directory.GetFiles(destinationFolder, "*", SearchOption.AllDirectories).Length > 0;
         }
 
@@ -34,7 +34,7 @@ namespace Eldatix.CD.Manager.Extensions
         /// </summary>
         public static bool IsDeployedInDestination(this IPackageMetadata packageMetadata, string[] expectedTopDirectoryContent)
         {
-            var destinationFolder = packageMetadata.PackageType.GetDestinationLocation() ?? string.Empty;
+            var destinationFolder = ModuleDeployment.GetDestinationLocation(packageMetadata.PackageType) ?? string.Empty;
             return Directory.Exists(destinationFolder) && IsContentConsideredAsValid(destinationFolder, expectedTopDirectoryContent);
         }
 
@@ -51,7 +51,7 @@ namespace Eldatix.CD.Manager.Extensions
 
         public static ModuleEntry ToModuleEntry(this IInstallerPackage package)
         {
-            return package.ModuleFolder.ToModuleEntry(package.PackageType);
+            return Pkg.Repository.Extensions.PackageExtensions.ToModuleEntry(package.ModuleFolder, package.PackageType);
         }
     }
 }

@@ -120,7 +120,7 @@ namespace Eldatix.CD.Manager.Helpers
 				new ProcessExecuter()
 					.Start(exeFilename, true)
 					.WithWorkingDirectory(Path.GetDirectoryName(exeFilename))
-					.WithElevationMode(ElevationMode.WithTokenOfExistingProcess, DirectoryHelper.GetTempDirectory())
+					.WithElevationMode(ElevationMode.NotElevated, DirectoryHelper.GetTempDirectory())
 					.ExecuteNoWait();
 
 				ManagerEventSource.Log.InstallationStartHostFinish();

@@ -33,6 +33,10 @@ namespace Eldatix.CD.Manager.Helpers
 
 		public bool IsInstalled()
 		{
+			// Windows services do not exist on Unix (Mono does not list any).
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				return false;
+
 			return System.ServiceProcess.ServiceController.GetServices().Any(x => x.ServiceName == ServiceName);
 		}
 

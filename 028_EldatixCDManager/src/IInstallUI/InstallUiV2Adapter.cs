@@ -30,7 +30,7 @@ namespace Eldatix.CD.Manager.IInstallUI
         {
             switch (action)
             {
-                case InstallationAction.Unmodified:
+                case InstallationAction.None:
                     _installUi.SetToUnmodified();
                     break;
                 case InstallationAction.Install:

@@ -387,7 +387,7 @@ namespace Eldatix.CD.Manager.Installation
                                         backupDirectory.Parent.FullName,
                                         backupDirectory.Name + string.Format("_{0:yyyyMMdd-HHmmss}", DateTime.Now));
 
-                                    DirectoryHelper.MoveDirectory(_backupFolder, newBackupName);
+                                    DirectoryHelper.MoveDirectory(_backupFolder, newBackupName, false);
                                 }
                             }
                             else
@@ -558,7 +558,7 @@ namespace Eldatix.CD.Manager.Installation
                         {
                             // Directories are moved out of the backup and files are copied. Both
                             // overwrite whatever exists at the destination.
-                            DirectoryHelper.MoveDirectory(f.FullName, destination, isOverwrite: true);
+                            DirectoryHelper.MoveDirectory(f.FullName, destination, overwriteIfExists: true);
                         }
                         else
                         {

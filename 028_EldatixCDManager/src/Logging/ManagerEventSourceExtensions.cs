@@ -1,5 +1,6 @@
 using Eldatix.CD.Manager.Installation;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Text;
@@ -56,8 +57,24 @@ namespace Eldatix.CD.Manager.Logging
             var indent = "    ";
             var rootCausesTrace =
                 string.Join(Environment.NewLine,
-                    exception.RootCauses.Select(x => indent + x).ToArray());
+                    GetRootCauses(exception).Select(x => indent + x).ToArray());
             eventSource.StartupError(exception.Message + Environment.NewLine + rootCausesTrace);
+        }
+
+        /// <summary>
+        /// Mono's MEF has no RootCauses; there the causes are read from the errors, in a separate
+        /// method so that RootCauses is only compiled where it exists.
+        /// </summary>
+        private static IEnumerable<object> GetRootCauses(CompositionException exception)
+        {
+            return Environment.OSVersion.Platform == PlatformID.Unix
+                ? exception.Errors.Select(x => (object)x.Exception ?? x.Description)
+                : GetRootCausesOfFramework(exception);
+        }
+
+        private static IEnumerable<object> GetRootCausesOfFramework(CompositionException exception)
+        {
+            return exception.RootCauses;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Eldatix.CD.Manager.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;

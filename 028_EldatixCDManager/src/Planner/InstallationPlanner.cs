@@ -82,15 +82,15 @@ namespace Eldatix.CD.Manager.Planner
         /// <summary>
         /// These go through PackagePlannerResult, which runs Plan on first access.
         /// </summary>
-        public bool IsClientInstalled => PackagePlannerResult.GetInstalled().Any(x => x.PackageType == PackageType.ClientHost);
-        public bool IsServerInstalled => PackagePlannerResult.GetInstalled().Any(x => x.PackageType == PackageType.ServerHost);
+        public bool IsClientInstalled => PackagePlannerResult.GetInstalled().Any(x => x.PackageType == PackageType.DesktopClientHost);
+        public bool IsServerInstalled => PackagePlannerResult.GetInstalled().Any(x => x.PackageType == PackageType.DesktopServerHost);
         /// <summary>
         /// Reads the repository directly, so it does not depend on the plan.
         /// </summary>
         public bool IsFirstInstallation => !_installedApplicationsRepository.GetAll().Any();
-        public bool WillBeClientHostDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.ClientHost && x.DeployMode == DeployMode.Service);
-        public bool WillBeAdminClientDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.ClientTools);
-        public bool WillBeServerHostDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.ServerHost);
+        public bool WillBeClientHostDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.DesktopClientHost && x.DeployMode == DeployMode.Module);
+        public bool WillBeAdminClientDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.DesktopAdminClient);
+        public bool WillBeServerHostDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.DesktopServerHost);
         public bool WillBeServerHostDeployedAsService => WillBeServerHostDeployed && _globalConfiguration.InstallerSettings.IsServerMode;
         public bool WillBeServerHostDeployedAsTrayApplication => WillBeServerHostDeployed && !_globalConfiguration.InstallerSettings.IsServerMode;
         public bool WillBeAnyApplicationDeployed => PackagePlannerResult.GetRequested().Any(x => x.PackageType == PackageType.Application);

@@ -129,14 +129,14 @@ namespace Eldatix.CD.Manager.Planner
             foreach (IPackageMetadata package in packages)
             {
                 DeployMode installerMode;
-                if (package.PackageType == PackageType.SYS)
+                if (package.PackageType == PackageType.PlatformRuntime)
                 {
-                    // SYS packages are always treated as deployed in the destination.
-                    installerMode = DeployMode.Default;
+                    // Platform runtime packages are always treated as deployed in the destination.
+                    installerMode = DeployMode.Module;
                 }
                 else if (ModuleDeployment.UseStandaloneSubfolderForPackage(package.PackageType))
                 {
-                    installerMode = package.IsDeployedInDestination() ? DeployMode.Default : DeployMode.Standalone;
+                    installerMode = package.IsDeployedInDestination() ? DeployMode.Module : DeployMode.NugetOnly;
                 }
                 else
                 {
@@ -147,7 +147,7 @@ namespace Eldatix.CD.Manager.Planner
                         // The top-level folders under "content" decide whether this package counts
                         // as deployed in the destination.
                         string[] virtualFoldersForCurrentPackage = stream.GetEntriesInDirectory(Content).ToArray();
-                        installerMode = package.IsDeployedInDestination(virtualFoldersForCurrentPackage) ? DeployMode.Default : DeployMode.Standalone;
+                        installerMode = package.IsDeployedInDestination(virtualFoldersForCurrentPackage) ? DeployMode.Module : DeployMode.NugetOnly;
                     }
                 }
 

@@ -9,11 +9,11 @@ namespace Eldatix.CD.Manager.Planner
         private const string SqlServer2014 = "AP.Prerequisite.MsSqlServer2014Express";
 
         /// <summary>
-        /// Matches only PRE packages whose Id equals the SQL Server 2014 Express Id, ignoring case.
+        /// Matches only prerequisite packages whose Id equals the SQL Server 2014 Express Id, ignoring case.
         /// </summary>
         public static bool IsSqlServer(IInstallerPackage package)
         {
-            return package.PackageType == PackageType.PRE && 
+            return package.PackageType == PackageType.Prerequisite && 
                    string.Equals(package.Id, SqlServer2014, StringComparison.InvariantCultureIgnoreCase);
         }
     }

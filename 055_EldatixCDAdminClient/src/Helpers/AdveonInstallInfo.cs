@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using System.IO;
 using Eldatix.CD.Manager.Common;
-using Eldatix.CD.Manager.Pkg.Repository.Adveon80;
 using Eldatix.CD.Deployment.Metadata;
 using Eldatix.CD.Admin.Client.Helpers.BackupServiceHelpers;
 

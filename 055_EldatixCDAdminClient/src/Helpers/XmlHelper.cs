@@ -18,7 +18,7 @@ namespace Eldatix.CD.Admin.Client.Helpers
         /// Every matched element and attribute gets the value. A path that matches nothing, or that
         /// evaluates to a number, string or boolean instead of nodes, falls through to creation.
         /// </summary>
-        public static void SetValueByXPath(XDocument document, string xPath, string value)
+        public static void SetValueByXPath(this XDocument document, string xPath, string value)
         {
             bool valueSet = false;
             var nodes = document.XPathEvaluate(xPath) as IEnumerable;

@@ -8,7 +8,7 @@ namespace Eldatix.CD.Admin.Client.Navigation
 
     using Eldatix.CD.Admin.Client.ViewModels;
 
-    using WELTEDEX.Presentation.Help;
+    using Eldatix.AP.Presentation.Help;
 
     /// <summary>
     /// Base for navigation entries. Selecting a Catalog navigates RootRegion to that Catalog's

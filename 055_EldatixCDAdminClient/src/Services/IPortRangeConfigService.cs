@@ -6,15 +6,15 @@ namespace Eldatix.CD.Admin.Client.Services
 {
     public interface IPortRangeConfigService
     {
-        AdveonPortsConfig GetCurrentPortRangeConfig();
+        PortRangeConfig GetCurrentPortRangeConfig();
         bool IsServerOrGatewayPortRegistered();
-        void UpdatePortValuesInRegistry(AdveonPortsConfig config);
+        void UpdatePortValuesInRegistry(PortRangeConfig config);
         /// <summary>
         /// Updating config files and the database needs both the old and the new ports. The
         /// registry update takes only the new ones.
         /// </summary>
-        void UpdatePortValuesInConfigFiles(AdveonPortsConfig oldConfig, AdveonPortsConfig newConfig);
-        void UpdatePortValuesInDatabase(AdveonPortsConfig oldConfig, AdveonPortsConfig newConfig);
+        void UpdatePortValuesInConfigFiles(PortRangeConfig oldConfig, PortRangeConfig newConfig);
+        void UpdatePortValuesInDatabase(PortRangeConfig oldConfig, PortRangeConfig newConfig);
 
         bool CheckPortRangeAvailability(IEnumerable<int> ports, IEnumerable<int> excludedPorts);
 

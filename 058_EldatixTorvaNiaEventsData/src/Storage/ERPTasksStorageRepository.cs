@@ -70,7 +70,7 @@ namespace Eldatix.TorvaNia.Events.Data.Storage
         /// </summary>
         public IEnumerable<Task<BlobDownloadModel>> GetAll()
         {
-            var blobs = _blobClient.ListAllBlobs(ContainerName);
+            var blobs = _blobClient.ListAllBlobs(ContainerName, null);
 
             return blobs.Select(b =>
             {

@@ -545,14 +545,14 @@ namespace Eldatix.CD.Installer.Bootstrapper.ViewModels
             try
             {
                 this.CloseEnabled = false;
-                // The wait cursor is set on the first progress other than FindingSourceFiles, so
+                // The wait cursor is set on the first progress other than PromptingArchiveName, so
                 // the folder picker shown before it keeps the normal cursor.
                 var isFirstProgressMessage = true;
 
                 LogHelper.SaveLogs(this.BrandName, (progress, aux) =>
                 {
                     // Change mouse cursor after the first progress message so the directory selection dialog doesn't change cursor too
-                    if (isFirstProgressMessage && progress != LogExporterProgress.FindingSourceFiles)
+                    if (isFirstProgressMessage && progress != LogExporterProgress.PromptingArchiveName)
                     {
                         isFirstProgressMessage = false;
                         Mouse.OverrideCursor = Cursors.Wait;

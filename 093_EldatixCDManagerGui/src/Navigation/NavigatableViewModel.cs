@@ -34,8 +34,8 @@ namespace Eldatix.CD.Manager.Gui.Navigation
         {
             NavigationService = navigationService;
             _globalConfiguration = globalConfiguration;
-            ForwardCommand = new AsyncCommand<object>(ExecuteMode.IgnoreExecutingAndRequery, GoForwardAsync, CanGoForwardAsync);
-            BackCommand = new AsyncCommand<object>(ExecuteMode.IgnoreExecutingAndRequery, GoBackAsync, CanGoBackAsync);
+            ForwardCommand = new AsyncCommand<object>(ExecuteMode.ReevaluateCanExecute, GoForwardAsync, CanGoForwardAsync);
+            BackCommand = new AsyncCommand<object>(ExecuteMode.ReevaluateCanExecute, GoBackAsync, CanGoBackAsync);
             // RepairAsync returns a task, but the lambda discards it, so the command returns
             // before the repair finishes.
             RepairCommand = new RelayCommand<object>((o) => { RepairAsync(o); }, CanRepair);

@@ -31,7 +31,7 @@ namespace Eldatix.CD.Manager.Gui.Services
         public bool GetInstallationSuccessful()
         {
             // Only Success counts; every other result type reports false.
-            return this._installationResult.InstallationResultType == InstallationResultType.Success;
+            return this._installationResult.InstallationResultType == InstallationResultType.Successful;
         }
 
         /// <inheritdoc/>

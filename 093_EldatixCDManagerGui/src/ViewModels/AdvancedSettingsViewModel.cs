@@ -521,7 +521,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             {
                 errors.Add(LocalizedStrings.ServiceInvalidPort);
             }
-            else if (_globalConfiguration.InstallerSettings.ServerUrl.Port != this.ServerPort && !_portChecker.IsPortAvailable(this.ServerPort, _globalConfiguration.InstallerSettings.ServerUrl.ToString(), isSki: true))
+            else if (_globalConfiguration.InstallerSettings.ServerUrl.Port != this.ServerPort && !_portChecker.IsPortAvailable(this.ServerPort, _globalConfiguration.InstallerSettings.ServerUrl.ToString(), tryToListen: true))
             {
                 errors.Add(LocalizedStrings.ServiceAllreadyOccupiedPort);
             }

@@ -53,7 +53,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             {
                 // Chooses the server or client UI by global mode. Null when the application has no
                 // install UI.
-                return _globalConfiguration.InstallerSettings.IsServerMode ? _installUi?.GetUi(UserInterfaceType.Server) : _installUi?.GetUi(UserInterfaceType.Client);
+                return _globalConfiguration.InstallerSettings.IsServerMode ? _installUi?.GetUi(UserInterfaceType.Server) : _installUi?.GetUi(UserInterfaceType.Basic);
             }
         }
 

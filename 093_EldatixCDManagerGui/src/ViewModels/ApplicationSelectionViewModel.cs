@@ -206,7 +206,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         private bool GetIsAppInstalled(ApplicationViewModel application)
         {
-            return application.InstallationState == ApplicationInstallationState.AlreadyInstalled ||
+            return application.InstallationState == ApplicationInstallationState.Installed ||
                    application.InstallationState == ApplicationInstallationState.ToBeRemoved ||
                    application.InstallationState == ApplicationInstallationState.ToBeUpgraded ||
                    application.InstallationState == ApplicationInstallationState.ToBeModified;

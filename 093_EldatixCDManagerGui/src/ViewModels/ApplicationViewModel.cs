@@ -17,6 +17,7 @@ using Eldatix.CD.Manager.Gui.Helpers;
 using Eldatix.CD.Manager.Gui.Localization;
 using Eldatix.CD.Manager.Gui.Navigation;
 using Eldatix.CD.Manager.Gui.Views;
+using ValidationResult = Eldatix.CD.Deployment.Contract.ValidationResult;
 
 namespace Eldatix.CD.Manager.Gui.ViewModels
 {
@@ -86,7 +87,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
                     case PackageState.SignatureValidationError:
                         errorMessages.Add(LocalizedStrings.SignatureValidationError);
                         break;
-                    case PackageState.PackageDownloadError:
+                    case PackageState.DownloadError:
                         errorMessages.Add(LocalizedStrings.PackageDownloadError);
                         break;
                 }
@@ -126,7 +127,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         public bool IsOnlyUninstallSupported
         {
-            get { return ApplicationInfoProvider.PackageState == PackageState.NotAvailable; }
+            get { return ApplicationInfoProvider.PackageState == PackageState.ValidSupportsOnlyUninstallation; }
         }
 
         public Lazy<ImageSource> Icon { get; }
@@ -325,9 +326,9 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
         /// </summary>
         public bool IsInNavigatableState()
         {
-            return InstallationState == ApplicationInstallationState.Modify 
-                   || InstallationState == ApplicationInstallationState.Install
-                   || ApplicationDetailAlwaysRequired && InstallationState == ApplicationInstallationState.Update;
+            return InstallationState == ApplicationInstallationState.ToBeModified 
+                   || InstallationState == ApplicationInstallationState.ToBeInstalled
+                   || ApplicationDetailAlwaysRequired && InstallationState == ApplicationInstallationState.ToBeUpgraded;
         }
 
         private void NavigateIfNecessary()
@@ -381,12 +382,12 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
         /// </summary>
         public bool ToBeInstalled
         {
-            get { return InstallationState == ApplicationInstallationState.Install; }
+            get { return InstallationState == ApplicationInstallationState.ToBeInstalled; }
             set
             {
                 ApplicationInfoProvider.SetInstallationState(value 
-                    ? ApplicationInstallationState.Install 
-                    : ApplicationInstallationState.None);
+                    ? ApplicationInstallationState.ToBeInstalled 
+                    : ApplicationInstallationState.NotInstalled);
                 // After install is deselected, agreement to the terms has to be given again.
                 if (!value)
                 {
@@ -404,11 +405,11 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         public bool ToBeUninstalled
         {
-            get { return InstallationState == ApplicationInstallationState.Uninstall; }
+            get { return InstallationState == ApplicationInstallationState.ToBeRemoved; }
             set
             {
                 ApplicationInfoProvider.SetInstallationState(value 
-                    ? ApplicationInstallationState.Uninstall 
+                    ? ApplicationInstallationState.ToBeRemoved 
                     : ApplicationInstallationState.Installed);
                 OnInstallStateModified();
                 
@@ -422,11 +423,11 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         public bool ToBeModified
         {
-            get { return InstallationState == ApplicationInstallationState.Modify; }
+            get { return InstallationState == ApplicationInstallationState.ToBeModified; }
             set
             {
                 ApplicationInfoProvider.SetInstallationState(value 
-                    ? ApplicationInstallationState.Modify 
+                    ? ApplicationInstallationState.ToBeModified 
                     : ApplicationInstallationState.Installed);
                 OnInstallStateModified();
 
@@ -440,11 +441,11 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         public bool ToBeUpdated
         {
-            get { return InstallationState == ApplicationInstallationState.Update; }
+            get { return InstallationState == ApplicationInstallationState.ToBeUpgraded; }
             set
             {
                 ApplicationInfoProvider.SetInstallationState(value
-                    ? ApplicationInstallationState.Update 
+                    ? ApplicationInstallationState.ToBeUpgraded 
                     : ApplicationInstallationState.Installed);
                 OnInstallStateModified();
 
@@ -463,7 +464,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
         {
             ApplicationInfoProvider.SetInstallationState(ApplicationInfoProvider.IsInstalled
                 ? ApplicationInstallationState.Installed
-                : ApplicationInstallationState.None);
+                : ApplicationInstallationState.NotInstalled);
             OnInstallStateModified();
             
             OnPropertyChanged(() => ToBeInstalled);
@@ -478,7 +479,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
         /// </summary>
         public bool IsInstalled =>
             InstallationState == ApplicationInstallationState.Installed ||
-            InstallationState == ApplicationInstallationState.Update;
+            InstallationState == ApplicationInstallationState.ToBeUpgraded;
 
         private void ShowLicenceTermsExecute()
         {

@@ -13,7 +13,6 @@ using Eldatix.CD.Manager.Gui.Navigation;
 using Eldatix.CD.Manager.Gui.Services;
 using Eldatix.CD.Manager.Helpers;
 using Eldatix.CD.Manager.Installation;
-using Eldatix.CD.Manager.Model;
 using Eldatix.CD.Manager.Planner.Proxies;
 
 namespace Eldatix.CD.Manager.Gui.ViewModels
@@ -81,7 +80,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
         {
             // Apps being uninstalled are skipped. Each other app gets a new view model whose busy
             // callback drives this view's IsBusy.
-            var affectedApps = _automaticInstaller.ApplicationSource.GetAffectedApplications().Where(app => app.InstallationState != ApplicationInstallationState.Uninstall).Select(app=> new ApplicationViewModel(app, NavigationService, _globalConfiguration, isBusy => IsBusy = isBusy)).ToList();
+            var affectedApps = _automaticInstaller.ApplicationSource.GetAffectedApplications().Where(app => app.InstallationState != ApplicationInstallationState.ToBeRemoved).Select(app=> new ApplicationViewModel(app, NavigationService, _globalConfiguration, isBusy => IsBusy = isBusy)).ToList();
 
             var areAllAppsValid = true;
             StringBuilder errorMessage = new StringBuilder();
@@ -149,7 +148,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         protected override void InstallationCompleted(InstallationResult result)
         {
-            IsAutoUpdateFailed = result.InstallationResultType == InstallationResultType.Error;
+            IsAutoUpdateFailed = result.InstallationResultType == InstallationResultType.Failed;
 
             // An error keeps the screen open with its message unless SuppressErrorDialog is set.
             // Success, or a suppressed error, finishes at once.

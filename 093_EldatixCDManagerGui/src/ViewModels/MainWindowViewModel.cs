@@ -137,7 +137,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             // Only a folder source that does not exist is replaced; web addresses and existing
             // folders load as configured. The replacement path applies to this load only, because
             // LoadSource updates the source without persisting it.
-            if (!Directory.Exists(installationSource) && Pkg.Downloader.InstallationSource.InstallationSourceFactory.GetSourceType(installationSource) == Pkg.Downloader.InstallationSource.SourceType.FOLDER)
+            if (!Directory.Exists(installationSource) && Pkg.Downloader.InstallationSource.InstallationSourceFactory.GetSourceType(installationSource) == Pkg.Downloader.InstallationSource.SourceType.Folder)
             {
                 // create and modify the installer source here
                 installationSource = CreateModifyInstallerSource();

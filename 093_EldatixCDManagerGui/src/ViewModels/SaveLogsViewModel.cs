@@ -164,13 +164,13 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
                                 this.Message += Environment.NewLine;
                                 break;
 
-                            case LogExporterProgress.StartedCollecting:
+                            case LogExporterProgress.Collecting:
                                 Mouse.OverrideCursor = Cursors.Wait;
                                 this.Message += Localization.LocalizedStrings.LogExporterProgressCollecting;
                                 this.Message += Environment.NewLine;
                                 break;
 
-                            case LogExporterProgress.Completed:
+                            case LogExporterProgress.Archived:
                                 // aux replaces the placeholder in the final line, and a null aux
                                 // removes the placeholder. No newline follows this last line.
                                 this.Message += Localization.LocalizedStrings.LogExporterProgressArchived.Replace("%ARCHIVE_FULL_PATH_PLACEHOLDER%", aux);

@@ -306,7 +306,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             await this.UpdateInstallationSource(false);
             // The flag is read after the update, so it reflects the source the installer now holds
             // rather than the entered text.
-            this.IsFolderSourceSelected = this._installer.InstallationSource.SourceType == SourceType.FOLDER;
+            this.IsFolderSourceSelected = this._installer.InstallationSource.SourceType == SourceType.Folder;
         }
 
         /// <summary>

@@ -57,6 +57,6 @@ namespace Eldatix.TorvaNia.Infrastructure.DocumentDB
         }
 
 
-        internal static string SanitizeId(string id) => IdSanitizationRegex.Replace(id, "_");
+        internal static string SanitizeId(this string id) => IdSanitizationRegex.Replace(id, "_");
     }
 }

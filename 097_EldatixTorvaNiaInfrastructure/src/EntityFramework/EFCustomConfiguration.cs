@@ -10,7 +10,7 @@ namespace Eldatix.TorvaNia.Infrastructure.EntityFramework
             // Both factories are keyed to the SqlClient provider name and build a new instance
             // each time one is requested.
             SetMigrationSqlGenerator("System.Data.SqlClient",
-                                     () => new CommonSqlMigrationSqlGenerator());
+                                     () => new NonClusteredPrimaryKeySqlMigrationSqlGenerator());
 
             SetExecutionStrategy(
                 "System.Data.SqlClient", () => new SelvovelSqlAzureExecutionStrategy());

@@ -10,7 +10,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Tracking
 {
     public static class ChangeTracking
     {
-        private static readonly SimpleEntityContractResolver ChangeTrackingContractResolver = new SimpleEntityContractResolver();
+        internal static readonly SimpleEntityContractResolver ChangeTrackingContractResolver = new SimpleEntityContractResolver();
         /// <summary>
         /// The default ObjectDeepCopier for using change tracking
         /// </summary>

@@ -9,7 +9,7 @@ namespace TorvaNia.Installer.Common.Settings
     /// </summary>
     internal sealed class EnvironmentSettings
     {
-        private static readonly string SettingsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"PackageRoot\Config\Settings.json");
+        private static readonly string SettingsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "PackageRoot", "Config", "Settings.json");
 
         static EnvironmentSettings()
         {

@@ -15,7 +15,7 @@ namespace Eldatix.TorvaNia.Domain.Services.Validation
     /// removed. Every On... hook returns Ok by default, so a derived type adds rules by overriding
     /// only the hooks it needs.
     /// </summary>
-    public abstract class EntityValidationService<T> : EntityValidationServiceBase, IEntityValidationService<T>
+    public abstract class EntityValidationService<T> : EntityValidationServiceBase, IEntityValidationService<T>, IManyEntitiesValidationService<T>
         where T : class, IIdentifyableType
     {
         protected readonly IRepository<T> Repository;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Galrito.CompactTalk.Configuration;
-using Galrito.CompactTalk.Framework.Configuration.Up42;
 
 namespace Galrito.CompactTalk.Framework.Devices
 {
@@ -30,6 +29,7 @@ namespace Galrito.CompactTalk.Framework.Devices
         Local,
         [System.Runtime.Serialization.EnumMember]
         Remote,
+        EmptyRemoval,
     }
 
     public enum ElevatorMode

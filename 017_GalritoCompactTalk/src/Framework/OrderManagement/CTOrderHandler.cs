@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 
 using Galrito.CompactTalk.Framework.Services;
 using Galrito.CompactTalk.Framework.Logging;
-using Galrito.CompactTalk.Framework.Command;
 using Galrito.CompactTalk.Framework.OrderManagement;
 
 namespace Galrito.CompactTalk.Framework.OrderManagement
@@ -79,9 +78,12 @@ namespace Galrito.CompactTalk.Framework.OrderManagement
         BorrowOut, // This is an incoming transportation request but the destination opening has to be
                    // chosen dynamically. Is has a decay mode. It will be cancelled on call move ones.
         [EnumMember]
-        BorrowIn // This is an incoming transportation request but the target opening, the Galrito CT chooses out of the
+        BorrowIn, // This is an incoming transportation request but the target opening, the Galrito CT chooses out of the
                  // incoming request is configured to be a borrow-trays-in-opening. It has a decay mode and moves
                  // the trays immediately back on call move.
+        Removal,
+        Delivery,
+        Service,
 	}
 
     /// <summary>
@@ -191,6 +193,10 @@ namespace Galrito.CompactTalk.Framework.OrderManagement
 		/// </summary>
 		[EnumMember]
 		Accepted,
+        NewOrder = Posted,
+        Closing = WasAtPlace,
+        Done = TaskDone,
+        Delivered = Accepted,
 
         /// <summary>
         /// State that orders enter when the Galrito CT is going to shut down and should shut down.

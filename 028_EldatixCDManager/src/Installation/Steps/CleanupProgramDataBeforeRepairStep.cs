@@ -70,7 +70,7 @@ namespace Eldatix.CD.Manager.Installation.Steps
             // Unknown is excluded, and types with no destination are skipped. Distinct matters
             // when several types share a folder, so each folder is deleted only once.
             return GetEnumValuesOf<PackageType>()
-                .Where(x => x != PackageType.Unknown)
+                .Where(x => x != PackageType.Unsupported)
                 .Select(ModuleDeployment.GetDestinationLocation)
                 .Where(x => x != null)
                 .Distinct();

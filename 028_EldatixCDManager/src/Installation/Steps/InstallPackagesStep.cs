@@ -61,7 +61,7 @@ namespace Eldatix.CD.Manager.Installation.Steps
                     packageInstallDir);
                 Context.PackageInstaller.Install(package.Id,
                     package.Version,
-                    package.DeployMode == DeployMode.File,
+                    package.DeployMode == DeployMode.Module,
                     packageInstallDir,
                     ModuleDeployment.UseStandaloneSubfolderForPackage(package.PackageType));
                 packageCounter++;

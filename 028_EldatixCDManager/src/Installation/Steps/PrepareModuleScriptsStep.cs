@@ -26,18 +26,18 @@ namespace Eldatix.CD.Manager.Installation.Steps
 			{
 				// Repair selects every server-deployed package, without the server-module type
 				// check used for install.
-				this.Context.ModuleRepairScriptExecutor = CreateScriptExecutor(result => result.GetToInstall().Where(x => x.DeployMode == DeployMode.Server), ScriptType.Repair);
+				this.Context.ModuleRepairScriptExecutor = CreateScriptExecutor(result => result.GetToInstall().Where(x => x.DeployMode == DeployMode.Module), ScriptType.Repair);
 			}
 			else
 			{
-				this.Context.ModuleInstallScriptExecutor = CreateScriptExecutor(result => result.GetToInstall().Where(x => x.PackageType.IsServerModulePackage() && x.DeployMode == DeployMode.Server), ScriptType.Install);
+				this.Context.ModuleInstallScriptExecutor = CreateScriptExecutor(result => result.GetToInstall().Where(x => x.PackageType.IsServerModulePackage() && x.DeployMode == DeployMode.Module), ScriptType.Install);
 
-				this.Context.ModulePostInstallScriptExecutor = CreateScriptExecutor(result => result.GetToInstall().Where(x => x.PackageType.IsServerModulePackage() && x.DeployMode == DeployMode.Server), ScriptType.PostInstall);
+				this.Context.ModulePostInstallScriptExecutor = CreateScriptExecutor(result => result.GetToInstall().Where(x => x.PackageType.IsServerModulePackage() && x.DeployMode == DeployMode.Module), ScriptType.PostInstall);
 			}
 
 			// Uninstall scripts are prepared in both modes, each module running in its own
 			// temporary directory.
-			this.Context.ModuleUninstallScriptExecutor = CreateScriptExecutor(result => GetPackagesToProcessUninstallScripts(result).Where(x => x.PackageType.IsServerModulePackage() && x.DeployMode == DeployMode.Server), ScriptType.Uninstall, true);
+			this.Context.ModuleUninstallScriptExecutor = CreateScriptExecutor(result => GetPackagesToProcessUninstallScripts(result).Where(x => x.PackageType.IsServerModulePackage() && x.DeployMode == DeployMode.Module), ScriptType.Uninstall, true);
 		}
 
 		

@@ -36,7 +36,7 @@ namespace Eldatix.CD.Manager.Installation.Steps
             var place = GetType().Name;
             var target = Context.InstallationSource.LocalRepositoryCache;
             // clearOnExist false keeps packages already in the cache.
-            DirectoryHelper.EnsureDirectoryExists(target, clearOnExist: false);
+            DirectoryHelper.EnsureDirectoryExists(target, cleanUp: false);
 
             foreach (var nugetPath in GetNugetPackages())
             {

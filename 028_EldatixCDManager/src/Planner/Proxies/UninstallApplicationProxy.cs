@@ -5,8 +5,6 @@ using Eldatix.CD.Manager.Applications;
 using Eldatix.CD.Manager.Exceptions;
 using Eldatix.CD.Manager.Extensions;
 using Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker;
-using Eldatix.CD.Manager.Pkg.Downloader.WebClientTimeOut;
-using Eldatix.CD.Manager.Utility;
 
 namespace Eldatix.CD.Manager.Planner.Proxies
 {

@@ -5,8 +5,6 @@ using Eldatix.CD.Manager.Applications;
 using Eldatix.CD.Manager.Exceptions;
 using Eldatix.CD.Manager.Extensions;
 using Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker;
-using Eldatix.CD.Manager.Utility;
-using Eldatix.CD.Manager.Pkg.Downloader.WebClientTimeOut;
 
 namespace Eldatix.CD.Manager.Planner.Proxies
 {
@@ -70,7 +68,7 @@ namespace Eldatix.CD.Manager.Planner.Proxies
 
                 // Equal versions stay Installed; 1.0 installed with 1.2 available becomes
                 // Upgraded. The callback runs after the state is set.
-                var state = application.InstalledVersion < application.Version ? ApplicationInstallationState.Upgraded : ApplicationInstallationState.Installed;
+                var state = application.InstalledVersion < application.Version ? ApplicationInstallationState.ToBeUpgraded : ApplicationInstallationState.Installed;
                 application.SetInstallationState(state);
                 _initAppInfoProvider?.Invoke(application);
                 yield return application;

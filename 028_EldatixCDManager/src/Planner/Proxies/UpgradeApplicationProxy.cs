@@ -5,8 +5,6 @@ using Eldatix.CD.Manager.Applications;
 using Eldatix.CD.Manager.Exceptions;
 using Eldatix.CD.Manager.Extensions;
 using Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker;
-using Eldatix.CD.Manager.Utility;
-using Eldatix.CD.Manager.Pkg.Downloader.WebClientTimeOut;
 
 namespace Eldatix.CD.Manager.Planner.Proxies
 {
@@ -63,7 +61,7 @@ namespace Eldatix.CD.Manager.Planner.Proxies
             // already set.
             var applicationToUpgrade = GetApplicationToUpgrade();
             var state = (applicationToUpgrade.InstalledVersion < applicationToUpgrade.Version) ?
-                ApplicationInstallationState.Upgraded : ApplicationInstallationState.Installed;
+                ApplicationInstallationState.ToBeUpgraded : ApplicationInstallationState.Installed;
             applicationToUpgrade.SetInstallationState(state);
             yield return applicationToUpgrade;
         }

@@ -65,7 +65,7 @@ namespace Eldatix.CD.Admin.Client.Modules.Common
 
             try
             {
-                await LogExporter.ExportLogsUiAsync(LocalizedStrings.LogFilesFilter, LocalizedStrings.SaveLogsDialogTitle, true);
+                await LogExporter.ExportLogsUiAsync(LocalizedStrings.LogFilesFilter, LocalizedStrings.SaveLogsDialogTitle, App.Brand.Name, true);
 
                 _notificationService.NotifyOperationFinished(CultureResources.GetTranslatedString("Logging_Done"));
                 

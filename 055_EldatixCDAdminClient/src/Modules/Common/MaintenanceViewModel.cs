@@ -35,7 +35,7 @@ namespace Eldatix.CD.Admin.Client.Modules.Common
             _adveonServiceController = adveonServiceController;
             _notificationService = notificationService;
             // The index rebuild is offered only when the server is installed.
-            IsRecalculateAvailable = DeploymentEnvironment.IsServerInstalled;
+            IsRecalculateAvailable = installInfo.IsServerInstalled();
             RecalculateCommand = new DelegateCommand(Recalculate, () => !IsBusy);
         }
 
@@ -125,7 +125,7 @@ namespace Eldatix.CD.Admin.Client.Modules.Common
         private void RunModuleDataRepairScripts()
         {
             var installedModules = PackageRepository.FromLocalPath(PlatformFoldersHelper.GetDataFolder(PlatformFolders.Program))
-                .GetPackages().Where(x => x.PackageType == PackageType.Module).Select(x => x.ToModuleEntry());
+                .GetPackages().Where(x => x.PackageType == PackageType.ServerModule).Select(x => x.ToModuleEntry());
             // ToArray evaluates the package query once before the executor gets it.
             var executer = new ModuleScriptsExecutor(false, ScriptType.Upgrade, new IArgument[] { }, installedModules.ToArray());
             executer.Execute();

@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
                 sortDirecion = SortDirection.Descending;
             }
 
-            expressions.Add(new QuerySort { Field = clause.Substring(lastClauseStart, (lastSeparatorIndex ?? i) - lastClauseStart).Trim(), Direction = sortDirecion});
+            expressions.Add(new QuerySort { Field = clause.Substring(lastClauseStart, (lastSeparatorIndex ?? i + 1) - lastClauseStart).Trim(), Direction = sortDirecion});
         }
     }
 }

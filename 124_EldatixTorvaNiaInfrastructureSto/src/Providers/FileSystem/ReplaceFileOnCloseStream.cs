@@ -36,6 +36,19 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem {
       if (_closed) return;
       _closed = true;
 
+      if (Environment.OSVersion.Platform == PlatformID.Unix) {
+        // kernel32 is absent on Unix (Mono); File.Replace makes the same swap there.
+        try {
+          File.Replace(_tempFile.FullName, _destinationFile.FullName, null, true);
+        } catch {
+          try {
+            _tempFile.Delete();
+          } catch { }
+          throw;
+        }
+        return;
+      }
+
       bool ok = NativeMethods.ReplaceFile(
         _destinationFile.FullName,
         _tempFile.FullName,

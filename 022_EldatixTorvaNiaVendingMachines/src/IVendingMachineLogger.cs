@@ -1,0 +1,10 @@
+namespace Eldatix.TorvaNia.VendingMachines.Logging
+{
+    /// <summary>
+    /// Optional extra log sink an adapter writes its steps to.
+    /// </summary>
+    public interface IVendingMachineLogger
+    {
+        void Info(string message);
+    }
+}

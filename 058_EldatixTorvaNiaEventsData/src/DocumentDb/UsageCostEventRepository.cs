@@ -1,0 +1,13 @@
+namespace Eldatix.TorvaNia.Events.Data.DocumentDb
+{
+    using Eldatix.TorvaNia.Events.Contracts.DailyUse;
+    using Eldatix.TorvaNia.Events.Contracts.Repositories;
+    using Eldatix.TorvaNia.Infrastructure.DocumentDB;
+
+    class UsageCostEventRepository : CustomerDocumentDbEventRepository<UsageCostEvent>, IUsageCostEventRepository
+    {
+        public UsageCostEventRepository(IDocumentDbClientFactory clientFactory) : base(clientFactory, CosmosCollections.TransactionEvents)
+        {
+        }
+    }
+}

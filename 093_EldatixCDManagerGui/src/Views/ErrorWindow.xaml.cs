@@ -1,0 +1,23 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using Eldatix.CD.Manager.Gui.Navigation;
+using Eldatix.CD.Manager.Gui.ViewModels;
+
+namespace Eldatix.CD.Manager.Gui.Views
+{
+	[Export]
+	public partial class ErrorWindow : UserControl, INavigatableView
+	{
+		[ImportingConstructor]
+		internal ErrorWindow(ErrorViewModel viewModel)
+		{
+			InitializeComponent();
+			DataContext = viewModel;
+		}
+
+		public NavigatableViewModel ViewModel
+		{
+			get { return DataContext as NavigatableViewModel; }
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Eldatix.TorvaNia.Infrastructure.NonSql
+{
+    public interface INonSqlWriteOnlyClient
+    {
+        bool Insert<T>(T data) where T : class;
+
+        Task<bool> InsertAsync<T>(T data) where T : class;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Eldatix.TorvaNia.AccessControl.DailyUse
+{
+	public enum DailyUseUserKeyType
+	{
+		Cardholder,
+		Rfid,
+		Biometric,
+		Fingerprint,
+		ExternalService,
+	}
+}

@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.AccessControl
+{
+    /// <summary>
+    /// Marks the customer record and its daily-use view.
+    /// </summary>
+    public interface ICustomerBase
+    {
+    }
+}

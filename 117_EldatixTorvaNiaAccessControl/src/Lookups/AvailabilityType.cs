@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.AccessControl.Lookups
+{
+    public enum AvailabilityType
+    {
+        PerPick,
+        PerShift,
+        PerTimePeriod,
+    }
+}

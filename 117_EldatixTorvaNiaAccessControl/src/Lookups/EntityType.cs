@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.AccessControl.Lookups
+{
+    /// <summary>
+    /// Stored as its number; no code names a value.
+    /// </summary>
+    public enum EntityType
+    {
+    }
+}

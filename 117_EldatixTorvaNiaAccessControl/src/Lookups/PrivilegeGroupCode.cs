@@ -1,0 +1,12 @@
+namespace Eldatix.TorvaNia.AccessControl.Lookups
+{
+    public enum PrivilegeGroupCode
+    {
+        ApGeneralPrivileges,
+        ApSystemSettingsPrivileges,
+        EntityPrivileges,
+        PickingPrivileges,
+        ReturningPrivileges,
+        SfiGeneralPrivileges,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Eldatix.TorvaNia.AccessControl.Lookups
+{
+    public enum RestrictionType
+    {
+        Units,
+        Value,
+    }
+}

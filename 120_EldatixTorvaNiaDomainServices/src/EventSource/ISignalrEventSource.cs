@@ -1,0 +1,11 @@
+namespace Eldatix.TorvaNia.Domain.Services.EventSource
+{
+    public interface ISignalrEventSource
+    {
+        void SignalrClientConnected();
+
+        void SignalrClientDisconnected();
+
+        void SignalrSynchronizationComplete();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Eldatix.TorvaNia.ImportExport.Contracts
+{
+    /// <summary>
+    /// Export result of one module.
+    /// </summary>
+    public class ModuleExportResult
+    {
+    }
+}

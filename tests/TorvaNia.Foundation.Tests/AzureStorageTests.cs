@@ -1,0 +1,200 @@
+using System;
+using System.Diagnostics;
+using System.Diagnostics.Tracing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Autofac;
+using Eldatix.TorvaNia.Infrastructure.Storage;
+using Eldatix.TorvaNia.Infrastructure.Storage.Queue;
+using Eldatix.TorvaNia.Infrastructure.Storage.Table;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Table;
+using TorvaNia.Infrastructure.Logging;
+using Xunit;
+
+namespace TorvaNia.Foundation.Tests
+{
+    /// <summary>
+    /// Azurite (installed by npm in tests/TorvaNia.Logging.Tests) on 127.0.0.1, in memory, on free ports.
+    /// </summary>
+    public sealed class Azurite : IDisposable
+    {
+        private const string Key = "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
+        private readonly Process _process;
+
+        public Azurite()
+        {
+            int blob = FreePort(), queue = FreePort(), table = FreePort();
+            _process = Process.Start(new ProcessStartInfo("node",
+                $"\"{FindScript()}\" --silent --inMemoryPersistence --skipApiVersionCheck --loose --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            _process.OutputDataReceived += (s, e) => { };
+            _process.ErrorDataReceived += (s, e) => { };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            WaitForPort(table);
+            WaitForPort(queue);
+
+            ConnectionString = "DefaultEndpointsProtocol=http;AccountName=devstoreaccount1;AccountKey=" + Key +
+                               $";BlobEndpoint=http://127.0.0.1:{blob}/devstoreaccount1" +
+                               $";QueueEndpoint=http://127.0.0.1:{queue}/devstoreaccount1" +
+                               $";TableEndpoint=http://127.0.0.1:{table}/devstoreaccount1;";
+        }
+
+        public string ConnectionString { get; }
+
+        public void Dispose()
+        {
+            try
+            {
+                _process.Kill();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+            _process.Dispose();
+        }
+
+        private static string FindScript()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                foreach (var candidate in new[] { dir.FullName, Path.Combine(dir.FullName, "TorvaNia.Logging.Tests") })
+                {
+                    var script = Path.Combine(candidate, "node_modules", "azurite", "dist", "src", "azurite.js");
+                    if (File.Exists(script))
+                    {
+                        return script;
+                    }
+                }
+            }
+            throw new InvalidOperationException("Azurite is not installed: run npm install in tests/TorvaNia.Logging.Tests.");
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private void WaitForPort(int port)
+        {
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < until)
+            {
+                if (_process.HasExited)
+                {
+                    throw new InvalidOperationException("Azurite exited with code " + _process.ExitCode);
+                }
+                try
+                {
+                    using (var client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, port);
+                        return;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+            throw new TimeoutException("Azurite did not start on port " + port);
+        }
+    }
+
+    public class StoredSetting
+    {
+        public string Value { get; set; }
+
+        public int Count { get; set; }
+    }
+
+    public class AzureStorageTests : IClassFixture<Azurite>
+    {
+        private readonly Azurite _azurite;
+
+        public AzureStorageTests(Azurite azurite)
+        {
+            _azurite = azurite;
+        }
+
+        [Fact]
+        public void TableAndQueueClientsWorkAgainstAzureStorage()
+        {
+            ITableClient table = new TableClient(new TableClientOptions { ConnectionString = _azurite.ConnectionString, TableName = "settings" });
+            table.InsertAsync("c7", "theme", new StoredSetting { Value = "dark", Count = 1 }).Wait();
+            table.InsertOrReplaceAsync("c7", "lang", new StoredSetting { Value = "de", Count = 2 }).Wait();
+
+            Assert.Equal("dark", table.GetAsync<StoredSetting>("c7", "theme").Result.Value);
+            Assert.Equal(new[] { "dark", "de" }, table.GetAllAsync<StoredSetting>().Result.Select(x => x.Value).OrderBy(x => x).ToArray());
+            table.DeleteAsync("c7", "theme").Wait();
+            Assert.Single(table.GetAllAsync<StoredSetting>().Result);
+
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new AzureQueueModule(_azurite.ConnectionString));
+            using (var container = builder.Build())
+            {
+                var queue = container.Resolve<IQueueClient>().GetQueue("Jobs", TimeSpan.FromSeconds(30));
+                queue.Enqueue("first");
+                queue.Enqueue("second");
+
+                var messages = queue.DequeueMany(10);
+                Assert.Equal(new[] { "first", "second" }, messages.Select(x => (string)x).ToArray());
+                foreach (var message in messages)
+                {
+                    queue.Remove(message);
+                }
+                Assert.Empty(queue.DequeueMany(10));
+            }
+        }
+
+        [Fact]
+        public void BlobClientOnAzureStorageAccountStoresListsAndDeletes()
+        {
+            TestSettings.Use("{ \"storage\": { \"Accounts\": { \"Storage\": { \"Type\": \"Azure\", \"ConnectionString\": \"" + _azurite.ConnectionString + "\" } } } }");
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new StorageModule());
+            using (var container = builder.Build())
+            {
+                var blobs = container.Resolve<IBlobClient>();
+                blobs.UploadText("export.csv", "reports", "a;b");
+                blobs.UploadBytes("2026", "summary.csv", "reports", new byte[] { 7 });
+
+                Assert.Equal("a;b", blobs.DownloadText("export.csv", "reports"));
+                Assert.Equal(new[] { "2026/summary.csv", "export.csv" }, blobs.ListAllBlobs("reports", null).Select(x => x.Name).OrderBy(x => x).ToArray());
+                blobs.DeleteBlob("export.csv", "reports");
+                Assert.Equal(new[] { "2026/summary.csv" }, blobs.ListAllBlobs("reports", null).Select(x => x.Name).ToArray());
+            }
+        }
+
+        [Fact]
+        public void TableLogSinkWritesQueuedEventsToTheDailyLogsTable()
+        {
+            TestSettings.Use("{ \"Logging\": { \"TableLogsConnectionString\": \"" + _azurite.ConnectionString + "\" } }");
+            var listener = StorageEventListener.LogListener;
+            listener.Partition = "tests";
+            listener.RegisterEvents(TableLogEventSource.Log);
+
+            listener.OnCoreEventWritten(EventLevel.Warning, "disk almost full");
+            listener.Flush();
+
+            var table = CloudStorageAccount.Parse(_azurite.ConnectionString).CreateCloudTableClient()
+                .GetTableReference("Logs" + DateTimeOffset.UtcNow.ToString("yyyyMMdd"));
+            var rows = table.ExecuteQuery(new TableQuery<DynamicTableEntity>()).ToArray();
+            var row = Assert.Single(rows, x => x.Properties["Message"].StringValue == "disk almost full");
+            Assert.Equal("Warning", row.Properties["Severity"].StringValue);
+            Assert.StartsWith("tests-", row.PartitionKey);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autofac;
+using Eldatix.TorvaNia.Settings.Contracts;
+using Eldatix.TorvaNia.Settings.Crosscutting;
+using Eldatix.TorvaNia.Settings.Services.Validation;
+using Xunit;
+
+namespace TorvaNia.Services.Tests
+{
+    public class SettingsTests
+    {
+        // In-memory stand-in for 066's GridSettingsRepository (SQL Server).
+        private sealed class InMemoryGridSettingsRepository : IGridSettingsRepository
+        {
+            public readonly List<GridSettings> Items = new List<GridSettings>();
+            public IQueryable<GridSettings> Get() => Items.AsQueryable();
+            public GridSettings Get(string id) => Items.SingleOrDefault(x => x.Id == id);
+            public void Add(GridSettings item) => Items.Add(item);
+            public bool Update(GridSettings item, string id) => true;
+            public bool Delete(string id) => Items.RemoveAll(x => x.Id == id) > 0;
+            public bool Delete(GridSettings item) => Items.Remove(item);
+            public string GetId() => System.Guid.NewGuid().ToString();
+            public IReadOnlyCollection<string> GetIds(int count) => Enumerable.Range(0, count).Select(x => GetId()).ToList();
+            public int DeleteAll(string[] idsExcludeFilter = null) => Items.RemoveAll(x => idsExcludeFilter == null || !idsExcludeFilter.Contains(x.Id));
+        }
+
+        [Fact]
+        public void Grid_layout_needs_a_name_and_grid_name_unique_per_user()
+        {
+            var repository = new InMemoryGridSettingsRepository();
+            repository.Items.Add(new GridSettings { Id = "g1", Name = "Mine", GridName = "Items", CreatedBy = "tester" });
+            repository.Items.Add(new GridSettings { Id = "g2", Name = "Theirs", GridName = "Items", CreatedBy = "other" });
+
+            // Registered as 009's SettingsModuleContainerBuilder registers it.
+            var builder = new ContainerBuilder();
+            builder.RegisterType<GridSettingsValidationService>().As<IGridSettingsValidationService>();
+            builder.RegisterInstance(SettingsEventSource.Log).As<SettingsEventSource>();
+            builder.RegisterInstance(repository).As<IGridSettingsRepository>();
+
+            using (var container = builder.Build())
+            using (new Principal(7))
+            {
+                var validation = container.Resolve<IGridSettingsValidationService>();
+
+                Assert.Equal("MissingName", validation.ValidateBeforeAdd(new GridSettings { Id = "n", Name = " ", GridName = "Items" }).Messages.Single().MessageKey);
+                Assert.Equal("MissingGridName", validation.ValidateBeforeAdd(new GridSettings { Id = "n", Name = "New" }).Messages.Single().MessageKey);
+                Assert.Equal("ExistingNameGridNameCombination", validation.ValidateBeforeAdd(new GridSettings { Id = "n", Name = "Mine", GridName = "Items" }).Messages.Single().MessageKey);
+                Assert.False(validation.ValidateBeforeAdd(new GridSettings { Id = "n", Name = "Theirs", GridName = "Items" }).IsCritical);
+                Assert.False(validation.ValidateBeforeUpdate("g1", new GridSettings { Id = "g1", Name = "Mine", GridName = "Items" }).IsCritical);
+            }
+        }
+    }
+}
