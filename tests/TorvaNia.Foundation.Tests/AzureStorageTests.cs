@@ -39,6 +39,7 @@ namespace TorvaNia.Foundation.Tests
             _process.ErrorDataReceived += (s, e) => { };
             _process.BeginOutputReadLine();
             _process.BeginErrorReadLine();
+            WaitForPort(blob);
             WaitForPort(table);
             WaitForPort(queue);
 
