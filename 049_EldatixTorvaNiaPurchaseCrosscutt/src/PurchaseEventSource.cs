@@ -18,7 +18,7 @@ namespace Eldatix.TorvaNia.Purchase.Crosscutting
     /// which also keeps each event name unique. They reduce the objects to strings and ints before
     /// forwarding.
     /// </summary>
-    public class PurchaseEventSource : EventSource, IEventSource, IFailureEventSource
+    public partial class PurchaseEventSource : EventSource, IEventSource, IFailureEventSource
     {
         /// <summary>
         /// The Lazy runs in thread-safe mode, so concurrent first reads of Log still construct

@@ -1,0 +1,11 @@
+namespace Eldatix.TorvaNia.Purchase.Lookups
+{
+	/// <summary>
+	/// Kind of an order template.
+	/// </summary>
+	public enum OrderTemplateType
+	{
+		Order,
+		Invoice,
+	}
+}
