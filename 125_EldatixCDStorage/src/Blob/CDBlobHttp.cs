@@ -151,9 +151,9 @@ namespace Eldatix.CD.Storage.Blob
 
             var response = await RestClient.SendAsync(request, cancellationToken).ConfigureAwait(false);
 
-            // Same rule as the container: only 202 is deleted and only 404 is absent. An unmet
-            // access condition such as 412 throws.
-            if (response.StatusCode == HttpStatusCode.Accepted)
+            // 202 (as for the container) or the blob endpoint's 200 is deleted and only 404 is absent.
+            // An unmet access condition such as 412 throws.
+            if (response.StatusCode == HttpStatusCode.Accepted || response.StatusCode == HttpStatusCode.OK)
             {
                 return true;
             }
@@ -204,8 +204,9 @@ namespace Eldatix.CD.Storage.Blob
             CancellationToken cancellationToken)
         {
             // The TaskCompletionSource carries the request body stream out of the
-            // PushStreamContent callback, which runs once the request starts sending content.
-            var tcs = new TaskCompletionSource<Stream>();
+            // PushStreamContent callback, which runs once the request starts sending content. The
+            // caller continues on another thread: its Close waits for the send this callback is part of.
+            var tcs = new TaskCompletionSource<Stream>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             var request = CreateRequest(HttpMethod.Put);
             accessCondition?.ApplyToRequest(request);
