@@ -55,6 +55,9 @@ namespace Eldatix.AP.SingleInstanceApplication
 
             public sealed override void Exit(int exitCode)
             {
+                // Mono's runtime may hang or abort at exit while the channel still listens: close it first
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Dispose();
                 Environment.Exit(exitCode);
             }
 

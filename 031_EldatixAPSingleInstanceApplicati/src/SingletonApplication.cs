@@ -1,13 +1,16 @@
 using System;
 using System.Diagnostics;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Serialization.Formatters;
 using System.Security.AccessControl;
+using System.Security.Cryptography;
 using System.Security.Principal;
+using System.Text;
 using System.Threading;
 using System.Reflection;
 
@@ -57,7 +60,14 @@ namespace Eldatix.AP.SingleInstanceApplication
             
             if (_channel != null)
             {
-                ChannelServices.UnregisterChannel(_channel);
+                try
+                {
+                    ChannelServices.UnregisterChannel(_channel);
+                }
+                // Under Mono the channel's Unix socket may be finalized first at process exit: unregistering it then throws
+                catch (ObjectDisposedException) when (!disposing && Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                }
                 _channel = null;
             }
         }
@@ -246,7 +256,14 @@ namespace Eldatix.AP.SingleInstanceApplication
 
         private static string GetChannelName(string uniqueAppName)
         {
-            return uniqueAppName + ":SingleAppIpcChannel";
+            var channelName = uniqueAppName + ":SingleAppIpcChannel";
+            // Mono's IPC channel is a Unix socket in the temp folder, whose path holds at most 107 bytes
+            if (Environment.OSVersion.Platform == PlatformID.Unix && Encoding.UTF8.GetByteCount(Path.Combine(Path.GetTempPath(), channelName)) > 107)
+            {
+                using (var sha1 = SHA1.Create())
+                    channelName = BitConverter.ToString(sha1.ComputeHash(Encoding.UTF8.GetBytes(channelName))).Replace("-", "") + ":SingleAppIpcChannel";
+            }
+            return channelName;
         }
 
         private static void RemotelySendToFirstInstance(string channelName, string[] args)
