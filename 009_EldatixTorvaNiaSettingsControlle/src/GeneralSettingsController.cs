@@ -1,4 +1,4 @@
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Settings.Contracts;
 
 namespace Eldatix.TorvaNia.Settings.Controllers

@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.Settings.Controllers
 
         private static IEdmModel GetImplicitEdmModel()
         {
-            var builder = new System.Web.OData.Builder.ODataConventionModelBuilder {Namespace = "Settings", ContainerName = "Default"};
+            var builder = new Microsoft.AspNet.OData.Builder.ODataConventionModelBuilder {Namespace = "Settings", ContainerName = "Default"};
 
             builder.EntitySet<GeneralSettingGroup>("GeneralSettingGroup");
             builder.EntitySet<DiagnosticsSettingGroup>("DiagnosticsSettingGroup");

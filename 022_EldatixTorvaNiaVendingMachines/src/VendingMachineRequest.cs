@@ -90,8 +90,8 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// <param name="storageModules">Storage modules for the vending device</param>
         /// <param name="deviceType">Type of the machine</param>
         /// <returns></returns>
-        public static VendingMachineRequest Create(int adapterType, DeviceInfo deviceInfo, OperationType operation,
-            short comPort = 0, string ipAddress = null, short boxNumber = 0, object context = null, string reason = null, string columnId = null, string serialNumber = null, bool canCancel = true, PickItemLocation[] locations = null, StorageModuleInfo[] storageModules = null, DeviceType deviceType = Eldatix.TorvaNia.VendingMachines.DeviceType.Undefined, InitializeReason? initializeReason = null)
+        public static VendingMachineRequest Create(int adapterType, DeviceInfo deviceInfo, OperationType operationType,
+            short comPortNumber = 0, string ipAddress = null, short boxNumber = 0, object temporaryData = null, string reason = null, string locationId = null, string serialNumber = null, bool canCancel = true, PickItemLocation[] pickLocations = null, StorageModuleInfo[] storageModules = null, DeviceType deviceType = Eldatix.TorvaNia.VendingMachines.DeviceType.Undefined, InitializeReason? initializeReason = null)
         {
             // The int adapterType is cast without a range check, so an unnamed value such as 99
             // passes through unchanged. Claims is not a parameter and stays null. CanCancel
@@ -101,14 +101,14 @@ namespace Eldatix.TorvaNia.VendingMachines
             {
                 AdapterType = (AdapterType) adapterType,
                 DeviceInfo = deviceInfo,
-                OperationType = operation,
-                ComPortNumber = comPort,
+                OperationType = operationType,
+                ComPortNumber = comPortNumber,
                 IPAddress = ipAddress,
                 BoxNumber = boxNumber,
                 SerialNumber = serialNumber,
-                MessageContext = context,
-                ColumnId = columnId,
-                PickLocations = locations,
+                MessageContext = temporaryData,
+                ColumnId = locationId,
+                PickLocations = pickLocations,
                 StorageModules = storageModules,
                 Reason = reason,
                 DeviceType = deviceType,

@@ -6,6 +6,7 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Settings.Contracts;
+using Enum = Eldatix.TorvaNia.Domain.Model.Lookups.Enum;
 
 namespace Eldatix.TorvaNia.Settings.Services
 {

@@ -15,6 +15,7 @@ using Eldatix.TorvaNia.Security;
 using System.Threading;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Domain.Constants;
+using IdentityModel.Client;
 
 namespace Eldatix.TorvaNia.MasterData.Client
 {

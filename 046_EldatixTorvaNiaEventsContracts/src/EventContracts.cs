@@ -115,7 +115,8 @@ namespace Eldatix.TorvaNia.Events.Contracts
         PickListItemRelation = 102,
         PickListCARelation = 103,
         PickListUserRelation = 104,
-        PickListUserGroupRelation = 105
+        PickListUserGroupRelation = 105,
+        System = 106
     }
 
     /// <summary>
@@ -127,7 +128,9 @@ namespace Eldatix.TorvaNia.Events.Contracts
         None,
         Information,
         Warning,
-        Critical
+        Critical,
+        Error,
+        Informational = Information
     }
 
     /// <summary>

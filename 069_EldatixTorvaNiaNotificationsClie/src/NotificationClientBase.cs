@@ -1,5 +1,6 @@
 using System;
 using System.Net.Http;
+using IdentityModel.Client;
 using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.Security.Contracts;

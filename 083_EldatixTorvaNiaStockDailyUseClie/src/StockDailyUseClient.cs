@@ -19,10 +19,12 @@ using System.Threading;
 using Simple.OData.Client.V4.Adapter;
 using Eldatix.TorvaNia.Stock.DailyUse.Client.Extensions;
 using Eldatix.TorvaNia.Security.Proxy;
+using Eldatix.TorvaNia.VendingMachines.Client.Model;
+using ODataClient = Eldatix.TorvaNia.Infrastructure.OData.ODataClient;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Client
 {
-    public class StockDailyUseClient
+    public class StockDailyUseClient : Contracts.IStockDailyUseClient
     {
         /// <summary>
         /// nameof makes each value the constant's own identifier, so renaming a constant changes
@@ -426,7 +428,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
             return (await _sfiClient.Client.For("StorageDeviceViews").Filter(filter.ToString()).FindEntryAsync().ConfigureAwait(false))["Name"]?.ToString();
         }
 
-        public async Task<IEnumerable<StorageDeviceInformation>> GetStorageDevicesAsync(string deviceId, int? adapterType, string storageDeviceId)
+        public async Task<IEnumerable<StorageDeviceInformation>> GetStorageDevicesAsync(string deviceId, int? adapterType = null, string storageDeviceId = null)
         {
             var filter = new StringBuilder(string.Join(" or ", $"(DeviceId eq '{EscapeODataValue(deviceId)}')"));
 

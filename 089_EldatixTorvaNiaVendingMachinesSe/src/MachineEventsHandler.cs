@@ -16,6 +16,7 @@ using Eldatix.TorvaNia.Stock.DailyUse.Client.Model;
 using Eldatix.TorvaNia.VendingMachines.CrossCutting;
 using Eldatix.TorvaNia.VendingMachines.Services.Contracts;
 using Eldatix.TorvaNia.Stock.DailyUse.Client.Proxies;
+using Eldatix.TorvaNia.VendingMachines.Client.Model;
 
 namespace Eldatix.TorvaNia.VendingMachines.Services
 {

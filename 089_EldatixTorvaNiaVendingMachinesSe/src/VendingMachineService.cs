@@ -123,7 +123,7 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
             ProcessAsync(VendingMachineRequest.Create(
                 adapterType: adapterType,
                 deviceInfo: deviceInfo,
-                operationType: OperationType.Lock));
+                operationType: OperationType.LockMachine));
         }
 
         public void CancelPickMany(
@@ -571,7 +571,7 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
             {
                 succeeded = adapter.PerformOperation(
                     operationType: request.OperationType,
-                    pickSettings: request.GetPickSettings());
+                    operationSettings: request.GetPickSettings());
 
                 // Only OpenDoor and OpenRolo get a composed message. Other operations rely on the
                 // adapter's ErrorDescription, or an empty string.
@@ -695,8 +695,8 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
                 var client = new StockDailyUseClientFactory().Create(
                     deviceId: request.DeviceInfo.DeviceId,
                     accessToken: await TokenProviderFactory.ShopFloorInterfaceInstance.GetAccessTokenAsync(
-                        clientId: "vending_machines_client",
-                        resourceId: "shop_floor_interface_api"
+                        client: "vending_machines_client",
+                        scope: "shop_floor_interface_api"
                         ).ConfigureAwait(false)
                 );
 

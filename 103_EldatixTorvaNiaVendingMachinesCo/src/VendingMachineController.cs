@@ -633,9 +633,9 @@ namespace Eldatix.TorvaNia.VendingMachines.Controllers
 
         }
 
-        private VendingMachineEvent CreateEvent(string stockLocationId, string itemId, int quantity, HardwareLocationInformation hardwareLocationInformation, VendingMachineEventType eventType)
+        private Events.Contracts.DailyUse.VendingMachineEvent CreateEvent(string stockLocationId, string itemId, int quantity, HardwareLocationInformation hardwareLocationInformation, VendingMachineEventType eventType)
         {
-            return new VendingMachineEvent
+            return new Events.Contracts.DailyUse.VendingMachineEvent
             {
                 Id = Guid.NewGuid().ToString(),
                 AdapterType = hardwareLocationInformation.AdapterType.ToString(),
@@ -648,7 +648,7 @@ namespace Eldatix.TorvaNia.VendingMachines.Controllers
                 UserFullName = Thread.CurrentPrincipal.GetUserFullName(),
                 UserGroupName = Thread.CurrentPrincipal.GetRole(),
                 DeviceId = Request.GetDeviceId(),
-                Type = EventType.VendingMachine,
+                Type = Events.Contracts.EventType.VendingMachine,
                 Severity = EventSeverity.Information,
                 TimeStamp = DateTimeOffset.UtcNow,
                 Quantity = quantity,

@@ -10,7 +10,7 @@ namespace Eldatix.TorvaNia.VendingMachines.Client.Model
         public string Address { get; set; }
         public string CompartmentAddress { get; set; }
         public string StorageDeviceId { get; set; }
-        public string StorageDeviceType { get; set; }
+        public int StorageDeviceType { get; set; }
     }
 
     /// <summary>

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Eldatix.TorvaNia.VendingMachines;
-using Eldatix.TorvaNia.VendingMachines.CrossCutting;
 using NORBETRA_L_05;
 
 namespace TorvaNia.VendingMachines.Adapters.FMBL05_2
@@ -14,87 +12,40 @@ namespace TorvaNia.VendingMachines.Adapters.FMBL05_2
     /// (each location is a position number, machine name included) and follows each by reading
     /// its state until it has been opened and closed again.
     /// </summary>
-    public class FMBL05_2Adapter : AdapterBase
+    public class FMBL05_2Adapter : SerialLockerAdapterBase
     {
         private const int DrawerTimeoutSeconds = 120;
         private const int ReadTimeoutMilliseconds = 3000;
 
         private NORBETRA_L_05_02 _driver;
-        private CancellationTokenSource _cts;
         private readonly object _sync = new object();
 
-        protected override bool OnInitialize(InitializeSettings settings)
-        {
-            base.OnInitialize(settings);
-            if (!IsConfiguredComPortValid(settings.ComPortNo))
-                return false;
-            if (string.IsNullOrWhiteSpace(settings.SerialNo))
-            {
-                ErrorDescription = $"{GetName()}: the machine name (serial number) is not set";
-                VendingMachinesEventSource.Log.Failure(ErrorDescription);
-                return false;
-            }
+        protected override bool AllowDifferentPickLocations => true;
 
-            _driver?.CloseSerial();
-            _driver = new NORBETRA_L_05_02(settings.ComPortNo, settings.SerialNo);
-            if (_driver.NowState.Contains("Error"))
-            {
-                ErrorDescription = $"{GetName()}: {_driver.NowState}";
-                VendingMachinesEventSource.Log.Failure(ErrorDescription);
-                return false;
-            }
-            return true;
+        protected override string OpenDriver(short comPortNo, string serialNo)
+        {
+            _driver = new NORBETRA_L_05_02(comPortNo, serialNo);
+            return _driver.NowState;
         }
 
-        public override bool PickMany(PickOperationSettings operationSettings)
-        {
-            ValidatePickLocations(operationSettings, true, true, GetName());
-            return Open(operationSettings);
-        }
+        protected override void CloseDriver() => _driver?.CloseSerial();
 
-        public override bool PerformOperation(OperationType operationType, PickOperationSettings operationSettings)
-        {
-            switch (operationType)
-            {
-                case OperationType.Unlock:
-                    ValidatePickLocations(operationSettings, false, false, GetName());
-                    return Open(operationSettings);
-                case OperationType.CancelPickMany:
-                    _cts?.Cancel();
-                    return true;
-                default:
-                    ErrorDescription = $"{GetName()}: operation {operationType} is not supported";
-                    return false;
-            }
-        }
-
-        private bool Open(PickOperationSettings operationSettings)
+        protected override bool Open(PickOperationSettings operationSettings)
         {
             var locations = operationSettings.PickLocations.GroupBy(x => x.Location).Select(x => x.First()).ToArray();
             var opened = new List<EventParams>();
             foreach (var location in locations)
             {
-                var eventParams = new EventParams
-                {
-                    Location = location.Location, LocationId = location.LocationId, ItemId = location.ItemId, HardwareAddress = location.HardwareAddress,
-                    Quantity = location.Quantity, ComPortNumber = operationSettings.ComPortNumber, TransactionId = operationSettings.TransactionId,
-                };
+                var eventParams = CreateEventParams(location, operationSettings);
                 lock (_sync)
                     _driver.OpenDrawer(location.Location);
                 if (_driver.NowState.Contains("Error"))
-                {
-                    ErrorToken = "OpenDrawerFailed";
-                    ErrorDescription = $"{GetName()}: drawer '{location.Location}' not opened ({_driver.NowState})";
-                    VendingMachinesEventSource.Log.Failure(ErrorDescription);
-                    return false;
-                }
+                    return OpenFailed($"drawer '{location.Location}' not opened ({_driver.NowState})");
                 FireEvent(EventType.LocationUnlocked, eventParams);
                 opened.Add(eventParams);
             }
 
-            _cts?.Cancel();
-            var cts = _cts = new CancellationTokenSource();
-            Task.Run(() => FollowDrawers(opened, cts.Token));
+            FollowInBackground(token => FollowDrawers(opened, token));
             return true;
         }
 
@@ -142,13 +93,6 @@ namespace TorvaNia.VendingMachines.Adapters.FMBL05_2
                 }
                 return null;
             }
-        }
-
-        public override void Dispose()
-        {
-            _cts?.Cancel();
-            _driver?.CloseSerial();
-            base.Dispose();
         }
     }
 }

@@ -63,6 +63,15 @@ namespace Eldatix.TorvaNia.Settings.Contracts
     {
     }
 
+    public interface ICustomerSettingsService
+    {
+        IQueryable<CustomerSettings> Get();
+
+        CustomerSettings AddOrUpdate(System.IO.Stream imageStream);
+
+        bool Delete();
+    }
+
     public interface IUserSettingsService
     {
         UserSettings InsertOrUpdate(string userName, UserSettings settings);

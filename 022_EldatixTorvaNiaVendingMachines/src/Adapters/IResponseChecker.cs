@@ -1,7 +1,7 @@
-namespace TorvaNia.VendingMachines.Adapters.ModulaLift
+namespace TorvaNia.VendingMachines.Adapters
 {
     /// <summary>
-    /// Tells whether the text read for a command holds its complete reply.
+    /// Tells whether the text read from the socket holds a complete reply.
     /// </summary>
     public interface IResponseChecker
     {

@@ -1,4 +1,4 @@
-namespace TorvaNia.VendingMachines.Adapters.Kardex
+namespace TorvaNia.VendingMachines.Adapters
 {
     /// <summary>
     /// Tells whether the text read for a command holds its complete reply.

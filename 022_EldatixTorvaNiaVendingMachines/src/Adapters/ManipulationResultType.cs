@@ -1,4 +1,4 @@
-namespace TorvaNia.VendingMachines.Adapters.ModulaLift
+namespace TorvaNia.VendingMachines.Adapters
 {
     /// <summary>
     /// Outcome of waiting for the operator at the machine; None (0) when the wait gave no outcome.

@@ -1,8 +1,8 @@
 using System;
 
-namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
+namespace TorvaNia.VendingMachines.Adapters
 {
-    internal class CommunicationRetryContext
+    public class CommunicationRetryContext
     {
         /// <summary>
         /// Seconds to wait before successive retries: 1, 3, 8, 15 and 15.

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Domain.Constants
+{
+    public static class TimeConstants
+    {
+        public const int HoursInDay = 24;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.MasterData.Client
+{
+    public class MasterDataClientFactory : IMasterDataClientFactory
+    {
+        public IMasterDataClient Create() => new MasterDataClient();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse.Client
+{
+    public interface IStockDailyUseClientFactory
+    {
+        StockDailyUseClient Create(string deviceId, string accessToken);
+    }
+}

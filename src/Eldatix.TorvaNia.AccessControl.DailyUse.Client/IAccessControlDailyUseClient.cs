@@ -1,0 +1,6 @@
+namespace Eldatix.TorvaNia.AccessControl.DailyUse.Client
+{
+    public interface IAccessControlDailyUseClient
+    {
+    }
+}

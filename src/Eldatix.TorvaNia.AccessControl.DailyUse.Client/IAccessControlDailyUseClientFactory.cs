@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.AccessControl.DailyUse.Client
+{
+    public interface IAccessControlDailyUseClientFactory
+    {
+        IAccessControlDailyUseClient Create();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Eldatix.TorvaNia.Integration.Accessories.Client
+{
+    public interface IAccessoriesIntegrationClientFactory
+    {
+        IAccessoriesIntegrationClient Create();
+    }
+}
