@@ -35,7 +35,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem
 
             // The name is restricted to lowercase letters, digits and dashes before it reaches
             // GetSubDirectory, so it cannot hold path separators or dots.
-            StorageNameValidator.ValidateContainerName(containerName);
+            CDStorageNameValidator.ValidateContainerName(containerName);
 
             // The container directory is not created here.
             return new BlobContainerSynchronous(_root.GetSubDirectory(containerName));

@@ -115,7 +115,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem {
         throw new ArgumentNullException("blobName");
       }
 
-      StorageNameValidator.ValidateBlobName(blobName);
+      CDStorageNameValidator.ValidateBlobName(blobName);
       // Blob names use '/' and paths use '\', so "a/b.txt" becomes the file a\b.txt under this
       // folder.
       return new BlobSynchronous(_directoryReference.GetSubFile(blobName.Replace('/', '\\')), blobName);

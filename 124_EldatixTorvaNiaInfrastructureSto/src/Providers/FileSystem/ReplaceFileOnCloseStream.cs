@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using Eldatix.CD.Storage;
 
 namespace Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem {
   /// <summary>
