@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Eldatix.CD.Storage;
 using Eldatix.CD.Storage.Blob;
+using TestSupport;
 using Xunit;
 
 namespace CD.Storage.Tests

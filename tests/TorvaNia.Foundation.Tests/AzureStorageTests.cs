@@ -13,107 +13,11 @@ using Eldatix.TorvaNia.Infrastructure.Storage.Table;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Table;
 using TorvaNia.Infrastructure.Logging;
+using TestSupport;
 using Xunit;
 
 namespace TorvaNia.Foundation.Tests
 {
-    /// <summary>
-    /// Azurite (installed by npm in tests/TorvaNia.Logging.Tests) on 127.0.0.1, in memory, on free ports.
-    /// </summary>
-    public sealed class Azurite : IDisposable
-    {
-        private const string Key = "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
-        private readonly Process _process;
-
-        public Azurite()
-        {
-            int blob = FreePort(), queue = FreePort(), table = FreePort();
-            _process = Process.Start(new ProcessStartInfo("node",
-                $"\"{FindScript()}\" --silent --inMemoryPersistence --skipApiVersionCheck --loose --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            });
-            _process.OutputDataReceived += (s, e) => { };
-            _process.ErrorDataReceived += (s, e) => { };
-            _process.BeginOutputReadLine();
-            _process.BeginErrorReadLine();
-            WaitForPort(blob);
-            WaitForPort(table);
-            WaitForPort(queue);
-
-            ConnectionString = "DefaultEndpointsProtocol=http;AccountName=devstoreaccount1;AccountKey=" + Key +
-                               $";BlobEndpoint=http://127.0.0.1:{blob}/devstoreaccount1" +
-                               $";QueueEndpoint=http://127.0.0.1:{queue}/devstoreaccount1" +
-                               $";TableEndpoint=http://127.0.0.1:{table}/devstoreaccount1;";
-        }
-
-        public string ConnectionString { get; }
-
-        public void Dispose()
-        {
-            try
-            {
-                _process.Kill();
-            }
-            catch (InvalidOperationException)
-            {
-            }
-            _process.Dispose();
-        }
-
-        private static string FindScript()
-        {
-            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                foreach (var candidate in new[] { dir.FullName, Path.Combine(dir.FullName, "TorvaNia.Logging.Tests") })
-                {
-                    var script = Path.Combine(candidate, "node_modules", "azurite", "dist", "src", "azurite.js");
-                    if (File.Exists(script))
-                    {
-                        return script;
-                    }
-                }
-            }
-            throw new InvalidOperationException("Azurite is not installed: run npm install in tests/TorvaNia.Logging.Tests.");
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private void WaitForPort(int port)
-        {
-            var until = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < until)
-            {
-                if (_process.HasExited)
-                {
-                    throw new InvalidOperationException("Azurite exited with code " + _process.ExitCode);
-                }
-                try
-                {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect(IPAddress.Loopback, port);
-                        return;
-                    }
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(200);
-                }
-            }
-            throw new TimeoutException("Azurite did not start on port " + port);
-        }
-    }
-
     public class StoredSetting
     {
         public string Value { get; set; }

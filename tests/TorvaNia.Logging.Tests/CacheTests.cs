@@ -2,6 +2,7 @@ using Eldatix.TorvaNia.Caching.Azure.Storage.Options;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Internal;
+using TestSupport;
 using Xunit;
 
 namespace TorvaNia.Logging.Tests;

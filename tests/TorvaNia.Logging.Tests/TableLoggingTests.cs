@@ -1,6 +1,7 @@
 using Azure.Data.Tables;
 using Eldatix.TorvaNia.Logging;
 using Microsoft.Extensions.Logging;
+using TestSupport;
 using Xunit;
 
 namespace TorvaNia.Logging.Tests;
