@@ -2,8 +2,8 @@ using System.Reflection;
 using Autofac;
 using Autofac.Integration.WebApi;
 using Eldatix.TorvaNia.Configuration;
-using Eldatix.TorvaNia.Events.Administration.Services;
 using Eldatix.TorvaNia.Events.Data;
+using Eldatix.TorvaNia.Events.Services;
 using Eldatix.TorvaNia.Infrastructure.Autofac;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Infrastructure.Xml.Classes;
@@ -29,8 +29,8 @@ namespace Eldatix.TorvaNia.Settings.Controllers
             containerBuilder.RegisterModule(new TasksModule {IsPerRequest = isPerRequest});
             containerBuilder.RegisterModule(new SettingsModule {IsPerRequest = isPerRequest, IsForImport = isForImport});
             containerBuilder.RegisterModule(new StorageModule { IsPerRequest = isPerRequest });
-            containerBuilder.RegisterModule(new AdministrationDailyEventsServicesModule {IsPerRequest = isPerRequest});
-            containerBuilder.RegisterModule(new AdministrationEventsServicesModule { IsPerRequest = isPerRequest});
+            containerBuilder.RegisterModule(new DailyEventsServicesModule {IsPerRequest = isPerRequest});
+            containerBuilder.RegisterModule(new EventsServicesModule { IsPerRequest = isPerRequest});
             containerBuilder.RegisterModule(new EventsRepositoriesModule { IsPerRequest = isPerRequest });
 
             containerBuilder.RegisterType<CustomerSettingsRepository>()

@@ -8,7 +8,7 @@ namespace Eldatix.TorvaNia.Security
 
     /// <summary>
     /// Wraps a failed token response. The message combines the protocol error, the HTTP reason and
-    /// the status code.
+    /// the status code; a request that got no HTTP reply (e.g. connection refused) gives its error only.
     /// </summary>
     public class TokenProviderException : Exception
     {
@@ -17,7 +17,8 @@ namespace Eldatix.TorvaNia.Security
         public HttpStatusCode HttpStatusCode => _response.HttpStatusCode;
 
         public TokenProviderException(TokenResponse response)
-            : base($"Error: {response.Error}, Error reason: {response.HttpErrorReason}, Error status code: {response.HttpStatusCode}")
+            : base(response.ErrorType == ResponseErrorType.Exception ? $"Error: {response.Error}"
+                : $"Error: {response.Error}, Error reason: {response.HttpErrorReason}, Error status code: {response.HttpStatusCode}")
         {
             _response = response;
         }

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.Infrastructure.Url;
 using Eldatix.TorvaNia.VendingMachines;
+using Eldatix.TorvaNia.VendingMachines.Contracts;
 using Eldatix.TorvaNia.VendingMachines.CrossCutting;
 
 namespace TorvaNia.VendingMachines.Adapters.Galrito
@@ -13,7 +14,7 @@ namespace TorvaNia.VendingMachines.Adapters.Galrito
 	/// to the opening, reports it fetched, then waits for the operator's confirm or a cancel; the
 	/// box name is the location.
 	/// </summary>
-	public class GalritoCompactAdapter : AdapterBase
+	public class GalritoCompactAdapter : AdapterBase, IGalritoAdapter
 	{
 		private const int OpeningNo = 1;
 		private const int TrayReadyTimeoutSeconds = 120;
@@ -107,6 +108,11 @@ namespace TorvaNia.VendingMachines.Adapters.Galrito
 					ErrorDescription = $"{GetName()}: operation {operationType} is not supported";
 					return false;
 			}
+		}
+
+		public void UpdateConfiguration(string elevatroId, StorageModuleInfo[] storageModules)
+		{
+			_galrito.UpdateTrays(elevatroId, storageModules);
 		}
 
 		public override void Dispose()

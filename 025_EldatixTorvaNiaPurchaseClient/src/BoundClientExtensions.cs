@@ -1,9 +1,8 @@
-using PurchaseClient;
+using static Eldatix.TorvaNia.Purchase.Client.PurchaseClient;
 using System;
 using System.Linq;
 using Simple.OData.Client;
 using System.Linq.Expressions;
-using Eldatix.TorvaNia.Domain.Model.Core;
 
 namespace Eldatix.TorvaNia.Purchase.Client
 {
@@ -34,12 +33,12 @@ namespace Eldatix.TorvaNia.Purchase.Client
         }
         
         /// <summary>
-        /// Only New, Processing and Committed count as open.
+        /// Only New, Suggested and Active count as open.
         /// </summary>
         public static IBoundClient<PurchaseOrder> FilterOpened(this IBoundClient<PurchaseOrder> boundClient)
         {
-            return boundClient.Filter(x => x.Status == PurchaseOrderStatus.New ||
-                x.Status == PurchaseOrderStatus.Processing || x.Status == PurchaseOrderStatus.Committed);
+            return boundClient.Filter(x => x.Status == OrderStatus.New ||
+                x.Status == OrderStatus.Suggested || x.Status == OrderStatus.Active);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Domain.Model.Core;
 using System;
 
 

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using IdentityModel.Client;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Infrastructure.OData;

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace TorvaNia.VendingMachines.Adapters.Lista
 {
@@ -39,55 +38,55 @@ namespace TorvaNia.VendingMachines.Adapters.Lista
 
         public bool GetVersion()
         {
-            var version = new LEC.DLLVERSION();
-            return LEC.GetDllVersion(version);
+            return LecLibrary.Current.GetDllVersion(out _, out _);
         }
 
         public bool GetStatus(string hardwareAddress, string location, short comPortNumber, ref Status status)
         {
-            var lecStatus = new LEC.STATUS();
-            var result = Run(hardwareAddress, comPortNumber, (handle, address) => LEC.GetStatus(handle, address, Convert.ToByte(location), lecStatus), out _);
+            uint system = 0, pending = 0, unit = 0;
+            var result = Run(hardwareAddress, comPortNumber, (lec, handle, address) => lec.GetStatus(handle, address, Convert.ToByte(location), out system, out pending, out unit), out _);
             if (result)
             {
-                status.System = lecStatus.System;
-                status.Pending = lecStatus.Pending;
-                status.Unit = lecStatus.Unit;
+                status.System = system;
+                status.Pending = pending;
+                status.Unit = unit;
             }
             return result;
         }
 
         public UnlockResult Unlock(string hardwareAddress, string location, short comPortNumber)
         {
-            var result = Run(hardwareAddress, comPortNumber, (handle, address) => LEC.Unlock(handle, address, Convert.ToByte(location)), out var error);
+            var result = Run(hardwareAddress, comPortNumber, (lec, handle, address) => lec.Unlock(handle, address, Convert.ToByte(location)), out var error);
             return new UnlockResult { IsSucceeded = result, Error = result ? null : error };
         }
 
         public bool Lock(string hardwareAddress, string location, short comPortNumber)
         {
-            return Run(hardwareAddress, comPortNumber, (handle, address) => LEC.Lock(handle, address, Convert.ToByte(location)), out _);
+            return Run(hardwareAddress, comPortNumber, (lec, handle, address) => lec.Lock(handle, address, Convert.ToByte(location)), out _);
         }
 
-        private bool Run(string hardwareAddress, short comPortNumber, Func<uint, uint, bool> command, out string error)
+        private bool Run(string hardwareAddress, short comPortNumber, Func<ILecLibrary, uint, uint, bool> command, out string error)
         {
             error = null;
-            var handle = LEC.Open((uint)comPortNumber);
+            var lec = LecLibrary.Current;
+            var handle = lec.Open((uint)comPortNumber);
             if (handle == LEC.INVALID_HANDLE)
             {
-                error = LEC.GetErrorString(Marshal.GetLastWin32Error());
+                error = LEC.GetErrorString(lec.GetLastError());
                 return false;
             }
 
             try
             {
-                var address = LEC.ConvertAddress(hardwareAddress);
-                var result = command(handle, address);
+                var address = lec.ConvertAddress(hardwareAddress);
+                var result = command(lec, handle, address);
                 if (!result)
-                    error = LEC.GetErrorString(Marshal.GetLastWin32Error());
+                    error = LEC.GetErrorString(lec.GetLastError());
                 return result;
             }
             finally
             {
-                LEC.Close(handle);
+                lec.Close(handle);
             }
         }
     }

@@ -19,7 +19,7 @@ namespace TorvaNia.VendingMachines.ApexApi
     /// Base for cabinet adapters. Opens a location by creating a temporary user, closes it on
     /// dispense notifications, and fires UpdateStarted, LocationClosed and UpdateAborted.
     /// </summary>
-    public abstract class ApexAdapter : AdapterBase
+    public abstract partial class ApexAdapter : AdapterBase
     {
         protected AdapterNotificationClient NotificationClient;
 

@@ -112,7 +112,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
             _builder.RegisterType<UserDbRepository>()
                 .As<IUserRepository>()
                 .AddScope(isPerRequest);
-            _builder.RegisterType<UserSettingsService>()
+            _builder.RegisterType<Services.UserSettingsService>()
                 .As<IUserSettingsService>()
                 .AddScope(isPerRequest);
             _builder.RegisterType<DailyUseAccessControlSettingsViewService>()

@@ -1,6 +1,6 @@
 using Microsoft.OData.Edm;
 using Eldatix.TorvaNia.AccessControl;
-using System.Web.OData.Builder;
+using Microsoft.AspNet.OData.Builder;
 
 namespace Eldatix.TorvaNia.AccessControl.DailyUse
 {
@@ -14,16 +14,16 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
 
             // The actions below are bound to the whole UserViews collection, not to a single user.
             var users = modelBuilder.EntitySet<UserView>("UserViews").EntityType.Collection;
-            // OptionalParameter = false makes each parameter required in the model.
-            users.Action("SendLockedEmail").Returns<System.Web.Http.IHttpActionResult>().Parameter<string>("userName").OptionalParameter = false;
+            // Required() makes each parameter required in the model.
+            users.Action("SendLockedEmail").Returns<System.Web.Http.IHttpActionResult>().Parameter<string>("userName").Required();
 
             var resetPassword = users.Action("ResetPassword").Returns<System.Web.Http.IHttpActionResult>();
-            resetPassword.Parameter<string>("userName").OptionalParameter = false;
-            resetPassword.Parameter<string>("userEmail").OptionalParameter = false;
+            resetPassword.Parameter<string>("userName").Required();
+            resetPassword.Parameter<string>("userEmail").Required();
 
             var changePassword = users.Action("ChangePassword").Returns<System.Web.Http.IHttpActionResult>();
-            changePassword.Parameter<string>("userId").OptionalParameter = false;
-            changePassword.Parameter<string>("userPassword").OptionalParameter = false;
+            changePassword.Parameter<string>("userId").Required();
+            changePassword.Parameter<string>("userPassword").Required();
 
             // The entity set name matches CustomerSettingsViewController, which OData convention
             // routing relies on.

@@ -5,6 +5,7 @@ namespace Eldatix.TorvaNia.Stock.Administration.Client
   using Domain.Model.Lookups;
   using Extensions;
   using Infrastructure.OData;
+  using ODataClient = Eldatix.TorvaNia.Infrastructure.OData.ODataClient;
   using Proxies;
   using Simple.OData.Client;
   using System;
@@ -17,8 +18,7 @@ namespace Eldatix.TorvaNia.Stock.Administration.Client
   using System.Text;
   using System.Threading;
   using System.Threading.Tasks;
-  using Stock.Lookups;
-  using Stock.Model.Proxies;
+  using Eldatix.TorvaNia.Stock.Lookups;
   using Configuration;
   using Infrastructure.Data;
   using Newtonsoft.Json;
@@ -1599,13 +1599,13 @@ namespace Eldatix.TorvaNia.Stock.Administration.Client
       {
         switch (units)
         {
-          case TimeUnits.Month:
+          case TimeUnits.Months:
             result = value * 24 * 30;
             break;
-          case TimeUnits.Week:
+          case TimeUnits.Weeks:
             result = value * 24 * 7;
             break;
-          case TimeUnits.Day:
+          case TimeUnits.Days:
             result = value * 24;
             break;
           default:

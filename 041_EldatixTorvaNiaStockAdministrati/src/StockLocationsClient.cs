@@ -7,6 +7,7 @@ namespace Eldatix.TorvaNia.Stock.Administration.Client
     using System.Text;
     using System.Threading.Tasks;
     using Configuration;
+    using IdentityModel.Client;
     using Newtonsoft.Json;
     using Proxies;
     using Security.Proxy;

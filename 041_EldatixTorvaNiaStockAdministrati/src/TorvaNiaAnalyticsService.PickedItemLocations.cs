@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using IdentityModel.Client;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Security.Proxy;

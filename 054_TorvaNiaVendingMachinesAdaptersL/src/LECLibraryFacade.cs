@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace TorvaNia.VendingMachines.Adapters.Lista2023
 {
-    public class LECLibraryFacade
+    public partial class LECLibraryFacade
     {
         /// <summary>
         /// Every import targets the 32-bit library, so the host process must run as x86; a 64-bit
@@ -12,7 +12,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         /// the arguments, so each attribute has to match its native declaration.
         /// </summary>
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetLibraryVersion", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECGetLibraryVersion(ref LECVersion libraryVersion);
+        public static extern int NativeLECGetLibraryVersion(ref LECVersion libraryVersion);
 
         /// <summary>
         /// The library fills entityHandle, which is why it is passed by ref. LECSystemInfo holds a
@@ -20,13 +20,13 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         /// pinned. ipAddress is marshalled as an ANSI char*, the default CharSet.
         /// </summary>
         [DllImport("lec-library_x86.dll", EntryPoint = "LECConnectCabinet", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECConnectCabinet(ref LECEntityHandle entityHandle, string ipAddress, int portNumber);
+        public static extern int NativeLECConnectCabinet(ref LECEntityHandle entityHandle, string ipAddress, int portNumber);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECDisconnectCabinet", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECDisconnectCabinet(ref LECEntityHandle entityHandle);
+        public static extern int NativeLECDisconnectCabinet(ref LECEntityHandle entityHandle);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetCabinetInfo", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECGetCabinetInfo(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECCabinetInfoCallbackType callbackFunction);
+        public static extern int NativeLECGetCabinetInfo(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECCabinetInfoCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetGatewayAddress", CallingConvention = CallingConvention.Cdecl)]
         public static extern int LECGetGatewayAddress(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECGatewayAddressCallbackType callbackFunction);
@@ -35,7 +35,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         public static extern int LECGetCabinetStatus(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECCabinetStatusCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetDrawerInfo", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECGetDrawerInfo(ref LECEntityHandle drawerEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECDrawerInfoCallbackType callbackFunction);
+        public static extern int NativeLECGetDrawerInfo(ref LECEntityHandle drawerEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECDrawerInfoCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetDrawerStatus", CallingConvention = CallingConvention.Cdecl)]
         public static extern int LECGetDrawerStatus(ref LECEntityHandle drawerEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECDrawerStatusCallbackType callbackFunction);
@@ -44,13 +44,13 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         public static extern int LECGetCompartmentInfo(ref LECEntityHandle compartmentEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECCompartmentInfoCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetCompartmentStatus", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECGetCompartmentStatus(ref LECEntityHandle compartmentEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECCompartmentStatusCallbackType callbackFunction);
+        public static extern int NativeLECGetCompartmentStatus(ref LECEntityHandle compartmentEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECCompartmentStatusCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetBackplaneInfo", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECGetBackplaneInfo(ref LECEntityHandle backplaneEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBackplaneInfoCallbackType callbackFunction);
+        public static extern int NativeLECGetBackplaneInfo(ref LECEntityHandle backplaneEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBackplaneInfoCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetBackplaneStatus", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECGetBackplaneStatus(ref LECEntityHandle backplaneEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBackplaneStatusCallbackType callbackFunction);
+        public static extern int NativeLECGetBackplaneStatus(ref LECEntityHandle backplaneEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBackplaneStatusCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECGetEKeyCode", CallingConvention = CallingConvention.Cdecl)]
         public static extern int LECGetEKeyCode(ref LECEntityHandle entityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECGetEKeyCodeCallbackType callbackFunction);
@@ -77,13 +77,13 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         /// entries.
         /// </summary>
         [DllImport("lec-library_x86.dll", EntryPoint = "LECSetLEDs", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECSetLEDs(ref LECEntityHandle entityHandle, IntPtr leds, byte count, Side side, ColourSpec colour1, byte time1, ColourSpec colour2, byte time2, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
+        public static extern int NativeLECSetLEDs(ref LECEntityHandle entityHandle, IntPtr leds, byte count, Side side, ColourSpec colour1, byte time1, ColourSpec colour2, byte time2, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECUnlock", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECUnlock(ref LECEntityHandle entityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
+        public static extern int NativeLECUnlock(ref LECEntityHandle entityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECLock", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECLock(ref LECEntityHandle entityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
+        public static extern int NativeLECLock(ref LECEntityHandle entityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECStartRefillMode", CallingConvention = CallingConvention.Cdecl)]
         public static extern int LECStartRefillMode(ref LECEntityHandle entityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECSetResponseCallbackType callbackFunction);
@@ -155,7 +155,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         /// thunk. The same holds for any callback the library invokes after the call has returned.
         /// </summary>
         [DllImport("lec-library_x86.dll", EntryPoint = "LECRegisterBasicEventCallback", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECRegisterBasicEventCallback(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBasicEventCallbackType callbackFunction);
+        public static extern int NativeLECRegisterBasicEventCallback(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBasicEventCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECRegisterEKeyInsertedEventCallback", CallingConvention = CallingConvention.Cdecl)]
         public static extern int LECRegisterEKeyInsertedEventCallback(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECEKeyInsertedEventCallbackType callbackFunction);
@@ -164,7 +164,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
         public static extern int LECRegisterBatteryChargerEventCallback(ref LECEntityHandle cabinetEntityHandle, IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECBatteryChargerEventCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECRegisterInfoEventCallback", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int LECRegisterInfoEventCallback(ref LECEntityHandle cabinetEntityHandle, System.IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECInfoEventCallbackType callbackFunction);
+        public static extern int NativeLECRegisterInfoEventCallback(ref LECEntityHandle cabinetEntityHandle, System.IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECInfoEventCallbackType callbackFunction);
 
         [DllImport("lec-library_x86.dll", EntryPoint = "LECRegisterErrorEventCallback", CallingConvention = CallingConvention.Cdecl)]
         public static extern int LECRegisterErrorEventCallback(ref LECEntityHandle cabinetEntityHandle, System.IntPtr context, [MarshalAs(UnmanagedType.FunctionPtr)] LECErrorEventCallbackType callbackFunction);

@@ -4,7 +4,7 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
 {
     /// <summary>
     /// A location parsed from "openingAddress:tray", optionally followed by ":mPos-mPos2" and then
-    /// ":lightX-lightY".
+    /// ":lightX-lightY" (further numbers of that field are ignored).
     /// </summary>
     public class PickLocation
     {
@@ -36,7 +36,7 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
             if (items.Length > 3)
             {
                 var light = items[3].Split('-');
-                if (light.Length != 2 || !Int32.TryParse(light[0], out lightX) || !Int32.TryParse(light[1], out lightY))
+                if (light.Length < 2 || !Int32.TryParse(light[0], out lightX) || !Int32.TryParse(light[1], out lightY))
                     throw new Exception("Kardex: parsing error - invalid light position '" + location + "'");
             }
 

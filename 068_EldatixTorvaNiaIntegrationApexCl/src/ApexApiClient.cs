@@ -101,7 +101,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client {
             var err = new { code = string.Empty, message = string.Empty };
             try { err = JsonConvert.DeserializeAnonymousType(errorPayload, err); } catch { return; }
             if (!string.IsNullOrEmpty(err.code) && HandledErrorCodes.Contains(err.code)) {
-                switch (err.code) {
+                switch (err.code.ToUpperInvariant()) {
                     case "AST-00603": throw new ProductGroupAlreadyExistException(err.message);
                     case "AST-00601": throw new ProductAlreadyExistException(err.message);
                     case "AST-00460": throw new RuleAlreadyAssignedException(err.message);

@@ -3,7 +3,7 @@ using System.Diagnostics.Tracing;
 using System.Threading;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Security;
-using TorvaNia.Infrastructure.Logging.StorageEventListener;
+using static TorvaNia.Infrastructure.Logging.StorageEventListener;
 
 namespace Eldatix.TorvaNia.Integration.Apex.Client {
     public class ApexClientEventSource : EventSource {

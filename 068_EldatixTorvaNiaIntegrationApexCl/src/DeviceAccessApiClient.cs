@@ -57,7 +57,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			var method = "deviceaccess/product/sitedefault";
 			ApexClientEventSource.Log.CallingApiMethod($"POST: {method}", requestModel, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PostAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PostAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 
@@ -100,7 +100,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			var method = "deviceaccess/product/productqty";
 			ApexClientEventSource.Log.CallingApiMethod($"POST: {method}", requestModel, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PostAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PostAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 
@@ -127,7 +127,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			// POST calls that pass a model.
 			ApexClientEventSource.Log.CallingApiMethod($"DELETE: {method}", (string)null, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.DeleteAsync(method), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.DeleteAsync(method), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 
@@ -166,7 +166,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			var method = $"deviceaccess/product/productqty?siteId={siteId}&alloInstanceId={costAllocationInstanceId}&limit=999";
 			ApexClientEventSource.Log.CallingApiMethod($"GET: {method}", (string)null, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.GetAsync(method), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.GetAsync(method), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 
@@ -221,7 +221,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			var method = $"deviceaccess/positiongroup/device/{HttpUtility.UrlEncode(deviceSerialNumber)}?alloInstanceId={allocationInstanceId}";
 			ApexClientEventSource.Log.CallingApiMethod($"GET: {method}", (string)null, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.GetAsync(method), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.GetAsync(method), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 
@@ -279,7 +279,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			var method = $"deviceaccess/positiongroup/device/{deviceSerialNumber}";
 			ApexClientEventSource.Log.CallingApiMethod($"POST: {method}", requestModel, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PostAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PostAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 
@@ -318,7 +318,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 			var method = $"deviceaccess/positiongroup/{positionGroupAccessId}";
 			ApexClientEventSource.Log.CallingApiMethod($"PUT: {method}", requestModel, this.Token);
 
-			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PutAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, initialTryCount: 1);
+			var result = await this.ProcessApiRequestAsync(() => this.ApiHttpClient.PutAsync(method, ApexApiClient.ModelToStringContent(requestModel)), response, tryNumber: 1);
 
 			ApexClientEventSource.Log.GettingResponse(method, result);
 

@@ -100,7 +100,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
             // sub-second parts of the window are dropped. One call requests at most 999 records,
             // and this method makes only that one call.
             var method = "transactions/details?startDTM=" + from.ToUniversalTime().ToString("s") + "&endDTM=" + to.ToUniversalTime().ToString("s") + "&siteId=" + siteId + "&responseSet=EXTENDED&limit=999";
-            ApexClientEventSource.Log.CallingApiMethod("GET: " + method, token: this.Token);
+            ApexClientEventSource.Log.CallingApiMethod("GET: " + method, null, this.Token);
             // ConfigureAwait(false) keeps the continuation off the caller's synchronization
             // context. Everything after this line depends only on the response, not on that
             // context.

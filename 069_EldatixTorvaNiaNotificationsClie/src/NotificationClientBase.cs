@@ -84,7 +84,7 @@ namespace Eldatix.TorvaNia.Notifications.Client
 
                     // NOTE: The upstream API do not await for the response before proceeding so there is no guarantee that
                     // the message ends up where its supposed to. Thus the need to verify if a response indeeds says 200 OK.
-                    _ = client.PostAsJsonAsync($"{notificationApi}/{url}", data).Result.
+                    _ = client.PostAsJsonAsync($"{notificationApi}{url}", data).Result.
                         EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
                 }
             }
@@ -109,7 +109,7 @@ namespace Eldatix.TorvaNia.Notifications.Client
 
                     // NOTE: The upstream API do not await for the response before proceeding so there is no guarantee that
                     // the message ends up where its supposed to. Thus the need to verify if a response indeeds says 200 OK.
-                    using (var result = await client.PostAsJsonAsync($"{notificationApi}/{url}", data, cancellationToken).
+                    using (var result = await client.PostAsJsonAsync($"{notificationApi}{url}", data, cancellationToken).
                                                             ConfigureAwait(false))
                     {
                         result.EnsureSuccessStatusCode();
@@ -132,7 +132,7 @@ namespace Eldatix.TorvaNia.Notifications.Client
                 // Send requests to all notification APIs in the list.
                 foreach (var notificationApi in NotificationApis)
                 {
-                    using (var result = await client.GetAsync($"{notificationApi}/{url}", cancellationToken).ConfigureAwait(false))
+                    using (var result = await client.GetAsync($"{notificationApi}{url}", cancellationToken).ConfigureAwait(false))
                     {
                         result.EnsureSuccessStatusCode();
                         await result.Content.ReadAsStringAsync().ConfigureAwait(false);

@@ -1,9 +1,9 @@
 namespace Eldatix.TorvaNia.Domain.Model
 {
 	/// <summary>
-	/// Declares no members; it adds only the ISoftDeleteEntity marker to EntityBase.
+	/// Declares no members; it adds only the ISoftDeleteEntity and IRemovableType markers to EntityBase.
 	/// </summary>
-	public abstract class Entity : EntityBase, ISoftDeleteEntity
+	public abstract class Entity : EntityBase, ISoftDeleteEntity, IRemovableType
 	{
 	}
 }

@@ -20,7 +20,7 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
         /// Shared by every adapter instance and keyed by COM port number. Cabinets on the same port
         /// therefore use one SerialCommunication, which also serves as their lock.
         /// </summary>
-        private static readonly Dictionary<short, ICommunication> _comms = new Dictionary<short, ICommunication>();
+        internal static readonly Dictionary<short, ICommunication> _comms = new Dictionary<short, ICommunication>();
         private CancellationTokenSource _cts;
         private readonly object _generalSync = new object();
         /// <summary>

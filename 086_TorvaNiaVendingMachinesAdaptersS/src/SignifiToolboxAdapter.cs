@@ -20,7 +20,7 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 		/// Static and keyed by COM port, so every adapter on the same port shares one Communication
 		/// object and locks on it through Sync.
 		/// </summary>
-		private static readonly Dictionary<short, Communication> _comms = new Dictionary<short, Communication>();
+		internal static readonly Dictionary<short, Communication> _comms = new Dictionary<short, Communication>();
 		private readonly List<DrawerInfo> _drawers = new List<DrawerInfo>();
 		private readonly object _generalSync = new object();
 		private short _cabinetId;

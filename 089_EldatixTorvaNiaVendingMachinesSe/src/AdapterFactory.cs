@@ -36,6 +36,7 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
     using TorvaNia.VendingMachines.Adapters.MphAvc100;
     using global::TorvaNia.VendingMachines.Adapters.Galrito;
     using global::TorvaNia.VendingMachines.Adapters.HanelLift;
+    using global::TorvaNia.VendingMachines.ApexApi;
 
     // Cases under VENDOR_ADAPTERS name adapter classes that no project holds yet (Axcess, Edge, FMBL05,
     // MegaStore, Mph, Lantario, Solo, AutoCrib VX500/LX2000); until they exist those types reach the
@@ -134,6 +135,12 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
                     return new GalritoCompactAdapter();
                 case AdapterType.HanelLift:
                     return new HanelLiftAdapter();
+                case AdapterType.ApexRobotic:
+                    return new ApexRoboticAdapter();
+                case AdapterType.ApexNonRobotic:
+                    return new ApexNonRoboticAdapter();
+                case AdapterType.ApexNonRoboticWithTorque:
+                    return new ApexNonRoboticWithTorqueAdapter();
                 // Any enum member without a case lands here, including newly added ones, so each
                 // new AdapterType needs its own case. The plain Exception means callers can only
                 // catch it as a general Exception.

@@ -69,5 +69,20 @@ namespace Eldatix.TorvaNia.Purchase
 		/// Lines of a purchase order
 		/// </summary>
 		public virtual ICollection<PurchaseOrderItem> PurchaseOrderItems { get; set; }
+
+		/// <summary>
+		/// Lines of a service order
+		/// </summary>
+		public virtual ICollection<ServiceListItem> ServiceListItems { get; set; }
+
+		/// <summary>
+		/// Lines of a calibration order (service lines of the calibration type)
+		/// </summary>
+		public virtual ICollection<ServiceListItem> CalibrationListItems { get; set; }
+
+		/// <summary>
+		/// Results of sending the order to its targets
+		/// </summary>
+		public virtual ICollection<OrderSendStatus> SendStatuses { get; set; }
 	}
 }

@@ -6,7 +6,7 @@ namespace Eldatix.TorvaNia.AccessControl
 	/// <summary>
 	/// Daily-use view of a user (table AccessControl.UserView), as devices sign users in.
 	/// </summary>
-	public class UserView : Entity
+	public class UserView : Entity, IUserCredentials
 	{
 		public string Name { get; set; }
 
@@ -34,7 +34,11 @@ namespace Eldatix.TorvaNia.AccessControl
 
 		public DateTimeOffset? ValidUntil { get; set; }
 
+		public DateTimeOffset? LastPasswordChangedOn { get; set; }
+
 		public string UserGroupId { get; set; }
+
+		public virtual UserGroupView UserGroup { get; set; }
 
 		public string AccessPermissionsId { get; set; }
 

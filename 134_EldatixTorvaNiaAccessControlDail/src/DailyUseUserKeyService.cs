@@ -1,11 +1,10 @@
 using Eldatix.TorvaNia.AccessControl.Contracts.DailyUse;
-using Eldatix.TorvaNia.AccessControl.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.AccessControl.Crosscutting;
 using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts.DailyUse;
 using Eldatix.TorvaNia.AccessControl.Lookups;
-using Eldatix.TorvaNia.Domain.Model.Lookups;
+using UserKeyType = Eldatix.TorvaNia.AccessControl.DailyUse.DailyUseUserKeyType;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Integration.Accessories.Client;
 using System;

@@ -1,4 +1,7 @@
+using System;
+using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 using Simple.OData.Client;
 
 namespace Eldatix.TorvaNia.Infrastructure.OData
@@ -14,6 +17,7 @@ namespace Eldatix.TorvaNia.Infrastructure.OData
             Client = new Simple.OData.Client.ODataClient(new ODataClientSettings
             {
                 BaseUri = configuration.BaseUri,
+                RequestTimeout = configuration.RequestTimeout ?? TimeSpan.Zero,
                 BeforeRequest = request =>
                 {
                     var accessToken = configuration.AccessToken;
@@ -33,5 +37,37 @@ namespace Eldatix.TorvaNia.Infrastructure.OData
         public ODataClientConfiguration Configuration { get; }
 
         public IODataClient Client { get; }
+
+        /// <summary>
+        /// Posts the item to the entity set named after its type and returns the entry the service created.
+        /// </summary>
+        public Task<T> CreateItemAsync<T>(T item) where T : class
+        {
+            return Client.For<T>().Set(item).InsertEntryAsync();
+        }
+
+        /// <summary>
+        /// Patches the entry with the item's Id in the entity set named after its type and returns the updated entry.
+        /// </summary>
+        public Task<T> UpdateItemAsync<T>(T item) where T : class
+        {
+            return Client.For<T>().Set(item).UpdateEntryAsync();
+        }
+
+        /// <summary>
+        /// A request the service refused surfaces as an HttpRequestException whose message is the service's answer
+        /// (its error text) rather than the bare status code.
+        /// </summary>
+        public static async Task<T> WrapODataClientExceptionAsync<T>(Func<Task<T>> action)
+        {
+            try
+            {
+                return await action().ConfigureAwait(false);
+            }
+            catch (WebRequestException ex)
+            {
+                throw new HttpRequestException(string.IsNullOrEmpty(ex.Response) ? ex.Message : ex.Response, ex);
+            }
+        }
     }
 }

@@ -20,6 +20,11 @@ namespace Eldatix.TorvaNia.Infrastructure.OData
         public ITokenProvider TokenProvider { get; set; }
 
         /// <summary>
+        /// Time a request may take; not set: the HTTP client's default.
+        /// </summary>
+        public TimeSpan? RequestTimeout { get; set; }
+
+        /// <summary>
         /// Runs on every request after the bearer token is set, for headers of the caller's own.
         /// </summary>
         public Action<HttpRequestMessage> BeforeRequestEventHandler { get; set; }

@@ -2,7 +2,9 @@ using System;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.Configuration;
+using Newtonsoft.Json;
 using Eldatix.TorvaNia.Security.Proxy;
 
 namespace Eldatix.TorvaNia.Integration.Accessories.Client
@@ -22,6 +24,24 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Client
                 var response = await client.PostAsync("ReceiveCardData", new StringContent("\"" + data + "\"", Encoding.UTF8, "application/json")).ConfigureAwait(false);
 
                 response.EnsureSuccessStatusCode();
+            }
+        }
+
+        /// <summary>
+        /// The login methods the accessories attached to this machine offer (card readers, fingerprint reader, ...).
+        /// </summary>
+        public async Task<DailyUseUserKeyType[]> GetLoginMethodsAsync()
+        {
+            using (var client = HttpClientProxyFactory.Create())
+            {
+                client.BaseAddress = new Uri(ConnectivitySettings.Instance.BaseUri + "/Integration/Accessories/");
+
+                var response = await client.GetAsync("GetLoginMethods").ConfigureAwait(false);
+
+                response.EnsureSuccessStatusCode();
+
+                var json = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                return JsonConvert.DeserializeObject<DailyUseUserKeyType[]>(json);
             }
         }
     }

@@ -1,10 +1,18 @@
-// Stand-in for IdentityServer3.AccessTokenValidation (not the real library). No identity server
-// stands behind it, so no token is ever validated: requests stay anonymous and endpoints that
-// require an authorized user refuse them.
+// Stand-in for IdentityServer3.AccessTokenValidation (not the real library). A bearer JWT is checked
+// against the authority's published signing keys (OpenID discovery document and its jwks), its issuer,
+// lifetime and audience or scope; a valid token becomes the request's user, any other request stays anonymous.
 namespace IdentityServer3.AccessTokenValidation
 {
+    using System;
     using System.Collections.Generic;
+    using System.IdentityModel.Tokens.Jwt;
+    using System.Linq;
+    using System.Security.Claims;
+    using System.Threading;
     using System.Threading.Tasks;
+    using Microsoft.IdentityModel.Protocols;
+    using Microsoft.IdentityModel.Protocols.OpenIdConnect;
+    using Microsoft.IdentityModel.Tokens;
     using Microsoft.Owin;
 
     public class IdentityServerBearerTokenAuthenticationOptions
@@ -26,15 +34,67 @@ namespace IdentityServer3.AccessTokenValidation
 
     public class IdentityServerBearerTokenValidationMiddleware : OwinMiddleware
     {
+        private readonly ConfigurationManager<OpenIdConnectConfiguration> _metadata;
+
         public IdentityServerBearerTokenValidationMiddleware(OwinMiddleware next, IdentityServerBearerTokenAuthenticationOptions options)
             : base(next)
         {
             Options = options;
+            _metadata = new ConfigurationManager<OpenIdConnectConfiguration>(
+                options.Authority.TrimEnd('/') + "/.well-known/openid-configuration",
+                new OpenIdConnectConfigurationRetriever(),
+                new HttpDocumentRetriever { RequireHttps = options.Authority.StartsWith("https:", StringComparison.OrdinalIgnoreCase) });
         }
 
         public IdentityServerBearerTokenAuthenticationOptions Options { get; }
 
-        public override Task Invoke(IOwinContext context) => Next.Invoke(context);
+        public override async Task Invoke(IOwinContext context)
+        {
+            var header = context.Request.Headers["Authorization"];
+            ClaimsPrincipal principal = null;
+            if (header != null && header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+            {
+                principal = await ValidateAsync(header.Substring(7).Trim(), context.Request.CallCancelled).ConfigureAwait(false);
+                if (principal != null)
+                {
+                    context.Request.User = principal;
+                }
+            }
+
+            // Code behind reads the user from the thread too: it gets this request's user, anonymous
+            // without a valid token, never one left there by an earlier request.
+            Thread.CurrentPrincipal = principal ?? new ClaimsPrincipal(new ClaimsIdentity());
+
+            await Next.Invoke(context).ConfigureAwait(false);
+        }
+
+        private async Task<ClaimsPrincipal> ValidateAsync(string token, CancellationToken cancellationToken)
+        {
+            try
+            {
+                var metadata = await _metadata.GetConfigurationAsync(cancellationToken).ConfigureAwait(false);
+                var parameters = new TokenValidationParameters
+                {
+                    ValidIssuer = metadata.Issuer,
+                    IssuerSigningKeys = metadata.SigningKeys,
+                    ValidateAudience = false,
+                    NameClaimType = Options.NameClaimType ?? ClaimTypes.Name,
+                    RoleClaimType = Options.RoleClaimType ?? ClaimTypes.Role,
+                    AuthenticationType = "Bearer"
+                };
+                var principal = new JwtSecurityTokenHandler().ValidateToken(token, parameters, out var validated);
+
+                // The token must name one of the required scopes, in its audience or in its scope claims.
+                var required = Options.RequiredScopes?.ToArray() ?? new string[0];
+                var granted = ((JwtSecurityToken)validated).Audiences
+                    .Concat(principal.FindAll("scope").SelectMany(x => x.Value.Split(' ')));
+                return required.Length == 0 || required.Intersect(granted).Any() ? principal : null;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
     }
 }
 

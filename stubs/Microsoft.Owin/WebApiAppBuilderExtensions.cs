@@ -33,9 +33,12 @@ namespace Owin
 namespace System.Web.Http.Owin
 {
     using System.Linq;
+    using System.Net;
     using System.Net.Http;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Web.Http.Controllers;
+    using System.Web.Http.ExceptionHandling;
     using System.Web.Http.Hosting;
     using System.Web.Http.Routing;
     using Microsoft.Owin;
@@ -43,11 +46,13 @@ namespace System.Web.Http.Owin
     public class HttpMessageHandlerAdapter : OwinMiddleware
     {
         private readonly HttpMessageInvoker _invoker;
+        private readonly IncludeErrorDetailPolicy _errorDetailPolicy;
 
         public HttpMessageHandlerAdapter(OwinMiddleware next, HttpServer server)
             : base(next)
         {
             _invoker = new HttpMessageInvoker(server, false);
+            _errorDetailPolicy = server.Configuration.IncludeErrorDetailPolicy;
         }
 
         public override async Task Invoke(IOwinContext context)
@@ -78,11 +83,15 @@ namespace System.Web.Http.Owin
                 Principal = owinRequest.User,
                 IsLocal = isLocal,
                 Url = new UrlHelper(request),
+                // As the configuration's IncludeErrorDetailPolicy says (Default counts as LocalOnly).
+                IncludeErrorDetail = _errorDetailPolicy == IncludeErrorDetailPolicy.Always
+                    || (_errorDetailPolicy != IncludeErrorDetailPolicy.Never && isLocal),
                 VirtualPathRoot = string.IsNullOrEmpty(owinRequest.PathBase.Value) ? "/" : owinRequest.PathBase.Value,
             });
 
             using (request)
-            using (var response = await _invoker.SendAsync(request, owinRequest.CallCancelled).ConfigureAwait(false))
+            using (var sent = await _invoker.SendAsync(request, owinRequest.CallCancelled).ConfigureAwait(false))
+            using (var response = await BufferObjectContentAsync(request, sent, owinRequest.CallCancelled).ConfigureAwait(false))
             {
                 var owinResponse = context.Response;
                 owinResponse.StatusCode = (int)response.StatusCode;
@@ -106,6 +115,34 @@ namespace System.Web.Http.Owin
                 }
 
                 await response.Content.CopyToAsync(owinResponse.Body).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// As Web API's own adapter does, object content is serialized into a buffer before anything is sent, so a
+        /// failure while serializing (a query that runs as the answer is written) is logged and answered with a 500.
+        /// </summary>
+        private static async Task<HttpResponseMessage> BufferObjectContentAsync(HttpRequestMessage request, HttpResponseMessage response, CancellationToken cancellationToken)
+        {
+            if (!(response.Content is ObjectContent))
+            {
+                return response;
+            }
+
+            try
+            {
+                await response.Content.LoadIntoBufferAsync().ConfigureAwait(false);
+                return response;
+            }
+            catch (Exception exception)
+            {
+                var exceptionContext = new ExceptionContext(exception, new ExceptionContextCatchBlock("HttpMessageHandlerAdapterBufferContent", true, false), request, response);
+                foreach (var logger in request.GetConfiguration().Services.GetExceptionLoggers())
+                {
+                    await logger.LogAsync(new ExceptionLoggerContext(exceptionContext), cancellationToken).ConfigureAwait(false);
+                }
+
+                return request.CreateErrorResponse(HttpStatusCode.InternalServerError, exception);
             }
         }
     }

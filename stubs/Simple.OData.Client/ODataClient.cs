@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -16,6 +17,8 @@ namespace Simple.OData.Client
         public Uri BaseUri { get; set; }
 
         public Action<HttpRequestMessage> BeforeRequest { get; set; }
+
+        public TimeSpan RequestTimeout { get; set; }
     }
 
     public interface IODataClient
@@ -58,11 +61,41 @@ namespace Simple.OData.Client
         Task ExecuteAsync();
 
         Task<IEnumerable<T>> ExecuteAsEnumerableAsync();
+
+        IBoundClient<T> Filter(Expression<Func<T, bool>> expression);
+
+        IBoundClient<T> Filter(ODataExpression expression);
+
+        IBoundClient<T> Select(Expression<Func<T, object>> expression);
+
+        IBoundClient<T> Expand(params string[] associations);
+
+        IBoundClient<T> Expand(Expression<Func<T, object>> expression);
+
+        /// <summary>
+        /// Asks for the number of matching entries ($count) instead of the entries.
+        /// </summary>
+        IBoundClient<T> Count();
+
+        /// <summary>
+        /// The count (after Count()), else the first value of the first entry.
+        /// </summary>
+        Task<TResult> FindScalarAsync<TResult>();
+
+        /// <summary>
+        /// PATCH of the Set value to the entry with the given key (or the value's own Id).
+        /// </summary>
+        Task<T> UpdateEntryAsync();
+
+        Task<TResult> ExecuteAsScalarAsync<TResult>(CancellationToken cancellationToken);
+
+        Task<TResult[]> ExecuteAsArrayAsync<TResult>();
     }
 
     /// <summary>
     /// Sends OData v4 requests as JSON and returns entries as dictionaries (nested objects as
-    /// dictionaries, arrays as lists). A non-success status throws HttpRequestException.
+    /// dictionaries, arrays as lists). A non-success status throws WebRequestException (an HttpRequestException)
+    /// holding the service's answer.
     /// </summary>
     public class ODataClient : IODataClient
     {
@@ -94,11 +127,18 @@ namespace Simple.OData.Client
                     request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
                 }
                 _settings.BeforeRequest?.Invoke(request);
+                if (_settings.RequestTimeout > TimeSpan.Zero)
+                {
+                    client.Timeout = _settings.RequestTimeout;
+                }
 
                 using (var response = await client.SendAsync(request, cancellationToken).ConfigureAwait(false))
                 {
-                    response.EnsureSuccessStatusCode();
                     var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        throw new WebRequestException(response.StatusCode, content);
+                    }
                     return string.IsNullOrWhiteSpace(content) ? null : JToken.Parse(content);
                 }
             }
@@ -160,6 +200,8 @@ namespace Simple.OData.Client
         private readonly string _collection;
         private readonly List<string> _filters = new List<string>();
         private readonly List<string> _select = new List<string>();
+        private readonly List<string> _expand = new List<string>();
+        private bool _count;
         private object _key;
         private string _function;
         private string _action;
@@ -183,6 +225,56 @@ namespace Simple.OData.Client
 
         public IBoundClient<IDictionary<string, object>> Select(params string[] columns) { _select.AddRange(columns); return this; }
 
+        public IBoundClient<IDictionary<string, object>> Filter(Expression<Func<IDictionary<string, object>, bool>> expression) => Filter(ExpressionFormatter.Format(expression));
+
+        public IBoundClient<IDictionary<string, object>> Filter(ODataExpression expression) => Filter(expression.Filter);
+
+        public IBoundClient<IDictionary<string, object>> Select(Expression<Func<IDictionary<string, object>, object>> expression) => Select(ExpressionFormatter.Members(expression));
+
+        public IBoundClient<IDictionary<string, object>> Expand(params string[] associations) { _expand.AddRange(associations); return this; }
+
+        public IBoundClient<IDictionary<string, object>> Expand(Expression<Func<IDictionary<string, object>, object>> expression) => Expand(ExpressionFormatter.Members(expression));
+
+        public IBoundClient<IDictionary<string, object>> Count() { _count = true; return this; }
+
+        public async Task<TResult> FindScalarAsync<TResult>()
+        {
+            if (_count)
+            {
+                return ToScalar<TResult>(await _client.SendAsync(HttpMethod.Get, QueryUri(top: false), null, CancellationToken.None).ConfigureAwait(false));
+            }
+            var entry = await FindEntryAsync().ConfigureAwait(false);
+            var value = entry?.Values.FirstOrDefault();
+            return value == null ? default(TResult) : JToken.FromObject(value).ToObject<TResult>();
+        }
+
+        public async Task<IDictionary<string, object>> UpdateEntryAsync()
+        {
+            var key = _key ?? (_value is IDictionary<string, object> values && values.TryGetValue("Id", out var id) ? id : _value?.GetType().GetProperty("Id")?.GetValue(_value));
+            var path = _collection + KeySegment(key);
+            var token = await _client.SendAsync(new HttpMethod("PATCH"), path, _value, CancellationToken.None).ConfigureAwait(false);
+            // A service answering 204 No Content: the entry is read back.
+            return token != null
+                ? ODataClient.ToEntries(token).FirstOrDefault()
+                : ODataClient.ToEntries(await _client.SendAsync(HttpMethod.Get, path, null, CancellationToken.None).ConfigureAwait(false)).FirstOrDefault();
+        }
+
+        public async Task<TResult> ExecuteAsScalarAsync<TResult>(CancellationToken cancellationToken)
+            => ToScalar<TResult>(await ExecuteTokenAsync(cancellationToken).ConfigureAwait(false));
+
+        public async Task<TResult[]> ExecuteAsArrayAsync<TResult>()
+        {
+            var token = await ExecuteTokenAsync(CancellationToken.None).ConfigureAwait(false);
+            var items = token is JObject o && o["value"] is JArray values ? values : token as JArray;
+            return items?.ToObject<TResult[]>() ?? (token == null || token.Type == JTokenType.Null ? null : new[] { token.ToObject<TResult>() });
+        }
+
+        private static TResult ToScalar<TResult>(JToken token)
+        {
+            var value = token is JObject o && o["value"] != null ? o["value"] : token;
+            return value == null || value.Type == JTokenType.Null ? default(TResult) : value.ToObject<TResult>();
+        }
+
         public Task<IDictionary<string, object>> InsertEntryAsync() => InsertEntryAsync(CancellationToken.None);
 
         public async Task<IDictionary<string, object>> ExecuteAsSingleAsync() => (await ExecuteAsEnumerableAsync().ConfigureAwait(false)).FirstOrDefault();
@@ -190,12 +282,7 @@ namespace Simple.OData.Client
         /// <summary>
         /// A function or action answering a single value ({"value": x}) gives x converted to TResult.
         /// </summary>
-        public async Task<TResult> ExecuteAsScalarAsync<TResult>()
-        {
-            var token = await ExecuteTokenAsync().ConfigureAwait(false);
-            var value = token is JObject o && o["value"] != null ? o["value"] : token;
-            return value == null || value.Type == JTokenType.Null ? default(TResult) : value.ToObject<TResult>();
-        }
+        public Task<TResult> ExecuteAsScalarAsync<TResult>() => ExecuteAsScalarAsync<TResult>(CancellationToken.None);
 
         public async Task<IDictionary<string, object>> FindEntryAsync()
             => ODataClient.ToEntries(await _client.SendAsync(HttpMethod.Get, QueryUri(top: _key == null), null, CancellationToken.None).ConfigureAwait(false)).FirstOrDefault();
@@ -209,19 +296,30 @@ namespace Simple.OData.Client
         public Task ExecuteAsync() => ExecuteAsEnumerableAsync();
 
         public async Task<IEnumerable<IDictionary<string, object>>> ExecuteAsEnumerableAsync()
-            => ODataClient.ToEntries(await ExecuteTokenAsync().ConfigureAwait(false));
+            => ODataClient.ToEntries(await ExecuteTokenAsync(CancellationToken.None).ConfigureAwait(false));
 
-        private Task<JToken> ExecuteTokenAsync()
+        /// <summary>
+        /// An action is posted to collection[(key)]/action with the Set value as its body; query options
+        /// ($filter, $select, $expand) apply to what it answers.
+        /// </summary>
+        private Task<JToken> ExecuteTokenAsync(CancellationToken cancellationToken)
             => _action != null
-                ? _client.SendAsync(HttpMethod.Post, $"{_collection}/{_action}", _value, CancellationToken.None)
-                : _client.SendAsync(HttpMethod.Get, QueryUri(top: false), null, CancellationToken.None);
+                ? _client.SendAsync(HttpMethod.Post, QueryUri(top: false, action: _action), _value, cancellationToken)
+                : _client.SendAsync(HttpMethod.Get, QueryUri(top: false), null, cancellationToken);
 
-        private string QueryUri(bool top)
+        private static string KeySegment(object key)
+            => key == null ? string.Empty : key is string s ? $"('{Uri.EscapeDataString(s.Replace("'", "''"))}')" : $"({key})";
+
+        private string QueryUri(bool top, string action = null)
         {
-            var path = _collection;
-            if (_key != null)
+            var path = _collection + KeySegment(_key);
+            if (action != null)
             {
-                path += _key is string s ? $"('{Uri.EscapeDataString(s.Replace("'", "''"))}')" : $"({_key})";
+                path += "/" + action;
+            }
+            else if (_count)
+            {
+                path += "/$count";
             }
             if (_function != null)
             {
@@ -237,6 +335,10 @@ namespace Simple.OData.Client
             if (_select.Count > 0)
             {
                 query.Add("$select=" + string.Join(",", _select));
+            }
+            if (_expand.Count > 0)
+            {
+                query.Add("$expand=" + string.Join(",", _expand));
             }
             if (top)
             {
@@ -286,6 +388,26 @@ namespace Simple.OData.Client
         public async Task<T> ExecuteAsSingleAsync() => ToT(await _inner.ExecuteAsSingleAsync().ConfigureAwait(false));
 
         public Task<TResult> ExecuteAsScalarAsync<TResult>() => _inner.ExecuteAsScalarAsync<TResult>();
+
+        public IBoundClient<T> Filter(Expression<Func<T, bool>> expression) => Filter(ExpressionFormatter.Format(expression));
+
+        public IBoundClient<T> Filter(ODataExpression expression) => Filter(expression.Filter);
+
+        public IBoundClient<T> Select(Expression<Func<T, object>> expression) => Select(ExpressionFormatter.Members(expression));
+
+        public IBoundClient<T> Expand(params string[] associations) { _inner.Expand(associations); return this; }
+
+        public IBoundClient<T> Expand(Expression<Func<T, object>> expression) => Expand(ExpressionFormatter.Members(expression));
+
+        public IBoundClient<T> Count() { _inner.Count(); return this; }
+
+        public Task<TResult> FindScalarAsync<TResult>() => _inner.FindScalarAsync<TResult>();
+
+        public async Task<T> UpdateEntryAsync() => ToT(await _inner.UpdateEntryAsync().ConfigureAwait(false));
+
+        public Task<TResult> ExecuteAsScalarAsync<TResult>(CancellationToken cancellationToken) => _inner.ExecuteAsScalarAsync<TResult>(cancellationToken);
+
+        public Task<TResult[]> ExecuteAsArrayAsync<TResult>() => _inner.ExecuteAsArrayAsync<TResult>();
 
         private static T ToT(IDictionary<string, object> entry) => entry == null ? null : JObject.FromObject(entry).ToObject<T>();
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Threading;
+using TorvaNia.VendingMachines.Adapters;
 using TorvaNia.VendingMachines.Adapters.AhnoSmartLock;
 using Xunit;
 

@@ -1,254 +1,200 @@
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Security.Claims;
+using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
-using System.Web.Http;
 using Eldatix.TorvaNia.Configuration;
-using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.VendingMachines;
-using Eldatix.TorvaNia.VendingMachines.Module;
 using Eldatix.TorvaNia.VendingMachines.Services;
-using Eldatix.TorvaNia.VendingMachines.Services.Contracts;
-using VendingMachines.Simulators;
+using Newtonsoft.Json.Linq;
 using Xunit;
+using Action = Eldatix.TorvaNia.Events.Contracts.DailyUse.VendingMachineEventType;
 
 namespace VendingMachines.Tests
 {
     /// <summary>
-    /// The shop-floor interface the vending module talks to (token, stock daily-use OData, logs,
-    /// notifications), served on 127.0.0.1 for the tests: one cabinet S1 (MPH AVC-100) with location L1 at Z 3.
+    /// One shop-floor server and one running vending module for all module tests.
     /// </summary>
-    internal sealed class ShopFloorServer : IDisposable
+    public sealed class ModuleFixture : IDisposable
     {
-        private readonly HttpListener _listener = new HttpListener();
+        internal readonly ShopFloorServer ShopFloor = new ShopFloorServer();
+        internal readonly VendingModule Module;
+        internal readonly HttpClient Api;
 
-        public ShopFloorServer()
+        public ModuleFixture()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
-            _listener.Start();
-            Task.Run(Serve);
+            Module = new VendingModule(ShopFloor);
+            Api = Module.Client(ShopFloor.IssueToken());
         }
 
-        public int Port { get; }
-
-        public string CabinetAddress { get; set; } = "127.0.0.1:1";
-
-        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
-
-        public bool WaitFor(string path, int timeoutMs)
+        public void Dispose()
         {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            while (DateTime.UtcNow < end)
-            {
-                if (Requests.Any(x => x.Contains(path))) return true;
-                Thread.Sleep(50);
-            }
-            return false;
+            VendingAdaptersCache.Instance.Dispose();
+            Module.Dispose();
+            ShopFloor.Dispose();
         }
+    }
 
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
-                catch { return; }
-                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
-                Requests.Enqueue(context.Request.HttpMethod + " " + path);
-                var body = Answer(path);
-                var bytes = Encoding.UTF8.GetBytes(body);
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        private string Answer(string path)
-        {
-            if (path.Contains("/connect/token")) return "{\"access_token\":\"t\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
-            if (path.Contains("ShopFloorPrivileges/Get")) return "{\"CanCancelPick\":true}";
-            if (path.Contains("StorageDeviceViews"))
-                return "{\"value\":[{\"Id\":\"S1\",\"Name\":\"Cabinet\",\"DeviceType\":\"LocationControlled\",\"Manufacturer\":\"MphAvc100\",\"IPAddress\":\"" + CabinetAddress +
-                       "\",\"SerialNumber\":\"SN1\",\"CommunicationPort\":0,\"CommunicationPort@odata.type\":\"#Int16\",\"BoxNumber\":0,\"BoxNumber@odata.type\":\"#Int16\"}]}";
-            if (path.Contains("StockLocationViews"))
-                return "{\"value\":[{\"Id\":\"L1\",\"Manufacturer\":\"MphAvc100\",\"Address\":\"" + CabinetAddress + "\",\"Z\":3,\"CommunicationPort\":0,\"StorageDeviceType\":0,\"StorageDeviceId\":\"S1\"}]}";
-            return "{}";
-        }
-
-        public void Dispose() => _listener.Close();
+    [CollectionDefinition("module")]
+    public class ModuleCollection : ICollectionFixture<ModuleFixture>
+    {
     }
 
     /// <summary>
-    /// The vending jobs over HTTP through the controllers as the module joins them (its entry point's
-    /// Web API configuration, in memory), against the shop-floor server above.
+    /// The vending jobs over HTTP on the running module, with the built-in emulator in place of the machines.
+    /// Each job answers and records its vending event (Action) with the shop floor; machine events of the
+    /// emulator reach the notifications.
     /// </summary>
+    [Collection("module")]
     public class ModuleJobTests
     {
-        private static readonly ShopFloorServer ShopFloor;
-        private static readonly HttpClient Api;
+        private readonly ModuleFixture _m;
 
-        static ModuleJobTests()
+        public ModuleJobTests(ModuleFixture fixture)
         {
-            ShopFloor = new ShopFloorServer();
-            var uri = $"http://127.0.0.1:{ShopFloor.Port}";
-            ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = uri;
-            ConnectivitySettings.Instance.BaseUri = uri;
-            ConnectivitySettings.Instance.IsOnPremise = true;
-            SecuritySettings.Instance.CustomerSecret = "local";
-            SecuritySettings.Instance.CustomerId = 1;
-            SecuritySettings.Instance.BrandId = 1;
-            var vending = VendingMachinesSettings.Instance;
-            vending.EmulatorWaitLocationUnlockedTimeout = vending.EmulatorWaitLocationOpenedTimeout = 100;
-            vending.EmulatorWaitLocationClosedTimeout = vending.EmulatorWaitGroupLocationClosedTimeout = 300;
-            vending.EmulatorWaitFinishTimeout = 300;
-
-            var config = new HttpConfiguration();
-            typeof(VendingMachinesModuleEntryPoint).GetMethod("ConfigureWebApi", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(new VendingMachinesModuleEntryPoint(), new object[] { null, config });
-            Api = new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://127.0.0.1/VendingMachine/"), Timeout = TimeSpan.FromSeconds(20) };
-            Api.DefaultRequestHeaders.Add("DeviceId", "Device1");
-            Api.DefaultRequestHeaders.Add("Authorization", "Bearer t");
+            _m = fixture;
+            VendingMachinesSettings.Instance.IsEmulatorEnabled = true;
         }
 
-        private static void AsCustomer() => Thread.CurrentPrincipal = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(Claims.CustomerId, "1") }, "test"));
+        private async Task<HttpStatusCode> Get(string action) => (await _m.Api.GetAsync(action).ConfigureAwait(false)).StatusCode;
 
-        private static async Task<HttpStatusCode> Get(string action) => (await Api.GetAsync(action).ConfigureAwait(false)).StatusCode;
+        private async Task<HttpStatusCode> Post(string action, string json)
+            => (await _m.Api.PostAsync(action, new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false)).StatusCode;
 
-        private static async Task<HttpStatusCode> Post(string action, string json)
-            => (await Api.PostAsync(action, new StringContent(json, Encoding.UTF8, "application/json")).ConfigureAwait(false)).StatusCode;
+        /// <summary>
+        /// Waits for the vending event of the action recorded with the shop floor (with the location, where given).
+        /// </summary>
+        private bool Recorded(Action action, string locationId = null, int timeoutMs = 2000)
+        {
+            return _m.ShopFloor.WaitFor(x =>
+            {
+                if (!x.StartsWith("POST /StockDailyUse/Logs/CreateVendingMachineEvent ")) return false;
+                var e = JObject.Parse(x.Substring(x.IndexOf('{')));
+                return (int)e["Action"] == (int)action && (locationId == null || (string)e["StockLocationId"] == locationId);
+            }, timeoutMs);
+        }
 
-        private static void Emulator(bool on) => VendingMachinesSettings.Instance.IsEmulatorEnabled = on;
+        private bool Notified(string notification, string text) => _m.ShopFloor.WaitFor(x => x.StartsWith("POST /DailyUseNotification/Notifications/" + notification + " ") && x.Contains(text));
 
         [Fact(Timeout = 30000)]
-        public async Task InitializeMachines_FetchesStorageDevices_AndInitializesEachMachine()
+        public async Task InitializeMachines_FetchesTheDevicesStorageDevices()
         {
-            Emulator(true);
-            AsCustomer();
             Assert.Equal(HttpStatusCode.NoContent, await Post("InitializeMachines", "{\"CustomerId\":1,\"DeviceId\":\"Device1\"}"));
-            Assert.True(ShopFloor.WaitFor("GET /StockDailyUse/StorageDeviceViews?$filter=((DeviceId eq 'Device1'))", 10000));
+            Assert.True(_m.ShopFloor.WaitFor(x => x.StartsWith("GET /StockDailyUse/StorageDeviceViews?$filter=((DeviceId eq 'Device1')) ")));
+        }
+
+        [Fact(Timeout = 60000)]
+        public async Task OpenForPickWithdrawFillInventoryReturnRestockServiceTransferAdjustment_OpenTheLocation()
+        {
+            var jobs = new[]
+            {
+                ("PickFromList", Action.Pick), ("WithdrawFromList", Action.Pick), ("OpenForFill", Action.Open), ("OpenForInventory", Action.Open),
+                ("OpenForReturn", Action.Return), ("OpenForRestock", Action.Restock), ("OpenForWithdrawForService", Action.Pick),
+                ("OpenForWithdrawForTransfer", Action.Pick), ("OpenForAdjustment", Action.Open)
+            };
+            foreach (var (job, action) in jobs)
+            {
+                var location = "L_" + job;
+                Assert.Equal(HttpStatusCode.NoContent, await Post(job, "{\"Entities\":[{\"LocationId\":\"" + location + "\",\"ItemId\":\"I1\",\"Quantity\":1}]}"));
+                Assert.True(Recorded(action, location), job);
+                Assert.True(Notified("NotifyLocationOpened", location), job);
+            }
         }
 
         [Fact(Timeout = 30000)]
-        public async Task OpenForPick_WithEmulator_RunsOpenAndCloseEvents_AndCancelIsAccepted()
+        public async Task CancelsOfTheOpenJobs_AreRecorded()
         {
-            Emulator(true);
-            AsCustomer();
-            Assert.Equal(HttpStatusCode.NoContent, await Post("PickFromList", "{\"Entities\":[{\"LocationId\":\"L1\",\"ItemId\":\"I1\",\"Quantity\":1}]}"));
-            Assert.Contains(ShopFloor.Requests, x => x.StartsWith("GET /StockDailyUse/StockLocationViews('L1')"));
-            Assert.True(ShopFloor.WaitFor("/Notifications/NotifyLocationOpened", 10000));
-            Assert.True(ShopFloor.WaitFor("/Notifications/NotifyLocationClosed", 10000));
-            Assert.Contains(ShopFloor.Requests, x => x.StartsWith("POST /StockDailyUse/Logs/CreateVendingMachineEvent"));
-
-            Assert.Equal(HttpStatusCode.NoContent, await Post("CancelPickMany", "[{\"LocationId\":\"L1\",\"ItemId\":\"I1\"}]"));
+            var cancels = new[]
+            {
+                ("CancelPickMany", Action.CancelPickMany), ("CancelWithdrawMany", Action.CancelWithdrawMany), ("CancelOpenForFill", Action.CloseReopen),
+                ("CancelOpenForInventory", Action.CloseReopen), ("CancelOpenForReturn", Action.CloseReopen), ("CancelOpenForRestock", Action.CloseReopen),
+                ("CancelOpenForAdjustment", Action.CloseReopen)
+            };
+            foreach (var (job, action) in cancels)
+            {
+                var location = "C_" + job;
+                Assert.Equal(HttpStatusCode.NoContent, await Post(job, "[{\"LocationId\":\"" + location + "\",\"ItemId\":\"I1\"}]"));
+                Assert.True(Recorded(action, location), job);
+            }
         }
 
         [Fact(Timeout = 30000)]
-        public async Task LocationAndMachineJobs_WithEmulator_Answer()
+        public async Task ShowReopenAndLockALocation_AndLockTheMachine()
         {
-            Emulator(true);
-            AsCustomer();
-            Assert.Equal(HttpStatusCode.NoContent, await Get("ShowLocationControlled?locationId=L1"));
-            Assert.Equal(HttpStatusCode.NoContent, await Get("ReopenLocationControlled?locationId=L1"));
-            Assert.Equal(HttpStatusCode.NoContent, await Get("Lock?locationId=L1"));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("ShowLocationControlled?locationId=LS"));
+            Assert.True(Recorded(Action.Open, "LS"));
+            Assert.True(Notified("NotifyLocationOpened", "LS"));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("ReopenLocationControlled?locationId=LR"));
+            Assert.True(Recorded(Action.OpenReopen, "LR"));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("Lock?locationId=LL"));
+            Assert.True(Recorded(Action.CloseReopen, "LL"));
             Assert.Equal(HttpStatusCode.NoContent, await Get("LockMachine?storageDeviceId=S1&transactionId=1"));
+            Assert.True(Recorded(Action.LockAllMachine));
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task DoorStatusTrackingAndCancel_DoorAndRollerShutter()
+        {
             Assert.Equal(HttpStatusCode.NoContent, await Get("RetrieveDoorStatus?storageDeviceId=S1"));
-            Assert.Equal(HttpStatusCode.NoContent, await Get("LocationLightOn?locationId=L1"));
-            Assert.Equal(HttpStatusCode.NoContent, await Get("Finish?storageDeviceId=S1&dispose=false"));
+            Assert.True(Recorded(Action.RetrieveDoorStatus));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("TrackDoorStatus?storageDeviceId=S1&transactionId=1"));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("CancelTrackDoorStatus?storageDeviceId=S1&transactionId=1"));
+            Assert.True(Recorded(Action.TrackDoorStatus));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("OpenDoor?storageDeviceId=S1"));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("CancelOpenDoor?storageDeviceId=S1"));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("OpenRolo?storageDeviceId=S1"));
+            Assert.True(Recorded(Action.OpenRolo));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("CancelOpenRolo?storageDeviceId=S1"));
+            Assert.Equal(HttpStatusCode.BadRequest, await Get("OpenDoor?storageDeviceId=NONE"));
         }
 
-        [Fact(Timeout = 40000)]
-        public async Task OpenForPick_AgainstMphAvc100Simulator_UnlocksAndWaitsUntilItemTaken()
+        [Fact(Timeout = 30000)]
+        public async Task LocationAndPositionLights_AndShowModule()
         {
-            Emulator(false);
-            AsCustomer();
-            using (var cabinet = new MphAvc100Simulator(19000 + System.Diagnostics.Process.GetCurrentProcess().Id % 1000).Start())
+            _m.ShopFloor.StorageModules["M1"] = "{\"Id\":\"M1\",\"Address\":\"3\",\"StorageDeviceId\":\"S1\",\"StorageDevice\":{\"Manufacturer\":\"HanelLift\",\"SerialNumber\":\"7\",\"BoxNumber\":1}}";
+            Assert.Equal(HttpStatusCode.NoContent, await Get("LocationLightOn?locationId=LO"));
+            Assert.True(Recorded(Action.LocationLightOn, "LO"));
+            Assert.Equal(HttpStatusCode.NoContent, await Post("PositionLightOn", "{\"StorageDeviceId\":\"S1\",\"Positions\":[1,2]}"));
+            Assert.True(Recorded(Action.PositionLightOn));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("ShowModule?storageModuleId=M1&transactionId=1"));
+            Assert.True(Recorded(Action.ShowModule));
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task RescanAndUpdateConfiguration()
+        {
+            Assert.Equal(HttpStatusCode.NoContent, await Post("RescanConfiguration", "{\"StorageDeviceId\":\"S1\",\"StorageModules\":[\"M1\"]}"));
+            Assert.Equal(HttpStatusCode.OK, await Post("UpdateConfiguration", "{\"CustomerId\":1,\"DeviceId\":\"Device2\",\"StorageDeviceId\":\"S1\",\"Modules\":[]}"));
+            Assert.Contains(_m.ShopFloor.Requests, x => x.StartsWith("GET /StockDailyUse/StorageDeviceViews?$filter=((DeviceId eq 'Device2') and (Id eq 'S1')) "));
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task ActionRequiredAndDone_ThenFinish()
+        {
+            _m.ShopFloor.StorageDevices["H1"] = ShopFloorServer.Device("H1", "HanelLift", "127.0.0.1:1");
+            Assert.Equal(HttpStatusCode.NoContent, await Post("ActionRequired?storageDeviceId=S1", "\"Remove the tray\""));
+            Assert.True(Recorded(Action.ActionRequired));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("ActionDone?storageDeviceId=S1"));
+            Assert.True(Recorded(Action.ActionDone));
+            Assert.Equal(HttpStatusCode.NoContent, await Get("Finish?storageDeviceId=H1&dispose=true"));
+            Assert.True(Recorded(Action.Finish));
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task AJobWithoutAValidShopFloorToken_DoesNotRun()
+        {
+            using (var foreignKey = new RSACryptoServiceProvider(2048))
             {
-                cabinet.Occupied[3] = true;
-                ShopFloor.CabinetAddress = $"127.0.0.1:{cabinet.Port}";
-                try
+                foreach (var token in new[] { null, _m.ShopFloor.IssueToken(signingKey: foreignKey) })
+                using (var client = _m.Module.Client(token))
                 {
-                    Assert.Equal(HttpStatusCode.NoContent, await Post("PickFromList", "{\"Entities\":[{\"LocationId\":\"L1\",\"ItemId\":\"I1\",\"Quantity\":1}]}"));
-                    var end = DateTime.UtcNow.AddSeconds(20);
-                    while (cabinet.Occupied[3] && DateTime.UtcNow < end) await Task.Delay(100);
-                    Assert.False(cabinet.Occupied[3]);
-                }
-                finally
-                {
-                    ShopFloor.CabinetAddress = "127.0.0.1:1";
-                    VendingAdaptersCache.Instance.Dispose();
+                    var location = "U" + Guid.NewGuid().ToString("N");
+                    var response = await client.GetAsync("Lock?locationId=" + location);
+                    Assert.False(response.IsSuccessStatusCode);
+                    Assert.False(Recorded(Action.CloseReopen, location, 0));
                 }
             }
-        }
-    }
-
-    /// <summary>
-    /// Rules the jobs rest on: one adapter per machine key, and the emulator's event order.
-    /// </summary>
-    public class ServiceRuleTests
-    {
-        private sealed class Recorder : IMachineEventsHandler
-        {
-            public readonly ConcurrentQueue<EventType> Events = new ConcurrentQueue<EventType>();
-
-            public Task OnEventOccured(VendingMachineEvent e)
-            {
-                Events.Enqueue(e.EventType);
-                return Task.CompletedTask;
-            }
-        }
-
-        [Fact]
-        public void AdapterCacheKey_SeparatesCustomerDeviceAndStorageDevice()
-        {
-            var key = AdapterFactory.GetAdapterKey(AdapterType.MphAvc100, 1, "D1", "S1");
-            Assert.Equal(key, AdapterFactory.GetAdapterKey(AdapterType.MphAvc100, 1, "D1", "S1"));
-            Assert.NotEqual(key, AdapterFactory.GetAdapterKey(AdapterType.MphAvc100, 2, "D1", "S1"));
-            Assert.NotEqual(key, AdapterFactory.GetAdapterKey(AdapterType.MphAvc100, 1, "D2", "S1"));
-            Assert.NotEqual(key, AdapterFactory.GetAdapterKey(AdapterType.MphAvc100, 1, "D1", "S2"));
-            Assert.NotEqual(key, AdapterFactory.GetAdapterKey(AdapterType.HanelLift, 1, "D1", "S1"));
-        }
-
-        private static VendingMachineRequest DrawerPick() => VendingMachineRequest.Create((int)AdapterType.MphAvc100, new DeviceInfo { CustomerId = 1, DeviceId = "D1", StorageDeviceId = "S1" },
-            OperationType.PickMany, pickLocations: new[] { new PickItemLocation { LocationId = "L1", Location = "3", ItemId = "I1", Quantity = 1 } });
-
-        private static bool WaitCount(Recorder recorder, int count)
-        {
-            var end = DateTime.UtcNow.AddSeconds(10);
-            while (recorder.Events.Count < count && DateTime.UtcNow < end) Thread.Sleep(20);
-            return recorder.Events.Count >= count;
-        }
-
-        [Fact]
-        public void Emulator_DrawerPick_OpensClosesThenFinishes_AndALockTimesItOut()
-        {
-            VendingMachinesSettings.Instance.EmulatorWaitLocationUnlockedTimeout = 100;
-            VendingMachinesSettings.Instance.EmulatorWaitLocationOpenedTimeout = 100;
-            VendingMachinesSettings.Instance.EmulatorWaitLocationClosedTimeout = 1500;
-
-            var done = new Recorder();
-            MachineEmulator.RunForOperation(OperationType.PickMany, DrawerPick(), done);
-            Assert.True(WaitCount(done, 3));
-            Assert.Equal(new[] { EventType.LocationOpened, EventType.LocationClosed, EventType.Finish }, done.Events.Take(3).ToArray());
-
-            var locked = new Recorder();
-            MachineEmulator.RunForOperation(OperationType.PickMany, DrawerPick(), locked);
-            Assert.True(WaitCount(locked, 2));
-            MachineEmulator.RunForOperation(OperationType.LockLocation, DrawerPick(), locked);
-            Assert.True(WaitCount(locked, 3));
-            Assert.Equal(new[] { EventType.LocationOpened, EventType.LocationClosed, EventType.TimedOut }, locked.Events.ToArray());
         }
     }
 }

@@ -6,22 +6,20 @@ namespace Eldatix.TorvaNia.Settings.Administration.Services
     using System.Linq;
     using Contracts;
     using Data.Repositories;
+    using Domain.Services;
+    using Infrastructure.Data;
 
     /// <summary>
     /// The customer's logo: one CustomerSettings row per customer holding the image bytes and their MIME type.
+    /// As an entity service it is also the logo's import/export storage.
     /// </summary>
-    public class CustomerSettingsService : ICustomerSettingsService
+    public class CustomerSettingsService : EntityService<CustomerSettings>, ICustomerSettingsService
     {
         private readonly ICustomerSettingsRepository _repository;
 
-        public CustomerSettingsService(ICustomerSettingsRepository repository)
+        public CustomerSettingsService(ICustomerSettingsRepository repository, ObjectCopier copier) : base(repository, copier)
         {
             _repository = repository;
-        }
-
-        public IQueryable<CustomerSettings> Get()
-        {
-            return _repository.Get();
         }
 
         /// <summary>

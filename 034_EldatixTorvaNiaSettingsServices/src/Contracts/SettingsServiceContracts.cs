@@ -11,21 +11,11 @@ namespace Eldatix.TorvaNia.Settings.Contracts
 {
     // The settings services' contracts, declared from their implementations in this part.
 
-    public interface ISettingValueService
+    public interface ISettingValueService : IEntityService<SettingValue>
     {
-        IQueryable<SettingValue> Get();
-
         bool AddOrUpdate(SettingValue settingValue);
 
         void AddOrUpdateMany(IReadOnlyCollection<SettingValue> entities);
-
-        bool Update(SettingValue item, string id);
-
-        void Add(SettingValue item);
-
-        bool Delete(string id);
-
-        bool Delete(SettingValue item);
     }
 
     public interface ISettingGroupService : IReadOnlyService<SettingGroup>
@@ -63,10 +53,8 @@ namespace Eldatix.TorvaNia.Settings.Contracts
     {
     }
 
-    public interface ICustomerSettingsService
+    public interface ICustomerSettingsService : IEntityService<CustomerSettings>
     {
-        IQueryable<CustomerSettings> Get();
-
         CustomerSettings AddOrUpdate(System.IO.Stream imageStream);
 
         bool Delete();

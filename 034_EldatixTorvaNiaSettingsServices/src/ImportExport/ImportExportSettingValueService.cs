@@ -183,11 +183,20 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
         public void DeleteMany(IReadOnlyCollection<SettingValue> entities)
         {
             var ids = new HashSet<string>(entities.Select(x => x.Id));
-            var existingEntities = Service.Get().Filter(ids, x => ids.Contains(x.Id)).ToArray();
+            var existingEntities = Service.Get().Filter(ids, x => ids.Contains(x.Id), x => x, x => ids.Contains(x.Id)).ToArray();
             foreach (var instance in entities)
             {
                 Service.Delete(instance);
             }
+        }
+
+        /// <summary>
+        /// Settings are never created on their own: added rows take the update path, which creates
+        /// a value only where a module default names its group.
+        /// </summary>
+        public void AddMany(IReadOnlyCollection<SettingValue> entities)
+        {
+            UpdateMany(entities);
         }
 
         public override bool Update(SettingValue instance, string id)

@@ -156,7 +156,7 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
                   {
                       List<string> list = new List<string>();
                       list.AddRange((IEnumerable<string>)reqularAllowedValues);
-                      list.AddRange(customFields.Where<CustomFieldView>((Func<CustomFieldView, bool>)(x => x.Type != CustomFieldType.Bool)).Select<CustomFieldView, string>((Func<CustomFieldView, string>)(c => c.Id)));
+                      list.AddRange(customFields.Where<CustomFieldView>((Func<CustomFieldView, bool>)(x => x.Type != CustomFieldType.Boolean)).Select<CustomFieldView, string>((Func<CustomFieldView, string>)(c => c.Id)));
                       reqularAllowedValues = list.ToArray();
                   }
                   if (string.IsNullOrEmpty(entity.Value))
@@ -221,7 +221,7 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
               string.Join(", ", allowedValues)
             }
           });
-                if (customFieldView.Type == CustomFieldType.Bool)
+                if (customFieldView.Type == CustomFieldType.Boolean)
                     return EntityValidationServiceBase.Critical("CustomFieldBoolNotAllowedForItemIdentification", entity.Id);
             }
             else

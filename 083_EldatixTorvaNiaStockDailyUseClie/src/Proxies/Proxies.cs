@@ -6,6 +6,13 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client.Proxies
 
     public class SettingsViewProxy
     {
+        public string DateTimeFormat { get; set; }
+
+        public string TimeZoneInfo { get; set; }
+
+        public bool TimeZoneDaylightAdjust { get; set; }
+
+        public string CompanyName { get; set; }
     }
 
     public class ShopFloorPrivilegesProxy

@@ -12,5 +12,10 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
 		public DailyUseUserKeyType Type { get; set; }
 
 		public string UserId { get; set; }
+
+		/// <summary>
+		/// The version of the master user key this daily-use key was saved against (0 when none matched).
+		/// </summary>
+		public int? LinkedEntityVersion { get; set; }
 	}
 }

@@ -5,7 +5,7 @@ using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Tasks.Contracts;
-using Eldatix.TorvaNia.Tasks.Contracts.TaskParameters;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using System;
 using System.Threading;
 using System.Linq;

@@ -26,7 +26,7 @@ namespace Eldatix.TorvaNia.Stock.Extensions
         /// Splits into whole weeks, days and hours. Parts that are 0 become null and seconds under
         /// an hour are dropped. Example: 93600 gives Days 1 and Hours 2.
         /// </summary>
-        public static TimeSpecification GetFromSeconds(long seconds)
+        public static TimeSpecification GetFromSeconds(this long seconds)
         {
             // GetNumOfSeconds reads this empty result back as null, not 0.
             if (seconds == 0)

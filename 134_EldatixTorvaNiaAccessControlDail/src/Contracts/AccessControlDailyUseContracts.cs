@@ -5,7 +5,7 @@ using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Infrastructure;
 
-namespace Eldatix.TorvaNia.AccessControl.Contracts
+namespace Eldatix.TorvaNia.AccessControl
 {
     /// <summary>
     /// A device user's own settings of the shop-floor interface.
@@ -43,6 +43,12 @@ namespace Eldatix.TorvaNia.AccessControl.Contracts.DailyUse
     public interface IDailyUseUserKeyService
     {
         IQueryable<UserKeyView> GetEntitiesViews(string deviceId = null);
+
+        OneTimeCredential CreateOneTimeAccess(string key, DailyUseUserKeyType type);
+
+        OneTimeCredential ConsumeOneTimeAccess(string id, string password);
+
+        UserKeyInfo[] GetAuthenticationMethods(string deviceId, string userId);
     }
 
     public interface IDailyUseUserKeyValidationService

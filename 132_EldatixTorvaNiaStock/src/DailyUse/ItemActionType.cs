@@ -1,0 +1,51 @@
+namespace Eldatix.TorvaNia.Stock.DailyUse
+{
+    /// <summary>
+    /// Kind of an item action.
+    /// </summary>
+    public enum ItemActionType
+    {
+        Undefined = 0,
+        Service = 1,
+        OrderRestock = 2,
+        Transfer = 3,
+        TransferList = 4,
+        ServiceRestock = 5,
+        ServiceList = 6,
+        RecoveryList = 7,
+        Received = 8,
+        Receive = 9,
+        MoveList = 10,
+        ManualAction = 11,
+        ItemStockTransferAction = 12,
+        Issue = 13,
+        Withdrawal = 14,
+        ServiceCalibrationList = 15,
+        RestockPlanned = 16,
+        RestockNeeded = 17,
+        RequestCancel = 18,
+        PurchaseList = 19,
+        Purchase = 20,
+        NonmachiningStatus = 21,
+        ItemQuantityAdjustment = 22,
+        ExpectedReturnList = 23,
+        Calibration = 24,
+        Available = 25,
+        WithoutLNR = 26,
+        Stock = 27,
+        SelfService = 28,
+        SelfHelpReceipt = 29,
+        ScrapAfterMiscPick = 30,
+        RollBackPurchase = 31,
+        Return = 32,
+        Purchased = 33,
+        PickingList = 34,
+        OrderList = 35,
+        Order = 36,
+        ItemScrap = 37,
+        CreateMaterialReturn = 38,
+        CreateAutoReplenish = 39,
+        AvailableSet = 40,
+        AddOn = 41,
+    }
+}

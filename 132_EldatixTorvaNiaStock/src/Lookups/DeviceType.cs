@@ -1,0 +1,51 @@
+namespace Eldatix.TorvaNia.Stock.Lookups
+{
+    /// <summary>
+    /// Kind of device. Stored as int; 1 is location controlled and 2 open storage (see the migrations), as in the vending machines DeviceType.
+    /// </summary>
+    public enum DeviceType
+    {
+        Undefined = 0,
+        Coil = 4,
+        OpenStorageDevice = 2,
+        VendingMachine = 6,
+        MagicBin = 7,
+        VerticalCoil = 8,
+        ReturnModule = 9,
+        PurchaseOrder = 10,
+        AssemblyStation = 11,
+        Warehouse = 12,
+        Unstorable = 13,
+        StorageModule = 14,
+        StorageCabinet = 15,
+        Robot = 5,
+        OpenStorage = 16,
+        HanddrawnColumn = 17,
+        ExternalStorage = 18,
+        Dispenser = 19,
+        CoilStorageDevice = 20,
+        CoilStorage = 21,
+        AutomatedColumn = 22,
+        Vendomat = 23,
+        Van = 24,
+        StorageDevice = 25,
+        Station = 26,
+        Shelf = 27,
+        RfidOnly = 28,
+        PickToOrderByTime = 29,
+        PickToOrder = 30,
+        OpenShelve = 31,
+        OpenShelf = 32,
+        Open = 33,
+        Mobile = 34,
+        ItemLocator = 35,
+        Fixed = 36,
+        DailyUse = 37,
+        Container = 38,
+        CoilMachine = 39,
+        Car = 40,
+        Bank = 41,
+        LocationControlled = 1,
+        LocationControlledCoil = 3,
+    }
+}

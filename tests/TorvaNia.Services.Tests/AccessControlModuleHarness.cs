@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IdentityModel.Tokens.Jwt;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Security.Claims;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Eldatix.CD.Module;
+using Eldatix.CD.Module.Context;
+using Eldatix.TorvaNia.AccessControl.DailyUse.Module;
+using Eldatix.TorvaNia.Configuration;
+using Microsoft.IdentityModel.Tokens;
+
+namespace TorvaNia.Services.Tests
+{
+    /// <summary>
+    /// What the daily-use access-control module talks to, served on 127.0.0.1 for the tests: the shop-floor
+    /// identity server (discovery document, signing keys, tokens signed with a key made here) and the Apex
+    /// (Trajectory) API under /apex/ (client-credentials token, users; 401 without the token). Apex users are
+    /// kept by employee id.
+    /// </summary>
+    internal sealed class ShopFloorAndApexServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+
+        public ShopFloorAndApexServer()
+        {
+            Port = FreePort();
+            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
+            _listener.Start();
+            Task.Run(Serve);
+        }
+
+        public int Port { get; }
+
+        public string BaseUri => $"http://127.0.0.1:{Port}";
+
+        public string Issuer => BaseUri + "/shopfloorinterfaceidentity";
+
+        /// <summary>
+        /// Apex users by employee id: JSON of firstName, middleName, lastName and deviceAccessAttrs.
+        /// </summary>
+        public ConcurrentDictionary<string, string> ApexUsers { get; } = new ConcurrentDictionary<string, string>();
+
+        /// <summary>
+        /// "METHOD path body" of every request, in order.
+        /// </summary>
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// A token as the shop-floor identity server issues it: signed with its key, for the shop-floor interface.
+        /// </summary>
+        public string IssueToken(int customerId = 1)
+        {
+            var claims = new[]
+            {
+                new Claim("cust_id", customerId.ToString()), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1"),
+                new Claim("apex_client_id", "apex-client"), new Claim("apex_client_secret", "apex-secret")
+            };
+            var credentials = new SigningCredentials(new RsaSecurityKey(_key) { KeyId = "k1" }, SecurityAlgorithms.RsaSha256);
+            var now = DateTime.UtcNow;
+            var token = new JwtSecurityToken(Issuer, Issuer + "/resources", claims, now.AddMinutes(-1), now.AddHours(1), credentials);
+            return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        private async Task Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
+                catch { return; }
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
+                Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
+                var answer = Answer(context.Request.HttpMethod, path, body, context.Request.Headers["Authorization"]);
+                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+                context.Response.StatusCode = answer == null ? 404 : answer == Unauthorized ? 401 : 200;
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        private const string Unauthorized = "{\"message\":\"Unauthorized\"}";
+
+        private string Answer(string method, string path, string body, string authorization)
+        {
+            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
+            {
+                var key = _key.ExportParameters(false);
+                return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) + "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
+            }
+            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
+                return "{\"issuer\":\"" + Issuer + "\",\"jwks_uri\":\"" + Issuer + "/.well-known/openid-configuration/jwks\"}";
+            if (path.StartsWith("/shopfloorinterfaceidentity/Account/Invalidated"))
+                return "[]";
+            if (path.StartsWith("/apex/token"))
+                return body.Contains("client_secret=") ? "{\"access_token\":\"apex-token\"}" : null;
+            if (path.StartsWith("/apex/") && authorization != "Bearer apex-token")
+                return Unauthorized;
+            if (path.StartsWith("/apex/users?") && method == "GET")
+                return "{\"users\":[" + string.Join(",", ApexUsers.Values.Where(x => x.Contains("\"ACTIVE\""))) + "]}";
+            if (path == "/apex/users" && method == "POST")
+            {
+                ApexUsers[EmployeeId(body)] = body;
+                return "{}";
+            }
+            if (path.StartsWith("/apex/users/") && method == "PATCH")
+            {
+                ApexUsers.TryRemove(path.Substring("/apex/users/".Length), out _);
+                ApexUsers[EmployeeId(body)] = body;
+                return "{}";
+            }
+            return null;
+        }
+
+        private static string EmployeeId(string userJson) => Newtonsoft.Json.Linq.JObject.Parse(userJson)["deviceAccessAttrs"]["employeeId"].ToString();
+
+        public void Dispose() => _listener.Close();
+    }
+
+    /// <summary>
+    /// Where the daily-use database would be: a port on 127.0.0.1 that takes each connection and closes it at
+    /// once, as no SQL Server is here. It counts the connections, so a test sees that a request went to the
+    /// database.
+    /// </summary>
+    internal sealed class AbsentDatabase : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        private int _connections;
+
+        public AbsentDatabase()
+        {
+            _listener.Start();
+            Task.Run(Serve);
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        public int Connections => _connections;
+
+        private async Task Serve()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await _listener.AcceptTcpClientAsync().ConfigureAwait(false); }
+                catch { return; }
+                Interlocked.Increment(ref _connections);
+                client.Close();
+            }
+        }
+
+        public void Dispose() => _listener.Stop();
+    }
+
+    /// <summary>
+    /// Starts the daily-use access-control module as the module host does: a module context holding the
+    /// module's settings ("uri" on a free 127.0.0.1 port) and the runtime service, then the entry point's
+    /// OnStart, which starts its web app. The module's settings point the shop-floor interface and the Apex API
+    /// at the given server, and the daily-use database at the given address, where no SQL Server answers.
+    /// </summary>
+    internal sealed class AccessControlModule : IDisposable
+    {
+        private readonly AccessControlDailyUseModuleEntryPoint _entryPoint = new AccessControlDailyUseModuleEntryPoint();
+
+        public AccessControlModule(ShopFloorAndApexServer server, AbsentDatabase database)
+        {
+            ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = server.BaseUri;
+            ConnectivitySettings.Instance.BaseUri = server.BaseUri;
+            ConnectivitySettings.Instance.ApexAPIBaseUri = server.BaseUri + "/apex/";
+            ConnectivitySettings.Instance.IsOnPremise = true;
+            ConnectivitySettings.Instance.SqlConnectionString = $"Data Source=127.0.0.1,{database.Port};Initial Catalog=TorvaNiaDailyUse;User ID=sa;Password=none;Connect Timeout=2;Pooling=false";
+
+            Uri = $"http://127.0.0.1:{ShopFloorAndApexServer.FreePort()}/";
+            var settings = new Dictionary<string, string> { ["uri"] = Uri };
+            var context = (CDModuleContext)Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { settings, "<ModuleManifest><Resources /></ModuleManifest>" }, null);
+            var runtime = typeof(CDModuleContext).Assembly.GetType("Eldatix.CD.Module.Context.IModuleRuntime");
+            typeof(CDModuleContext).GetMethod("AddService", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new[] { new NoTraceRuntime(runtime).GetTransparentProxy() });
+            typeof(CDModuleContext).GetProperty("Current").SetValue(null, context);
+            typeof(CDModuleEntryPoint).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+        }
+
+        public string Uri { get; }
+
+        public HttpClient Client(string token)
+        {
+            var client = new HttpClient { BaseAddress = new Uri(Uri), Timeout = TimeSpan.FromSeconds(60) };
+            if (token != null) client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
+            return client;
+        }
+
+        public void Dispose()
+        {
+            typeof(CDModuleEntryPoint).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+        }
+
+        /// <summary>
+        /// The module runtime's service, without the runtime's trace listener: event sources the module adds are not traced.
+        /// </summary>
+        private sealed class NoTraceRuntime : RealProxy
+        {
+            public NoTraceRuntime(Type type) : base(type) { }
+
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IdentityModel.Tokens.Jwt;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Security.Claims;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Eldatix.CD.Module;
+using Eldatix.CD.Module.Context;
+using Eldatix.TorvaNia.Configuration;
+using Eldatix.TorvaNia.VendingMachines.Module;
+using Microsoft.IdentityModel.Tokens;
+
+namespace VendingMachines.Tests
+{
+    /// <summary>
+    /// The shop-floor interface the vending module talks to, served on 127.0.0.1 for the tests: its identity
+    /// server (discovery document, signing keys, tokens signed with a key made here), the stock daily-use
+    /// OData views, logs, accessories and notifications. Storage devices and stock locations are JSON entries
+    /// keyed by id; an unknown location id answers as a compartment (Z 3) of the emulated cabinet S1.
+    /// </summary>
+    internal sealed class ShopFloorServer : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+
+        public ShopFloorServer()
+        {
+            Port = FreePort();
+            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
+            _listener.Start();
+            StorageDevices["S1"] = Device("S1", "MphAvc100", "127.0.0.1:1");
+            Task.Run(Serve);
+        }
+
+        public int Port { get; }
+
+        public string BaseUri => $"http://127.0.0.1:{Port}";
+
+        public string Issuer => BaseUri + "/shopfloorinterfaceidentity";
+
+        public ConcurrentDictionary<string, string> StorageDevices { get; } = new ConcurrentDictionary<string, string>();
+
+        public ConcurrentDictionary<string, string> Locations { get; } = new ConcurrentDictionary<string, string>();
+
+        public ConcurrentDictionary<string, string> StorageModules { get; } = new ConcurrentDictionary<string, string>();
+
+        /// <summary>
+        /// "METHOD path body" of every request, in order.
+        /// </summary>
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        public static string Device(string id, string manufacturer, string address, string serialNumber = "SN1", int boxNumber = 0)
+            => "{\"Id\":\"" + id + "\",\"Name\":\"" + id + "\",\"DeviceType\":\"LocationControlled\",\"Manufacturer\":\"" + manufacturer + "\",\"IPAddress\":\"" + address +
+               "\",\"SerialNumber\":\"" + serialNumber + "\",\"CommunicationPort\":0,\"CommunicationPort@odata.type\":\"#Int16\",\"BoxNumber\":" + boxNumber + ",\"BoxNumber@odata.type\":\"#Int16\"}";
+
+        /// <summary>
+        /// A stock location of a storage device, with the fields its hardware location is built from (Address among them).
+        /// </summary>
+        public static string Location(string id, string storageDeviceId, string manufacturer, string fields)
+            => "{\"Id\":\"" + id + "\",\"DeviceId\":\"Device1\",\"StorageDeviceId\":\"" + storageDeviceId + "\",\"Manufacturer\":\"" + manufacturer +
+               "\",\"CommunicationPort\":0,\"StorageDeviceType\":0," + fields + "}";
+
+        /// <summary>
+        /// A token as the shop-floor identity server issues it: signed with its key, for the shop-floor interface.
+        /// </summary>
+        public string IssueToken(int customerId = 1, RSA signingKey = null)
+        {
+            var claims = new[] { new Claim("cust_id", customerId.ToString()), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1") };
+            var credentials = new SigningCredentials(new RsaSecurityKey(signingKey ?? _key) { KeyId = "k1" }, SecurityAlgorithms.RsaSha256);
+            var now = DateTime.UtcNow;
+            var token = new JwtSecurityToken(Issuer, Issuer + "/resources", claims, now.AddMinutes(-1), now.AddHours(1), credentials);
+            return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        public bool WaitFor(Func<string, bool> request, int timeoutMs = 10000)
+        {
+            return SpinWait.SpinUntil(() => Requests.Any(request), timeoutMs);
+        }
+
+        private async Task Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
+                catch { return; }
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
+                Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
+                var answer = Answer(path, context.Request.QueryString);
+                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+                context.Response.StatusCode = answer == null ? 404 : 200;
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        private string Answer(string path, System.Collections.Specialized.NameValueCollection query)
+        {
+            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
+            {
+                var key = _key.ExportParameters(false);
+                return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) + "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
+            }
+            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
+                return "{\"issuer\":\"" + Issuer + "\",\"jwks_uri\":\"" + Issuer + "/.well-known/openid-configuration/jwks\",\"token_endpoint\":\"" + Issuer + "/connect/token\"}";
+            if (path.StartsWith("/shopfloorinterfaceidentity/connect/token"))
+                return "{\"access_token\":\"" + IssueToken(int.Parse(query["customerId"] ?? "1")) + "\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
+            if (path.Contains("ShopFloorPrivileges/Get")) return "{\"CanCancelPick\":true}";
+            if (path.Contains("/StorageDeviceViews"))
+                return "{\"value\":[" + string.Join(",", StorageDevices.Where(x => !path.Contains(" and (Id eq ") || path.Contains("(Id eq '" + x.Key + "')")).Select(x => x.Value)) + "]}";
+            if (path.Contains("/StockLocationViews('"))
+            {
+                var id = path.Split('\'')[1];
+                return Locations.TryGetValue(id, out var location) ? location : Location(id, "S1", "MphAvc100", "\"Address\":\"\",\"Z\":3");
+            }
+            if (path.Contains("/DailyUseStorageModules"))
+                return "{\"value\":[" + string.Join(",", StorageModules.Where(x => path.Contains("Id eq '" + x.Key + "'")).Select(x => x.Value)) + "]}";
+            return "{}";
+        }
+
+        public void Dispose() => _listener.Close();
+    }
+
+    /// <summary>
+    /// Starts the vending module as the module host does: a module context holding the module's settings
+    /// ("uri" on a free 127.0.0.1 port) and the runtime service, then the entry point's OnStart, which starts
+    /// its web app. The module's own settings point the shop-floor interface at the given server.
+    /// </summary>
+    internal sealed class VendingModule : IDisposable
+    {
+        private readonly VendingMachinesModuleEntryPoint _entryPoint = new VendingMachinesModuleEntryPoint();
+
+        public VendingModule(ShopFloorServer shopFloor)
+        {
+            ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = shopFloor.BaseUri;
+            ConnectivitySettings.Instance.BaseUri = shopFloor.BaseUri;
+            ConnectivitySettings.Instance.IsOnPremise = true;
+            SecuritySettings.Instance.CustomerSecret = "local";
+            SecuritySettings.Instance.CustomerId = 1;
+            SecuritySettings.Instance.BrandId = 1;
+            var vending = VendingMachinesSettings.Instance;
+            vending.EmulatorWaitLocationUnlockedTimeout = vending.EmulatorWaitLocationOpenedTimeout = 100;
+            vending.EmulatorWaitLocationClosedTimeout = vending.EmulatorWaitGroupLocationClosedTimeout = 300;
+            vending.EmulatorWaitFinishTimeout = 300;
+
+            Uri = $"http://127.0.0.1:{ShopFloorServer.FreePort()}/";
+            var settings = new Dictionary<string, string> { ["uri"] = Uri };
+            var context = (CDModuleContext)Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { settings, "<ModuleManifest><Resources /></ModuleManifest>" }, null);
+            var runtime = typeof(CDModuleContext).Assembly.GetType("Eldatix.CD.Module.Context.IModuleRuntime");
+            typeof(CDModuleContext).GetMethod("AddService", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new[] { new NoTraceRuntime(runtime).GetTransparentProxy() });
+            typeof(CDModuleContext).GetProperty("Current").SetValue(null, context);
+            typeof(CDModuleEntryPoint).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+        }
+
+        public string Uri { get; }
+
+        public HttpClient Client(string token)
+        {
+            var client = new HttpClient { BaseAddress = new Uri(Uri + "VendingMachine/"), Timeout = TimeSpan.FromSeconds(20) };
+            client.DefaultRequestHeaders.Add("DeviceId", "Device1");
+            if (token != null) client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
+            return client;
+        }
+
+        public void Dispose()
+        {
+            typeof(CDModuleEntryPoint).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+        }
+
+        /// <summary>
+        /// The module runtime's service, without the runtime's trace listener: event sources the module adds are not traced.
+        /// </summary>
+        private sealed class NoTraceRuntime : RealProxy
+        {
+            public NoTraceRuntime(Type type) : base(type) { }
+
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+        }
+    }
+}
