@@ -1,25 +1,18 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Security.Claims;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Eldatix.CD.Module;
-using Eldatix.CD.Module.Context;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Module;
 using Eldatix.TorvaNia.Configuration;
-using Microsoft.IdentityModel.Tokens;
+using TestSupport;
 
 namespace TorvaNia.Services.Tests
 {
@@ -32,11 +25,11 @@ namespace TorvaNia.Services.Tests
     internal sealed class ShopFloorAndApexServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+        private readonly TokenSigner _signer = new TokenSigner();
 
         public ShopFloorAndApexServer()
         {
-            Port = FreePort();
+            Port = CDModuleRunner.FreePort();
             _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
             _listener.Start();
             Task.Run(Serve);
@@ -58,15 +51,6 @@ namespace TorvaNia.Services.Tests
         /// </summary>
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         /// <summary>
         /// A token as the shop-floor identity server issues it: signed with its key, for the shop-floor interface.
         /// </summary>
@@ -77,10 +61,7 @@ namespace TorvaNia.Services.Tests
                 new Claim("cust_id", customerId.ToString()), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1"),
                 new Claim("apex_client_id", "apex-client"), new Claim("apex_client_secret", "apex-secret")
             };
-            var credentials = new SigningCredentials(new RsaSecurityKey(_key) { KeyId = "k1" }, SecurityAlgorithms.RsaSha256);
-            var now = DateTime.UtcNow;
-            var token = new JwtSecurityToken(Issuer, Issuer + "/resources", claims, now.AddMinutes(-1), now.AddHours(1), credentials);
-            return new JwtSecurityTokenHandler().WriteToken(token);
+            return _signer.IssueToken(Issuer, claims);
         }
 
         private async Task Serve()
@@ -108,12 +89,9 @@ namespace TorvaNia.Services.Tests
         private string Answer(string method, string path, string body, string authorization)
         {
             if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
-            {
-                var key = _key.ExportParameters(false);
-                return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) + "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
-            }
+                return _signer.KeySet();
             if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
-                return "{\"issuer\":\"" + Issuer + "\",\"jwks_uri\":\"" + Issuer + "/.well-known/openid-configuration/jwks\"}";
+                return _signer.Discovery(Issuer);
             if (path.StartsWith("/shopfloorinterfaceidentity/Account/Invalidated"))
                 return "[]";
             if (path.StartsWith("/apex/token"))
@@ -194,14 +172,8 @@ namespace TorvaNia.Services.Tests
             ConnectivitySettings.Instance.IsOnPremise = true;
             ConnectivitySettings.Instance.SqlConnectionString = $"Data Source=127.0.0.1,{database.Port};Initial Catalog=TorvaNiaDailyUse;User ID=sa;Password=none;Connect Timeout=2;Pooling=false";
 
-            Uri = $"http://127.0.0.1:{ShopFloorAndApexServer.FreePort()}/";
-            var settings = new Dictionary<string, string> { ["uri"] = Uri };
-            var context = (CDModuleContext)Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new object[] { settings, "<ModuleManifest><Resources /></ModuleManifest>" }, null);
-            var runtime = typeof(CDModuleContext).Assembly.GetType("Eldatix.CD.Module.Context.IModuleRuntime");
-            typeof(CDModuleContext).GetMethod("AddService", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new[] { new NoTraceRuntime(runtime).GetTransparentProxy() });
-            typeof(CDModuleContext).GetProperty("Current").SetValue(null, context);
-            typeof(CDModuleEntryPoint).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+            Uri = $"http://127.0.0.1:{CDModuleRunner.FreePort()}/";
+            CDModuleRunner.Start(_entryPoint, Uri);
         }
 
         public string Uri { get; }
@@ -213,19 +185,6 @@ namespace TorvaNia.Services.Tests
             return client;
         }
 
-        public void Dispose()
-        {
-            typeof(CDModuleEntryPoint).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
-        }
-
-        /// <summary>
-        /// The module runtime's service, without the runtime's trace listener: event sources the module adds are not traced.
-        /// </summary>
-        private sealed class NoTraceRuntime : RealProxy
-        {
-            public NoTraceRuntime(Type type) : base(type) { }
-
-            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
-        }
+        public void Dispose() => CDModuleRunner.Stop(_entryPoint);
     }
 }

@@ -2,26 +2,19 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics.Tracing;
-using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using Eldatix.CD.Module;
-using Eldatix.CD.Module.Context;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Settings.Crosscutting;
 using Eldatix.TorvaNia.Settings.Module;
-using Microsoft.IdentityModel.Tokens;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
 using Newtonsoft.Json.Linq;
+using TestSupport;
 using Xunit;
 
 // The modules and services under test read process-wide settings (ConnectivitySettings, EnvironmentSettings) that
@@ -51,16 +44,11 @@ namespace TorvaNia.Services.Tests
             Identity = new AdminPortalIdentity();
             ConnectivitySettings.Instance.AdministrationBaseUri = Identity.BaseUri;
             ConnectivitySettings.Instance.SqlConnectionString =
-                $"Data Source=127.0.0.1,{AdminPortalIdentity.FreePort()};Initial Catalog=TorvaNiaAdministration;Connect Timeout=2";
+                $"Data Source=127.0.0.1,{CDModuleRunner.FreePort()};Initial Catalog=TorvaNiaAdministration;Connect Timeout=2";
             EnvironmentSettings.Instance.DisableAutomaticMigrations = true;
 
-            Uri = $"http://127.0.0.1:{AdminPortalIdentity.FreePort()}/";
-            var context = (CDModuleContext)Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new object[] { new Dictionary<string, string> { ["uri"] = Uri }, "<ModuleManifest><Resources /></ModuleManifest>" }, null);
-            var runtime = typeof(CDModuleContext).Assembly.GetType("Eldatix.CD.Module.Context.IModuleRuntime");
-            typeof(CDModuleContext).GetMethod("AddService", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new[] { new NoTraceRuntime(runtime).GetTransparentProxy() });
-            typeof(CDModuleContext).GetProperty("Current").SetValue(null, context);
-            typeof(CDModuleEntryPoint).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+            Uri = $"http://127.0.0.1:{CDModuleRunner.FreePort()}/";
+            CDModuleRunner.Start(_entryPoint, Uri);
         }
 
         public AdminPortalIdentity Identity { get; }
@@ -91,7 +79,7 @@ namespace TorvaNia.Services.Tests
 
         public void Dispose()
         {
-            typeof(CDModuleEntryPoint).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+            CDModuleRunner.Stop(_entryPoint);
             Identity.Dispose();
             _log.Dispose();
         }
@@ -114,13 +102,6 @@ namespace TorvaNia.Services.Tests
 
             public void OnCompleted() { }
         }
-
-        private sealed class NoTraceRuntime : RealProxy
-        {
-            public NoTraceRuntime(Type type) : base(type) { }
-
-            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
-        }
     }
 
     /// <summary>
@@ -130,11 +111,11 @@ namespace TorvaNia.Services.Tests
     public sealed class AdminPortalIdentity : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+        private readonly TokenSigner _signer = new TokenSigner();
 
         public AdminPortalIdentity()
         {
-            BaseUri = $"http://127.0.0.1:{FreePort()}";
+            BaseUri = $"http://127.0.0.1:{CDModuleRunner.FreePort()}";
             _listener.Prefixes.Add(BaseUri + "/");
             _listener.Start();
             Task.Run(Serve);
@@ -144,21 +125,10 @@ namespace TorvaNia.Services.Tests
 
         private string Issuer => BaseUri + "/adminportalidentity";
 
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         public string IssueToken(string scope = "admin_portal_api", RSA signingKey = null)
         {
             var claims = new[] { new Claim("cust_id", "7"), new Claim("name", "admin"), new Claim("role", "Administrator"), new Claim("scope", scope) };
-            var credentials = new SigningCredentials(new RsaSecurityKey(signingKey ?? _key) { KeyId = "k1" }, SecurityAlgorithms.RsaSha256);
-            var token = new JwtSecurityToken(Issuer, Issuer + "/resources", claims, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddHours(1), credentials);
-            return new JwtSecurityTokenHandler().WriteToken(token);
+            return _signer.IssueToken(Issuer, claims, signingKey);
         }
 
         private async Task Serve()
@@ -172,13 +142,11 @@ namespace TorvaNia.Services.Tests
                 string answer = null;
                 if (path == "/adminportalidentity/.well-known/openid-configuration")
                 {
-                    answer = "{\"issuer\":\"" + Issuer + "\",\"jwks_uri\":\"" + Issuer + "/.well-known/openid-configuration/jwks\"}";
+                    answer = _signer.Discovery(Issuer);
                 }
                 else if (path == "/adminportalidentity/.well-known/openid-configuration/jwks")
                 {
-                    var key = _key.ExportParameters(false);
-                    answer = "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) +
-                             "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
+                    answer = _signer.KeySet();
                 }
 
                 var bytes = Encoding.UTF8.GetBytes(answer ?? "[]");

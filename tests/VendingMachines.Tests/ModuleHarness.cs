@@ -1,25 +1,19 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Eldatix.CD.Module;
-using Eldatix.CD.Module.Context;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.VendingMachines.Module;
-using Microsoft.IdentityModel.Tokens;
+using TestSupport;
 
 namespace VendingMachines.Tests
 {
@@ -32,11 +26,11 @@ namespace VendingMachines.Tests
     internal sealed class ShopFloorServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+        private readonly TokenSigner _signer = new TokenSigner();
 
         public ShopFloorServer()
         {
-            Port = FreePort();
+            Port = CDModuleRunner.FreePort();
             _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
             _listener.Start();
             StorageDevices["S1"] = Device("S1", "MphAvc100", "127.0.0.1:1");
@@ -60,15 +54,6 @@ namespace VendingMachines.Tests
         /// </summary>
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         public static string Device(string id, string manufacturer, string address, string serialNumber = "SN1", int boxNumber = 0)
             => "{\"Id\":\"" + id + "\",\"Name\":\"" + id + "\",\"DeviceType\":\"LocationControlled\",\"Manufacturer\":\"" + manufacturer + "\",\"IPAddress\":\"" + address +
                "\",\"SerialNumber\":\"" + serialNumber + "\",\"CommunicationPort\":0,\"CommunicationPort@odata.type\":\"#Int16\",\"BoxNumber\":" + boxNumber + ",\"BoxNumber@odata.type\":\"#Int16\"}";
@@ -86,10 +71,7 @@ namespace VendingMachines.Tests
         public string IssueToken(int customerId = 1, RSA signingKey = null)
         {
             var claims = new[] { new Claim("cust_id", customerId.ToString()), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1") };
-            var credentials = new SigningCredentials(new RsaSecurityKey(signingKey ?? _key) { KeyId = "k1" }, SecurityAlgorithms.RsaSha256);
-            var now = DateTime.UtcNow;
-            var token = new JwtSecurityToken(Issuer, Issuer + "/resources", claims, now.AddMinutes(-1), now.AddHours(1), credentials);
-            return new JwtSecurityTokenHandler().WriteToken(token);
+            return _signer.IssueToken(Issuer, claims, signingKey);
         }
 
         public bool WaitFor(Func<string, bool> request, int timeoutMs = 10000)
@@ -120,12 +102,9 @@ namespace VendingMachines.Tests
         private string Answer(string path, System.Collections.Specialized.NameValueCollection query)
         {
             if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
-            {
-                var key = _key.ExportParameters(false);
-                return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) + "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
-            }
+                return _signer.KeySet();
             if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
-                return "{\"issuer\":\"" + Issuer + "\",\"jwks_uri\":\"" + Issuer + "/.well-known/openid-configuration/jwks\",\"token_endpoint\":\"" + Issuer + "/connect/token\"}";
+                return _signer.Discovery(Issuer, ",\"token_endpoint\":\"" + Issuer + "/connect/token\"");
             if (path.StartsWith("/shopfloorinterfaceidentity/connect/token"))
                 return "{\"access_token\":\"" + IssueToken(int.Parse(query["customerId"] ?? "1")) + "\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
             if (path.Contains("ShopFloorPrivileges/Get")) return "{\"CanCancelPick\":true}";
@@ -166,14 +145,8 @@ namespace VendingMachines.Tests
             vending.EmulatorWaitLocationClosedTimeout = vending.EmulatorWaitGroupLocationClosedTimeout = 300;
             vending.EmulatorWaitFinishTimeout = 300;
 
-            Uri = $"http://127.0.0.1:{ShopFloorServer.FreePort()}/";
-            var settings = new Dictionary<string, string> { ["uri"] = Uri };
-            var context = (CDModuleContext)Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new object[] { settings, "<ModuleManifest><Resources /></ModuleManifest>" }, null);
-            var runtime = typeof(CDModuleContext).Assembly.GetType("Eldatix.CD.Module.Context.IModuleRuntime");
-            typeof(CDModuleContext).GetMethod("AddService", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new[] { new NoTraceRuntime(runtime).GetTransparentProxy() });
-            typeof(CDModuleContext).GetProperty("Current").SetValue(null, context);
-            typeof(CDModuleEntryPoint).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
+            Uri = $"http://127.0.0.1:{CDModuleRunner.FreePort()}/";
+            CDModuleRunner.Start(_entryPoint, Uri);
         }
 
         public string Uri { get; }
@@ -186,19 +159,6 @@ namespace VendingMachines.Tests
             return client;
         }
 
-        public void Dispose()
-        {
-            typeof(CDModuleEntryPoint).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_entryPoint, null);
-        }
-
-        /// <summary>
-        /// The module runtime's service, without the runtime's trace listener: event sources the module adds are not traced.
-        /// </summary>
-        private sealed class NoTraceRuntime : RealProxy
-        {
-            public NoTraceRuntime(Type type) : base(type) { }
-
-            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
-        }
+        public void Dispose() => CDModuleRunner.Stop(_entryPoint);
     }
 }

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
 using VendingMachines.Simulators;
 using Xunit;
+using TestSupport;
 
 namespace VendingMachines.Tests
 {
@@ -105,7 +106,7 @@ namespace VendingMachines.Tests
         [Fact(Timeout = 40000)]
         public async Task MphAvc100_PickUnlocksTheCabinet_UntilTheItemIsTaken()
         {
-            using (var cabinet = new MphAvc100Simulator(ShopFloorServer.FreePort()).Start())
+            using (var cabinet = new MphAvc100Simulator(CDModuleRunner.FreePort()).Start())
             {
                 cabinet.Occupied[3] = true;
                 Device("MPH", "MphAvc100", cabinet.Port, "\"Address\":\"\",\"Z\":3");

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Security.Claims;
+using System.Security.Cryptography;
+using Eldatix.CD.Module;
+using Eldatix.CD.Module.Context;
+using Microsoft.IdentityModel.Tokens;
+
+namespace TestSupport
+{
+    /// <summary>
+    /// Starts and stops a CD module as the module host does: a module context holding the module's settings
+    /// ("uri") and the runtime service, then the entry point's OnStart, which starts its web app. Shared by the
+    /// module tests.
+    /// </summary>
+    public static class CDModuleRunner
+    {
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        public static void Start(CDModuleEntryPoint entryPoint, string uri)
+        {
+            var context = (CDModuleContext)Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { new Dictionary<string, string> { ["uri"] = uri }, "<ModuleManifest><Resources /></ModuleManifest>" }, null);
+            var runtime = typeof(CDModuleContext).Assembly.GetType("Eldatix.CD.Module.Context.IModuleRuntime");
+            typeof(CDModuleContext).GetMethod("AddService", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(context, new[] { new NoTraceRuntime(runtime).GetTransparentProxy() });
+            typeof(CDModuleContext).GetProperty("Current").SetValue(null, context);
+            typeof(CDModuleEntryPoint).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(entryPoint, null);
+        }
+
+        public static void Stop(CDModuleEntryPoint entryPoint)
+        {
+            typeof(CDModuleEntryPoint).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(entryPoint, null);
+        }
+
+        /// <summary>
+        /// The module runtime's service, without the runtime's trace listener: event sources the module adds are not traced.
+        /// </summary>
+        private sealed class NoTraceRuntime : RealProxy
+        {
+            public NoTraceRuntime(Type type) : base(type) { }
+
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+        }
+    }
+
+    /// <summary>
+    /// An identity server's signing key as a bearer-token check sees it: tokens signed with it for the issuer's
+    /// resources, and the discovery document and key set that the check fetches.
+    /// </summary>
+    public sealed class TokenSigner
+    {
+        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+
+        public string IssueToken(string issuer, IEnumerable<Claim> claims, RSA signingKey = null)
+        {
+            var credentials = new SigningCredentials(new RsaSecurityKey(signingKey ?? _key) { KeyId = "k1" }, SecurityAlgorithms.RsaSha256);
+            var now = DateTime.UtcNow;
+            var token = new JwtSecurityToken(issuer, issuer + "/resources", claims, now.AddMinutes(-1), now.AddHours(1), credentials);
+            return new JwtSecurityTokenHandler().WriteToken(token);
+        }
+
+        public string Discovery(string issuer, string more = "") =>
+            "{\"issuer\":\"" + issuer + "\",\"jwks_uri\":\"" + issuer + "/.well-known/openid-configuration/jwks\"" + more + "}";
+
+        public string KeySet()
+        {
+            var key = _key.ExportParameters(false);
+            return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) +
+                   "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
+        }
+    }
+}
