@@ -11,7 +11,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
 
     class ProcessManager
     {
-        private const string TBControlPath = @"C:\TB\TB_control.exe";
+        private static readonly string TBControlPath = Environment.OSVersion.Platform == PlatformID.Unix ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TB_control.exe") : @"C:\TB\TB_control.exe";
 
         public static bool StartMachineApplications(string deviceId, out string error)
         {

@@ -13,8 +13,10 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
     /// </summary>
     public class ASK200ProcessManager
     {
-        private const string AskControlPath = "C:\\ASK\\ASK_askcontrol.exe";
-        private const string AskGuardPath = "C:\\ASK\\ask_guard.exe";
+        // On Unix the programs are looked for beside the adapter; on Windows in C:\ASK.
+        private static readonly string AskFolder = Environment.OSVersion.Platform == PlatformID.Unix ? AppDomain.CurrentDomain.BaseDirectory : "C:\\ASK";
+        private static readonly string AskControlPath = Path.Combine(AskFolder, "ASK_askcontrol.exe");
+        private static readonly string AskGuardPath = Path.Combine(AskFolder, "ask_guard.exe");
 
         /// <summary>
         /// Runs the version check, then the controller, then the guard, and stops at the first

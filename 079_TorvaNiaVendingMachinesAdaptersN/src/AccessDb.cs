@@ -10,7 +10,7 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
     /// Reads storage positions and shelf groups for one box from the machine's Jet database. Each
     /// call opens and closes its own connection.
     /// </summary>
-    public class AccessDb
+    public partial class AccessDb
     {
         /// <summary>
         /// "&lt;filepath&gt;" is replaced with DatabasePath on every call; the template field
@@ -27,6 +27,8 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
         /// </summary>
         public List<Ask200Location> GetLocations(short boxNo)
         {
+            if (StandIn != null)
+                return StandIn.GetLocations(boxNo);
             if (string.IsNullOrWhiteSpace(DatabasePath))
             {
                 throw new Exception("AccessDb: Database path is not set.");
@@ -94,6 +96,8 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
         /// </summary>
         public List<Ask200Shelf> GetShelfList(short boxNo)
         {
+            if (StandIn != null)
+                return StandIn.GetShelfList(boxNo);
             OleDbConnection conn = null;
 
             if (string.IsNullOrWhiteSpace(DatabasePath))

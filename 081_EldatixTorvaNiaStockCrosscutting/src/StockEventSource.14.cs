@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Crosscutting;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 using Eldatix.TorvaNia.Domain.Services.EventSource;

@@ -1,5 +1,6 @@
 using System.Diagnostics.Tracing;
 using Eldatix.TorvaNia.Domain.Services.EventSource;
+using EventTags = Eldatix.TorvaNia.Stock.Crosscutting.StockEventSource.Tags;
 
 namespace Eldatix.TorvaNia.Stock.Crosscutting
 {

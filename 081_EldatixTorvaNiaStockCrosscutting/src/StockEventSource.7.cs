@@ -2,6 +2,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
 {
     using System.Diagnostics.Tracing;
     using Eldatix.TorvaNia.Domain.Services.EventSource;
+    using EventTags = StockEventSource.Tags;
 
     /// <summary>
     /// Customization of event source offered by ETW (Event Tracing for Window).

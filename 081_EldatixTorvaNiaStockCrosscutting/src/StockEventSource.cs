@@ -1,7 +1,8 @@
 using System;
 using System.Diagnostics.Tracing;
 using Eldatix.TorvaNia.Domain.Services.EventSource;
-using TorvaNia.Infrastructure.Logging.StorageEventListener;
+using static TorvaNia.Infrastructure.Logging.StorageEventListener;
+using EventTags = Eldatix.TorvaNia.Stock.Crosscutting.StockEventSource.Tags;
 
 namespace Eldatix.TorvaNia.Stock.Crosscutting
 {

@@ -518,11 +518,9 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
                     VendingMachinesEventSource.Log.Failure(
                         $"Failed to initialize adapter {request.AdapterType} on com port {request.ComPortNumber}, ip {request.IPAddress}, box '{request.BoxNumber}'");
                     hasFailed = true;
-                    return;
                 }
-
                 // For Initialize, initializing the adapter is the whole operation.
-                if (request.OperationType != OperationType.Initialize)
+                else if (request.OperationType != OperationType.Initialize)
                 {
                     if (request.OperationType == OperationType.PickMany)
                     {
