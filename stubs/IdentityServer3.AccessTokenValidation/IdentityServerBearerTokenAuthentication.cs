@@ -61,10 +61,6 @@ namespace IdentityServer3.AccessTokenValidation
                 }
             }
 
-            // Code behind reads the user from the thread too: it gets this request's user, anonymous
-            // without a valid token, never one left there by an earlier request.
-            Thread.CurrentPrincipal = principal ?? new ClaimsPrincipal(new ClaimsIdentity());
-
             await Next.Invoke(context).ConfigureAwait(false);
         }
 

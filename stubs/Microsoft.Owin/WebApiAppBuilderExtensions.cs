@@ -35,6 +35,7 @@ namespace System.Web.Http.Owin
     using System.Linq;
     using System.Net;
     using System.Net.Http;
+    using System.Security.Claims;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Web.Http.Controllers;
@@ -88,6 +89,10 @@ namespace System.Web.Http.Owin
                     || (_errorDetailPolicy != IncludeErrorDetailPolicy.Never && isLocal),
                 VirtualPathRoot = string.IsNullOrEmpty(owinRequest.PathBase.Value) ? "/" : owinRequest.PathBase.Value,
             });
+
+            // As Web API's OWIN request context does, the request's user is the thread's user too: code behind that
+            // reads the thread gets this request's user (anonymous without one), never one left by an earlier request.
+            Thread.CurrentPrincipal = owinRequest.User ?? new ClaimsPrincipal(new ClaimsIdentity());
 
             using (request)
             using (var sent = await _invoker.SendAsync(request, owinRequest.CallCancelled).ConfigureAwait(false))
