@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using System.Threading.Tasks;
+using System.Linq;
 using Eldatix.AP.SingleInstanceApplication;
 using Xunit;
 
@@ -9,50 +9,78 @@ namespace AP.Tests
     public class SingleInstanceTests
     {
         [Fact]
-        public async Task Second_start_forwards_its_arguments_to_the_first_and_exits()
+        public void Second_start_forwards_its_arguments_to_the_first_and_exits()
         {
-            var name = "AP.Tests-" + Guid.NewGuid().ToString("N");
-            var received = new TaskCompletionSource<string[]>();
-            var first = new SecondInstanceProgram.App(name, args => received.TrySetResult(args));
+            AssertSecondStartForwards("AP.Tests-" + Guid.NewGuid().ToString("N"), "alpha", "beta");
+        }
 
-            var second = Process.Start(new ProcessStartInfo(new Uri(typeof(SecondInstanceProgram).Assembly.CodeBase).LocalPath, name + " alpha beta")
+        /// <summary>
+        /// Both instances run as processes of their own, so that no IPC channel listens in the test host when it exits.
+        /// </summary>
+        internal static void AssertSecondStartForwards(string name, params string[] arguments)
+        {
+            using (var first = Start(name, true))
+            {
+                Assert.Equal("ready", first.StandardOutput.ReadLine());
+                using (var second = Start(name + " " + string.Join(" ", arguments), false))
+                {
+                    var errors = second.StandardError.ReadToEndAsync();
+                    Assert.True(second.WaitForExit(30000));
+                    Assert.True(second.ExitCode == 0, errors.Result);
+                }
+
+                first.StandardInput.WriteLine();
+                Assert.Equal(string.Join(" ", new[] { name }.Concat(arguments)), first.StandardOutput.ReadLine());
+                Assert.True(first.WaitForExit(30000));
+            }
+        }
+
+        private static Process Start(string arguments, bool first)
+        {
+            return Process.Start(new ProcessStartInfo(new Uri(typeof(SecondInstanceProgram).Assembly.CodeBase).LocalPath, arguments)
             {
                 UseShellExecute = false,
-                RedirectStandardError = true,
+                RedirectStandardInput = first,
+                RedirectStandardOutput = first,
+                RedirectStandardError = !first,
             });
-            var errors = second.StandardError.ReadToEndAsync();
-            Assert.True(second.WaitForExit(30000));
-            Assert.True(second.ExitCode == 0, await errors);
-
-            Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(10000)));
-            Assert.Equal(new[] { name, "alpha", "beta" }, await received.Task);
-            GC.KeepAlive(first);
         }
     }
 
     /// <summary>
-    /// Started by the single-instance test as the second instance: it forwards its arguments and exits.
+    /// Started by the single-instance tests as each instance. The second forwards its arguments and exits; the first says
+    /// it is ready, and once told, prints what the second forwarded and exits.
     /// </summary>
     public static class SecondInstanceProgram
     {
         public static void Main(string[] args)
         {
-            new App(args[0], null);
+            var app = new App(args[0]);
+            Console.WriteLine("ready");
+            Console.ReadLine();
+            Console.WriteLine(string.Join(" ", app.Received ?? new string[0]));
+            app.Singleton.Exit(0);
         }
 
-        public sealed class App : SingleInstanceConsoleApplication
+        private sealed class App : SingleInstanceConsoleApplication
         {
-            private readonly Action<string[]> _onNextInstance;
-
-            public App(string name, Action<string[]> onNextInstance)
+            public App(string name)
                 : base(name, SingleAppInstanceMode.UserWide)
             {
-                _onNextInstance = onNextInstance;
+            }
+
+            public SingletonApplication Singleton { get; private set; }
+
+            public string[] Received { get; private set; }
+
+            protected override void OnStartupFirstInstance(SingletonApplication singletonApplication, string[] args)
+            {
+                Singleton = singletonApplication;
             }
 
             protected override void OnStartupNextInstance(SingletonApplication singletonApplication, string[] args)
             {
-                _onNextInstance?.Invoke(args);
+                Received = args;
             }
         }
     }
