@@ -1,6 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Web.Http.Results;
 using Autofac;
+using Eldatix.TorvaNia.Infrastructure.Data;
+using Eldatix.TorvaNia.Settings.Administration.Services;
+using Eldatix.TorvaNia.Settings.Controllers;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Settings.Crosscutting;
 using Eldatix.TorvaNia.Settings.Services.Validation;
@@ -23,6 +28,30 @@ namespace TorvaNia.Services.Tests
             public string GetId() => System.Guid.NewGuid().ToString();
             public IReadOnlyCollection<string> GetIds(int count) => Enumerable.Range(0, count).Select(x => GetId()).ToList();
             public int DeleteAll(string[] idsExcludeFilter = null) => Items.RemoveAll(x => idsExcludeFilter == null || !idsExcludeFilter.Contains(x.Id));
+        }
+
+        private sealed class InMemoryCustomerSettingsRepository : ICustomerSettingsRepository
+        {
+            public IQueryable<CustomerSettings> Get() => Enumerable.Empty<CustomerSettings>().AsQueryable();
+            public CustomerSettings Get(string id) => null;
+            public void Add(CustomerSettings item) { }
+            public bool Update(CustomerSettings item, string id) => false;
+            public bool Delete(string id) => false;
+            public bool Delete(CustomerSettings item) => false;
+            public string GetId() => System.Guid.NewGuid().ToString();
+            public IReadOnlyCollection<string> GetIds(int count) => Enumerable.Range(0, count).Select(x => GetId()).ToList();
+            public int DeleteAll(string[] idsExcludeFilter = null) => 0;
+        }
+
+        [Fact]
+        public void A_customer_without_a_logo_gets_the_placeholder_image()
+        {
+            var controller = new CustomerSettingsController(new CustomerSettingsService(new InMemoryCustomerSettingsRepository(), new ObjectCopier()));
+
+            var response = ((ResponseMessageResult)controller.GetCustomerLogo()).Response;
+
+            Assert.Equal("image/png", response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, response.Content.ReadAsByteArrayAsync().Result.Take(4));
         }
 
         [Fact]
