@@ -161,7 +161,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
                 {
                     // A readable poll with nothing available means the peer closed the connection,
                     // so the loop ends.
-                    if (_clientSocket.Poll(0, SelectMode.SelectRead))
+                    if (_clientSocket.Poll(0, SelectMode.SelectRead) && _clientSocket.Available == 0)
                     {
                         break;
                     }

@@ -80,6 +80,7 @@ namespace NORBETRA_L_03
             // Subscribed after OpenSerial because OpenSerial replaces mySerial with a new
             // instance. A handler attached earlier would stay on the discarded one.
             mySerial.DataReceived += new SerialDataReceivedEventHandler(mySerial_DataReceived);
+            SerialDataReceivedWatch.Start(mySerial, mySerial_DataReceived);
 
             this.readTimer = new System.Timers.Timer();
             this.readTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.ReadTimer_Elapsed);

@@ -48,6 +48,7 @@ namespace NORBETRA_L_05
             // This must come after OpenSerial, which replaces mySerial; a handler attached earlier
             // would sit on the discarded port.
             this.mySerial.DataReceived += new SerialDataReceivedEventHandler(this.mySerial_DataReceived);
+            SerialDataReceivedWatch.Start(this.mySerial, this.mySerial_DataReceived);
             this.readTimer = new Timer();
             this.readTimer.Elapsed += new ElapsedEventHandler(this.ReadTimer_Elapsed);
             this.readTimer.Interval = 500.0;

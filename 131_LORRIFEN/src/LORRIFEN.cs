@@ -114,6 +114,7 @@ namespace LORRIFEN
 
             //创建串口通信数据接受事件
             mySerial.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(mySerial_DataReceived);
+            SerialDataReceivedWatch.Start(mySerial, mySerial_DataReceived);
 
             //创建定时器用于读取门的开关状态
             this.readTDoorTimer = new System.Timers.Timer();

@@ -17,6 +17,7 @@ namespace VendingMachines.Simulators
         private readonly TcpListener _listener;
         private readonly CancellationTokenSource _stop = new CancellationTokenSource();
         private readonly List<TcpClient> _clients = new List<TcpClient>();
+        private readonly List<Writer> _writers = new List<Writer>();
         private readonly char _terminator;
 
         protected LineServer(int port, char terminator)
@@ -67,8 +68,13 @@ namespace VendingMachines.Simulators
             var writer = new Writer(stream);
             var buffer = new byte[4096];
             var pending = new StringBuilder();
+            lock (_writers)
+            {
+                _writers.Add(writer);
+            }
             try
             {
+                OnConnected(writer);
                 int count;
                 while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {
@@ -96,11 +102,38 @@ namespace VendingMachines.Simulators
             }
             finally
             {
+                lock (_writers)
+                {
+                    _writers.Remove(writer);
+                }
                 client.Close();
             }
         }
 
+        /// <summary>
+        /// Called when a client connects, before its first line is read (a device that reports on its own).
+        /// </summary>
+        protected virtual void OnConnected(Writer writer)
+        {
+        }
+
         protected abstract void OnLine(string line, Writer writer);
+
+        /// <summary>
+        /// Writes the text to every connected client.
+        /// </summary>
+        protected void WriteToAll(string text)
+        {
+            Writer[] writers;
+            lock (_writers)
+            {
+                writers = _writers.ToArray();
+            }
+            foreach (var writer in writers)
+            {
+                writer.Write(text);
+            }
+        }
 
         /// <summary>
         /// Runs the action after the delay, off the reading thread (a device answering later).

@@ -4,39 +4,31 @@ namespace VendingMachines.Simulators
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Net;
-    using System.Net.Sockets;
-    using System.Text;
-    using System.Threading;
-    using System.Threading.Tasks;
     using System.Xml.Linq;
 
     /// <summary>
     /// TB_control: answers each command with an "answer" frame carrying the command id, replies to a
-    /// "state" request with the state of every cabinet, and sends the state to every client whenever
-    /// it changes. Cabinets are known by serial number; positions are the shelf/position marks that exist.
+    /// "state" request with the state of every cabinet and to LAYOUT with the layout of every cabinet,
+    /// and sends the state to every client on connecting and whenever it changes. Cabinets are known by
+    /// serial number; positions are the shelf/position marks TB_control knows (the shelf is the first two
+    /// characters), found again among the fitted ones by a search (ACDFINDGROUP, ACDFINDPOSITION).
     /// </summary>
-    public sealed class TbControlSimulator : IDisposable
+    public sealed class TbControlSimulator : LineServer
     {
         public const int Idle = 1000;
         public const int Busy = 2000;
         public const int Sleep = 5555;
+        public const int Searching = 9999;
         public const int DoorInput = 1;
         public const int RoloInput = 2;
         private const char STX = (char)2;
         private const char ETX = (char)3;
 
-        private readonly TcpListener _listener;
-        private readonly CancellationTokenSource _stop = new CancellationTokenSource();
-        private readonly List<NetworkStream> _clients = new List<NetworkStream>();
         private readonly Dictionary<long, Cabinet> _cabinets = new Dictionary<long, Cabinet>();
 
-        public TbControlSimulator(int port = 0)
+        public TbControlSimulator(int port = 0) : base(port, ETX)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
         }
-
-        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         /// <summary>
         /// Every command received, as "COMMAND serial param=value ...".
@@ -48,6 +40,18 @@ namespace VendingMachines.Simulators
         /// </summary>
         public int StepMs { get; set; } = 1500;
 
+        /// <summary>
+        /// Shelf width in mm, shared out evenly among the positions of a shelf.
+        /// </summary>
+        public int ShelfWidth { get; set; } = 600;
+
+        /// <summary>
+        /// Distance between shelves in mm.
+        /// </summary>
+        public int ShelfHeight { get; set; } = 100;
+
+        public int ShelfDepth { get; set; } = 300;
+
         public class Cabinet
         {
             public long SerialNo;
@@ -56,15 +60,21 @@ namespace VendingMachines.Simulators
             public int Output;
             public int Step = 100;
             public long Counter;
+            /// <summary>
+            /// Positions TB_control knows (ISSUE, FIND, LAYOUT).
+            /// </summary>
             public HashSet<string> Positions = new HashSet<string>();
+            /// <summary>
+            /// Positions fitted in the cabinet (what a search finds).
+            /// </summary>
+            public HashSet<string> Fitted = new HashSet<string>();
+            /// <summary>
+            /// Shelves fitted in the cabinet, by name.
+            /// </summary>
+            public SortedSet<string> Shelves = new SortedSet<string>(StringComparer.Ordinal);
         }
 
-        public TbControlSimulator Start()
-        {
-            _listener.Start();
-            Task.Run(AcceptAsync);
-            return this;
-        }
+        public static string ShelfOf(string position) => position.Length > 2 ? position.Substring(0, 2) : position;
 
         /// <summary>
         /// Connects a cabinet; every client is sent the new state.
@@ -73,6 +83,8 @@ namespace VendingMachines.Simulators
         {
             var cabinet = new Cabinet { SerialNo = serialNo, Input = input };
             cabinet.Positions.UnionWith(positions);
+            cabinet.Fitted.UnionWith(positions);
+            cabinet.Shelves.UnionWith(positions.Select(ShelfOf));
             lock (_cabinets)
             {
                 _cabinets[serialNo] = cabinet;
@@ -98,63 +110,17 @@ namespace VendingMachines.Simulators
             Broadcast(StateFrame());
         }
 
-        private async Task AcceptAsync()
+        protected override void OnConnected(Writer writer)
         {
-            while (!_stop.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await _listener.AcceptTcpClientAsync().ConfigureAwait(false);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-
-                var stream = client.GetStream();
-                lock (_clients)
-                {
-                    _clients.Add(stream);
-                }
-                Write(stream, StateFrame());
-                var _ = Task.Run(() => Serve(client, stream));
-            }
+            writer.Write(STX + StateFrame() + ETX);
         }
 
-        private void Serve(TcpClient client, NetworkStream stream)
+        protected override void OnLine(string line, Writer writer)
         {
-            var buffer = new byte[4096];
-            var pending = new StringBuilder();
-            try
+            var reply = Handle(XElement.Parse(line.TrimStart(STX, '\uFEFF')));
+            if (reply != null)
             {
-                int count;
-                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
-                {
-                    pending.Append(Encoding.UTF8.GetString(buffer, 0, count));
-                    int end;
-                    while ((end = pending.ToString().IndexOf(ETX)) >= 0)
-                    {
-                        var frame = pending.ToString(0, end).TrimStart(STX, '\uFEFF');
-                        pending.Remove(0, end + 1);
-                        var reply = Handle(XElement.Parse(frame));
-                        if (reply != null)
-                        {
-                            Write(stream, reply);
-                        }
-                    }
-                }
-            }
-            catch (Exception)
-            {
-            }
-            finally
-            {
-                lock (_clients)
-                {
-                    _clients.Remove(stream);
-                }
-                client.Close();
+                writer.Write(STX + reply + ETX);
             }
         }
 
@@ -220,6 +186,28 @@ namespace VendingMachines.Simulators
                         Later(seconds * 1000, () => Change(serialNo, x => x.Input &= ~RoloInput));
                     }
                     return Answer(id, 0);
+                case "ACDFINDGROUP":
+                case "ACDFINDPOSITION":
+                    // A search of the whole cabinet, or of one shelf (its number), finds the fitted
+                    // positions there; TB_control then knows those instead of the ones it had.
+                    Func<string, bool> searched = x => true;
+                    if (command == "ACDFINDPOSITION")
+                    {
+                        var shelf = int.Parse(param["shelf"]);
+                        searched = x => int.TryParse(ShelfOf(x), out var n) && n == shelf;
+                    }
+                    Later(0, () => Change(serialNo, x => x.State = Searching));
+                    Later(StepMs, () => Change(serialNo, x =>
+                    {
+                        var found = x.Fitted.Where(searched).ToList();
+                        x.Positions.RemoveWhere(p => searched(p));
+                        x.Positions.UnionWith(found);
+                        x.Shelves.UnionWith(found.Select(ShelfOf));
+                        x.State = Idle;
+                    }));
+                    return Answer(id, 0);
+                case "LAYOUT":
+                    return LayoutFrame();
                 case "HOME":
                     Later(0, () => Change(serialNo, x => { x.State = Idle; x.Step = 100; }));
                     return Answer(id, 0);
@@ -250,47 +238,33 @@ namespace VendingMachines.Simulators
             }
         }
 
+        /// <summary>
+        /// The layout of every cabinet: shelves bottom up, each with its positions side by side,
+        /// sharing the shelf width.
+        /// </summary>
+        private string LayoutFrame()
+        {
+            lock (_cabinets)
+            {
+                var content = new XElement("content", _cabinets.Values.Select(x => new XElement("TB", new XAttribute("id", 0),
+                    new XElement("serial_number", x.SerialNo), new XElement("state", 0),
+                    new XElement("cabinets", x.Shelves.Select((shelf, i) =>
+                    {
+                        var positions = x.Positions.Where(p => ShelfOf(p) == shelf).OrderBy(p => p, StringComparer.Ordinal).ToList();
+                        var width = positions.Count == 0 ? ShelfWidth : ShelfWidth / positions.Count;
+                        return new XElement("shelf", new XAttribute("order", i + 1), new XElement("name", shelf),
+                            positions.Select((p, j) => new XElement("position", new XAttribute("order", j + 1),
+                                new XElement("name", p), new XElement("status", 0), new XElement("code", 1),
+                                new XElement("dimensions", new XElement("axisx", j * width), new XElement("axisy", i * ShelfHeight),
+                                    new XElement("width", width), new XElement("height", ShelfHeight), new XElement("depth", ShelfDepth)))));
+                    })))));
+                return new XElement("root", new XElement("type", "layout"), content).ToString(SaveOptions.DisableFormatting);
+            }
+        }
+
         private void Broadcast(string frame)
         {
-            NetworkStream[] clients;
-            lock (_clients)
-            {
-                clients = _clients.ToArray();
-            }
-            foreach (var client in clients)
-            {
-                Write(client, frame);
-            }
-        }
-
-        private static void Write(NetworkStream stream, string frame)
-        {
-            var bytes = Encoding.UTF8.GetBytes(STX + frame + ETX);
-            lock (stream)
-            {
-                try
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-                catch (Exception)
-                {
-                }
-            }
-        }
-
-        private void Later(int delayMs, Action action)
-        {
-            Task.Delay(delayMs, _stop.Token).ContinueWith(t => { if (!t.IsCanceled) action(); });
-        }
-
-        public void Dispose()
-        {
-            _stop.Cancel();
-            _listener.Stop();
-            lock (_clients)
-            {
-                _clients.ForEach(x => x.Close());
-            }
+            WriteToAll(STX + frame + ETX);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
@@ -15,12 +17,14 @@ namespace VendingAdapters.Tests
     [Collection("TB_control")]
     public class LantarioTB300ServiceTests
     {
-        internal static readonly TbControlSimulator Control = new TbControlSimulator(0).Start();
+        internal static readonly TbControlSimulator Control = (TbControlSimulator)new TbControlSimulator(0).Start();
+        private static readonly string Folder = Path.Combine(Path.GetTempPath(), "tb300-" + Guid.NewGuid().ToString("N"));
 
         internal static ServiceHarness Use(string storageDeviceId, long serialNo, string version = "2.5.*")
         {
             LantarioTB300Settings.Instance.IsTest = false;
             LantarioTB300Settings.Instance.TBControlVersion = new[] { version };
+            LantarioTB300Settings.Instance.LocationConfigPath = Path.Combine(Directory.CreateDirectory(Folder).FullName, "location.csv");
             return new ServiceHarness(storageDeviceId, "Lantario", ipAddress: $"127.0.0.1:{Control.Port}", serialNumber: serialNo.ToString(), comPort: 0);
         }
 
@@ -85,6 +89,37 @@ namespace VendingAdapters.Tests
             Assert.Equal(new[] { "FIND 7304 position=34 show=1", "OUTPUT 7304 id=2 activate=1 timeout=0", "OUTPUT 7304 id=2 activate=0 timeout=0" }, Commands(7304));
             Assert.DoesNotContain(EventType.Failure, vending.Events);
         });
+
+        [Fact(Timeout = 90000)]
+        public Task Rescan_SearchesTheCabinet_WritesTheLocationsFileFromItsLayout() => Task.Run(() =>
+        {
+            Control.AddCabinet(7307, 0, "0101", "0102");
+            Control.Change(7307, x => { x.Fitted.Add("0201"); x.Shelves.Add("03"); });
+            var vending = Use("S-TB300-Rescan", 7307);
+
+            vending.Service.RescanConfiguration((int)AdapterType.LantarioTB300, null, vending.Device);
+
+            Assert.True(vending.WaitFor(EventType.RescanConfigurationFinished, 60000), string.Join(",", vending.Events) + "|" + string.Join(",", Commands(7307)));
+            Assert.Contains("ACDFINDGROUP 7307", Commands(7307));
+            Assert.Equal(new[]
+            {
+                "1",
+                "1;1;0101;    0.00;    0.00;2;  300.00;  300.00;1",
+                "1;1;0102;  300.00;    0.00;2;  300.00;  300.00;1",
+                "1;1;0201;    0.00;  100.00;2;  600.00;  300.00;1",
+                "1;1;0300;    0.00;    0.00;2;    0.00;    0.00;0",
+            }, File.ReadAllLines(vending.Last(EventType.RescanConfigurationFinished).Location));
+        });
+
+        [Fact(Timeout = 60000)]
+        public Task Layout_ListsTheShelvesOfTheCabinet() => Task.Run(async () =>
+        {
+            Control.AddCabinet(7308, 0, "0105", "0201", "0202");
+            var vending = Use("S-TB300-Layout", 7308);
+
+            Assert.Equal(new[] { "01", "02" }, await vending.Service.GetLantarioLayoutAsync((int)AdapterType.LantarioTB300, vending.Device));
+            Assert.Equal(new[] { "LAYOUT 7308 level=0" }, Commands(7308));
+        });
     }
 
     [Collection("TB_control")]
@@ -115,6 +150,25 @@ namespace VendingAdapters.Tests
             Assert.True(vending.WaitFor(EventType.Failure, 20000), string.Join(",", vending.Events) + "|" + string.Join(",", LantarioTB300ServiceTests.Commands(7306)));
             Assert.Contains("IncorrectMachineConfiguration", vending.Last(EventType.Failure).EventContext.ToString());
             Assert.Equal(new[] { "FIND 7306 position=99 show=1" }, LantarioTB300ServiceTests.Commands(7306));
+        });
+
+        [Fact(Timeout = 90000)]
+        public Task RescanOfShelves_SearchesOnlyTheFittedShelvesAsked_KeepsTheOthers() => Task.Run(() =>
+        {
+            LantarioTB300ServiceTests.Control.AddCabinet(7309, 0, "0101", "0201");
+            LantarioTB300ServiceTests.Control.Change(7309, x => { x.Fitted.Add("0102"); x.Fitted.Remove("0201"); x.Fitted.Add("0202"); });
+            var vending = LantarioTB300ServiceTests.Use("S-TB300-RescanShelves", 7309);
+
+            vending.Service.RescanConfiguration((int)AdapterType.LantarioTB300, new[] { "2", "5" }, vending.Device);
+
+            Assert.True(vending.WaitFor(EventType.RescanConfigurationFinished, 60000), string.Join(",", vending.Events) + "|" + string.Join(",", LantarioTB300ServiceTests.Commands(7309)));
+            Assert.Equal(new[] { "ACDFINDPOSITION 7309 shelf=2" }, LantarioTB300ServiceTests.Commands(7309).Where(x => x.StartsWith("ACDFIND")));
+            Assert.Equal(new[]
+            {
+                "1",
+                "1;1;0101;    0.00;    0.00;2;  600.00;  300.00;1",
+                "1;1;0202;    0.00;  100.00;2;  600.00;  300.00;1",
+            }, File.ReadAllLines(vending.Last(EventType.RescanConfigurationFinished).Location));
         });
     }
 }

@@ -66,6 +66,7 @@ namespace TorvaNia.VendingMachines.Adapters
         {
             switch (operationType)
             {
+                case OperationType.Open:
                 case OperationType.Unlock:
                     ValidatePickLocations(operationSettings, false, false, GetName());
                     return Open(operationSettings);
