@@ -4,9 +4,7 @@ namespace VendingMachines.Simulators
 {
     using System;
     using System.Collections.Generic;
-    using System.IO.Ports;
     using System.Linq;
-    using System.Threading;
 
     /// <summary>
     /// 9600 8N1. Board frames "55 addr cmd 00 00 00 port sum" (sum = low byte of the sum of the first seven bytes):
@@ -18,29 +16,22 @@ namespace VendingMachines.Simulators
     /// 32-bit pulse count in data, 29 stops, 30 reads the motor, answered "01 01" while it runs, else "01 02".
     /// Frames with a wrong sum are not obeyed.
     /// </summary>
-    public sealed class LorrifenSimulator : IDisposable
+    public sealed class LorrifenSimulator : SerialLine
     {
         private const int DoorBoard = 3;
         private const int DoorOpenPort = 6;
         private const int DoorClosePort = 5;
 
-        private readonly SerialPort _port;
-        private readonly Thread _reader;
-        private readonly List<byte> _buffer = new List<byte>();
-        private readonly List<string> _frames = new List<string>();
         private readonly List<string> _badFrames = new List<string>();
         private readonly HashSet<int> _outputs = new HashSet<int>();
         private readonly List<string> _signals = new List<string>();
-        private volatile bool _stop;
         private DateTime? _arrivalDue;
         private DateTime _motorRunsUntil;
 
         public LorrifenSimulator(string devicePath)
+            : base(devicePath, 20)
         {
-            _port = new SerialPort(devicePath, 9600, Parity.None, 8, StopBits.One) { ReadTimeout = 20 };
-            _port.Open();
-            _reader = new Thread(Run) { IsBackground = true };
-            _reader.Start();
+            Open();
         }
 
         /// <summary>
@@ -77,17 +68,14 @@ namespace VendingMachines.Simulators
         /// <summary>
         /// Every frame with a right sum, in hex ("55 03 10 00 00 00 00 68"), in the order received.
         /// </summary>
-        public string[] Frames
-        {
-            get { lock (_frames) return _frames.ToArray(); }
-        }
+        public string[] Frames => RecordedFrames.Select(Hex).ToArray();
 
         /// <summary>
         /// Frames with a wrong sum and bytes that start no frame.
         /// </summary>
         public string[] BadFrames
         {
-            get { lock (_frames) return _badFrames.ToArray(); }
+            get { lock (_badFrames) return _badFrames.ToArray(); }
         }
 
         public bool IsOn(int board, int port)
@@ -95,60 +83,40 @@ namespace VendingMachines.Simulators
             lock (_outputs) return _outputs.Contains(board * 256 + port);
         }
 
-        public void Dispose()
+        protected override void OnReceived()
         {
-            _stop = true;
-            _reader.Join(1000);
-            _port.Close();
+            while (TakeFrame(out var frame))
+            {
+                OnFrame(frame);
+            }
         }
 
-        private void Run()
+        protected override void OnTick()
         {
-            var chunk = new byte[256];
-            while (!_stop)
+            if (_arrivalDue != null && DateTime.UtcNow >= _arrivalDue)
             {
-                try
-                {
-                    var count = _port.Read(chunk, 0, chunk.Length);
-                    _buffer.AddRange(chunk.Take(count));
-                    while (TakeFrame(out var frame))
-                    {
-                        OnFrame(frame);
-                    }
-                }
-                catch (TimeoutException)
-                {
-                }
-                catch (Exception) when (_stop)
-                {
-                    return;
-                }
-
-                if (_arrivalDue != null && DateTime.UtcNow >= _arrivalDue)
-                {
-                    _arrivalDue = null;
-                    Position = string.Join(" ", _signals.Skip(Math.Max(0, _signals.Count - 2)));
-                    Write(0x32, 0x32);
-                }
+                _arrivalDue = null;
+                Position = string.Join(" ", _signals.Skip(Math.Max(0, _signals.Count - 2)));
+                Write(0x32, 0x32);
             }
         }
 
         private bool TakeFrame(out byte[] frame)
         {
             frame = null;
-            while (_buffer.Count > 0 && _buffer[0] != 0x55 && _buffer[0] != 0x01)
+            while (Pending.Count > 0 && Pending[0] != 0x55 && Pending[0] != 0x01)
             {
-                Record(_badFrames, new[] { _buffer[0] });
-                _buffer.RemoveAt(0);
+                RecordBad(new[] { Pending[0] });
+                Pending.RemoveAt(0);
             }
 
-            if (_buffer.Count < 3)
+            if (Pending.Count < 3)
                 return false;
-            var length = _buffer[0] == 0x55 ? 8 : 3 + _buffer[2] + 2;
-            if (_buffer.Count < length)
+            var length = Pending[0] == 0x55 ? 8 : 3 + Pending[2] + 2;
+            if (Pending.Count < length)
                 return false;
-            frame = _buffer.Take(length).ToArray();
-            _buffer.RemoveRange(0, length);
+            frame = Pending.Take(length).ToArray();
+            Pending.RemoveRange(0, length);
             return true;
         }
 
@@ -157,7 +125,10 @@ namespace VendingMachines.Simulators
             var board = frame[0] == 0x55;
             var sum = frame.Take(frame.Length - (board ? 1 : 2)).Sum(x => x);
             var right = board ? frame[7] == sum % 256 : frame[frame.Length - 2] == sum / 256 && frame[frame.Length - 1] == sum % 256;
-            Record(right ? _frames : _badFrames, frame);
+            if (right)
+                Record(frame);
+            else
+                RecordBad(frame);
             if (!right || Silent)
                 return;
 
@@ -221,14 +192,11 @@ namespace VendingMachines.Simulators
             return frame;
         }
 
-        private void Record(List<string> list, byte[] frame)
-        {
-            lock (_frames) list.Add(BitConverter.ToString(frame).Replace('-', ' '));
-        }
+        private static string Hex(byte[] frame) => BitConverter.ToString(frame).Replace('-', ' ');
 
-        private void Write(params byte[] bytes)
+        private void RecordBad(byte[] frame)
         {
-            _port.Write(bytes, 0, bytes.Length);
+            lock (_badFrames) _badFrames.Add(Hex(frame));
         }
     }
 }

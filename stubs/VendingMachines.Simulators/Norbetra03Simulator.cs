@@ -3,7 +3,6 @@ namespace VendingMachines.Simulators
 {
     using System;
     using System.Collections.Generic;
-    using System.IO.Ports;
     using System.Linq;
     using System.Threading;
 
@@ -16,7 +15,7 @@ namespace VendingMachines.Simulators
     /// releases the door, which the user then opens and closes again (closing latches it). Frames with a wrong checksum are
     /// dropped.
     /// </summary>
-    public class Norbetra03Simulator : IDisposable
+    public class Norbetra03Simulator : SerialLine
     {
         private const byte Header = 0x55;
         private const byte ReadDoorCode = 0x10;
@@ -25,23 +24,16 @@ namespace VendingMachines.Simulators
         private const byte AllOffCode = 0x13;
         private const byte DoorLockPort = 0x10;
 
-        private readonly SerialPort _port;
-        private readonly Thread _reader;
-        private readonly List<byte> _pending = new List<byte>();
-        private readonly List<byte[]> _frames = new List<byte[]>();
         private readonly object _sync = new object();
-        private volatile bool _stopped;
         private int _column;
         private string _target;
         private int _move;
         private Timer _moveTimer;
 
         public Norbetra03Simulator(string devicePath)
+            : base(devicePath, 200)
         {
-            _port = new SerialPort(devicePath, 9600, Parity.None, 8, StopBits.One) { ReadTimeout = 200 };
-            _port.Open();
-            _reader = new Thread(Read) { IsBackground = true, Name = "NORBETRA-L-03 board" };
-            _reader.Start();
+            Open();
         }
 
         /// <summary>
@@ -78,10 +70,7 @@ namespace VendingMachines.Simulators
         /// <summary>
         /// Every well-formed frame received, in order.
         /// </summary>
-        public byte[][] Frames
-        {
-            get { lock (_sync) return _frames.ToArray(); }
-        }
+        public byte[][] Frames => RecordedFrames;
 
         /// <summary>
         /// The user pulls the door open; only a released door opens.
@@ -110,61 +99,37 @@ namespace VendingMachines.Simulators
         /// <summary>
         /// Writes raw bytes to the driver, as line noise or a garbled reply would reach it.
         /// </summary>
-        public void Send(params byte[] bytes) => _port.Write(bytes, 0, bytes.Length);
+        public void Send(params byte[] bytes) => Write(bytes);
 
         public static byte Checksum(IEnumerable<byte> body) => (byte)(body.Take(7).Sum(x => x) % 256);
 
-        private void Read()
+        protected override void OnReceived()
         {
-            var buffer = new byte[256];
-            while (!_stopped)
+            lock (_sync)
             {
-                int count;
-                try
+                while (Pending.Count > 0)
                 {
-                    count = _port.Read(buffer, 0, buffer.Length);
-                }
-                catch (TimeoutException)
-                {
-                    continue;
-                }
-                catch (Exception)
-                {
-                    return;
-                }
+                    if (Pending[0] != Header)
+                    {
+                        Pending.RemoveAt(0);
+                        continue;
+                    }
 
-                lock (_sync)
-                {
-                    _pending.AddRange(buffer.Take(count));
-                    TakeFrames();
+                    if (Pending.Count < 8)
+                        return;
+
+                    var frame = Pending.Take(8).ToArray();
+                    if (frame[7] != Checksum(frame))
+                    {
+                        RejectedFrames++;
+                        Pending.RemoveAt(0);
+                        continue;
+                    }
+
+                    Pending.RemoveRange(0, 8);
+                    Record(frame);
+                    Handle(frame);
                 }
-            }
-        }
-
-        private void TakeFrames()
-        {
-            while (_pending.Count > 0)
-            {
-                if (_pending[0] != Header)
-                {
-                    _pending.RemoveAt(0);
-                    continue;
-                }
-
-                if (_pending.Count < 8)
-                    return;
-
-                var frame = _pending.Take(8).ToArray();
-                if (frame[7] != Checksum(frame))
-                {
-                    RejectedFrames++;
-                    _pending.RemoveAt(0);
-                    continue;
-                }
-
-                _pending.RemoveRange(0, 8);
-                _frames.Add(frame);
-                Handle(frame);
             }
         }
 
@@ -219,12 +184,10 @@ namespace VendingMachines.Simulators
             }, null, MoveMilliseconds, Timeout.Infinite);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            _stopped = true;
             _moveTimer?.Dispose();
-            _reader.Join(1000);
-            _port.Close();
+            base.Dispose();
         }
     }
 }

@@ -1,11 +1,8 @@
 // Stand-in for the NORBETRA-L-05-2 drawer board (not the real device): answers the driver's frames on a serial line.
 namespace VendingMachines.Simulators
 {
-    using System;
     using System.Collections.Generic;
-    using System.IO.Ports;
     using System.Linq;
-    using System.Threading;
 
     /// <summary>
     /// Frames are seven bytes, AA 55 {board address} {b3} {b4} {b5} {b6}, at 9600 8N1:
@@ -16,26 +13,22 @@ namespace VendingMachines.Simulators
     /// byte, 1 while the drawer is pushed in and 0 while it is pulled out.
     /// An opened drawer stays unlocked until it has been pulled out and pushed in again.
     /// </summary>
-    public sealed class Norbetra05Simulator : IDisposable
+    public sealed class Norbetra05Simulator : SerialLine
     {
         public const int FrameLength = 7;
         public const int StateBytes = 7;
 
-        private readonly SerialPort _port;
         private readonly int[] _boards;
         private readonly object _sync = new object();
         private readonly HashSet<(int Board, int Port)> _unlocked = new HashSet<(int, int)>();
         private readonly HashSet<(int Board, int Port)> _pulledOut = new HashSet<(int, int)>();
-        private readonly List<byte[]> _frames = new List<byte[]>();
-        private Thread _reader;
-        private volatile bool _stopped;
 
         /// <summary>
         /// The boards on the line, by address (default 1 and 2).
         /// </summary>
         public Norbetra05Simulator(string portName, params int[] boards)
+            : base(portName, 100)
         {
-            _port = new SerialPort(portName, 9600, Parity.None, 8, StopBits.One) { ReadTimeout = 100 };
             _boards = boards.Length == 0 ? new[] { 1, 2 } : boards;
         }
 
@@ -47,16 +40,11 @@ namespace VendingMachines.Simulators
         /// <summary>
         /// Every frame received, in order.
         /// </summary>
-        public byte[][] Frames
-        {
-            get { lock (_sync) return _frames.ToArray(); }
-        }
+        public byte[][] Frames => RecordedFrames;
 
         public Norbetra05Simulator Start()
         {
-            _port.Open();
-            _reader = new Thread(Read) { IsBackground = true };
-            _reader.Start();
+            Open();
             return this;
         }
 
@@ -96,39 +84,19 @@ namespace VendingMachines.Simulators
             }
         }
 
-        private void Read()
+        protected override void OnReceived()
         {
-            var buffer = new List<byte>();
-            var chunk = new byte[64];
-            while (!_stopped)
+            while (Pending.Count >= FrameLength)
             {
-                int count;
-                try
+                if (Pending[0] != 0xAA || Pending[1] != 0x55)
                 {
-                    count = _port.Read(chunk, 0, chunk.Length);
-                }
-                catch (TimeoutException)
-                {
+                    Pending.RemoveAt(0);
                     continue;
                 }
-                catch (Exception) when (_stopped)
-                {
-                    return;
-                }
 
-                buffer.AddRange(chunk.Take(count));
-                while (buffer.Count >= FrameLength)
-                {
-                    if (buffer[0] != 0xAA || buffer[1] != 0x55)
-                    {
-                        buffer.RemoveAt(0);
-                        continue;
-                    }
-
-                    var frame = buffer.Take(FrameLength).ToArray();
-                    buffer.RemoveRange(0, FrameLength);
-                    OnFrame(frame);
-                }
+                var frame = Pending.Take(FrameLength).ToArray();
+                Pending.RemoveRange(0, FrameLength);
+                OnFrame(frame);
             }
         }
 
@@ -137,7 +105,7 @@ namespace VendingMachines.Simulators
             byte[] reply = null;
             lock (_sync)
             {
-                _frames.Add(frame);
+                Record(frame);
                 var board = frame[2];
                 if (!_boards.Contains(board))
                     return;
@@ -164,7 +132,7 @@ namespace VendingMachines.Simulators
             }
 
             if (reply != null)
-                _port.Write(reply, 0, reply.Length);
+                Write(reply);
         }
 
         private static IEnumerable<int> OpenedPorts(byte[] frame)
@@ -181,14 +149,6 @@ namespace VendingMachines.Simulators
                 if ((mask & (1 << (port - 1))) != 0)
                     yield return port;
             }
-        }
-
-        public void Dispose()
-        {
-            _stopped = true;
-            _reader?.Join(1000);
-            if (_port.IsOpen)
-                _port.Close();
         }
     }
 }
