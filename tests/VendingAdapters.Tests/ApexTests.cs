@@ -5,17 +5,45 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Azure.Messaging.ServiceBus;
 using Eldatix.TorvaNia.Configuration;
+using Eldatix.TorvaNia.Integration.Apex;
 using Eldatix.TorvaNia.Integration.Apex.Client;
 using Eldatix.TorvaNia.Integration.Apex.Client.Exceptions;
 using Eldatix.TorvaNia.VendingMachines;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ServiceBus.Broker;
 using TorvaNia.VendingMachines.ApexApi;
 using VendingMachines.Simulators;
 using Xunit;
 
 namespace VendingAdapters.Tests
 {
+    /// <summary>
+    /// The Service Bus stand-in on 127.0.0.1 that every Apex adapter of this test run reads: the
+    /// adapters build their bus connection once per process from ServiceBusSettings.
+    /// </summary>
+    internal static class ServiceBusStandIn
+    {
+        public const string Topic = "apex";
+        public const string Subscription = "ApexAdapterSubscribers";
+
+        public static readonly ServiceBusBroker Broker = Start();
+
+        private static ServiceBusBroker Start()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var broker = new ServiceBusBroker(port).AddTopic(Topic, Subscription).Start();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => broker.Dispose();
+            return broker;
+        }
+    }
+
     /// <summary>
     /// The Apex adapter against the Apex API simulator on 127.0.0.1. Customer 7, storage device 3 and
     /// stock location 42 make the allocation instance "7_3-42".
@@ -47,9 +75,12 @@ namespace VendingAdapters.Tests
                 .AddAllocationInstance("code-1", "inst-42", "7_3-42")
                 .Start();
 
+            // TokenProviderFactory builds its token providers once per process from ConnectivitySettings, and
+            // an Apex pick asks it for a token: the shop-floor stub must have set the settings first.
+            GC.KeepAlive(ShopFloorStub.Instance);
             ConnectivitySettings.Instance.ApexAPIBaseUri = _apex.BaseUri;
-            ServiceBusSettings.Instance.ConnectionString = "Endpoint=sb://127.0.0.1/;SharedAccessKeyName=test;SharedAccessKey=dGVzdA==";
-            ServiceBusSettings.Instance.MessagingTopic = "apex";
+            ServiceBusSettings.Instance.ConnectionString = ServiceBusStandIn.Broker.ConnectionString;
+            ServiceBusSettings.Instance.MessagingTopic = ServiceBusStandIn.Topic;
             VendingMachinesSettings.Instance.IsEmulatorEnabled = false;
         }
 
@@ -105,6 +136,40 @@ namespace VendingAdapters.Tests
             ProductSku = "ITEM-42",
             QtyDispensed = quantity
         };
+
+        private static ServiceBusMessage BusMessage(object content) => new ServiceBusMessage(JsonConvert.SerializeObject(content))
+        {
+            ContentType = content.GetType().Name
+        };
+
+        [Fact(Timeout = 60000)]
+        public Task DispenseFromTheBus_ClosesTheLocation_AndMessagesForOthersAreNotTaken() => Task.Run(async () =>
+        {
+            var before = ServiceBusStandIn.Broker.MessageCount(ServiceBusStandIn.Topic, ServiceBusStandIn.Subscription);
+            Assert.True(InitializedAdapter().PickMany(Pick()));
+            var started = WaitForEvent(EventType.UpdateStarted);
+            var lastName = _apex.Users[started.LocationCode].LastName;
+
+            await using (var client = new ServiceBusClient(ServiceBusStandIn.Broker.ConnectionString))
+            {
+                var sender = client.CreateSender(ServiceBusStandIn.Topic);
+                // Another device's dispense, and a device log of our user that is no QTY_TAKEN_ZERO.
+                await sender.SendMessageAsync(BusMessage(new TrajectoryTransaction { Id = "tx-other", CustomerId = 7, StorageDeviceId = "Stock.StorageDevice4", EmployeeId = "99999999", ProductSku = "ITEM-41", QtyDispensed = 1 }));
+                await sender.SendMessageAsync(BusMessage(new TrajectoryDeviceLog { LogId = "log-1", CustomerId = 7, StorageDeviceId = "Stock.StorageDevice3", LogType = "DOOR_OPENED", UserName = "TemporaryUser " + lastName }));
+                await sender.SendMessageAsync(BusMessage(new TrajectoryTransaction { Id = "tx-1", CustomerId = 7, StorageDeviceId = "Stock.StorageDevice3", EmployeeId = started.LocationCode, ProductSku = "ITEM-42", QtyDispensed = 2 }));
+            }
+
+            var closed = WaitForEvent(EventType.LocationClosed, 10000);
+            Assert.NotNull(closed);
+            var transaction = Assert.Single(JArray.Parse(closed.EventContext));
+            Assert.Equal("tx-1", (string)transaction["Id"]);
+            Assert.Equal(2, (int)transaction["QtyDispensed"]);
+            Assert.Equal("Stock.StockLocation42", (string)transaction["StockLocationId"]);
+            Assert.Equal("INACTIVE", _apex.Users.Values.Single(u => u.LastName == lastName).PassportStatus);
+
+            // Only the adapter's own dispense was completed; the other two stay on the subscription.
+            Assert.Equal(before + 2, ServiceBusStandIn.Broker.MessageCount(ServiceBusStandIn.Topic, ServiceBusStandIn.Subscription));
+        });
 
         [Fact(Timeout = 30000)]
         public Task PickMany_GivesATemporaryUserAccessToTheLocation() => Task.Run(() =>
