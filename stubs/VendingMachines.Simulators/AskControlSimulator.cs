@@ -3,6 +3,7 @@
 namespace VendingMachines.Simulators
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -61,7 +62,7 @@ namespace VendingMachines.Simulators
         /// <summary>
         /// Each command received, as "NAME field;field;...".
         /// </summary>
-        public List<string> Commands { get; } = new List<string>();
+        public ConcurrentQueue<string> Commands { get; } = new ConcurrentQueue<string>();
 
         protected override void OnLine(string line, Writer writer)
         {
@@ -74,7 +75,7 @@ namespace VendingMachines.Simulators
             {
                 if (name != "STATE")
                 {
-                    Commands.Add(name + " " + string.Join(";", fields.Skip(1)));
+                    Commands.Enqueue(name + " " + string.Join(";", fields.Skip(1)));
                 }
 
                 switch (name)

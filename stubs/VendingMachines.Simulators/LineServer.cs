@@ -2,6 +2,7 @@
 namespace VendingMachines.Simulators
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Net;
     using System.Net.Sockets;
@@ -29,9 +30,9 @@ namespace VendingMachines.Simulators
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         /// <summary>
-        /// Every line received, in order.
+        /// Every line received, in order (safe to read while clients send).
         /// </summary>
-        public List<string> Received { get; } = new List<string>();
+        public ConcurrentQueue<string> Received { get; } = new ConcurrentQueue<string>();
 
         public LineServer Start()
         {
@@ -89,10 +90,7 @@ namespace VendingMachines.Simulators
                             continue;
                         }
 
-                        lock (Received)
-                        {
-                            Received.Add(line);
-                        }
+                        Received.Enqueue(line);
                         OnLine(line, writer);
                     }
                 }
