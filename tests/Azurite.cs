@@ -20,16 +20,13 @@ namespace TestSupport
         public Azurite()
         {
             int blob = FreePort(), queue = FreePort(), table = FreePort();
-            var start = new ProcessStartInfo("node",
+            _process = Process.Start(new ProcessStartInfo("node",
                 $"\"{FindScript()}\" --silent --inMemoryPersistence --skipApiVersionCheck --loose --blobHost 127.0.0.1 --blobPort {blob} --queueHost 127.0.0.1 --queuePort {queue} --tableHost 127.0.0.1 --tablePort {table}")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
-            };
-            // The serial tests' modem-line stand-in is for Mono's serial ports, not for Node
-            start.EnvironmentVariables.Remove("LD_PRELOAD");
-            _process = Process.Start(start);
+            });
             _process.OutputDataReceived += (s, e) => { };
             _process.ErrorDataReceived += (s, e) => { };
             _process.BeginOutputReadLine();
