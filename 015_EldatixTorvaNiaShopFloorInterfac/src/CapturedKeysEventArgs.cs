@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Eldatix.CD.Module.KeyboardScanner;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Shell
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using Eldatix.TorvaNia.ShopFloorInterface.Shell.Model;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Shell {
     [ValueConversion(typeof (string), typeof (Visibility))]

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Eldatix.CD.Module.KeyboardScanner;
+using Eldatix.TorvaNia.ShopFloorInterface.Shell.Keyboard;
 using Eldatix.TorvaNia.ShopFloorInterface.Shell.Logging;
 using Eldatix.TorvaNia.ShopFloorInterface.Shell.Native;
 

@@ -72,7 +72,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                 .Concat(GetDailyUseTransaction(_withdrawEventService, transactionId, locale, FlowTransactionType.Withdraw))
                 .Concat(GetDailyUseTransaction(_recycleEventService, transactionId, locale, FlowTransactionType.Recycle))
                 .Concat(GetDailyUseTransaction(_scrapEventService, transactionId, locale, FlowTransactionType.Scrap))
-                .Concat(GetDailyUseTransaction(_placementEventService, transactionId, locale, FlowTransactionType.Place))
+                .Concat(GetDailyUseTransaction(_placementEventService, transactionId, locale, FlowTransactionType.Placement))
                 .ToArray();
 
             return Ok(GroupTransactions(transactions));

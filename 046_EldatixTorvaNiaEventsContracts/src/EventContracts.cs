@@ -116,7 +116,10 @@ namespace Eldatix.TorvaNia.Events.Contracts
         PickListCARelation = 103,
         PickListUserRelation = 104,
         PickListUserGroupRelation = 105,
-        System = 106
+        System = 106,
+        SystemFailure = 107,
+        APSAdmin = 108,
+        Accessories = 109
     }
 
     /// <summary>

@@ -1,6 +1,8 @@
 using Autofac;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Client;
 using Eldatix.TorvaNia.Infrastructure.Storage;
+using Eldatix.TorvaNia.Integration.Accessories.Contracts;
+using Eldatix.TorvaNia.Integration.Accessories.Infrastructure;
 using Eldatix.TorvaNia.Integration.Accessories.Contracts.Services;
 using Eldatix.TorvaNia.Stock.DailyUse.Client;
 
@@ -27,6 +29,7 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Services
             // this registration is what keeps it to one.
             builder.RegisterType<ListeningService>().As<IListeningService>().SingleInstance();
             builder.RegisterType<ShopFloorInterfaceRequestService>().As<IShopFloorInterfaceRequestService>().SingleInstance();
+            builder.RegisterType<ClientUpdateAgent>().As<IClientUpdateAgent>().SingleInstance();
             builder.RegisterType<UpdateService>().As<IUpdateService>().SingleInstance();
             builder.RegisterType<UpdateValidationService>().As<IUpdateValidationService>().SingleInstance();
 

@@ -1,9 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
 using Eldatix.TorvaNia.Events.Contracts;
-using Eldatix.TorvaNia.Events.Contracts.Base;
-using Eldatix.TorvaNia.Events.Contracts.Events;
-using Eldatix.TorvaNia.Infrastructure.EntityFramework.Events;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework.Indexes;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
@@ -11,7 +8,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
     using System;
     using System.Data.Entity.Migrations;
     
-    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class CostAllocationSets_DataMigration : DbMigration
     {
         public override void Up()

@@ -14,8 +14,6 @@ using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.DailyUse.Data;
 using Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts;
 using Eldatix.TorvaNia.Stock.DailyUse.Data.Events;
-using Eldatix.TorvaNia.Stock.Data;
-using Eldatix.TorvaNia.Stock.QualityClass;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {

@@ -4,7 +4,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
     using System.Collections.Generic;
     using System.Data.Entity.Migrations;
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class DeleteStockCustomerSettingsView : DbMigration
     {
         public override void Up()

@@ -2,7 +2,6 @@ using System.Data.Entity;
 using System.Data.Entity.ModelConfiguration;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
-using Eldatix.TorvaNia.Stock.Data;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {

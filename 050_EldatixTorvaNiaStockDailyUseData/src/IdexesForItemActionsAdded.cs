@@ -3,7 +3,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
     using System.Data.Entity.Migrations;
     using Eldatix.TorvaNia.Infrastructure.EntityFramework.Indexes;
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class IdexesForItemActionsAdded : DbMigration
     {
         public override void Up()

@@ -3,7 +3,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
     using System;
     using System.Data.Entity.Migrations;
     
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class IsLockedRemovedFromDevice : DbMigration
     {
         public override void Up()

@@ -1,6 +1,7 @@
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {
     using System.Data.Entity.Migrations;
+    using Eldatix.TorvaNia.Domain.Model.Lookups;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class Item_QuantityUnits : DbMigration
@@ -19,13 +20,13 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             AddColumn("Stock.DailyUseItemAction", "DispenseUnitRatio", c => c.Int(nullable: false));
             AddColumn("Stock.DailyUseItemAction", "PurchaseUnit", c => c.Int(nullable: false));
             AddColumn("Stock.DailyUseItemAction", "DispenseUnit", c => c.Int(nullable: false));
-            Sql($"UPDATE [Stock].[Item] SET [PurchaseUnit] = {(int)QuantityUnit.Qty}, [PurchaseUnitRatio] = 1, [DispenseUnitRatio] = 1 WHERE [IsAssembly] = 0");
+            Sql($"UPDATE [Stock].[Item] SET [PurchaseUnit] = {(int)UnitOfMeasure.Qty}, [PurchaseUnitRatio] = 1, [DispenseUnitRatio] = 1 WHERE [IsAssembly] = 0");
             Sql($@"UPDATE [Stock].[DailyUseItemAction] 
-                    SET [PurchaseUnitRatio] = 1, [PurchaseUnit] = {(int)QuantityUnit.Qty}, [DispenseUnitRatio] = 1, [DispenseUnit] = {(int)QuantityUnit.Qty}
+                    SET [PurchaseUnitRatio] = 1, [PurchaseUnit] = {(int)UnitOfMeasure.Qty}, [DispenseUnitRatio] = 1, [DispenseUnit] = {(int)UnitOfMeasure.Qty}
                   FROM [Stock].[DailyUseItemAction] ia
                   JOIN [Stock].[DailyUseItemActionList] ial ON ial.[Id] = ia.[ItemActionListId] AND ial.[CustomerId] = ia.[CustomerId]");
             Sql($@"UPDATE [Stock].[ItemAction] 
-                    SET [PurchaseUnitRatio] = 1, [PurchaseUnit] = {(int)QuantityUnit.Qty}, [DispenseUnitRatio] = 1, [DispenseUnit] = {(int)QuantityUnit.Qty}
+                    SET [PurchaseUnitRatio] = 1, [PurchaseUnit] = {(int)UnitOfMeasure.Qty}, [DispenseUnitRatio] = 1, [DispenseUnit] = {(int)UnitOfMeasure.Qty}
                   FROM [Stock].[ItemAction] ia
                   JOIN [Stock].[ItemActionList] ial ON ial.[InternalId] = ia.[ItemActionListInternalId]");
         }

@@ -11,8 +11,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             // Only rows whose Manufacturer equals the NORBETRA05 key get its default capabilities;
             // other devices are untouched.
             Sql(string.Format(@"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {0} WHERE [Manufacturer] = '{1}'",
-                    ((long)StorageDeviceType.DefaultCapabilities[StorageDeviceType.NORBETRA05]),
-                    StorageDeviceType.NORBETRA05.Replace("'", "''")
+                    ((long)StorageDeviceType.DefaultCapabilities[StorageDeviceType.VgsNorbetraL05]),
+                    StorageDeviceType.VgsNorbetraL05.Replace("'", "''")
                 ));
         }
         

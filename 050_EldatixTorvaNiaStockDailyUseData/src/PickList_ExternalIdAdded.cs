@@ -15,11 +15,11 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             this.Sql(@"UPDATE [Stock].[PickList] SET [ExternalId] = [Id]");
 
             this.CreateEntityUniqueIndex(
-                indexName: "UX_PickList_External_ID",
+                name: "UX_PickList_External_ID",
                 schemaName: "Stock",
                 tableName: "PickList",
-                columns: new[] { "CustomerId", "ExternalId" },
-                unique: true);
+                columnNames: new[] { "CustomerId", "ExternalId" },
+                isUnique: true);
         }
         
         public override void Down()

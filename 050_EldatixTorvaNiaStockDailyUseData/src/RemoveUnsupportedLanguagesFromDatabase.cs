@@ -33,7 +33,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                 "CustomerId",
                 "TranslationEntryInternalId",
                 "ItemInternalId"
-            }, allowHistoryDuplicate: true);
+            }, ignoreDeletedEntities: true);
         }
         
         public override void Down()

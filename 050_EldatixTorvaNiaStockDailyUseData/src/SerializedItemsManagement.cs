@@ -6,6 +6,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
     using System.Data.Entity.Migrations;
     using System.Data.Entity.Migrations.Infrastructure;
     using System.Resources;
+    using Eldatix.TorvaNia.Domain.Model.Lookups;
+    using Eldatix.TorvaNia.Stock.Lookups;
     
     [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed class SerializedItemsManagement : DbMigration, IMigrationMetadata
@@ -128,13 +130,13 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             ");
 
             Sql($@"
-                UPDATE [Stock].[SerializedItemInstance] SET [InstanceStatus] = {(int) SerializedItemInstanceStatus.Recalled} WHERE [IsDeleted] = 0 AND [IsPickedForService] = 1
+                UPDATE [Stock].[SerializedItemInstance] SET [InstanceStatus] = {(int) SerializedInstanceStatus.Recalled} WHERE [IsDeleted] = 0 AND [IsPickedForService] = 1
 
-                UPDATE [Stock].[DailyUseSerializedItemInstance] SET [InstanceStatus] = {(int) SerializedItemInstanceStatus.Recalled} WHERE [IsDeleted] = 0 AND [IsPickedForService] = 1
+                UPDATE [Stock].[DailyUseSerializedItemInstance] SET [InstanceStatus] = {(int) SerializedInstanceStatus.Recalled} WHERE [IsDeleted] = 0 AND [IsPickedForService] = 1
             ");
 
             Sql($@"
-                UPDATE [Stock].[ServiceCalibration] SET [Type] = NULL, [LastModified] = GETUTCDATE(), [Version] = [Version] + 1 WHERE [IsDeleted] = 0 AND [Type] = {(int) ServiceCalibrationType.Periodic}
+                UPDATE [Stock].[ServiceCalibration] SET [Type] = NULL, [LastModified] = GETUTCDATE(), [Version] = [Version] + 1 WHERE [IsDeleted] = 0 AND [Type] = {(int) ServiceType.Periodic}
             ");
         }
         

@@ -30,7 +30,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         public override void Up()
         {
             AddColumn("Stock.StorageDevice", "Capabilities", c => c.Int(nullable: false));
-            Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(int)StorageDeviceType.DefaultCapabilities[""]} WHERE [DeviceType] = {(int)Model.Stock.StorageDeviceType.AmRFIDSmartWindow}");
+            Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(int)StorageDeviceType.DefaultCapabilities[""]} WHERE [DeviceType] = {(int)DeviceType.OpenStorageDevice}");
             foreach (string manufacturer in StorageDeviceType.DefaultCapabilities.Keys)
                 Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(int)StorageDeviceType.DefaultCapabilities[manufacturer]} WHERE [Manufacturer] = '{manufacturer.Replace("'", "''")}'");
         }

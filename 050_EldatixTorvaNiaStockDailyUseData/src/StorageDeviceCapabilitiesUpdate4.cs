@@ -11,7 +11,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             // Runs before the per-manufacturer loop, so a matching manufacturer entry overwrites
             // this DeviceType 2 reset.
             Sql(string.Format(@"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {0} WHERE [DeviceType] = {1}",
-                        (long)StorageDeviceType.DefaultCapabilities[StorageDeviceType.None],
+                        (long)StorageDeviceType.DefaultCapabilities[StorageDeviceType.OpenStorage],
                         2
                     ));
             foreach (var manufacturer in StorageDeviceType.DefaultCapabilities.Keys) {

@@ -28,7 +28,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         
         public override void Up()
         {
-            Sql(string.Format("UPDATE [Stock].[StorageDevice] SET [Capabilities] = {0} WHERE [DeviceType] = {1}", (long)StorageDeviceType.DefaultCapabilities[string.Empty], (int)StorageDeviceTypes.MiniloadCrane));
+            Sql(string.Format("UPDATE [Stock].[StorageDevice] SET [Capabilities] = {0} WHERE [DeviceType] = {1}", (long)StorageDeviceType.DefaultCapabilities[string.Empty], (int)DeviceType.OpenStorageDevice));
 			
 			foreach (var mod in StorageDeviceType.DefaultCapabilities.Keys)
 			{

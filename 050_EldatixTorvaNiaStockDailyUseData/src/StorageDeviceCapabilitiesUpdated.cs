@@ -2,14 +2,14 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {
     using System.Data.Entity.Migrations;
 
-    using Stock.Lookups;
+    using Eldatix.TorvaNia.Stock.Lookups;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class StorageDeviceCapabilitiesUpdated : DbMigration
     {
         public override void Up()
         {
-            Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(int) StorageDeviceType.DefaultCapabilities[""]} WHERE [DeviceType] = {(int) StorageDeviceType.CVA}");
+            Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(int) StorageDeviceType.DefaultCapabilities[""]} WHERE [DeviceType] = {(int) DeviceType.OpenStorageDevice}");
             foreach (string manufacturer in StorageDeviceType.DefaultCapabilities.Keys)
             {
                 Sql(

@@ -1,5 +1,5 @@
 using System.CodeDom.Compiler;
-using Eldatix.TorvaNia.Stock.Data;
+using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {

@@ -9,7 +9,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
     {
         public override void Up()
         {
-            AddColumn("Stock.ServiceCalibration", "RestockFromServiceAs", c => c.Int(nullable: false, defaultValue: (int)Eldatix.TorvaNia.Stock.Data.ServiceCalibrationState.Calibrated));
+            AddColumn("Stock.ServiceCalibration", "RestockFromServiceAs", c => c.Int(nullable: false, defaultValue: (int)Eldatix.TorvaNia.Stock.Lookups.RestockFromService.Calibrated));
         }
         
         public override void Down()

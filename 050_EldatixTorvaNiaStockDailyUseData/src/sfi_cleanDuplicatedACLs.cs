@@ -1,15 +1,11 @@
 using System.CodeDom.Compiler;
 using Eldatix.TorvaNia.Events.Contracts;
-using Eldatix.TorvaNia.Events.Contracts.Base;
-using Eldatix.TorvaNia.Events.Contracts.Events;
-using Eldatix.TorvaNia.Infrastructure.EntityFramework.Events;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework.Indexes;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {
     using System.Data.Entity.Migrations;
     
-    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class sfi_cleanDuplicatedACLs : DbMigration
     {
         public override void Up()

@@ -10,8 +10,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             AddColumn("Stock.StockLocation", "Status", c => c.Int(nullable: false, defaultValue: 0));
             AddColumn("Stock.DailyUseStockLocation", "Status", c => c.Int(nullable: false, defaultValue: 0));
 
-            var disabled = (int)Lookups.StockLocationStatus.Disabled;
-            var enabled = (int)Lookups.StockLocationStatus.Enabled;
+            var disabled = (int)Eldatix.TorvaNia.Stock.Lookups.StockLocationStatus.Disabled;
+            var enabled = (int)Eldatix.TorvaNia.Stock.Lookups.StockLocationStatus.Enabled;
 
             Sql($"UPDATE [Stock].[StockLocation] SET [Status] = {disabled} WHERE [IsDisabled] = 1");
             Sql($"UPDATE [Stock].[StockLocation] SET [Status] = {enabled} WHERE [IsDisabled] = 0");

@@ -9,7 +9,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         {
             AddColumn("Stock.StorageDevice", "BoxNumber", c => c.Int());
             AddColumn("Stock.StorageDevice", "CabinetType", c => c.Int());
-            Sql($"UPDATE Stock.StorageDevice SET BoxNumber = 1, CabinetType = {(int) Stock.Lookups.StorageDeviceCabinetType.Type2} " +
+            Sql($"UPDATE Stock.StorageDevice SET BoxNumber = 1, CabinetType = {(int) Eldatix.TorvaNia.Stock.Lookups.CabinetType.Type2} " +
                 "WHERE Manufacturer = 'NorteTor'");
         }
         

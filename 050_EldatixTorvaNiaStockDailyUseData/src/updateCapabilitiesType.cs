@@ -1,7 +1,7 @@
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 {
     using System.Data.Entity.Migrations;
-    using Stock.Lookups;
+    using Eldatix.TorvaNia.Stock.Lookups;
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class updateCapabilitiesType : DbMigration
@@ -9,7 +9,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         public override void Up()
         {
             AlterColumn("Stock.StorageDevice", "Capabilities", c => c.Long(nullable: false, defaultValue: 0));
-            Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(long) StorageDeviceType.DefaultCapabilities[""]} WHERE [DeviceType] = {(int) StorageDeviceType.CVA}");
+            Sql($"UPDATE [Stock].[StorageDevice] SET [Capabilities] = {(long) StorageDeviceType.DefaultCapabilities[""]} WHERE [DeviceType] = {(int) DeviceType.OpenStorageDevice}");
             foreach (string manufacturer in StorageDeviceType.DefaultCapabilities.Keys)
             {
                 Sql(

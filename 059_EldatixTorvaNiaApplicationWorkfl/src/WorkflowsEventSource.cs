@@ -5,7 +5,7 @@ namespace Eldatix.TorvaNia.Application.Workflows
     using System.Text.RegularExpressions;
     using Domain.Services.EventSource;
     using Eldatix.TorvaNia.Security;
-    using Tasks.Contracts;
+    using Eldatix.TorvaNia.Tasks.Contracts;
 
     /// <summary>
     /// Event Tracing for Windows (ETW) is the mechanism that allows efficient logging in application.

@@ -80,35 +80,38 @@ namespace Eldatix.TorvaNia.IdentityServer
                 {
                     options.AccessTokenJwtType = "JWT";
                     options.IssuerUri = InstanceUri;
-                    options.EmitStaticAudienceClaim = true;
                     options.Caching = new IdentityServer4.Configuration.CachingOptions
                     {
                         ClientStoreExpiration = TimeSpan.FromMinutes(5)
                     };
                     options.Endpoints.EnableCheckSessionEndpoint = false;
-                    if (_reverseProxyIsHttp)
-                    {
-                        //Allow sign-in and sign-out through an insecure proxy
-                        options.Authentication.CookieSameSiteMode = Microsoft.AspNetCore.Http.SameSiteMode.Lax;
-                    }
                 })
                 .AddCachingAndStore(Settings)
                 .AddClientStoreCache<IdentityClientStore>()
                 .AddInMemoryIdentityResources(IdentityServerResources.GetIdentityResources())
-                .AddInMemoryApiScopes(Scopes.Get())
+                .AddInMemoryApiResources(Scopes.Get())
                 .AddTokenSigningCertificates(CertificateHelper.LoadTokenSigningCertificates(Settings.Security.IdentityServerCertificateThumbprint, Settings.Security.UseNewSigningKey))
                 .AddProfileService<ProfileService>()
                 .AddResourceOwnerValidator<ResourceOwnerPasswordValidator>()
                 .AddSecretValidator<IdentityHashedSecretValidator>()
                 .AddCustomAuthorizeRequestValidator<IdentityAuthorizeRequestValidator>();
 
+            if (_reverseProxyIsHttp)
+            {
+                //Allow sign-in and sign-out through an insecure proxy (IdentityServer4 3.0 keeps the SameSite mode on its cookie's options)
+                services.PostConfigure<Microsoft.AspNetCore.Authentication.Cookies.CookieAuthenticationOptions>(IdentityServer4.IdentityServerConstants.DefaultCookieAuthenticationScheme,
+                    cookieOptions => cookieOptions.Cookie.SameSite = Microsoft.AspNetCore.Http.SameSiteMode.Lax);
+            }
+
             services
                 .AddAuthentication()
-                .AddIdentityServerAuthentication("ids.bearer", options =>
+                .AddJwtBearer("ids.bearer", options =>
                 {
                     options.Authority = InstanceUri;
+                    // As with IdentityServer4.AccessTokenValidation without an API name, the audience is not checked.
+                    options.TokenValidationParameters.ValidateAudience = false;
                     options.RequireHttpsMetadata = !InstanceUri.StartsWith("http://", StringComparison.OrdinalIgnoreCase);
-                    options.JwtBackChannelHandler = new HttpClientHandler
+                    options.BackchannelHttpHandler = new HttpClientHandler
                     {
                         ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true
                     };
@@ -128,12 +131,14 @@ namespace Eldatix.TorvaNia.IdentityServer
             services.AddScoped<IIdentityDatabaseService, IdentityAdministrationDatabaseService>();
             services.AddDbContext<IdentityAdministrationDbContext>(options =>
             {
+                if (PostgreSql.IsConnectionString(Settings.Connectivity.SqlConnectionString)) { PostgreSql.Use(options, Settings); return; }
                 options.UseSqlServer(Settings.Connectivity.SqlConnectionString, sqlOptions =>
                 {
                     sqlOptions.CommandTimeout(Settings.SqlCommandTimeoutSeconds);
                     sqlOptions.ExecutionStrategy(dependencies => new SelvovelSqlExecutionStrategy(dependencies));
                 });
             }, ServiceLifetime.Scoped);
+            services.AddSchemaCreation<IdentityAdministrationDbContext>(Settings);
             
             if (Settings.Connectivity.IsOnPremise && !GlobalSettings.SkipLicenseCheck)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using Azure.Storage.Blobs;
 using IdentityServer4;
-using IdentityServer4.AccessTokenValidation;
 using IdentityServer4.Services;
 using IdentityServer4.Configuration;
 using IdentityServer4.Validation;
@@ -77,8 +76,8 @@ namespace Eldatix.TorvaNia.IdentityServer
                     // default "at+jwt".
                     options.AccessTokenJwtType = "JWT";
                     options.IssuerUri = InstanceUri;
-                    // Access tokens get an audience of the issuer followed by "/resources".
-                    options.EmitStaticAudienceClaim = true;
+                    // Access tokens get an audience of the issuer followed by "/resources" (IdentityTokenService
+                    // adds it: IdentityServer4 3.0 has no option for it).
                     // Client changes can take up to five minutes to be seen, because the store is
                     // cached.
                     options.Caching = new CachingOptions
@@ -90,16 +89,18 @@ namespace Eldatix.TorvaNia.IdentityServer
                 .AddCachingAndStore(Settings)
                 .AddClientStoreCache<IdentityClientStore>()
                 .AddInMemoryIdentityResources(IdentityServerResources.GetIdentityResources())
-                .AddInMemoryApiScopes(ScopeStrings.Get())
+                .AddInMemoryApiResources(ScopeStrings.Get())
                 .AddTokenSigningCertificates(CertificateHelper.LoadTokenSigningCertificates(Settings.Security.IdentityServerCertificateThumbprint, Settings.Security.UseNewSigningKey))
                 .AddProfileService<ProfileService>()
                 .AddResourceOwnerValidator<ResourceOwnerPasswordValidator>()
                 .AddCustomAuthorizeRequestValidator<IdentityAuthorizeRequestValidator>();
 
             services.AddAuthentication()
-                .AddIdentityServerAuthentication("ids.bearer", options =>
+                .AddJwtBearer("ids.bearer", options =>
                 {
                     options.Authority = InstanceUri;
+                    // As with IdentityServer4.AccessTokenValidation without an API name, the audience is not checked.
+                    options.TokenValidationParameters.ValidateAudience = false;
                     options.RequireHttpsMetadata = !InstanceUri.StartsWith("http://", StringComparison.OrdinalIgnoreCase);
                 })
                 .AddCookie("ids.usermanagement");
@@ -116,11 +117,12 @@ namespace Eldatix.TorvaNia.IdentityServer
             services.AddScoped<IIdentityAuthenticationService, IdentityDailyUseAuthenticationService>();
             services.AddScoped<IIdentityDatabaseService, IdentityDailyUseDatabaseService>();
             services.AddDbContext<IdentityDailyUseDbContext>
-                (options => options.UseSqlServer(Settings.Connectivity.SqlConnectionString, sqlOptions =>
+                (options => _ = PostgreSql.IsConnectionString(Settings.Connectivity.SqlConnectionString) ? PostgreSql.Use(options, Settings) : options.UseSqlServer(Settings.Connectivity.SqlConnectionString, sqlOptions =>
                 {
                     sqlOptions.CommandTimeout(Settings.SqlCommandTimeoutSeconds);
                     sqlOptions.ExecutionStrategy(dependencies => new SelvovelSqlExecutionStrategy(dependencies));
                 }), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
+            services.AddSchemaCreation<IdentityDailyUseDbContext>(Settings);
 
             // When Storage is null, no IStorageClient is registered, and anything that depends on
             // it fails to resolve.

@@ -1,6 +1,5 @@
 using System;
 using Azure.Storage.Blobs;
-using IdentityServer4.AccessTokenValidation;
 using IdentityServer4.Configuration;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -68,7 +67,6 @@ public sealed class ManagementStartup
                 // This replaces IdentityServer4's default "at+jwt" header type on access tokens.
                 options.AccessTokenJwtType = "JWT";
                 options.IssuerUri = InstanceUri;
-                options.EmitStaticAudienceClaim = true;
                 // This assigns a new CachingOptions instance, so every other cache expiration
                 // falls back to its defaults. Client changes in the store can take up to five
                 // minutes to be seen.
@@ -89,7 +87,7 @@ public sealed class ManagementStartup
             .AddInMemoryIdentityResources(IdentityServerResources.GetIdentityResources())
 
             // Add standard api scopes
-            .AddInMemoryApiScopes(Scopes.Get())
+            .AddInMemoryApiResources(Scopes.Get())
             
             // Get certificate from the store by thumbprint
             .AddTokenSigningCertificates(CertificateHelper.LoadTokenSigningCertificates(
@@ -111,13 +109,15 @@ public sealed class ManagementStartup
         services
             // Handle middleware
             .AddAuthentication()
-            .AddIdentityServerAuthentication("ids.bearer", options =>
+            .AddJwtBearer("ids.bearer", options =>
             {
                 options.Authority = InstanceUri;
+                // As with IdentityServer4.AccessTokenValidation without an API name, the audience is not checked.
+                options.TokenValidationParameters.ValidateAudience = false;
                 // Metadata over HTTPS is required unless the authority is plain http, for example
                 // in a local setup.
                 options.RequireHttpsMetadata = !InstanceUri.StartsWith("http://", System.StringComparison.OrdinalIgnoreCase);
-                options.JwtBackChannelHandler = new System.Net.Http.HttpClientHandler
+                options.BackchannelHttpHandler = new System.Net.Http.HttpClientHandler
                 {
                     ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None
                 };
@@ -136,7 +136,8 @@ public sealed class ManagementStartup
             .AddScoped<IIdentityAuthenticationService, IdentityManagementAuthenticationService>()
             .AddScoped<IIdentityViewModelBuilder, IdentityManagementViewModelBuilder>()
             .AddScoped<IIdentityDatabaseService, IdentityManagementDatabaseService>()
-            .AddDbContext<IdentityManagementDbContext>(options => options.UseSqlServer(
+            .AddSchemaCreation<IdentityManagementDbContext>(Settings)
+            .AddDbContext<IdentityManagementDbContext>(options => _ = PostgreSql.IsConnectionString(Settings.Connectivity.SqlConnectionString) ? PostgreSql.Use(options, Settings) : options.UseSqlServer(
                 Settings.Connectivity.SqlConnectionString,
                 sqlOptions =>
                 {

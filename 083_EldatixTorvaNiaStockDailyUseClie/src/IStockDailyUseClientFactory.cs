@@ -2,6 +2,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
 {
     public interface IStockDailyUseClientFactory
     {
-        StockDailyUseClient Create(string deviceId, string accessToken);
+        StockDailyUseClient Create(string deviceId = null, string accessToken = null);
     }
 }

@@ -5,6 +5,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
     /// </summary>
     public class StockDailyUseClientFactory : IStockDailyUseClientFactory
     {
-        public StockDailyUseClient Create(string deviceId, string accessToken) => new StockDailyUseClient(deviceId, accessToken);
+        public StockDailyUseClient Create(string deviceId = null, string accessToken = null) => new StockDailyUseClient(deviceId, accessToken);
     }
 }

@@ -9,6 +9,8 @@ namespace Eldatix.TorvaNia.Infrastructure
         ConcurrencyUpdateMessage,
         RetryFailedMessage,
         RetryLimitExceeded,
-        StandardOperationFailedMessage
+        StandardOperationFailedMessage,
+        ConcurrencyExceptionMessage,
+        RetryLimitExceededExceptionMessage
     }
 }

@@ -1,5 +1,6 @@
 using System.Web.Http;
 using Autofac;
+using Autofac.Integration.WebApi;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Hubs;
 using Eldatix.TorvaNia.Configuration;

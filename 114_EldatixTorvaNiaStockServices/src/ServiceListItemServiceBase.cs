@@ -29,7 +29,7 @@ namespace Eldatix.TorvaNia.Stock.Services
     /// deletes items that are fully handled.
     /// </summary>
     public abstract class ServiceListItemServiceBase<TEntity, THistoryEntity> :
-        AdministrationStockEntityService<TEntity, Stock.DailyUse.DailyUseItemAction>
+        AdministrationStockEntityService<TEntity, Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemAction>
         where TEntity : ServiceListItemBase, new()
         where THistoryEntity : ServiceListItemHistoryBase, new()
     {
@@ -449,7 +449,7 @@ namespace Eldatix.TorvaNia.Stock.Services
         /// A daily-use action maps its available quantity to picked and its not-received quantity
         /// to scrapped, and takes its list id as the service list.
         /// </summary>
-        public override TEntity CreateNewFromDailyUseEntity(Stock.DailyUse.DailyUseItemAction dailyUseEntity,
+        public override TEntity CreateNewFromDailyUseEntity(Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemAction dailyUseEntity,
             string[] properties)
         {
             var item = base.CreateNewFromDailyUseEntity(dailyUseEntity, properties);

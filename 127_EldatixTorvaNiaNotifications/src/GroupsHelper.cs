@@ -10,7 +10,7 @@ namespace Eldatix.TorvaNia.Notifications
 		/// </summary>
 		/// <param name="customerId">Customer ID</param>
 		/// <returns>Name of the group for the customer</returns>
-		public static string GetGroupName(int customerId)
+		public static string GetGroupName(this int customerId)
 		{
 			return $"Customer{customerId}";
 		}

@@ -1,5 +1,5 @@
 using Eldatix.TorvaNia.Domain.Services.EventSource;
-using TorvaNia.Infrastructure.Logging.StorageEventListener;
+using static TorvaNia.Infrastructure.Logging.StorageEventListener;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics.Tracing;

@@ -106,7 +106,7 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure
                 {
                     Id = dailyUseItemIdentification.Id,
                     Values = dailyUseItemIdentification.Values
-                    .Concat(customFieldRepository.Get().Where(x => x.Entity == Domain.Model.Lookups.CustomFieldEntity.Item).ToArray().Select(x => x.Id.CustomField())).ToArray()
+                    .Concat(customFieldRepository.Get().Where(x => x.Entity == Domain.Model.Lookups.CustomFieldEntity.Item).ToArray().Select(x => CustomFieldsExtensions.CustomField(x.Id))).ToArray()
                 };
             });
         }

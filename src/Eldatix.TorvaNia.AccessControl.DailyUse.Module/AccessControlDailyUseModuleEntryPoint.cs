@@ -1,4 +1,5 @@
 using Eldatix.CD.Module.Owin;
+using Eldatix.TorvaNia.AccessControl.Crosscutting;
 using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Owin;
 
@@ -11,6 +12,14 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Module
     public sealed class AccessControlDailyUseModuleEntryPoint : CDOwinModuleEntryPoint
     {
         private readonly AccessControlDailyUseStartup _startup = new AccessControlDailyUseStartup();
+
+        protected override void OnStart()
+        {
+            this.AddEventSource(AccessControlEventSource.Log);
+            this.AddEventSource(DailyUseAccessControlEventSource.Log);
+
+            base.OnStart();
+        }
 
         protected override void Configure(IAppBuilder app)
         {

@@ -13,7 +13,13 @@ namespace Eldatix.TorvaNia.Licensing.Data
 
         public string CustomerSecret { get; set; }
 
-        public int BrandId { get; set; }
+        public int? BrandId { get; set; }
+
+        public string CustomerShortName { get; set; }
+
+        public string CustomerCountry { get; set; }
+
+        public string DistributorId { get; set; }
 
         public bool IsDisabled { get; set; }
 

@@ -20,6 +20,14 @@ namespace Eldatix.TorvaNia.Licensing.Extensions
         }
 
         /// <summary>
+        /// The licence's expiration date, none without a licence.
+        /// </summary>
+        public static DateTimeOffset? GetExpireDate(this CustomerLicense license)
+        {
+            return license?.ExpirationDate;
+        }
+
+        /// <summary>
         /// The licence's feature flags; none unless the licence is valid.
         /// </summary>
         public static IEnumerable<string> GetFeatureFlags(this CustomerLicense license)

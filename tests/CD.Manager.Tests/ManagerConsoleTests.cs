@@ -189,7 +189,7 @@ namespace CD.Manager.Tests
             }
         }
 
-        private static void AddPackage(TestPackages packages, string id, string version, RSA key, IDictionary<string, string> files, string dependencies = null)
+        internal static void AddPackage(TestPackages packages, string id, string version, RSA key, IDictionary<string, string> files, string dependencies = null)
         {
             var path = Path.Combine(packages.Source, $"{id}.{version}.nupkg");
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -207,12 +207,75 @@ namespace CD.Manager.Tests
             TestPackages.Sign(path, key);
         }
 
-        private static string InstalledVersion(string installRoot, string application)
+        internal static string InstalledVersion(string installRoot, string application)
         {
             var state = Path.Combine(installRoot, "Packages", "Applications.state");
             return File.Exists(state)
                 ? (string)JObject.Parse(File.ReadAllText(state))["Data"].FirstOrDefault(x => (string)x["Name"] == application)?["Version"]
                 : null;
+        }
+    }
+
+    /// <summary>
+    /// An application with a server module, in an install root of its own.
+    /// </summary>
+    [Collection(ManagerConsoleCollection.Name)]
+    public class ManagerConsoleModuleTests : IClassFixture<ManagerConsoleFixture>
+    {
+        private readonly ManagerConsoleFixture _console;
+
+        public ManagerConsoleModuleTests(ManagerConsoleFixture console)
+        {
+            _console = console;
+        }
+
+        [Fact]
+        public void ApplicationWithModule_IsInstalledUpdatedAndUninstalled()
+        {
+            // The module brings the server host and the store module with it; on Unix no URL is reserved for the host.
+            var modules = Path.Combine(_console.Install, "Modules");
+            AddModuleApplication("1.0.0");
+            Assert.Equal(0, _console.Run("--install", "ModApp"));
+            Assert.Equal("1.0.0", ManagerConsoleTests.InstalledVersion(_console.Install, "ModApp"));
+            Assert.Equal("Mod 1.0.0", File.ReadAllText(Path.Combine(modules, "Mod.1.0.0", "Mod.txt")));
+            Assert.True(File.Exists(Path.Combine(modules, "Mod.1.0.0", "PackageRoot", "ModuleManifest.xml")));
+            Assert.True(Directory.Exists(Path.Combine(modules, "AP.Store.Module.1.0.0")));
+
+            AddModuleApplication("1.1.0");
+            Assert.Equal(0, _console.Run("--update", "ModApp"));
+            Assert.Equal("1.1.0", ManagerConsoleTests.InstalledVersion(_console.Install, "ModApp"));
+            Assert.Equal(new[] { "AP.Store.Module.1.1.0", "Mod.1.1.0" }, Directory.GetDirectories(modules).Select(Path.GetFileName).OrderBy(x => x));
+            Assert.Equal("Mod 1.1.0", File.ReadAllText(Path.Combine(modules, "Mod.1.1.0", "Mod.txt")));
+
+            Assert.Equal(0, _console.Run("--uninstall", "ModApp"));
+            Assert.Null(ManagerConsoleTests.InstalledVersion(_console.Install, "ModApp"));
+            Assert.Empty(Directory.GetFileSystemEntries(modules));
+        }
+
+        /// <summary>
+        /// An application whose scope holds one server module, with the packages a server module needs beside it.
+        /// </summary>
+        private void AddModuleApplication(string version)
+        {
+            var key = _console.Key;
+            ManagerConsoleTests.AddPackage(_console.Packages, "ModApp", version, key, new Dictionary<string, string>
+            {
+                ["content/packageroot/applicationmanifest.xml"] =
+                    $"<Application><Id>ModApp</Id><Version>{version}</Version><Name>ModApp</Name><Scopes><Scope><Name>Full</Name>" +
+                    $"<Packages><Package><Id>Mod</Id><Version>{version}</Version></Package></Packages></Scope></Scopes></Application>"
+            });
+            foreach (var moduleId in new[] { "Mod", "AP.Store.Module" })
+            {
+                ManagerConsoleTests.AddPackage(_console.Packages, moduleId, version, key, new Dictionary<string, string>
+                {
+                    [$"content/{moduleId}.txt"] = $"{moduleId} {version}",
+                    ["content/PackageRoot/ModuleManifest.xml"] = "<?xml version=\"1.0\" encoding=\"utf-8\"?><ModuleManifest><Resources /></ModuleManifest>"
+                });
+            }
+            foreach (var platformId in new[] { "CD.Platform.Runtime", "CD.Platform.Tools", "CD.Platform.Desktop.AdminClient", "CD.Platform.Desktop.ServerHost" })
+            {
+                ManagerConsoleTests.AddPackage(_console.Packages, platformId, version, key, new Dictionary<string, string> { [$"content/{platformId}.txt"] = $"{platformId} {version}" });
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using Autofac;
 using Eldatix.TorvaNia.AccessControl;
 using Eldatix.TorvaNia.AccessControl.Contracts.DailyUse;
+using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.AccessControl.Crosscutting;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Services.Validation;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;

@@ -190,9 +190,11 @@ namespace VendingMachines.Tests
                 using (var client = _m.Module.Client(token))
                 {
                     var location = "U" + Guid.NewGuid().ToString("N");
-                    var response = await client.GetAsync("Lock?locationId=" + location);
-                    Assert.False(response.IsSuccessStatusCode);
+                    Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("Lock?locationId=" + location)).StatusCode);
+                    var initialize = await client.PostAsync("InitializeMachines", new StringContent("{\"CustomerId\":1,\"DeviceId\":\"" + location + "\"}", Encoding.UTF8, "application/json"));
+                    Assert.Equal(HttpStatusCode.Unauthorized, initialize.StatusCode);
                     Assert.False(Recorded(Action.CloseReopen, location, 0));
+                    Assert.False(_m.ShopFloor.WaitFor(x => x.Contains(location), 500));
                 }
             }
         }

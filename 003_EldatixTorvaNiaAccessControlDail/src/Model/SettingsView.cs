@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 
-namespace Eldatix.TorvaNia.AccessControl
+namespace Eldatix.TorvaNia.AccessControl.DailyUse
 {
     /// <summary>
     /// The daily-use copy of the access-control security settings (table AccessControl.SettingsView).

@@ -38,7 +38,7 @@ namespace Eldatix.CD.Manager.Common.Helpers
         [FolderName("Client")] Client,
         [FolderName("Client")] DesktopClientHost,
         [FolderName("Modules")] Modules,
-        [FolderName("Modules")] ModulesFolder,
+        [FolderName("Packages")] ModulesFolder,
         [FolderName("Modules")] ServerModules,
         [FolderName("PrismModules")] PrismModules,
         [FolderName("Prerequisites")] Prerequisites,

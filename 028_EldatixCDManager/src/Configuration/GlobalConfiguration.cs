@@ -225,7 +225,7 @@ namespace Eldatix.CD.Manager.Configuration
 
             var packageTypes = Enum.GetValues(typeof(PackageType))
                 .OfType<PackageType>()
-                .Except(new[] { PackageType.Prerequisite });
+                .Except(new[] { PackageType.Prerequisite, PackageType.Unsupported });
 
             foreach (var p in packageTypes)
             {

@@ -90,15 +90,6 @@ namespace Eldatix.TorvaNia.Settings.Contracts
         EntityValidationResult ValidateBeforeUpdate(string id, SettingValue entity);
     }
 
-    public interface ISettingGroupValidationService
-    {
-        EntityValidationResult ValidateBeforeAdd(SettingGroup entity);
-
-        EntityValidationResult ValidateBeforeDelete(string id);
-
-        EntityValidationResult ValidateBeforeUpdate(string id, SettingGroup entity);
-    }
-
     public interface IGridSettingsValidationService : IEntityValidationService<GridSettings>, IManyEntitiesValidationService<GridSettings>
     {
     }

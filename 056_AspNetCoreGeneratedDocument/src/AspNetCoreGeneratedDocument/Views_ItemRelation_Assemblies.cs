@@ -1,5 +1,6 @@
 namespace AspNetCoreGeneratedDocument
 {
+    using Resources = global::Eldatix.TorvaNia.ShopFloorInterface.Resources.Resources;
     using global::System;
     using global::System.Collections.Generic;
     using global::System.Linq;

@@ -2,6 +2,7 @@
 
 namespace AspNetCoreGeneratedDocument
 {
+    using Resources = global::Eldatix.TorvaNia.ShopFloorInterface.Resources.Resources;
     using System.Dynamic;
     using System.Threading.Tasks;
     using Microsoft.AspNetCore.Builder;

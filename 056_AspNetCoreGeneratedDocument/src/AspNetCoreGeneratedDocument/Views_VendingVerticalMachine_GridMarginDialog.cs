@@ -2,6 +2,7 @@
 
 namespace AspNetCoreGeneratedDocument
 {
+    using Resources = global::Eldatix.TorvaNia.ShopFloorInterface.Resources.Resources;
     #line hidden
     using System;
     using System.Runtime.Loader;

@@ -2,6 +2,7 @@
 
 namespace AspNetCoreGeneratedDocument
 {
+    using Resources = global::Eldatix.TorvaNia.ShopFloorInterface.Resources.Resources;
     #line hidden
     using System.Collections.Generic;
     using System.Runtime.Loader;

@@ -2,6 +2,7 @@ using Eldatix.TorvaNia.Application.Insights.Operations;
 using Eldatix.TorvaNia.Application.Workflows.Helpers;
 using Eldatix.TorvaNia.Application.Workflows.Tasks;
 using Eldatix.TorvaNia.Configuration;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Events.Contracts;
 using Eldatix.TorvaNia.Events.Contracts.Services;
@@ -37,18 +38,18 @@ namespace Eldatix.TorvaNia.Application.Workflows.Workers
 
         public TaskAsyncWorker(
             int intervalMs,
-            Action<Action<ITasksService>> tasksServiceExecutor,
-            Action<Action<ISystemEventService>> systemServiceExecutor,
-            Func<int, Task<(int, string)>> asyncCustomerProvider,
-            Func<TaskEntry, AsyncWorkflowTask> taskFactory,
-            string[] tasksToWatch,
+            Action<Action<ITasksService>> executeOnTaskService,
+            Action<Action<ISystemEventService>> executeOnEventService,
+            Func<int, Task<(int, string)>> getBrandIdAndShortName,
+            Func<TaskEntry, AsyncWorkflowTask> createWorkflowTask,
+            string[] tasksToRun,
             TaskWorkerOptions options) : base(intervalMs, WorkflowsEventSource.Log)
         {
-            _tasksServiceExecutor = tasksServiceExecutor;
-            _systemEventServiceExecutor = systemServiceExecutor;
-            _asyncCustomerProvider = asyncCustomerProvider;
-            _taskFactory = taskFactory;
-            _tasksToWatch = tasksToWatch;
+            _tasksServiceExecutor = executeOnTaskService;
+            _systemEventServiceExecutor = executeOnEventService;
+            _asyncCustomerProvider = getBrandIdAndShortName;
+            _taskFactory = createWorkflowTask;
+            _tasksToWatch = tasksToRun;
             _options = options;
 
             // Workers watching the same task list get the same Name and therefore share one count.

@@ -1,5 +1,4 @@
 using System;
-using Eldatix.TorvaNia.Domain.Model.Filters;
 using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Contracts.Administration

@@ -1,4 +1,4 @@
-using Eldatix.TorvaNia.Workflows.Commands;
+using Eldatix.AP.Common.Commands;
 
 namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse
 {

@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Stock.Commands;
 using System.IO;
 using System.Threading.Tasks;
 

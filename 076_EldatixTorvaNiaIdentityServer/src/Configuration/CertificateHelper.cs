@@ -75,7 +75,8 @@ namespace Eldatix.TorvaNia.IdentityServer.Configuration
 				return null;
 			}
 
-			var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+			// .NET on Linux has no LocalMachine/My store; the current user's store stands in for it there.
+			var store = new X509Store(StoreName.My, OperatingSystem.IsWindows() ? StoreLocation.LocalMachine : StoreLocation.CurrentUser);
 			store.Open(OpenFlags.ReadOnly);
 			var certificates = store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false);
 
@@ -86,7 +87,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Configuration
 
 		private static X509Certificate2 LoadEmbedded(string name, string password)
 		{
-			return new X509Certificate2((byte[]) Resources.ResourceManager.GetObject(name)!, password);
+			return new X509Certificate2((byte[]) Properties.Resources.ResourceManager.GetObject(name)!, password);
 		}
 
 		internal sealed record TokenSigningCertificates(X509Certificate2 Signing, X509Certificate2? Validation);

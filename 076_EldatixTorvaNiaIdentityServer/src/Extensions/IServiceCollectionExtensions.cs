@@ -10,7 +10,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
 using System;
 using Microsoft.AspNetCore.Authentication.OpenIdConnect;
-using IdentityServer4.AccessTokenValidation;
 using Microsoft.AspNetCore.Antiforgery;
 using Microsoft.Extensions.Caching.StackExchangeRedis;
 using Azure.Storage.Blobs;

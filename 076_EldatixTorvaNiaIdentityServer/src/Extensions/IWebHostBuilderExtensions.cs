@@ -58,13 +58,14 @@ namespace Eldatix.TorvaNia.IdentityServer.Extensions
 
         private static string[] GetBaseUris(IIdentityServerModuleSettings settings)
         {
-            // Outside Docker every base URI is bound, with its path replaced by IdentityUrlPath;
-            // null alternative URIs count as none.
+            // Outside Docker every base URI is bound, with its path replaced by IdentityUrlPath
+            // (HTTP.sys); Kestrel takes no path in its URLs, the path base is set by UsePathBase.
+            // Null alternative URIs count as none.
             if (!(IdentityServerSettings.Instance.Global?.IsDocker ?? false))
             {
                 return new[] { settings.Connectivity.BaseUri }
                 .Concat(settings.Connectivity.AlternativeBaseUris ?? Array.Empty<string>())
-                .Select(x => new UriBuilder(x) { Path = settings.IdentityUrlPath })
+                .Select(x => new UriBuilder(x) { Path = OperatingSystem.IsWindows ? settings.IdentityUrlPath : null })
                 .Select(x => x.ToString())
                 .ToArray();
             }

@@ -101,10 +101,8 @@ internal sealed class ApplicationApiTokenClient : IApplicationApiTokenClient
                 Claims = claims
             };
 
-            if (_options.EmitStaticAudienceClaim)
-            {
-                token.Audiences.Add($"{issuerUri.TrimEnd('/')}/" + "resources");
-            }
+            // IdentityServer4 3.0 gives every access token this static audience.
+            token.Audiences.Add($"{issuerUri.TrimEnd('/')}/" + "resources");
 
             var encryptedToken = await _tokenCreationService.CreateTokenAsync(token);
 

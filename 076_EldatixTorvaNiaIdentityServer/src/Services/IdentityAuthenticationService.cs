@@ -314,9 +314,9 @@ internal abstract class IdentityAuthenticationService
         Logger.LogDebug("Comparing customer brand id '{0}' with acr theme '{1}' for customer '{2}'", options.Profile.Brand, acrValues, options.Profile.ShortName);
         if (!Enum.TryParse(acrValues?.Split(':').Last(), out TorvaNiaTheme theme))
         {
-            theme = TorvaNiaTheme.None;
+            theme = TorvaNiaTheme.Default;
         }
-        if (theme != options.Profile.Brand)
+        if (theme != (TorvaNiaTheme)options.Profile.Brand)
         {
             Logger.LogWarning("Unable to authenticate customer '{ShortName}' requesting theme {Theme} which is not suitable for brand {Brand}", options.Profile.ShortName, theme, options.Profile.Brand);
             return Task.FromResult<AuthenticateResult?>(AuthenticateResult.Fail("InvalidBrandForCustomer"));

@@ -26,7 +26,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
             {
                 _logger.LogWarning("Authorize request is no longer valid because expected customer '{ExpectedCustomer}' (acr values) differs from detected customer '{DetectedCustomer}' (claims). Invalidating.", expectedCustomer, actualCustomer);
                 validatedRequest.AuthenticationContextReferenceClasses.Add("prompt:login");
-                validatedRequest.PromptModes = new Collection<string>(new[] { "login" });
+                validatedRequest.PromptMode = "login";
                 return Task.CompletedTask;
             }
 

@@ -45,7 +45,7 @@ internal class IdentityContextService: IIdentityContextService
         
         string url = $"{baseUri}/{application}/{shortName}";
 
-        if (theme?.ToLower() != TorvaNiaTheme.Eldatix.ToString().ToLower())
+        if (theme?.ToLower() != TorvaNiaTheme.Default.ToString().ToLower())
         { 
             url += $"/{theme?.ToLower()}";
         }

@@ -13,7 +13,6 @@ using System.Linq;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using Eldatix.TorvaNia.IdentityServer.Constants;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
 using Eldatix.TorvaNia.IdentityServer.Contracts.Services;
 using Eldatix.TorvaNia.IdentityServer.Extensions;
@@ -42,7 +41,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
             IdentityServerOptions options, IIdentityServerModuleSettings settings,
             ILogger<IdentityTokenService> logger,
             TelemetryClient telemetryClient = null
-        ) : base(claimsProvider, referenceTokenStore, creationService, contextAccessor, clock, keyMaterialService, options, logger)
+        ) : base(claimsProvider, referenceTokenStore, creationService, contextAccessor, clock, keyMaterialService, logger)
         {
             _environmentService = environmentService;
             _databaseService = databaseService;
@@ -53,6 +52,8 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
         public override async Task<Token> CreateAccessTokenAsync(TokenCreationRequest request)
         {
             var token = await base.CreateAccessTokenAsync(request);
+            // IdentityServer4 3.0 has no EmitStaticAudienceClaim option; its static audience is added here.
+            token.Audiences.Add(token.Issuer.TrimEnd('/') + "/resources");
 
             // when client is customer, the last one should try to find customer data using client id (build client id using client name + secret)
             // otherwise verify client secret with master key
@@ -63,7 +64,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
             // if user access is not admin, remove api scope, finish
             // user access claim is not present, copy admin portal scope to api scope, finish
 
-            HttpRequest httpRequest = ContextAccessor.HttpContext.Request;
+            HttpRequest httpRequest = Context.HttpContext.Request;
             string queryString = httpRequest.QueryString.Value;
             IFormCollection form = httpRequest.HasFormContentType ? httpRequest.Form : null;
 
@@ -225,7 +226,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
                 .TrackEvent("access_token_issued", 
                     properties: new Dictionary<string, string>
                     {
-                        ["operation_Id"] = System.Diagnostics.Activity.Current?.RootId ?? System.Diagnostics.Activity.Current?.Id ?? ContextAccessor.HttpContext?.TraceIdentifier,
+                        ["operation_Id"] = System.Diagnostics.Activity.Current?.RootId ?? System.Diagnostics.Activity.Current?.Id ?? Context.HttpContext?.TraceIdentifier,
                         ["traceId"] = System.Diagnostics.Activity.Current?.TraceId.ToString(),
                         ["x-selvovel-client_id"] = token.ClientId,
                         ["x-selvovel-customer_id"] = customerId.ToString()

@@ -64,6 +64,21 @@ abstract class IdentityViewModelBuilder
     #region Shared
 
     /// <summary>
+    /// The Azure AD B2C sign-in policy of the customer's brand; none without complete B2C settings
+    /// or without the customer.
+    /// </summary>
+    public ExternalSignInViewModel GetSignInPolicyId(string shortName, AuthorizationRequest? authorizationRequest = null)
+    {
+        var customer = string.IsNullOrEmpty(shortName) ? null : DatabaseService.GetCustomerProfile(shortName.ToLower());
+        if (customer == null || Settings.AzureB2C?.IsValid() != true)
+        {
+            return null;
+        }
+
+        return new ExternalSignInViewModel { PolicyId = Settings.AzureB2C.GetSignInPolicyId(customer.Brand) };
+    }
+
+    /// <summary>
     /// The short name is lower-cased before the lookup, so it must not be null. Returns null, with
     /// a warning, when no customer profile exists.
     /// </summary>

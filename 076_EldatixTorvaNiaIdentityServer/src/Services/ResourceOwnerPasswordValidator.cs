@@ -195,7 +195,7 @@ internal class ResourceOwnerPasswordValidator : IResourceOwnerPasswordValidator
             return false;
         }
 
-        if (user.IsPasswordMatching(context.Password) != PasswordMatchLevel.Full)
+        if (user.IsPasswordMatching(context.Password) != PasswordMatchingType.Matching)
         {
             _logger.LogWarning(
                 "Unable to authenticate user '{UserName}' for customer '{ShortName}' because of wrong password.",

@@ -7,6 +7,8 @@ namespace Eldatix.TorvaNia.Domain.Model
     /// </summary>
     public interface IAuthorizedViewEntity
     {
+        string Id { get; }
+
         IEnumerable<AuthorizedViewInfo> GetAuthorizedViewInfo();
     }
 }

@@ -24,5 +24,6 @@ namespace Eldatix.TorvaNia.Domain.Model.Lookups
 		Measure,
 		Regrind,
 		Recondition,
+		Periodic,
 	}
 }

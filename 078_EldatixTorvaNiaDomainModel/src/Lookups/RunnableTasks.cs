@@ -70,5 +70,8 @@ namespace Eldatix.TorvaNia.Domain.Model.Lookups
         SerializedItemOverviewsExportTask,
         PickedItemsPdfExporter,
         ProcessOverviewsExportTask,
+        ExportQuery,
+        ExportJdaInventory,
+        ExportZebraInventory,
     }
 }

@@ -31,5 +31,6 @@ namespace Eldatix.TorvaNia.Domain.Model.Lookups
         Hectograms,
         Kilograms,
         Pounds,
+        Qty,
     }
 }

@@ -18,6 +18,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client.Proxies
     public class ShopFloorPrivilegesProxy
     {
         public bool CanCancelPick { get; set; }
+
+        public bool CanUpdateSfiApplication { get; set; }
     }
 
     public class DeviceProxy

@@ -31,7 +31,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Tracking
             ExpandoObject initialState = null;
             if (createOriginalState)
             {
-                initialState = ChangeTracking.ChangeTrackingDefaultObjectDeepCopier.Copy<ExpandoObject>(DbContext.Entry(item).OriginalValues.ToObject());
+                initialState = GetEntityInitialState(item);
             }
 
             var result = dbActionMethod.Invoke();
@@ -41,13 +41,30 @@ namespace Eldatix.TorvaNia.Infrastructure.Tracking
                 ExpandoObject newState = null;
                 if (createNewState)
                 {
-                    newState = ChangeTracking.ChangeTrackingDefaultObjectDeepCopier.Copy<ExpandoObject>(DbContext.Entry(item).CurrentValues.ToObject());
+                    newState = GetEntityCurrentState(item);
                 }
 
                 ChangeTracking.TrackEntityChange(this, callerMethodName, typeof(TEntity), item.Id, initialState, newState);
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// The state recorded before the write; repositories whose history holds more than the
+        /// entity's own columns (such as related rows) override it.
+        /// </summary>
+        protected virtual ExpandoObject GetEntityInitialState(TEntity entity)
+        {
+            return ChangeTracking.ChangeTrackingDefaultObjectDeepCopier.Copy<ExpandoObject>(DbContext.Entry(entity).OriginalValues.ToObject());
+        }
+
+        /// <summary>
+        /// The state recorded after the write.
+        /// </summary>
+        protected virtual ExpandoObject GetEntityCurrentState(TEntity entity)
+        {
+            return ChangeTracking.ChangeTrackingDefaultObjectDeepCopier.Copy<ExpandoObject>(DbContext.Entry(entity).CurrentValues.ToObject());
         }
     }
 }

@@ -6,7 +6,6 @@ using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Views;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Infrastructure.Comparison.Extensions;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {

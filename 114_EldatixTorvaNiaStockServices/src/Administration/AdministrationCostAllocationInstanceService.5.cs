@@ -87,19 +87,19 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             }
             else
             {
-                // An entry above the last level with no remaining children is InComplete.
+                // An entry above the last level with no remaining children is Incomplete.
                 if (!children.Any() && unit.LevelId != lastHierarchyLevelId)
-                    return CompleteState.InComplete;
+                    return CompleteState.Incomplete;
 
                 if (children.Any() && children.All(child => child.CompleteState == CompleteState.Complete))
                     return CompleteState.Complete;
 
-                if (children.Any() && children.All(child => child.CompleteState == CompleteState.InComplete))
-                    return CompleteState.InComplete;
+                if (children.Any() && children.All(child => child.CompleteState == CompleteState.Incomplete))
+                    return CompleteState.Incomplete;
 
-                // A mix of states, e.g. one Complete and one InComplete child, or any
-                // PartiallyComplete child, gives PartiallyComplete.
-                return CompleteState.PartiallyComplete;
+                // A mix of states, e.g. one Complete and one Incomplete child, or any
+                // PartiallyIncomplete child, gives PartiallyIncomplete.
+                return CompleteState.PartiallyIncomplete;
             }
         }
 

@@ -1,13 +1,11 @@
 using Dapper;
 using EntityFramework.Extensions;
-using Eldatix.TorvaNia.Domain.Infrastructure.Storage.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Extensions;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure.Storage;
-using Eldatix.TorvaNia.Security.Client;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Services;

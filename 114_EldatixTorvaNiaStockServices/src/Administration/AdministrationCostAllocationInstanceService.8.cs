@@ -2,7 +2,6 @@ using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.Administration;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;

@@ -7,7 +7,6 @@ using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
-using Eldatix.TorvaNia.Types;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {

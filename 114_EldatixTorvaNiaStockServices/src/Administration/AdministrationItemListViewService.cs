@@ -152,8 +152,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                  VendorOrderCode = x.VendorOrderCode,
                  VendorBarCode = x.BarCode,
                  ServiceCalibrationCode = servicedItems.TryGetValue(x.InternalId, out var code) ? code : null,
-                 ImportedOn = x.Source >= Stock.Lookups.ItemSource.Notification ? x.CreatedOn : null,
-                 IsFromExternalSource = x.Source >= Stock.Lookups.ItemSource.Notification,
+                 ImportedOn = x.Source >= Eldatix.TorvaNia.Stock.Lookups.ItemSource.Notification ? x.CreatedOn : null,
+                 IsFromExternalSource = x.Source >= Eldatix.TorvaNia.Stock.Lookups.ItemSource.Notification,
                  IsInDevice = isInDeviceCache.Contains(x.InternalId),
                  HasLotNumbersTracking = x.HasLotNumbersTracking,
              }).ToArray();

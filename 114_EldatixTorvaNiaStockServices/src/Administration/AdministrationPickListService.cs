@@ -3,7 +3,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
     using Eldatix.TorvaNia.Domain.Model;
     using Eldatix.TorvaNia.Domain.Services;
     using Eldatix.TorvaNia.Infrastructure.Data;
-    using Eldatix.TorvaNia.Infrastructure.Services;
     using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
     using Eldatix.TorvaNia.Stock.Contracts.Services;
     using Eldatix.TorvaNia.Stock.Contracts.Views;

@@ -4,7 +4,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
     using System.Data.Entity;
     using System.Linq;
     using System.Threading;
-    using Entities;
     using Eldatix.TorvaNia.Stock.DailyUse;
     using Eldatix.TorvaNia.Infrastructure.Data;
     using Eldatix.TorvaNia.Security;

@@ -10,7 +10,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
     using Eldatix.TorvaNia.Events.Contracts;
     using Eldatix.TorvaNia.Events.Contracts.DailyUse;
     using Eldatix.TorvaNia.Events.Contracts.Services;
-    using Global;
     using Eldatix.TorvaNia.Infrastructure.Data;
     using Eldatix.TorvaNia.MasterData.Client;
     using Eldatix.TorvaNia.MasterData.Client.Proxies;
@@ -24,15 +23,14 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
     using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
     using Eldatix.TorvaNia.Stock.Contracts.Services;
-    using Eldatix.TorvaNia.Stock.Domain.Model;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
     using Eldatix.TorvaNia.Stock.Lookups;
     using Eldatix.TorvaNia.Stock.DailyUse;
-    using Stock.Administration;
-    using Stock.Services.DailyUse.Extensions;
-    using Stock.Services.DailyUse.Helpers;
-    using Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.Administration;
+    using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
+    using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
+    using Eldatix.TorvaNia.Stock.DailyUse;
     using CommandVendorSettings = Eldatix.TorvaNia.Stock.DailyUse.VendorSettings;
     using Scrap = Eldatix.TorvaNia.Stock.Administration.Scrap;
 
@@ -132,11 +130,11 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             var vendors = MasterDataClient.GetVendorsAsync().Result.ToDictionary(x => x.Id);
             var manufacturers = MasterDataClient.GetManufacturersAsync().Result.ToDictionary(x => x.Id);
             var fields = _customFieldService.GetItemCustomFieldViews();
-            var devices = new List<Stock.DailyUse.Scrap>();
+            var devices = new List<Eldatix.TorvaNia.Stock.DailyUse.Scrap>();
             foreach (var scrap in scraps)
             {
                 var pick = picks.First(x => x.Id == scrap.PickId);
-                var @in = new Stock.DailyUse.Scrap
+                var @in = new Eldatix.TorvaNia.Stock.DailyUse.Scrap
                 {
                     PickId = pick.Id,
                     ItemId = pick.ItemId,
@@ -176,7 +174,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             return scraps;
         }
 
-        private void SyncDevices(IEnumerable<Stock.DailyUse.Scrap> scraps)
+        private void SyncDevices(IEnumerable<Eldatix.TorvaNia.Stock.DailyUse.Scrap> scraps)
         {
             var deviceIds = scraps.Select(x => x.DeviceId).Distinct().ToArray();
 
@@ -187,7 +185,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             }
         }
 
-        private void SendNotifications(IEnumerable<Stock.DailyUse.Scrap> scraps)
+        private void SendNotifications(IEnumerable<Eldatix.TorvaNia.Stock.DailyUse.Scrap> scraps)
         {
             // Scraps are grouped by item and device, and their quantities are summed. For example,
             // scraps of 2 and 3 for the same item on the same device send one email with quantity
@@ -199,7 +197,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             }
         }
 
-        private void Add(Stock.DailyUse.Scrap scrap, Stock.DailyUse.Pick pick, DataContext context)
+        private void Add(Eldatix.TorvaNia.Stock.DailyUse.Scrap scrap, Eldatix.TorvaNia.Stock.DailyUse.Pick pick, DataContext context)
         {
             scrap.Id = Guid.NewGuid().ToString();
             scrap.Version = 1;

@@ -12,7 +12,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
     using Eldatix.TorvaNia.Stock.Contracts.Services;
     using Eldatix.TorvaNia.Stock.DailyUse;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-    using Stock.Lookups;
+    using Eldatix.TorvaNia.Stock.Lookups;
 
     public class AdministrationSerializedItemInstanceService : SerializedItemInstanceService, IAdministrationSerializedItemInstanceService
     {

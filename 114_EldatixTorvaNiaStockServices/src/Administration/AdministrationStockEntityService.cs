@@ -31,6 +31,41 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 		}
 
 		/// <summary>
+		/// The stored record with the daily-use record's id, or null.
+		/// </summary>
+		public virtual TEntity GetExistingFromDailyUseEntity(TDailyUseEntity dailyUseEntity)
+		{
+			return Repository.Get(dailyUseEntity.Id);
+		}
+
+		/// <summary>
+		/// Adds a new record, updates the existing one (when allowed), or deletes it when the
+		/// daily-use record was deleted. A deleted record with no stored match is ignored.
+		/// </summary>
+		public virtual void HandleDailyUseEntity(TDailyUseEntity dailyUseEntity, string[] properties)
+		{
+			var existing = GetExistingFromDailyUseEntity(dailyUseEntity);
+			var entity = CreateNewFromDailyUseEntity(dailyUseEntity, properties);
+
+			if (existing != null && dailyUseEntity.IsDeleted)
+			{
+				Delete(existing.Id);
+			}
+			else if (existing != null)
+			{
+				if (ShouldUpdateExistingFromDailyUseEntity(existing, dailyUseEntity))
+				{
+					entity.Version = null;
+					Update(entity, existing.Id, properties);
+				}
+			}
+			else if (!dailyUseEntity.IsDeleted)
+			{
+				Add(entity);
+			}
+		}
+
+		/// <summary>
 		/// By default an existing record is always updated; subclasses override this to skip the
 		/// update.
 		/// </summary>

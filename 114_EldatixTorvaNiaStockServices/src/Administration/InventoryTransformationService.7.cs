@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
-using Eldatix.TorvaNia.Infrastructure.Contracts.Data;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.Lookups;

@@ -4,17 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Eldatix.TorvaNia.Domain.Exceptions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Contracts;
-using Eldatix.TorvaNia.Infrastructure.Contracts.Entities;
-using Eldatix.TorvaNia.Infrastructure.Contracts.Services;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
-using Eldatix.TorvaNia.Stock.Contracts.Entities;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.Lookups;
 

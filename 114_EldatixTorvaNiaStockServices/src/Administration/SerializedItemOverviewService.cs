@@ -14,7 +14,6 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Services.Spatial.V1;
 using Eldatix.TorvaNia.Tasks.Contracts;
 using System;
 using System.Collections.Generic;

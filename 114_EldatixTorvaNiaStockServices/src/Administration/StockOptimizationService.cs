@@ -4,7 +4,6 @@ using System.Dynamic;
 using System.Linq;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Stock.Contracts.Administration;
-using Eldatix.TorvaNia.Stock.Contracts.Administration.AdvancedReporting.Enumerators;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administration;
 using Eldatix.TorvaNia.Tasks.Contracts;
@@ -492,20 +491,20 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         {
             if (overviewItem.ItemType == ItemType.Asset)
             {
-                overviewItem.Advices.Add(Advice.ItemTypeAsset);
+                overviewItem.Advices.Add(Advice.ItemDurable);
             }
 
             // Only a pick count of exactly zero adds this advice.
             if (resultItem.NumberOfPicks == 0)
             {
-                overviewItem.Advices.Add(Advice.NotGivenOut);
+                overviewItem.Advices.Add(Advice.NoPick);
             }
 
             // A result without an Error passes null, which matches none of the names. Matching is
             // exact and case-sensitive.
             if (NoTransactionErrors.Contains(resultItem.Error?.Message))
             {
-                overviewItem.Advices.Add(Advice.NoTransaction);
+                overviewItem.Advices.Add(Advice.NoTransactions);
             }
         }
         

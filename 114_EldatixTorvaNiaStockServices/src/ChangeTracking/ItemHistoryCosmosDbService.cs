@@ -1,7 +1,5 @@
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Database;
 using Eldatix.TorvaNia.Infrastructure.NonSql;
-using Eldatix.TorvaNia.Stock.Domain.Services.Model;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model.Tracking;
 

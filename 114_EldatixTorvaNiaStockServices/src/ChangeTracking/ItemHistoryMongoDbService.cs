@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model.Tracking;
 using Eldatix.TorvaNia.Infrastructure.NonSql;
-using Eldatix.TorvaNia.Stock.Domain.Services.Model;
 
 namespace Eldatix.TorvaNia.Stock.Services.ChangeTracking
 {

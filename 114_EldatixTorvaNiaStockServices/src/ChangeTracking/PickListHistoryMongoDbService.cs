@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model.AccessControl;
-using Eldatix.TorvaNia.Domain.Model.Orders;
 using Eldatix.TorvaNia.Domain.Model.Tracking;
 using Eldatix.TorvaNia.Infrastructure.NonSql;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Eldatix.TorvaNia.Domain.Model.Orders;
 using Eldatix.TorvaNia.Domain.Model.Tracking;
 using Eldatix.TorvaNia.Domain.Services.Tracking;
 using Eldatix.TorvaNia.Infrastructure.NonSql;

@@ -18,7 +18,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     /// <summary>
     /// Stock entity service used for performing specific actions on DailyUseItemDeviceAssignment instances.
     /// </summary>
-    public partial class DailyUseItemDeviceAssignmentService : StockEntityService<Stock.DailyUse.DailyUseItemDeviceAssignment>, IDailyUseItemDeviceAssignmentService
+    public partial class DailyUseItemDeviceAssignmentService : StockEntityService<Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemDeviceAssignment>, IDailyUseItemDeviceAssignmentService
     {
         /// <summary>Get item locations grouped with min, max and orderpoint</summary>
         /// <param name="deviceId">Location's device id</param>

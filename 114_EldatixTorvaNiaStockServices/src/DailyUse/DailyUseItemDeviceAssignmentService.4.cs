@@ -11,7 +11,7 @@ using ItemDeviceAssignment = Eldatix.TorvaNia.Stock.ItemDeviceAssignment;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
-    public partial class DailyUseItemDeviceAssignmentService : StockEntityService<Stock.DailyUse.DailyUseItemDeviceAssignment>, IDailyUseItemDeviceAssignmentService
+    public partial class DailyUseItemDeviceAssignmentService : StockEntityService<Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemDeviceAssignment>, IDailyUseItemDeviceAssignmentService
     {
         public IQueryable<ItemDeviceAssignmentView> GetEntitiesIncludedViews(ItemDeviceAssignmentQueryParams queryParams)
         {

@@ -8,7 +8,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Domain.Model;
     using Domain.Services;
     using Contracts.DailyUse.Services;
-    using Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.DailyUse;
     using Contracts.DailyUse.Views;
     using Contracts.BusinessServices;
     using Lookups;

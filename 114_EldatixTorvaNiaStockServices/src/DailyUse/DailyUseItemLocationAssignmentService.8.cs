@@ -9,7 +9,7 @@ using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
-    public partial class DailyUseItemLocationAssignmentService : StockEntityService<Stock.DailyUse.DailyUseItemLocationAssignment>, IDailyUseItemLocationAssignmentService
+    public partial class DailyUseItemLocationAssignmentService : StockEntityService<Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemLocationAssignment>, IDailyUseItemLocationAssignmentService
     {
         /// <summary>
         /// Merges locally recorded assignments (Type 1) with synchronized ones (Type 0) and returns
@@ -182,7 +182,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                             Item = allItems.ContainsKey(a.a.a.a.assignment.Current.ItemId) ? allItems[a.a.a.a.assignment.Current.ItemId] : null,
                             Location = allLocations.ContainsKey(a.a.a.a.assignment.Current.LocationId) ? allLocations[a.a.a.a.assignment.Current.LocationId] : null,
                             LotNumber = a.a.a.a.assignment.Current.LotNumber
-                        }).Where(x => includeAllLocations || x.Location.StorageDevice.Capabilities.HasFlag(Stock.Lookups.StorageDeviceCapability.ShowLocations) || x.Location.StorageDevice.Capabilities.HasFlag(Stock.Lookups.StorageDeviceCapability.NotShowLocations)).OrderForQuantities().AsQueryable();
+                        }).Where(x => includeAllLocations || x.Location.StorageDevice.Capabilities.HasFlag(Eldatix.TorvaNia.Stock.Lookups.StorageDeviceCapability.ShowLocations) || x.Location.StorageDevice.Capabilities.HasFlag(Eldatix.TorvaNia.Stock.Lookups.StorageDeviceCapability.NotShowLocations)).OrderForQuantities().AsQueryable();
         }
     }
 }

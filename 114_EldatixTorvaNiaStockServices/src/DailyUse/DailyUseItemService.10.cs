@@ -22,7 +22,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Synchronization;
     using Task.Contracts;
     using Extensions;
-    using Stock.Extensions;
+    using Eldatix.TorvaNia.Stock.Extensions;
     using Lookups;
     using MasterData.Contracts.Views;
     using NotificationQuantitySettings = Device.Parameters.NotificationQuantitySettings;
@@ -37,7 +37,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 return;
             }
 
-            var operation = new Stock.DailyUse.Placement()
+            var operation = new Eldatix.TorvaNia.Stock.DailyUse.Placement()
             {
                 Id = Guid.NewGuid().ToString(),
                 DeviceId = deviceAssignment.DeviceId,
@@ -150,10 +150,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             return authentication == null || _accessControlProvider.CheckAccess(authentication.Principal, "Item", "GetShopFloorInterface", itemId);
         }
 
-        private Stock.Lookups.ManipulationSortType GetRestockSortType(string deviceId)
+        private Eldatix.TorvaNia.Stock.Lookups.ManipulationSortType GetRestockSortType(string deviceId)
         {
             // Yields the enum default when no device matches; throws on duplicate ids.
-            Stock.Lookups.ManipulationSortType sortType = _deviceRepository.Get()
+            Eldatix.TorvaNia.Stock.Lookups.ManipulationSortType sortType = _deviceRepository.Get()
                                                                            .Where(x => x.Id == deviceId)
                                                                            .Select(x => x.DeviceSettings.RestockSortType)
                                                                            .SingleOrDefault();

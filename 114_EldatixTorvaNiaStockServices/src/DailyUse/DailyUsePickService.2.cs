@@ -23,7 +23,7 @@ using Eldatix.TorvaNia.Security;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
-    public partial class DailyUsePickService : StockEntityService<Stock.DailyUse.Pick>, IPickService
+    public partial class DailyUsePickService : StockEntityService<Eldatix.TorvaNia.Stock.DailyUse.Pick>, IPickService
     {
         /// <summary>
         /// This returns the picks on the device, or on all devices for a return-all device, that

@@ -12,7 +12,7 @@ using Eldatix.TorvaNia.Stock.Lookups;
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
 	public partial class DailyUseSerializedItemInstanceService
-		: StockEntityService<Stock.DailyUse.DailyUseSerializedItemInstance>,
+		: StockEntityService<Eldatix.TorvaNia.Stock.DailyUse.DailyUseSerializedItemInstance>,
 		  IDailyUseSerializedItemInstanceService
 	{
 		/// <summary>

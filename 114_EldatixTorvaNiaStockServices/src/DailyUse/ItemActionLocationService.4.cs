@@ -6,9 +6,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using System.Threading;
     using DailyUse;
     using Security;
-    using Stock.DailyUse;
-    using Stock.DailyUse.Lookups;
-    using Stock.Lookups;
+    using Eldatix.TorvaNia.Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.DailyUse.Lookups;
+    using Eldatix.TorvaNia.Stock.Lookups;
     using Contracts;
     using Contracts.DailyUse;
     using Contracts.DailyUse.Services;

@@ -7,8 +7,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Infrastructure.Contracts.Repositories.DailyUse;
     using Lookups;
     using Security;
-    using Stock.DailyUse;
-    using Stock.Extensions;
+    using Eldatix.TorvaNia.Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.Extensions;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;

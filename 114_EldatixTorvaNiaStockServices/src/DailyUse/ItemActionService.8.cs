@@ -7,7 +7,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Contracts.Views;
     using Domain;
     using Domain.Services;
-    using Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.DailyUse;
 
     /// <summary>
     /// Read-only service behind the daily-use screens. Each method builds one page of item actions

@@ -29,7 +29,7 @@ using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
-    public partial class ReturnService : StockEntityService<Stock.DailyUse.ReturnedQuantity>, IReturnService
+    public partial class ReturnService : StockEntityService<Eldatix.TorvaNia.Stock.DailyUse.ReturnedQuantity>, IReturnService
     {
         private readonly IPickRepository _pickRepository;
         private readonly IDeviceRepository _deviceRepository;
@@ -168,7 +168,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 // instance ends up on the service list.
                 var typIsServiceCalibration = @return.TypeOfReturn == "ForService";
 
-                Add(new Stock.DailyUse.ReturnedQuantity()
+                Add(new Eldatix.TorvaNia.Stock.DailyUse.ReturnedQuantity()
                 {
                     DeviceId = deviceId,
                     Quantity = @return.Quantity,

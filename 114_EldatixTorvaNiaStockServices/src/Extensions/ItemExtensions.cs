@@ -21,17 +21,17 @@ namespace Eldatix.TorvaNia.Stock.Services.Extensions
             var timeUsageCost = item.UsageCost;
             switch (timeUsageCost?.TimePeriod?.Units)
             {
-                case TimeUnits.Hour:
+                case TimeUnits.Hours:
                     costPerHour = timeUsageCost.Cost;
                     break;
-                case TimeUnits.Day:
+                case TimeUnits.Days:
                     costPerHour = timeUsageCost.Cost / hoursInDay;
                     break;
-                case TimeUnits.Week:
+                case TimeUnits.Weeks:
                     // A week counts as 168 hours, so a cost of 168 per week gives 1 per hour.
                     costPerHour = timeUsageCost.Cost / daysInWeek / hoursInDay;
                     break;
-                case TimeUnits.Month:
+                case TimeUnits.Months:
                     // A month is taken as 30 days: 720 per month gives 720 / 30 / 24 = 1 per hour.
                     costPerHour = timeUsageCost.Cost / daysInMonth / hoursInDay;
                     break;

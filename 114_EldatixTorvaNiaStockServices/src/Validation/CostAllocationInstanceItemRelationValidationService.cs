@@ -5,7 +5,6 @@ using System.Threading;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
-using Eldatix.TorvaNia.MasterData.Contracts;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;

@@ -2,14 +2,12 @@ using System.Threading;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
-using Eldatix.TorvaNia.MasterData.Contracts;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using System.Linq;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.MasterData.Available;
 using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation

@@ -11,9 +11,7 @@ using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure;
-using Eldatix.TorvaNia.Tasks.Contracts.Services;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.Domain.Model.Tasks;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation
 {

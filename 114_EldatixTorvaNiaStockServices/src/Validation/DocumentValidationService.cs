@@ -8,7 +8,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 	using System.Security.Principal;
 	using System.Threading;
 	using Crosscutting;
-	using DataServices.Importing;
 	using Domain.Model;
 	using Domain.Model.EventSource;
 	using Domain.Model.Validation;
@@ -18,7 +17,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 	using Infrastructure.Contracts.Repositories.Administration;
 	using Lookups;
 	using Security;
-	using TorvaNia.Catalog.Client;
 	using IEntityThumbnailService = Contracts.Services.IEntityThumbnailService;
 	using Item = Administration.Item;
 

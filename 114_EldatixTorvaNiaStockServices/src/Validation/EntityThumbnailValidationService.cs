@@ -6,7 +6,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
     using Domain.Model.Validation;
     using Domain.Services.Extensions;
     using Domain.Services.Validation;
-    using Stock.Contracts.Validation;
+    using Eldatix.TorvaNia.Stock.Contracts.Validation;
     using Crosscutting;
     using Infrastructure.Contracts.Repositories;
 

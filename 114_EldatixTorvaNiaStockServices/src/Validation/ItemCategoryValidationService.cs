@@ -3,7 +3,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
     using Domain.Model.EventSource;
     using Domain.Model.Validation;
     using Domain.Services.Validation;
-    using Stock.Contracts.Validation;
+    using Eldatix.TorvaNia.Stock.Contracts.Validation;
     using Crosscutting;
     using Infrastructure.Contracts.Repositories;
     using System.Collections.Generic;

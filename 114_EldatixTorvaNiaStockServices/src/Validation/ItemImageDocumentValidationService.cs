@@ -6,6 +6,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
+using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation
 {
@@ -41,7 +42,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             // SingleOrDefault throws if more than one image document matches, so an item must have
             // at most one.
             var image = _documentRepository.Get().SingleOrDefault(x => x.ItemId == id
-                                                                       && x.ReferenceType == DocumentReferenceType.Item
+                                                                       && x.ReferenceType == ReferenceType.Item
                                                                        && x.DocumentType == DocumentType.ItemImage);
             if (image != null)
             {
@@ -67,7 +68,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             }
 
             var image = _documentRepository.Get().SingleOrDefault(x => x.ItemId == id
-                                                                       && x.ReferenceType == DocumentReferenceType.Item
+                                                                       && x.ReferenceType == ReferenceType.Item
                                                                        && x.DocumentType == DocumentType.ItemImage);
             if (image == null)
             {
@@ -97,7 +98,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             }
 
             var image = _documentRepository.Get().SingleOrDefault(x => x.ItemId == id
-                                                                       && x.ReferenceType == DocumentReferenceType.Item
+                                                                       && x.ReferenceType == ReferenceType.Item
                                                                        && x.DocumentType == DocumentType.ItemImage);
             if (image == null)
             {

@@ -13,6 +13,8 @@ using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 using Eldatix.TorvaNia.Stock.Services.Validation.Helpers;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation

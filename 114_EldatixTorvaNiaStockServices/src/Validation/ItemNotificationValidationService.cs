@@ -76,7 +76,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
         /// </summary>
         protected static bool IsEnabled(ItemNotificationSetting setting)
         {
-            return setting?.IsEmail == true || setting?.IsNotification ?? false;
+            return setting?.IsEmail == true || (setting?.IsNotification ?? false);
         }
 
         protected override EntityValidationResult OnValidateBeforeAddOrUpdate(ItemNotification entity, Operation operation)

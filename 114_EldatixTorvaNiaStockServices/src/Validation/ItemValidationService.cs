@@ -20,6 +20,8 @@ using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Settings;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation
 {
@@ -187,7 +189,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                 entities.Any(x => existingEntities[x.Id].PackageQuantity != x.PackageQuantity))
             {
                 itemsWithNonZeroCoilAssignment = _itemLocationAssignmentRepository.Get()
-                    .Where(x => x.Location.StorageDevice.DeviceType == StorageDeviceType.Coil)
+                    .Where(x => x.Location.StorageDevice.DeviceType == DeviceType.Coil)
                     .Select(x => new { x.ItemId, x.Location.StorageDeviceId })
                     .ToLookup(x => x.ItemId, x => x.StorageDeviceId);
             }

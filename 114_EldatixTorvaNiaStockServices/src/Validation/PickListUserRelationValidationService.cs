@@ -1,6 +1,5 @@
 namespace Eldatix.TorvaNia.Stock.Services.Validation
 {
-    using Contracts.Validation.Import;
     using Crosscutting;
     using Domain.Model;
     using Domain.Model.EventSource;
@@ -8,6 +7,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
     using Infrastructure.Contracts.Repositories;
     using System.Linq;
     using Contracts.Validation;
+    using Contracts.Validation.Import;
 
     /// <summary>
     /// Validates the link between a pick list and a user before it is added or updated.

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model.Validation;
-using Eldatix.TorvaNia.Security.Authorization;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
-using Eldatix.TorvaNia.Stock.Identification;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 

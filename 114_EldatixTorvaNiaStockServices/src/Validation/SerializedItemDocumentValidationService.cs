@@ -5,10 +5,8 @@ using System.Threading;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.Security.Authorization;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
-using Eldatix.TorvaNia.Stock.Identification;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 

@@ -6,7 +6,6 @@ using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
-using Eldatix.TorvaNia.Stock.Identification;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation

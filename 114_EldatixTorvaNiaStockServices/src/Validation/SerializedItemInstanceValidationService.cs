@@ -7,7 +7,6 @@ using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.Settings.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

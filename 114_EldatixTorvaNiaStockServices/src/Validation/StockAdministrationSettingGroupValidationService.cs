@@ -8,6 +8,8 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Validation.Helpers;
+using ItemStatus = Eldatix.TorvaNia.Domain.Model.Lookups.ItemStatus;
+using ItemType = Eldatix.TorvaNia.Domain.Model.Lookups.ItemType;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation
 {
@@ -16,7 +18,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
     /// validation, then adds checks that depend on installation-wide customer settings.
     /// </summary>
     public class StockAdministrationSettingGroupValidationService
-        : Settings.Services.SettingGroupValidationService, IStockAdministrationSettingGroupValidationService
+        : TorvaNia.Settings.Services.SettingGroupValidationService, IStockAdministrationSettingGroupValidationService
     {
         private readonly IGeneralSettingsService _generalSettingsService;
         private readonly ICustomFieldService _customFieldService;

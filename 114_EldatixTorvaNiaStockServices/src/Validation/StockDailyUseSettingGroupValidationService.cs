@@ -16,7 +16,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
     /// disabled, and their custom fields are always checked.
     /// </summary>
     public class StockDailyUseSettingGroupValidationService
-        : Settings.Services.SettingGroupValidationService, IStockDailyUseSettingGroupValidationService
+        : TorvaNia.Settings.Services.SettingGroupValidationService, IStockDailyUseSettingGroupValidationService
     {
         private readonly IGeneralSettingsService _generalSettingService;
         private readonly ICustomFieldService _customFieldService;

@@ -11,5 +11,10 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
 		public OneTimeAccessException(string message) : base(message)
 		{
 		}
+
+		/// <summary>
+		/// The resource key of the reason.
+		/// </summary>
+		public string MessageKey => Message;
 	}
 }

@@ -3,9 +3,10 @@ using Eldatix.TorvaNia.Domain.Model.Validation;
 namespace Eldatix.TorvaNia.Domain.Services.Validation
 {
     /// <summary>
-    /// Checks an entity before it is read, added, changed or removed.
+    /// Checks an entity before it is read, added, changed or removed. T is contravariant, so a
+    /// validator of a base entity also serves its import-export subtypes.
     /// </summary>
-    public interface IEntityValidationService<T>
+    public interface IEntityValidationService<in T>
     {
         /// <summary>
         /// Without an id, checks reading the whole set.

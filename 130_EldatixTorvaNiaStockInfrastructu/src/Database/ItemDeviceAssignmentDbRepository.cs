@@ -55,16 +55,16 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
         /// <summary>
         /// This is an explicit interface implementation, so the consignment masking applies only to
         /// calls made through IItemDeviceAssignmentRepository. Calls on the class type reach
-        /// base.Get() directly.
+        /// base.Get() directly. It stays a query, as the services compose it further.
         /// </summary>
-        IEnumerable<ItemDeviceAssignment> IItemDeviceAssignmentRepository.Get()
+        IQueryable<ItemDeviceAssignment> IItemDeviceAssignmentRepository.Get()
         {
             if (AreConsignmentInvoicesAllowed)
             {
-                return base.Get().AsEnumerable();
+                return base.Get();
             }
 
-            var itemDeviceAssignments = base.Get().AsEnumerable();
+            var itemDeviceAssignments = base.Get();
             foreach (var itemDeviceAssignment in itemDeviceAssignments)
             {
                 itemDeviceAssignment.IsConsignment = false;

@@ -2,7 +2,6 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
 {
     using System.Data.Entity;
     using System.Linq.Expressions;
-    using Contracts.Model;
     using Contracts.Repositories;
     using Domain.Model;
     using Eldatix.TorvaNia.Infrastructure;

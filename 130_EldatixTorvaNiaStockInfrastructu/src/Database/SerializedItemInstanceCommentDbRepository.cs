@@ -4,7 +4,6 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
     using System.Data.Entity;
     using System.Linq;
     using System.Linq.Expressions;
-    using Contracts.Model;
     using Contracts.Repositories;
     using Eldatix.TorvaNia.Domain.Model;
     using Eldatix.TorvaNia.Infrastructure;

@@ -3,13 +3,10 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
     using System.Data.Entity;
     using System.Linq;
     using System.Linq.Expressions;
-    using Contracts.Criteria;
-    using Contracts.Model;
     using Contracts.Repositories;
     using Domain.Model;
     using Eldatix.TorvaNia.Infrastructure;
     using Eldatix.TorvaNia.Infrastructure.Tracking;
-    using Eldatix.TorvaNia.Stock.Contracts.Criteria.Logic;
 
     /// <summary>
     /// The serialized item instance db repository.

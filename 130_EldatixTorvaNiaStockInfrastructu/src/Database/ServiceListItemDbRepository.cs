@@ -6,7 +6,7 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
     /// <summary>
     /// The service list item db repository.
     /// </summary>
-    public class ServiceListItemDbRepository : ChangeTrackingEntityDbRepository<Contracts.Model.ServiceListItem>,
+    public class ServiceListItemDbRepository : ChangeTrackingEntityDbRepository<ServiceListItem>,
         Contracts.Repositories.Administration.IAdministrationServiceListItemRepository
     {
         /// <summary>
@@ -47,7 +47,7 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
         /// <param name="item">
         /// The item.
         /// </param>
-        protected override void UpdateInternalIds(Contracts.Model.ServiceListItem item)
+        protected override void UpdateInternalIds(ServiceListItem item)
         {
             // Both keys are overwritten on every call, with no check for a key already set.
             // ServiceListId and ItemId must therefore always be filled in. The list is resolved

@@ -2,7 +2,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Security.Claims;
-using Eldatix.TorvaNia.Domain.Extensions;
 using Eldatix.TorvaNia.Infrastructure.Tracking;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

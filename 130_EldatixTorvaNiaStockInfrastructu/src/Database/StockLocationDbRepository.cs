@@ -1,7 +1,6 @@
 using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
-using Eldatix.TorvaNia.Domain.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure.Tracking;
 using Eldatix.TorvaNia.Security;

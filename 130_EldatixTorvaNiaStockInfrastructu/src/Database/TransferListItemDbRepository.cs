@@ -1,6 +1,5 @@
 using System.Data.Entity;
 using System.Linq.Expressions;
-using Eldatix.TorvaNia.Domain.Extensions;
 using Eldatix.TorvaNia.Infrastructure.Tracking;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administration;

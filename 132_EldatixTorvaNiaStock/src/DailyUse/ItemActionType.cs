@@ -47,5 +47,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse
         CreateAutoReplenish = 39,
         AvailableSet = 40,
         AddOn = 41,
+        OrderReceipt = 42,
+        Dispense = 43,
+        PickToOrder = 44,
+        ServiceReceipt = 45,
     }
 }

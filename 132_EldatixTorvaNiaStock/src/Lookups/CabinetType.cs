@@ -9,5 +9,6 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         Slave = 1,
         CabinetTypeMaster = Master,
         CabinetTypeSlave = Slave,
+        Type2 = 2,
     }
 }

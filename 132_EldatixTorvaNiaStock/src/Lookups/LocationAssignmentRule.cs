@@ -81,5 +81,6 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         Any = 74,
         AllExceptSerialized = 75,
         Scrap = 76,
+        Home = 77,
     }
 }

@@ -8,5 +8,6 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         User = 0,
         Auto = 1,
         Child = 2,
+        Lookups = 3,
     }
 }

@@ -11,5 +11,6 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         Refurbished = 3,
         Condemn = 4,
         AssignAndFailOnLevelBelow = 5,
+        Calibrated = 6,
     }
 }

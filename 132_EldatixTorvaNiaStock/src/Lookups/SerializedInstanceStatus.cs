@@ -62,5 +62,6 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         InAssembly = 54,
         Recycle = 55,
         Scrap = 56,
+        Stored = 57,
     }
 }

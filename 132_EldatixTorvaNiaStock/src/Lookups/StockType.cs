@@ -13,5 +13,7 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         Rotable = 5,
         Default = Normal,
         AccessControl = 6,
+        Warehouse = 7,
+        Crib = 8,
     }
 }

@@ -35,7 +35,8 @@ namespace Eldatix.CD.Manager.Installation.Steps
 
         public override void Plan()
         {
-            if (!Context.InstallationPlanner.WillBeServerHostDeployed)
+            // URL reservations (http.sys) do not exist on Unix.
+            if (!Context.InstallationPlanner.WillBeServerHostDeployed || System.Environment.OSVersion.Platform == System.PlatformID.Unix)
             {
                 IsEnabled = false;
             }

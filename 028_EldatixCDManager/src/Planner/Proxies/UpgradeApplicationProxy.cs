@@ -36,9 +36,9 @@ namespace Eldatix.CD.Manager.Planner.Proxies
         public IEnumerable<IPackage> GetRequestedPackages()
         {
             // Reuses GetRequestedApplications, so the target's checks run while producing
-            // packages, and the target's installed packages are included.
+            // packages; the target's packages come from its new manifest.
             var requestedApplications = GetRequestedApplications();
-            var pack = requestedApplications.GetApplicationPackages(x => x.GetInstalledPackages());
+            var pack = requestedApplications.GetApplicationPackages(x => x.GetSelectedPackages());
             return pack.Distinct(new PackageComparer());
         }
 

@@ -25,12 +25,13 @@ public static class WebHostBuilderExtensions
             options.RequestQueueLimit = Math.Max(1000, Environment.ProcessorCount * 10 * settings.ConnectionsLimitScale);
         }) : builder.UseKestrel();
 
-    /// <summary>Configures the logging.</summary>
+    /// <summary>Configures the logging: the application logger and the <see cref="CoreEventSource" /> the startups take.</summary>
     /// <param name="builder">The <see cref="IWebHostBuilder" />.</param>
     /// <returns>The <see cref="IWebHostBuilder" /> for chaining.</returns>
     public static IWebHostBuilder ConfigureLogging(this IWebHostBuilder builder) =>
         builder.ConfigureLogging((_, logging) => logging.SetupLogging())
-               .ConfigureServices(services => services.AddLoggerFactory<TorvaNiaApplicationLogger>());
+               .ConfigureServices(services => services.AddLoggerFactory<TorvaNiaApplicationLogger>()
+                                                       .AddSingleton<CoreEventSource>());
 
     /// <summary>Configures the base uri.</summary>
     /// <param name="builder">The <see cref="IWebHostBuilder" />.</param>

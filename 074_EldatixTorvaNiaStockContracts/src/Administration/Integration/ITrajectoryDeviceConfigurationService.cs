@@ -11,9 +11,9 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Integration
     public interface ITrajectoryDeviceConfigurationService
     {
         [NotNull]
-        Task SetupDeviceAsync([NotNull]Stock.StorageDevice storageDevice);
+        Task SetupDeviceAsync([NotNull]Eldatix.TorvaNia.Stock.StorageDevice storageDevice);
 
         [NotNull]
-        Task RemoveDeviceConfigurationAsync([NotNull] Stock.StorageDevice storageDevice);
+        Task RemoveDeviceConfigurationAsync([NotNull] Eldatix.TorvaNia.Stock.StorageDevice storageDevice);
     }
 }

@@ -1,16 +1,10 @@
 using System.Diagnostics.CodeAnalysis;
-using Eldatix.TorvaNia.Domain.DataAccess;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
-using Eldatix.TorvaNia.Infrastructure.Search;
 using Eldatix.TorvaNia.Domain.Services;
 using JetBrains.Annotations;
 
 namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services
 {
-    using Eldatix.TorvaNia.Stock.Policies;
-
-    using FilterParams = Eldatix.TorvaNia.Infrastructure.Search.FilterParams;
-
     /// <summary>
     /// Admin-side relation service that combines the generic entity, read-only and many-entity
     /// services for AssemblyItemRelation.

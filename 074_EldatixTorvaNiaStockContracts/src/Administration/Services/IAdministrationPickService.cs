@@ -9,10 +9,10 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services
         void AddFromDailyUseMassUpdate(Pick dailyUseEntity);
 
         /// <summary>
-        /// Returns an (itemId, deviceId, quantityPicked) entry for the requested item and device
+        /// Returns a (DeviceId, ItemId, Quantity) entry for the requested device and item
         /// pairs.
         /// </summary>
-        IReadOnlyCollection<(string itemId, string deviceId, int quantityPicked)> GetDurableItemsPickedQuantities(
-            IReadOnlyCollection<(string itemId, string deviceId)> items);
+        IReadOnlyCollection<(string DeviceId, string ItemId, int Quantity)> GetDurableItemsPickedQuantities(
+            IReadOnlyCollection<(string DeviceId, string ItemId)> items);
     }
 }

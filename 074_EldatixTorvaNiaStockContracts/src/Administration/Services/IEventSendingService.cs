@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Eldatix.TorvaNia.Events.Contracts.DailyUse;
-using Eldatix.TorvaNia.Security.Model;
 using Eldatix.TorvaNia.Stock;
 
 namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services

@@ -1,5 +1,3 @@
-using Eldatix.TorvaNia.Domain.Model.Lookups.Base;
-
 namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views
 {
 	/// <summary>

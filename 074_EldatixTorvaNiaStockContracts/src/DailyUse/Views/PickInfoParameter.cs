@@ -8,6 +8,6 @@ namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views
 	public class PickInfoParameter
 	{
 		public string ItemId { get; set; }
-		public ICollection<Stock.DailyUse.SelectedCostAllocation> SelectedCostAllocations { get; set; }
+		public ICollection<Eldatix.TorvaNia.Stock.DailyUse.SelectedCostAllocation> SelectedCostAllocations { get; set; }
 	}
 }

@@ -14,7 +14,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Contracts.Services
         /// The whole tuple is nullable, so null is a separate result from deviceFound false. This
         /// one takes the customer id, not the customer.
         /// </summary>
-        Task<(bool deviceFound, string remoteControlInformation)?> GetDeviceSynchronizationStatusAsync(int customerId, string deviceId, CancellationToken cancellationToken);
+        Task<(bool isSynchronizationInProgress, string lastSynchronizedMessage)?> GetDeviceSynchronizationStatusAsync(int customerId, string deviceId, CancellationToken cancellationToken);
         Task<IReadOnlyCollection<IIdentityDeviceProfile>> GetDevicesAsync(IIdentityCustomer customer, CancellationToken cancellationToken);
         /// <summary>
         /// Nullable result.

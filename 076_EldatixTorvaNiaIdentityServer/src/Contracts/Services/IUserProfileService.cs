@@ -20,7 +20,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Contracts.Services
         /// Lists users changed from the given time on, with validity, last change and deleted flag
         /// for each.
         /// </summary>
-        Task<IReadOnlyCollection<(string userName, DateTimeOffset? validUntil, DateTimeOffset? lastModified, bool deleted)>> GetInvalidatedAsync(DateTimeOffset from, CancellationToken cancellationToken = default(CancellationToken));
+        Task<IReadOnlyCollection<(string Name, DateTimeOffset? LastModified, DateTimeOffset? ValidUntil, bool IsDeleted)>> GetInvalidatedAsync(DateTimeOffset from, CancellationToken cancellationToken = default(CancellationToken));
         Task<bool> IsServiceAccessDisabledAsync(IIdentityCustomerProfile customerProfile, CancellationToken cancellationToken = default(CancellationToken));
         /// <summary>
         /// Nullable: a customer may have no SAML settings.

@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 using Eldatix.TorvaNia.IdentityServer.Configuration;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
 using Eldatix.TorvaNia.IdentityServer.Contracts.Services;
+using Eldatix.TorvaNia.IdentityServer.Controllers.License;
 using Eldatix.TorvaNia.IdentityServer.Models;
 using Eldatix.TorvaNia.IdentityServer.Models.Lookups;
 using Eldatix.TorvaNia.IdentityServer.Services.Saml;

@@ -5,6 +5,7 @@ using Microsoft.Extensions.Logging;
 using Eldatix.TorvaNia.IdentityServer.Configuration;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
 using Eldatix.TorvaNia.IdentityServer.Contracts.Services;
+using Eldatix.TorvaNia.IdentityServer.Controllers.License;
 using Eldatix.TorvaNia.IdentityServer.Services;
 using System;
 using System.Collections.Immutable;
@@ -174,7 +175,7 @@ public sealed class ExternalController : Controller
 
     // If the tenant has a sign-in policy, the user is signed out of that provider scheme first and
     // then lands on the login page.
-    var signInPolicy = _viewModelBuilder.GetSignInPolicyId(authorizationRequest.Tenant, configuration: null);
+    var signInPolicy = _viewModelBuilder.GetSignInPolicyId(authorizationRequest.Tenant, authorizationRequest: null);
     if (!string.IsNullOrEmpty(signInPolicy?.PolicyId))
     {
       return SignOut(new AuthenticationProperties()

@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
 using Eldatix.TorvaNia.IdentityServer.Contracts.Services;
-using Eldatix.TorvaNia.IdentityServer.Services.Events;
 using Eldatix.TorvaNia.IdentityServer.Services.Saml;
 using System;
 using System.Linq;

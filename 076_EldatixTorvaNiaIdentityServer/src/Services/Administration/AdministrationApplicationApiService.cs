@@ -389,8 +389,8 @@ internal sealed class AdministrationApplicationApiService(
 						MomentInfo = new
 						{
 							Abbreviations = new string[0],
-							Offsets = new long[0],
-							Untils = new int[0],
+							Offsets = new int[0],
+							Untils = new long[0],
 						}
 					},
 					DateTimeFormat = string.Empty,

@@ -10,7 +10,6 @@ using Microsoft.Extensions.Logging;
 using Eldatix.TorvaNia.IdentityServer.Configuration;
 using Eldatix.TorvaNia.IdentityServer.Configuration.Clients;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
-using Eldatix.TorvaNia.IdentityServer.Contracts.Model;
 using Eldatix.TorvaNia.IdentityServer.Contracts.Services;
 using Eldatix.TorvaNia.IdentityServer.Controllers.Account;
 using Eldatix.TorvaNia.IdentityServer.Models.Lookups;
@@ -215,9 +214,9 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
         {
             // ERP and test clients bypass lockout entirely. They are always treated as enabled,
             // and their attempts are not counted.
-            if (authorizationRequest.Client.ClientId == ErpClient.ClientId || authorizationRequest.Client.ClientId == TestClient.ClientId)
+            if (authorizationRequest.ClientId == ErpClient.ClientId || authorizationRequest.ClientId == TestClient.ClientId)
             {
-                Logger.LogInformation("No retry policy has been checked for user '{UserName}' (customer '{ShortName}') because of exception for client '{ClientId}'", userProfile.Name, customerProfile.ShortName, authorizationRequest.Client.ClientId);
+                Logger.LogInformation("No retry policy has been checked for user '{UserName}' (customer '{ShortName}') because of exception for client '{ClientId}'", userProfile.Name, customerProfile.ShortName, authorizationRequest.ClientId);
 
                 return Task.FromResult(true);
             }

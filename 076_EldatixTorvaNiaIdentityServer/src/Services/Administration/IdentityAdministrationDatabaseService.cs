@@ -1,13 +1,11 @@
 using IdentityServer4.Models;
 using Microsoft.Extensions.Logging;
-using Eldatix.TorvaNia.Caching;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
 using Eldatix.TorvaNia.IdentityServer.Contracts.Services;
 using Eldatix.TorvaNia.IdentityServer.Data.Administration;
 using Eldatix.TorvaNia.IdentityServer.Models;
 using Eldatix.TorvaNia.IdentityServer.Models.Lookups;
-using Eldatix.TorvaNia.IdentityServer.Services.Data;
 using Eldatix.TorvaNia.IdentityServer.Services.Licensing;
 using Eldatix.TorvaNia.Licensing.Data;
 using Eldatix.TorvaNia.Licensing.Extensions;
@@ -104,7 +102,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
                 claims.Add(new Claim("apex_client_secret", customer.ApexSecret));
             }
 
-            if (customer.State == CustomerState.DemoAccount)
+            if (customer.State == CustomerState.Demo)
             {
                 claims.Add(new Claim("demo_mode", "demo"));
             }
@@ -136,7 +134,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
                 ExternalId = user.ExternalId,
                 CustomerId = customer.Id,
                 Role = userGroup.Name,
-                AllowedAccess = (userGroup.HasERPAccess ? AllowedAccess.Erp : 0)
+                AllowedAccess = (userGroup.HasERPAccess ? AllowedAccess.ERP : 0)
                              | (userGroup.HasExternalAccess ? AllowedAccess.External : 0)
                              | (userGroup.HasAdministratorAccess ? AllowedAccess.Administrator : 0)
                              | (userGroup.HasAdminPortalAccess ? AllowedAccess.AdminPortal : 0),

@@ -61,7 +61,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
                 // Theme is taken from the first source that yields one: acr values, then the
                 // redirect URI, then settings, and finally the enum's default value.
                 var theme = ContextService.GetThemeFromAcrValues(acrValues: authorizationRequest.AcrValues) ??
-                            ContextService.GetThemeFromUrl(requestUrl: authorizationRequest.RedirectUri) ??
+                            ContextService.GetThemeFromUrl(url: authorizationRequest.RedirectUri) ??
                             ContextService.GetThemeFromSettings() ?? default;
 
                 viewModel.CustomerShortName = authorizationRequest.Tenant;
@@ -87,8 +87,8 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
                 // login is local.
                 viewModel.AuthenticationType = !string.IsNullOrEmpty(Settings.AzureB2C?.Authority) &&
                                                 (authorizationRequest.AcrValues?.Contains("loginmethod:externalprovider", StringComparer.OrdinalIgnoreCase) ?? false) ?
-                                                AuthenticationType.AzureB2C :
-                                                AuthenticationType.Local;
+                                                AuthenticationType.ExternalProvider :
+                                                AuthenticationType.UsernamePassword;
 
                 viewModel.IsSupportContactVisible = false;
                 // Access stays disabled unless a customer profile is found below, where it is
@@ -112,16 +112,16 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
 
                 // If no profile matches the tenant, URL, brand, language, settings and service
                 // access keep their defaults and translations use the default culture.
-                var customer = DatabaseService.GetCustomerProfile(customerShortName: authorizationRequest.Tenant);
+                var customer = DatabaseService.GetCustomerProfile(shortName: authorizationRequest.Tenant);
                 if (customer != null)
                 {
-                    viewModel.Url = ContextService.GetApplicationUrl(applicationUrlPath: Settings.ApplicationUrlPath, customerShortName: customer.ShortName, theme: viewModel.Theme);
+                    viewModel.Url = ContextService.GetApplicationUrl(application: Settings.ApplicationUrlPath, shortName: customer.ShortName, theme: viewModel.Theme);
                     viewModel.Brand = customer.Brand.ToString();
                     viewModel.CustomerImage = customer.ImageWebData;
 
                     // This replaces the default culture so the translations below follow the
                     // tenant's language.
-                    cultureInfo = await EnvironmentService.GetCultureInfoAsync(tenant: customer.ShortName);
+                    cultureInfo = await EnvironmentService.GetCultureInfoAsync(shortName: customer.ShortName);
                     viewModel.ShortLanguageId = cultureInfo.TwoLetterISOLanguageName;
                     viewModel.MessageToCustomer = customer.MessageToCustomer;
                     viewModel.TrialExpireDate = customer.TrialExpireDate;
@@ -156,7 +156,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Administration
             return theme switch
             {
                 TorvaNiaTheme.ToolStation => "ToolStation Admin Portal",
-                TorvaNiaTheme.EldatixMitedor => "Eldatix Mitedor ToolLogistics Admin Portal",
+                TorvaNiaTheme.EldatixMitedorToolLogistics => "Eldatix Mitedor ToolLogistics Admin Portal",
                 TorvaNiaTheme.ValviliaPoint => "ValviliaPoint Admin Portal",
                 TorvaNiaTheme.ProLog => "ProLog Admin Portal",
                 TorvaNiaTheme.SelvoVel => "SELVOVEL Admin Portal",

@@ -511,8 +511,8 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
                         MomentInfo = new
                         {
                             Abbreviations = new string[0],
-                            Offsets = new long[0],
-                            Untils = new int[0]
+                            Offsets = new int[0],
+                            Untils = new long[0]
                         }
                     },
                     Language = string.Empty,
@@ -634,7 +634,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
         /// Returns null on any failure and also when the body deserializes to null, so callers
         /// cannot tell an error from missing status data.
         /// </summary>
-        public async Task<(bool IsVerificationError, string Reason)?> GetDeviceSynchronizationStatusAsync(int customerId, string deviceId, CancellationToken cancellationToken)
+        public async Task<(bool isSynchronizationInProgress, string lastSynchronizedMessage)?> GetDeviceSynchronizationStatusAsync(int customerId, string deviceId, CancellationToken cancellationToken)
         {
             try
             {

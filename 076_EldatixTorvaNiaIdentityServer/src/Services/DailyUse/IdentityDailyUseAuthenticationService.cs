@@ -6,7 +6,6 @@ using IdentityServer4.Extensions;
 using IdentityServer4.Models;
 using IdentityServer4.Services;
 
-using Eldatix.TorvaNia.Configuration.NetCore;
 
 using Eldatix.TorvaNia.IdentityServer.Configuration;
 using Eldatix.TorvaNia.IdentityServer.Contracts;

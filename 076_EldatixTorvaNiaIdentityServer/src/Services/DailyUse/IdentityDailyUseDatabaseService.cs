@@ -138,7 +138,7 @@ internal sealed class IdentityDailyUseDatabaseService : IdentityDatabaseService,
             claims.Add(new Claim("apex_client_secret", customer.ApexSecret));
         }
 
-        if (customer.State == CustomerState.DemoMode)
+        if (customer.State == CustomerState.Demo)
         {
             claims.Add(new Claim("demo_mode", "demo"));
         }
@@ -167,7 +167,7 @@ internal sealed class IdentityDailyUseDatabaseService : IdentityDatabaseService,
             {
                 return GetCanUpdateApplication(user.Name, userGroup.Name, customer.CustomerId);
             },
-            AllowedAccess = AllowedAccess.Default | (userGroup.HasAdministratorAccess ? AllowedAccess.Administration : 0)
+            AllowedAccess = AllowedAccess.None | (userGroup.HasAdministratorAccess ? AllowedAccess.Administrator : 0)
                 | (userGroup.HasShopFloorInterfaceAccess ? AllowedAccess.ShopFloorInterface : 0),
             IsLocked = isLocked,
             InvalidLoginAttempts = (user.IsLocked && isLocked == false) ? 0 : user.InvalidLoginAttempts,
@@ -216,6 +216,8 @@ internal sealed class IdentityDailyUseDatabaseService : IdentityDatabaseService,
             Id = x.CustomerId,
             Brand = x.BrandId,
             ShortName = x.CustomerShortName,
+            // The view holds no customer secret; named here so queries on it translate.
+            Secret = null,
             ApexClientId = x.ApexClientId,
             ApexSecret = x.ApexSecret
         });

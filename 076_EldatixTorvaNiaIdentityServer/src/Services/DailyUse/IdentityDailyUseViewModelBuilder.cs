@@ -18,7 +18,7 @@ using Eldatix.TorvaNia.IdentityServer.Models.Lookups;
 
 namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
 {
-    internal sealed class IdentityDailyUseViewModelBuilder : IdentityViewModelBuilder
+    internal sealed class IdentityDailyUseViewModelBuilder : IdentityViewModelBuilder, IIdentityViewModelBuilder
     {
         private readonly IApplicationApiTokenClient _applicationApiTokenClient;
         private readonly IDailyUseApplicationApiService _dailyUseApplicationApiService;
@@ -153,19 +153,19 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
         {
             switch (theme)
             {
-                case TorvaNiaTheme.Toolstation:
+                case TorvaNiaTheme.ToolStation:
                     return "ToolStation Shop Floor Interface";
 
-                case TorvaNiaTheme.TLC:
+                case TorvaNiaTheme.EldatixMitedorToolLogistics:
                     return "Eldatix Mitedor ToolLogistics Shop Floor Interface";
 
-                case TorvaNiaTheme.Secopoint:
+                case TorvaNiaTheme.ValviliaPoint:
                     return "ValviliaPoint Shop Floor Interface";
 
-                case TorvaNiaTheme.Prolog:
+                case TorvaNiaTheme.ProLog:
                     return "ProLog Shop Floor Interface";
 
-                case TorvaNiaTheme.Selvovel:
+                case TorvaNiaTheme.SelvoVel:
                     return "SELVOVEL Shop Floor Interface";
 
                 default:

@@ -51,7 +51,7 @@ internal sealed class IdentityManagementViewModelBuilder : IdentityViewModelBuil
         // Theme and brand are fixed to Eldatix for every request, and authorizationRequest is not
         // read. The login URL keeps the request's scheme and host but replaces the path, so an
         // IdentityUrlPath of "/identity" gives "/identity/account/login".
-        TorvaNiaTheme theme = TorvaNiaTheme.Eldatix;
+        TorvaNiaTheme theme = TorvaNiaTheme.Default;
 
         // There is no support to detrrmine customised or authentic logo from management UI
         LoginViewModel model = new()

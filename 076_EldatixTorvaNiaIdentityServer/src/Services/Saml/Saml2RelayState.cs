@@ -23,7 +23,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Saml
 
         public string Id { get; set; }
 
-        public static async Task<string> EncodeAsync(ICache<string> cacheService, string returnUrl, string logoutId, bool? userValidationFailure = null)
+        public static async Task<string> EncodeAsync(ICache<string> cacheService, string returnUrl, string logoutId = null, bool? userValidationFailure = null)
         {
             var id = Guid.NewGuid().ToString();
 

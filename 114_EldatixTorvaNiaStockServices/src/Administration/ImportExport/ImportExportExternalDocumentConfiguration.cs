@@ -4,7 +4,6 @@ using Autofac;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.ImportExport.Contracts;
-using Eldatix.TorvaNia.Linq.Expressions;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Validation.ImportExport;

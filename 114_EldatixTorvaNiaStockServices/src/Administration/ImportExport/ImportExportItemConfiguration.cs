@@ -8,8 +8,6 @@ using Eldatix.TorvaNia.ImportExport.Contracts;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
-using Eldatix.TorvaNia.Stock.Administration.ImportQueue;
-using Eldatix.TorvaNia.Stock.Contracts.Administration.Model.Import;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Validation.Import;

@@ -15,7 +15,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
     /// Defines the columns for item-to-device assignment rows and hands out validator and storage
     /// services, each resolved from its own Autofac lifetime scope.
     /// </summary>
-    public class ImportExportItemDeviceAssignmentConfiguration : EntityConfiguration<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>, ILifetimeScopeContextProvider<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>
+    public class ImportExportItemDeviceAssignmentConfiguration : EntityConfiguration<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>, ILifetimeScopeContextProvider<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>
     {
         private readonly IContainer container;
 
@@ -49,7 +49,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         /// The scope is disposed as soon as the action returns, so the action must not keep the
         /// validator or anything it resolved.
         /// </summary>
-        protected override void ValidatorAction(Action<IEntityValidationService<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>> action)
+        protected override void ValidatorAction(Action<IEntityValidationService<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>> action)
         {
             using (var scope = container.BeginLifetimeScope())
             {
@@ -57,7 +57,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
             }
         }
 
-        protected override void ServiceAction(Action<IDataTransferStorage<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>> action)
+        protected override void ServiceAction(Action<IDataTransferStorage<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>> action)
         {
             using (var scope = container.BeginLifetimeScope())
             {
@@ -65,7 +65,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
             }
         }
 
-        protected override void SetupAction(Action<IDataTransferStorage<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>> action)
+        protected override void SetupAction(Action<IDataTransferStorage<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>> action)
         {
             using (var scope = container.BeginLifetimeScope())
             {
@@ -86,11 +86,11 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         /// caller must dispose. The as cast passes null, not an exception, if the validator lacks
         /// IManyEntitiesValidationService.
         /// </summary>
-        public ILifetimeScopeContext<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment> CreateLifeTimeScopeContext()
+        public ILifetimeScopeContext<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment> CreateLifeTimeScopeContext()
         {
             var scope = container.BeginLifetimeScope();
 
-            return new LifetimeScopeImportExportStockContext<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>(scope, scope.Resolve<IItemDeviceAssignmentValidationService>() as IManyEntitiesValidationService<Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>, scope.Resolve<IImportExportItemDeviceAssignmentService>());
+            return new LifetimeScopeImportExportStockContext<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>(scope, scope.Resolve<IItemDeviceAssignmentValidationService>() as IManyEntitiesValidationService<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemDeviceAssignment>, scope.Resolve<IImportExportItemDeviceAssignmentService>());
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         /// The entity name given to the base follows the ItemLocationAssignment type name, so a
         /// rename of that class changes it.
         /// </summary>
-        public ImportExportItemLocationAssignmentConfiguration(IContainer container) : base(null, null, typeof(Stock.Administration.ImportExport.ItemLocationAssignment).Name, false)
+        public ImportExportItemLocationAssignmentConfiguration(IContainer container) : base(null, null, typeof(Eldatix.TorvaNia.Stock.Administration.ImportExport.ItemLocationAssignment).Name, false)
         {
             this.container = container;
             
@@ -88,7 +88,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
             // null.
             var scope = container.BeginLifetimeScope();
 
-            return new LifetimeScopeImportExportStockContext<Stock.Administration.ImportExport.ImportExportItemLocationAssignment>(scope, scope.Resolve<IImportExportItemLocationAssignmentValidationService>() as IManyEntitiesValidationService<ImportExportItemLocationAssignment>, scope.Resolve<IImportExportItemLocationAssignmentService>());
+            return new LifetimeScopeImportExportStockContext<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemLocationAssignment>(scope, scope.Resolve<IImportExportItemLocationAssignmentValidationService>() as IManyEntitiesValidationService<ImportExportItemLocationAssignment>, scope.Resolve<IImportExportItemLocationAssignmentService>());
         }
     }
 }

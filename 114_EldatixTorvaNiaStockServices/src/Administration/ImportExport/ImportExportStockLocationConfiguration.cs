@@ -3,8 +3,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
     using System;
     using System.Data.Entity;
     using Autofac;
-    using Crosscutting.Security;
-    using Resources;
     using Eldatix.TorvaNia.Domain.Services.Contracts;
     using Eldatix.TorvaNia.Domain.Services.Validation;
     using Eldatix.TorvaNia.ImportExport.Contracts;

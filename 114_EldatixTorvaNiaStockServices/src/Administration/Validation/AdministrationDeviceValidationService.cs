@@ -18,7 +18,6 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Resources;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
-using Eldatix.TorvaNia.Stock.Model.Entities;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Stock.Services.Helpers;

@@ -11,7 +11,6 @@ using Eldatix.TorvaNia.Stock.Contracts.Administration.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.Model.Entities;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Purchase.Client.Proxies;

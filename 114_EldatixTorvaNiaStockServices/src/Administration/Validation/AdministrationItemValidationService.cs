@@ -7,7 +7,6 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.MasterData.Client;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
-using Eldatix.TorvaNia.Stock.Domain;
 using Eldatix.TorvaNia.Stock.Resources;
 using Eldatix.TorvaNia.Stock.Services.Administration.ErrorReporting;
 using Eldatix.TorvaNia.Stock.Services.Helpers;

@@ -40,7 +40,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 		}
 		#endregion
 		
-		public EntityValidationResult ValidateBeforeScrap(Stock.Administration.Scrap[] scraps, string reason)
+		public EntityValidationResult ValidateBeforeScrap(Eldatix.TorvaNia.Stock.Administration.Scrap[] scraps, string reason)
 		{
 			var reasonMandatory = _stockSettingsService.GetStockAdministrationSettingGroup().ItemSettings.MandatoryReasonCodeForScrap;
 			var reasons = _stockSettingsService.GetStockAdministrationSettingGroup().ItemSettings.ReasonCodeForScrap;
@@ -78,11 +78,11 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 
 			// The single reason applies to every scrap in the call. Each scrap is checked against
 			// its own pick only, not against other scraps in the same call.
-			EntityValidationResult ValidateIndividualScrap(Stock.Administration.Scrap scrap)
+			EntityValidationResult ValidateIndividualScrap(Eldatix.TorvaNia.Stock.Administration.Scrap scrap)
 			{
 				if (!existingPicksCache.TryGetValue(scrap.PickId, out var pick))
 				{
-					Log.ScrapCannotBePerformedWithoutPicks(Thread.CurrentPrincipal.GetCustomerId(), nameof(Stock.Administration.Scrap), scrap.PickId);
+					Log.ScrapCannotBePerformedWithoutPicks(Thread.CurrentPrincipal.GetCustomerId(), nameof(Eldatix.TorvaNia.Stock.Administration.Scrap), scrap.PickId);
 					return Critical("MissingPicksToScrap");
 				}
 				
@@ -102,7 +102,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 				
 				if (existingItemIdsCache[pick.ItemId].Type != ItemType.Durable)
 				{
-					Log.CannotScrapNoDurableItem(nameof(Stock.Administration.Scrap), pick.ItemId, reason);
+					Log.CannotScrapNoDurableItem(nameof(Eldatix.TorvaNia.Stock.Administration.Scrap), pick.ItemId, reason);
 					return Critical("CannotScrapNoDurableItem");
 				}
 				
@@ -122,7 +122,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 				
 				if (scrap.Quantity <= 0)
 				{
-					Log.InvalidScrappedQuantity(Thread.CurrentPrincipal.GetCustomerId(), nameof(Stock.Administration.Scrap), string.Empty, scrap.Quantity);
+					Log.InvalidScrappedQuantity(Thread.CurrentPrincipal.GetCustomerId(), nameof(Eldatix.TorvaNia.Stock.Administration.Scrap), string.Empty, scrap.Quantity);
 					return Critical("ScrapQuantityLessOrEqualToZero");
 				}
 				// Example: Quantity 10, ReturnedQuantity 2 and ReturnedQuantities summing to 3
@@ -133,7 +133,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 				var newPickedQuantity = originalQuantity - totalReturnedQuantitiesCount;
 				if(remainingQuantity > newPickedQuantity)
 				{
-					Log.InvalidScrappedQuantity(Thread.CurrentPrincipal.GetCustomerId(), nameof(Stock.Administration.Scrap), $"{pick.Id}/{pick.Quantity}", scrap.Quantity);
+					Log.InvalidScrappedQuantity(Thread.CurrentPrincipal.GetCustomerId(), nameof(Eldatix.TorvaNia.Stock.Administration.Scrap), $"{pick.Id}/{pick.Quantity}", scrap.Quantity);
 					return Critical("ScrappedQuantityHigherThanPickedQuantity");
 				}
 				

@@ -146,8 +146,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
             });
         }
 
-        public (IDictionary<Item, EntityValidationResult> itemsValidation,
-            IDictionary<ItemDeviceAssignment, EntityValidationResult> deviceAssignmentValidation)
+        public (IDictionary<Item, EntityValidationResult>,
+            IDictionary<ItemDeviceAssignment, EntityValidationResult>)
             ValidateBeforePatchMany(IReadOnlyCollection<Item> items,
                 IReadOnlyCollection<ItemDeviceAssignment> itemDeviceAssignments)
         {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
-using Eldatix.TorvaNia.Stock.Contracts.Operations;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

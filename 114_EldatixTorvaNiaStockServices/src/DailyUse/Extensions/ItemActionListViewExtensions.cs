@@ -11,8 +11,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 		/// </summary>
 		public static bool IsOrder(this ItemActionListView itemActionList)
 		{
-			return itemActionList.Type == Stock.DailyUse.ItemActionType.OrderReceipt ||
-				   itemActionList.Type == Stock.DailyUse.ItemActionType.Dispense;
+			return itemActionList.Type == Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.OrderReceipt ||
+				   itemActionList.Type == Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.Dispense;
 		}
 
 		/// <summary>

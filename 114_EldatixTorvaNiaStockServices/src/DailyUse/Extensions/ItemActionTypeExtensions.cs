@@ -9,21 +9,21 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 		/// A null or unmapped type returns an empty string, never null, so callers cannot tell the
 		/// two apart.
 		/// </summary>
-		public static string GetBusinessType(this Stock.DailyUse.ItemActionType? itemActionType)
+		public static string GetBusinessType(this Eldatix.TorvaNia.Stock.DailyUse.ItemActionType? itemActionType)
 		{
 			if (itemActionType.HasValue)
 			{
 				switch (itemActionType.Value)
 				{
-					case Stock.DailyUse.ItemActionType.OrderReceipt:
+					case Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.OrderReceipt:
 						return AcquisitionType.Purchase.ToString();
 
 					// Dispense and PickToOrder both map to Usage.
-					case Stock.DailyUse.ItemActionType.Dispense:
-					case Stock.DailyUse.ItemActionType.PickToOrder:
+					case Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.Dispense:
+					case Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.PickToOrder:
 						return AcquisitionType.Usage.ToString();
 
-					case Stock.DailyUse.ItemActionType.ServiceReceipt:
+					case Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.ServiceReceipt:
 						return AcquisitionType.Service.ToString();
 				}
 			}

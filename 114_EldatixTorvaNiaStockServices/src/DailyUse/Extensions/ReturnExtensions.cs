@@ -9,10 +9,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 	using Domain.Model;
 	using Events.Contracts.DailyUse;
 	using Security;
-	using Stock.Contracts.DailyUse.Views;
-	using Stock.DailyUse;
-	using Stock.Extensions;
-	using Stock.Lookups;
+	using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
+	using Eldatix.TorvaNia.Stock.DailyUse;
+	using Eldatix.TorvaNia.Stock.Extensions;
+	using Eldatix.TorvaNia.Stock.Lookups;
 
 	using Helpers;
 

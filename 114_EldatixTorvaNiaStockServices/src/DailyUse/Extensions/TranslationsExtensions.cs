@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
-using Eldatix.TorvaNia.Stock.Domain.Services.Model;
 
 // ReSharper disable once CheckNamespace
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions

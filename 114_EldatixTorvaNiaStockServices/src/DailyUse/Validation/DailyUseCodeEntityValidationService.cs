@@ -13,8 +13,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
     using TorvaNia.Security;
 
-    using Stock.DailyUse;
-    using Stock.Services.Validation;
+    using Eldatix.TorvaNia.Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.Services.Validation;
 
     public class DailyUseCodeEntityValidationService : StockEntityValidationService<DailyUseCodeEntity>, IDailyUseCodeEntityValidationService
     {

@@ -10,8 +10,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
     using Infrastructure.Contracts.Repositories;
 
-    using Stock.Crosscutting;
-    using Stock.Services.Validation;
+    using Eldatix.TorvaNia.Stock.Crosscutting;
+    using Eldatix.TorvaNia.Stock.Services.Validation;
 
     /// <summary>
     /// Checks that the ids used to fetch cost allocation values for a level refer to existing

@@ -2,8 +2,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 {
     using Infrastructure.Contracts.Repositories;
 
-    using Stock.Crosscutting;
-    using Stock.Services.Validation;
+    using Eldatix.TorvaNia.Stock.Crosscutting;
+    using Eldatix.TorvaNia.Stock.Services.Validation;
 
     /// <summary>
     /// Adds no rules of its own. It only passes the daily-use dependencies to the shared device

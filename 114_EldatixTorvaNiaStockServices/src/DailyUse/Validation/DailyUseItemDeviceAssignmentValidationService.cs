@@ -14,9 +14,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
     using Lookups;
 
-    using Stock.Crosscutting;
-    using Stock.DailyUse;
-    using Stock.Services.Validation;
+    using Eldatix.TorvaNia.Stock.Crosscutting;
+    using Eldatix.TorvaNia.Stock.DailyUse;
+    using Eldatix.TorvaNia.Stock.Services.Validation;
 
     /// <summary>
     /// Validates item-to-device assignments on add and update, and blocks deletion while locations

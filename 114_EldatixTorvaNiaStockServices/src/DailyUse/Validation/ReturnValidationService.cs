@@ -69,7 +69,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
         public EntityValidationResult ValidateBeforeAdd(string deviceId, SerializedItemInstanceView[] serializedItemInstances, Return entity)
         {
             // I. Operation
-            if (!Stock.DailyUse.Lookups.TypeOfReturn.All.Contains(entity?.TypeOfReturn))
+            if (!Eldatix.TorvaNia.Stock.DailyUse.Lookups.TypeOfReturn.All.Contains(entity?.TypeOfReturn))
             {
                 _log.Log.InvalidTypeOfReturn(entity?.ToString(), entity?.TypeOfReturn);
                 return Critical(nameof(ErrorReason.InvalidTypeOfReturn));
@@ -219,7 +219,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
                     // For assemblies, only Used or ForService returns may change tool life. Any
                     // difference from the stored value, including null against a value, fails.
-                    if (item.IsAssembly && entity.TypeOfReturn != Stock.DailyUse.Lookups.TypeOfReturn.Used && entity.TypeOfReturn != Stock.DailyUse.Lookups.TypeOfReturn.ForService &&
+                    if (item.IsAssembly && entity.TypeOfReturn != Eldatix.TorvaNia.Stock.DailyUse.Lookups.TypeOfReturn.Used && entity.TypeOfReturn != Eldatix.TorvaNia.Stock.DailyUse.Lookups.TypeOfReturn.ForService &&
                         currentSerializedItemInstances.Any(x => x.SerialNumber == serializedItemInstance.SerialNumber && x.ToolLifeConsumed != serializedItemInstance.ToolLifeConsumed))
                     {
                         this._log.Log.ToolLifeConsumedCannotBeUpdatedDueToInstanceStatus(Thread.CurrentPrincipal.GetCustomerId(), Domain.Model.EventSource.Operation.Return, serializedItemInstance.SerialNumber);

@@ -54,13 +54,14 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database.DailyUse
 
         /// <summary>
         /// This is an explicit interface member, so the masking applies only to calls made through
-        /// IItemDeviceAssignmentRepository.
+        /// IItemDeviceAssignmentRepository. It is handed out as a query, as the services compose it
+        /// further; the masked one runs in memory.
         /// </summary>
-        IEnumerable<ItemDeviceAssignment> IItemDeviceAssignmentRepository.Get()
+        IQueryable<ItemDeviceAssignment> IItemDeviceAssignmentRepository.Get()
         {
             if (AreConsignmentsAllowed)
             {
-                return base.Get().AsEnumerable();
+                return base.Get();
             }
 
             // Select is deferred, so the flag is reset as each item is enumerated, and again on
@@ -70,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database.DailyUse
                 x.IsConsignment = false;
 
                 return x;
-            });
+            }).AsQueryable();
         }
     }
 }

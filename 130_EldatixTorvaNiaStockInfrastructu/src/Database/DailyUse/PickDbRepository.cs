@@ -60,11 +60,11 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database.DailyUse
                     // The modifier is the fixed "system", whereas the creator is the current user.
                     costAllocation.ModifiedBy = "system";
                     costAllocation.CreatedOn = DateTimeOffset.UtcNow;
-                    costAllocation.CreatedBy = System.Threading.Thread.CurrentPrincipal.GetUserName();
+                    costAllocation.CreatedBy = global::System.Threading.Thread.CurrentPrincipal.GetUserName();
                     costAllocation.Version = item.Version;
                     // The pick's customer wins; the current principal's customer is used only when
                     // it is null.
-                    costAllocation.CustomerId = item.CustomerId ?? System.Threading.Thread.CurrentPrincipal.GetCustomerId();
+                    costAllocation.CustomerId = item.CustomerId ?? global::System.Threading.Thread.CurrentPrincipal.GetCustomerId();
                     // The allocation takes the pick's version, or 1 when it has none; a pick at 3
                     // gives 3.
                     costAllocation.Version = item.Version ?? 1;

@@ -5,6 +5,11 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Lookups
 	/// </summary>
 	public static class TypeOfReturn
 	{
+        /// <summary>
+        /// The lookup's id (and its resource key prefix).
+        /// </summary>
+        public const string Id = nameof(TypeOfReturn);
+
         public const string NotUsed = nameof(NotUsed);
 
         public const string Used = nameof(Used);

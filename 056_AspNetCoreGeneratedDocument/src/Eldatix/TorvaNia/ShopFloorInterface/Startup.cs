@@ -181,7 +181,7 @@ public class Startup
                         {
                             var url = RequestHelper.GetUri(context.Request).ToString();
                             var theme = FrontEndApplicationConfiguration.Instance.UriThemes?.FirstOrDefault(x => new Regex(x.UriPart, RegexOptions.IgnoreCase).IsMatch(url))?.Theme
-                                        ?? (FrontEndApplicationConfiguration.Instance.Brands?.Count == 1 ? FrontEndApplicationConfiguration.Instance.Brands.Single() : TorvaNiaTheme.Default);
+                                        ?? (FrontEndApplicationConfiguration.Instance.Brands?.Count == 1 ? (TorvaNiaTheme)FrontEndApplicationConfiguration.Instance.Brands.Single() : TorvaNiaTheme.Default);
                             var tenant = context.Request.Path.Value.Split(new[] { "/" }, StringSplitOptions.RemoveEmptyEntries)[0];
 
                             context.ProtocolMessage.AcrValues = $"tenant:{tenant} theme:{theme}";
@@ -350,6 +350,33 @@ public class Startup
         services.AddMvc().AddViewLocalization().AddDataAnnotationsLocalization();
 
         services.AddHealthChecks();
+    }
+
+    /// <summary>
+    /// Configures the request pipeline: forwarded headers in Docker, localization, static files, then routing with
+    /// authentication and authorization, the health check and the MVC routes. Every page lies under the customer's
+    /// short name, the first segment of the path (e.g. /c1/Home/Index).
+    /// </summary>
+    /// <param name="app">The application builder.</param>
+    public void Configure(IApplicationBuilder app)
+    {
+        if (EnvironmentSettings.Instance.IsDocker)
+        {
+            _logger.UsingForwardedHeaders(EnvironmentSettings.Instance.ForwardedHostHeaderName);
+            app.UseForwardedHeaders();
+        }
+
+        app.UseRequestLocalization();
+        app.UseStaticFiles();
+        app.UseRouting();
+        app.UseAuthentication();
+        app.UseAuthorization();
+        app.UseEndpoints(endpoints =>
+        {
+            endpoints.MapHealthChecks("/health/check");
+            endpoints.MapControllerRoute("areas", "{customer}/{area:exists}/{controller}/{action=Index}/{id?}");
+            endpoints.MapControllerRoute("default", "{customer}/{controller=Home}/{action=Index}/{id?}");
+        });
     }
 
     internal static Task HandleTokenValidated(TokenValidatedContext context)

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Localization;
 using Microsoft.Extensions.Options;
 using Eldatix.TorvaNia.IdentityServer.Contracts;
-using Eldatix.TorvaNia.IdentityServer.Localization;
 using System;
 
 namespace Microsoft.AspNetCore.Builder

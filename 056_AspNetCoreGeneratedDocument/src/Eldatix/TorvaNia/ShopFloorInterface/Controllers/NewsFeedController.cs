@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Core.Helpers;
 using Eldatix.TorvaNia.Core.Services;
-using Eldatix.TorvaNia.ShopFloorInterface.Constants;
 using Eldatix.TorvaNia.ShopFloorInterface.Resources.Resources;
 using Eldatix.TorvaNia.ShopFloorInterface.Services;
 using Eldatix.TorvaNia.ShopFloorInterface.ViewModels;

@@ -9,7 +9,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Events
     /// One row per device event: the event body is kept serialized in Data, and Type and DeviceId
     /// sit beside it as plain columns.
     /// </summary>
-    public class DbEvent : IDbIdentifyableType, ICustomerType
+    public class DbEvent : IIdentifyableType, IDbIdentifyableType, ICustomerType
     {
         public int InternalId { get; set; }
         public string Id { get; set; }

@@ -10,7 +10,8 @@ using Newtonsoft.Json;
 using Eldatix.TorvaNia.Events.Contracts;
 using Eldatix.TorvaNia.Events.Contracts.Repositories;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Tracking.ChangeTracking;
+using Eldatix.TorvaNia.Infrastructure.Tracking;
+using static Eldatix.TorvaNia.Infrastructure.Tracking.ChangeTracking;
 using Eldatix.TorvaNia.Stock.DailyUse.Data.Extensions;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Events

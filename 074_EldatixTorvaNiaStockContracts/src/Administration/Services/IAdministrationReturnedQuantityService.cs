@@ -1,0 +1,9 @@
+using Eldatix.TorvaNia.Domain.Services;
+using Eldatix.TorvaNia.Stock.DailyUse;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services
+{
+    public interface IAdministrationReturnedQuantityService : IEntityService<ReturnedQuantity>, IDailyUseEntityHandlingService<ReturnedQuantity>
+    {
+    }
+}

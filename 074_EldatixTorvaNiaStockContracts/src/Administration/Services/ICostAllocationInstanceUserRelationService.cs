@@ -1,0 +1,13 @@
+using System.Linq;
+using Eldatix.TorvaNia.Domain.Services;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services
+{
+    public interface ICostAllocationInstanceUserRelationService : IEntityService<CostAllocationInstanceUserRelation>
+    {
+        /// <summary>
+        /// Adds a relation of the instance to each entity id that has none yet.
+        /// </summary>
+        IQueryable<CostAllocationInstanceUserRelation> AddOrIgnore(string instanceId, string[] entityIds);
+    }
+}

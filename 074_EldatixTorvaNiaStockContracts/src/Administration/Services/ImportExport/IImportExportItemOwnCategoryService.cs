@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Domain.Services;
+using Eldatix.TorvaNia.Domain.Services.Contracts;
+using Eldatix.TorvaNia.Stock.Administration.ImportExport;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport
+{
+    /// <summary>
+    /// Import and export of ImportExportItemOwnCategory (implemented by ImportExportItemOwnCategoryService).
+    /// </summary>
+    public interface IImportExportItemOwnCategoryService : IDataTransferStorage<ImportExportItemOwnCategory>, IManyEntitiesImportService<ImportExportItemOwnCategory>
+    {
+        void OnUpdateMany(IReadOnlyCollection<ImportExportItemOwnCategory> entities);
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Domain.Services;
+using Eldatix.TorvaNia.Domain.Services.Contracts;
+using Eldatix.TorvaNia.Stock.Administration.ImportExport;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport
+{
+    /// <summary>
+    /// Import and export of ImportExportStorageDevice (implemented by ImportExportStorageDeviceService).
+    /// </summary>
+    public interface IImportExportStorageDeviceService : IDataTransferStorage<ImportExportStorageDevice>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Eldatix.TorvaNia.Domain.Services.Validation;
+using Eldatix.TorvaNia.Stock.Administration.ImportExport;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Validation.ImportExport
+{
+    /// <summary>
+    /// Validates imported rows of ImportExportItemLocationQuantity.
+    /// </summary>
+    public interface IImportExportItemLocationQuantityValidationService : IEntityValidationService<ImportExportItemLocationQuantity>
+    {
+    }
+}

@@ -1,0 +1,87 @@
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using Xunit;
+
+namespace IdentityServer.Tests;
+
+/// <summary>
+/// The rules the jobs rest on: which host serves which portal, redirect URI validation, password
+/// rules and the licence outcomes.
+/// </summary>
+[Collection("IdentityServer")]
+public sealed class RuleTests
+{
+    private readonly IdentityServerFixture _server;
+
+    public RuleTests(IdentityServerFixture server)
+    {
+        _server = server;
+    }
+
+    [Fact]
+    public async Task EachPortalsHost_IssuesTokensUnderItsOwnIssuer()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        foreach (var host in new[] { _server.Admin, _server.ShopFloor, _server.Management })
+        {
+            var response = await Helpers.TokenAsync(client, host, new Dictionary<string, string>
+            {
+                ["grant_type"] = "client_credentials",
+                ["client_id"] = "tasks_client",
+                ["client_secret"] = IdentityServerFixture.MasterKey,
+                ["scope"] = "admin_portal_api"
+            });
+            Assert.True(response.TryGetProperty("access_token", out var accessToken), host + _server.Output);
+            var token = new JwtSecurityTokenHandler().ReadJwtToken(accessToken.GetString());
+            Assert.Equal(host, token.Issuer);
+        }
+    }
+
+    [Fact]
+    public async Task AuthorizeRequest_GoesToTheLoginOnlyForARegisteredRedirectUri()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        using var registered = await client.GetAsync(_server.ShopFloor + Helpers.AuthorizeUrl(_server.ShopFloor, "shop_floor_interface", "shop_floor_interface_api", "shopfloorinterface").Replace("/callback", ""));
+        Assert.Equal(HttpStatusCode.Redirect, registered.StatusCode);
+        Assert.Contains("/shopfloorinterfaceidentity/Account/Login", registered.Headers.Location!.ToString());
+
+        using var foreign = await client.GetAsync(_server.ShopFloor + Helpers.AuthorizeUrl(_server.ShopFloor, "shop_floor_interface", "shop_floor_interface_api", null, "https://elsewhere.example/signin-oidc").Replace("/callback", ""));
+        Assert.DoesNotContain("/Account/Login", foreign.Headers.Location?.ToString() ?? string.Empty);
+        Assert.True(await _server.LogShowsAsync("Invalid redirect_uri"), _server.Output);
+    }
+
+    [Fact]
+    public async Task PasswordSignIn_TakesOnlyTheUsersPassword()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        var wrong = await Helpers.TokenAsync(client, _server.Management, PasswordGrant("operator", "wrong password"));
+        Assert.Equal("Wrong password provided.", wrong.GetProperty("error_description").GetString());
+
+        var right = await Helpers.TokenAsync(client, _server.Management, PasswordGrant("operator", IdentityServerFixture.Password));
+        Assert.True(right.TryGetProperty("access_token", out _), right.ToString() + _server.Output);
+    }
+
+    [Fact]
+    public async Task Licence_OnPremiseAdminPortalWithoutALicence_RefusesEverySignInOfItsCustomer()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        var refused = await Helpers.TokenAsync(client, _server.Admin, PasswordGrant("acme\\jdoe", IdentityServerFixture.Password));
+        Assert.Equal("Customer is disabled.", refused.GetProperty("error_description").GetString());
+        Assert.True(await _server.LogShowsAsync("Customer 'acme' set to disabled because license is not available."), _server.Output);
+
+        // The management portal's host checks no licence: the same kind of sign-in passes there.
+        var management = await Helpers.TokenAsync(client, _server.Management, PasswordGrant("operator", IdentityServerFixture.Password));
+        Assert.True(management.TryGetProperty("access_token", out _));
+    }
+
+    private static Dictionary<string, string> PasswordGrant(string userName, string password) => new()
+    {
+        ["grant_type"] = "password",
+        ["client_id"] = "erp_client",
+        ["client_secret"] = IdentityServerFixture.MasterKey,
+        ["scope"] = "admin_portal_api",
+        ["username"] = userName,
+        ["password"] = password,
+        ["acr_values"] = "tenant:acme"
+    };
+}
