@@ -133,6 +133,7 @@ namespace Eldatix.TorvaNia.Events.Contracts
         Warning,
         Critical,
         Error,
+        Append,
         Informational = Information
     }
 

@@ -1,6 +1,5 @@
 using System;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
-using Eldatix.TorvaNia.Stock.Entities;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
-using Eldatix.TorvaNia.Stock.Contracts.Entities;
 
 namespace Eldatix.TorvaNia.Stock.Services
 {

@@ -1,5 +1,4 @@
 using Eldatix.TorvaNia.Stock.Contracts.Services;
-using Eldatix.TorvaNia.Stock.Entities;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using System.Linq;

@@ -6,7 +6,6 @@ using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
-using Eldatix.TorvaNia.Stock.Entities;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 
 namespace Eldatix.TorvaNia.Stock.Services

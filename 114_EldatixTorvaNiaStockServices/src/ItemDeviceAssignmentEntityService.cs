@@ -1,8 +1,6 @@
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
-using Eldatix.TorvaNia.Stock.Crosscutting.Exceptions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.LookupData;
 using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services

@@ -5,10 +5,8 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.Querying.Linq;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Stock.Administration;
-using Eldatix.TorvaNia.Stock.Administration.Repositories;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 

@@ -11,7 +11,6 @@ using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Infrastructure.Emails;
 using Eldatix.TorvaNia.Notifications.Client.Administration;
 using Eldatix.TorvaNia.Notifications.Client.DailyUse;
-using Eldatix.TorvaNia.Stock.Administration.Client.Resources;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.Crosscutting;

@@ -1,7 +1,6 @@
 using Eldatix.TorvaNia.Application.Insights;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.Stock.Crosscutting.Extensions;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Resources;
 using Eldatix.TorvaNia.Stock.Contracts.Services;

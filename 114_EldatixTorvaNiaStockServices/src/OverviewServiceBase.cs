@@ -2,14 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
-using Eldatix.TorvaNia.Domain.Model.Order;
-using Eldatix.TorvaNia.Domain.Model.Totals;
-using Eldatix.TorvaNia.Domain.Services.Filtering;
-using Eldatix.TorvaNia.Domain.Services.Paging;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.Stock.Administration.Client.Model.Filtering;
-using Eldatix.TorvaNia.Stock.Administration.Client.Model.Overview;
-using Eldatix.TorvaNia.Stock.Administration.Client.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 
 namespace Eldatix.TorvaNia.Stock.Services

@@ -1,5 +1,4 @@
 using System;
-using Eldatix.TorvaNia.Domain.Model.Order;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading;
-using Eldatix.TorvaNia.Domain.Model.Order;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.Services;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Eldatix.TorvaNia.Domain.Model.Order;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

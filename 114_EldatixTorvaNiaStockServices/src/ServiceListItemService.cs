@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.Domain.Services.Paging;
 using Eldatix.TorvaNia.Events.Contracts.Services;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;

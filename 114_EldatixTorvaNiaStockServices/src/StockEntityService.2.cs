@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Collections.Generic;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.Contracts.Data;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 
 namespace Eldatix.TorvaNia.Stock.Services

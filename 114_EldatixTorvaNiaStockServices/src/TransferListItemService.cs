@@ -6,7 +6,6 @@ using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.Stock.Administration.Constants;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

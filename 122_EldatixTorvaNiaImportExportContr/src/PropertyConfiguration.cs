@@ -63,7 +63,29 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
         public static PropertyConfiguration<T> FromExpression(Expression<Func<T, object>> expression)
         {
             var info = expression.GetPropertyInfo();
-            return new PropertyConfiguration<T>(info.PropertyName, info.PropertyType, expression.Compile());
+            return new PropertyConfiguration<T>(info.PropertyName, info.PropertyType, NullSafe(expression).Compile());
+        }
+
+        /// <summary>
+        /// A nested path (x => x.Units.PurchaseUnit) reads null when an object on the way is null, as
+        /// an entity without that navigation or complex value has no value there.
+        /// </summary>
+        private static Expression<Func<T, object>> NullSafe(Expression<Func<T, object>> expression)
+        {
+            var body = expression.Body is UnaryExpression convert && convert.NodeType == ExpressionType.Convert ? convert.Operand : expression.Body;
+            Expression isNull = null;
+            for (var member = (body as MemberExpression)?.Expression as MemberExpression; member != null; member = member.Expression as MemberExpression)
+            {
+                if (!member.Type.IsValueType || Nullable.GetUnderlyingType(member.Type) != null)
+                {
+                    var check = Expression.Equal(member, Expression.Constant(null, member.Type));
+                    isNull = isNull == null ? check : Expression.OrElse(check, isNull);
+                }
+            }
+
+            return isNull == null
+                ? expression
+                : Expression.Lambda<Func<T, object>>(Expression.Condition(isNull, Expression.Constant(null), Expression.Convert(body, typeof(object))), expression.Parameters);
         }
 
         /// <summary>

@@ -15,15 +15,11 @@ namespace IdentityServer4.Contrib.RedisStore
     public sealed class RedisOperationalStoreOptions
     {
         public string RedisConnectionString { get; set; }
-
-        public string KeyPrefix { get; set; } = string.Empty;
     }
 
     public sealed class RedisCacheOptions
     {
         public string RedisConnectionString { get; set; }
-
-        public string KeyPrefix { get; set; } = string.Empty;
     }
 
     public static class IdentityServerBuilderRedisExtensions
@@ -36,7 +32,7 @@ namespace IdentityServer4.Contrib.RedisStore
             var options = new RedisOperationalStoreOptions();
             configure(options);
             var multiplexer = new Lazy<IConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(options.RedisConnectionString));
-            builder.Services.AddSingleton<IPersistedGrantStore>(_ => new RedisPersistedGrantStore(multiplexer, options.KeyPrefix));
+            builder.Services.AddSingleton<IPersistedGrantStore>(_ => new RedisPersistedGrantStore(multiplexer));
             return builder;
         }
 
@@ -49,7 +45,6 @@ namespace IdentityServer4.Contrib.RedisStore
             configure(options);
             var multiplexer = new Lazy<IConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(options.RedisConnectionString));
             builder.Services.AddSingleton(multiplexer);
-            builder.Services.AddSingleton(options);
             builder.Services.AddSingleton(typeof(ICache<>), typeof(RedisCache<>));
             return builder;
         }
@@ -61,19 +56,17 @@ namespace IdentityServer4.Contrib.RedisStore
     internal sealed class RedisPersistedGrantStore : IPersistedGrantStore
     {
         private readonly Lazy<IConnectionMultiplexer> _multiplexer;
-        private readonly string _prefix;
 
-        public RedisPersistedGrantStore(Lazy<IConnectionMultiplexer> multiplexer, string prefix)
+        public RedisPersistedGrantStore(Lazy<IConnectionMultiplexer> multiplexer)
         {
             _multiplexer = multiplexer;
-            _prefix = prefix ?? string.Empty;
         }
 
         private IDatabase Database => _multiplexer.Value.GetDatabase();
 
-        private string GrantKey(string key) => $"{_prefix}grant:{key}";
+        private static string GrantKey(string key) => $"grant:{key}";
 
-        private string SubjectKey(string subjectId) => $"{_prefix}subject:{subjectId}";
+        private static string SubjectKey(string subjectId) => $"subject:{subjectId}";
 
         public async Task StoreAsync(PersistedGrant grant)
         {
@@ -137,12 +130,11 @@ namespace IdentityServer4.Contrib.RedisStore
     internal sealed class RedisCache<T> : ICache<T> where T : class
     {
         private readonly Lazy<IConnectionMultiplexer> _multiplexer;
-        private readonly string _prefix;
+        private readonly string _prefix = $"cache:{typeof(T).FullName}:";
 
-        public RedisCache(Lazy<IConnectionMultiplexer> multiplexer, RedisCacheOptions options)
+        public RedisCache(Lazy<IConnectionMultiplexer> multiplexer)
         {
             _multiplexer = multiplexer;
-            _prefix = $"{options.KeyPrefix}cache:{typeof(T).FullName}:";
         }
 
         public async Task<T> GetAsync(string key)

@@ -153,7 +153,6 @@ public sealed class IdentityServerFixture : IDisposable
     public string ShopFloorBehindProxy { get; }
 
     public ApplicationApiStandIn ApplicationApi => _applicationApi;
-    public string Thumbprint => _certificate.Thumbprint;
     public X509Certificate2 Certificate => _certificate;
 
     public string Output

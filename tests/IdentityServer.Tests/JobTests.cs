@@ -138,12 +138,12 @@ public sealed class JobTests
         });
         Assert.True(changed.StatusCode == HttpStatusCode.Redirect, await changed.Content.ReadAsStringAsync() + _server.Output);
         Assert.EndsWith("/License", changed.Headers.Location!.ToString());
-        Assert.Contains(_server.ApplicationApi.Requests, x => x.Contains("ChangePassword", StringComparison.OrdinalIgnoreCase) || x.StartsWith("PATCH") || x.StartsWith("POST"));
+        Assert.Contains("POST /AccessControlDailyUse/UserViews/ChangePassword", _server.ApplicationApi.Requests);
 
         using var licence = await Helpers.SendAsync(client, HttpMethod.Get, host + "/License", session);
         var licenceHtml = await licence.Content.ReadAsStringAsync();
         Assert.True(licence.StatusCode == HttpStatusCode.OK, licenceHtml + _server.Output);
-        Assert.Contains("Use this service only for the work of your organisation", licenceHtml);
+        Assert.Contains("<pre>Acceptable use policy</pre>", licenceHtml);
     }
 
     [Fact]
@@ -163,7 +163,7 @@ public sealed class JobTests
         using var policy = await client.SendAsync(request);
         var text = await policy.Content.ReadAsStringAsync();
         Assert.True(policy.IsSuccessStatusCode, text + _server.Output);
-        Assert.Contains("Use this service only for the work of your organisation", text);
+        Assert.Contains("Acceptable use policy", text);
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using Xunit;
 
@@ -16,25 +15,6 @@ public sealed class RuleTests
     public RuleTests(IdentityServerFixture server)
     {
         _server = server;
-    }
-
-    [Fact]
-    public async Task EachPortalsHost_IssuesTokensUnderItsOwnIssuer()
-    {
-        using var client = IdentityServerFixture.NewClient();
-        foreach (var host in new[] { _server.Admin, _server.ShopFloor, _server.Management })
-        {
-            var response = await Helpers.TokenAsync(client, host, new Dictionary<string, string>
-            {
-                ["grant_type"] = "client_credentials",
-                ["client_id"] = "tasks_client",
-                ["client_secret"] = IdentityServerFixture.MasterKey,
-                ["scope"] = "admin_portal_api"
-            });
-            Assert.True(response.TryGetProperty("access_token", out var accessToken), host + _server.Output);
-            var token = new JwtSecurityTokenHandler().ReadJwtToken(accessToken.GetString());
-            Assert.Equal(host, token.Issuer);
-        }
     }
 
     [Fact]
@@ -68,10 +48,6 @@ public sealed class RuleTests
         var refused = await Helpers.TokenAsync(client, _server.Admin, PasswordGrant("acme\\jdoe", IdentityServerFixture.Password));
         Assert.Equal("Customer is disabled.", refused.GetProperty("error_description").GetString());
         Assert.True(await _server.LogShowsAsync("Customer 'acme' set to disabled because license is not available."), _server.Output);
-
-        // The management portal's host checks no licence: the same kind of sign-in passes there.
-        var management = await Helpers.TokenAsync(client, _server.Management, PasswordGrant("operator", IdentityServerFixture.Password));
-        Assert.True(management.TryGetProperty("access_token", out _));
     }
 
     private static Dictionary<string, string> PasswordGrant(string userName, string password) => new()

@@ -76,4 +76,14 @@ namespace Stock.Tests
     {
         public InMemoryDeviceRepository(params Device[] items) : base(items) { }
     }
+
+    internal sealed class InMemoryCustomFieldRepository : ServicesInMemoryRepository<CustomField>, ICustomFieldRepository
+    {
+        public InMemoryCustomFieldRepository(params CustomField[] items) : base(items) { }
+    }
+
+    internal sealed class InMemoryCustomFieldListItemRepository : ServicesInMemoryRepository<CustomFieldListItem>, ICustomFieldListItemRepository
+    {
+        public InMemoryCustomFieldListItemRepository(params CustomFieldListItem[] items) : base(items) { }
+    }
 }

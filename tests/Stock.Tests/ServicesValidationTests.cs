@@ -60,5 +60,31 @@ namespace Stock.Tests
             Assert.Equal("CannotHaveQuantityForSerializedItems", Key(Add("I4", 1)));
             Assert.Equal("MaxQuantityCannotBeLessOrEqualThanZero", Key(Add("I4", 0, 0)));
         }
+            [Fact]
+        public void SerializedInstanceStatusAndSerialNumberRules()
+        {
+            var serialized = new Item { Id = "I1", IsSerialized = true };
+            var plain = new Item { Id = "I2" };
+            var location = new StockLocation { Id = "L1" };
+            var stored = new SerializedItemInstance { Id = "S1", ItemId = "I1", SerialNumber = "SN1", StockLocationId = "L1", InstanceStatus = SerializedInstanceStatus.Available };
+            var service = new SerializedItemInstanceValidationService(new InMemorySerializedItemInstanceRepository(stored),
+                new InMemoryItemRepository(serialized, plain), new InMemoryStockLocationRepository(location),
+                new InMemoryCustomFieldRepository(), new InMemoryCustomFieldListItemRepository(), StockEventSource.AdministrationLog);
+
+            SerializedItemInstance Changed(SerializedInstanceStatus status, string locationId) =>
+                new SerializedItemInstance { Id = "S1", ItemId = "I1", SerialNumber = "SN1", StockLocationId = locationId, InstanceStatus = status };
+
+            using (new Principal(1))
+            {
+                // An instance in a device may not become used or unavailable; outside a device, or unchanged, it may.
+                Assert.Equal("CannotSetStatusWhenInstanceIsInDevice", Key(service.ValidateBeforeUpdate("S1", Changed(SerializedInstanceStatus.Used, "L1"))));
+                Assert.False(service.ValidateBeforeUpdate("S1", Changed(SerializedInstanceStatus.Used, null)).IsCritical);
+                Assert.False(service.ValidateBeforeUpdate("S1", Changed(SerializedInstanceStatus.Available, "L1")).IsCritical);
+
+                Assert.Equal("SerialNumberMustBeUnique", Key(service.ValidateBeforeAdd(new SerializedItemInstance { Id = "S2", ItemId = "I1", SerialNumber = "SN1" })));
+                Assert.Equal("CannotAssignSerialedInstanceToNonSerializedItem", Key(service.ValidateBeforeAdd(new SerializedItemInstance { Id = "S2", ItemId = "I2", SerialNumber = "SN2" })));
+                Assert.Equal("NonExistentLocationInAssignation", Key(service.ValidateBeforeAdd(new SerializedItemInstance { Id = "S2", ItemId = "I1", SerialNumber = "SN2", StockLocationId = "L9" })));
+            }
+        }
     }
 }

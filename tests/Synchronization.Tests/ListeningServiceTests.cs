@@ -41,6 +41,10 @@ namespace Synchronization.Tests
             Listener.Start();
             Task.Run(Serve);
             ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = baseUri;
+            ConnectivitySettings.Instance.IsOnPremise = true;
+            SecuritySettings.Instance.CustomerId = 1;
+            SecuritySettings.Instance.CustomerSecret = "local";
+            SecuritySettings.Instance.BrandId = 1;
 
             var builder = new ContainerBuilder();
             builder.RegisterModule(new AccessoriesIntegrationServicesModule());

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.ImportExport.Contracts;
+using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Synchronization.Infrastructure;
 using Newtonsoft.Json;
@@ -54,6 +55,29 @@ namespace Synchronization.Tests
             Assert.True(readPicks[1].IsDeleted);
             Assert.Equal(2, readReturned.Single().Quantity);
             Assert.Equal("42", domainVersion);
+        }
+
+        [Fact]
+        public void DomainChangesOfTheTerminalAreWrittenAndReadBack()
+        {
+            SfiSynchronizationDataTransferContext Upload(List<DailyUseStockLocation> locations, List<ItemActionQuantity> quantities, List<DailyUseUserKey> keys) =>
+                new SfiSynchronizationDataTransferContext(locations.GetStorage(), null, null, null, quantities.GetStorage(), null, null, null, keys.GetStorage(), null, null, null, null);
+
+            var stream = new MemoryStream();
+            Upload(
+                new List<DailyUseStockLocation> { new DailyUseStockLocation { Id = "l1", Name = "A-01", LastModified = Noon } },
+                new List<ItemActionQuantity> { new ItemActionQuantity { Id = "q1", AvailableQuantity = 5, IsDeleted = true } },
+                new List<DailyUseUserKey> { new DailyUseUserKey { Id = "k1", Number = "4711", UserId = "u1", Type = Eldatix.TorvaNia.AccessControl.DailyUse.DailyUseUserKeyType.Rfid } })
+                .Serialize(DataTransferFilter.Empty, stream, null, leaveOpen: true);
+
+            var locations = new List<DailyUseStockLocation>();
+            var quantities = new List<ItemActionQuantity>();
+            var keys = new List<DailyUseUserKey>();
+            Upload(locations, quantities, keys).Deserialize(new MemoryStream(stream.ToArray()));
+
+            Assert.Equal("A-01", locations.Single().Name);
+            Assert.Equal((5, true), (quantities.Single().AvailableQuantity, quantities.Single().IsDeleted));
+            Assert.Equal(("4711", "u1", Eldatix.TorvaNia.AccessControl.DailyUse.DailyUseUserKeyType.Rfid), (keys.Single().Number, keys.Single().UserId, keys.Single().Type));
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace Eldatix.TorvaNia.Application.Workflows.Helpers
                 return parameter;
             }
 
-            foreach (var property in (root as JContainer)?.Descendants().OfType<JProperty>() ?? Enumerable.Empty<JProperty>().Where(p => fieldNames.Contains(p.Name)).ToArray())
+            foreach (var property in ((root as JContainer)?.Descendants().OfType<JProperty>() ?? Enumerable.Empty<JProperty>()).Where(p => fieldNames.Contains(p.Name)).ToArray())
             {
                 if (property.Value.Type != JTokenType.Null)
                 {

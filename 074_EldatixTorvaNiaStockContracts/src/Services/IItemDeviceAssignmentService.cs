@@ -5,7 +5,7 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Services
     /// <summary>
     /// The assignments of items to devices.
     /// </summary>
-    public interface IItemDeviceAssignmentService : IEntityService<ItemDeviceAssignment>
+    public interface IItemDeviceAssignmentService : IEntityService<ItemDeviceAssignment>, IManyEntitiesService<ItemDeviceAssignment>
     {
     }
 }

@@ -5,7 +5,7 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Validation
     /// <summary>
     /// Validates the items before they are read, added, updated or deleted.
     /// </summary>
-    public interface IItemValidationService : IEntityValidationService<Item>
+    public interface IItemValidationService : IEntityValidationService<Item>, IManyEntitiesValidationService<Item>
     {
     }
 }

@@ -73,5 +73,6 @@ namespace Eldatix.TorvaNia.Domain.Model.Lookups
         ExportQuery,
         ExportJdaInventory,
         ExportZebraInventory,
+        StockOptimizationSimulation,
     }
 }

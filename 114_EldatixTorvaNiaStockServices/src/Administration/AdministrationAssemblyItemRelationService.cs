@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
+using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {
@@ -202,7 +203,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             // Only components whose type is Assembly contribute a cost, so components of any other
             // type count as zero.
             var durableAssemblyItems = _itemService.Get()
-                .Where(x => x.Type == EntityType.Assembly)
+                .Where(x => x.Type == ItemType.Assembly)
                 .Filter(assemblyItemIdsAll, x => assemblyItemIdsAll.Contains(x.Id), x => new
                 {
                     x.Id,
@@ -279,7 +280,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             var assemblyItemQuantities = assemblyItems.Select(x => (x.AssemblyItemId, x.Quantity)).ToList();
             var assemblyItemIds = assemblyItemQuantities.Select(i => i.AssemblyItemId).Distinct().ToArray();
             Dictionary<string, decimal?> itemCosts = itemService.Get()
-                .Where(x => x.Type == EntityType.Assembly && assemblyItemIds.Contains(x.Id))
+                .Where(x => x.Type == ItemType.Assembly && assemblyItemIds.Contains(x.Id))
                 .Select(x => new { x.Id, x.StandardCost })
                 .ToDictionary(x => x.Id, y => y.StandardCost);
             decimal standardCost = CalculateAssemblyStandardCostInternal(assemblyItemQuantities, itemCosts);

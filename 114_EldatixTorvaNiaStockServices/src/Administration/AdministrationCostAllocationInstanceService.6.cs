@@ -1,5 +1,4 @@
 using Dapper;
-using EntityFramework.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Extensions;
 using Eldatix.TorvaNia.Domain.Model.Lookups;

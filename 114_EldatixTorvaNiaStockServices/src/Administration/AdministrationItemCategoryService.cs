@@ -23,7 +23,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 			_stockNotificationClient = stockNotificationClient;
 		}
 
-        public override void Add(Domain.Model.ItemCategory item)
+        public override void Add(ItemCategory item)
         {
             base.Add(item);
             // Runs after base.Add so the notification carries the new Id. The task is not awaited,
@@ -31,7 +31,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             NotifyManyCategoriesChangedAsync(_stockNotificationClient, new[] { item.Id });
         }
 
-        public override bool Update(Domain.Model.ItemCategory item, string id)
+        public override bool Update(ItemCategory item, string id)
         {
             var updateResult = base.Update(item, id);
             // Clients are notified whatever base.Update returns.
@@ -40,12 +40,12 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             return updateResult;
         }
 
-        public void UpdateHierarchy(Domain.Model.ItemCategory hierarchyCategory)
+        public void UpdateHierarchy(ItemCategory hierarchyCategory)
 		{
 			UpdateHierarchy(hierarchyCategory, null);
 		}
 
-		private void UpdateHierarchy(Domain.Model.ItemCategory hierarchyCategory, string parentId)
+		private void UpdateHierarchy(ItemCategory hierarchyCategory, string parentId)
 		{
 			// A category is identified by its name and parent; top-level entries have a null
 			// parent. If there are duplicates, the first match is used.
@@ -55,7 +55,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
 			if (string.IsNullOrEmpty(existingCategoryId))
 			{
-				var newCategory = new Domain.Model.ItemCategory { Name = hierarchyCategory.Name, ParentId = parentId };
+				var newCategory = new ItemCategory { Name = hierarchyCategory.Name, ParentId = parentId };
 				// Goes through the overridden Add, so each created category sends its own
 				// notification.
 				Add(newCategory);
@@ -72,7 +72,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 			}
 		}
 
-		public void DeleteHierarchy(Domain.Model.ItemCategory hierarchyCategory)
+		public void DeleteHierarchy(ItemCategory hierarchyCategory)
 		{
 			DeleteHierarchy(hierarchyCategory, null);
 		}
@@ -82,7 +82,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 		/// even when all of their children are removed. If a node is not found, its whole subtree
 		/// is skipped.
 		/// </summary>
-		private void DeleteHierarchy(Domain.Model.ItemCategory hierarchyCategory, string parentId)
+		private void DeleteHierarchy(ItemCategory hierarchyCategory, string parentId)
 		{
 			var existingCategoryId = Repository.Get()
 											  .Where(x => x.Name == hierarchyCategory.Name && x.ParentId == parentId)

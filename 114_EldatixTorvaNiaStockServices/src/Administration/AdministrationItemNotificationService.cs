@@ -62,7 +62,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 if (administrationItemIdentification == AdministrationItemIdentification.VendorPartNumber)
                 {
                     if (!string.IsNullOrEmpty(item.VendorItem?.VendorId))
-                        itemVendorName = MasterDataClient.GetVendorAsync(item.VendorItem.VendorId).Result?.Name;
+                        itemVendorName = MasterDataClient.GetVendorAsync(item.VendorItem.VendorId, null).Result?.Name;
                 }
 
                 switch (administrationItemIdentification)

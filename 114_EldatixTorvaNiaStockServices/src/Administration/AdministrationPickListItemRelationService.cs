@@ -102,7 +102,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                         x.ItemId,
                         x.TranslationEntry.CultureCode,
                         x.TranslationEntry.Translation
-                    })
+                    }, x => itemIds.Contains(x.ItemId))
                 .ToLookup(t => new
                 {
                     t.ItemId,
@@ -118,7 +118,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                         x.ItemId,
                         x.CustomFieldId,
                         x.Value
-                    })
+                    }, x => itemIds.Contains(x.ItemId))
                 .ToLookup(x => x.ItemId, x => new CustomFieldValueView
                 {
                     CustomFieldId = x.CustomFieldId,

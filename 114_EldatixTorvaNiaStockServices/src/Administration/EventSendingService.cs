@@ -102,8 +102,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             }
             // The casts succeed only because T has just been narrowed to one of the two supported
             // event types.
-            var eventService = isWithdrawal ? (IDailyUseEventService<T>)_withdrawEventService : (IDailyUseEventService<T>)_placementEventService;
-            var type = isWithdrawal ? EventType.Withdrawal : EventType.Placement;
+            var eventService = isWithdrawal ? (IEventService<T>)_withdrawEventService : (IEventService<T>)_placementEventService;
+            var type = isWithdrawal ? EventType.Withdraw : EventType.Placement;
 
             // The sets remove duplicate ids, so a batch with repeated items or locations queries
             // each one once.

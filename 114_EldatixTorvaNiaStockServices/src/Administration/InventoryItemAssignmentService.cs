@@ -82,7 +82,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             {
                 vendorProxy = _masterDataClient.GetReportingVendorAsync(assignment.Item.VendorItem?.VendorId, false).Result;
             }
-            var serviceVendorProxy = assignment.Item.HasServiceCalibration ?  _masterDataClient.GetReportingVendorAsync(assignment.Item.ServiceCalibration?.ServiceVendorId).Result : null;
+            var serviceVendorProxy = assignment.Item.HasServiceCalibration ?  _masterDataClient.GetReportingVendorAsync(assignment.Item.ServiceCalibration?.ServiceVendorId, null).Result : null;
 
             // These values are captured before the assignment is changed. The events report them
             // as the state before the count.

@@ -13,6 +13,7 @@ using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
+using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration {
 	public sealed partial class InventoryTransformationService : IInventoryTransformationService {
@@ -150,13 +151,90 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration {
 			// update work on the same records and the query runs only once.
 			var materializedInventories = clientInventories.ToArray();
 
+			// A line is counted while it has no recorded real quantity; a summary shows every line.
+			bool IsIncluded(Inventory inventory, ItemLocationAssignment locationAssignment) =>
+				summary || inventory.InventoryItemAssignment?.RealQuantity == null;
+
+			// Builds one count sheet from one group of records. The group is never empty, because
+			// GroupBy never yields an empty group.
+			ClientInventory TransformAggregate(IGrouping<string, Inventory> groups) {
+				ClientInventory clientInventory = new ClientInventory();
+				clientInventory.Id = key;
+				clientInventory.Version = 1;
+				// The device comes from the first record. If that record has no device, DeviceId
+				// stays null.
+				clientInventory.DeviceId = groups.First().Device?.Id;
+				clientInventory.IsOpenStorageDevice = inventories.Any((Inventory i) => i.Device.StorageDevices.Any((StorageDevice sd) => sd.DeviceType == DeviceType.OpenStorageDevice));
+				// The group join followed by "from" works as an inner join. A record with no
+				// matching location assignment yields no line, and neither does one rejected by
+				// IsIncluded. ToArray runs the query once, so the sheet holds a fixed set of
+				// lines.
+				clientInventory.InventoryItems = (from inventory in groups
+				                                  join itemLocationAssignment in assignmentsArray on inventory.ItemLocationAssignmentId equals itemLocationAssignment.Id into locationAssignments
+				                                  from locationAssignment in locationAssignments
+				                                  where IsIncluded(inventory, locationAssignment)
+				                                  let item = itemsLookup[locationAssignment.ItemId]
+				                                  let customFieldValues = itemCustomFields[item.Id]
+				                                  let serviceCode = servicedItems[item.Id]?.FirstOrDefault()
+				                                  let location = locationsLookup[locationAssignment.LocationId]
+				                                  let serialNoCount = serialNumbers[locationAssignment.ItemId]?.Where(x => !string.IsNullOrWhiteSpace(x.Item2)).Count() ?? 0
+				                                  select new ClientInventoryItem
+				                                  {
+				                                      // Outside summary mode, expected quantity adds
+				                                      // serials with a non-blank second value to the
+				                                      // assignment quantity: quantity 3 with two such
+				                                      // serials gives 5. The description falls back to the
+				                                      // "Default" locale. Anonymous-type keys compare by
+				                                      // value, so both lookups match on ItemId and Locale.
+				                                      // The location reads "Dev-Mod-Loc", or "Dev-Loc"
+				                                      // when the module name is null; an empty module name
+				                                      // still adds a hyphen. RealQuantity and Reason stay
+				                                      // null until the record has an item assignment. Any
+				                                      // change reason other than Inventory marks the line
+				                                      // as modified.
+				                                      Id = inventory.Id,
+				                                      Version = inventory.Version,
+				                                      ExpectedQuantity = summary ? inventory.ExpectedQuantity : locationAssignment.Quantity + serialNoCount,
+				                                      ItemId = locationAssignment.ItemId,
+				                                      ItemExternalId = item.ExternalId,
+				                                      ItemName = item.Name,
+				                                      ItemType = item.Type,
+				                                      ItemDescription = translations[new { ItemId = locationAssignment.ItemId, CultureCode = locale }]?.FirstOrDefault() ?? translations[new { ItemId = locationAssignment.ItemId, CultureCode = "Default" }]?.FirstOrDefault(),
+				                                      OrderCode = item.OrderCode,
+				                                      ServiceCode = serviceCode,
+				                                      BarCode = item.BarCode,
+				                                      PackageQuantity = item.PackageQuantity,
+				                                      VendorId = item.VendorId,
+				                                      CategoryId = item.CategoryId,
+				                                      ManufacturerId = item.ManufacturerId,
+				                                      CustomFieldValues = new List<CustomFieldValueView>(customFieldValues ?? System.Array.Empty<CustomFieldValueView>()),
+				                                      SerialNumbers = serialNumbers[locationAssignment.ItemId]?.Select(x => x.Item1).ToArray(),
+				                                      IsSerialized = item.IsSerialized,
+				                                      StandardCost = item.StandardCost ?? decimal.Zero,
+				                                      LastInventory = locationAssignment.LastInventory,
+				                                      StockLocationRule = locationAssignment.Rule,
+				                                      Stock = location.StockName,
+				                                      Device = location.DeviceName,
+				                                      StockLocation = location.StorageDeviceName + ((location.StorageModuleName != null) ? ("-" + location.StorageModuleName) : "") + "-" + location.Name,
+				                                      StockLocationId = location.Id,
+				                                      StorageDevice = location.StorageDeviceName,
+				                                      RealQuantity = inventory.InventoryItemAssignment?.RealQuantity,
+				                                      UnitOfMeasure = item.DispenseUnit,
+				                                      Reason = inventory.InventoryItemAssignment?.Reason,
+				                                      HasLotNumbersTracking = item.HasLotNumbersTracking,
+				                                      LotNumber = locationAssignment.LotNumber,
+				                                      IsModifiedSinceLastInventory = locationAssignment.ChangeReason != ChangeReason.Inventory
+				                                  }).ToArray();
+				return clientInventory;
+			}
+
 			// For each inventory ...
 			var normalized = materializedInventories
 				// ... group by user.
 				.AsEnumerable()
 				.GroupBy(inventory => inventory.UserName)
 				// ... summarise the inventory counts.
-				.Select(x => this.TransformAggregate(x))
+				.Select(x => TransformAggregate(x))
 				.ToArray();
 
 			// When only a summary is requested, expected quantities are left as TransformAggregate

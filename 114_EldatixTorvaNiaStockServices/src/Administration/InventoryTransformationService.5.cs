@@ -46,7 +46,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     x.StandardCost,
                     DispenseUnit = x.Units.DispenseUnit,
                     x.HasLotNumbersTracking
-                })
+                }, x => itemIds.Contains(x.Id))
                 .ToDictionary(x => x.Id);
 
             // Items without custom fields get an empty list.
@@ -56,7 +56,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     x.ItemId,
                     x.CustomFieldId,
                     x.Value
-                })
+                }, x => itemIds.Contains(x.ItemId))
                 .ToLookup(x => x.ItemId, x => new CustomFieldValueView
                 {
                     CustomFieldId = x.CustomFieldId,
@@ -71,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 {
                     x.Item.Id,
                     ServiceCode = x.Code,
-                }).ToLookup(x => x.Id, x => x.ServiceCode);
+                }, x => itemIdsWithService.Contains(x.Id)).ToLookup(x => x.Id, x => x.ServiceCode);
 
             var locationsLookup = this._stockLocationRepository.Get().AsNoTracking()
                 .Filter(locationIds, x => locationIds.Contains(x.Id), x => new
@@ -82,7 +82,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     StorageModuleName = x.StorageModule.Name,
                     DeviceName = x.StorageDevice.Device.Name,
                     StockName = x.StorageDevice.Device.Stock.Name,
-                })
+                }, x => locationIds.Contains(x.Id))
                 .ToDictionary(x => x.Id);
 
             // Only translations for the current locale and "Default" are loaded, and they are
@@ -94,7 +94,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     x.ItemId,
                     CultureCode = x.TranslationEntry.CultureCode,
                     Translation = x.TranslationEntry.Translation,
-                })
+                }, x => itemIds.Contains(x.ItemId))
                 .ToLookup(x => new { x.ItemId, x.CultureCode }, x => x.Translation);
 
             // Avoid loading serialized items

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Application.Security.Contracts;
 using Eldatix.TorvaNia.Domain.Model;
@@ -607,7 +609,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         {
             if (activeOrderItems == null) return null;
 
-            var confirmedRequested = activeOrderItems.Sum(x => x.TotalQuantity.GetValueOrDefault());
+            var confirmedRequested = activeOrderItems.Sum(x => x.TotalQuantity);
             var confirmedRestocked = activeOrderItems.Sum(x => x.RestockedQuantity.GetValueOrDefault());
             var confirmedCancelled = activeOrderItems.Sum(x => x.CancelledQuantity.GetValueOrDefault());
             return confirmedRequested - confirmedRestocked - confirmedCancelled;

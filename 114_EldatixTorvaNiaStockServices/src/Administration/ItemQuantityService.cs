@@ -147,7 +147,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 			IEnumerable<string> deviceIds)
 		{
 			// Only items in these four statuses are listed.
-			var query = _itemLocationAssignmentRepository.Get().Where(x => x.Item.Status == ItemStatusCode.Approved || x.Item.Status == ItemStatusCode.PendingValidation || x.Item.Status == ItemStatusCode.PendingCalibration ||  x.Item.Status == ItemStatusCode.PendingCommissioning);
+			var query = _itemLocationAssignmentRepository.Get().Where(x => x.Item.Status == ItemStatus.Approved || x.Item.Status == ItemStatus.PendingValidation || x.Item.Status == ItemStatus.PendingCalibration ||  x.Item.Status == ItemStatus.PendingCommissioning);
 
 			if (stockIds?.Any() == true)
 			{

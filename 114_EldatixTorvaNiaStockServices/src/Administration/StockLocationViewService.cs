@@ -36,7 +36,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     HandlingRecycle = location.HandlingRecycle,
                     Status = location.Status,
                     ItemsAssigned = location.ItemQuantitySettings.Count,
-                    PhysicalItemQuantity = location.ItemQuantitySettings.Sum(assignment => assignment.Quantity) ?? 0,
+                    PhysicalItemQuantity = location.ItemQuantitySettings.Sum(assignment => (int?)assignment.Quantity) ?? 0,
                     Capabilities = location.StorageDevice.Capabilities,
                     StorageModuleId = location.StorageModuleId
                 };

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Dynamic;
 using System.Linq;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Stock.Contracts.Administration;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;

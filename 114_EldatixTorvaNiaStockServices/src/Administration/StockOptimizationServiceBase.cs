@@ -7,6 +7,7 @@ using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administration;
 using Eldatix.TorvaNia.Tasks.Contracts;
 using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

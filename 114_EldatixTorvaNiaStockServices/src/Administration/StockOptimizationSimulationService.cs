@@ -3,6 +3,7 @@ using System.Data.Entity.Core;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.Contracts.Administration;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
@@ -87,9 +88,9 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
         private bool IsConcurrencyException(Exception ex)
         {
-            // A concurrency conflict is recognised only by the SaveEntityFailed message wrapping
-            // an OptimisticConcurrencyException.
-            return ex.Message == ExceptionMessages.SaveEntityFailed.ToString() && ex.InnerException != null &&
+            // A concurrency conflict is recognised only by the StandardOperationFailedMessage the
+            // result repositories throw, wrapping an OptimisticConcurrencyException.
+            return ex.Message == ExceptionMessages.StandardOperationFailedMessage.ToString() && ex.InnerException != null &&
                    ex.InnerException is OptimisticConcurrencyException;
         }
 

@@ -5,6 +5,7 @@ using Eldatix.TorvaNia.Domain.Services.Tracking;
 using Eldatix.TorvaNia.Infrastructure.NonSql;
 using Eldatix.TorvaNia.Stock.Contracts.ChangeTracking;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
+using Eldatix.TorvaNia.Stock.Contracts.Views;
 
 namespace Eldatix.TorvaNia.Stock.Services.ChangeTracking
 {
@@ -22,7 +23,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ChangeTracking
         /// these shows no changes.
         /// </summary>
         private static readonly HashSet<string> ExcludedPickListStateDifferenceProperties = new HashSet<string> {
-            nameof(PickList.InvalidReason),
+            nameof(ClientPickList.InvalidReason),
             nameof(PickList.IsDeleted),
             nameof(PickList.Status)
         };

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using Eldatix.TorvaNia.AccessControl.DailyUse.Contracts.Services;
-using Eldatix.TorvaNia.Domain.Contracts.Utility;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;

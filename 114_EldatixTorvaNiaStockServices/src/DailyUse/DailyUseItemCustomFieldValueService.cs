@@ -11,7 +11,6 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
-using Eldatix.TorvaNia.Stock.Services.DailyUse.Domain;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

@@ -15,7 +15,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     /// Keeps local daily-use edits of item/device assignments. They share their Id with the
     /// matching master assignment, so GetView can merge both sources per Id.
     /// </summary>
-    public class DailyUseItemDeviceAssignmentService : StockEntityService<DailyUseEntity>, IDailyUseItemDeviceAssignmentService
+    public partial class DailyUseItemDeviceAssignmentService : StockEntityService<DailyUseEntity>, IDailyUseItemDeviceAssignmentService
     {
         private IDailyUseItemDeviceAssignmentRepository _repository => (IDailyUseItemDeviceAssignmentRepository)this.Repository;
 

@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Eldatix.TorvaNia.Application.Synchronization;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services;
-using Eldatix.TorvaNia.Settings.Contracts.Services;
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Notifications;
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Resources;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Resources;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

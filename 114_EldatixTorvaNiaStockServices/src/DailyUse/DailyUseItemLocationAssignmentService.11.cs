@@ -4,9 +4,6 @@ using System.Linq;
 
 using Autofac;
 
-using Eldatix.TorvaNia.Stock.Administration.Contracts;
-using Eldatix.TorvaNia.Stock.Common.Extensions;
-using Eldatix.TorvaNia.Stock.Common.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;

@@ -1,13 +1,10 @@
 using Eldatix.TorvaNia.Application.Insights;
-using Eldatix.TorvaNia.Application.Mapping;
 using Eldatix.TorvaNia.Domain;
-using Eldatix.TorvaNia.Domain.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Events.Contracts;
 using Eldatix.TorvaNia.Events.Contracts.DailyUse;
 using Eldatix.TorvaNia.Events.Contracts.Services;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Settings.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Services;

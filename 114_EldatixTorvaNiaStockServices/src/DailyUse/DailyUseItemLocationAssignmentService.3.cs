@@ -10,10 +10,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Contracts.DailyUse.Services;
     using Eldatix.TorvaNia.Stock.DailyUse;
     using Contracts.DailyUse.Views;
-    using Contracts.BusinessServices;
     using Lookups;
-    using Contracts.Repositories;
     using Crosscutting;
+    using Contracts.Repositories;
     using Extensions;
     using Security;
 

@@ -5,13 +5,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using System.Linq;
     using Resources;
     using Eldatix.TorvaNia.Integration.Apex.Client.Models;
-    using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Events;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Integration;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
     using Eldatix.TorvaNia.Stock.DailyUse;
     using Eldatix.TorvaNia.Stock.Extensions;
-    using Eldatix.TorvaNia.Stock.Helpers;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
     using Eldatix.TorvaNia.Stock.Lookups;
@@ -24,7 +22,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     /// Daily-use view of item location assignments. Each record takes the Id of its linked item
     /// location assignment when one exists, and deletion only sets IsDeleted.
     /// </summary>
-    public class DailyUseItemLocationAssignmentService
+    public partial class DailyUseItemLocationAssignmentService
         : StockEntityService<DailyUseItemLocationAssignment>, IDailyUseItemLocationAssignmentService
     {
         private readonly IDailyUseItemLocationAssignmentRepository _repository;

@@ -5,7 +5,6 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using JetBrains.Annotations;
-using Eldatix.TorvaNia.Domain.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure.Data;

@@ -4,10 +4,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using System.Collections.Generic;
     using System.Linq;
     using Application.Security.Contracts;
-    using Contracts.DailyUse.Parameters;
     using Contracts.DailyUse.Services;
     using Contracts.DailyUse.Views;
-    using Contracts.ManufacturingVariables.DailyUse.Services;
     using Contracts.Model;
     using Crosscutting;
     using Domain.Model;
@@ -20,11 +18,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Infrastructure.Contracts.Repositories;
     using Infrastructure.Contracts.Repositories.DailyUse;
     using Synchronization;
-    using Task.Contracts;
     using Extensions;
     using Eldatix.TorvaNia.Stock.Extensions;
     using Lookups;
-    using MasterData.Contracts.Views;
     using NotificationQuantitySettings = Device.Parameters.NotificationQuantitySettings;
 
     public partial class DailyUseItemService : IDailyUseItemService, IReadOnlyService<Item>

@@ -1,14 +1,11 @@
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Stock.Domain;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Query;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
-using Eldatix.TorvaNia.Stock.Domain.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Domain.Services;
 

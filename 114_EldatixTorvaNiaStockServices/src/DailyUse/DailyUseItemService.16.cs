@@ -4,7 +4,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Eldatix.TorvaNia.Domain.Services;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
     using Eldatix.TorvaNia.Stock.Contracts.Views;
-    using Eldatix.TorvaNia.Stock.Domain.Model;
     using Eldatix.TorvaNia.Stock.Extensions;
     using Eldatix.TorvaNia.Stock.Lookups;
     using global::System;

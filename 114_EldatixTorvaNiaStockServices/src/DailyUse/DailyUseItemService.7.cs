@@ -4,23 +4,16 @@ using System.Threading;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
-using Eldatix.TorvaNia.Stock.Contracts.Resources;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Resources.DailyUse;
-using Eldatix.TorvaNia.Settings.Contracts.Resources;
-using Eldatix.TorvaNia.Stock.Contracts.Extensions;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Settings.Contracts;
-using Eldatix.TorvaNia.Notifications.Contracts;
-using Eldatix.TorvaNia.Stock.Contracts.Crosscutting;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Eldatix.TorvaNia.Stock.Abstractions.Extensions;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
@@ -24,7 +23,6 @@ using Eldatix.TorvaNia.Stock.Crosscutting;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
-    using Domain.Repositories;
     using Domain.Services;
     using Eldatix.TorvaNia.Infrastructure;
 

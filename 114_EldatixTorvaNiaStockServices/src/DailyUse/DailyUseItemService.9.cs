@@ -24,13 +24,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
     public partial class DailyUseItemService : IDailyUseItemService, IReadOnlyService<Item>
     {
-        private readonly IItemRepository _repository;
-        private readonly IItemCategoryService _itemCategoryService;
-        private readonly IDailyUseItemLocationAssignmentService _dailyUseItemLocationAssignmentService;
-        private readonly IItemLocationIteratorService _locationIteratorService;
-        private readonly IDailyUseMatchingItemRepository _dailyUseMatchingItemsRepository;
-        private readonly IItemTranslationRepository _itemTranslationRepository;
-        private readonly IDailyUseItemCustomFieldValueService _itemCustomFieldValueService;
 
         public IQueryable<ItemLocationForRestockView> GroupAndOrderItemLocationsForRestock(string deviceId, IEnumerable<ItemLocationForRestockView> locations)
         {

@@ -14,11 +14,9 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Model;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Mappings;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Services.AccessControl;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Item = Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Mappings.Item;
 
@@ -49,6 +47,55 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         private readonly ObjectCopier _objectCopier;
 
         private readonly ItemStatus[] DefaultStatuses = { ItemStatus.Active, ItemStatus.Active, ItemStatus.PhaseOut };
+
+        /// <summary>
+        /// Takes each service and repository the slices of this class use.
+        /// </summary>
+        public DailyUseItemService(
+            IItemRepository repository,
+            IPickRepository pickRepository,
+            IDeviceRepository deviceRepository,
+            IItemCategoryService itemCategoryService,
+            IDailyUseItemLocationAssignmentService dailyUseItemLocationAssignmentService,
+            IDailyUseCostAllocationStructureService costAllocationStructureService,
+            IDailyUseQuantityRestrictionService quantityRestrictionService,
+            IDailyUseSerializedItemInstanceService serializedItemInstanceService,
+            IPlacementEventService placementEventService,
+            IItemLocationIteratorService locationIteratorService,
+            IDailyUseMatchingItemRepository dailyUseMatchingItemsRepository,
+            IItemTranslationRepository itemTranslationRepository,
+            IItemCategoryRepository itemCategoryRepository,
+            IServiceCalibrationRepository serviceCalibrationRepository,
+            ISettingsViewRepository settings,
+            IVendorSettingsRepository vendorSettings,
+            IDailyUseCodeEntityRepository dailyUseCodeEntityRepository,
+            IShopFloorPrivilegesRepository shopFloorPrivilegesRepository,
+            IDailyUseItemCustomFieldValueService itemCustomFieldValueService,
+            IAccessControlProvider accessControlProvider,
+            ObjectCopier objectCopier)
+        {
+            _repository = repository;
+            _pickRepository = pickRepository;
+            _deviceRepository = deviceRepository;
+            _itemCategoryService = itemCategoryService;
+            _dailyUseItemLocationAssignmentService = dailyUseItemLocationAssignmentService;
+            _costAllocationStructureService = costAllocationStructureService;
+            _quantityRestrictionService = quantityRestrictionService;
+            _serializedItemInstanceService = serializedItemInstanceService;
+            _placementEventService = placementEventService;
+            _locationIteratorService = locationIteratorService;
+            _dailyUseMatchingItemsRepository = dailyUseMatchingItemsRepository;
+            _itemTranslationRepository = itemTranslationRepository;
+            _itemCategoryRepository = itemCategoryRepository;
+            _serviceCalibrationRepository = serviceCalibrationRepository;
+            _settings = settings;
+            _vendorSettings = vendorSettings;
+            _dailyUseCodeEntityRepository = dailyUseCodeEntityRepository;
+            _shopFloorPrivilegesRepository = shopFloorPrivilegesRepository;
+            _itemCustomFieldValueService = itemCustomFieldValueService;
+            _accessControlProvider = accessControlProvider;
+            _objectCopier = objectCopier;
+        }
 
         public IQueryable<AvailableForPickView> GetAvailableForPick(string deviceId, string username, string role, string[] caStructure, string locationId, string itemId, string relationItemId, AuthenticationInfo authentication, ItemStatus[] acceptableStatuses = null)
         {

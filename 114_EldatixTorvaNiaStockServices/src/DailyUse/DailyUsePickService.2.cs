@@ -2,7 +2,6 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Stock.DailyUse.Exceptions;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Services.Extensions;
@@ -17,7 +16,6 @@ using System.Threading;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.Domain.Services.Synchronization;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Security;
 

@@ -1,4 +1,3 @@
-using Eldatix.TorvaNia.Domain.Exceptions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Stock.Contracts;
@@ -7,7 +6,6 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Services.Logging;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 using System;
 using System.Collections.Generic;
@@ -16,7 +14,6 @@ using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.Stock.Infrastructure;
-using Eldatix.TorvaNia.Stock.Transactions;
 using IGlobalVariables = Eldatix.TorvaNia.Settings.Contracts.IGlobalVariables;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse

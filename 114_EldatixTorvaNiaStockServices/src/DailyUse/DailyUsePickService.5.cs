@@ -9,8 +9,6 @@ using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Services.Extensions;
-using Eldatix.TorvaNia.Stock.Services.ToolLife;
-using Eldatix.TorvaNia.Stock.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Extensions;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse

@@ -11,7 +11,6 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Synchronization;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

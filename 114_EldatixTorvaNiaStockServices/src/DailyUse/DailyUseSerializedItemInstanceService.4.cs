@@ -1,5 +1,3 @@
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Commands;
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Queries;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;

@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Diagnostics.Contracts;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
-using Eldatix.TorvaNia.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;

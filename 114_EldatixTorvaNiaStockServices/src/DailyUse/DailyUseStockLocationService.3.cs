@@ -3,7 +3,6 @@ using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.SmartStorage;
 using System;
 using System.Linq;
 using ModelDailyUse = Eldatix.TorvaNia.Stock.DailyUse;

@@ -2,7 +2,6 @@
 
 using System.Linq;
 using System.Linq.Expressions;
-using Eldatix.TorvaNia.InfrastructureServices;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;

@@ -1,15 +1,10 @@
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Queries;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
-using Eldatix.TorvaNia.Domain.Services.Actions;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
-using Eldatix.TorvaNia.Stock.Contracts.Lookups.Services;
-using Eldatix.TorvaNia.Stock.Contracts.StorageDevices.Services;
-using Eldatix.TorvaNia.Stock.Contracts.StorageModules.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 

@@ -11,7 +11,7 @@ using DailyUseStockLocation = Eldatix.TorvaNia.Stock.DailyUse.DailyUseStockLocat
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
-    public class DailyUseStockLocationService : StockLocationEntityService<DailyUseStockLocation>, IDailyUseStockLocationService
+    public partial class DailyUseStockLocationService : StockLocationEntityService<DailyUseStockLocation>, IDailyUseStockLocationService
     {
         private readonly IStockLocationRepository _stockLocationRepository;
         private readonly IStorageDeviceRepository _storageDeviceRepository;

@@ -2,7 +2,6 @@ using System.Linq;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Infrastructure.ExpressionHelpers;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 

@@ -14,10 +14,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Contracts.DailyUse.Services;
     using Contracts.DailyUse.Views;
     using Contracts.Views;
-    using crosscutting.Localization.Services;
     using Domain.Model;
     using Infrastructure.Contracts.Repositories.DailyUse;
-    using Infrastructure.Services;
     using Language = crosscutting.Localization.Model.Language;
 
     #endregion

@@ -13,14 +13,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using System.Linq;
     using System.Threading;
 
-    public class ItemActionLocationService : IItemActionLocationService
+    public partial class ItemActionLocationService : IItemActionLocationService
     {
-        private readonly IItemActionService _itemActionService;
-        private readonly IDeviceRepository _deviceRepository;
-        private readonly IDailyUseCodeEntityRepository _dailyUseCodeEntityRepository;
-        private readonly IDailyUseItemLocationAssignmentService _dailyUseItemLocationAssignmentService;
-        private readonly IDailyUseSerializedItemInstanceService _dailyUseSerializedItemInstanceService;
-
         #region private methods
 
         private IEnumerable<ItemLocationForItemActionView> GetItemLocationsForService(string deviceId, string[] legacyCustomFields ,ItemActionForPickView itemActionView)

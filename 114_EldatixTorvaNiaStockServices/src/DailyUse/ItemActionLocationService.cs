@@ -6,13 +6,9 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
-using Eldatix.TorvaNia.Stock.Crosscutting.Specifications;
-using Eldatix.TorvaNia.Stock.Crosscutting.Specifications.Assembly;
-using Eldatix.TorvaNia.Stock.Domain.Model;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Resources;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse

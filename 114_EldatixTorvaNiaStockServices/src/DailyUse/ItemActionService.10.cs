@@ -3,13 +3,11 @@ using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Notifications.Client;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
-using Eldatix.TorvaNia.Stock.Contracts.Requests;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -310,14 +308,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 }
             }
             return result.AsQueryable();
-        }
-
-        /// <summary>
-        /// Unfiltered listing is not offered and always throws.
-        /// </summary>
-        public IQueryable<ItemActionView> Get()
-        {
-            throw new NotSupportedException();
         }
     }
 }

@@ -2,7 +2,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
 	using System.Collections.Generic;
 	using System.Linq;
-	using Eldatix.TorvaNia.Crosscutting.Linq;
 	using Eldatix.TorvaNia.Domain.Services;
 	using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 	using Eldatix.TorvaNia.Stock.Contracts.Views;

@@ -3,23 +3,17 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using System.Linq;
     using System;
     using Configuration;
-    using Created;
-    using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.Notifications;
     using Eldatix.TorvaNia.Stock.Crosscutting;
     using Eldatix.TorvaNia.Stock.Contracts;
     using Eldatix.TorvaNia.Stock.Contracts.Services;
-    using Eldatix.TorvaNia.Purchase.Client.Services;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
     using Eldatix.TorvaNia.Stock.Contracts.Views;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
     using Eldatix.TorvaNia.Stock.Lookups;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
-    using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.Resources.DailyUse;
-    using Eldatix.TorvaNia.Workflows.Contracts;
     using Eldatix.TorvaNia.Events.Contracts;
     using Stock;
-    using Eldatix.TorvaNia.Stock.Services.Dispatchers;
 
     /// <summary>
     /// Runs single-location (Micro) inventories grouped by a transaction id and sends their results

@@ -13,7 +13,6 @@ using Eldatix.TorvaNia.Events.Contracts.Services;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Security;
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Enums;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;

@@ -1,7 +1,6 @@
 using System;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Services.DailyUse.Services;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

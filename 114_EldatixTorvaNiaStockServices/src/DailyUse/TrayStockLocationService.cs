@@ -4,15 +4,11 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Security.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Stock.Services.Administration.DailyUse;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
-using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.Administration;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Helpers;
-using Eldatix.TorvaNia.Synchronization.Administration.Data.Services;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

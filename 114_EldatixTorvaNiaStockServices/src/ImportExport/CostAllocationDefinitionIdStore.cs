@@ -1,6 +1,5 @@
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +77,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         /// <summary>
         /// The Name element holds the definition's Value.
         /// </summary>
-        public (string Name, string Type, string ExternalId)? GetDefinitionNames(string id)
+        public (string value, string levelTypeName, string setExternalId)? GetDefinitionNames(string id)
         {
             if (id == null ||
                 !_nameCache.ContainsKey(id))

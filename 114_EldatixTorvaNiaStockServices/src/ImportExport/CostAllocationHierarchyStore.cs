@@ -1,7 +1,6 @@
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.Resources;
 using System.Collections.Generic;
 using System.Linq;
 

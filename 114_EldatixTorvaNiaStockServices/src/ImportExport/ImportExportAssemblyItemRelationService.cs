@@ -5,7 +5,6 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.Domain.Services.Workflows;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.ImportExport.Contracts;
@@ -64,6 +63,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             UpdateMany(new[] { instance });
             return true;
+        }
+
+        public void AddMany(IReadOnlyCollection<ImportExportAssemblyItemRelation> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportAssemblyItemRelationService.AddMany"))
+            {
+                RelationManyService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
         }
 
         public void UpdateMany(IReadOnlyCollection<ImportExportAssemblyItemRelation> entities)

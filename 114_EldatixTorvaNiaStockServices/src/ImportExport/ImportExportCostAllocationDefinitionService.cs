@@ -5,7 +5,6 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.Domain.Services.Workflows;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.ImportExport.Contracts;
@@ -92,6 +91,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             UpdateMany(new[] { instance });
             return true;
+        }
+
+        public void AddMany(IReadOnlyCollection<ImportExportCostAllocationDefinition> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportCostAllocationDefinitionService.AddMany"))
+            {
+                CostAllocationDefinitionService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
         }
 
         public void UpdateMany(IReadOnlyCollection<ImportExportCostAllocationDefinition> entities)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Eldatix.TorvaNia.Configuration.Extensions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
@@ -83,6 +82,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             UpdateMany(new[] { instance });
             // Always returns true. A failure surfaces as an exception from UpdateMany.
             return true;
+        }
+
+        public void AddMany(IReadOnlyCollection<ImportExportCostAllocationDefinitionThumbnail> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportCostAllocationDefinitionThumbnailService.AddMany"))
+            {
+                EntityThumbnailService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
         }
 
         public void UpdateMany(IReadOnlyCollection<ImportExportCostAllocationDefinitionThumbnail> entities)

@@ -161,7 +161,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 {
                     // Converts each group name back to an id. Validation has already rejected
                     // names with no matching id.
-                    var groupRestrictionsForSet = groupRestrictions.SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore, groupId: _userGroupIdStore.GetUserGroupId(x.GroupId))).ToArray();
+                    var groupRestrictionsForSet = groupRestrictions.SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore, null, null, _userGroupIdStore.GetUserGroupId(x.GroupId))).ToArray();
                     _caInstanceService.UpdateRestrictions(groupRestrictionsForSet, groupRestrictions.Key, mode);
                 }
             }

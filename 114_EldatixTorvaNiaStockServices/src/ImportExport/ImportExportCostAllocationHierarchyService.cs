@@ -127,7 +127,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 foreach (var dtoGroup in casGroupedBySetExternalId)
                 {
                     var instances = dtoGroup
-                        .SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore))
+                        .SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore, null, null, null))
                         .ToArray();
 
                     _caInstanceService.UpdateHierarchy(instances, dtoGroup.Key);
@@ -162,7 +162,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 foreach (var dtoGroup in casGroupedBySetExternalId)
                 {
                     var instances = dtoGroup
-                        .SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore))
+                        .SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore, null, null, null))
                         .ToArray();
 
                     _caInstanceService.DeleteHierarchy(instances, dtoGroup.Key);

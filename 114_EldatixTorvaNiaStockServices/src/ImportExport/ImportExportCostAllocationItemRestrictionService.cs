@@ -138,7 +138,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       using (this._materializeCostAllocationsHandler.GetDisabler(false))
       {
         foreach (var group in array)
-          this._caInstanceService.UpdateRestrictions((IEnumerable<ClientCostAllocationInstance>) group.SelectMany<ImportExportCostAllocationItemRestriction, ClientCostAllocationInstance>((Func<ImportExportCostAllocationItemRestriction, IEnumerable<ClientCostAllocationInstance>>) (x => CAHierarchyConverter.ExportToClientInstances(x, this._caHierarchyStore, x.ItemId)))
+          this._caInstanceService.UpdateRestrictions((IEnumerable<ClientCostAllocationInstance>) group.SelectMany<ImportExportCostAllocationItemRestriction, ClientCostAllocationInstance>((Func<ImportExportCostAllocationItemRestriction, IEnumerable<ClientCostAllocationInstance>>) (x => CAHierarchyConverter.ExportToClientInstances(x, this._caHierarchyStore, x.ItemId, null, null)))
             .ToArray<ClientCostAllocationInstance>(), group.Key, mode);
       }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
@@ -46,7 +47,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
             instances.AddRange(Get());
 
-            return new ReadOnlyExportImportList<ImportExportCostAllocationLevel>(instances);
+            return new ReadOnlyCollection<ImportExportCostAllocationLevel>(instances);
         }
 
         public override void Add(ImportExportCostAllocationLevel instance)
@@ -63,6 +64,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             UpdateMany(new[] { instance } );
 
             return true;
+        }
+
+        public void AddMany(IReadOnlyCollection<ImportExportCostAllocationLevel> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportCostAllocationLevelService.AddMany"))
+            {
+                CALevelService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
         }
 
         public void UpdateMany(IReadOnlyCollection<ImportExportCostAllocationLevel> entities)
@@ -108,9 +117,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             IReadOnlyCollection<IImportedInstance> instances)
         {
             // Firstly, we retrieve the keys used for setting up the ImportExportCostAllocationLevel instances.
-            string[] useKeysInSetup = instances
-                .First()
-                .GetImportedProperties();
+            string[] useKeysInSetup = EntityConfigurationHelper.GetImportedProperties(instances.First());
 
             // We need to cache the imported instances with their actual ImportExportCostAllocationLevel because we
             // will lose the reference from the called instance when calling SetupMany.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
@@ -40,7 +41,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
             instances.AddRange(Get());
 
-            return new ReadOnlyExportImportList<ImportExportCostAllocationLevelThumbnail>(instances);
+            return new ReadOnlyCollection<ImportExportCostAllocationLevelThumbnail>(instances);
         }
 
         public override void Add(ImportExportCostAllocationLevelThumbnail instance)
@@ -53,6 +54,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             UpdateMany(new[] { instance } );
 
             return true;
+        }
+
+        public void AddMany(IReadOnlyCollection<ImportExportCostAllocationLevelThumbnail> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportCostAllocationLevelThumbnailService.AddMany"))
+            {
+                EntityThumbnailService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
         }
 
         public void UpdateMany(IReadOnlyCollection<ImportExportCostAllocationLevelThumbnail> entities)
@@ -95,9 +104,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             IReadOnlyCollection<IImportedInstance> instances)
         {
             // Firstly, we retrieve the keys used for setting up the ImportExportCostAllocationLevelThumbnail instances.
-            string[] useKeysInSetup = instances
-                .First()
-                .GetImportedProperties();
+            string[] useKeysInSetup = EntityConfigurationHelper.GetImportedProperties(instances.First());
 
             // We need to cache the imported instances with their actual thumbnail because we will lose the
             // reference from the called instance when calling SetupMany.

@@ -22,11 +22,11 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 		{
 			// Runs the single entity through the batch check; Single throws unless the result
 			// holds exactly one entry.
-			return ValidateBeforeAddMany(entity.ToSingle()).Single().Value;
+			return ValidateBeforeAddMany(new[] { entity }).Single().Value;
 		}
 		public EntityValidationResult ValidateBeforeUpdate(string id, ImportExportCostAllocationLevelThumbnail entity)
 		{
-			return ValidateBeforeUpdateMany(entity.ToSingle()).Single().Value;
+			return ValidateBeforeUpdateMany(new[] { entity }).Single().Value;
 		}
 		public IDictionary<ImportExportCostAllocationLevelThumbnail, EntityValidationResult> ValidateBeforeAddMany(IReadOnlyCollection<ImportExportCostAllocationLevelThumbnail> entities)
 		{

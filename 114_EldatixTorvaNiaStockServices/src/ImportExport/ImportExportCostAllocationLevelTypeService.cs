@@ -11,8 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Eldatix.TorvaNia.ImportExport.Contracts.Attribute;
-using Eldatix.TorvaNia.Stock.Contracts.Querying;
 namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 {
 	/// <summary>
@@ -46,14 +44,22 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 		}
 		public override void Add(ImportExportCostAllocationLevelType instance)
 		{
-			AddMany(instance.ToSingle());
+			AddMany(new[] { instance });
 		}
 		public override bool Update(ImportExportCostAllocationLevelType instance, string id)
 		{
-			UpdateMany(instance.ToSingle());
+			UpdateMany(new[] { instance });
 			// Always reports true.
 			return true;
 		}
+		public void AddMany(IReadOnlyCollection<ImportExportCostAllocationLevelType> entities)
+		{
+			using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportCostAllocationLevelTypeService.AddMany"))
+			{
+				CALevelTypeService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+			}
+		}
+
 		public void UpdateMany(IReadOnlyCollection<ImportExportCostAllocationLevelType> entities)
 		{
 			using (_unitOfWorkConfigurator.BeginUnitOfWork($"{nameof(ImportExportCostAllocationLevelTypeService)}.{nameof(UpdateMany)}"))
@@ -65,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 		public override bool Delete(string id)
 		{
 			// Single throws if the id matches no non-fixed type.
-			DeleteMany(Get().Single(x => x.Id == id).ToSingle());
+			DeleteMany(new[] { Get().Single(x => x.Id == id) });
 			return true;
 		}
 		public void DeleteMany(IReadOnlyCollection<ImportExportCostAllocationLevelType> entities)
@@ -83,13 +89,13 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 		}
 		public override ImportExportCostAllocationLevelType SetupInstance(IImportedInstance importedInstance)
 		{
-			return SetupManyInstances(importedInstance.ToSingle()).Single().Value;
+			return SetupManyInstances(new[] { importedInstance }).Single().Value;
 		}
 		public IDictionary<IImportedInstance, ImportExportCostAllocationLevelType> SetupManyInstances(IReadOnlyCollection<IImportedInstance> instances)
 		{
 			// First throws on an empty batch; all instances are read with the first one's imported
 			// properties.
-			var properties = instances.First().GetImportedProperties();
+			var properties = EntityConfigurationHelper.GetImportedProperties(instances.First());
 			// Each Instance must be an ImportExportCostAllocationLevelType, and repeated instances
 			// make ToDictionary throw.
 			var instancesCache = instances.ToDictionary(x => (ImportExportCostAllocationLevelType)x.Instance, x => x);

@@ -57,6 +57,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             return true;
         }
 
+        public void AddMany(IReadOnlyCollection<ImportExportCostAllocationSet> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportCostAllocationSetService.AddMany"))
+            {
+                CASetService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
+        }
+
         public void UpdateMany(IReadOnlyCollection<ImportExportCostAllocationSet> entities)
         {
             // The whole batch update runs inside one unit of work, named after this type and

@@ -60,7 +60,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             foreach (var caSet in caSets)
             {
                 IEnumerable<ClientCostAllocationInstance> hierarchy = _caInstanceService.GetHierarchy(caSet.ExternalId);
-                entities.AddRange(hierarchy.ClienInstancesToUserRestrictionExport(caSet.ExternalId));
+                entities.AddRange(CAHierarchyConverter.ClienInstancesToUserRestrictionExport(hierarchy, caSet.ExternalId));
             }
 
             foreach (var entity in entities)
@@ -87,7 +87,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 return new Dictionary<IImportedInstance, ImportExportCostAllocationUserRestriction>();
             }
 
-            var importedProperties = instances.First().GetImportedProperties();
+            var importedProperties = EntityConfigurationHelper.GetImportedProperties(instances.First());
 
             // ToDictionary throws if the same imported instance appears twice.
             return instances.ToDictionary(x => x, importedInstance =>
@@ -96,7 +96,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 var importedCa = new ImportExportCostAllocationUserRestriction();
                 // Only the properties listed for this row are copied onto a fresh object. Anything
                 // not imported keeps its default.
-                new ObjectCopier(true).CopyProperties(ca, importedCa, importedInstance.GetImportedProperties(), null);
+                new ObjectCopier(true).CopyProperties(ca, importedCa, EntityConfigurationHelper.GetImportedProperties(importedInstance), null);
                 // Set after the copy so the deletion flag carries over even when it is not among
                 // the imported properties.
                 importedCa.IsDeleted = ca.IsDeleted;
@@ -153,7 +153,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 foreach (var restrictionGroup in groupedByCaSet)
                 {
                     // The user name from the import is converted to an id here, per row.
-                    _caInstanceService.UpdateRestrictions(restrictionGroup.SelectMany(x => x.ExportToClientInstances(_caHierarchyStore, null, _userIdStore.GetUserId(x.UserId))).ToArray(), restrictionGroup.Key, mode);
+                    _caInstanceService.UpdateRestrictions(restrictionGroup.SelectMany(x => CAHierarchyConverter.ExportToClientInstances(x, _caHierarchyStore, null, _userIdStore.GetUserId(x.UserId), null)).ToArray(), restrictionGroup.Key, mode);
                 }
             }
         }

@@ -196,8 +196,8 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                     var result = new ImportExportDocument();
 
                     // ReSharper disable once PossibleNullReferenceException
-                    new ObjectCopier(allowPrivateSetter: true).CopyProperties(entity, result);
-                    new ObjectCopier(allowPrivateSetter: true, levelToCopy: 2).CopyProperties(instance, result, importedProperties);
+                    new ObjectCopier(true).CopyProperties(entity, result);
+                    new ObjectCopier(true, 2).CopyProperties(instance, result, importedProperties);
                     // IsDeleted always comes from the import, even when it is not among the
                     // imported properties.
                     result.IsDeleted = instance.IsDeleted;
@@ -223,7 +223,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             var ids = new HashSet<string>(entities.Select(x => x.Id));
             var documentCache = this._documentService.Get()
-                .Filter(ids, x => ids.Contains(x.Id), x => new { x.Id, x.Path })
+                .Filter(ids, x => ids.Contains(x.Id), x => new { x.Id, x.Path }, x => ids.Contains(x.Id))
                 .ToDictionary(x => x.Id);
 
             var documents = entities.Select(document =>

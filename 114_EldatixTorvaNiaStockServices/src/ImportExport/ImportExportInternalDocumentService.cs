@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Eldatix.TorvaNia.Application;
-using Eldatix.TorvaNia.Catalog.Client;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
@@ -143,7 +142,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             // Every instance is assumed to carry the same imported columns as the first. An empty
             // collection throws here, and a repeated instance throws in ToDictionary.
-            var importedProperties = instances.First().GetImportedProperties();
+            var importedProperties = EntityConfigurationHelper.GetImportedProperties(instances.First());
             var instancesCache = instances.ToDictionary(x => (ImportExportDocument)x.Instance, x => x);
 
             return SetupMany(instancesCache.Keys, importedProperties)

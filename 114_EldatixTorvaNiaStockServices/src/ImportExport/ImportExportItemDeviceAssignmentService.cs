@@ -47,7 +47,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             // The imported property set is read from the first row only and applied to every row,
             // so an empty collection throws here.
-            var importedProperties = instances.First().GetImportedProperties();
+            var importedProperties = EntityConfigurationHelper.GetImportedProperties(instances.First());
 
             // Maps each wrapped instance back to its imported row; two rows carrying the same
             // instance make ToDictionary throw.
@@ -109,6 +109,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
             // UpdateMany reports no outcome, so success is always returned.
             return true;
+        }
+
+        public void AddMany(IReadOnlyCollection<ImportExportItemDeviceAssignment> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportItemDeviceAssignmentService.AddMany"))
+            {
+                ItemDeviceAssignmentService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
         }
 
         public void UpdateMany(IReadOnlyCollection<ImportExportItemDeviceAssignment> entities)

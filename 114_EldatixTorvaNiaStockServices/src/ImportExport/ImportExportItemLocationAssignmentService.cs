@@ -122,6 +122,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             return true;
         }
 
+        public void AddMany(IReadOnlyCollection<ImportExportItemLocationAssignment> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportItemLocationAssignmentService.AddMany"))
+            {
+                ItemLocationAssignmentService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
+        }
+
         public void UpdateMany(IReadOnlyCollection<ImportExportItemLocationAssignment> entities)
         {
             using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportItemLocationAssignmentService.UpdateMany"))
@@ -168,7 +176,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             result.DeviceName = stockLocationNames?.deviceName;
             result.StorageDeviceName = stockLocationNames?.storageDeviceName;
             result.StorageModuleName = stockLocationNames?.storageModuleName;
-            result.StockLocationName = stockLocationNames?.stockLocationName;
+            result.StockLocationName = stockLocationNames?.name;
             result.AssignmentRule = Helpers.AssignmentRuleConverter.RuleToText(entity.Rule);
 
             return result;

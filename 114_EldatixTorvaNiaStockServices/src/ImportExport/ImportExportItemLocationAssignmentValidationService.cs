@@ -77,7 +77,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 if (ids.Any())
                     existingLocationAssignmentQuantityCache =
                         Repository.Get()
-                            .Filter(ids, x => ids.Contains(x.Id), x => new { x.Id, x.Quantity })
+                            .Filter(ids, x => ids.Contains(x.Id), x => new { x.Id, x.Quantity }, x => ids.Contains(x.Id))
                             .Where(x => ids.Contains(x.Id))
                             .ToDictionary(x => x.Id, x => x.Quantity);
 

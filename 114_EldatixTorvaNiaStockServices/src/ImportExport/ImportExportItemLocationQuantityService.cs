@@ -249,10 +249,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             instance.PhysicalQuantity = entity.Quantity;
             instance.ItemExternalId = _itemIdStore.GetItemExternalId(entity.ItemId);
             var locationData = _stockLocationIdStore.GetStockLocationNames(entity.LocationId);
-            instance.DeviceName = locationData?.subAreaName;
-            instance.StorageDeviceName = locationData?.areaName;
+            instance.DeviceName = locationData?.deviceName;
+            instance.StorageDeviceName = locationData?.storageDeviceName;
             instance.StorageModuleName = locationData?.storageModuleName;
-            instance.StockLocationName = locationData?.locationName;
+            instance.StockLocationName = locationData?.name;
             instance.AssignmentRule = AssignmentRuleConverter.RuleToText(entity.Rule);
             instance.LotNumber = entity.LotNumber;
             return instance;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Eldatix.TorvaNia.Domain.Model.Catalog;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
@@ -12,7 +11,6 @@ using Eldatix.TorvaNia.Stock.Contracts.Administration.Validation.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.Infrastructure.Helpers;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Helpers;
 using Eldatix.TorvaNia.Stock.Services.Validation.Helpers;
@@ -117,7 +115,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
                     if (assignment == null)
                     {
-                        _log.ItemLocationAssignmentDoesNotExist(entity, operation);
+                        _log.ItemLocationAssignmentDoesNotExist(operation.ToString(), entity?.ToString());
                         return Critical("ItemLocationAssignmentDoesNotExist");
                     }
 
@@ -131,7 +129,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                                 (assignment.Device.Id, assignment.Device.Status),
                                 (assignment.StorageDevice.Id, assignment.StorageDevice.Status),
                                 assignment.Entity.Id,
-                                nameof(Administration.ItemLocationAssignment), _log);
+                                nameof(ItemLocationAssignment), _log);
 
                         if (lockedValidationResult.IsCritical)
                         {
@@ -150,7 +148,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                                 (assignment.Device.Id, assignment.Device.Status),
                                 (assignment.StorageDevice.Id, assignment.StorageDevice.Status),
                                 assignment.Entity.Id,
-                                nameof(Administration.ItemLocationAssignment), _log);
+                                nameof(ItemLocationAssignment), _log);
 
                         if (lockedValidationResult.IsCritical)
                         {

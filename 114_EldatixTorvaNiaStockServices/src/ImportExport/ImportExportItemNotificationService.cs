@@ -8,7 +8,6 @@ using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
-using Eldatix.TorvaNia.Stock.Dto.Administration.ImportExport;
 using Eldatix.TorvaNia.ImportExport.Contracts;
 
 namespace Eldatix.TorvaNia.Stock.Services.ImportExport

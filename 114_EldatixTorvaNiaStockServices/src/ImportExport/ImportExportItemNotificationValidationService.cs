@@ -1,3 +1,4 @@
+using System.Linq;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Validation;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
@@ -43,7 +44,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             var items = new List<ImportExportItemOwnCategory>();
             items.AddRange(Get());
 
-            return new WrappedCollection<ImportExportItemOwnCategory>(items);
+            return new ReadOnlyCollection<ImportExportItemOwnCategory>(items);
         }
 
         public int Count()

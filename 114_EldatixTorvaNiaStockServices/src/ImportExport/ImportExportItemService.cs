@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Net.Http;
 using System.Reflection;
 using Newtonsoft.Json.Serialization;
-using TorvaNia.AdminPortal.Resources.Services;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Extensions;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
@@ -103,7 +102,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             // ties each saved item back to its row.
             var importExportItemsByExternalId = importExportItems.ToDictionary(x => x.ExternalId);
 
-            var objectCopier = new ObjectCopier(skipDefaults: true);
+            var objectCopier = new ObjectCopier(copyNullValues: false);
             var items = importExportItems
                 .Select(x =>
                 {
@@ -286,10 +285,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
             // The imported column set is taken from the first row and applied to every row. All
             // rows are assumed to share the same columns.
-            var importedProperties = (instances.First().GetImportedProperties());
+            var importedProperties = (EntityConfigurationHelper.GetImportedProperties(instances.First()));
 
             //Caches for further mapping entities
-            var existingIds = new HashSet<string>(instances.Select(x => x.Instance.Id).Where(x => x != null));
+            var existingIds = new HashSet<string>(instances.Select(x => ((ImportExportItem)x.Instance).Id).Where(x => x != null));
             var existingItems = _itemService.Get()
                 .Include(x => x.ServiceCalibration)
                 .Filter(existingIds, x => existingIds.Contains(x.Id), x => x, x => existingIds.Contains(x.Id))
@@ -363,7 +362,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 var copy = new ObjectDeepCopier(new ObjectDeepCopierContractResolver(
                     $"{nameof(Item.ServiceCalibration)}")
                 ).Copy<ImportExportItem>(item);
-                new ObjectCopier(skipDefaults: true, parallelismDegree: 2)
+                new ObjectCopier(copyNullValues: false, maximalRecursionDepth: 2)
                     .CopyProperties(instance, copy, importedProperties);
                 // The copier skips default values, so a false IsDeleted or a null InternalId in
                 // the row would otherwise be lost. Both are assigned directly so the row's value
@@ -510,7 +509,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             ILookup<int, CustomFieldValueView> customFieldValues)
         {
             var exportItem = new ImportExportItem();
-            var objectCopier = new ObjectCopier(skipDefaults: true);
+            var objectCopier = new ObjectCopier(copyNullValues: false);
             objectCopier.CopyProperties(item, exportItem);
 
             exportItem.Description = translationsCache.ContainsKey(item.InternalId)

@@ -29,7 +29,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public override ImportExportPickListCARelation SetupInstance(Domain.Services.Contracts.IImportedInstance importedInstance)
         {
-            var pickListCARelation = Setup(importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
+            var pickListCARelation = Setup((ImportExportPickListCARelation)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
 
             // The level must be resolved first, because the definition lookup needs that level's
             // type name. Without a step, CALevelId and CADefinitionId keep their imported values.
@@ -71,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             {
                 instance.Value = _caDefinitionStore.IsCustomValueAllowed(entity.CADefinitionId) && !string.IsNullOrWhiteSpace(instance.Value)
                     ? instance.Value
-                    : _caDefinitionStore.GetDefinitionNames(entity.CADefinitionId)?.externalId;
+                    : _caDefinitionStore.GetDefinitionNames(entity.CADefinitionId)?.value;
             }
 
             instance.PickListId = _pickListIdStore.GetItemExternalId(entity.PickListId);

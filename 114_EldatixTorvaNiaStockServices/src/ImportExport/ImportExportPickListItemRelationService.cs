@@ -24,7 +24,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public override ImportExportPickListItemRelation SetupInstance(Domain.Services.Contracts.IImportedInstance importedInstance)
         {
-            var pickListItemRelation = Setup(importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
+            var pickListItemRelation = Setup((ImportExportPickListItemRelation)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
 
             // An empty key skips the lookup, so ItemId keeps whatever value the import set.
             if (!string.IsNullOrEmpty(pickListItemRelation.ItemExternalId))

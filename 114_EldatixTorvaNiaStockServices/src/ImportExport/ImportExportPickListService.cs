@@ -40,7 +40,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public override ImportExportPickList SetupInstance(Domain.Services.Contracts.IImportedInstance importedInstance)
         {
-            return Setup(importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
+            return Setup((ImportExportPickList)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
         }
 
         protected override ImportExportPickList MapEntity(PickList entity)

@@ -31,7 +31,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public override ImportExportPickListUserGroupRelation SetupInstance(Domain.Services.Contracts.IImportedInstance importedInstance)
         {
-            var pickListUserGroupRelation = Setup(importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
+            var pickListUserGroupRelation = Setup((ImportExportPickListUserGroupRelation)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
 
             // An empty group name skips the lookup, so UserGroupId keeps its imported value.
             if (!string.IsNullOrEmpty(pickListUserGroupRelation.UserGroupName))

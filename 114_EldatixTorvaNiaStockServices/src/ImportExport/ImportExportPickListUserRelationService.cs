@@ -30,7 +30,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public override ImportExportPickListUserRelation SetupInstance(Domain.Services.Contracts.IImportedInstance importedInstance)
         {
-            var pickListUserRelation = Setup(importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
+            var pickListUserRelation = Setup((ImportExportPickListUserRelation)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
 
             // An empty user name skips the lookup, so UserId keeps its imported value.
             if (!string.IsNullOrEmpty(pickListUserRelation.ImportExportUserName))

@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
+using Eldatix.TorvaNia.Domain.Model.Extensions;
 using Eldatix.TorvaNia.Stock.Extensions;
 
 namespace Eldatix.TorvaNia.Stock.Services.ImportExport
@@ -53,9 +54,9 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public override ImportExportSerializedItemInstance SetupInstance(IImportedInstance importedInstance)
         {
-            var importedProperties = importedInstance.GetImportedProperties();
+            var importedProperties = EntityConfigurationHelper.GetImportedProperties(importedInstance);
             var entity = Setup(
-                importedInstance.Instance,
+                (ImportExportSerializedItemInstance)importedInstance.Instance,
                 importedProperties,
                 query => query.Include(x => x.CustomFieldValues),
                 (x, existing) =>
@@ -102,7 +103,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 && !string.IsNullOrEmpty(entity.StorageDeviceName)
                 && !string.IsNullOrEmpty(entity.StockLocationName))
             {
-                stockLocationId = _stockLocationIdStore.GetStockLocationId(entity.StockLocationName, entity.StorageDeviceName, entity.DeviceName);
+                stockLocationId = _stockLocationIdStore.GetStockLocationId(entity.StockLocationName, entity.StorageDeviceName, entity.DeviceName, entity.StorageModuleName);
             }
 
             if (entity.StockLocationId != stockLocationId)
@@ -175,7 +176,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             {
                 // The withdrawal carries the old lot number and the placement carries the new one.
                 // Withdrawal is sent first.
-                _eventSendingService.Send<WithdrawEvent>(withdrawAssignment, 1, qualifier: 1, serialNumber: instance.SerialNumber, lotNumber: lotNumber);
+                _eventSendingService.Send<WithdrawEvent>(withdrawAssignment, 1, previousQuantity: 1, serialNumber: instance.SerialNumber, lotNumber: lotNumber);
             }
 
             if (placementAssignment != null)
@@ -197,7 +198,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
             if (assignment != null)
             {
-                _eventSendingService.Send<WithdrawEvent>(assignment, 1, qualifier: 1, serialNumber: existing.SerialNumber);
+                _eventSendingService.Send<WithdrawEvent>(assignment, 1, previousQuantity: 1, serialNumber: existing.SerialNumber);
             }
 
             return changed;
@@ -230,10 +231,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             if (entity.StockLocationId != null)
             {
                 var locationInfo = _stockLocationIdStore.GetStockLocationNames(entity.StockLocationId);
-                importExportEntity.DeviceName = locationInfo?.Device;
-                importExportEntity.StorageDeviceName = locationInfo?.StorageDevice;
-                importExportEntity.StorageModuleName = locationInfo?.StorageModule;
-                importExportEntity.StockLocationName = locationInfo?.StockLocation;
+                importExportEntity.DeviceName = locationInfo?.deviceName;
+                importExportEntity.StorageDeviceName = locationInfo?.storageDeviceName;
+                importExportEntity.StorageModuleName = locationInfo?.storageModuleName;
+                importExportEntity.StockLocationName = locationInfo?.name;
             }
 
             importExportEntity.CustomFields = new Dictionary<string, object>(entity.CustomFieldValues.ToViews().ToIdValueDictionary(context.CustomFields));

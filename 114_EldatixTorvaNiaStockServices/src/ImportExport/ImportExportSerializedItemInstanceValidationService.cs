@@ -2,7 +2,6 @@ using Eldatix.TorvaNia.Domain.Model.EventSource;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Validation.ImportExport;
@@ -213,12 +212,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                     var storageDevice = _storageDeviceRepository.Get().Where(x => x.Name == entity.StorageDeviceName && x.Device.Name == entity.DeviceName).FirstOrDefault();
                     // If no storage device matches, the comparison is against null and finds no
                     // assignment, so the row fails.
-                    assignmentError = _itemDeviceAssignmentRepository.Get().Where(x => x.ItemId == entity.ItemId && x.DeviceId == storageDevice?.Device.Id).FirstOrDefault() == null;
+                    var deviceId = storageDevice?.Device.Id;
+                    assignmentError = _itemDeviceAssignmentRepository.Get().Where(x => x.ItemId == entity.ItemId && x.DeviceId == deviceId).FirstOrDefault() == null;
                 }
                 else
                 {
                     var storageModule = _storageModuleRepository.Get().Where(x => x.Name == entity.StorageModuleName && x.StorageDevice.Name == entity.StorageDeviceName && x.StorageDevice.Device.Name == entity.DeviceName).FirstOrDefault();
-                    assignmentError = _itemDeviceAssignmentRepository.Get().Where(x => x.ItemId == entity.ItemId && x.DeviceId == storageModule?.StorageDevice.Device.Id).FirstOrDefault() == null;
+                    var deviceId = storageModule?.StorageDevice.Device.Id;
+                    assignmentError = _itemDeviceAssignmentRepository.Get().Where(x => x.ItemId == entity.ItemId && x.DeviceId == deviceId).FirstOrDefault() == null;
                 }
             }
 
@@ -227,7 +228,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             var stockLocationError = entity.StockLocationId != null && _itemLocationAssignmentRepository.Get().Where(x => x.ItemId == entity.ItemId && x.LocationId == entity.StockLocationId).FirstOrDefault() == null;
             if (assignmentError || stockLocationError)
             {
-                StockLog.ItemLocationAssignmentDoesNotExist(entity, Operation.Update);
+                StockLog.ItemLocationAssignmentDoesNotExist(Operation.Update.ToString(), entity?.ToString());
                 return EntityValidationServiceBase.Critical("ItemLocationAssignmentDoesNotExist");
             }
 

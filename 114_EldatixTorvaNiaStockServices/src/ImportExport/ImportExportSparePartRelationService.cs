@@ -46,6 +46,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             return true;
         }
 
+        public void AddMany(IReadOnlyCollection<ImportExportSparePartRelation> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportSparePartRelationService.AddMany"))
+            {
+                RelationManyService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
+        }
+
         public void UpdateMany(IReadOnlyCollection<ImportExportSparePartRelation> entities)
         {
             using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportSparePartRelationService.UpdateMany"))

@@ -105,6 +105,14 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             return true;
         }
 
+        public void AddMany(IReadOnlyCollection<ImportExportStockLocation> entities)
+        {
+            using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportStockLocationService.AddMany"))
+            {
+                StockLocationService.AddMany(entities.Select(MapWrappedEntity).ToArray());
+            }
+        }
+
         public void UpdateMany(IReadOnlyCollection<ImportExportStockLocation> entities)
         {
             // Item location assignments of inactive locations are removed in their own unit of work, before the stock locations are updated.

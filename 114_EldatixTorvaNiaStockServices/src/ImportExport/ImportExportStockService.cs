@@ -7,7 +7,6 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Extensions;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
-using Eldatix.TorvaNia.Domain.Model.Search;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Extensions;

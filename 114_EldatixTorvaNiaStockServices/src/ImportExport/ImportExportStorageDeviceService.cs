@@ -15,7 +15,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     /// </summary>
     public class
         ImportExportStorageDeviceService : DataTransferStorageServiceWrapper<StorageDevice,
-            Administration.ImportExport.ImportExportStorageDevice>, IImportExportStorageDeviceService
+            ImportExportStorageDevice>, IImportExportStorageDeviceService
     {
         /// <summary>
         /// Each internal code maps one-to-one to a display name in both switches below, so any
@@ -32,9 +32,9 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         }
 
 
-        public override Administration.ImportExport.ImportExportStorageDevice SetupInstance(IImportedInstance importedInstance)
+        public override ImportExportStorageDevice SetupInstance(IImportedInstance importedInstance)
         {
-            var device = Setup((Administration.ImportExport.ImportExportStorageDevice)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
+            var device = Setup((ImportExportStorageDevice)importedInstance.Instance, EntityConfigurationHelper.GetImportedProperties(importedInstance));
             // DeviceId is only resolved when a name was imported; a null or empty name keeps the
             // ID that Setup produced.
             if (!string.IsNullOrEmpty(device.DeviceName))
@@ -47,7 +47,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             return device;
         }
 
-        protected override Administration.ImportExport.ImportExportStorageDevice MapEntity(StorageDevice entity)
+        protected override ImportExportStorageDevice MapEntity(StorageDevice entity)
         {
             var instance = base.MapEntity(entity);
             instance.DeviceName = _deviceIdStore.GetDeviceName(entity.DeviceId);
@@ -71,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
             return entityManufacturer;
         }
 
-        protected override StorageDevice MapWrappedEntity(Administration.ImportExport.ImportExportStorageDevice importExportEntity)
+        protected override StorageDevice MapWrappedEntity(ImportExportStorageDevice importExportEntity)
         {
             var entity = base.MapWrappedEntity(importExportEntity);
             // This can run on a value that is already a code; codes match no display name, so

@@ -10,11 +10,13 @@ using System.Collections.Generic;
 
 namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 {
+  using Administration = Eldatix.TorvaNia.Stock.Administration;
+
   /// <summary>
   /// On add, links the module to its paired module in the same storage device when its address is
   /// in the pair table.
   /// </summary>
-  public sealed class ImportExportStorageModuleService : DataTransferStorageServiceWrapper<Administration.StorageModule, Administration.ImportExport.ImportExportStorageModule>,
+  public sealed class ImportExportStorageModuleService : DataTransferStorageServiceWrapper<StorageModule, Administration.ImportExport.ImportExportStorageModule>,
       IImportExportStorageModuleService
   {
     private readonly IStorageDeviceIdStore _storageDeviceIdStore;
@@ -49,7 +51,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       UpdateConnectedModules(module);
     }
 
-    private void UpdateConnectedModules(Administration.StorageModule module)
+    private void UpdateConnectedModules(StorageModule module)
     {
       // Only modules of this one manufacturer code whose address is in the table are linked; all
       // others are left as added.
@@ -94,7 +96,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       return module;
     }
 
-    protected override Administration.ImportExport.ImportExportStorageModule MapEntity(Administration.StorageModule entity)
+    protected override Administration.ImportExport.ImportExportStorageModule MapEntity(StorageModule entity)
     {
       var instance = base.MapEntity(entity);
       var names = _storageDeviceIdStore.GetStorageDeviceNames(entity.StorageDeviceId);

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
+using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock.Administration;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
@@ -83,7 +85,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             var result = new List<ImportExportTranslation>();
             result.AddRange(Get());
-            return new StandardReadOnlyCollection<ImportExportTranslation>(result);
+            return new ReadOnlyCollection<ImportExportTranslation>(result);
         }
 
         public int Count()
@@ -231,7 +233,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                                              .ToArray();
             using (_unitOfWorkConfigurator.BeginUnitOfWork("ImportExportTranslationService.DeleteMany"))
             {
-                _itemTranslationService.DeleteMany(targetEntities);
+                ((IManyEntitiesService<ItemTranslation>)_itemTranslationService).DeleteMany(targetEntities);
             }
         }
 

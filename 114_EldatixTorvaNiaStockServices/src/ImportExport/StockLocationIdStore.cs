@@ -47,7 +47,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       return _idCache.ContainsKey((name, storageDeviceName, deviceName, storageModuleName)) ? _idCache[(name, storageDeviceName, deviceName, storageModuleName)].Item2 : 0;
     }
 
-    public (string Name, string StorageDeviceName, string DeviceName, string StorageModuleName)? GetStockLocationNames(string stockLocationId)
+    public (string name, string storageDeviceName, string deviceName, string storageModuleName)? GetStockLocationNames(string stockLocationId)
     {
       // The null check is needed because Dictionary.ContainsKey throws on a null key.
       return stockLocationId != null && _nameCache.ContainsKey(stockLocationId) ? _nameCache[stockLocationId] : ((string, string, string, string)?) null;

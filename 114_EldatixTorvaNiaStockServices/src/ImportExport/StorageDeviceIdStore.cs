@@ -43,7 +43,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       return this._idCache.ContainsKey((name, deviceName)) ? this._idCache[(name, deviceName)].Item1 : 0;
     }
 
-    public (string Name, string DeviceName)? GetStorageDeviceNames(string id)
+    public (string name, string deviceName)? GetStorageDeviceNames(string id)
     {
       return id != null && this._nameCache.ContainsKey(id) ? this._nameCache[id] : ((string, string)?) null;
     }

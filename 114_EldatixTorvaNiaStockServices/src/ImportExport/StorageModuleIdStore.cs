@@ -43,7 +43,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       return this._idCache.ContainsKey((name, storageDeviceName, deviceName)) ? this._idCache[(name, storageDeviceName, deviceName)].Item1 : 0;
     }
 
-    public (string Name, string StorageDeviceName, string DeviceName)? GetStorageModuleNames(string id)
+    public (string name, string storageDeviceName, string deviceName)? GetStorageModuleNames(string id)
     {
       // id is checked for null because ContainsKey rejects a null key.
       return id != null && this._nameCache.ContainsKey(id) ? this._nameCache[id] : ((string, string, string)?)null;

@@ -107,8 +107,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Integration
 			var ruleId = ruleIds.SingleOrDefault();
 			if (string.IsNullOrEmpty(ruleId))
 			{
-				ruleId = await RulesClient.CreateDispenseRuleAsync(TorvaNiaUsersRuleName, prompt: DispenseRulePrompt).ConfigureAwait(false);
-				allocationCodeId = await RulesClient.CreateRestrictionAllocationCodeAsync(ruleId, UsersRestrictionsCostAllocationName).ConfigureAwait(false);
+				ruleId = await RulesClient.CreateDispenseRuleAsync(TorvaNiaUsersRuleName, description: null, prompt: DispenseRulePrompt, simpleRule: false).ConfigureAwait(false);
+				allocationCodeId = await RulesClient.CreateRestrictionAllocationCodeAsync(ruleId, UsersRestrictionsCostAllocationName, description: null).ConfigureAwait(false);
 			}
 			else
 			{
@@ -195,7 +195,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Integration
 			{
 				try
 				{
-					allocationInstanceId = await RulesClient.CreateAllocationInstanceAsync(allocationCodeId, name, number).ConfigureAwait(false);
+					allocationInstanceId = await RulesClient.CreateAllocationInstanceAsync(allocationCodeId, name, number, description: null).ConfigureAwait(false);
 				}
 				catch (AllocationInstanceAlreadyExistsException)
 				{

@@ -55,5 +55,8 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         Archived = 35184372088832,
         ApprovedForUse = 70368744177664,
         ApprovedForReplenishment = 140737488355328,
+        PendingValidation = 281474976710656,
+        PendingCalibration = 562949953421312,
+        PendingCommissioning = 1125899906842624,
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 
@@ -7,7 +8,7 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Services
     /// <summary>
     /// Item administration contract built on the general item service.
     /// </summary>
-    public interface IAdministrationItemService : IItemService
+    public interface IAdministrationItemService : IItemService, IManyEntitiesService<Item>
     {
         bool UpdateAlternativeItem(string id, string alternativeItemId);
 

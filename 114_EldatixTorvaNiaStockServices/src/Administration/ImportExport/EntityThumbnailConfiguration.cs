@@ -21,7 +21,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private readonly string _typeFilter;
 
         public EntityThumbnailConfiguration(IContainer container, string typeFilter)
-            : base((info) => null, (info) => null, typeFilter + "Thumb", true)
+            : base(null, null, typeFilter + "Thumb", true)
         {
             _container = container;
             _typeFilter = typeFilter;

@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
     {
         private readonly IContainer _container;
 
-        public ImportExportAssemblyItemRelationEntityConfiguration(IContainer container) : base(null, null, typeof(Domain.Model.Stock.AssemblyItemRelation).Name, false)
+        public ImportExportAssemblyItemRelationEntityConfiguration(IContainer container) : base(null, null, typeof(AssemblyItemRelation).Name, false)
         {
             _container = container;
 

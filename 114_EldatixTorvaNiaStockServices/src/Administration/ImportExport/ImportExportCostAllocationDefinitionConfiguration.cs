@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
     {
         private readonly IContainer _container;
 
-        public ImportExportCostAllocationDefinitionConfiguration(IContainer container) : base(null, null, typeof(Domain.Model.Stock.CostAllocationDefinition).Name, false)
+        public ImportExportCostAllocationDefinitionConfiguration(IContainer container) : base(null, null, typeof(CostAllocationDefinition).Name, false)
         {
             _container = container;
 

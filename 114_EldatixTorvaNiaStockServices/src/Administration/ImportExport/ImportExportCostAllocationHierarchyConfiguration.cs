@@ -20,7 +20,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private readonly IContainer _container;
 
         public ImportExportCostAllocationHierarchyConfiguration(IContainer container)
-            : base(serviceAction: null, validatorAction: null, entityName: nameof(ImportExportCostAllocationHierarchy).Replace("ImportExport", ""), isReverseOrder: false)
+            : base(null, null, nameof(ImportExportCostAllocationHierarchy).Replace("ImportExport", ""), false)
         {
             _container = container;
 

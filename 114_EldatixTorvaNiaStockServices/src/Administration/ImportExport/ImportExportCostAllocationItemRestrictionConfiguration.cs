@@ -20,7 +20,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private readonly IContainer _container;
 
         public ImportExportCostAllocationItemRestrictionConfiguration(IContainer container)
-            : base(serviceAction: null, validatorAction: null, entityName: nameof(ImportExportCostAllocationItemRestriction).Replace("ImportExport", ""), isReverseOrder: false)
+            : base(null, null, nameof(ImportExportCostAllocationItemRestriction).Replace("ImportExport", ""), false)
         {
             _container = container;
 

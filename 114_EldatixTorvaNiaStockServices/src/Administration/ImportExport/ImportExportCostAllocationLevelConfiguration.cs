@@ -21,7 +21,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private readonly IContainer _container;
 
         public ImportExportCostAllocationLevelConfiguration(IContainer container)
-            : base(serviceAction: null, validatorAction: null, entityName: "CostAllocationStep", isReverseOrder: false)
+            : base(null, null, "CostAllocationStep", false)
         {
             _container = container;
 

@@ -20,7 +20,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private readonly IContainer _container;
 
         public ImportExportCostAllocationLevelThumbnailConfiguration(IContainer container)
-            : base(serviceAction: null, validatorAction: null, entityName: "CostAllocationStepThumb", isReverseOrder: false)
+            : base(null, null, "CostAllocationStepThumb", false)
         {
             _container = container;
 

@@ -11,6 +11,8 @@ using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Validation.Import;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
+using Eldatix.TorvaNia.Stock.Services.Extensions;
 using File = System.IO.File;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
@@ -37,6 +39,64 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private IMasterDataIdsStore MasterDataIdsStore
         {
             get { return _masterDataIdsStoreLazy.Value; }
+        }
+
+        public ImportExportItemConfiguration(IContainer container)
+            : base(CustomFieldEntity.Item, container, null, null, typeof(Item).Name)
+        {
+            _container = container;
+            _systemCurrencyLazy = new Lazy<string>(() => _container.Resolve<ISettingValueService>().GetSystemCurrency());
+            _masterDataIdsStoreLazy = new Lazy<IMasterDataIdsStore>(() =>
+            {
+                var store = _container.Resolve<IMasterDataIdsStore>();
+                store.FillIfRequired();
+                return store;
+            });
+
+            HasProperty(x => x.Name).IsRequired();
+            HasProperty(x => x.Type).IsRequired();
+            HasProperty(x => x.ExternalId);
+            HasProperty(x => x.Description);
+            HasProperty(x => x.Status);
+            HasProperty(x => x.Classification);
+            HasProperty(x => x.CatalogId);
+            HasProperty(x => x.PackageQuantity);
+            HasProperty(x => x.CriticalLevel);
+            HasProperty(x => x.IsSerialized);
+            HasProperty(x => x.HasLotNumbersTracking);
+            HasProperty(x => x.IsAssembly);
+            HasProperty(x => x.GLAccount);
+            HasProperty(x => x.StandardCost);
+            HasProperty(x => x.AlternativeItemExternalId);
+            HasProperty(x => x.ManufacturerName);
+            HasProperty(x => x.VendorName);
+            HasProperty(x => x.ServiceVendorName);
+            HasProperty(x => x.ServiceType);
+
+            // The category path: the first level is shown, levels 2 to 20 are registered but
+            // invisible.
+            HasProperty(x => x.CategoryTreeItem);
+            HasProperty(x => x.CategoryTreeItem2).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem3).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem4).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem5).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem6).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem7).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem8).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem9).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem10).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem11).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem12).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem13).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem14).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem15).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem16).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem17).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem18).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem19).AsInvisible();
+            HasProperty(x => x.CategoryTreeItem20).AsInvisible();
+
+            HasCustomFieldsProperty(x => x.CustomFields);
         }
 
         protected override void ValidatorAction(Action<IEntityValidationService<ImportExportItem>> action)

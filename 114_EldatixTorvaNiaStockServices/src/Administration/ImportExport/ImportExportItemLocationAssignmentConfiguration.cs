@@ -22,7 +22,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         /// The entity name given to the base follows the ItemLocationAssignment type name, so a
         /// rename of that class changes it.
         /// </summary>
-        public ImportExportItemLocationAssignmentConfiguration(IContainer container) : base(null, null, typeof(Eldatix.TorvaNia.Stock.Administration.ImportExport.ItemLocationAssignment).Name, false)
+        public ImportExportItemLocationAssignmentConfiguration(IContainer container) : base(null, null, typeof(ItemLocationAssignment).Name, false)
         {
             this.container = container;
             

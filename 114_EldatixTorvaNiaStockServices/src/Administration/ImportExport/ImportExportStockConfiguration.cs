@@ -19,7 +19,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
         private readonly IContainer _container;
 
         public ImportExportStockConfiguration(IContainer container)
-            : base(CustomFieldEntity.Stock, container, null, null, typeof(Model.Stock).Name)
+            : base(CustomFieldEntity.Stock, container, null, null, typeof(Eldatix.TorvaNia.Stock.Stock).Name)
         {
             _container = container;
 

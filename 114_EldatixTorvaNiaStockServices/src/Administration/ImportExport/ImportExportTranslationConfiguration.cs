@@ -16,7 +16,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
     public class ImportExportTranslationConfiguration : EntityConfiguration<ImportExportTranslation>, ILifetimeScopeContextProvider<ImportExportTranslation>
     {
         private readonly IContainer _container;
-        public ImportExportTranslationConfiguration(IContainer container) : base(dataTransferStorage: null, validator: null, fileName: "ItemTranslation", validateId: true)
+        public ImportExportTranslationConfiguration(IContainer container) : base(null, null, "ItemTranslation", true)
         {
             _container = container;
 

@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
     public class ImportExportTranslationConfigurationOld : EntityConfiguration<ImportExportTranslation>, ILifetimeScopeContextProvider<ImportExportTranslation>
     {
         private readonly IContainer _container;
-        public ImportExportTranslationConfigurationOld(IContainer container) : base(dataTransferStorage: null, validator: null, fileName: "ImportExportTranslation", validateId: true)
+        public ImportExportTranslationConfigurationOld(IContainer container) : base(null, null, "ImportExportTranslation", true)
         {
             _container = container;
 

@@ -9,6 +9,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Administration.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
+using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
@@ -43,13 +44,13 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
             if (parentId != null && Repository.Get(parentId) == null)
             {
                 Log.CannotModifyNonExistentEntity(parentId, Operation.Create);
-                return Critical(nameof(ExceptionMessages.NotFound));
+                return Critical(nameof(StockValidationMessage.NotFound));
             }
 
             if (entityIds == null || entityIds.Any(x => x == null))
             {
                 Log.CannotProcessNullEntity(Operation.CreateMany);
-                return Critical(nameof(ExceptionMessages.NullEntity));
+                return Critical(nameof(StockValidationMessage.NullEntity));
             }
 
             // This makes one repository lookup per ID, stopping at the first that does not exist.
@@ -57,7 +58,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
             if (invalidEntityId != null)
             {
                 Log.CannotModifyNonExistentEntity(invalidEntityId, Operation.CreateMany);
-                return Critical(nameof(ExceptionMessages.NotFound));
+                return Critical(nameof(StockValidationMessage.NotFound));
             }
 
             return Ok();
@@ -72,7 +73,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
         {
             // Names of the set's hierarchy levels, ordered by Order. Index 0 is the only step
             // allowed at root.
-            var orderedStepNames = _levelRepository.Get().Where(x => x.Type == CostAllocationLevelType.Hierarchy && x.Set.ExternalId == caSetId)
+            var orderedStepNames = _levelRepository.Get().Where(x => x.Type == CostAllocationValueType.Hierarchy && x.Set.ExternalId == caSetId)
                 .OrderBy(x => x.Order).Select(x => x.LevelType.Name).ToList();
 
             if (clientInstances == null || clientInstances.Count() == 0)
@@ -204,7 +205,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
                 x => x.Value == clientInstance.Value &&
                      x.Level.Set.ExternalId == context.CASetId &&
                      x.Level.LevelType.Name == clientInstance.StepType &&
-                     x.Level.Type == CostAllocationLevelType.Hierarchy).FirstOrDefault();
+                     x.Level.Type == CostAllocationValueType.Hierarchy).FirstOrDefault();
 
             if (definition == null)
             {

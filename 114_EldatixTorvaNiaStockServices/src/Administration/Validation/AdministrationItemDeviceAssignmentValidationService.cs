@@ -89,7 +89,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 
                 if (consignmentSettingsProxyLazy.Value?.AllowConsignment != true && entity.IsConsignment)
                 {
-                    StockLog.ConsignmentInvoicesAreNotAllowed(entity, operation);
+                    StockLog.ConsignmentInvoicesAreNotAllowed(operation.ToString(), entity.ItemId, entity.DeviceId);
                     return Critical("ConsignmentInvoicesAreNotAllowed");
                 }
 

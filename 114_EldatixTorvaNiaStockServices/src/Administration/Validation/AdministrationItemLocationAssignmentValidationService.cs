@@ -85,7 +85,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
                         // accepted for an assignment.
                         if (allowDurableItems != true && entity.Rule != LocationAssignmentRule.KeepNotUsed)
                         {
-                            StockLog.ConsumableItemCanBeAssignedOnlyAsNotUsed(operation);
+                            StockLog.ConsumableItemCanBeAssignedOnlyAsNotUsed(operation.ToString(), entity.ItemId);
                             return Critical("ConsumableItemsCanBeAssignedOnlyToLocationsWithNotUsedRule");
                         }
                         

@@ -175,8 +175,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
                             instance.Location.StorageDevice.DeviceId == itemLocationAssignment.DeviceId)
                     .Where(
                         instance =>
-                            instance.InstanceStatus != (int)SerializedInstanceStatus.Returned &&
-                            instance.InstanceStatus != (int)SerializedInstanceStatus.ReturnRequested)
+                            instance.InstanceStatus != SerializedInstanceStatus.Returned &&
+                            instance.InstanceStatus != SerializedInstanceStatus.ReturnRequested)
                     .ToArray();
 
                 // A serial number is invalid when no candidate carries it. string != compares

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Client;
-using Eldatix.TorvaNia.AccessControl.DailyUse.Client.Proxies;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Helpers;
 

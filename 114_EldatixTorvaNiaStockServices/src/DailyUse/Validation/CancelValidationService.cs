@@ -5,7 +5,6 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Stock.Services.DailyUse.Log;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 {

@@ -1,7 +1,6 @@
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using System.Linq;
-using Eldatix.TorvaNia.Domain.Services.Utilities;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;

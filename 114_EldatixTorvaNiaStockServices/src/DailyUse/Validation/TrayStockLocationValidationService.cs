@@ -6,7 +6,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
     using Eldatix.TorvaNia.Domain.Model.EventSource;
     using Eldatix.TorvaNia.Domain.Model.Validation;
     using Eldatix.TorvaNia.Domain.Services.Validation;
-    using Eldatix.TorvaNia.Domain.Services.Utilities;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;

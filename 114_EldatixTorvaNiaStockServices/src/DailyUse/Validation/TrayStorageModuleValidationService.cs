@@ -4,7 +4,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
     using Eldatix.TorvaNia.Domain.Model.Validation;
     using Eldatix.TorvaNia.Domain.Services.Validation;
-    using Eldatix.TorvaNia.Domain.Services.Utilities;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation;
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 

@@ -11,17 +11,13 @@ using Eldatix.TorvaNia.Notifications.Client;
 using Eldatix.TorvaNia.Purchase.Client;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
-using Eldatix.TorvaNia.Stock.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.Contracts.Repositories.Query;
-using Eldatix.TorvaNia.Stock.Contracts.Services.Validation;
+using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Validation.Import;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
-using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Query;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Administration.Validation;
-using Eldatix.TorvaNia.Synchronization.Administration.Contracts.Validation.Import;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation.ImportExport
 {
@@ -233,7 +229,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation.ImportExport
                 var byExternalId = entities.ToDictionary(x => x.ExternalId);
                 // One id is reserved for each linking item. Each item dequeues at most once, so
                 // the queue cannot run dry.
-                var ids = new Queue<string>(Repository.GetIds(itemsWithAlternativeItemExternalId.Length));
+                var ids = new Queue<string>(((IItemRepository)Repository).GetIds(itemsWithAlternativeItemExternalId.Length));
 
                 foreach (var item in itemsWithAlternativeItemExternalId)
                 {

@@ -6,7 +6,8 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Validation.ImportExpor
     /// <summary>
     /// Validates imported rows of ImportExportItemLocationAssignment.
     /// </summary>
-    public interface IImportExportItemLocationAssignmentValidationService : IEntityValidationService<ImportExportItemLocationAssignment>
+    public interface IImportExportItemLocationAssignmentValidationService : IEntityValidationService<ItemLocationAssignment>,
+        IManyEntitiesValidationService<ItemLocationAssignment>
     {
     }
 }

@@ -6,7 +6,8 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Administration.Validation.ImportExpor
     /// <summary>
     /// Validates imported rows of ImportExportStockLocation.
     /// </summary>
-    public interface IImportExportStockLocationValidationService : IEntityValidationService<ImportExportStockLocation>
+    public interface IImportExportStockLocationValidationService : IEntityValidationService<ImportExportStockLocation>,
+        IManyEntitiesValidationService<ImportExportStockLocation>
     {
     }
 }
