@@ -119,7 +119,8 @@ namespace Eldatix.TorvaNia.Events.Contracts
         System = 106,
         SystemFailure = 107,
         APSAdmin = 108,
-        Accessories = 109
+        Accessories = 109,
+        TcpBulkSynchronization = 110
     }
 
     /// <summary>
@@ -134,7 +135,8 @@ namespace Eldatix.TorvaNia.Events.Contracts
         Critical,
         Error,
         Append,
-        Informational = Information
+        Informational = Information,
+        Info = Information
     }
 
     /// <summary>
@@ -165,7 +167,17 @@ namespace Eldatix.TorvaNia.Events.Contracts
         Placement = 22,
         StockOptimizationUpdate = 23,
         EntityCreated = 24,
-        EntityDeleted = 25
+        EntityDeleted = 25,
+        UseItem = 26,
+        Consumption = 27,
+        Purchased = 28,
+        CancelQuantity = 29,
+        CreatePlacement = 30,
+        PlacementNormal = 31,
+        WithdrawalNormal = 32,
+        InventoryUpdate = 33,
+        StockInSerialized = 34,
+        DeviceTransferStockEvent = 35
     }
 
     /// <summary>

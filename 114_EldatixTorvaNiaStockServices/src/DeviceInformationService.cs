@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 
 namespace Eldatix.TorvaNia.Stock.Services
 {

@@ -173,7 +173,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             {
                 // Waits for the forced synchronization, with local changes submitted, before
                 // reporting success.
-                _shopFloorNotificationsClient.ForceSynchronizationAsync(deviceId, forceSubmitLocalChanges: true).Wait();
+                _shopFloorNotificationsClient.ForceSynchronizationAsync(deviceId, changesOnly: true).Wait();
                 return true;
             }
 
@@ -184,7 +184,7 @@ namespace Eldatix.TorvaNia.Stock.Services
         {
             if (ChangeDeviceStatus(deviceId, DeviceStatus.UnlockRequested))
             {
-                _shopFloorNotificationsClient.ForceSynchronizationAsync(deviceId, forceSubmitLocalChanges: true).Wait();
+                _shopFloorNotificationsClient.ForceSynchronizationAsync(deviceId, changesOnly: true).Wait();
                 return true;
             }
 
@@ -290,7 +290,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             }
 
             // Sent even when no device information was found.
-            StockNotificationClient.Instance.NotifyDeviceOnlineAsync(userName, deviceId);
+            StockNotificationClient.Instance.NotifyDeviceOnlineAsync(userName, deviceId, CancellationToken.None);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Eldatix.TorvaNia.Stock.Services
     /// for the same device and item.
     /// </summary>
     public class ItemDeviceAssignmentService :
-        AdministrationStockEntityService<ItemDeviceAssignment, DailyUse.DailyUseItemDeviceAssignment>,
+        AdministrationStockEntityService<ItemDeviceAssignment, Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemDeviceAssignment>,
         IAdministrationItemDeviceAssignmentService
     {
         private readonly IItemLocationAssignmentService _itemLocationAssignmentService;
@@ -156,7 +156,7 @@ namespace Eldatix.TorvaNia.Stock.Services
         }
 
         public override bool ShouldUpdateExistingFromDailyUseEntity(ItemDeviceAssignment existing,
-            DailyUse.DailyUseItemDeviceAssignment dailyUseEntity)
+            Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemDeviceAssignment dailyUseEntity)
         {
             // A null or zero linked version means none was given, and the record always updates.
             // Otherwise a null existing version counts as 0. Example: linked 3 against existing 5
@@ -168,7 +168,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             return true;
         }
 
-        public override ItemDeviceAssignment GetExistingFromDailyUseEntity(DailyUse.DailyUseItemDeviceAssignment dailyUseEntity)
+        public override ItemDeviceAssignment GetExistingFromDailyUseEntity(Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemDeviceAssignment dailyUseEntity)
         {
             // Match by id first, then by the item and device pair. SingleOrDefault throws if more
             // than one record shares that pair.

@@ -13,10 +13,11 @@ using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administration;
 using Eldatix.TorvaNia.Stock.Services.Administration;
+using Eldatix.TorvaNia.Stock.Lookups;
 
 namespace Eldatix.TorvaNia.Stock.Services
 {
-    public partial class ItemLocationAssignmentService : AdministrationStockEntityService<ItemLocationAssignment, DailyUse.DailyUseItemLocationAssignment>,
+    public partial class ItemLocationAssignmentService : AdministrationStockEntityService<ItemLocationAssignment, Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemLocationAssignment>,
         IAdministrationItemLocationAssignmentService
     {
         /// <summary>
@@ -101,7 +102,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             updateAction(entities);
         }
 
-        public override ItemLocationAssignment GetExistingFromDailyUseEntity(DailyUse.DailyUseItemLocationAssignment dailyUseEntity)
+        public override ItemLocationAssignment GetExistingFromDailyUseEntity(Eldatix.TorvaNia.Stock.DailyUse.DailyUseItemLocationAssignment dailyUseEntity)
         {
             var existingEntity = Repository.Get(dailyUseEntity.Id);
             if (existingEntity == null)
@@ -130,6 +131,64 @@ namespace Eldatix.TorvaNia.Stock.Services
         public IQueryable<ItemLocationAssignmentForItemView> GetItemLocationAssignmentForIdView(string stockLocationId)
         {
             return GetItemLocationAssignmentsView(null, stockLocationId);
+        }
+
+        /// <summary>
+        /// The assignments of one item or of one stock location (a null argument filters nothing),
+        /// each with its item, location, device and stock, and the item's custom field values. The
+        /// device counts as locked while inactive or commissioning, as in the stock location list.
+        /// </summary>
+        private IQueryable<ItemLocationAssignmentForItemView> GetItemLocationAssignmentsView(string itemId, string stockLocationId)
+        {
+            var assignments = Repository.Get();
+            if (itemId != null)
+            {
+                assignments = assignments.Where(a => a.ItemId == itemId);
+            }
+
+            if (stockLocationId != null)
+            {
+                assignments = assignments.Where(a => a.LocationId == stockLocationId);
+            }
+
+            var views = (from a in assignments
+                         let status = a.Location.StorageDevice.Device.DeviceInformation.Status
+                         select new ItemLocationAssignmentForItemView
+                         {
+                             Id = a.Id,
+                             ItemId = a.ItemId,
+                             ItemExternalId = a.Item.ExternalId,
+                             ItemName = a.Item.Name,
+                             ItemType = a.Item.Type,
+                             StockName = a.Location.StorageDevice.Device.Stock.Name,
+                             DeviceId = a.Location.StorageDevice.DeviceId,
+                             DeviceName = a.Location.StorageDevice.Device.Name,
+                             LocationId = a.LocationId,
+                             LocationName = a.Location.Name,
+                             PackageQuantity = a.Item.PackageQuantity,
+                             Quantity = a.Quantity,
+                             MaxQuantity = a.MaxQuantity,
+                             Rule = a.Rule,
+                             CategoryId = a.Item.CategoryId,
+                             VendorId = a.Item.VendorItem.VendorId,
+                             ManufacturerId = a.Item.ManufacturerItem.ManufacturerId,
+                             IsDeviceLocked = status == DeviceStatus.Inactive || status == DeviceStatus.Commissioning,
+                             IsStorageDeviceEditable = a.Location.StorageDevice.Status == StorageDeviceStatus.Inactive,
+                             IsSingleQuantityOnLocation = (a.Location.StorageDevice.Capabilities & StorageDeviceCapability.SingleQuantityOnLocation) == StorageDeviceCapability.SingleQuantityOnLocation
+                         }).ToArray();
+
+            var itemIds = views.Select(v => v.ItemId).Distinct().ToArray();
+            var customFieldValues = _customFieldValueRepository.Get()
+                .Where(v => itemIds.Contains(v.ItemId))
+                .Select(v => new { v.ItemId, v.CustomFieldId, v.Value })
+                .ToArray()
+                .ToLookup(v => v.ItemId, v => new CustomFieldValueView { CustomFieldId = v.CustomFieldId, Value = v.Value });
+            foreach (var view in views)
+            {
+                view.CustomFieldValues = customFieldValues[view.ItemId].ToList();
+            }
+
+            return views.AsQueryable();
         }
     }
 }

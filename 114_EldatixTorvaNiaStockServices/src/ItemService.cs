@@ -16,6 +16,8 @@ using System.Threading;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 
 namespace Eldatix.TorvaNia.Stock.Services
 {

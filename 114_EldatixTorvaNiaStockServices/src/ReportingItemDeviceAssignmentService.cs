@@ -19,6 +19,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Domain.Services;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 
 namespace Eldatix.TorvaNia.Stock.Services
 {

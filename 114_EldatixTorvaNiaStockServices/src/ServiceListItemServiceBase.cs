@@ -79,11 +79,11 @@ namespace Eldatix.TorvaNia.Stock.Services
             base.Add(Update(item));
             // On add, every count is logged as a change from 0. Counts that are 0 produce no
             // history row, since StoreChangeToHistory skips unchanged values.
-            StoreChangeToHistory(item.Id, 0, item.TotalQuantity, ServiceListItemHistoryType.Edit);
-            StoreChangeToHistory(item.Id, 0, item.PickedQuantity, ServiceListItemHistoryType.ChangeAvailable);
-            StoreChangeToHistory(item.Id, 0, item.ReceivedQuantity, ServiceListItemHistoryType.ChangeReceive);
-            StoreChangeToHistory(item.Id, 0, item.RestockedQuantity, ServiceListItemHistoryType.ChangeRestock);
-            StoreChangeToHistory(item.Id, 0, item.ScrappedQuantity, ServiceListItemHistoryType.ChangeScrap);
+            StoreChangeToHistory(item.Id, 0, item.TotalQuantity, ServiceListItemHistoryType.Total);
+            StoreChangeToHistory(item.Id, 0, item.PickedQuantity, ServiceListItemHistoryType.Picked);
+            StoreChangeToHistory(item.Id, 0, item.ReceivedQuantity, ServiceListItemHistoryType.Received);
+            StoreChangeToHistory(item.Id, 0, item.RestockedQuantity, ServiceListItemHistoryType.Restocked);
+            StoreChangeToHistory(item.Id, 0, item.ScrappedQuantity, ServiceListItemHistoryType.Scrapped);
         }
 
         public void UpdateFromMassUpdate(TEntity item, InternalListItemMassUpdate massUpdate)
@@ -147,14 +147,14 @@ namespace Eldatix.TorvaNia.Stock.Services
                 this.UpdateSerializedItemInstance(item, SerializedInstanceStatus.InStock);
             }
 
-            StoreChangeToHistory(id, originalTotalQuantity, item.TotalQuantity, ServiceListItemHistoryType.Edit);
-            StoreChangeToHistory(id, originalPickedQuantity, item.PickedQuantity, ServiceListItemHistoryType.ChangeAvailable);
+            StoreChangeToHistory(id, originalTotalQuantity, item.TotalQuantity, ServiceListItemHistoryType.Total);
+            StoreChangeToHistory(id, originalPickedQuantity, item.PickedQuantity, ServiceListItemHistoryType.Picked);
             StoreChangeToHistory(id, originalReceivedQuantity, item.ReceivedQuantity,
-                ServiceListItemHistoryType.ChangeReceive);
+                ServiceListItemHistoryType.Received);
             StoreChangeToHistory(id, originalRestockedQuantity, item.RestockedQuantity,
-                ServiceListItemHistoryType.ChangeRestock);
+                ServiceListItemHistoryType.Restocked);
             StoreChangeToHistory(id, originalScrapedQuantity, item.ScrappedQuantity,
-                ServiceListItemHistoryType.ChangeScrap);
+                ServiceListItemHistoryType.Scrapped);
             // Reads the entity back after saving, so the events and notification below are built
             // from what was stored rather than from the caller's object.
             item = Repository.Get(item.Id);

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure.Emails;
+using Eldatix.TorvaNia.Infrastructure.LogFiles;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.DailyUse;

@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Services.Administration;
 using Eldatix.TorvaNia.Tasks;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 
 namespace Eldatix.TorvaNia.Stock.Services
 {
@@ -237,7 +238,7 @@ namespace Eldatix.TorvaNia.Stock.Services
                 _tasksService.Get().Where(
                     x =>
                         x.Name == RunnableTasks.GenerateTransferListItemNotification.ToString() &&
-                        x.Parameter == parameter && x.CustomerId == customerId && x.Status == TaskStatus.Created)
+                        x.Parameter == parameter && x.CustomerId == customerId && x.Status == TaskStatus.New)
                         .FirstOrDefault();
 
             var dueDateTime = DateTimeOffset.UtcNow.AddSeconds(300);

@@ -16,6 +16,12 @@ namespace Eldatix.TorvaNia.AccessControl.Client
         Task<IEnumerable<UserProxy>> GetUsersAsync();
 
         Task<IReadOnlyDictionary<string, List<SettingValueProxy>>> GetAccessControlSettingDefaultsAsync();
+
+        Task<IEnumerable<UserProxy>> GetUsersSpecialAsync();
+
+        Task<IEnumerable<UserGroupProxy>> GetUserGroupsAsync();
+
+        Task<CustomerMaxDeviceInfoProxy> GetCustomerMaxDeviceInfo(int customerId);
     }
 
     public interface IAccessControlClientFactory
@@ -48,6 +54,30 @@ namespace Eldatix.TorvaNia.AccessControl.Client
         {
             return JsonConvert.DeserializeObject<Dictionary<string, List<SettingValueProxy>>>(
                 await GetStringAsync("AccessControlSettingGroup/GetSettingDefaults").ConfigureAwait(false));
+        }
+
+        /// <summary>
+        /// Every user of the customer, deleted ones included, so that names recorded in past operations still resolve.
+        /// </summary>
+        public async Task<IEnumerable<UserProxy>> GetUsersSpecialAsync()
+        {
+            var users = JsonConvert.DeserializeAnonymousType(await GetStringAsync("Users/Special").ConfigureAwait(false), new { Value = new UserProxy[0] });
+            return users.Value;
+        }
+
+        public async Task<IEnumerable<UserGroupProxy>> GetUserGroupsAsync()
+        {
+            var groups = JsonConvert.DeserializeAnonymousType(await GetStringAsync("UserGroups").ConfigureAwait(false), new { Value = new UserGroupProxy[0] });
+            return groups.Value;
+        }
+
+        /// <summary>
+        /// The customer's device limits; a null limit means unlimited.
+        /// </summary>
+        public async Task<CustomerMaxDeviceInfoProxy> GetCustomerMaxDeviceInfo(int customerId)
+        {
+            return JsonConvert.DeserializeObject<CustomerMaxDeviceInfoProxy>(
+                await GetStringAsync($"Customers({customerId})/MaxDeviceInfo").ConfigureAwait(false));
         }
 
         private static async Task<string> GetStringAsync(string relativeUri)

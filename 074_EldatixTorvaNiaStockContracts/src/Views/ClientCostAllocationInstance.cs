@@ -9,6 +9,14 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Views
 	/// </summary>
 	public class ClientCostAllocationInstance
 	{
+		public string Id { get; set; }
+
+		public string ParentId { get; set; }
+
+		public string DefinitionName { get; set; }
+
+		public string LevelType { get; set; }
+
 		public string Value { get; set; }
 		
 		public string StepType { get; set; }

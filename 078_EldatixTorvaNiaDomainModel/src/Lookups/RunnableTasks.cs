@@ -74,5 +74,7 @@ namespace Eldatix.TorvaNia.Domain.Model.Lookups
         ExportJdaInventory,
         ExportZebraInventory,
         StockOptimizationSimulation,
+        GenerateTransferListItemNotification,
+        VerifyDeviceSynchronization,
     }
 }

@@ -58,7 +58,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             // tree.
             var allInstances = GetAllTreeInstances(caSetId, null, userId, userGroupId);
             // Roots are ordered alphanumerically, ignoring case under the invariant culture.
-            var allTreeItems = CreateTreeItems(allInstances, 0, allInstances[null].OrderByAlphaNumeric(x => x.DefinitionName, StringComparer.InvariantCultureIgnoreCase).ToArray(), isRoot: true, lastLevelInHierarchy: GetLastHierarchyLevelId(caSetId), getAccessTypeHandler: (unit) =>
+            var allTreeItems = CreateTreeItems(allInstances, 0, allInstances[null].OrderByAlphaNumeric(x => x.DefinitionName, StringComparer.InvariantCultureIgnoreCase).ToArray(), accessible: true, lastHierarchyLevelId: GetLastHierarchyLevelId(caSetId), hasAccessProvider: (unit) =>
             {
                 // HasUsers is nullable. A direct user link wins over a group link. Null HasUsers
                 // maps to NoGroup, and false with no group link maps to No.
@@ -70,7 +70,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     return AccessType.NoGroup;
 
                 return AccessType.No;
-            }, filterHandler: (treeItem) => treeItem.CompleteState == CompleteState.Complete);
+            }, predicate: (treeItem) => treeItem.CompleteState == CompleteState.Complete);
 
             return allTreeItems;
         }
@@ -118,7 +118,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         public IEnumerable<CostAllocationInstanceTreeView> GetTreeViewsForUserGroup(string userGroupId, string caSetId)
         {
             var allInstances = GetAllTreeInstances(caSetId, null, null, userGroupId);
-            var allTreeItems = CreateTreeItems(allInstances, 0, allInstances[null].OrderByAlphaNumeric(x => x.DefinitionName, StringComparer.InvariantCultureIgnoreCase).ToArray(), isRoot: true, lastLevelInHierarchy: GetLastHierarchyLevelId(caSetId), getAccessTypeHandler: (unit) =>
+            var allTreeItems = CreateTreeItems(allInstances, 0, allInstances[null].OrderByAlphaNumeric(x => x.DefinitionName, StringComparer.InvariantCultureIgnoreCase).ToArray(), accessible: true, lastHierarchyLevelId: GetLastHierarchyLevelId(caSetId), hasAccessProvider: (unit) =>
             {
                 // False maps to No, true to YesUser and null to NoGroup.
                 if (unit.HasUserGroups == false)
@@ -127,7 +127,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     return AccessType.YesUser;
 
                 return AccessType.NoGroup;
-            }, filterHandler: (treeItem) => treeItem.CompleteState == CompleteState.Complete);
+            }, predicate: (treeItem) => treeItem.CompleteState == CompleteState.Complete);
 
             return allTreeItems;
         }
@@ -174,7 +174,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         public IEnumerable<CostAllocationInstanceTreeView> GetTreeViewsForItem(string itemId, string caSetId)
         {
             var allInstances = GetAllTreeInstances(caSetId, itemId, null, null);
-            var allTreeItems = CreateTreeItems(allInstances, 0, allInstances[null].ToArray().OrderByAlphaNumeric(x => x.DefinitionName, StringComparer.InvariantCultureIgnoreCase), isRoot: true, lastLevelInHierarchy: GetLastHierarchyLevelId(caSetId), getAccessTypeHandler: (unit) =>
+            var allTreeItems = CreateTreeItems(allInstances, 0, allInstances[null].ToArray().OrderByAlphaNumeric(x => x.DefinitionName, StringComparer.InvariantCultureIgnoreCase), accessible: true, lastHierarchyLevelId: GetLastHierarchyLevelId(caSetId), hasAccessProvider: (unit) =>
             {
                 // False maps to No, true to YesUser and null to NoGroup.
                 if (unit.HasItems == false)
@@ -183,7 +183,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     return AccessType.YesUser;
 
                 return AccessType.NoGroup;
-            }, filterHandler: (treeItem) => treeItem.CompleteState == CompleteState.Complete);
+            }, predicate: (treeItem) => treeItem.CompleteState == CompleteState.Complete);
 
             return allTreeItems;
         }

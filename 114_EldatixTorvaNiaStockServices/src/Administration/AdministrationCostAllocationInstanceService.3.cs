@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             }
             // Returns tree views only for instances created in this call; existing matches are
             // left out.
-            return GetTreeViews().Where(x => instanceIds.Contains(x.Id));
+            return GetTreeViews(null).Where(x => instanceIds.Contains(x.Id));
         }
     }
 }

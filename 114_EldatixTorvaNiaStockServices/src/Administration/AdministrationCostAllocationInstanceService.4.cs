@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Infrastructure;
+using Eldatix.TorvaNia.Infrastructure.Comparison;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Views;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
@@ -81,7 +82,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         {
             // The hierarchy level with the highest Order is taken as the last one. The result is
             // null when no such level exists.
-            var lastHierarchyLevel = _levelRepository.Get().Where(level => level.Type == CostAllocationInstanceLevelType.Hierarchy && (caSetId == null || level.SetId == caSetId)).OrderByDescending(level => level.Order).FirstOrDefault();
+            var lastHierarchyLevel = _levelRepository.Get().Where(level => level.Type == Lookups.CostAllocationValueType.Hierarchy && (caSetId == null || level.SetId == caSetId)).OrderByDescending(level => level.Order).FirstOrDefault();
             return lastHierarchyLevel?.Id;
         }
     }

@@ -16,6 +16,7 @@ using System.Linq;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure.Application;
 
@@ -28,7 +29,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         /// stored parent. It then recurses into the children, so the recursion is as deep as the
         /// client nesting.
         /// </summary>
-        private void CountEmptyStockAnalyses(IReadOnlyCollection<(ClientCostAllocationInstance, int?)> instancePairs, string caSetId)
+        private void InnnerUpdateRestrictions(IReadOnlyCollection<(ClientCostAllocationInstance, int?)> instancePairs, List<string> updated, string caSetId, RestrictionUpdateMode mode)
         {
             // A null or empty level ends the recursion.
             if (instancePairs == null || !instancePairs.Any())
@@ -61,7 +62,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
             var existingInstances = Repository.Get()
                 .Where(x => x.Definition.Level.Set.ExternalId == caSetId
-                    && x.Definition.Level.Type == CostAllocationLevelKind.Instance)
+                    && x.Definition.Level.Type == Lookups.CostAllocationValueType.Hierarchy)
                 .Filter(instanceValues, x => instanceValues.Contains(x.Definition.Value) && instanceStepTypes.Contains(x.Definition.Level.LevelType.Name),
                     x => new
                     {
@@ -83,6 +84,50 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 // Throws if a client group has no stored instance with the same step type, value
                 // and parent.
                 var existingInstance = existingInstances[g.Key];
+
+                // A null list leaves that kind of relation as it is. Remove deletes the listed
+                // relations; the other modes create the missing ones, and Overwrite also deletes
+                // the relations that are not listed.
+                void UpdateRelations<T>(Service.IEntityService<T> service, Dictionary<string, T> existingRelations,
+                    IReadOnlyCollection<string> requiredRelations, Func<string, T> factory) where T : CostAllocationInstanceRelation
+                {
+                    if (requiredRelations == null)
+                        return;
+
+                    foreach (var requiredRelation in requiredRelations)
+                    {
+                        if (existingRelations.TryGetValue(requiredRelation, out var existing))
+                        {
+                            if (mode == RestrictionUpdateMode.Remove)
+                            {
+                                service.Delete(existing);
+                                updated.Add($"ID={existing.Id}, ItemId={requiredRelation}, Instance={existingInstance.Value}/{existingInstance.StepType}, Status=Deleted");
+                            }
+
+                            existingRelations.Remove(requiredRelation);
+                        }
+                        else if (mode != RestrictionUpdateMode.Remove)
+                        {
+                            var relation = factory(requiredRelation);
+                            relation.Id = Guid.NewGuid().ToString();
+                            relation.CostAllocationInstanceId = existingInstance.Id;
+                            relation.CostAllocationInstanceInternalId = existingInstance.InternalId;
+
+                            service.Add(relation);
+                            updated.Add($"ID={relation.Id}, ItemId={requiredRelation}, Instance={existingInstance.Value}/{existingInstance.StepType}, Status=Created");
+                        }
+                    }
+
+                    if (mode == RestrictionUpdateMode.Overwrite)
+                    {
+                        foreach (var item in existingRelations)
+                        {
+                            service.Delete(item.Value);
+                            updated.Add($"ID={item.Value.Id}, ItemId={item.Key}, Instance={existingInstance.Value}/{existingInstance.StepType}, Status=Deleted");
+                        }
+                    }
+                }
+
                 var relationsByItemId = (existingInstance.ItemRelations ?? new List<CostAllocationInstanceItemRelation>()).ToDictionary(x => x.ItemId);
                 // Null only when every entry in the group omits Items. An entry with an empty list
                 // gives an empty array instead.
@@ -96,7 +141,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 {
                     ItemId = itemId,
                     ItemInternalId = itemCacheById[itemId].InternalId
-                }, existingInstance);
+                });
 
                 var relationsByUserId = (existingInstance.UserRelations ?? new List<CostAllocationInstanceUserRelation>()).ToDictionary(x => x.UserId);
                 var clientUserIds = g.Any(x => x.Users != null)
@@ -107,7 +152,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 UpdateRelations(_userRelationService, relationsByUserId, clientUserIds, userId => new CostAllocationInstanceUserRelation
                 {
                     UserId = userId
-                }, existingInstance);
+                });
 
                 var relationsByUserGroupId = (existingInstance.UserGroupRelations ?? new List<CostAllocationInstanceUserGroupRelation>()).ToDictionary(x => x.UserGroupId);
                 var clientUserGroupIds = g.Any(x => x.UserGroups != null)
@@ -118,15 +163,15 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 UpdateRelations(_userGroupRelationService, relationsByUserGroupId, clientUserGroupIds, userGroupId => new CostAllocationInstanceUserGroupRelation
                 {
                     UserGroupId = userGroupId
-                }, existingInstance);
+                });
             }
 
             // Children are paired with the matched stored parent's InternalId, so the next level
             // matches under that parent.
-            CountEmptyStockAnalyses(instancePairs
+            InnnerUpdateRestrictions(instancePairs
                 .SelectMany(x => (x.Item1.Instances ?? Array.Empty<ClientCostAllocationInstance>())
                     .Select(y => (y, (int?)existingInstances[(x.Item1.StepType, x.Item1.Value, x.Item2)].InternalId)))
-                .ToArray(), caSetId);
+                .ToArray(), updated, caSetId, mode);
         }
     }
 }

@@ -39,9 +39,9 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
                 var instanceStepTypes = new HashSet<string>(instancePairs.Select(x => x.clientCa.StepType));
                 var instanceValues = new HashSet<string>(instancePairs.Select(x => x.clientCa.Value));
-                // Only value-kind levels of the given set are searched. A definition must match
+                // Only hierarchy levels of the given set are searched. A definition must match
                 // both a requested value and a requested step type name.
-                var definitions = _definitions.Get().Where(x => x.Level.Set.ExternalId == caSetId && x.Level.Type == CostAllocationLevelKind.Value)
+                var definitions = _definitions.Get().Where(x => x.Level.Set.ExternalId == caSetId && x.Level.Type == Lookups.CostAllocationValueType.Hierarchy)
                     .Filter(
                         instanceValues,
                         x => instanceValues.Contains(x.Value) && instanceStepTypes.Contains(x.Level.LevelType.Name),
@@ -137,6 +137,113 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             UpdateHierarchyWithIds(clientPairs?.ToArray());
 
             return updated;
+        }
+
+        /// <summary>
+        /// UpdateHierarchy(instances, caSetId) hands its top-level pairs here; the levels are walked by
+        /// UpdateHierarchy(caSetId, clientPairs), which keys its own caches by step type, value and parent.
+        /// </summary>
+        private void InnerUpdateHierarchy(
+            IReadOnlyCollection<(ClientCostAllocationInstance clientCa, (string Id, int InternalId)? parentClientCa)> clientPairs,
+            List<string> updated, string caSetId,
+            Dictionary<(string caSetId, string stepType, string value), (string id, int internalId)> instancesCache,
+            Dictionary<(string caSetId, string stepType), (string id, int internalId)> definitionsCache)
+        {
+            updated.AddRange(UpdateHierarchy(caSetId, clientPairs));
+        }
+
+        /// <summary>
+        /// Collects the stored instances the client tree names, level by level under the instance matched one
+        /// level above, with the depth of each; a matched client leaf brings its stored descendants along.
+        /// </summary>
+        private void CollectInstancesToDelete(
+            IReadOnlyCollection<(ClientCostAllocationInstance Instance, int? InternalParentId)> instancePairs, int nestingLevel,
+            Dictionary<int, (CostAllocationInstance, string, string, int)> instancesToDelete,
+            Dictionary<int, int?> instancesChildernCount, string caSetId)
+        {
+            if (instancePairs == null || !instancePairs.Any())
+                return;
+
+            var childrenCountMap = instancePairs.ToLookup(x => x.InternalParentId ?? 0, x => x.Instance.Value).ToDictionary(x => x.Key, x => new HashSet<string>(x));
+            var queryValues = new HashSet<string>(instancePairs.Select(x => x.Instance.Value));
+            var queryStepTypes = new HashSet<string>(instancePairs.Select(x => x.Instance.StepType));
+
+            var clientToDbCache = new Dictionary<(string StepType, string Value, int? InternalParentId), int>();
+
+            foreach (var relation in Repository.Get().Where(x => x.Definition.Level.Set.ExternalId == caSetId && x.Definition.Level.Type == Lookups.CostAllocationValueType.Hierarchy)
+                .Filter(queryValues,
+                    x => queryValues.Contains(x.Definition.Value) && queryStepTypes.Contains(x.Definition.Level.LevelType.Name),
+                    x => new { Instance = x, ChildrenCount = x.Children.Count(), StepType = x.Definition.Level.LevelType.Name, x.Definition.Value },
+                    x => queryValues.Contains(x.Value) && queryStepTypes.Contains(x.StepType)))
+            {
+                // Below the root, an instance counts only under a collected parent that the client lists it under.
+                if (relation.Instance.InternalParentId != null)
+                {
+                    if (!instancesToDelete.ContainsKey(relation.Instance.InternalParentId.Value))
+                        continue;
+
+                    if (!childrenCountMap.TryGetValue(relation.Instance.InternalParentId.Value, out var valuesMap) || !valuesMap.Contains(relation.Value))
+                        continue;
+                }
+
+                instancesToDelete.Add(relation.Instance.InternalId, (relation.Instance, relation.StepType, relation.Value, nestingLevel));
+                instancesChildernCount.Add(relation.Instance.InternalId, relation.ChildrenCount);
+                clientToDbCache.Add((relation.StepType, relation.Value, relation.Instance.InternalParentId), relation.Instance.InternalId);
+            }
+
+            // Every client leaf must be stored, or the indexer throws.
+            var instanceIds = new HashSet<int>(instancePairs.Where(x => x.Instance.Instances == null || !x.Instance.Instances.Any()).Select(x => clientToDbCache[(x.Instance.StepType, x.Instance.Value, x.InternalParentId)]));
+            var depth = 1;
+
+            while (instanceIds.Any())
+            {
+                var children = Repository.Get().Where(x => x.InternalParentId != null)
+                    .Filter(instanceIds,
+                        x => instanceIds.Contains(x.InternalParentId.Value),
+                        x => new { Instance = x, x.Definition.Value, StepType = x.Definition.Level.LevelType.Name },
+                        x => instanceIds.Contains(x.Instance.InternalParentId.Value))
+                    .ToArray();
+
+                foreach (var child in children)
+                {
+                    instancesToDelete.Add(child.Instance.InternalId, (child.Instance, child.StepType, child.Value, nestingLevel + depth));
+                    instancesChildernCount.Add(child.Instance.InternalId, null);
+                }
+
+                instanceIds = new HashSet<int>(children.Select(x => x.Instance.InternalId));
+                depth++;
+            }
+
+            CollectInstancesToDelete(instancePairs
+                .SelectMany(x => (x.Instance.Instances ?? Array.Empty<ClientCostAllocationInstance>())
+                    .Select(y => (y, (int?)clientToDbCache[(x.Instance.StepType, x.Instance.Value, x.InternalParentId)])))
+                .ToArray(), nestingLevel + 1, instancesToDelete, instancesChildernCount, caSetId);
+        }
+
+        /// <summary>
+        /// Deletes the relations of the given instances, by Id.
+        /// </summary>
+        private static void DeleteItemRelationsFromInstances<T>(IEntityService<T> service, HashSet<string> ids)
+            where T : CostAllocationInstanceRelation
+        {
+            var records = service.Get().Filter(ids, x => ids.Contains(x.CostAllocationInstanceId), x => x, x => ids.Contains(x.CostAllocationInstanceId)).ToArray();
+            foreach (var record in records)
+            {
+                service.Delete(record);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the relations of the given instances, by InternalId.
+        /// </summary>
+        private static void DeleteItemRelationsFromInstances<T>(IEntityService<T> service, HashSet<int> internalIds)
+            where T : CostAllocationInstanceRelation
+        {
+            var records = service.Get().Filter(internalIds, x => internalIds.Contains(x.CostAllocationInstanceInternalId), x => x, x => internalIds.Contains(x.CostAllocationInstanceInternalId)).ToArray();
+            foreach (var record in records)
+            {
+                service.Delete(record);
+            }
         }
 
         private void CleanupClientCaRelations(string caSetId, HashSet<int> internalIds)

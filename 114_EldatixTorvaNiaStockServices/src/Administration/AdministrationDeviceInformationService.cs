@@ -30,7 +30,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 			_repository = repository;
 		}
 
-		public bool Undelete(Domain.Model.DeviceInformation entity)
+		public bool Undelete(DeviceInformation entity)
 		{
 			// Passes the repository's result straight back; nothing in this service changes state.
 			return _repository.Undelete(entity); ;

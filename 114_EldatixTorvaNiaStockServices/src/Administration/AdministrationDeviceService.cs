@@ -7,7 +7,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administration;
 using Eldatix.TorvaNia.Synchronization.Administration.Data.Context;
-using Device = Eldatix.TorvaNia.Domain.Model.Device;
+using Device = Eldatix.TorvaNia.Stock.Device;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {

@@ -22,7 +22,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             _repository = repository;
         }
 
-        public bool Undelete(Domain.Model.DeviceSettings entity)
+        public bool Undelete(DeviceSettings entity)
         {
             // Returns the repository's result unchanged.
             return _repository.Undelete(entity);

@@ -25,6 +25,8 @@ using Eldatix.TorvaNia.Tasks.Contracts;
 using Eldatix.TorvaNia.MasterData.Client;
 using Eldatix.TorvaNia.MasterData.Client.Proxies;
 using Eldatix.TorvaNia.AdminPortal.Resources.Resources;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {

@@ -9,6 +9,7 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administratio
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.Lookups;
+using Eldatix.TorvaNia.Catalog.Client;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {

@@ -23,6 +23,8 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.Helpers;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {

@@ -22,6 +22,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration
 {
@@ -441,10 +443,10 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 return;
             }
 
-            serializedItemOview.NumOfPicksRemaining = item.CalculateNumOfPicksRemaining(itemInstance);
-            serializedItemOview.PickedRemaining = item.CalculatePickedTimeRemaining(itemInstance);
-            serializedItemOview.ServiceTriggerDate = item.CalculateClosestServiceTriggerTime(itemInstance);
-            serializedItemOview.ServiceIntervalEnds = item.CalculateServiceIntervalEnds(itemInstance);
+            serializedItemOview.NumOfPicksRemaining = ItemInstanceHelper.CalculateNumOfPicksRemaining(item, itemInstance);
+            serializedItemOview.PickedRemaining = ItemInstanceHelper.CalculatePickedTimeRemaining(item, itemInstance);
+            serializedItemOview.ServiceTriggerDate = ItemInstanceHelper.CalculateClosestServiceTriggerTime(item, itemInstance);
+            serializedItemOview.ServiceIntervalEnds = ItemInstanceHelper.CalculateServiceIntervalEnds(item, itemInstance);
             serializedItemOview.ToolLife = item.ServiceCalibration?.ToolLife;
             serializedItemOview.ToolLifeConsumed = serializedItemOview.ToolLife == null ? null : itemInstance.ToolLifeConsumed ?? 0;
 

@@ -5,6 +5,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
+using Eldatix.TorvaNia.Tasks.Contracts.EntityHandlers;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
@@ -12,8 +13,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     {
         private readonly ISettingsViewRepository _settings;
 
-        public DailyUseCostAllocationLevelService(ICostAllocationLevelRepository repository, ICostAllocationSetRepository costAllocationSetRepository, ICostAllocationLevelTypeRepository costAllocationLevelTypeRepository, ICostAllocationDefinitionService costAllocationDefinitionService, ISettingsViewRepository settings, IUnitOfWorkConfigurator unitOfWorkConfigurator, ObjectCopier copier)
-            : base(repository, costAllocationSetRepository, costAllocationLevelTypeRepository, costAllocationDefinitionService, unitOfWorkConfigurator, copier)
+        public DailyUseCostAllocationLevelService(ICostAllocationLevelRepository repository, ICostAllocationSetRepository costAllocationSetRepository, ICostAllocationLevelTypeRepository costAllocationLevelTypeRepository, ICostAllocationDefinitionService costAllocationDefinitionService, ISettingsViewRepository settings, IUnitOfWorkConfigurator unitOfWorkConfigurator, ObjectCopier copier, IMaterializeCostAllocationsHandler materializeCostAllocationsHandler)
+            : base(repository, costAllocationSetRepository, costAllocationLevelTypeRepository, costAllocationDefinitionService, unitOfWorkConfigurator, copier, materializeCostAllocationsHandler)
         {
             _settings = settings;
         }

@@ -19,6 +19,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
+using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
 using Eldatix.TorvaNia.Security;

@@ -5,6 +5,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
+using Eldatix.TorvaNia.Stock.Lookups;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -36,7 +36,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     TrayDepth = location.StorageDevice.TrayDimensions == null || location.StorageDevice.TrayDimensions.To == null ? null : location.StorageDevice.TrayDimensions.To,
                     TrayWidth = location.StorageDevice.TrayDimensions == null || location.StorageDevice.TrayDimensions.From == null ? null : location.StorageDevice.TrayDimensions.From,
                     BoxNumber = location.StorageDevice.BoxNumber,
-                    Address = location.StorageModule != null ? location.StorageModule.Address : (int?)null,
+                    Address = location.StorageModule != null ? location.StorageModule.Address : null,
                     OpeningAddress = location.StorageDevice.OpeningAddress,
                     SerialNumber = location.StorageDevice.SerialNumber,
                     IsAddressControlled = location.StorageModule != null ?location.StorageModule.IsControlled : false,

@@ -6,6 +6,8 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Resources;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 
 namespace Eldatix.TorvaNia.Stock.Services.Helpers
 {

@@ -74,9 +74,9 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
             _setValues.Add(setExternalId, new List<string>());
 
-            // Only Step-type levels count, in ascending Order.
+            // Only hierarchy levels count, in ascending Order.
             _setValues[setExternalId] = _levelRepository.Get()
-                   .Where(x => x.Set.ExternalId == setExternalId && x.Type == CostAllocationLevelType.Step)
+                   .Where(x => x.Set.ExternalId == setExternalId && x.Type == Lookups.CostAllocationValueType.Hierarchy)
                    .Select(x => new
                    {
                        Name = x.LevelType.Name,

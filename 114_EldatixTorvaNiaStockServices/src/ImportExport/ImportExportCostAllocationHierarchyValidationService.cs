@@ -126,12 +126,12 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                     this._setRepository.Get()
                         .Filter(setIds, x => setIds.Contains(x.ExternalId), x => x.ExternalId, s => setIds.Contains(s)));
 
-            // Only cascading levels take part. All definitions for the requested sets are loaded
+            // Only hierarchy levels take part. All definitions for the requested sets are loaded
             // in one query and grouped by set external id, so the loop below does no database
             // calls.
             var definitionCache =
                 this._costAllocationDefinitionRepository.Get()
-                    .Where(x => x.Level.Type == CostAllocationLevelType.Cascading)
+                    .Where(x => x.Level.Type == Lookups.CostAllocationValueType.Hierarchy)
                     .Filter(setIds, x => setIds.Contains(x.Level.Set.ExternalId), x => new { SetExternalId = x.Level.Set.ExternalId, x.Level.Order, x.Value }, x => setIds.Contains(x.SetExternalId))
                     .ToLookup(x => x.SetExternalId);
 

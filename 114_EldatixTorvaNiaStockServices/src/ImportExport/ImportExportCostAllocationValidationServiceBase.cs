@@ -40,10 +40,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 			var setIds = new HashSet<string>(entities.Select(x => x.SetExternalId));
 			var setCache = new HashSet<string>(_setRepository.Get().Filter(setIds, x => setIds.Contains(x.ExternalId), x => x.ExternalId, setIds.Contains));
 
-			// Only manual-level instances are loaded. The key is set, value and parent id, so a
+			// Only instances on hierarchy levels are loaded. The key is set, value and parent id, so a
 			// value matches only under the instance found one level above.
 			var instanceCache = _instanceRepository.Get()
-				.Where(x => x.Definition.Level.Type == CostAllocationLevelType.Manual)
+				.Where(x => x.Definition.Level.Type == Lookups.CostAllocationValueType.Hierarchy)
 				.Filter(setIds, x => setIds.Contains(x.Definition.Level.Set.ExternalId), x => new
 				{
 					x.Id,

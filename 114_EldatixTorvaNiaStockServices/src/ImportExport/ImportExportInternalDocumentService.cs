@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Eldatix.TorvaNia.Application;
+using Eldatix.TorvaNia.Catalog.Client;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
@@ -178,7 +179,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
                 // Only the imported columns overwrite the stored copy; IsDeleted is always taken
                 // from the import.
-                new ObjectCopier(true, copyMaxLevels: 2).CopyProperties(instance, storageImportExportInstance, importedProperties);
+                new ObjectCopier(true, maximalRecursionDepth: 2).CopyProperties(instance, storageImportExportInstance, importedProperties);
                 storageImportExportInstance.IsDeleted = instance.IsDeleted;
 
                 return storageImportExportInstance;

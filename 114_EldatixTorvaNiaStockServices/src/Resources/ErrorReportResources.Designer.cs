@@ -151,6 +151,18 @@ namespace Eldatix.TorvaNia.Stock.Resources {
             }
         }
         
+        public static string UnableToDeleteStockDetailedReport {
+            get {
+                return ResourceManager.GetString("UnableToDeleteStockDetailedReport", resourceCulture);
+            }
+        }
+        
+        public static string UnableToDeleteCADefinitionsDetailedReport {
+            get {
+                return ResourceManager.GetString("UnableToDeleteCADefinitionsDetailedReport", resourceCulture);
+            }
+        }
+        
         public static string UnableToDeleteDevicesDetailedReport {
             get {
                 return ResourceManager.GetString("UnableToDeleteDevicesDetailedReport", resourceCulture);

@@ -7,6 +7,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 	using System.Linq;
 	using System.Security.Principal;
 	using System.Threading;
+	using Eldatix.TorvaNia.Catalog.Client;
 	using Crosscutting;
 	using Domain.Model;
 	using Domain.Model.EventSource;
@@ -18,7 +19,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 	using Lookups;
 	using Security;
 	using IEntityThumbnailService = Contracts.Services.IEntityThumbnailService;
-	using Item = Administration.Item;
+	using Item = Eldatix.TorvaNia.Stock.Item;
 
 	public class DocumentValidationService : StockEntityValidationService<Document>, Contracts.Validation.IDocumentValidationService
 	{
@@ -88,7 +89,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 		protected override IDictionary<Document, EntityValidationResult> OnValidateBeforeAddOrUpdateMany(IReadOnlyCollection<Document> entities, Operation operation)
 		{
 			// Since we need to validate document vs stream, this validation is unfortunately done in this step instead of ValidateBeforeAddOrUpdate.
-			return ValidateMany(entities.Select(x => (x, ImportExport.ImportExportDocumentValidationService.GetDocumentStream(x as Administration.ImportExport.ImportExportDocument))).ToArray(), operation).AggregateCritical(x => base.OnValidateBeforeAddOrUpdateMany(entities, operation));
+			return ValidateMany(entities.Select(x => (x, global::Eldatix.TorvaNia.Stock.Services.ImportExport.ImportExportDocumentValidationService.GetDocumentStream(x as global::Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportDocument))).ToArray(), operation).AggregateCritical(x => base.OnValidateBeforeAddOrUpdateMany(entities, operation));
 		}
 
 		[SuppressMessage("ReSharper", "AccessToModifiedClosure", Justification = "We do not modify them.")]

@@ -13,6 +13,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.Administration;
+using Eldatix.TorvaNia.Stock.Contracts.Transformation;
 
 namespace Eldatix.TorvaNia.Stock.Services.Validation
 {
@@ -50,7 +51,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             if (Repository.Get().FirstOrDefault(x => x.ItemId == entity.ItemId && x.TranslationEntry.CultureCode == translationEntry.CultureCode) != null)
             {
                 StockLog.TranslationForSpecifiedLanguageAlreadyExist(translationEntry.CultureCode, item);
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.TranslationForSpecifiedLanguageAlreadyExist));
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.TranslationForSpecifiedLanguageAlreadyExist));
             }
 
             return base.OnValidateBeforeAdd(entity);
@@ -67,13 +68,13 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             if (itemTranslationFromDb.ItemId != entity.ItemId)
             {
                 StockLog.CannotChangeItemTranslationItemId(Operation.Update, itemTranslationFromDb, entity.ItemId);
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.CannotChangeItemTranslationItemId));
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.CannotChangeItemTranslationItemId));
             }
 
             if (itemTranslationFromDb.TranslationEntry.CultureCode != cultureInfo.CultureCode)
             {
                 StockLog.CannotChangeLanguageDuringTranslationUpdate(itemTranslationFromDb.TranslationEntry.CultureCode, cultureInfo.CultureCode, item);
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.CannotChangeLanguageDuringTranslationUpdate));
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.CannotChangeLanguageDuringTranslationUpdate));
             }
 
             return base.OnValidateBeforeUpdate(id, entity);
@@ -85,7 +86,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             if (item == null)
             {
                 StockLog.NonExistentItem(entity.ItemId);
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.NonExistentItemInAssignation));
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.NonExistentItemInAssignation));
             }
 
             var translationEntry = _translationEntryRepository.Get().Single(x => x.InternalId == entity.TranslationEntryInternalId);
@@ -94,7 +95,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
             if (!Language.SupportedLanguages.Contains(translationEntry.CultureCode))
             {
                 StockLog.UnsupportedLanguage(operation, translationEntry.CultureCode, item);
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.UnsupportedLanguage));
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.UnsupportedLanguage));
             }
 
             return base.OnValidateBeforeAddOrUpdate(entity, operation);
@@ -108,25 +109,25 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
         {
             if (!Language.SupportedLanguages.Contains(clientEntity.CultureCode))
             {
-                StockLog.UnsupportedLanguage(nameof(ClientItemTranslation.Transform), "Item(id=" + clientEntity.ItemId + ")", clientEntity.CultureCode);
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.UnsupportedLanguage));
+                StockLog.UnsupportedLanguage(nameof(IItemTranslationTransformationService.Transform), "Item(id=" + clientEntity.ItemId + ")", clientEntity.CultureCode);
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.UnsupportedLanguage));
             }
 
             // Only null is rejected here. Length is checked next.
             if (clientEntity.Translation == null)
             {
-                StockLog.ItemTranslationCannotBeNull(Thread.CurrentPrincipal.GetCustomerId(), nameof(ClientItemTranslation.Transform), "Item(id=" + clientEntity.ItemId + ")");
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.ItemTranslationInvalid));
+                StockLog.ItemTranslationCannotBeNull(Thread.CurrentPrincipal.GetCustomerId(), nameof(IItemTranslationTransformationService.Transform), "Item(id=" + clientEntity.ItemId + ")");
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.ItemTranslationInvalid));
             }
 
             // At most 400 characters are allowed. A text of exactly 400 passes.
             if (clientEntity.Translation.Length > 400)
             {
-                StockLog.ItemTranslationTooLong(Thread.CurrentPrincipal.GetCustomerId(), nameof(ClientItemTranslation.Transform), "Item(id=" + clientEntity.ItemId + ")", clientEntity.Translation);
+                StockLog.ItemTranslationTooLong(Thread.CurrentPrincipal.GetCustomerId(), nameof(IItemTranslationTransformationService.Transform), "Item(id=" + clientEntity.ItemId + ")", clientEntity.Translation);
                 // The resource key is "Language" plus the culture code without hyphens, for
                 // example "fr-CA" gives "LanguagefrCA". It fills the %LANGUAGE% placeholder in the
                 // message.
-                return EntityValidationServiceBase.Critical(nameof(StockEventId.ItemTranslationTooLong), new Dictionary<string, string> { { "%LANGUAGE%", LookupsResource.ResourceManager.GetString("Language" + clientEntity.CultureCode.Replace("-", String.Empty)) } });
+                return EntityValidationServiceBase.Critical(nameof(StockValidationMessage.ItemTranslationTooLong), new Dictionary<string, string> { { "%LANGUAGE%", LookupsResource.ResourceManager.GetString("Language" + clientEntity.CultureCode.Replace("-", String.Empty)) } });
             }
 
             return EntityValidationServiceBase.Ok();

@@ -7,10 +7,10 @@ using Eldatix.TorvaNia.Reporting.Client.Proxies;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Extensions;
 using ErrorReportResources = Eldatix.TorvaNia.Stock.Resources.ErrorReportResources;
-using Resources = Eldatix.TorvaNia.AdminPortal.Resources.Resources;
 
 namespace Eldatix.TorvaNia.Stock.Services.Administration.ErrorReporting
 {
+    using Resources = Eldatix.TorvaNia.AdminPortal.Resources.Resources;
     /// <summary>
     /// Each method turns one kind of dependent record into a ReportSection with a localized title,
     /// a column set and one row per record. An empty input gives a section with an empty Rows

@@ -6,6 +6,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 	using System.Threading;
 
 	using Eldatix.TorvaNia.Domain.Model;
+	using Eldatix.TorvaNia.Events.Contracts;
 	using Eldatix.TorvaNia.Events.Contracts.DailyUse;
 	using Eldatix.TorvaNia.Security;
 	using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;

@@ -7,6 +7,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 
 	using Configuration;
 	using Domain.Model;
+	using Events.Contracts;
 	using Events.Contracts.DailyUse;
 	using Security;
 	using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;

@@ -39,7 +39,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers
             // The price is converted with the vendor's currency ratio only when both vendor
             // settings and a price exist; otherwise it is null.
             @event.ServicePrice = serviceVendorSettings != null && item.ServiceCalibration?.Price != null
-                    ? serviceVendorSettings.CurrencyRationFrom.ToSystem(serviceVendorSettings.CurrencyRationTo, item.ServiceCalibration.Price.Value)
+                    ? CurrencyConversion.ToSystem(serviceVendorSettings.CurrencyRationFrom, serviceVendorSettings.CurrencyRationTo, item.ServiceCalibration.Price.Value)
                     : (decimal?)null;
         }
     }

@@ -14,6 +14,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
     using TorvaNia.Security;
 
     using Eldatix.TorvaNia.Stock.DailyUse;
+    using DailyUseCodeType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
     using Eldatix.TorvaNia.Stock.Services.Validation;
 
     public class DailyUseCodeEntityValidationService : StockEntityValidationService<DailyUseCodeEntity>, IDailyUseCodeEntityValidationService

@@ -76,7 +76,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             if (entity.MaxQuantity > 999999)
             {
                 this.StockLog.QuantityMustBeLessOrEqualToMaxValue(operation.ToString(), entity.MaxQuantity, 999999);
-                return this.Critical("QuantityMustBeLessOrEqualToMaxValue");
+                return Critical("QuantityMustBeLessOrEqualToMaxValue");
             }
 
             var linkedItem = _itemRepository.Get(entity.ItemId);
@@ -105,15 +105,15 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // A maximum equal to the minimum passes. A null minimum skips this check.
             if (entity.MinQuantity != null && (entity.MaxQuantity < entity.MinQuantity))
             {
-                this.StockLog.MaxQuantityMustBeGreaterThanMinQuantity(entity, operation);
-                return this.Critical("MaxQuantityMustBeGreaterThanMinQuantity");
+                this.StockLog.MaxQuantityMustBeGreaterThanMinQuantity(operation.ToString(), entity.MinQuantity.ToString());
+                return Critical("MaxQuantityMustBeGreaterThanMinQuantity");
             }            
 
             // The maximum may equal the order point but not be below it.
             if (entity.MaxQuantity < entity.OrderPoint)
             {
-                this.StockLog.MaxQuantityMustBeGreaterThanOrderPoint(entity, operation);
-                return this.Critical("MaxQuantityMustBeGreaterThanOrderPoint");
+                this.StockLog.MaxQuantityMustBeGreaterThanOrderPoint(operation.ToString(), entity.OrderPoint.ToString());
+                return Critical("MaxQuantityMustBeGreaterThanOrderPoint");
             }
 
             // Only devices that pick by package need quantities in whole packages. A missing
@@ -124,24 +124,24 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 if (entity.MaxQuantity % (linkedItem.PackageQuantity ?? 1) != 0)
                 {
                     this.StockLog.DeviceQuantityMustBeMultipleOfPackageQuantity(entity, linkedItem.PackageQuantity, linkedItem);
-                    return this.Critical("DeviceQuantityMustBeMultipleOfPackageQuantity");
+                    return Critical("DeviceQuantityMustBeMultipleOfPackageQuantity");
                 }
 
                 if (entity.OrderPoint % (linkedItem.PackageQuantity ?? 1) != 0)
                 {
                     this.StockLog.DeviceQuantityMustBeMultipleOfPackageQuantity(entity, linkedItem.PackageQuantity, linkedItem);
-                    return this.Critical("DeviceQuantityMustBeMultipleOfPackageQuantity");
+                    return Critical("DeviceQuantityMustBeMultipleOfPackageQuantity");
                 }
 
                 // The minimum is optional, so it is checked only when set.
                 if (entity.MinQuantity != null && entity.MinQuantity.Value % (linkedItem.PackageQuantity ?? 1) != 0)
                 {
                     this.StockLog.DeviceQuantityMustBeMultipleOfPackageQuantity(entity, linkedItem.PackageQuantity, linkedItem);
-                    return this.Critical("DeviceQuantityMustBeMultipleOfPackageQuantity");
+                    return Critical("DeviceQuantityMustBeMultipleOfPackageQuantity");
                 }
             }
 
-            return this.Ok();
+            return Ok();
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             if (entityView == null)
             {
                 Log.CannotModifyNonExistentEntity(assignmentId, Operation.Delete);
-                return this.Critical("NotFound");
+                return Critical("NotFound");
             }
 
             // Deletion is refused while any location assignment on this device still uses the
@@ -167,7 +167,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 return Critical("CannotDeleteItemDeviceAssignemntWhenItemsAreAssignedToLocations");
             }
             
-            return this.Ok();
+            return Ok();
         }
     }
 }

@@ -8,10 +8,11 @@ using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Services.Validation;
-using StorageModule = Eldatix.TorvaNia.Stock.DailyUse.DailyUseStorageModule;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 {
+    using StorageModule = Eldatix.TorvaNia.Stock.DailyUse.DailyUseStorageModule;
+
     public class DailyUseStorageModuleValidationService : StockEntityValidationService<StorageModule>,
         IDailyUseStorageModuleValidationService
     {

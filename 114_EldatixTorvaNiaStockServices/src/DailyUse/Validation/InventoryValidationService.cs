@@ -5,6 +5,7 @@ using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
+using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 
@@ -15,7 +16,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
         private readonly IDeviceRepository _deviceRepository;
         private readonly IDailyUseItemLocationAssignmentService _dailyUseItemLocationAssignmentService;
 
-        public InventoryValidationService(IInventoryRepository inventoryRepository, IDeviceRepository deviceRepository, IDailyUseItemLocationAssignmentService dailyUseItemLocationAssignmentService, Stock.Crosscutting.StockEventSource log)
+        public InventoryValidationService(IInventoryRepository inventoryRepository, IDeviceRepository deviceRepository, IDailyUseItemLocationAssignmentService dailyUseItemLocationAssignmentService, StockEventSource log)
             : base(inventoryRepository, log)
         {
             this._deviceRepository = deviceRepository;
@@ -42,7 +43,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             if (collection.Distinct().Count() != collection.Length)
             {
                 this.StockLog.CannotCreateInventoryWithDuplicatedItemAssignments();
-                return this.Critical("CannotCreateInventoryForDuplicatedAssignment");
+                return Critical("CannotCreateInventoryForDuplicatedAssignment");
             }
 
             // Every key must be an assignment on this device; the first unknown one is reported.
@@ -52,7 +53,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 if (!existing.Contains(key))
                 {
                     this.StockLog.CannotCreateInventoryForNonExistentItemAssignment(key);
-                    return this.Critical("CannotCreateInventoryForNonExistentAssignment");
+                    return Critical("CannotCreateInventoryForNonExistentAssignment");
                 }
             }
 

@@ -13,11 +13,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
     /// </summary>
     public class LocationInventoryValidationService : EntityValidationServiceBase, ILocationInventoryValidationService
     {
-        private readonly Stock.Crosscutting.StockEventSource StockLog;
+        private readonly StockEventSource StockLog;
         private readonly IInventoryValidationService _validationService;
         private readonly IInventoryItemAssignmentValidationService _itemAssignmentValidationService;
 
-        public LocationInventoryValidationService(IInventoryValidationService validationService, IInventoryItemAssignmentValidationService itemAssignmentValidationService, Stock.Crosscutting.StockEventSource log)
+        public LocationInventoryValidationService(IInventoryValidationService validationService, IInventoryItemAssignmentValidationService itemAssignmentValidationService, StockEventSource log)
         {
             this.StockLog = log;
             this._validationService = validationService;

@@ -221,7 +221,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                     if (item.IsAssembly && entity.TypeOfReturn != Eldatix.TorvaNia.Stock.DailyUse.Lookups.TypeOfReturn.Used && entity.TypeOfReturn != Eldatix.TorvaNia.Stock.DailyUse.Lookups.TypeOfReturn.ForService &&
                         currentSerializedItemInstances.Any(x => x.SerialNumber == serializedItemInstance.SerialNumber && x.ToolLifeConsumed != serializedItemInstance.ToolLifeConsumed))
                     {
-                        this._log.Log.ToolLifeConsumedCannotBeUpdatedDueToInstanceStatus(Thread.CurrentPrincipal.GetCustomerId(), Domain.Model.EventSource.Operation.Return, serializedItemInstance.SerialNumber);
+                        this._log.Log.ToolLifeConsumedCannotBeUpdatedDueToInstanceStatus(Thread.CurrentPrincipal.GetCustomerId(), Domain.Model.EventSource.Operation.Return.ToString(), serializedItemInstance.SerialNumber);
                         return Critical(nameof(ErrorReason.ToolLifeConsumedCannotBeUpdatedDueToInstanceStatus));
                     }
                 }

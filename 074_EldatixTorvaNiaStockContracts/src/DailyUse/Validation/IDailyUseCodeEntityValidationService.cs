@@ -1,0 +1,13 @@
+using Eldatix.TorvaNia.Domain.Services.Validation;
+using Eldatix.TorvaNia.Stock.DailyUse;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation
+{
+	/// <summary>
+	/// The add, update and delete checks of a daily-use code (bar code) of an entity.
+	/// </summary>
+	public interface IDailyUseCodeEntityValidationService
+		: IEntityValidationService<DailyUseCodeEntity>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using Eldatix.TorvaNia.Domain.Services;
+
+namespace Eldatix.TorvaNia.Stock.Contracts.Services
+{
+	public interface ITransferListItemService
+		: IEntityService<TransferListItem>
+	{
+	}
+}
