@@ -72,37 +72,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions {
         }
 
         public static TEvent FillEvent<TEvent, TEntity>(
-            this TEntity entity,
-            TEvent instance,
-            EventType type,
-            ItemDeviceAssignmentView itemDeviceAssignment,
-            ItemLocationAssignmentView locationAssignmentView,
-            VendorSettings vendorSettings,
-            VendorSettings purchaseVendorSettings,
-            SettingsView settings,
-            IReadOnlyDictionary<string, CustomFieldView> customFields, ICollection<CustomFieldValueView> itemSfiCustomFieldValues)
-            where TEvent : DailyUseEvent
-            where TEntity : DailyUseOperationEntity {
-            return instance.FillEvent(entity, type, itemDeviceAssignment, locationAssignmentView, vendorSettings, purchaseVendorSettings, settings, customFields, itemSfiCustomFieldValues);
-        }
-
-        public static TEvent FillEvent<TEvent, TEntity>(
-            this TEntity entity,
-            TEvent instance,
-            EventType type,
-            Device device,
-            Item item,
-            IReadOnlyDictionary<string, CustomFieldView> customFields, ICollection<CustomFieldValueView> itemSfiCustomFieldValues,
-            ItemLocationAssignmentView locationAssignmentView,
-            VendorSettings vendorSettings,
-            VendorSettings purchaseVendorSettings,
-            SettingsView settings)
-            where TEvent : DailyUseEvent
-            where TEntity : DailyUseOperationEntity {
-            return instance.FillEvent(entity, type, device, item, customFields, itemSfiCustomFieldValues, locationAssignmentView, vendorSettings, purchaseVendorSettings, settings);
-        }
-
-        public static TEvent FillEvent<TEvent, TEntity>(
             this TEvent instance,
             TEntity entity,
             EventType type,

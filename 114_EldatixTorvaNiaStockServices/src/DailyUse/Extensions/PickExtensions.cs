@@ -41,8 +41,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
                 return null;
 			}
 
-			var usageCostEvent = pick.FillEvent<UsageCostEvent, Pick>(
-				new UsageCostEvent(),
+			var usageCostEvent = new UsageCostEvent().FillEvent(
+				pick,
 				EventType.UseItem,
 				itemDeviceAssignment,
 				locationAssignmentView,
@@ -59,7 +59,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 
 			// Update runs only after UsageCost, ItemType, ManufacturerId and UserGroupName are
 			// set.
-			usageCostEvent.Update(itemDeviceAssignment.Item, serviceVendorSettings);
+			ServiceVendorHelper.Update(usageCostEvent, itemDeviceAssignment.Item, serviceVendorSettings);
 
 			return usageCostEvent.FillCostAllocations(pick.CostAllocations);
 		}
@@ -87,8 +87,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 				return null;
 			}
 
-			var usageCostEvent = pick.FillEvent<UsageCostEvent, Pick>(
-				new UsageCostEvent(),
+			var usageCostEvent = new UsageCostEvent().FillEvent(
+				pick,
 				EventType.UseItem,
 				device,
 				item,
@@ -104,7 +104,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 			usageCostEvent.ManufacturerId = item.ManufacturerItem?.ManufacturerId;
 			usageCostEvent.UserGroupName = Thread.CurrentPrincipal.GetRole();
 
-			usageCostEvent.Update(item, serviceVendorSettings);
+			ServiceVendorHelper.Update(usageCostEvent, item, serviceVendorSettings);
 
 			return usageCostEvent.FillCostAllocations(pick.CostAllocations);
 		}

@@ -95,8 +95,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 			   (isScrap ||
 			    @return.TypeOfReturn != "NotUsed"))
 			{
-				usageCostEvent = pick.FillEvent<UsageCostEvent, Pick>(
-					new UsageCostEvent(),
+				usageCostEvent = new UsageCostEvent().FillEvent(
+					pick,
 					EventType.UseItem,
 					itemDeviceAssignment,
 					locationAssignmentView,
@@ -118,7 +118,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 				usageCostEvent.ManufacturerId = itemDeviceAssignment.Item.ManufacturerItem?.ManufacturerId;
 				usageCostEvent.UserGroupName = Thread.CurrentPrincipal.GetRole();
 				usageCostEvent = usageCostEvent.FillCostAllocations(pick.CostAllocations);
-				usageCostEvent.Update(itemDeviceAssignment.Item, serviceVendorSettings);
+				ServiceVendorHelper.Update(usageCostEvent, itemDeviceAssignment.Item, serviceVendorSettings);
 			}
 			else if (itemDeviceAssignment.Item.UsageCost?.Structure != UsageCostStructure.Hourly &&
 			    @return.TypeOfReturn == "NotUsed" &&
