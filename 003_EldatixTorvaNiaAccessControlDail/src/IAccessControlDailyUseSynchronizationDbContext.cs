@@ -1,11 +1,12 @@
 using System.Data.Entity;
+using Eldatix.TorvaNia.Infrastructure;
 
 namespace Eldatix.TorvaNia.AccessControl.DailyUse.Data
 {
     /// <summary>
     /// The daily-use access-control tables that device synchronization reads.
     /// </summary>
-    public interface IAccessControlDailyUseSynchronizationDbContext
+    public interface IAccessControlDailyUseSynchronizationDbContext : IDbContext
     {
         DbSet<UserView> Users { get; set; }
 

@@ -1,4 +1,4 @@
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Application;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Stock;

@@ -1,6 +1,6 @@
 using System.Linq;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using Eldatix.TorvaNia.Application;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Domain.Services.Validation;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Security;

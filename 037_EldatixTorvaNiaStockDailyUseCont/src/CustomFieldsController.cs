@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Application;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Domain.Services.Validation;

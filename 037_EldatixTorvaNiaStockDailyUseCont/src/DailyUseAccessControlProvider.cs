@@ -43,7 +43,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             {
                 // The permissions are materialized once and shared by all five providers, before
                 // the scope and its repositories are disposed.
-                var permissions = FilterEntityPermissions(scope.Resolve<IEntityPermissionRepository>()).ToArray();
+                var permissions = FilterEntityPermissions(scope.Resolve<IEntityPermissionRepository>(), null).ToArray();
 
                 return new Dictionary<string, IEntityAclProvider>
                 {

@@ -162,7 +162,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             // RegisterServices registers StorageModule again with the caller's flag. For every
             // service both registrations supply, Autofac resolves the later one, so this
             // registration only decides what the second does not cover.
-            _builder.RegisterModule(new StorageModule {IsPerRequest = false});
+            _builder.RegisterModule(new Eldatix.TorvaNia.Infrastructure.Storage.StorageModule {IsPerRequest = false});
             _builder.RegisterType<SynchronizationBlobStorageClient>().As<ISynchronizationBlobStorageClient>().SingleInstance();
             // Only the container from CreateContainer gets the rate-limiting registrations.
             _builder.RegisterModule(new RateLimitingModule());
@@ -807,7 +807,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             // A third context on the same connection setting. Each context instance has its own
             // change tracker, so entities loaded through one are not saved by SaveChanges on
             // another.
-            _builder.Register(x => new Synchronization.DailyUse.Data.Context.SynchronizationDailyUseDbContext(ConnectivitySettings.Instance.SqlConnectionString ?? "TorvaNiaDailyUse"))
+            _builder.Register(x => new Eldatix.TorvaNia.Synchronization.DailyUse.Data.Context.SynchronizationDailyUseDbContext(ConnectivitySettings.Instance.SqlConnectionString ?? "TorvaNiaDailyUse"))
                 .As<SynchronizationDailyUseDbContext>()
                 .AddScope(isPerRequest);
 
@@ -822,7 +822,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             // Comes after the StorageModule registration in CreateContainer, so its services
             // replace those for every type both provide.
-            _builder.RegisterModule(new StorageModule { IsPerRequest = isPerRequest });
+            _builder.RegisterModule(new Eldatix.TorvaNia.Infrastructure.Storage.StorageModule { IsPerRequest = isPerRequest });
             _builder.RegisterModule(new DailyUseEventRepositoriesModule { IsPerRequest = isPerRequest });
             // Neither events-services module takes the isPerRequest flag.
             _builder.RegisterModule<DailyEventsServicesModule>();

@@ -7,7 +7,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
     using Eldatix.TorvaNia.Stock.DailyUse.Vending;
     using Eldatix.TorvaNia.Stock.Lookups;
     using Microsoft.OData.Edm;
-    using System.Web.OData.Builder;
+    using Microsoft.AspNet.OData.Builder;
 
     /// <summary>
     /// Declares the OData model for the daily-use stock service: entity sets, enums, complex types,
@@ -44,8 +44,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             model.AddEnumType(typeof(DeviceType));
             model.AddEnumType(typeof(DeviceType));
             model.AddEnumType(typeof(AuthenticationType));
-            model.AddEnumType(typeof(ItemType));
-            model.AddEnumType(typeof(ItemStatus));
+            model.AddEnumType(typeof(Eldatix.TorvaNia.Stock.Lookups.ItemType));
+            model.AddEnumType(typeof(Eldatix.TorvaNia.Stock.Lookups.ItemStatus));
             model.AddEnumType(typeof(ItemClassification));
             model.AddEnumType(typeof(ServiceType));
             model.AddEnumType(typeof(CostAllocationValueType));
@@ -54,21 +54,21 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             model.AddEnumType(typeof(EventSeverity));
             // Entity set names become the URL segments clients address (~/CostAllocationLevels).
             // Renaming one breaks existing callers.
-            model.EntitySet<Stock.CostAllocationLevel>("CostAllocationLevels");
+            model.EntitySet<Eldatix.TorvaNia.Stock.CostAllocationLevel>("CostAllocationLevels");
             // The convention builder pulls in every type reachable through properties of
             // registered types. These Ignore calls keep the import/export classes out of the model
             // and out of $metadata.
-            model.Ignore<Stock.Administration.ImportExport.ImportExportCostAllocationLevel>();
-            model.Ignore<Stock.Administration.ImportExport.ImportExportCostAllocationLevelType>();
-            var CostAllocationDefinitions = model.EntitySet<Stock.CostAllocationDefinition>("CostAllocationDefinitions").EntityType;
+            model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportCostAllocationLevel>();
+            model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportCostAllocationLevelType>();
+            var CostAllocationDefinitions = model.EntitySet<Eldatix.TorvaNia.Stock.CostAllocationDefinition>("CostAllocationDefinitions").EntityType;
             
-            model.Ignore<Stock.Administration.ImportExport.ImportExportCostAllocationDefinition>();            
+            model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportCostAllocationDefinition>();            
             // An action, so it is called with POST. Its result joins the CostAllocationStructures
             // set, which is keyed at the next registration.
             CostAllocationDefinitions.Collection.Action("GetViews")
                 .ReturnsCollectionFromEntitySet<CostAllocationDefinitionView>("CostAllocationStructures");
 
-            model.EntitySet<Stock.CostAllocationInstance>("CostAllocationInstances");
+            model.EntitySet<Eldatix.TorvaNia.Stock.CostAllocationInstance>("CostAllocationInstances");
             model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportCostAllocationHierarchy>();
             model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportCostAllocationItemRestriction>();
             model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportCostAllocationUserRestriction>();
@@ -86,7 +86,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             valuesForLevel.CollectionParameter<string>("definitions");
             // levelId and definitions have no OptionalParameter set here. Only itemId is marked as
             // one the client may leave out.
-            valuesForLevel.Parameter<string>("itemId").OptionalParameter = true;
+            valuesForLevel.Parameter<string>("itemId").Optional();
 
             var deviceProfiles = model.EntitySet<DeviceInfoView>("DeviceViews").EntityType;
             // A parameterless function bound to the DeviceViews collection, called with GET as
@@ -103,7 +103,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             model.EntitySet<StorageModule>("StorageModules");
             model.EntitySet<StorageModuleView>("DailyUseStorageModules");
             model.EntitySet<SerializedItemInstanceCommentView>("SerializedItemComments");
-            model.Ignore<Stock.Administration.ImportExport.ImportExportStorageModule>();
+            model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportStorageModule>();
 
             model.EntitySet<DeviceAssignmentView>("ItemDeviceAssignmentViews");
             model.EntitySet<LocationAssignmentView>("ItemLocationAssignmentViews");
@@ -141,19 +141,19 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             // Collection-bound actions on ItemNotifications. Both notification actions are
             // addressed under ~/ItemNotifications/Stock.DailyUse.<name>.
             var itemNotifications = model.EntitySet<ItemNotification>("ItemNotifications").EntityType.Collection;
-            model.Ignore<Stock.Administration.ImportExport.ImportExportItemNotification>();
+            model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItemNotification>();
 
             var notificationMessages = itemNotifications.Action("GetNotificationMessages")
                 .Returns<ItemNotificationMessagesView>();
             // Both itemIds and types are marked as not optional, so clients must send each in the
             // request body, even if empty.
-            notificationMessages.CollectionParameter<string>("itemIds").OptionalParameter = false;
-            notificationMessages.CollectionParameter<NotificationType>("types").OptionalParameter = false;
+            notificationMessages.CollectionParameter<string>("itemIds").Required();
+            notificationMessages.CollectionParameter<NotificationType>("types").Required();
 
             var actionListNotificationMessages = itemNotifications.Action("GetActionListNotificationMessages")
                 .ReturnsCollection<ItemNotificationMessagesView>();
-            actionListNotificationMessages.Parameter<string>("listId").OptionalParameter = false;
-            actionListNotificationMessages.CollectionParameter<NotificationType>("types").OptionalParameter = false;
+            actionListNotificationMessages.Parameter<string>("listId").Required();
+            actionListNotificationMessages.CollectionParameter<NotificationType>("types").Required();
 
             // This GetViews is a function and so is called with GET. The same name on
             // CostAllocationDefinitions is an action and needs POST. Binding to different types
@@ -165,28 +165,28 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var getLantarioStorageModule = model.EntityType<StorageModule>().Collection.Action("AssignLantarioDataMatrixCode");
             getLantarioStorageModule
                 .Returns<LantarioStorageModuleView>();
-            getLantarioStorageModule.Parameter<string>("id").OptionalParameter = false;
-            getLantarioStorageModule.Parameter<string>("code").OptionalParameter = false;
+            getLantarioStorageModule.Parameter<string>("id").Required();
+            getLantarioStorageModule.Parameter<string>("code").Required();
 
             storageDeviceViews.EntityType.Collection.Action("GetUninitialized")
                 .ReturnsCollectionFromEntitySet<StorageDeviceView>("StorageDeviceViews");
 
             var applyConfiguration = storageDeviceViews.EntityType.Collection.Action("ApplyConfiguration")
                 .Returns<System.Web.Http.IHttpActionResult>();
-            applyConfiguration.Parameter<string>("filePath").OptionalParameter = false;
-            applyConfiguration.Parameter<string>("storageDeviceId").OptionalParameter = false;
-            applyConfiguration.CollectionParameter<string>("modules").OptionalParameter = true;
+            applyConfiguration.Parameter<string>("filePath").Required();
+            applyConfiguration.Parameter<string>("storageDeviceId").Required();
+            applyConfiguration.CollectionParameter<string>("modules").Optional();
 
             var previewConfiguration = storageDeviceViews.EntityType.Collection.Action("PreviewConfiguration")
                 .ReturnsFromEntitySet<StorageDeviceConfigurationPreview>("StorageDeviceConfigurationPreview");
-            previewConfiguration.Parameter<string>("storageDeviceId").OptionalParameter = false;
-            previewConfiguration.Parameter<string>("filePath").OptionalParameter = false;
+            previewConfiguration.Parameter<string>("storageDeviceId").Required();
+            previewConfiguration.Parameter<string>("filePath").Required();
 
             // Function parameters travel in the URL, for example
             // GetConfiguration(storageDeviceId='…'), rather than in a body.
             var getStorageDevicesConfiguration = storageDeviceViews.EntityType.Collection.Function("GetConfiguration")
                 .ReturnsCollectionFromEntitySet<StorageModuleInfoView>("StorageModuleInfoView");
-            getStorageDevicesConfiguration.Parameter<string>("storageDeviceId").OptionalParameter = false;
+            getStorageDevicesConfiguration.Parameter<string>("storageDeviceId").Required();
 
             // Everything registered on itemActions is bound to the ItemActions collection. The
             // action names here may repeat names bound to other sets, for example RestockFromList
@@ -214,15 +214,15 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             var getReceiveItemView = itemActions.Action("GetReceiveItemView")
                 .ReturnsCollection<ItemActionQuantityView>();
-            getReceiveItemView.Parameter<string>("listId").OptionalParameter = false;
+            getReceiveItemView.Parameter<string>("listId").Required();
 
             var getNotReceivedItemView = itemActions.Action("GetNotReceivedItemView")
                 .ReturnsCollection<ItemActionQuantityView>();
-            getNotReceivedItemView.Parameter<string>("listId").OptionalParameter = false;
+            getNotReceivedItemView.Parameter<string>("listId").Required();
 
             var getRestockItemView = itemActions.Action("GetRestockItemView").ReturnsCollection<ItemActionQuantityView>();
-            getRestockItemView.Parameter<string>("listId").OptionalParameter = false;
-            getRestockItemView.Parameter<string>("itemId").OptionalParameter = true;
+            getRestockItemView.Parameter<string>("listId").Required();
+            getRestockItemView.Parameter<string>("itemId").Optional();
 
             var getItemQuantityForRestock = itemActions.Action("ItemQuantitiesForRestock")
                 .ReturnsCollectionFromEntitySet<ItemAvailableQuantity>("ItemAvailableQuantity");
@@ -284,7 +284,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             restockFromList.CollectionParameter<VendingTransaction>("dataContext");
 
             var finishRestock = itemActions.Action("FinishRestock");
-            finishRestock.Parameter<string>("transactionId").OptionalParameter = false;
+            finishRestock.Parameter<string>("transactionId").Required();
 
             model.EntityType<ItemAssignmentStockLocationView>().Collection
                 .Action("GetByIds")
@@ -324,48 +324,48 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             collectionForItemAssignment
                 .Action("MoveSettings")
-                .EntityParameter<MoveSettingsInfo>("params").OptionalParameter = false;
+                .EntityParameter<MoveSettingsInfo>("params").Required();
 
             // Only the withdraw rows are required. A call may omit transactionId and dataContext.
             var withdrawFromList = collectionForItemAssignment
                 .Action("WithdrawFromList");
-            withdrawFromList.CollectionEntityParameter<WithdrawItem>("entities").OptionalParameter = false;
-            withdrawFromList.Parameter<string>("transactionId").OptionalParameter = true;
-            withdrawFromList.CollectionParameter<VendingTransaction>("dataContext").OptionalParameter = true;
+            withdrawFromList.CollectionEntityParameter<WithdrawItem>("entities").Required();
+            withdrawFromList.Parameter<string>("transactionId").Optional();
+            withdrawFromList.CollectionParameter<VendingTransaction>("dataContext").Optional();
 
             collectionForItemAssignment
                 .Action("CreateItemWithdrawList")
                 .Returns<LocationsListView<ItemLocationForWithdrawListView>>()
-                .Parameter<string>("itemId").OptionalParameter = false;
+                .Parameter<string>("itemId").Required();
 
             collectionForItemAssignment
                 .Action("CreateLocationWithdrawList")
                 .Returns<LocationsListView<ItemLocationForWithdrawListView>>()
-                .Parameter<string>("locationId").OptionalParameter = false;
+                .Parameter<string>("locationId").Required();
 
             collectionForItemAssignment
                 .Action("CreateSettingWithdrawList")
                 .Returns<LocationsListView<ItemLocationForWithdrawListView>>()
-                .Parameter<string>("assignmentId").OptionalParameter = false;
+                .Parameter<string>("assignmentId").Required();
 
             collectionForItemAssignment
                 .Action("DeleteMany")
-                .CollectionParameter<string>("entities").OptionalParameter = false;
+                .CollectionParameter<string>("entities").Required();
 
             // All three filters are optional, so a client may post any combination of them,
             // including none.
             var itemLocationAssignmentViews = collectionForItemAssignment.Action("ItemLocationAssignmentViews")
                 .ReturnsCollectionFromEntitySet<LocationAssignmentView>("ItemLocationAssignmentViews");
-            itemLocationAssignmentViews.Parameter<string>("itemId").OptionalParameter = true;
-            itemLocationAssignmentViews.Parameter<string>("locationId").OptionalParameter = true;
-            itemLocationAssignmentViews.Parameter<string>("rule").OptionalParameter = true;
+            itemLocationAssignmentViews.Parameter<string>("itemId").Optional();
+            itemLocationAssignmentViews.Parameter<string>("locationId").Optional();
+            itemLocationAssignmentViews.Parameter<string>("rule").Optional();
             
             model.EntitySet<ItemDeviceAssignmentView>("ItemQuantityPreferences")
                 .EntityType
                 .Collection
                 .Action("ItemDeviceAssignmentViews")
                 .ReturnsCollectionFromEntitySet<DeviceAssignmentView>("ItemDeviceAssignmentViews")
-                .Parameter<string>("locationId").OptionalParameter = true;
+                .Parameter<string>("locationId").Optional();
 
             // Returns a single LocationForRecycleView. Its key is configured further down, which
             // works because nothing is materialized until GetEdmModel at the end.
@@ -375,41 +375,41 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var createAdjustmentList = itemLocationForAdjustment
                 .Action("CreateAdjustmentList")
                 .ReturnsCollectionFromEntitySet<ItemLocationForAdjustmentView>("ItemLocationForAdjustmentViews");
-            createAdjustmentList.CollectionEntityParameter<AdjustItem>("list").OptionalParameter = false;
+            createAdjustmentList.CollectionEntityParameter<AdjustItem>("list").Required();
 
             var adjustmentList = itemLocationForAdjustment
                 .Action("AdjustmentList");
-            adjustmentList.Parameter<string>("itemId").OptionalParameter = false;
+            adjustmentList.Parameter<string>("itemId").Required();
             adjustmentList.ReturnsCollectionFromEntitySet<QuantitiesListView>("QuantitiesListViews");
 
             var adjustFromList = itemLocationForAdjustment
                 .Action("AdjustFromList");
-            adjustFromList.Parameter<string>("transactionId").OptionalParameter = true;
-            adjustFromList.CollectionEntityParameter<AdjustItem>("entities").OptionalParameter = false;
-            adjustFromList.CollectionParameter<VendingTransaction>("dataContext").OptionalParameter = true;
+            adjustFromList.Parameter<string>("transactionId").Optional();
+            adjustFromList.CollectionEntityParameter<AdjustItem>("entities").Required();
+            adjustFromList.CollectionParameter<VendingTransaction>("dataContext").Optional();
 
             // Tray operations bind to the TrayStockLocationView collection without a named entity
             // set for that type.
             var collectionForTray = model.EntityType<TrayStockLocationView>().Collection;
             collectionForTray
                 .Action("SaveMany")
-                .CollectionEntityParameter<TrayStockLocationView>("entities").OptionalParameter = false;
+                .CollectionEntityParameter<TrayStockLocationView>("entities").Required();
 
             var getForModule = collectionForTray
                 .Action("GetForModule");
             getForModule.ReturnsCollectionFromEntitySet<ItemAssignmentTrayStockLocationView>("ItemAssignmentTrayStockLocationViews");
-            getForModule.Parameter<string>("storageModuleId").OptionalParameter = false;
-            getForModule.Parameter<string>("storageDeviceId").OptionalParameter = false;
+            getForModule.Parameter<string>("storageModuleId").Required();
+            getForModule.Parameter<string>("storageDeviceId").Required();
 
             collectionForTray
                 .Action("DeleteAll")
-                .Parameter<string>("storageModuleId").OptionalParameter = false;
+                .Parameter<string>("storageModuleId").Required();
 
             model.EntityType<TrayStorageModuleView>()
                 .Collection
                 .Action("GetViews");
             getForModule.ReturnsCollectionFromEntitySet<TrayStorageModuleView>("TrayStorageModuleViews");
-            getForModule.Parameter<string>("storageDeviceId").OptionalParameter = false;
+            getForModule.Parameter<string>("storageDeviceId").Required();
 
             var serializedItems = model.EntitySet<SerializedItemInstanceView>("SerializedItems");
             serializedItems.EntityType.Collection
@@ -445,7 +445,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             model.EntityType<Item>().Ignore(x => x.InternalId);
             model.EntityType<Item>().Ignore(x => x.ItemQuantityPreferences);
             model.EntityType<Item>().Ignore(x => x.ItemQuantitySettings);
-            model.Ignore<Stock.Administration.ImportExport.ImportExportItem>();
+            model.Ignore<Eldatix.TorvaNia.Stock.Administration.ImportExport.ImportExportItem>();
 
             // quantity is declared as long, so it maps to Edm.Int64 in $metadata.
             var moveItemPath = model.EntityType<Item>().Collection.Action("MoveItem");
@@ -455,7 +455,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             moveItemPath.EntityParameter<SerializedItemInstanceView>("serializedItemInstance");
 
             var itemLocationCounts = model.EntityType<Item>().Collection.Action("ItemLocationCounts").ReturnsCollection<ItemLocationCountView>();
-            itemLocationCounts.CollectionParameter<string>("itemIds").OptionalParameter = false;
+            itemLocationCounts.CollectionParameter<string>("itemIds").Required();
 
             // PickFromList, RestockFromList and ReturnFromList follow one pattern: the entity rows
             // are required by convention, while transactionId and dataContext are optional.
@@ -465,12 +465,12 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             returnItemFromList.ReturnsCollectionFromEntitySet<Return>("Returns");        
             returnItemFromList.CollectionEntityParameter<Return>("entities");
             returnItemFromList.CollectionEntityParameter<SerializedItemInstanceView>("serializedItemInstances");
-            returnItemFromList.Parameter<string>("transactionId").OptionalParameter = true;
-            returnItemFromList.CollectionParameter<VendingTransaction>("dataContext").OptionalParameter = true;
+            returnItemFromList.Parameter<string>("transactionId").Optional();
+            returnItemFromList.CollectionParameter<VendingTransaction>("dataContext").Optional();
 
             var commentForReturnItems = returnItemActions.EntityType.Collection.Action("Comment");
             commentForReturnItems.Parameter<string>("comment");
-            commentForReturnItems.Parameter<string>("transactionId").OptionalParameter = true;
+            commentForReturnItems.Parameter<string>("transactionId").Optional();
             commentForReturnItems.CollectionParameter<string>("itemIds");
 
             // Comment is also declared on Returns and Restocks. Binding to each set gives every
@@ -480,12 +480,12 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var pickItemFromList = pickItemActionsList.EntityType.Collection.Action("PickFromList");
             pickItemFromList.ReturnsCollectionFromEntitySet<Pick>("Picks");
             pickItemFromList.CollectionEntityParameter<Pick>("entities");            
-            pickItemFromList.Parameter<string>("transactionId").OptionalParameter = true;
-            pickItemFromList.CollectionParameter<VendingTransaction>("dataContext").OptionalParameter = true;
+            pickItemFromList.Parameter<string>("transactionId").Optional();
+            pickItemFromList.CollectionParameter<VendingTransaction>("dataContext").Optional();
 
             var commentForPickItems = pickItemActionsList.EntityType.Collection.Action("Comment");
             commentForPickItems.Parameter<string>("comment");
-            commentForPickItems.Parameter<string>("transactionId").OptionalParameter = true;
+            commentForPickItems.Parameter<string>("transactionId").Optional();
             commentForPickItems.CollectionParameter<string>("itemIds");
 
             model.EntitySet<Return>("Returns");
@@ -499,23 +499,23 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             restockItemFromList.ReturnsCollectionFromEntitySet<Restock>("Restocks");
             restockItemFromList.CollectionEntityParameter<ItemLocationForRestockView>("entities");
             restockItemFromList.CollectionEntityParameter<SerializedItemInstanceView>("serializedItemInstances");
-            restockItemFromList.Parameter<string>("transactionId").OptionalParameter = true;
-            restockItemFromList.CollectionParameter<VendingTransaction>("dataContext").OptionalParameter = true;
+            restockItemFromList.Parameter<string>("transactionId").Optional();
+            restockItemFromList.CollectionParameter<VendingTransaction>("dataContext").Optional();
 
             var commentForRestockItems = restockActions.EntityType.Collection.Action("Comment");
             commentForRestockItems.Parameter<string>("comment");
-            commentForRestockItems.Parameter<string>("transactionId").OptionalParameter = true;
+            commentForRestockItems.Parameter<string>("transactionId").Optional();
             commentForRestockItems.CollectionParameter<string>("itemIds");
 
             // Unlike the list actions, Finish requires a transactionId.
             var finishRestockItemActions = restockActions.EntityType.Collection.Action("Finish");
-            finishRestockItemActions.Parameter<string>("transactionId").OptionalParameter = false;
+            finishRestockItemActions.Parameter<string>("transactionId").Required();
 
             var scrapItemActions = model.EntitySet<Scrap>("Scraps");
             var scrapPostMany = scrapItemActions.EntityType.Collection.Action("PostMany");
             scrapPostMany.ReturnsCollectionFromEntitySet<Scrap>("Scraps");
             scrapPostMany.CollectionEntityParameter<Scrap>("entities");
-            scrapPostMany.Parameter<string>("transactionId").OptionalParameter = true;
+            scrapPostMany.Parameter<string>("transactionId").Optional();
 
             // LocationForRecycleView uses LocationId and ItemRestockWithoutOrderView uses ItemId.
             // Neither follows the Id/<TypeName>Id convention.
@@ -530,24 +530,24 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             // requires an argument, itemId.
             var availableForPick = model.EntityType<Item>().Collection.Action("AvailableForPick");
             availableForPick.ReturnsCollectionFromEntitySet<AvailableForPickView>("AvailableForPickView");
-            availableForPick.CollectionParameter<string>("definitionIds").OptionalParameter = true;
-            availableForPick.Parameter<string>("locationId").OptionalParameter = true;
+            availableForPick.CollectionParameter<string>("definitionIds").Optional();
+            availableForPick.Parameter<string>("locationId").Optional();
             var getNotAssignedItemsForPick = model.EntityType<Item>().Collection.Action("NotAssignedItemsForPick");
             getNotAssignedItemsForPick.ReturnsCollectionFromEntitySet<AvailableForPickView>("AvailableForPickView");
-            getNotAssignedItemsForPick.CollectionParameter<string>("definitionIds").OptionalParameter = true;
+            getNotAssignedItemsForPick.CollectionParameter<string>("definitionIds").Optional();
             var getItemById = model.EntityType<Item>().Collection.Action("GetItemById");
             getItemById.ReturnsCollectionFromEntitySet<AvailableForPickView>("AvailableForPickView");
-            getItemById.CollectionParameter<string>("definitionIds").OptionalParameter = true;
-            getItemById.Parameter<string>("itemId").OptionalParameter = false;
-            getItemById.Parameter<string>("locationId").OptionalParameter = true;
+            getItemById.CollectionParameter<string>("definitionIds").Optional();
+            getItemById.Parameter<string>("itemId").Required();
+            getItemById.Parameter<string>("locationId").Optional();
             model.EntityType<Item>().Collection.Action("GetPicksForUser")
                 .ReturnsCollectionFromEntitySet<PicksForUserView>("PicksForUserView");
             var getPicksForItem = model.EntityType<Pick>().Collection
                 .Action("GetPicksForItem");
             getPicksForItem.ReturnsCollectionFromEntitySet<PicksForItemView>("PicksForItemView");
-            getPicksForItem.Parameter<string>("itemId").OptionalParameter = false;
+            getPicksForItem.Parameter<string>("itemId").Required();
             var getItemPicksInfo = model.EntityType<Pick>().Collection.Action("GetItemPicksInfo").Returns<ItemPicksInfoView>();
-            getItemPicksInfo.Parameter<PickInfoParameter>("data").OptionalParameter = false;
+            getItemPicksInfo.Parameter<PickInfoParameter>("data").Required();
             model.EntityType<Item>().Collection.Action("GetItemLocationAsssigmentForListView").ReturnsCollectionFromEntitySet<ItemLocationAsssigmentForListView>("ItemLocationAsssigmentForListView");
 
             // All relation lookups share one signature: an itemId, a definitionIds collection and
@@ -574,7 +574,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             getRelationsSummary.CollectionParameter<string>("definitionIds");
 
             model.EntityType<Item>().Collection.Action("AreMatchingItemsAvailable")
-                .Returns<bool>().Parameter<string>("itemId").OptionalParameter = false;
+                .Returns<bool>().Parameter<string>("itemId").Required();
 
             var getPickForReturn = model.EntityType<Pick>().Collection.Action("AvailablePicksForReturn");
             getPickForReturn.ReturnsCollectionFromEntitySet<AvailablePickForReturnView>("AvailablePickForReturnView");
@@ -582,14 +582,14 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             getPickForReturn.Parameter<bool>("filterByUser");
 
             var getItemPhoto = model.EntityType<Item>().Collection.Function("Image").Returns<System.Web.Http.IHttpActionResult>();
-            getItemPhoto.Parameter<string>("itemId").OptionalParameter = false;
+            getItemPhoto.Parameter<string>("itemId").Required();
 
             // locationAssignments must be sent, while the device assignment and serialized
             // instances may be left out.
             var createAssignments = model.EntityType<Item>().Collection.Action("PostManyAssignments");
-            createAssignments.CollectionEntityParameter<ItemLocationAssignmentView>("locationAssignments").OptionalParameter = false;
-            createAssignments.EntityParameter<ItemDeviceAssignmentView>("deviceAssignment").OptionalParameter = true;
-            createAssignments.CollectionEntityParameter<SerializedItemInstanceView>("serializedItemInstances").OptionalParameter = true;
+            createAssignments.CollectionEntityParameter<ItemLocationAssignmentView>("locationAssignments").Required();
+            createAssignments.EntityParameter<ItemDeviceAssignmentView>("deviceAssignment").Optional();
+            createAssignments.CollectionEntityParameter<SerializedItemInstanceView>("serializedItemInstances").Optional();
 
             var getSerializedOverview = model.EntityType<Item>().Collection.Action("SerializedOverview").Returns<SerializedItemInstanceOverview>();
             getSerializedOverview.Parameter<string>("itemId");
@@ -602,8 +602,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             var createReturnAction = model.EntityType<Return>().Collection.Action("CreateList");
             createReturnAction.Returns<LocationsListView<ItemLocationForReturnView>>();
-            createReturnAction.Parameter<string>("typeOfReturn").OptionalParameter = false;
-            createReturnAction.CollectionParameter<PickForReturnView>("picks").OptionalParameter = false;
+            createReturnAction.Parameter<string>("typeOfReturn").Required();
+            createReturnAction.CollectionParameter<PickForReturnView>("picks").Required();
 
             var updateReturnAction = model.EntityType<Return>().Collection.Action("UpdateList");
             updateReturnAction.Returns<LocationsListView<ItemLocationForReturnView>>();
@@ -621,7 +621,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             var getItemQuantityForRestockAction = model.EntityType<Item>().Collection.Action("ItemQuantitiesForRestock");
             getItemQuantityForRestockAction.ReturnsCollectionFromEntitySet<ItemAvailableQuantity>("ItemAvailableQuantity");
-            getItemQuantityForRestockAction.CollectionEntityParameter<ItemRestockQuantity>("items").OptionalParameter = false;
+            getItemQuantityForRestockAction.CollectionEntityParameter<ItemRestockQuantity>("items").Required();
 
             // Create takes a plain string collection named keys and returns the created
             // inventories from the Inventories set.

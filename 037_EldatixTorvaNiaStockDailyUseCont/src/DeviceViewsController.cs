@@ -4,7 +4,7 @@ using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Configuration;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Application.Security;
 using Eldatix.TorvaNia.Configuration;
@@ -54,10 +54,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             // Deactivated and not-ready locations are included, so items there can still be
             // counted. Deactivated items are removed by the filter below.
             var data =
-                _dailyUseItemLocationAssignmentService.GetEntitiesViews(deviceId, includeLocationDeactivated: true,
-                        includeLocationNotReadyForUse: true)
+                _dailyUseItemLocationAssignmentService.GetEntitiesIncludedViews(deviceId)
                     .Where(
-                        assignment =>  (int)assignment.Item.Status != (int)ItemStatus.Deactivated && assignment.Location.StorageDevice.DeviceId == deviceId)
+                        assignment =>  assignment.Item.Status != Eldatix.TorvaNia.Stock.Lookups.ItemStatus.Deactivated && assignment.Location.StorageDevice.DeviceId == deviceId)
                     ;
 
             return _inventoryTransformationService.Transform(data);

@@ -8,7 +8,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Transactions;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using Eldatix.TorvaNia.Application;
@@ -22,7 +22,6 @@ using Eldatix.TorvaNia.Infrastructure.Application;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Security.Extensions;
 using Eldatix.TorvaNia.Security.Proxy;
-using Eldatix.TorvaNia.Security.Roles;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation;
@@ -35,6 +34,7 @@ using Eldatix.TorvaNia.Stock.DailyUse.Lookups;
 using Eldatix.TorvaNia.Stock.Lookups;
 using SerializedItemInstanceView = Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views.SerializedItemInstanceView;
 using Eldatix.TorvaNia.Domain.Model;
+using IdentityModel.Client;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {
@@ -535,8 +535,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var serializedItemInstances = parameters.ContainsKey(ItemsController.SerializedItemInstancesParameterName) ? ((IEnumerable<SerializedItemInstanceView>)parameters[ItemsController.SerializedItemInstancesParameterName]) : null;
             var itemDeviceAssignment = (DailyUseItemDeviceAssignment)parameters[ItemDeviceAssignmentParameterName];
 
-            var validationResults = this._itemLocationAssignmentValidationService.ValidateBeforeAddOrUpdate(assignments,
-                serializedItemInstances, Request.GetDeviceId());
+            var validationResults = this._itemLocationAssignmentValidationService.ValidateBeforeAddOrUpdateMany(assignments);
 
             // Only critical results block the save, and only they are returned with the 400.
             if (validationResults.Any(x => x.Value.IsCritical))

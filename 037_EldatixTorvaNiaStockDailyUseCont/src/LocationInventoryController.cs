@@ -17,9 +17,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
     using Security;
 
-    using LocationInventoryService = Stock.Services.DailyUse.LocationInventoryService;
+    using LocationInventoryService = Eldatix.TorvaNia.Stock.Services.DailyUse.LocationInventoryService;
 
-    public class LocationInventoryController : System.Web.OData.ODataController
+    public class LocationInventoryController : Microsoft.AspNet.OData.ODataController
     {
         internal const string ItemIdParameterName            = "itemId";
         internal const string LocationIdParameterName        = "locationId";

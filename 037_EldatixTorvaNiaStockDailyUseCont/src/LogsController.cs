@@ -140,14 +140,14 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var deviceId = Request.GetDeviceId() ?? String.Empty;
 
             var logEvent = isError
-                           ? SystemEvent.CreateSystemWarningEvent(EventCategory.Login,
+                           ? SystemEvent.CreateSystemWarningEvent(EventCategory.SFIUserLogin,
                                                                   "AccessControl",
                                                                   "Authentication",
                                                                   deviceId,
                                                                   message,
                                                                   username,
                                                                   userFullName)
-                           : SystemEvent.CreateSystemInfoEvent(EventCategory.Login,
+                           : SystemEvent.CreateSystemInfoEvent(EventCategory.SFIUserLogin,
                                                                "AccessControl",
                                                                "Authentication",
                                                                deviceId,

@@ -1,5 +1,5 @@
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 
 using Eldatix.TorvaNia.Application;
 using Eldatix.TorvaNia.Application.Extensions;

@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Application.Security;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
@@ -58,7 +58,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
          // Items are filtered one by one with the caller's per-item access check, so the result is
          // true only when at least one available item passes it. AsEnumerable runs that check in
          // memory, and Any stops at the first item that passes.
-         return _service.ItemsAvailableForRestockWithoutOrder(Request.GetDeviceId()).AsEnumerable().Where(x => Request.CheckAccess("GetShopFloorInterface", nameof(Stock.Item), x.Id)).Any();
+         return _service.ItemsAvailableForRestockWithoutOrder(Request.GetDeviceId()).AsEnumerable().Where(x => Request.CheckAccess("GetShopFloorInterface", nameof(Eldatix.TorvaNia.Stock.Item), x.Id)).Any();
         }
 
         [HttpPost]

@@ -5,8 +5,8 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 
 using System.Linq;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;

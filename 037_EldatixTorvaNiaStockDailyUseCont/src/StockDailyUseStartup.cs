@@ -1,7 +1,10 @@
 using Autofac;
 using Autofac.Integration.WebApi;
 using IdentityServer3.AccessTokenValidation;
+using Microsoft.OData;
 using Microsoft.OData.Edm;
+using Microsoft.OData.UriParser;
+using Microsoft.AspNet.OData;
 using Newtonsoft.Json.Converters;
 using Owin;
 using Eldatix.TorvaNia.Application;
@@ -13,23 +16,23 @@ using Eldatix.TorvaNia.Application.Security.Contracts;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Events.Services.Filters;
 using Eldatix.TorvaNia.Infrastructure.Application;
-using Eldatix.TorvaNia.Infrastructure.Owin;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Cors;
 using System.Web.Http.ExceptionHandling;
 using System.Web.Http.Filters;
-using System.Web.OData.Extensions;
-using System.Web.OData.Formatter;
-using System.Web.OData.Formatter.Deserialization;
-using System.Web.OData.Formatter.Serialization;
-using System.Web.OData.Routing;
-using System.Web.OData.Routing.Conventions;
+using Microsoft.AspNet.OData.Extensions;
+using Microsoft.AspNet.OData.Formatter;
+using Microsoft.AspNet.OData.Formatter.Deserialization;
+using Microsoft.AspNet.OData.Formatter.Serialization;
+using Microsoft.AspNet.OData.Routing;
+using Microsoft.AspNet.OData.Routing.Conventions;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {
@@ -93,12 +96,13 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             _config.Filters.Add(new AuthorizeAttribute());
 
-            _config.EnableEnumPrefixFree(true);
-            _config.EnableUnqualifiedNameCall(true);
-            IList<ODataMediaTypeFormatter> ODataFormatters = ODataMediaTypeFormatters.Create(
-            new AuthorizedEntitySerializerProvider(GetAction, accessControlProvider), // custom serializers
-            new DefaultODataDeserializerProvider());
-            _config.Formatters.InsertRange(0, ODataFormatters);
+            // OData 7: enum values without their type prefix and unqualified operation names are taken by the route's URI
+            // resolver, and the OData controllers' own formatters find the authorizing serializer in the route's services
+            // (below). Requests on the Web API routes get services that write no OData payload. No query option is allowed
+            // on a property unless enabled; OData 5 allowed them all.
+            _config.Count().Filter().OrderBy().Expand().Select().MaxTop(null);
+            _config.EnableDependencyInjection(builder => builder.AddService<ODataSerializerProvider>(ServiceLifetime.Singleton,
+                sp => new NoODataPayloadSerializerProvider(sp)));
             _config.MapHttpAttributeRoutes();
 
             SwaggerConfig.Register(_config);
@@ -107,10 +111,16 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             _config.MapODataServiceRoute(
                 "OData",                  // route name
                 "",          // odata path prefix           
-                edmModel,
-                new BackslashAndSlashEscapeODataPathHandler(),
-                // Handles forward and backward slash escaping in odata keys. This can only handle a single "/" or "\"
-                ODataRoutingConventions.CreateDefaultWithAttributeRouting(_config, edmModel));
+                builder => builder
+                    .AddService(ServiceLifetime.Singleton, sp => edmModel)
+                    // Handles forward and backward slash escaping in odata keys. This can only handle a single "/" or "\"
+                    .AddService<IODataPathHandler>(ServiceLifetime.Singleton, sp => new KnownSegmentsODataPathHandler())
+                    .AddService<IEnumerable<IODataRoutingConvention>>(ServiceLifetime.Singleton,
+                        sp => ODataRoutingConventions.CreateDefaultWithAttributeRouting("OData", _config))
+                    .AddService<ODataUriResolver>(ServiceLifetime.Singleton, sp => new UnqualifiedCallAndEnumPrefixFreeResolver())
+                    .AddService<ODataSerializerProvider>(ServiceLifetime.Singleton,
+                        sp => new AuthorizedEntitySerializerProvider(sp, GetAction, accessControlProvider)) // custom serializers
+                    .AddService<ODataDeserializerProvider>(ServiceLifetime.Singleton, sp => new DefaultODataDeserializerProvider(sp)));
 
             // Map default HTTP route after the OData route; otherwise, we end up with 
             // two OData routes: one with prefix ("odata/<ODATA ROUTE>") thanks to the custom routing conventions,
@@ -161,6 +171,39 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             {
                 databaseManagement.Migrate();
             }
+        }
+
+        /// <summary>
+        /// Reads OData paths as the OData version the controllers were written for, as the settings start does: keys in
+        /// parentheses only, and a path with a segment the model does not know (such as "Items/ItemLocationCounts") is
+        /// no OData path and goes to the Web API routes.
+        /// </summary>
+        private sealed class KnownSegmentsODataPathHandler : BackslashAndSlashEscapeODataPathHandler
+        {
+            public KnownSegmentsODataPathHandler()
+            {
+                UrlKeyDelimiter = ODataUrlKeyDelimiter.Parentheses;
+            }
+
+            public override Microsoft.AspNet.OData.Routing.ODataPath Parse(string serviceRoot, string odataPath, IServiceProvider requestContainer)
+            {
+                var path = base.Parse(serviceRoot, odataPath, requestContainer);
+                return path != null && path.Segments.OfType<UnresolvedPathSegment>().Any() ? null : path;
+            }
+        }
+
+        /// <summary>
+        /// The serializers of requests on the Web API routes: none, so the OData formatters leave their answers (errors
+        /// included) to the other formatters.
+        /// </summary>
+        private sealed class NoODataPayloadSerializerProvider : DefaultODataSerializerProvider
+        {
+            public NoODataPayloadSerializerProvider(IServiceProvider rootContainer)
+                : base(rootContainer)
+            {
+            }
+
+            public override ODataSerializer GetODataPayloadSerializer(Type type, HttpRequestMessage request) => null;
         }
 
         /// <summary>

@@ -16,8 +16,8 @@ using Eldatix.TorvaNia.Stock.Lookups;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {

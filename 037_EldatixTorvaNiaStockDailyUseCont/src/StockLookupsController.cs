@@ -2,8 +2,8 @@ using Eldatix.TorvaNia.Application;
 using Eldatix.TorvaNia.Infrastructure;
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {

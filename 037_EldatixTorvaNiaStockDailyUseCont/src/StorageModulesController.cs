@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Security.Principal;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.Application.Extensions;
@@ -15,7 +15,7 @@ using Eldatix.TorvaNia.Stock.Contracts.Services;
 namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 {
     public class StorageModulesController : DailyUseEntityController<
-        Data.DailyUseStorageModule,
+        DailyUseStorageModule,
         Eldatix.TorvaNia.Stock.StorageModule,
         StorageModuleView>
     {

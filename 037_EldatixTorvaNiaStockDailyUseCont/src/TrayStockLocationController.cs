@@ -4,7 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Domain.Model.EventSource;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;

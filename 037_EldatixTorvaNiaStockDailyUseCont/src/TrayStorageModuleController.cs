@@ -2,7 +2,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation;
@@ -73,9 +73,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             return Ok(storageModule);
         }
 
-        private Data.DailyUseStorageModule Transform(TrayStorageModuleView view)
+        private DailyUseStorageModule Transform(TrayStorageModuleView view)
         {
-            var moduleData = new Data.DailyUseStorageModule();
+            var moduleData = new DailyUseStorageModule();
             _copier.CopyProperties(view, moduleData);
             return moduleData;
         }

@@ -7,7 +7,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Transactions;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
 
 using Eldatix.TorvaNia.Application.Extensions;
 using Eldatix.TorvaNia.Application.Security;
@@ -386,7 +386,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var executionStrategy = new SuspendableSqlAzureExecutionStrategy();
 
             return executionStrategy
-                .Execute(() =>
+                .Execute<IHttpActionResult>(() =>
                 {
                     // The scope is created inside the delegate, so each time the execution
                     // strategy runs the delegate it gets its own transaction.

@@ -120,7 +120,8 @@ namespace Eldatix.TorvaNia.Events.Contracts
         SystemFailure = 107,
         APSAdmin = 108,
         Accessories = 109,
-        TcpBulkSynchronization = 110
+        TcpBulkSynchronization = 110,
+        Service = 111
     }
 
     /// <summary>

@@ -151,7 +151,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
             {
                 using (var tasksScope = _tasksContainer.BeginLifetimeScope())
                 {
-                    tasksScope.Resolve<ITasksService>().AddSynchronizeTask(customerId, deviceId, DateTimeOffset.MinValue);
+                    tasksScope.Resolve<ITasksService>().AddSynchronizeTask(customerId, deviceId, scheduledTime: DateTimeOffset.MinValue);
                 }
             });
         }

@@ -8,7 +8,7 @@ using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Events.Services;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.DependencyInjection;
+using Eldatix.TorvaNia.Infrastructure.Autofac;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Notifications.Client;
 using Eldatix.TorvaNia.Notifications.Client.Contracts;

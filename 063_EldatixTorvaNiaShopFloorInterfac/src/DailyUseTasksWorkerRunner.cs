@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using Eldatix.TorvaNia.AccessControl.Client;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Data;
 using Eldatix.TorvaNia.AccessControl.Proxies;
+using Eldatix.TorvaNia.Application.Workflows.Tasks;
 using Eldatix.TorvaNia.Application.Workflows.Workers;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Services;
@@ -26,10 +27,9 @@ using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Synchronization;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts;
-using Eldatix.TorvaNia.Stock.DailyUse.Logging.Retry;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 using Eldatix.TorvaNia.Workflows.Commands;
-using static Eldatix.TorvaNia.Security.ClaimsPrincipalExtensions;
 using static Eldatix.TorvaNia.Security.UserExtensions;
 using static Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks.TaskServiceExtensions;
 
@@ -60,7 +60,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
         {
             // Task-related services come from this container and workflow services from the one
             // passed in.
-            var container = DailyUseTaskContainerBuilder.Build(isConnectivityTest: false);
+            var container = DailyUseTaskContainerBuilder.Build(isPerRequest: false);
 
             // The configured interval is truncated to whole milliseconds.
             var workerInterval = (int)ApplicationConfiguration.TasksInterval.TotalMilliseconds;
@@ -75,13 +75,13 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
 
             var tasksToScheduleType1 = new[]
                                        {
-                                           RunnableTasks.SynchronizeDataTask.ToString(),
-                                           RunnableTasks.SynchronizeDataFinishTask.ToString(),
-                                           RunnableTasks.PackSendTask.ToString(),
-                                           RunnableTasks.SynchronizePoliciesTask.ToString()
+                                           RunnableTasks.SynchronizeTask.ToString(),
+                                           RunnableTasks.SynchronizeMatchingItems.ToString(),
+                                           RunnableTasks.SendEmailTask.ToString(),
+                                           RunnableTasks.SynchronizePolicies.ToString()
                                        };
 
-            var tasksToScheduleType2 = new[] { RunnableTasks.SynchronizeBatchTask.ToString() };
+            var tasksToScheduleType2 = new[] { RunnableTasks.SynchronizeChanges.ToString() };
 
             var workersCount = ConnectivitySettings.Instance.IsOnPremise
                                    ? ScalabilitySettings.Instance.ConcurrentSynchronizationCount
@@ -139,8 +139,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                     MaximalNumberOfWorkersPerType = workersCount,
                     NonConcurrentCustomerTasks = new Dictionary<string, string[]>()
                                                   {
-                                                      [RunnableTasks.SynchronizeBatchTask.ToString()] = new[]{ RunnableTasks.SynchronizeDataTask.ToString()},
-                                                      [RunnableTasks.SynchronizeDataTask.ToString()] = new[]{ RunnableTasks.SynchronizeBatchTask.ToString()}
+                                                      [RunnableTasks.SynchronizeChanges.ToString()] = new[]{ RunnableTasks.SynchronizeTask.ToString()},
+                                                      [RunnableTasks.SynchronizeTask.ToString()] = new[]{ RunnableTasks.SynchronizeChanges.ToString()}
                                                   }
                 });
             // Polls at half the main interval by integer division, so 5000 ms becomes 2500 ms.
@@ -158,8 +158,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                     MaximalNumberOfWorkersPerType = workersCount,
                     NonConcurrentCustomerTasks = new Dictionary<string, string[]>()
                                                   {
-                                                      [RunnableTasks.SynchronizeBatchTask.ToString()] = new[]{ RunnableTasks.SynchronizeDataTask.ToString()},
-                                                      [RunnableTasks.SynchronizeDataTask.ToString()] = new[]{ RunnableTasks.SynchronizeBatchTask.ToString()}
+                                                      [RunnableTasks.SynchronizeChanges.ToString()] = new[]{ RunnableTasks.SynchronizeTask.ToString()},
+                                                      [RunnableTasks.SynchronizeTask.ToString()] = new[]{ RunnableTasks.SynchronizeChanges.ToString()}
                                                   }
                 });
 
@@ -269,7 +269,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                     resultBuilder.AppendLineWithTime($"Scheduling synchronization tasks for customer '{customerId}'.");
                     // The customer claim is set on the current principal before this customer's
                     // devices are looked up and scheduled.
-                    EnsureCustomerIdClaimForService(Thread.CurrentPrincipal, customerId);
+                    Thread.CurrentPrincipal.EnsureCustomerIdClaimForService(customerId);
                     // Spreads customers over a 5-minute window by id. Customer 13 starts 3 minutes
                     // after now. A negative id would give a negative offset, because % keeps the
                     // sign of the dividend.
@@ -287,7 +287,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                                     var deviceSynchronizationStartTime = !ConnectivitySettings.Instance.IsOnPremise
                                                                                             ? now.AddMinutes(scheduleTimeMinutes).AddSeconds(Math.Abs(deviceId.GetHashCode() % TimeSpan.FromMinutes(1).TotalSeconds))
                                                                                             : now;
-                                    return x.AddSynchronizeTask(customerId, deviceId, startTime: deviceSynchronizationStartTime);
+                                    return x.AddSynchronizeTask(customerId, deviceId, scheduledTime: deviceSynchronizationStartTime);
                                 },
                                 $"{customerId}:{deviceId} device");
                     }
@@ -312,24 +312,24 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
         public static void RemoveNotProcessedTasks(int retryNumber = 0)
         {
             var resultBuilder = new StringBuilder(Environment.NewLine);
-            var taskNames = new[] { RunnableTasks.SynchronizeDataTask.ToString(), RunnableTasks.SynchronizeDataFinishTask.ToString(), RunnableTasks.PackSendTask.ToString(), RunnableTasks.SynchronizePoliciesTask.ToString() };
+            var taskNames = new[] { RunnableTasks.SynchronizeTask.ToString(), RunnableTasks.SynchronizeMatchingItems.ToString(), RunnableTasks.SendEmailTask.ToString(), RunnableTasks.SynchronizePolicies.ToString() };
 
             try
             {
                 var stopwatch = Stopwatch.StartNew();
                 resultBuilder.AppendLineWithTime("Starting to remove not processed tasks " + string.Join(", ", taskNames));
 
-                var container = DailyUseTaskContainerBuilder.Build(isConnectivityTest: false);
+                var container = DailyUseTaskContainerBuilder.Build(isPerRequest: false);
 
                 using (var scope = container.BeginLifetimeScope())
                 {
                     var taskService = scope.Resolve<ITasksService>();
-                    // && binds tighter than ||, so SynchronizeBatchTask entries are removed
-                    // whatever their status, including Processed. The other listed names are
-                    // removed only when not Processed.
+                    // && binds tighter than ||, so SynchronizeChanges entries are removed
+                    // whatever their status, including Completed. The other listed names are
+                    // removed only when not Completed.
                     var tasks = taskService.Get()
-                                           .Where(x => x.Status != RunnableTaskStatus.Processed && taskNames.Contains(x.Name)
-                                                       || x.Name == RunnableTasks.SynchronizeBatchTask.ToString())
+                                           .Where(x => x.Status != TorvaNia.Tasks.Contracts.TaskStatus.Completed && taskNames.Contains(x.Name)
+                                                       || x.Name == RunnableTasks.SynchronizeChanges.ToString())
                                            .ToArray();
                     foreach (var task in tasks)
                     {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using Eldatix.TorvaNia.Domain.Model;
-using Eldatix.TorvaNia.Domain.Model.DailyUse;
-using Eldatix.TorvaNia.Domain.Model.DailyUse.Events;
 using Eldatix.TorvaNia.Events.Client;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Cloud;

@@ -7,7 +7,7 @@ namespace Eldatix.TorvaNia.Stock.Contracts
     using TorvaNia.Domain.Services;
     using TorvaNia.Infrastructure;
     using TorvaNia.Infrastructure.Cloud;
-    using Eldatix.AP.Common.Commands;
+    using TorvaNia.Workflows.Commands;
 
     using DailyUse;
 

@@ -6,5 +6,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
     public class StockDailyUseClientFactory : IStockDailyUseClientFactory
     {
         public StockDailyUseClient Create(string deviceId = null, string accessToken = null) => new StockDailyUseClient(deviceId, accessToken);
+
+        public IStockDailyUseIntegrationClient CreateIntegrationClient() => new StockDailyUseIntegrationClient();
     }
 }

@@ -11,7 +11,7 @@ using Eldatix.TorvaNia.Security;
 
 namespace Eldatix.TorvaNia.Infrastructure
 {
-    public abstract class EntityDbRepositoryBase<TEntity> : ReadOnlyDbRepository<TEntity>, ICustomerRepository<TEntity>, IEntityRepository<TEntity>
+    public abstract class EntityDbRepositoryBase<TEntity> : ReadOnlyDbRepository<TEntity>, ICustomerRepository<TEntity>, IEntityRepository<TEntity>, ICustomerDeletable
      where TEntity : EntityBase
     {
         protected const string System = "system";

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
+using System.Threading;
 using Eldatix.TorvaNia.AccessControl.Client.Proxies;
+using Eldatix.TorvaNia.AccessControl.Proxies;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Security.Proxy;
@@ -22,6 +24,8 @@ namespace Eldatix.TorvaNia.AccessControl.Client
         Task<IEnumerable<UserGroupProxy>> GetUserGroupsAsync();
 
         Task<CustomerMaxDeviceInfoProxy> GetCustomerMaxDeviceInfo(int customerId);
+
+        Task<CustomerProxy> GetCustomerAsync();
     }
 
     public interface IAccessControlClientFactory
@@ -78,6 +82,15 @@ namespace Eldatix.TorvaNia.AccessControl.Client
         {
             return JsonConvert.DeserializeObject<CustomerMaxDeviceInfoProxy>(
                 await GetStringAsync($"Customers({customerId})/MaxDeviceInfo").ConfigureAwait(false));
+        }
+
+        /// <summary>
+        /// The customer of the current principal.
+        /// </summary>
+        public async Task<CustomerProxy> GetCustomerAsync()
+        {
+            return JsonConvert.DeserializeObject<CustomerProxy>(
+                await GetStringAsync($"Customers({Thread.CurrentPrincipal.GetCustomerId()})").ConfigureAwait(false));
         }
 
         private static async Task<string> GetStringAsync(string relativeUri)

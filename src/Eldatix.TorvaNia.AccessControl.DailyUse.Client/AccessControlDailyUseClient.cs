@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
@@ -46,6 +48,37 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Client
                 response.EnsureSuccessStatusCode();
 
                 return JsonConvert.DeserializeObject<OneTimeCredentialProxy>(content);
+            }
+        }
+
+        public Task<IEnumerable<UserViewProxy>> GetUsersAsync(CancellationToken cancellationToken = default(CancellationToken))
+        {
+            return GetValuesAsync<UserViewProxy>("UserViews", cancellationToken);
+        }
+
+        public Task<IEnumerable<UserGroupViewProxy>> GetUserGroupsAsync(CancellationToken cancellationToken = default(CancellationToken))
+        {
+            return GetValuesAsync<UserGroupViewProxy>("UserGroupViews", cancellationToken);
+        }
+
+        public async Task<UserViewProxy> GetUserAsync(string name, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            var users = await GetValuesAsync<UserViewProxy>($"UserViews?$filter=Name eq '{Uri.EscapeDataString(name.Replace("'", "''"))}'", cancellationToken).ConfigureAwait(false);
+            return users.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Reads an OData entity set, whose body wraps the entities as { "value": [...] }.
+        /// </summary>
+        private static async Task<IEnumerable<T>> GetValuesAsync<T>(string entitySet, CancellationToken cancellationToken)
+        {
+            using (var client = await CreateClientAsync(cancellationToken).ConfigureAwait(false))
+            {
+                var response = await client.GetAsync(entitySet, cancellationToken).ConfigureAwait(false);
+                response.EnsureSuccessStatusCode();
+
+                var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                return JsonConvert.DeserializeAnonymousType(content, new { value = new T[0] }).value;
             }
         }
 

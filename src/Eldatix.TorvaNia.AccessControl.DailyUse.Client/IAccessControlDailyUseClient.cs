@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -15,6 +16,21 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Client
         /// throws OneTimeAccessException when no single user owns it.
         /// </summary>
         Task<OneTimeCredentialProxy> CreateOneTimeAccessAsync(string key, int keyType);
+
+        /// <summary>
+        /// The customer's users (UserViews).
+        /// </summary>
+        Task<IEnumerable<UserViewProxy>> GetUsersAsync(CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>
+        /// The customer's user groups (UserGroupViews).
+        /// </summary>
+        Task<IEnumerable<UserGroupViewProxy>> GetUserGroupsAsync(CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>
+        /// The customer's user who signs in with that name; null when there is none.
+        /// </summary>
+        Task<UserViewProxy> GetUserAsync(string name, CancellationToken cancellationToken = default(CancellationToken));
     }
 
     /// <summary>

@@ -69,5 +69,26 @@ namespace Eldatix.TorvaNia.Infrastructure.OData
                 throw new HttpRequestException(string.IsNullOrEmpty(ex.Response) ? ex.Message : ex.Response, ex);
             }
         }
+
+        /// <summary>
+        /// A request the service refused surfaces as an ODataException (a NotFoundException for 404)
+        /// that carries the status and the service's answer.
+        /// </summary>
+        public static async Task<T> WrapODataRequestExceptionAsync<T>(Func<Task<T>> action)
+        {
+            try
+            {
+                return await action().ConfigureAwait(false);
+            }
+            catch (WebRequestException ex)
+            {
+                if (ex.Code == System.Net.HttpStatusCode.NotFound)
+                {
+                    throw new NotFoundException(ex.Response, ex);
+                }
+
+                throw new ODataException(ex.Code, ex.Response, ex);
+            }
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace Eldatix.TorvaNia.Workflows.Commands
     /// </summary>
     public abstract class SuccessorHandlerCommand : AP.Common.Commands.SuccessorHandlerCommand, IExecCommand
     {
-        protected CancellationToken Token { get; private set; }
+        protected CancellationToken Token { get; set; }
 
         public void Execute(CancellationToken token)
         {

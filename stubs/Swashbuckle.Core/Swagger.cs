@@ -5,6 +5,37 @@ namespace Swashbuckle.Swagger
     using System.Web.Http.Description;
     using Newtonsoft.Json;
 
+    /// <summary>A Swagger 2.0 document: what the docs route answers.</summary>
+    public class SwaggerDocument
+    {
+        public string swagger = "2.0";
+
+        public Info info;
+
+        public string host;
+
+        public string basePath;
+
+        public IList<string> schemes;
+
+        public IDictionary<string, IDictionary<string, Operation>> paths;
+
+        public IDictionary<string, Schema> definitions;
+    }
+
+    public class Info
+    {
+        public string version;
+
+        public string title;
+    }
+
+    /// <summary>Builds the document of one API version at a root URL; null for a version it does not know.</summary>
+    public interface ISwaggerProvider
+    {
+        SwaggerDocument GetSwagger(string rootUrl, string apiVersion);
+    }
+
     public interface IOperationFilter
     {
         void Apply(Operation operation, SchemaRegistry schemaRegistry, ApiDescription apiDescription);

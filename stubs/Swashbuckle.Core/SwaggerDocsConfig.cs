@@ -25,6 +25,35 @@ namespace Swashbuckle.Application
 
         internal bool EnumsAsStrings { get; private set; }
 
+        internal Func<IEnumerable<ApiDescription>, ApiDescription> ConflictingActionsResolver { get; private set; } = actions => actions.First();
+
+        internal Func<HttpRequestMessage, string> RootUrlResolver { get; private set; }
+
+        internal Func<ISwaggerProvider, ISwaggerProvider> CustomProviderFactory { get; private set; } = provider => provider;
+
+        internal bool FullTypeNamesInSchemaIds { get; private set; }
+
+        public void ResolveConflictingActions(Func<IEnumerable<ApiDescription>, ApiDescription> conflictingActionsResolver)
+        {
+            ConflictingActionsResolver = conflictingActionsResolver;
+        }
+
+        public void RootUrl(Func<HttpRequestMessage, string> rootUrlResolver)
+        {
+            RootUrlResolver = rootUrlResolver;
+        }
+
+        public void CustomProvider(Func<ISwaggerProvider, ISwaggerProvider> customProviderFactory)
+        {
+            CustomProviderFactory = customProviderFactory;
+        }
+
+        /// <summary>Kept for the generator; this stand-in names no schemas.</summary>
+        public void UseFullTypeNameInSchemaIds()
+        {
+            FullTypeNamesInSchemaIds = true;
+        }
+
         public void OperationFilter<TFilter>() where TFilter : IOperationFilter, new()
         {
             OperationFilters.Add(() => new TFilter());
@@ -56,10 +85,32 @@ namespace Swashbuckle.Application
         }
 
         internal HttpConfiguration HttpConfig { get; }
+
+        /// <summary>Serves a page at swagger/ui/index that links to the document (no Swagger UI assets here).</summary>
+        public void EnableSwaggerUi(Action<object> configure = null)
+        {
+            HttpConfig.Routes.MapHttpRoute("swagger_ui", "swagger/ui/index", null, null, new SwaggerUiHandler());
+        }
+    }
+
+    internal sealed class SwaggerUiHandler : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var docs = new Uri(request.RequestUri, "../docs/v1");
+            var response = request.CreateResponse(HttpStatusCode.OK);
+            response.Content = new StringContent($"<html><body><a href=\"{docs}\">{docs}</a></body></html>", System.Text.Encoding.UTF8, "text/html");
+            return Task.FromResult(response);
+        }
     }
 
     public static class HttpConfigurationExtensions
     {
+        public static SwaggerEnabledConfiguration EnableSwagger(this HttpConfiguration httpConfig, Action<SwaggerDocsConfig> configure)
+        {
+            return httpConfig.EnableSwagger(null, configure);
+        }
+
         public static SwaggerEnabledConfiguration EnableSwagger(this HttpConfiguration httpConfig, string rootUrl, Action<SwaggerDocsConfig> configure = null)
         {
             var docsConfig = new SwaggerDocsConfig();
@@ -90,26 +141,45 @@ namespace Swashbuckle.Application
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             var apiVersion = request.GetRouteData()?.Values["apiVersion"] as string;
+            var rootUrl = _rootUrl ?? _docsConfig.RootUrlResolver?.Invoke(request) ?? request.RequestUri.GetLeftPart(UriPartial.Authority);
+            var document = _docsConfig.CustomProviderFactory(new SwaggerGenerator(_httpConfig, _docsConfig)).GetSwagger(rootUrl, apiVersion);
+            return Task.FromResult(document == null
+                ? request.CreateResponse(HttpStatusCode.NotFound)
+                : request.CreateResponse(HttpStatusCode.OK, document, _httpConfig.Formatters.JsonFormatter));
+        }
+    }
+
+    /// <summary>The default provider: one operation per path and method of Web API's ApiExplorer.</summary>
+    internal sealed class SwaggerGenerator : ISwaggerProvider
+    {
+        private readonly HttpConfiguration _httpConfig;
+        private readonly SwaggerDocsConfig _docsConfig;
+
+        public SwaggerGenerator(HttpConfiguration httpConfig, SwaggerDocsConfig docsConfig)
+        {
+            _httpConfig = httpConfig;
+            _docsConfig = docsConfig;
+        }
+
+        public SwaggerDocument GetSwagger(string rootUrl, string apiVersion)
+        {
             if (apiVersion != _docsConfig.Version)
             {
-                return Task.FromResult(request.CreateResponse(HttpStatusCode.NotFound));
+                return null;
             }
 
             var schemaRegistry = new SchemaRegistry();
             var filters = _docsConfig.OperationFilters.Select(create => create()).ToList();
-            var paths = new SortedDictionary<string, Dictionary<string, Operation>>(StringComparer.Ordinal);
-            foreach (var apiDescription in _httpConfig.Services.GetApiExplorer().ApiDescriptions)
+            var paths = new SortedDictionary<string, IDictionary<string, Operation>>(StringComparer.Ordinal);
+            var groups = _httpConfig.Services.GetApiExplorer().ApiDescriptions
+                .GroupBy(d => ("/" + d.RelativePath.Split('?')[0], d.HttpMethod.Method.ToLowerInvariant()));
+            foreach (var group in groups)
             {
-                var path = "/" + apiDescription.RelativePath.Split('?')[0];
+                var (path, method) = group.Key;
+                var apiDescription = group.Count() == 1 ? group.First() : _docsConfig.ConflictingActionsResolver(group);
                 if (!paths.TryGetValue(path, out var pathItem))
                 {
                     paths[path] = pathItem = new Dictionary<string, Operation>();
-                }
-
-                var method = apiDescription.HttpMethod.Method.ToLowerInvariant();
-                if (pathItem.ContainsKey(method))
-                {
-                    continue;
                 }
 
                 var operation = CreateOperation(apiDescription);
@@ -121,18 +191,16 @@ namespace Swashbuckle.Application
                 pathItem[method] = operation;
             }
 
-            var rootUri = new Uri(_rootUrl ?? request.RequestUri.GetLeftPart(UriPartial.Authority));
-            var document = new
+            var rootUri = new Uri(rootUrl);
+            return new SwaggerDocument
             {
-                swagger = "2.0",
-                info = new { version = _docsConfig.Version, title = _docsConfig.Title },
+                info = new Info { version = _docsConfig.Version, title = _docsConfig.Title },
                 host = rootUri.Authority,
                 basePath = rootUri.AbsolutePath,
                 schemes = new[] { rootUri.Scheme },
-                paths,
+                paths = paths,
                 definitions = schemaRegistry.Definitions,
             };
-            return Task.FromResult(request.CreateResponse(HttpStatusCode.OK, document, _httpConfig.Formatters.JsonFormatter));
         }
 
         private Operation CreateOperation(ApiDescription apiDescription)

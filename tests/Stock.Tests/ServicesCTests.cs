@@ -48,6 +48,7 @@ namespace Stock.Tests
             public Task<IEnumerable<UserProxy>> GetUsersSpecialAsync() => throw new System.NotSupportedException();
             public Task<CustomerMaxDeviceInfoProxy> GetCustomerMaxDeviceInfo(int customerId) => throw new System.NotSupportedException();
             public Task<IReadOnlyDictionary<string, List<SettingValueProxy>>> GetAccessControlSettingDefaultsAsync() => throw new System.NotSupportedException();
+            public Task<Eldatix.TorvaNia.AccessControl.Proxies.CustomerProxy> GetCustomerAsync() => throw new System.NotSupportedException();
         }
 
         private static string Key(EntityValidationResult result) =>

@@ -157,6 +157,15 @@ namespace Synchronization.Tests
 
                 return Task.FromResult(new OneTimeCredentialProxy { Key = "otk-" + key, Password = "pw" });
             }
+
+            public Task<System.Collections.Generic.IEnumerable<UserViewProxy>> GetUsersAsync(CancellationToken cancellationToken = default(CancellationToken)) =>
+                throw new NotSupportedException();
+
+            public Task<System.Collections.Generic.IEnumerable<UserGroupViewProxy>> GetUserGroupsAsync(CancellationToken cancellationToken = default(CancellationToken)) =>
+                throw new NotSupportedException();
+
+            public Task<UserViewProxy> GetUserAsync(string name, CancellationToken cancellationToken = default(CancellationToken)) =>
+                throw new NotSupportedException();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace TorvaNia.Services.Tests
     /// </summary>
     public class AccessControlDailyUseRuleTests : IDisposable
     {
-        private class Memory<T> : IEntityRepository<T>, ICustomerDeletable where T : Entity
+        private class Memory<T> : IEntityRepository<T>, ICustomerDeletable where T : EntityBase
         {
             public readonly List<T> Items = new List<T>();
             public IQueryable<T> Get() => Items.AsQueryable();

@@ -1,4 +1,5 @@
 using Autofac;
+using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Controllers;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Infrastructure;
@@ -23,6 +24,7 @@ using Eldatix.TorvaNia.Configuration;
 using System.Net.Http;
 using Eldatix.TorvaNia.Security.Proxy;
 using System.Text;
+using IdentityModel.Client;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 
@@ -87,7 +89,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.DeleteCustomer
                 LoggingContext.Log.DeleteCustomerWorkflowCompleted(_customerId, timer.Elapsed.ToString());
             }));
 
-            return workflow.FirstCommand;
+            return (IExecCommand)workflow.FirstCommand;
         }
 
         private void VerifySfiCustomer(CancellationToken token)

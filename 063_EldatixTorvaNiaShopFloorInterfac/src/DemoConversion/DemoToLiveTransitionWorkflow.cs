@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using Eldatix.TorvaNia.AccessControl.DailyUse.Client.Proxies;
+using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Controllers;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Infrastructure;
@@ -98,7 +98,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.DemoConversion
                 LoggingContext.Log.DemoToLiveTransitionCompleted(customerId, timer.Elapsed.ToString());
             }));
 
-            return workflow.FirstCommand;
+            return (IExecCommand)workflow.FirstCommand;
         }
 
 

@@ -15,7 +15,6 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
     using Stock.Contracts.DailyUse;
     using Stock.DailyUse.Data.Contexts;
     using Stock.DailyUse.Client;
-    using Stock.DailyUse.Tracking;
     using Stock.Infrastructure.Contracts.Repositories.DailyUse;
     using Stock.Lookups;
 
@@ -423,14 +422,14 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
                     new StoreStorageDevicesToDatabaseCommand(
                             () => container.Resolve<IDailyUseSynchronizationDbContext>(), 
                             () => context.StorageDevices.DeletedFirst(), 
-                            onDeleteStorage: () =>
+                            deviceStructureChanged: () =>
                             {
                                 // This workflow only ever sets the flag to true and never clears
                                 // it. A single deleted storage therefore marks the whole run as a
                                 // structure change in the DownloadEntitiesInfo result.
                                 context.DeviceStructureChanged = true;
                             },
-                            logger: LoggingContext, 
+                            logContext: LoggingContext, 
                             customerId: _customerId,
                             deviceId: _deviceId)
                         .Execute(token);

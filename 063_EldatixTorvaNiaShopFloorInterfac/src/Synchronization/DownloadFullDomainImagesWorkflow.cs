@@ -3,19 +3,16 @@ using Eldatix.TorvaNia.AccessControl;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Client;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Logging.Contracts;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Contexts;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.DailyUse.Client;
 using Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts;
-using Eldatix.TorvaNia.Stock.VendingMachines;
 using Eldatix.TorvaNia.Synchronization;
 using Eldatix.TorvaNia.Workflows;
 using Eldatix.TorvaNia.Workflows.Commands;
 using System;
-using Eldatix.TorvaNia.Synchronization.DailyUse.Client;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 {
@@ -57,7 +54,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
         private IExecResultCommand<RecursiveWorkflowResult> GetWorkflow(DownloadFullDomainImagesContext context)
         {
-            var builder = new CommandPipelineConnectors.CommandSuccessorConnector();
+            var builder = new Eldatix.TorvaNia.Workflows.Commands.CommandPipelineConnectors.CommandSuccessorConnector();
 
             // Falls back to a freshly built container when none was injected through the internal
             // constructor.

@@ -139,7 +139,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
                 }
             }));
 
-            return commandBuilder.FirstCommand;
+            return (IExecResultCommand<RecursiveWorkflowResult>)commandBuilder.FirstCommand;
         }
 
     }

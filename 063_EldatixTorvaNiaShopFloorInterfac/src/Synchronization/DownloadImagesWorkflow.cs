@@ -107,7 +107,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
             commandBuilder.Add(new LogCommand(() => LoggingContext.Log.ImagesImportCompleted(_customerId, _deviceId)));
 
-            return commandBuilder.FirstCommand;
+            return (IExecResultCommand<RecursiveWorkflowResult>)commandBuilder.FirstCommand;
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
                 LoggingContext.Log.MatchingItemsSynchronizationCompleted(_customerId, _deviceId, elapsed);
             }));
 
-            return commandBuilder.FirstCommand;
+            return (IExecResultCommand<RecursiveWorkflowResult>)commandBuilder.FirstCommand;
         }
     }
 }

@@ -87,7 +87,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 			workflow.Add(new StoreEntitiesToDatabaseCommand<PickListUserGroupRelation>(_dbContextFactory, () => context.PickListUserGroups.DeletedFirst(), LoggingContext, _customerId, _deviceId, UpdateStrategy.Changed));
 			workflow.Add(new LogCommand(() => LoggingContext.Log.PickListUserGroupRelationsSynchronized(_customerId, _deviceId, context.PickListUserGroups.Count)));
 			
-			return workflow.FirstCommand;
+			return (IExecCommand)workflow.FirstCommand;
 		}
 	};
 }

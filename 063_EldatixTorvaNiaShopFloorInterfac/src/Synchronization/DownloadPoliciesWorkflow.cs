@@ -24,6 +24,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 	using Configuration;
 	using ShopFloorInterface.Workflows.Synchronization.Commands;
 
+	using System.Threading.Tasks;
 	using Task = System.Threading.Tasks.Task;
 
 
@@ -95,7 +96,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
 			workflow.Add(new LogCommand(() => LoggingContext.Log.PoliciesSynchronizationCompleted(_customerId, _deviceId, watch.Elapsed.ToString())));
 
-			return workflow.FirstCommand;
+			return (IExecCommand)workflow.FirstCommand;
 		}
 
 
@@ -132,7 +133,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
 		private void StorePolicies(IReadOnlyCollection<Policy> policies, CancellationToken token)
 		{
-			var toRemove = new HashSet<string>(_blobClient.ListAllBlobs(PoliciesContainerName).Select(x => x.Name));
+			var toRemove = new HashSet<string>(_blobClient.ListAllBlobs(PoliciesContainerName, null).Select(x => x.Name));
 
 			foreach (var policy in policies)
 			{

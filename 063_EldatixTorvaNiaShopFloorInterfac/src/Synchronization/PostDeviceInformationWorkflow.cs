@@ -97,7 +97,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 				}
 			}));
 
-			return workflow.FirstCommand;
+			return (IExecCommand)workflow.FirstCommand;
 		}
 	};
 }

@@ -75,8 +75,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
             // With throwException true, a failure is traced and then rethrown rather than
             // swallowed.
-            commands.Add(new OnExceptionCommand(throwException: true,
-                exceptionAction: TraceException));
+            commands.Add(new OnExceptionCommand(rethrow: true,
+                onException: TraceException));
 
             commands.Add(new LogCommand(() =>
                 LoggingContext.Log.UploadStartedForDevice(_customerId, _deviceId)));

@@ -78,8 +78,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
             SetLogContext("PostEventsWorkflow", _deviceId, _customerId);
 
             // Failures in later commands are traced and then rethrown.
-            commands.Add(new OnExceptionCommand(throwException: true,
-                exceptionAction: TraceException));
+            commands.Add(new OnExceptionCommand(rethrow: true,
+                onException: TraceException));
 
             commands.Add(new LogCommand(() =>
                 LoggingContext.Log.SynchronizingEvents(_customerId, _deviceId)));
@@ -240,7 +240,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
                 LoggingContext));
             // Repositories are resolved while the chain is built; the caller runs the chain by
             // executing the returned head.
-            return commands.FirstCommand;
+            return (IExecCommand)commands.FirstCommand;
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
                 + context.UploadResult.ReturnedQuantitiesUploadResult.FailedCount
                 + context.UploadResult.ReturnedQuantitiesUploadResult.SkippedCount)));
 
-            return autoConnector.FirstCommand;
+            return (IExecCommand)autoConnector.FirstCommand;
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
         {
             // The commands run in the order they are added, so the order of Add calls below is the
             // upload order.
-            var successorBuilder = new CommandPipelineConnectors.CommandSuccessorConnector();
+            var successorBuilder = new Eldatix.TorvaNia.Workflows.Commands.CommandPipelineConnectors.CommandSuccessorConnector();
 
             // Built only when no container was injected, and built per call.
             var dailyUseContainer = _dailyUseContainer ??
@@ -203,7 +203,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
             successorBuilder.Add(new LogCommand(() => LoggingContext.Log.DomainUpdateCompleted(_customerId, _deviceId)));
 
-            return successorBuilder.FirstCommand;
+            return (IExecCommand)successorBuilder.FirstCommand;
         }
     }
 }

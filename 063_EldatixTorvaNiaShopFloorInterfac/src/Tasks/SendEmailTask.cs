@@ -5,6 +5,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using IdentityModel.Client;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Application.Workflows.Tasks;
 using Eldatix.TorvaNia.Configuration;
@@ -15,6 +16,7 @@ using Eldatix.TorvaNia.Security.Proxy;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Email;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
 {
@@ -27,7 +29,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
         private readonly ITasksService _tasksService;
         private readonly IBlobClient _blobClient;
 
-        public override string Name => RunnableTasks.SendEmail.ToString();
+        public override string Name => RunnableTasks.SendEmailTask.ToString();
 
         private readonly StringBuilder _resultBuilder = new StringBuilder(Environment.NewLine);
 

@@ -3,12 +3,12 @@ using Eldatix.TorvaNia.Application.Workflows.Tasks;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Services;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
-using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Contracts.Commands;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 using Eldatix.TorvaNia.Workflows.Commands;
 using System;
 using System.Threading;
@@ -82,7 +82,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
                 // Example: finishing at 10:00 UTC schedules 16:00 on premise and 10:15 in the
                 // cloud.
                 var synchronizeAt = DateTimeOffset.UtcNow.Add(SynchronizationTimePeriod);
-                tasksService.AddSynchronizeMatchingItemsTask(synchronize: true, synchronizeAt);
+                tasksService.AddSynchronizeMatchingItemsTask(changesOnly: true, synchronizeAt);
                 StockEventSource.DailyUseInstanceLog.MatchingItemsSynchronizationScheduled(synchronizeAt.ToString());
             }
             catch (Exception exception) when (exception.IsPrimaryKeyConstraintsValidationException())

@@ -14,6 +14,7 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Synchronization;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.DailyUse.Synchronization;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 using System;
 using System.Net.Http;
 using System.Text;
@@ -42,7 +43,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
         /// </summary>
         private DateTimeOffset? _nextSync;
 
-        public override string Name => RunnableTasks.DailyUseSynchronization.ToString();
+        public override string Name => RunnableTasks.SynchronizeTask.ToString();
 
         private readonly StringBuilder _resultBuilder = new StringBuilder(Environment.NewLine);
 
@@ -129,9 +130,9 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
                                 (verificationResult, 0),
                                 (_, existing) =>
                                 {
-                                    if (existing.DeviceDataChangesSynchronizationFailureCount > 0)
+                                    if (existing.Item2 > 0)
                                     {
-                                        _resultBuilder.AppendLineWithTime($"Reseting changes synchronization failure (count: {existing.DeviceDataChangesSynchronizationFailureCount}) after successful standard synchronization");
+                                        _resultBuilder.AppendLineWithTime($"Reseting changes synchronization failure (count: {existing.Item2}) after successful standard synchronization");
                                     }
                                     return (verificationResult, 0);
                                 }
@@ -224,7 +225,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
             if (_parameters.Force)
             {
                 _resultBuilder.AppendLineWithTime($"Device verification failed, sending synchronization failure notification to Admin Portal (because synchronization was forced).");
-                _ = await StockAdministrationClient.SynchronizationFailed(UserName, _parameters.DeviceId, deviceVerificationResult?.Reason).ConfigureAwait(false);
+                await StockAdministrationClient.SynchronizationFailed(UserName, _parameters.DeviceId, deviceVerificationResult?.Reason).ConfigureAwait(false);
             }
 
             // Builds a result from the worker without running it.

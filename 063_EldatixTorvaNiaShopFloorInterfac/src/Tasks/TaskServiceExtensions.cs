@@ -6,6 +6,7 @@ using Eldatix.TorvaNia.Infrastructure.Generators;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Parameters;
 using Eldatix.TorvaNia.Tasks.Contracts;
+using RunnableTasks = Eldatix.TorvaNia.Domain.Model.Lookups.RunnableTasks;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
 {
@@ -109,7 +110,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
         /// The generator gets no customer or device here, so there is one reproducible id for all
         /// matching-item syncs.
         /// </summary>
-        public static Guid AddSynchronizeMatchingItemsTask(this ITasksService tasksService, bool changesOnly, DateTimeOffset? scheduleTime = null)
+        public static Guid AddSynchronizeMatchingItemsTask(this ITasksService tasksService, bool changesOnly = false, DateTimeOffset? scheduleTime = null)
         {
             var guidGenerator = new NumberBasedGuidGenerator();
             var taskId = guidGenerator.GenerateGuid((long)RunnableTasks.SynchronizeMatchingItems);

@@ -1,4 +1,4 @@
-using Eldatix.AP.Common.Commands;
+using Eldatix.TorvaNia.Workflows.Commands;
 
 namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse
 {

@@ -76,5 +76,8 @@ namespace Eldatix.TorvaNia.Domain.Model.Lookups
         StockOptimizationSimulation,
         GenerateTransferListItemNotification,
         VerifyDeviceSynchronization,
+        SynchronizeTask,
+        SynchronizeMatchingItems,
+        SynchronizePolicies,
     }
 }

@@ -39,17 +39,25 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 .Where(x => x.CostAllocationInstance.Definition.Level.Set.ExternalId == caSetId)
                 .Select(x => new { x.CostAllocationInstanceInternalId, x.UserGroupId }).ToLookup(x => x.CostAllocationInstanceInternalId);
 
-            // Only top-level instances (null parent) are returned, each with an empty ParentId.
-            // With no top-level instances the lookup yields an empty result.
-            return instances[null]
+            // The tree from the top-level instances (null parent, an empty ParentId) down, each node with its value,
+            // its step and the items, users and user groups related to it.
+            IEnumerable<ClientCostAllocationInstance> CreateNodes(int? parentId) => instances[parentId]
                 .Select(x => new ClientCostAllocationInstance
                 {
                     Id = x.InternalId.ToString(),
-                    ParentId = string.Empty,
+                    ParentId = parentId?.ToString() ?? string.Empty,
                     DefinitionName = x.Value,
                     LevelType = x.Name,
+                    Value = x.Value,
+                    StepType = x.Name,
+                    Items = itemRelations[x.InternalId].Select(r => new ClientCostAllocationInstanceRelations { Id = r.ItemId }).ToArray(),
+                    Users = userRelations[x.InternalId].Select(r => new ClientCostAllocationInstanceRelations { Id = r.UserId }).ToArray(),
+                    UserGroups = userGroupRelations[x.InternalId].Select(r => new ClientCostAllocationInstanceRelations { Id = r.UserGroupId }).ToArray(),
+                    Instances = CreateNodes(x.InternalId),
                 })
                 .ToArray();
+
+            return CreateNodes(null);
         }
 
         public IEnumerable<CostAllocationInstanceTreeView> GetTreeViewsForUser(string userId, string userGroupId, string caSetId)

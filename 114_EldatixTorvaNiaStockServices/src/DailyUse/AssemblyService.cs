@@ -81,7 +81,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
     public AssemblyModelView Get(string itemId, string deviceId)
     {
-      // First throws when no item has this id. deviceId plays no part in the result.
+      // First throws when no item has this id. deviceId narrows the serial numbers to that device.
       var item = _itemService.Get().Where(x => x.Id == itemId).First();
 
       var locale = System.Threading.Thread.CurrentPrincipal.GetLocale();
@@ -90,7 +90,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       var currentTranslation = item.Translations?.FirstOrDefault(x => x.TranslationEntry.CultureCode == locale)
         ?? item.Translations?.FirstOrDefault(t => t.TranslationEntry.CultureCode == "Default");
 
-      var serializedItemInstances = _dailyUseSerializedItemInstanceService.GetEntitiesIncludedViews().Where(x => x.ItemId == itemId)?.AsEnumerable();
+      var serializedItemInstances = _dailyUseSerializedItemInstanceService.GetEntitiesIncludedViews(deviceId).Where(x => x.ItemId == itemId)?.AsEnumerable();
 
       return new AssemblyModelView
       {

@@ -222,7 +222,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         {
                             _itemActionService.UpdateItem(pair.ItemAction.Id,
                                 pair.ItemAction.TotalQuantity, null, 1,
-                                LocationAssignmentRule.Sequential, pair.ItemAction.SerialNumber);
+                                LocationAssignmentRule.Sequential, pair.ItemAction.SerialNumber, pair.ItemAction.DeviceId);
                         }
                         else
                         {

@@ -76,7 +76,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
 
             structuresQuery = this.GetFilteredStructuresByUser(structuresQuery, userName, role, hasCaOverrides);
-            structuresQuery = this.GetFilteredStructuresByItemAcl(structuresQuery, userName, role);
+            structuresQuery = this.GetFilteredStructuresByItemAcl(structuresQuery, userName, role).AsQueryable();
 
             // Grouping by ItemId removes the duplicates produced by the ACL join.
             var resultQuery = DailyUseCostAllocationStructureService.GetFilteredStructures(structuresQuery, null, structure).GroupBy(s => s.ItemId).Select(g => g.Key);
@@ -110,7 +110,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
 
             structuresQuery = this.GetFilteredStructuresByUser(structuresQuery, userName, role, hasCaOverrides);
-            structuresQuery = this.GetFilteredStructuresByItemAcl(structuresQuery, userName, role);
+            structuresQuery = this.GetFilteredStructuresByItemAcl(structuresQuery, userName, role).AsQueryable();
 
             // With fewer than 50 pick lists against more than 10000 structures, one database query
             // per pick list is run instead of loading every structure. Otherwise the structures
@@ -130,6 +130,32 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 x => x.Key,
                 x => DailyUseCostAllocationStructureService.GetFilteredStructures(structures, null, x.Value).GroupBy(s => s.ItemId).Select(g => g.Key)
                     .ToArray());
+        }
+
+        /// <summary>
+        /// The active definitions of levelId that the device's structures offer after the
+        /// previous choices, for this user or role and item. With overrides, or with no structures
+        /// in the active set, every active definition of the level is offered.
+        /// </summary>
+        public IQueryable<CostAllocationDefinitionView> GetValuesForLevel(string userName, string role, string levelId, string[] previousIds, string itemId, string deviceId)
+        {
+            var definitions = this._definitionRepository.Get().Where(d => d.LevelId == levelId && d.IsActive);
+            var hasCaOverrides = this.HasCaOverrides();
+            var structuresQuery = this.Get(deviceId);
+
+            if (!hasCaOverrides && structuresQuery.Any())
+            {
+                previousIds = previousIds ?? new string[0];
+                structuresQuery = this.GetFilteredStructuresByUser(structuresQuery, userName, role, hasCaOverrides);
+                structuresQuery = this.GetFilteredStructuresByItem(structuresQuery, itemId, hasCaOverrides);
+                structuresQuery = DailyUseCostAllocationStructureService.GetFilteredStructures(structuresQuery, levelId, previousIds);
+
+                // The definition chosen at this level stands at the position after the previous ones.
+                var definitionIds = this.CreateGroupedCostAllocationStructures(structuresQuery, previousIds.Length).Select(g => g.Key).ToArray();
+                definitions = definitions.Where(d => definitionIds.Contains(d.Id));
+            }
+
+            return DailyUseCostAllocationDefinitionService.ToViews(definitions, this._thumbnailRepository);
         }
 
         /// <summary>
@@ -234,7 +260,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             structures = (from structure in structures
                       join acl in itemAcls on structure.ItemId equals acl.ItemId into joinedAcls
                       from acl in joinedAcls.DefaultIfEmpty()
-                      where acl == null || (acl.Permissions & Permission.Read) == Permission.Read
+                      where acl == null || (acl.Permissions & AccessRight.Read) == AccessRight.Read
                       select structure);
 
             return structures;

@@ -48,26 +48,32 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
         }
 
+        // The base holds the services as IEntityService<>; the daily-use views are read through their own interfaces.
+        private new IDailyUseStorageModuleService StorageModuleService => (IDailyUseStorageModuleService)base.StorageModuleService;
+        private new IDailyUseStockLocationService StockLocationService => (IDailyUseStockLocationService)base.StockLocationService;
+        private new IDailyUseItemLocationAssignmentService ItemLocationAssignmentService => (IDailyUseItemLocationAssignmentService)base.ItemLocationAssignmentService;
+        private new IDailyUseCodeEntityService CodeEntityService => (IDailyUseCodeEntityService)base.CodeEntityService;
+
         protected override IQueryable<IItemLocationAssignment> GetItemLocationAssignments()
         {
             // Returned as IQueryable without enumerating, so any filtering the base class adds
             // joins the same query.
-            return ItemLocationAssignmentService.GetEntitiesIncludedViews();
+            return ItemLocationAssignmentService.GetEntitiesIncludedViews(null);
         }
 
         protected override IQueryable<IStorageModule> GetStorageModules()
         {
-            return StorageModuleService.GetEntitiesIncludedViews();
+            return StorageModuleService.GetEntitiesIncludedViews(null);
         }
 
         protected override IQueryable<IStockLocation> GetStockLocations()
         {
-            return StockLocationService.GetEntitiesIncludedViews();
+            return StockLocationService.GetEntitiesIncludedViews(null);
         }
 
         protected override IQueryable<ICodeEntity> GetCodeEntities()
         {
-            return CodeEntityService.GetEntitiesIncludedViews();
+            return CodeEntityService.GetEntitiesIncludedViews(null);
         }
 
         protected override DailyUseStockLocation TransformStockLocation(IStockLocation stockLocation)

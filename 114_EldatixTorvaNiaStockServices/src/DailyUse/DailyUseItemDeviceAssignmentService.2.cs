@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Lookups;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

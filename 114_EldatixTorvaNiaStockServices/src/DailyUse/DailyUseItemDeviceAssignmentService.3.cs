@@ -12,7 +12,7 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Item = Eldatix.TorvaNia.Stock.Item;
 using ItemDeviceAssignment = Eldatix.TorvaNia.Stock.ItemDeviceAssignment;
-using ItemStatus = Eldatix.TorvaNia.Stock.ItemStatus;
+using ItemStatus = Eldatix.TorvaNia.Stock.Lookups.ItemStatus;
 using ItemTranslation = Eldatix.TorvaNia.Stock.ItemTranslation;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
@@ -123,7 +123,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // These barcodes are used only when the vendor item has no barcode of its own.
             var itemBarCodes = _dailyUseCodeEntityRepository.Get()
-                .Where(x => x.CodeType == DailyUseCodeType.BarCode && x.EntityType == "Item")
+                .Where(x => x.CodeType == Lookups.CodeType.BarCode && x.EntityType == "Item")
                 .ToLookup(x => x.EntityId, x => x.Code);
 
             // Single throws unless exactly one settings row exists. When consignments are not

@@ -7,6 +7,7 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.DailyUse.QueryParams;
+using Eldatix.TorvaNia.Stock.Lookups;
 using ItemDeviceAssignment = Eldatix.TorvaNia.Stock.ItemDeviceAssignment;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
@@ -110,7 +111,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // A lookup returns an empty sequence for a missing key, so BarCode falls back to null.
             var itemBarCodes = _dailyUseCodeEntityRepository.Get()
-                .Where(x => x.CodeType == DailyUseCodeType.ByCode && x.EntityType == "Item")
+                .Where(x => x.CodeType == CodeType.BarCode && x.EntityType == "Item")
                 .ToLookup(x => x.EntityId, x => x.Code);
 
             // Items and devices are loaded in full and joined in memory. These are inner joins, so

@@ -121,7 +121,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // With no local record yet, the current view is copied into a new local record flagged
             // deleted.
-            var view = this.GetEntitiesViews()
+            var view = this.GetEntitiesViews(null)
                 .SingleOrDefault(x => x.Id == id);
 
             if (view != null)

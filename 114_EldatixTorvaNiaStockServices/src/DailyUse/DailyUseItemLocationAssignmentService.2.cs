@@ -34,7 +34,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             {
                 // ToDictionary throws if two instances at this location share a serial number.
                 var lotNumbers = deviceAssignment.Item.HasLotNumbersTracking
-                    ? _serializedItemInstanceService.GetEntitiesViews(deviceAssignment.DeviceId, locationId: locationAssignment.LocationId, itemId: locationAssignment.ItemId).Select(x => new { x.SerialNumber, x.LotNumber }).ToDictionary(x => x.SerialNumber, y => y.LotNumber)
+                    ? _serializedItemInstanceService.GetEntitiesViews(deviceAssignment.DeviceId, new[] { locationAssignment.ItemId }, new[] { locationAssignment.LocationId }).Select(x => new { x.SerialNumber, x.LotNumber }).ToDictionary(x => x.SerialNumber, y => y.LotNumber)
                     : null;
 
                 var i = 0;
@@ -79,7 +79,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var placementEvent = new PlacementEvent().FillEvent<PlacementEvent, Placement>(operation, EventType.Placement, deviceAssignment, locationAssignment, vendorSettings, vendorSettings, _settings.Get().Single(), customFields, clientCustomFieldValues);
             placementEvent.QuantityBeforeTransaction = quantityBeforeTransaction;
             placementEvent.LotNumber = lotNumber ?? locationAssignment.LotNumber;
-            placementEvent.Update(deviceAssignment.Item, vendorSettings, _vendorSettings);
+            ServiceVendorHelper.Update(placementEvent, deviceAssignment.Item, vendorSettings, _vendorSettings);
             _placementEventService.Insert(placementEvent);
         }
         #endregion

@@ -12,8 +12,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Contracts.DailyUse.Views;
     using Lookups;
     using Crosscutting;
-    using Contracts.Repositories;
+    using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
     using Extensions;
+    using Eldatix.TorvaNia.Stock.Extensions;
     using Security;
 
     public partial class DailyUseItemLocationAssignmentService : StockEntityService<DailyUseItemLocationAssignment>, IDailyUseItemLocationAssignmentService
@@ -90,7 +91,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     {
                         a.assignment.Id,
                         a.assignment.Quantity,
-                        MaxQuantity = a.assignment.Version,
+                        a.assignment.MaxQuantity,
                         a.assignment.Rule,
                         a.assignment.LotNumber,
                         a.assignment.LocationId,
@@ -162,7 +163,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     },
                     LotNumber = assignment.LotNumber,
                     HasLotNumbersTracking = item.HasLotNumbersTracking,
-                    IsOpenStorageDevice = location.StorageDevice.DeviceType == DeviceType.OpenShelve || location.StorageDevice.DeviceType == DeviceType.Coil,
+                    IsOpenStorageDevice = location.StorageDevice.DeviceType == DeviceType.OpenStorageDevice || location.StorageDevice.DeviceType == DeviceType.Coil,
                     IsCoilStorageDevice = location.StorageDevice.DeviceType == DeviceType.Coil,
                     Capabilities = (long)location.StorageDevice.Capabilities,
                     Status = location.Status,

@@ -90,7 +90,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 {
                     a.assignment.Id,
                     a.assignment.Version,
-                    quantity.Quantity,
+                    Quantity = quantity?.Quantity ?? 0,
                     a.assignment.MaxQuantity,
                     a.assignment.Rule,
                     a.assignment.ItemId,
@@ -100,8 +100,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     a.assignment.ChangeReason,
                     a.assignment.IsDeleted,
                     a.assignment.LotNumber,
-                    PendingSynchronization = quantity.PendingSynchronization,
-                    OrderVersion = quantity.LinkedEntityVersion,
+                    PendingSynchronization = false,
+                    OrderVersion = quantity?.LinkedEntityVersion,
                     Type = 0
                 })
                 .Where(x => allLocations.ContainsKey(x.LocationId))

@@ -81,8 +81,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                                                                                                                StorageModuleId = a.location.StorageModuleId,
                                                                                                                StorageModuleName = a.location.StorageModuleId == null ? null : a.location.StorageModule.Name,
                                                                                                                IsOpenStorageDevice = a.location.StorageDevice.DeviceType == DeviceType.OpenStorageDevice
-                                                                                                                                     || a.location.StorageDevice.DeviceType == DeviceType.CoilStorageDevice,
-                                                                                                               IsCoilStorageDevice = a.location.StorageDevice.DeviceType == DeviceType.CoilStorageDevice,
+                                                                                                                                     || a.location.StorageDevice.DeviceType == DeviceType.Coil,
+                                                                                                               IsCoilStorageDevice = a.location.StorageDevice.DeviceType == DeviceType.Coil,
                                                                                                                Capabilities = (long)a.location.StorageDevice.Capabilities,
                                                                                                                HandlingRecycle = a.location.HandlingRecycle,
                                                                                                                Status = a.location.Status,

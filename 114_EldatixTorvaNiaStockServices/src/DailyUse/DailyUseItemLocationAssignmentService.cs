@@ -110,10 +110,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     // Single throws if the saved assignment is missing from the included views.
                     // The call then blocks on the async sync, so a failure there surfaces as an
                     // AggregateException after the save.
-                    var itemLocationAssignmentView = GetEntitiesIncludedViews().Single(x => x.Id == updatedItem.Id);
+                    var itemLocationAssignmentView = GetEntitiesIncludedViews(null).Single(x => x.Id == updatedItem.Id);
                     _trajectoryLocationAssignmentService.SynchronizeItemLocationAssignmentAsync(
                         itemLocationAssignmentView.Location.StorageDevice,
-                        itemLocationAssignmentView).Wait();
+                        itemLocationAssignmentView,
+                        null).Wait();
                 }
             }
         }
@@ -129,10 +130,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             {
                 if (_storageDeviceRepository.Get().Any(x => x.Manufacturer == "MegaStore"))
                 {
-                    var itemLocationAssignmentView = GetEntitiesIncludedViews().Single(x => x.Id == id);
+                    var itemLocationAssignmentView = GetEntitiesIncludedViews(null).Single(x => x.Id == id);
                     _trajectoryLocationAssignmentService.SynchronizeItemLocationAssignmentAsync(
                         itemLocationAssignmentView.Location.StorageDevice,
-                        itemLocationAssignmentView).Wait();
+                        itemLocationAssignmentView,
+                        null).Wait();
                 }
             }
 
@@ -161,7 +163,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // With no daily-use record, a record is built from the view and stored as deleted. The
             // method returns false only when neither a record nor a view exists.
-            var view = GetEntitiesViews().SingleOrDefault(x => x.Id == id);
+            var view = GetEntitiesViews(null).SingleOrDefault(x => x.Id == id);
             if (view is object)
             {
                 var newItem = Transform(view);
@@ -273,9 +275,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                        StorageDeviceName = view.Location.StorageDevice.Name,
                        StorageDeviceId = view.Location.StorageDevice.Id,
                        StorageModuleName = view.Location.StorageModule?.Name,
-                       IsOpenStorageDevice = view.Location.StorageDevice.DeviceType == DeviceType.OpenShelf ||
-                                             view.Location.StorageDevice.DeviceType == DeviceType.CoilStorage,
-                       IsCoilStorageDevice = view.Location.StorageDevice.DeviceType == DeviceType.CoilStorage,
+                       IsOpenStorageDevice = view.Location.StorageDevice.DeviceType == DeviceType.OpenStorageDevice ||
+                                             view.Location.StorageDevice.DeviceType == DeviceType.Coil,
+                       IsCoilStorageDevice = view.Location.StorageDevice.DeviceType == DeviceType.Coil,
                        IsControlledStorageModule = view.Location.StorageModule?.IsControlled ?? false,
 
                        StorageDeviceManufacturer = view.Location.StorageDevice.Manufacturer,

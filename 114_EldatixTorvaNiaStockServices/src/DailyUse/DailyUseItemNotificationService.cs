@@ -180,7 +180,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         {
             // Distinct keeps an item that occurs in several actions from producing duplicate
             // views. An empty list gives an empty result.
-            var itemIds = _itemActionService.GetViews(listId).Select(x => x.ItemId).Distinct().ToArray();
+            var itemIds = _itemActionService.GetViews(listId, null).Select(x => x.ItemId).Distinct().ToArray();
 
             // AsEnumerable moves the rest into memory, so the CreateView call is not handed to the
             // Entity Framework query translator.

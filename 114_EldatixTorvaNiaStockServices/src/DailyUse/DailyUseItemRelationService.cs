@@ -210,7 +210,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     return (
                         relatedItem: x.AssemblyItem,
                         relationItem: (Item)null,
-                        quantity: x.Quantity,
+                        quantity: (int?)x.Quantity,
                         positions: x.Position);
                 }).ToArray();
         }
@@ -228,7 +228,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     return (
                         relatedItem: x.Assembly,
                         relationItem: (Item)null,
-                        quantity: x.Quantity,
+                        quantity: (int?)x.Quantity,
                         positions: x.Position);
                 }).ToArray();
         }
@@ -255,7 +255,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     return (
                         relatedItem: x.SparePart,
                         relationItem: x.Item.Id == itemId ? null : x.Item,
-                        quantity: x.Quantity,
+                        quantity: (int?)x.Quantity,
                         positions: x.Positions);
                 }).ToArray();
         }
@@ -273,7 +273,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     return (
                         relatedItem: x.Item,
                         relationItem: (Item)null,
-                        quantity: x.Quantity,
+                        quantity: (int?)x.Quantity,
                         positions: x.Positions);
                 }).ToArray();
         }
@@ -439,7 +439,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     }).ToArray();
             }
             var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
-            var locationAssignments = _dailyUseItemLocationAssignmentService.GetEntitiesViews(authentication.DeviceId, quantityLimitIds).ToArray();
+            var locationAssignments = _dailyUseItemLocationAssignmentService.GetEntitiesViews(authentication.DeviceId, quantityLimitIds, false, true, false).ToArray();
 
             var assignmentsForItemIds = itemRelations.GroupJoin(locationAssignments,
                     a => a.relatedItem.Id,

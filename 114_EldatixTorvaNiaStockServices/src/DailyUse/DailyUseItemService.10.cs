@@ -21,7 +21,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Extensions;
     using Eldatix.TorvaNia.Stock.Extensions;
     using Lookups;
-    using NotificationQuantitySettings = Device.Parameters.NotificationQuantitySettings;
 
     public partial class DailyUseItemService : IDailyUseItemService, IReadOnlyService<Item>
     {

@@ -57,6 +57,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
         private sealed partial class ReturnLocationSelection
         {
+            public string locale;
+            public int quantity;
+            public string lotNumber;
+            public string[] legacyCustomFields;
+            public ILookup<string, string> itemBarCodes;
+
             internal ItemTranslation FindTranslation(ItemLocationAssignmentView assignment)
             {
                 // Falls back to the "Default" culture and gives null if neither exists.

@@ -9,6 +9,7 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Lookups;
+using DailyUseCodeEntityType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

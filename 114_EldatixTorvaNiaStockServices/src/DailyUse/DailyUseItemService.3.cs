@@ -42,7 +42,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // Bank, then other device types. Filtering runs in memory after AsEnumerable, where
             // the ?. operators are allowed. Empty locations are dropped because TakeWhile would
             // otherwise emit zero-quantity picks. The description falls back from the user's
-            // locale to "Default" to the item's own description.
+            // locale to "Default".
             var assignments = _dailyUseItemLocationAssignmentService.GetEntitiesViews(deviceId, null, false, true, true)
                 .AsEnumerable()
                 .Where(assignment => assignment.ItemId == itemId)
@@ -69,11 +69,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 {
                     a.assignment.ItemId,
                     a.assignment.Item,
-                    a.assignment.VendorItem,
-                    a.assignment.ManufacturerItem,
+                    a.assignment.Item.VendorItem,
+                    a.assignment.Item.ManufacturerItem,
                     a.assignment.LocationId,
                     LocationName = a.assignment.Location.Name,
-                    LocationPosition = a.assignment.Location.Position,
+                    LocationPosition = new Dimension { X = a.assignment.Location.X, Y = a.assignment.Location.Y, Z = a.assignment.Location.Z },
                     LocationDimension = a.assignment.Location.Dimension,
                     a.assignment.Location.StorageDevice,
                     a.assignment.Location.StorageModule,
@@ -81,12 +81,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     a.assignment.Quantity,
                     a.assignment.SerialNumbers,
                     a.assignment.Rule,
-                    a.assignment.Item.DispenseUnit,
-                    Description = a.Translation?.Description ?? a.assignment.Item.Description,
-                    a.assignment.PackageQuantity,
-                    a.assignment.IsOpenStorageDevice,
-                    a.assignment.IsCoilStorageDevice,
-                    a.assignment.IsControlledStorageModule,
+                    a.assignment.Item.Units?.DispenseUnit,
+                    Description = a.Translation?.TranslationEntry.Translation,
+                    PackageQuantity = a.assignment.Item.PackageQuantity ?? 1,
+                    IsOpenStorageDevice = a.assignment.Location.StorageDevice.DeviceType == DeviceType.OpenStorageDevice || a.assignment.Location.StorageDevice.DeviceType == DeviceType.VerticalCoil,
+                    IsCoilStorageDevice = a.assignment.Location.StorageDevice.DeviceType == DeviceType.VerticalCoil,
+                    IsControlledStorageModule = a.assignment.Location.StorageModule?.IsControlled == true,
                     a.assignment.LotNumber,
                     StorageModuleOrder = a.assignment.Location.StorageModule?.Order ?? 0
                 })

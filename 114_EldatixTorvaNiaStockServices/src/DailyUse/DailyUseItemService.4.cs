@@ -15,9 +15,6 @@ using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Tasks.Contracts;
-using IReturnCustomFieldValueService = Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IReturnCustomFieldValueService;
-using IReturnItemLocationService = Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IReturnItemLocationService;
-using OrderPick = Eldatix.TorvaNia.Stock.DailyUse.OrderPick;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
@@ -30,7 +27,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         /// </summary>
         private IEnumerable<ItemLocationForPickView> SplitToSingleDispenseViews(ItemLocationForPickView view)
         {
-            if (view.Capabilities.HasFlag(StorageDeviceCapability.ItemHandling))
+            if (((StorageDeviceCapability)view.Capabilities).HasFlag(StorageDeviceCapability.ItemHandling))
             {
                 var splittedViews = new List<ItemLocationForPickView>();
                 while(view.Quantity > 0)

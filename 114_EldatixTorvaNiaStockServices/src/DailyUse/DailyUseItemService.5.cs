@@ -18,6 +18,7 @@ using System.Linq;
 using System.Threading;
 using static Eldatix.TorvaNia.Stock.Extensions.CustomFieldsExtensions;
 using static Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers.LotNumberFilterHelper;
+using DailyUseCodeType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
@@ -45,9 +46,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var itemLocationAssignments = _dailyUseItemLocationAssignmentService.GetEntitiesViews(
                 deviceId,
                 new string[] { itemId },
-                skipLocationsReservedByAccessControl: true,
-                includeLocationSubLocations: true,
-                includeOpenStorageItemLocations: true).ToArray();
+                true,
+                true,
+                true).ToArray();
             // This is the fill level per location summed over all its assignments, so two lots of
             // 3 and 4 give 7. The MaxQuantity check uses this total, not the single assignment's
             // quantity.
@@ -92,24 +93,24 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                             {
                                 assignment.ItemId,
                                 assignment.Item,
-                                assignment.VendorItem,
-                                assignment.ManufacturerItem,
+                                assignment.Item.VendorItem,
+                                assignment.Item.ManufacturerItem,
                                 assignment.LocationId,
-                                assignment.LocationName,
-                                assignment.Description,
-                                assignment.LocationPosition,
-                                assignment.LocationDimension,
+                                LocationName = assignment.Location.DisplayName,
+                                Description = translation?.TranslationEntry.Translation,
+                                LocationPosition = new Dimension { X = assignment.Location.X, Y = assignment.Location.Y, Z = assignment.Location.Z },
+                                LocationDimension = assignment.Location.Dimension,
                                 assignment.Rule,
-                                assignment.StorageModuleName,
-                                assignment.StorageDeviceId,
-                                assignment.StorageDeviceName,
-                                assignment.IsOpenStorageDevice,
-                                assignment.IsCoilStorageDevice,
-                                assignment.IsControlledStorageModule,
-                                assignment.StorageDeviceManufacturer,
-                                assignment.StorageModuleOrder,
-                                assignment.Capabilities,
-                                assignment.ReturnQuantity
+                                StorageModuleName = assignment.Location.StorageModule?.Name,
+                                StorageDeviceId = assignment.Location.StorageDevice.Id,
+                                StorageDeviceName = assignment.Location.StorageDevice.Name,
+                                IsOpenStorageDevice = storageDeviceType == DeviceType.OpenStorageDevice || storageDeviceType == DeviceType.VerticalCoil,
+                                IsCoilStorageDevice = storageDeviceType == DeviceType.VerticalCoil,
+                                IsControlledStorageModule = assignment.Location.StorageModule?.IsControlled == true,
+                                StorageDeviceManufacturer = assignment.Location.StorageDevice.Manufacturer,
+                                StorageModuleOrder = assignment.Location.StorageModule?.Order ?? 1,
+                                assignment.Location.StorageDevice.Capabilities,
+                                ReturnQuantity = assignment.MaxQuantity - itemLocationQuantity
                             };
 
             // A lookup yields an empty sequence for a missing key, so an item gets a null barcode

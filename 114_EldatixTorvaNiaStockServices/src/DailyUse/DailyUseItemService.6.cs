@@ -10,7 +10,6 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
-using IMediaService = Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IMediaService;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

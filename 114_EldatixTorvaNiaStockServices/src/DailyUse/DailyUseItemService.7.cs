@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
+using DailyUseCodeType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;

@@ -9,15 +9,15 @@ using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts;
 using Eldatix.TorvaNia.Stock.Lookups;
+using DailyUseCodeType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
 using Eldatix.TorvaNia.Tasks.Contracts;
 using Newtonsoft.Json;
 using System.Collections;
 using System.Net.Http;
-using Constants = Eldatix.TorvaNia.Stock.Abstractions.Constants;
 using System.Data;
 using Eldatix.TorvaNia.Domain.Model;
-using Dimension = Eldatix.TorvaNia.Stock.Common.Dimension;
+using Dimension = Eldatix.TorvaNia.Stock.Dimension;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 

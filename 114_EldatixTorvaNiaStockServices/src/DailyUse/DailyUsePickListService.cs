@@ -25,7 +25,7 @@ using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 using DailyUseCodeEntity = Eldatix.TorvaNia.Stock.DailyUse.DailyUseCodeEntity;
-using DUCodeEntityType = Eldatix.TorvaNia.Stock.Lookups.DailyUseCodeEntityType;
+using DUCodeEntityType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
@@ -391,6 +391,103 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
 
             return pickLists.Values;
+        }
+
+        /// <summary>
+        /// The open pick lists of the device that the principal may pick from: lists naming the
+        /// principal's user or user group (or nobody), whose cost allocations fit the principal's
+        /// structures, each with its items, its cost-allocation path and the quantity that can be
+        /// picked from it now.
+        /// </summary>
+        public async System.Threading.Tasks.Task<IReadOnlyCollection<PickListListView>> GetAvailablePickListsForPrincipalAsync(string deviceId, CancellationToken cancellationToken)
+        {
+            var userId = await _principalHelper.GetUserIdAsync(cancellationToken);
+            var userGroupId = await _principalHelper.GetUserGroupIdAsync(cancellationToken);
+            var userName = Thread.CurrentPrincipal.GetUserName();
+            var role = Thread.CurrentPrincipal.GetRole();
+            var locale = Thread.CurrentPrincipal.GetLocale();
+            // Single throws unless the settings view holds exactly one row.
+            var useCostAllocation = _settingsService.Get().Single().UseCostAllocation;
+
+            // Levels and definitions of the device's active cost-allocation set.
+            var setId = _deviceView.GetActiveCASet(deviceId);
+            var caLevels = _costAllocationLevelService.Get().Where(x => x.SetId == setId).ToDictionary(x => x.Id);
+            var levelIds = caLevels.Keys.ToArray();
+            var caDefinitions = _costAllocationDefinitionService.Get().Where(x => levelIds.Contains(x.LevelId)).ToDictionary(x => x.Id);
+            var caInstances = _caInstanceService.Get().ToArray();
+
+            var pickLists = FilterByCostAllocations(useCostAllocation, deviceId,
+                    FilterByUserOrUserGroup(GetPickLists(deviceId), userId, userGroupId),
+                    caLevels, caDefinitions, caInstances)
+                .ToArray();
+
+            // The path per list holds, in Order, the definition of each constant-definition level
+            // and null for the other levels, as GetSummary builds it.
+            var caStructures = pickLists.ToDictionary(pickList => pickList.Id, pickList => pickList.CARelations
+                .OrderBy(x => x.Order)
+                .Select(x => caLevels.ContainsKey(x.CALevelId) && caLevels[x.CALevelId].Type == CostAllocationValueType.ConstantDefinition ? x.CADefinitionId : null)
+                .ToArray());
+            var allowedItemIdsCache = _costAllocationStructureService.GetManyItemIds(deviceId, userName, role, caStructures);
+            var availableItemsCache = _itemService.GetAvailableForPick(deviceId, userName, role, null, null, null, null, null)
+                .AsEnumerable()
+                .GroupBy(x => x.Id)
+                .ToDictionary(x => x.Key, x => x.Sum(view => view.Quantity));
+
+            var itemIds = new HashSet<string>(pickLists.SelectMany(x => x.ItemRelations).Select(x => x.ItemId));
+            var items = _itemService.Get().Where(x => itemIds.Contains(x.Id)).ToDictionary(x => x.Id);
+            var barCodes = _dailyUseCodeEntityRepository.Get()
+                .Where(x => x.CodeType == DUCodeEntityType.Barcode && x.EntityType == "Item")
+                .ToLookup(x => x.EntityId, x => x.Code);
+            var translations = _itemTranslationRepository.Get()
+                .Where(t => itemIds.Contains(t.ItemId) && (t.TranslationEntry.CultureCode == locale || t.TranslationEntry.CultureCode == "Default"))
+                .Select(t => new { t.ItemId, t.TranslationEntry.CultureCode, t.TranslationEntry.Translation })
+                .AsEnumerable()
+                .ToLookup(t => (t.ItemId, t.CultureCode), t => t.Translation);
+            var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
+
+            return pickLists.Select(pickList => new PickListListView
+            {
+                Id = pickList.Id,
+                Name = pickList.Name,
+                Quantity = pickList.ItemRelations.Sum(x => Math.Max(x.QuantityForPick - (x.PickedQuantity ?? 0), 0)),
+                AvailableQuantity = GetPickListAvailableQuantity(pickList, availableItemsCache, allowedItemIdsCache),
+                FixedQuantities = pickList.FixedQuantities,
+                TargetDate = pickList.TargetDate,
+                AllowChangeQuantity = pickList.AllowChangeQuantity,
+                AllowPickMoreThanRequested = pickList.AllowPickMoreThanRequested,
+                ExternalId = pickList.ExternalId,
+                CostAllocationPath = CreateCostAllocationsPath(pickList, caLevels, caDefinitions),
+                Items = CreateItemIdentification(locale, pickList, items, barCodes, translations, legacyCustomFields)
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// The items of an open pick list that can be picked on the device under the selected cost
+        /// allocations; AvailableQuantity is what is left to pick, at most what is in stock.
+        /// </summary>
+        public IReadOnlyCollection<AvailableForPickFromPickListView> GetItemsAvailableForPrincipal(string deviceId, string pickListId, string[] caDefinitionIds)
+        {
+            var pickList = GetPickLists(deviceId).SingleOrDefault(x => x.Id == pickListId);
+            if (pickList is null)
+            {
+                return Array.Empty<AvailableForPickFromPickListView>();
+            }
+
+            var leftToPick = pickList.ItemRelations
+                .GroupBy(x => x.ItemId)
+                .ToDictionary(x => x.Key, x => x.Sum(relation => Math.Max(relation.QuantityForPick - (relation.PickedQuantity ?? 0), 0)));
+
+            return _itemService.GetAvailableForPick(deviceId, Thread.CurrentPrincipal.GetUserName(), Thread.CurrentPrincipal.GetRole(),
+                    caDefinitionIds, null, null, null, null)
+                .AsEnumerable()
+                .Where(view => leftToPick.ContainsKey(view.Id))
+                .Select(view =>
+                {
+                    var result = ObjectDeepCopier.Default.Copy<AvailableForPickFromPickListView>(view);
+                    result.AvailableQuantity = Math.Min(leftToPick[view.Id], view.Quantity);
+                    return result;
+                })
+                .ToArray();
         }
 
         public IReadOnlyCollection<ItemLocationForPickView> GetLocationsForItems(string deviceId, string pickListId,

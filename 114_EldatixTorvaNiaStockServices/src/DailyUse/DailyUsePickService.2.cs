@@ -18,6 +18,8 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Security;
+using DailyUseCodeType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

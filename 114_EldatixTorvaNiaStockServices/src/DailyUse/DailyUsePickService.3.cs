@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Data.Entity;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
@@ -13,6 +14,8 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Stock.Lookups;
+using DailyUseCodeType = Eldatix.TorvaNia.Stock.Lookups.CodeType;
+using ItemType = Eldatix.TorvaNia.Stock.Lookups.ItemType;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
@@ -36,9 +39,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             IEnumerable<Pick> GetItemPicks(bool isTool) => GetPending(p =>
                                 p.ItemId == parameter.ItemId &&
-                                p.DeviceId == deviceId &&
-                                p.Status == PickStatus.Active &&
-                                p.DeviceConfirmationStatus == DeviceConfirmationStatus.Unconfirmed, isTool);
+                                p.DeviceId == deviceId, isTool);
 
             IEnumerable<Pick> itemPicks = null;
             IEnumerable<Pick> itemPicksDuringReturn = item.HasReturnDuringPick
@@ -55,13 +56,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 // are queried at most once.
                 itemPicksDuringReturn = itemPicksDuringReturn ?? GetItemPicks(item.Type == ItemType.Tool);
 
-                // Pieces at the physical location exclude picks flagged for verification or
-                // calibration. TotalNumberOfPieces counts all pending picks for the item on this
-                // device.
+                // Pieces at the physical location exclude picks taken for service calibration.
+                // TotalNumberOfPieces counts all pending picks for the item on this device.
                 itemPicks = itemPicksDuringReturn.Where(p =>
-                                p.PhysicalLevelDefinitionId == physical.DefinitionId &&
-                                p.IncludeForVerification == false &&
-                                p.IncludeForCalibration == false);
+                                p.CostAllocations != null &&
+                                p.CostAllocations.Any(ca => ca.IsPhysical && ca.DefinitionId == physical.DefinitionId) &&
+                                p.ItemState != LocationAssignmentRule.ServiceCalibration);
             }
 
 
@@ -106,6 +106,57 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             };
 
             return itemInfo;
+        }
+
+        /// <summary>
+        /// The picks matching the filter that still have quantity left to return, with their
+        /// returns and cost allocations loaded. Durable (tool) picks are kept whatever their age;
+        /// other picks only while newer than the return period for consumables.
+        /// </summary>
+        private IEnumerable<Pick> GetPending(Expression<Func<Pick, bool>> filter, bool isTool)
+        {
+            var consumablesTreshold = ConsumablesTreshold(_settings.Get().Single().TimePeriodForReturnConsumableItems);
+
+            return Repository.Get()
+                .Where(filter)
+                .Where(p => (isTool || p.CreatedOn > consumablesTreshold)
+                    && p.Quantity > (p.ReturnedQuantity ?? 0) + (p.ReturnedQuantities.Any() ? p.ReturnedQuantities.Sum(q => q.Quantity) : 0))
+                .Include(p => p.ReturnedQuantities)
+                .Include(p => p.CostAllocations)
+                .ToArray();
+        }
+
+        /// <summary>
+        /// The item's picks on the device that still have quantity out, newest first, each with
+        /// the physical cost allocation it was made on. Consumable items list only their last
+        /// NumberOfPicksForConsumableItems picks.
+        /// </summary>
+        public IQueryable<PicksForItemView> GetPicksForItem(string itemId, string deviceId)
+        {
+            var item = _itemRepository.Get(itemId);
+            var picks = GetPending(p => p.ItemId == itemId && p.DeviceId == deviceId, true)
+                .OrderByDescending(p => p.CreatedOn)
+                .AsEnumerable();
+
+            if (item?.Type == ItemType.Consumable)
+            {
+                picks = picks.Take(NumberOfPicksForConsumableItems);
+            }
+
+            return picks
+                .Select(p => new { Pick = p, Physical = p.CostAllocations?.FirstOrDefault(ca => ca.IsPhysical) })
+                .Select(x => new PicksForItemView
+                {
+                    Id = x.Pick.Id,
+                    UserName = x.Pick.UserName,
+                    DefinitionValue = x.Physical?.DefinitionValue ?? x.Physical?.Value,
+                    LevelId = x.Physical?.LevelId,
+                    LevelName = x.Physical?.LevelName,
+                    Quantity = x.Pick.Quantity - x.Pick.ReturnedQuantity.GetValueOrDefault() - (x.Pick.ReturnedQuantities?.Sum(q => q.Quantity) ?? 0),
+                    DateOfPick = x.Pick.CreatedOn
+                })
+                .ToArray()
+                .AsQueryable();
         }
 
         private ICollection<PickCostAllocation> GetCostAllocations(Pick pick, string deviceId)
@@ -162,20 +213,20 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // Any other unit adds nothing, so the start value comes back unchanged.
             switch (timePeriod.Units)
             {
-                case TimeUnits.Month:
+                case TimeUnits.Months:
                     // A month counts as 30 days, so 2 months adds 60 days.
                     toTimeSpan = TimeSpan.FromDays(30 * timePeriod.Value.Value);
                     break;
 
-                case TimeUnits.Week:
+                case TimeUnits.Weeks:
                     toTimeSpan = TimeSpan.FromDays(7 * timePeriod.Value.Value);
                     break;
 
-                case TimeUnits.Day:
+                case TimeUnits.Days:
                     toTimeSpan = TimeSpan.FromDays(timePeriod.Value.Value);
                     break;
 
-                case TimeUnits.Hour:
+                case TimeUnits.Hours:
                     toTimeSpan = TimeSpan.FromHours(timePeriod.Value.Value);
                     break;
             }

@@ -129,6 +129,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             Add(entity, entity.DeviceId, null);
         }
 
+        public IEnumerable<Pick> Add(Pick entity, string deviceId)
+        {
+            return Add(entity, deviceId, null);
+        }
+
         public IEnumerable<Pick> Add(Pick entity, string deviceId, string transactionId)
         {
             return Add(entity, deviceId, transactionId, null, null, default(OperationFlowType));
@@ -142,6 +147,117 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         public IEnumerable<Pick> Add(Pick entity, string deviceId, string transactionId, string pickListId)
         {
             return Add(entity, deviceId, transactionId, pickListId, null, default(OperationFlowType));
+        }
+
+        /// <summary>
+        /// Records a pick: one record per serial number, or one for the whole quantity. Serialized
+        /// pieces leave their location through their instance; other picks lower the location
+        /// quantity. Each record gets its cost allocations, counts towards the pick list and is
+        /// reported by a pick event (and a usage cost event when the item has a usage cost).
+        /// </summary>
+        public IEnumerable<Pick> Add(Pick entity, string deviceId, string transactionId, string pickListId, int? quantityBeforeTransaction, OperationFlowType flowType)
+        {
+            var item = _itemRepository.Get(entity.ItemId);
+            var device = _deviceRepository.Get(deviceId);
+            // Single throws unless the settings view returns exactly one row.
+            var settings = _settings.Get().Single();
+            var pickList = string.IsNullOrEmpty(pickListId) ? null : _pickListService.Get().SingleOrDefault(x => x.Id == pickListId);
+
+            // A service-calibration pick is not taken from a location, so no location quantity
+            // changes.
+            var locationAssignment = flowType == OperationFlowType.ServiceCalibration ? null : GetLocationAssignment(deviceId, entity);
+
+            entity.UserName = entity.UserName ?? Thread.CurrentPrincipal.GetUserName();
+            entity.UserGroupName = entity.UserGroupName ?? Thread.CurrentPrincipal.GetRole();
+            entity.DeviceId = deviceId;
+
+            var vendor = !string.IsNullOrEmpty(item.VendorItem?.VendorId)
+                ? _vendorSettings.Get(item.VendorItem.VendorId)
+                : null;
+            var vendorSse = string.IsNullOrEmpty(item.ServiceCalibration?.ServiceVendorId)
+                ? null
+                : vendor?.Id == item.ServiceCalibration.ServiceVendorId ? vendor : _vendorSettings.Get(item.ServiceCalibration.ServiceVendorId);
+            var legacyCustomFieldKeys = _itemCustomFieldValueService.GetLegacyCustomFields();
+            var requiredItemCustomFields = _itemCustomFieldValueService.GetSfiItemCustomFields(legacyCustomFieldKeys);
+            var sfiItemCustomFieldValueViews = item.GetSFIItemCustomFieldValues(legacyCustomFieldKeys);
+
+            var picks = new List<Pick>();
+            var instances = string.IsNullOrEmpty(entity.SerialNumber)
+                ? new SerializedItemInstanceView[0]
+                : _dailyUseSerializedItemInstanceService.GetEntitiesViews(deviceId, new[] { entity.ItemId }).ToArray();
+            // The stock before each record: the caller's value when given, else the location
+            // quantity (for serialized items the instances at the location), which drops with
+            // every record already booked.
+            var quantityBefore = quantityBeforeTransaction ?? (instances.Length > 0
+                ? instances.Count(x => x.StockLocationId == entity.StockLocationId)
+                : locationAssignment?.Quantity);
+
+            foreach (Pick pick in entity.SplitAndCloneBySerialNumbersIfAny(Copier))
+            {
+                pick.Id = Guid.NewGuid().ToString();
+                pick.ReturnedQuantity = 0;
+                pick.ItemState = locationAssignment?.Rule ?? pick.LocationRule;
+                pick.TransactionId = transactionId;
+                pick.PickListId = pickListId;
+                SerializedItemInstanceView serializedItemInstance = null;
+
+                if (!string.IsNullOrEmpty(pick.SerialNumber))
+                {
+                    var now = DateTimeOffset.UtcNow;
+                    // A serial number with no stored instance gets a new one.
+                    serializedItemInstance = instances.SingleOrDefault(x => x.SerialNumber == pick.SerialNumber)
+                        ?? new SerializedItemInstanceView { SerialNumber = pick.SerialNumber, ItemId = pick.ItemId, LotNumber = pick.LotNumber };
+                    serializedItemInstance.StockLocationId = null;
+                    serializedItemInstance.DueDate = CalculateFromTimePeriod(item.LoanTime.MaxAllowedPeriod(item.HasLoanTime), now);
+                    serializedItemInstance.AutoScrapDate = CalculateFromTimePeriod(item.LoanTime.AutoScrapPeriod(item.HasLoanTime), serializedItemInstance.DueDate);
+                    serializedItemInstance.LastPick = now;
+                    serializedItemInstance.TimeFirstUse = serializedItemInstance.TimeFirstUse ?? now;
+                    serializedItemInstance.InstanceStatus = serializedItemInstance.ShouldLockSerializedItemInstanceForPick(item)
+                        ? SerializedInstanceStatus.Reserved
+                        : SerializedInstanceStatus.Available;
+                    pick.DueDate = serializedItemInstance.DueDate;
+                    _dailyUseSerializedItemInstanceService.AddOrUpdate(serializedItemInstance);
+                }
+                else if (locationAssignment != null)
+                {
+                    var quantity = locationAssignment.Quantity - pick.Quantity;
+                    _quantityService.UpdateQuantity(locationAssignment, quantity, ChangeReason.ItemWithdrawn, pick.LotNumber);
+                    locationAssignment.Quantity = quantity;
+                }
+
+                Add(pick, GetCostAllocations(pick, deviceId));
+                UpdatePickListQuantity(pickList, entity.ItemId, pick.Quantity);
+
+                var pickEvent = new PickEvent().FillEvent<PickEvent, Pick>(pick, EventType.Pick,
+                    device, item, requiredItemCustomFields, sfiItemCustomFieldValueViews, locationAssignment, vendor, null, settings);
+                pickEvent.TransactionId = transactionId;
+                pickEvent.QuantityBeforeTransaction = quantityBefore;
+                pickEvent.StockLocationRule = pick.ItemState.GetName();
+                pickEvent.LotNumber = pick.LotNumber;
+                pickEvent.PickListId = pickList?.Id;
+                pickEvent.PickListName = pickList?.Name;
+                pickEvent.PickListExternalId = pickList?.ExternalId;
+
+                var usageCostEvent = pick.CreateUsageCostEvent(device, item, locationAssignment, serializedItemInstance, settings, vendor, vendorSse, requiredItemCustomFields, sfiItemCustomFieldValueViews);
+                pickEvent.TotalPrice = usageCostEvent?.UsageCost;
+                pickEvent.Currency = settings.Currency;
+                pickEvent.CurrencyPosition = settings.CurrencyPosition;
+
+                ServiceVendorHelper.Update(pickEvent, item, vendorSse);
+
+                _eventService.Insert(pickEvent.FillCostAllocations(pick.CostAllocations));
+
+                if (usageCostEvent != null)
+                {
+                    usageCostEvent.LinkedEventId = pickEvent.Id;
+                    _usageCostEventService.Insert(usageCostEvent);
+                }
+
+                quantityBefore -= pick.Quantity;
+                picks.Add(pick);
+            }
+
+            return picks;
         }
 
         ItemLocationAssignmentView GetLocationAssignment(string deviceId, Pick entity)
@@ -236,7 +352,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 var sfiItemCustomFieldValueViews = item.GetSFIItemCustomFieldValues(legacyCustomFieldKeys);
 
                 var pickEvent = new PickEvent().FillEvent<PickEvent, Pick>(pick, EventType.Pick,
-                    device, item, requiredItemCustomFields, sfiItemCustomFieldValueViews, vendor: vendor, settings: settings);
+                    device, item, requiredItemCustomFields, sfiItemCustomFieldValueViews, null, vendor, null, settings);
                 pickEvent.TransactionId = transactionId;
                 pickEvent.StockLocationRule = pick.ItemState.GetName();
                 pickEvent.LotNumber = pick.LotNumber;

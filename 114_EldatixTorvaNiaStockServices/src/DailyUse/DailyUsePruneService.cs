@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // Materialized once so the Contains check below runs over a fixed array.
             var actionListIds = _itemActionListService.GetViews()
-                .Where(x => x.DeviceId == deviceId && (x.Type == ItemActionListType.OnRefill || x.Type == ItemActionListType.OnTransit))
+                .Where(x => x.DeviceId == deviceId && (x.Type == ItemActionType.OrderRestock || x.Type == ItemActionType.Transfer))
                 .Select(x => x.Id).ToArray();
 
             var itemActionIds = _itemActionService.GetViews(null, itemId)

@@ -17,12 +17,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         private readonly IPickQuantityRestrictionRepository _pickQuantityRepository;
         private readonly IShiftQuantityRestrictionRepository _shiftQuantityRepository;
         private readonly ITimePeriodQuantityRestrictionRepository _timePeriodQuantityRepository;
-        private readonly Stock.Infrastructure.Contracts.Repositories.DailyUse.IPickRepository _pickRepository;
+        private readonly global::Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse.IPickRepository _pickRepository;
         private readonly IItemRepository _itemRepository;
         private readonly IReadOnlySettingsService _settingsService;
         private readonly IDeviceViewService _deviceView;
 
-        public DailyUseQuantityRestrictionService(IPickQuantityRestrictionRepository pickQuantityRepository, IShiftQuantityRestrictionRepository shiftQuantityRepository, ITimePeriodQuantityRestrictionRepository timePeriodQuantityRepository, Stock.Infrastructure.Contracts.Repositories.DailyUse.IPickRepository pickRepository, IItemRepository itemRepository, IReadOnlySettingsService settingsService, IDeviceViewService deviceView)
+        public DailyUseQuantityRestrictionService(IPickQuantityRestrictionRepository pickQuantityRepository, IShiftQuantityRestrictionRepository shiftQuantityRepository, ITimePeriodQuantityRestrictionRepository timePeriodQuantityRepository, global::Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse.IPickRepository pickRepository, IItemRepository itemRepository, IReadOnlySettingsService settingsService, IDeviceViewService deviceView)
         {
             _pickQuantityRepository = pickQuantityRepository;
             _shiftQuantityRepository = shiftQuantityRepository;
@@ -110,7 +110,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             if (!r2.Any())
                 return new Dictionary<string, int>();
             // Earliest window start across all restrictions, so one pick query covers them all.
-            var minimalBreakPoint = r2.Min(x => utcNow - x.TimePeriod.Value);
+            var minimalBreakPoint = r2.Min(x => utcNow - x.TimePeriod);
             var picks = _pickRepository.Get().Where(p => p.UserName == name && itemIds.Contains(p.ItemId) && p.CreatedOn > minimalBreakPoint).Select(x => new { x.CreatedOn, x.ItemId, x.Quantity }).ToArray();
             return r2.GroupBy(r => r.ItemId).ToArray()
                 .ToDictionary(group => group.Key, group =>
@@ -119,9 +119,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     // Same user-over-role rule as the shift limit, with a rolling window ending at
                     // utcNow.
                     if (readOnlys1.Contains(AclType.User))
-                        return readOnlys1[AclType.User].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod.Value) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
+                        return readOnlys1[AclType.User].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
                     if (readOnlys1.Contains(AclType.Role))
-                        return readOnlys1[AclType.Role].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod.Value) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
+                        return readOnlys1[AclType.Role].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
                     return int.MaxValue;
                 });
         }
@@ -180,7 +180,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
 
             var items = _itemRepository.Get()
-                .Where(item => item.UsageCost.Structure == (int)UsageCostStructure.Job);
+                .Where(item => item.UsageCost.Structure == UsageCostStructure.Job);
             
             if (itemIds?.Length < 1000)
             {

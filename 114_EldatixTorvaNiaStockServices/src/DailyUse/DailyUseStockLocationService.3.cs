@@ -11,9 +11,9 @@ using ModelLookups = Eldatix.TorvaNia.Stock.Lookups;
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
     public partial class DailyUseStockLocationService
-        : StockLocationEntityService<ModelDailyUse.DailyUseStockLocation>, Stock.Contracts.DailyUse.Services.IDailyUseStockLocationService
+        : StockLocationEntityService<ModelDailyUse.DailyUseStockLocation>, global::Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IDailyUseStockLocationService
     {
-        public Stock.Contracts.DailyUse.Views.StockLocationView GetView(string id)
+        public global::Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views.StockLocationView GetView(string id)
         {
             // AsEnumerable makes the merge below run in memory. Type 0 marks stored rows and Type
             // 1 marks edited rows.
@@ -98,7 +98,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 ? new { Name = _storageModuleService.GetStorageModuleName(found.Current.StorageModuleId) }
                 : null;
 
-            var obj = new Stock.Contracts.DailyUse.Views.StockLocationView()
+            var obj = new global::Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views.StockLocationView()
             {
                 Id = found.Current.Id,
                 Version = found.EditVersion,

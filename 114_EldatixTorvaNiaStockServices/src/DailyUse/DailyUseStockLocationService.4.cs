@@ -21,13 +21,21 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             return GetEntitiesViews(deviceId, null, null);
         }
 
+        public IQueryable<StockLocationView> GetEntitiesViews(string deviceId, string storageDeviceId, string storageModuleId)
+        {
+            // A null storage device or module id applies no filter on it.
+            return GetEntitiesIncludedViews(deviceId, null)
+                .Where(x => (storageDeviceId == null || x.StorageDeviceId == storageDeviceId) &&
+                            (storageModuleId == null || x.StorageModuleId == storageModuleId));
+        }
+
         public StockLocationView Transform(DailyUseStockLocation stockLocation)
         {
             StorageDevice storageDevice = StorageDeviceRepository.Get(stockLocation.StorageDeviceId);
             // Yields null when no module view has a matching Id; the display name then omits the
             // module.
             StorageModuleView storageModule =
-                _storageModuleService.GetEntitiesViews().Where(x => x.Id == stockLocation.StorageModuleId).FirstOrDefault();
+                _storageModuleService.GetEntitiesViews(null).Where(x => x.Id == stockLocation.StorageModuleId).FirstOrDefault();
 
             var stockLocationView = new StockLocationView();
             Copier.CopyProperties(stockLocation, stockLocationView);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Stock.DailyUse;
+using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
@@ -32,9 +33,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         public LocationForRecycleView GetLocationsForRecycle(string deviceId)
         {
             LocationForRecycleView location = null;
-            // This takes the first unoccupied location that handles recycling and is not on an
+            // This takes the first enabled location that handles recycling and is not on an
             // RFID-only device. It returns null when none matches.
-            var stockLocation = GetEntitiesIncludedViews(deviceId).FirstOrDefault(sl => sl.StorageDevice.DeviceType != Lookups.DeviceType.RfidOnly && sl.HandlingRecycle && sl.Status == Domain.Model.LocationStatus.Unoccupied);
+            var stockLocation = GetEntitiesIncludedViews(deviceId).FirstOrDefault(sl => sl.StorageDevice.DeviceType != Lookups.DeviceType.RfidOnly && sl.HandlingRecycle && sl.Status == Lookups.StockLocationStatus.Enabled);
             if (stockLocation != null)
             {
                 location = new LocationForRecycleView();
@@ -85,7 +86,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         }
         protected override IStorageModule GetStorageModule(string storageModuleId)
         {
-            return _storageModuleService.GetEntitiesViews().Where(x => x.Id == storageModuleId).FirstOrDefault();
+            return _storageModuleService.GetEntitiesViews(null).Where(x => x.Id == storageModuleId).FirstOrDefault();
         }
 
         public override void Add(DailyUseStockLocation item)
@@ -131,7 +132,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             {
                 // When the location exists only as a view, it is turned into an entity and stored
                 // as deleted through the Add path.
-                var foundView = GetEntitiesViews().SingleOrDefault(x => x.Id == id);
+                var foundView = GetEntitiesViews(null).SingleOrDefault(x => x.Id == id);
                 if (foundView != null)
                 {
                     var entity = Transform(foundView);

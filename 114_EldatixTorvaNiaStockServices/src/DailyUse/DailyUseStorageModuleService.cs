@@ -241,6 +241,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             return GetEntitiesViews(deviceId, null);
         }
 
+        public IQueryable<StorageModuleView> GetEntitiesViews(string deviceId, string storageDeviceId)
+        {
+            return GetEntitiesIncludedViews(deviceId, storageDeviceId);
+        }
+
         /// <summary>
         /// Declared with new, so a call through a base-typed reference runs the base Transform
         /// instead of this one.

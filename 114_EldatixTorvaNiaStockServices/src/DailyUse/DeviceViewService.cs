@@ -46,12 +46,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 		{
 			var now = DateTime.UtcNow;
 			// Materialized once, so both lookups below come from a single read.
-			var locations = _stockLocationService.GetEntitiesViews().ToArray();
+			var locations = _stockLocationService.GetEntitiesViews(null).ToArray();
 
 			var locationStorageDeviceLookup = locations.ToLookup(x => x.StorageDeviceId);
 			var locationStorageModuleLookup = locations.ToLookup(x => x.StorageModuleId);
 			var storageDevicesLookup = _storageDeviceRepository.Get().ToLookup(x => x.DeviceId);
-			var storageModulesLookup = _storageModuleService.GetEntitiesViews()
+			var storageModulesLookup = _storageModuleService.GetEntitiesViews(null)
 				.Select(x => new
 				{
 					x.StorageDeviceId,
@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 				ShowPrices = x.DeviceSettings.ArePricesShown,
 				ShowOccupiedLocations = x.DeviceSettings.ShowOccupiedLocationsDuringAssign,
 				IsNewsFeedEnabled = x.IsCloud ? cloudShowNewsfeed : x.DeviceSettings.IsNewsFeedShown ?? false,
-				IsLocked = x.DeviceInformation.Status != DeviceInformationStatus.Normal && x.DeviceInformation.Status != DeviceInformationStatus.Unknown,
+				IsLocked = x.DeviceInformation.Status != DeviceStatus.Active && x.DeviceInformation.Status != DeviceStatus.Unknown,
 				TeamviewerID = x.DeviceInformation.RemoteControlInformation,
 				IsCloud = x.IsCloud,
 				x.DeviceSettings.ShouldAutoUpdate,
@@ -175,7 +175,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 				x.DeviceInformation.LastSynchronizedOn,
 				x.DeviceInformation.ApChangesLastSynchronizedOn,
 				x.DeviceInformation.SfiChangesLastSynchronizedOn,
-				IsLocked = x.DeviceInformation.Status != DeviceInformationStatus.Normal && x.DeviceInformation.Status != DeviceInformationStatus.Unknown
+				IsLocked = x.DeviceInformation.Status != DeviceStatus.Active && x.DeviceInformation.Status != DeviceStatus.Unknown
 			})
 				.ToArray()
 				.Select(x =>

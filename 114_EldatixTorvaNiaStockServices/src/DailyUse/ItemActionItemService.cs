@@ -23,6 +23,38 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         }
 
         /// <summary>
+        /// One line per item of the list for the device: the total quantity of its actions and the
+        /// quantity picked and not yet declared as not received.
+        /// </summary>
+        public IQueryable<AggregatedItemActionView> GetItemQuantityAggregationByList(string listId, string deviceId)
+        {
+            return _itemActionService.GetViews(listId, null)
+                .Where(itemAction => itemAction.DeviceId == null || itemAction.DeviceId == deviceId)
+                .GroupBy(itemAction => itemAction.ItemId)
+                .ToArray()
+                .Select(x => new AggregatedItemActionView
+                {
+                    Id = x.First().Id,
+                    ItemId = x.Key,
+                    ItemExternalId = x.First().ItemExternalId,
+                    ItemName = x.First().ItemName,
+                    Description = x.First().Description,
+                    ItemType = x.First().ItemType,
+                    IsAssembly = x.First().IsAssembly,
+                    PackageQuantity = x.First().PackageQuantity,
+                    OwnCategory = x.First().OwnCategory,
+                    OrderCode = x.First().OrderCode,
+                    ServiceCode = x.First().ServiceCode,
+                    BarCode = x.First().BarCode,
+                    CustomFieldValues = x.First().CustomFieldValues,
+                    Vendor = x.First().Vendor,
+                    Manufacturer = x.First().Manufacturer,
+                    Quantity = x.Sum(z => z.TotalQuantity),
+                    AvailableQuantityForNotReceive = x.Sum(z => z.AvailableQuantity ?? 0) - x.Sum(z => z.NotReceivedQuantity ?? 0)
+                }).AsQueryable();
+        }
+
+        /// <summary>
         /// The three source queries run before returning, but the projection runs each time the
         /// result is enumerated.
         /// </summary>
@@ -30,7 +62,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         {
             // Actions with no DeviceId apply to every device. ToArray keeps the grouped actions
             // from being queried again per item.
-            var itemActions = _itemActionService.GetViews(listId).Where(itemAction => itemAction.DeviceId == null || itemAction.DeviceId == deviceId).GroupBy(itemAction => itemAction.ItemId).ToArray();
+            var itemActions = _itemActionService.GetViews(listId, null).Where(itemAction => itemAction.DeviceId == null || itemAction.DeviceId == deviceId).GroupBy(itemAction => itemAction.ItemId).ToArray();
             // A lookup returns an empty sequence for an item with no assignments, so that item's
             // AvailableQuantity is 0.
             var itemLocationAssignments = _dailyUseItemLocationAssignmentService.GetEntitiesViews(deviceId, itemActions.Select(x => x.Key).ToArray(), false, true, false).ToLookup(x => x.ItemId);

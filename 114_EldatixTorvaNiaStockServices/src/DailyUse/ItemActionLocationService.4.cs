@@ -1,6 +1,7 @@
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
     #region using
+    using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
@@ -16,7 +17,6 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Contracts.Views;
     using Domain.Model;
     using Infrastructure.Contracts.Repositories.DailyUse;
-    using Language = crosscutting.Localization.Model.Language;
 
     #endregion
 
@@ -27,11 +27,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     {
         private IEnumerable<ItemLocationForItemActionView> GetItemLocationsForTransfer(string deviceId, string[] legacyCustomFields, ItemActionForPickView itemActionView)
         {
-            var itemBarCodes = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == DailyUseCodeType.Primary && x.EntityType == "Item")
+            var itemBarCodes = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == CodeType.Barcode && x.EntityType == "Item")
                                                             .ToLookup(x => x.EntityId, x => x.Code);
             var locale = Thread.CurrentPrincipal.GetLocale();
-            // Loaded once per action and filtered in memory per assignment. Only instances with
-            // Quantity 1 count as pickable serial numbers.
+            // Loaded once per action and filtered in memory per assignment. Only instances stored
+            // at the assignment's location count as pickable serial numbers.
             var serializedInstances = _dailyUseSerializedItemInstanceService.GetEntitiesViews(deviceId, null, null);
             var itemAction = _itemActionService.GetView(itemActionView.Id);
             // Uncovered amount for this action; it starts at the available quantity and is
@@ -41,28 +41,26 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // Remaining demand is captured by the lambdas and shared across stages. Because the
             // pipeline is lazy, each location's Quantity is computed from what is still uncovered
             // after the earlier locations. TakeWhile then subtracts that Quantity. For example,
-            // with 10 needed and locations supplying 6, 6 and 5: the first two are taken (10→4→-2)
-            // and the third stops the sequence. The check runs before the subtraction, so the
+            // with 10 needed and locations supplying 6, 6 and 5: the first two are taken, the second
+            // for the 4 still open (10→4→0), and the third stops the sequence. The check runs before the subtraction, so the
             // location that covers the rest is kept. The int.MinValue comparison only turns the
             // assignment into a condition. Enumerating this sequence twice would continue from the
             // already reduced amount.
-            return _dailyUseItemLocationAssignmentService.GetEntitiesViews(deviceId, null, false, true, true)
+            return _dailyUseItemLocationAssignmentService.GetEntitiesViews(deviceId, new[] { itemActionView.ItemId }, false, true, true)
                                                          .AsEnumerable()
-                                                         .Where(assignment => assignment.Q == ItemLocationQuantity.Q1)
                                                          .Where(assignment => assignment.Quantity > 0)
                                                          .Where(assignment => assignment.Rule != LocationAssignmentRule.NoLocationAssigment)
                                                          .Where(assignment => assignment.Location.StorageDevice.DeviceType != DeviceType.Car)
                                                          .Select(assignment => new
                                                          {
                                                              assignment = assignment,
-                                                             translations = Translations.Resources.GetValue(locale.Language, locale.Culture,
-                                                                 assignment.Item.Id, assignment.Item.Translations.Select(t => new Language() { Culture = t.Culture, Language2 = t.Language1, TranslatedText = t.TranslatedText }).ToArray())
+                                                             translations = CreateQuantityFromItem(assignment.Item, itemBarCodes, locale, legacyCustomFields)
                                                          })
                                                          .Select(a => new
                                                          {
                                                              assignment = a.assignment,
                                                              translations = a.translations,
-                                                             serialNumbers = serializedInstances.Where(i => i.ItemId == a.assignment.Item.Id && i.Quantity == 1).Select(i => i.SerialNumber).ToArray()
+                                                             serialNumbers = serializedInstances.Where(i => i.ItemId == a.assignment.Item.Id && i.StockLocationId == a.assignment.LocationId).Select(i => i.SerialNumber).ToArray()
                                                          })
                                                          .Select(a => new
                                                          {
@@ -74,16 +72,17 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                                                          .Select(a => new
                                                          {
                                                              assignment = a.assignment,
+                                                             translations = a.translations,
+                                                             serialNumbers = a.serialNumbers,
                                                              item = a.item,
                                                              capacity = !a.item.IsSerialized ? a.assignment.Quantity : a.serialNumbers.Length
                                                          })
-                                                         .Select(a => new ItemLocationForItemActionView
+                                                         .Select(a =>
                                                          {
-                                                             AssignmentView = a.assignment,
-                                                             ItemCustomFieldValue = GetItemCustomFieldValue(a.assignment.Id,a.item.ItemCustomFieldValue, legacyCustomFields),
-                                                             Quantity = !itemActionView.ItemSupplyType.HasValue || a.assignment.Rule != LocationAssignmentRule.DefaultReplenishment
-                                                                ? CalculateTransferableQuantity(itemActionView.Quantity, itemActionView.DispenseQuantity, quantity, a.capacity)
-                                                                : 0
+                                                             var view = CreateLocationView(a.translations, a.assignment, itemActionView);
+                                                             view.SerialNumbers = a.item.IsSerialized ? a.serialNumbers : null;
+                                                             view.Quantity = Math.Min(quantity, a.capacity);
+                                                             return view;
                                                          })
                                                          .AsEnumerable()
                                                           .TakeWhile(l => quantity > 0 && (quantity -= l.Quantity) != int.MinValue);

@@ -9,6 +9,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Security;
     using Eldatix.TorvaNia.Stock.DailyUse;
     using Eldatix.TorvaNia.Stock.Extensions;
+    using Eldatix.TorvaNia.Stock.Services.Extensions;
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
@@ -22,7 +23,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // A lookup gives an empty sequence for an item with no barcode, so the barcode
             // fallback becomes null rather than throwing.
             var itemBarCodes = _dailyUseCodeEntityRepository.Get()
-                .Where(x => x.CodeType == DailyUseCodeType.Barcode && x.EntityType == nameof(Item))
+                .Where(x => x.CodeType == CodeType.Barcode && x.EntityType == nameof(Item))
                 .ToLookup(x => x.EntityId, x => x.Code);
 
             var locale = Thread.CurrentPrincipal.GetLocale();
@@ -36,6 +37,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // gives one row with a null instance.
             var assignments = _dailyUseItemLocationAssignmentService.GetEntitiesIncludedViews(deviceId)
                 .AsEnumerable()
+                .Where(assignment => assignment.ItemId == itemActionView.ItemId)
                 .Where(assignment => assignment.Quantity > 0)
                 .Where(assignment => assignment.Location.StorageDevice.DeviceType != Lookups.DeviceType.Mobile)
                 .Select(assignment => new { assignment, ItemTranslation = CreateQuantityFromItem(assignment.Item, itemBarCodes, locale, legacyCustomFields) })
@@ -53,20 +55,65 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     quantityLeftForIssue = a.a.a.assignment.Item.GetQuantityLeftForIssue(a.serializedInstance != null ? (decimal)a.serializedInstance.Count : a.a.a.assignment.Quantity, quantity, itemAction)
                 });
 
-            // Every quantity is capped at quantityLeftForIssue. IssueItems uses the locked
-            // quantity when it is above zero, otherwise the full quantity; with locked 0, quantity
-            // 5 and 3 left, it is 3.
+            // Every quantity is capped at quantityLeftForIssue. The quantity to issue uses the
+            // locked quantity when it is above zero, otherwise the full quantity; with locked 0,
+            // quantity 5 and 3 left, it is 3.
             return assignments
-                .Select(a => new ItemLocationForItemActionView
+                .Select(a =>
                 {
-                    Id = $"{itemActionView.Id}-item-{a.ItemTranslation.Id}-location-{a.assignment.LocationId}",
-                    QuantityLeftForIssue = a.quantityLeftForIssue,
-                    ItemLocationAssignment = a.assignment,
-                    ItemInstanceId = a.assignment.Item.IsSerialized && a.serializedInstance != null ? a.serializedInstance.ItemInstanceId : null,
-                    LockedQuantity = a.assignment.QuantityLocked > a.quantityLeftForIssue ? a.quantityLeftForIssue : a.assignment.QuantityLocked,
-                    Quantity = a.assignment.Quantity > a.quantityLeftForIssue ? a.quantityLeftForIssue : a.assignment.Quantity,
-                    IssueItems = (a.assignment.QuantityLocked > 0 ? a.assignment.QuantityLocked : a.assignment.Quantity) > a.quantityLeftForIssue ? a.quantityLeftForIssue : a.assignment.QuantityLocked > 0 ? a.assignment.QuantityLocked : a.assignment.Quantity,
+                    var view = CreateLocationView(a.ItemTranslation, a.assignment, itemActionView);
+                    view.Id = $"{itemActionView.Id}-item-{a.ItemTranslation.Id}-location-{a.assignment.LocationId}";
+                    view.SerialNumbers = a.assignment.Item.IsSerialized && a.serializedInstance != null ? a.serializedInstance.SerialNumbers : null;
+                    view.AvailableQuantity = a.assignment.Quantity > a.quantityLeftForIssue ? a.quantityLeftForIssue : a.assignment.Quantity;
+                    view.Quantity = (a.assignment.QuantityLocked > 0 ? a.assignment.QuantityLocked : a.assignment.Quantity) > a.quantityLeftForIssue ? a.quantityLeftForIssue : a.assignment.QuantityLocked > 0 ? a.assignment.QuantityLocked : a.assignment.Quantity;
+                    return view;
                 });
+        }
+
+        /// <summary>
+        /// The item part of a location line comes from the item's quantity view, the location part
+        /// from the assignment, and the list and action ids from the action.
+        /// </summary>
+        private static ItemLocationForItemActionView CreateLocationView(ItemAvailableQuantity item, ItemLocationAssignmentView assignment, ItemActionForPickView itemActionView)
+        {
+            var location = assignment.Location;
+            return new ItemLocationForItemActionView
+            {
+                ItemActionListId = itemActionView.ItemActionListId,
+                ItemActionId = itemActionView.Id,
+                ItemId = assignment.ItemId,
+                ItemExternalId = item.ItemExternalId,
+                ItemName = item.ItemName,
+                Description = item.Description,
+                OwnCategory = item.OwnCategory,
+                ItemType = item.ItemType,
+                CustomFieldValues = item.CustomFieldValues,
+                PackageQuantity = item.PackageQuantity,
+                Vendor = item.Vendor,
+                Manufacturer = item.Manufacturer,
+                OrderCode = item.OrderCode,
+                ServiceCode = item.ServiceCode,
+                BarCode = item.BarCode,
+                IsSerialized = item.IsSerialized,
+                IsAssembly = item.IsAssembly,
+                UnitOfMeasure = item.UnitOfMeasure,
+                HasLotNumbersTracking = item.HasLotNumbersTracking,
+                LotNumber = assignment.LotNumber,
+                LocationId = assignment.LocationId,
+                LocationName = location.DisplayName,
+                LocationPosition = new Dimension { X = location.X, Y = location.Y, Z = location.Z },
+                LocationDimension = new Dimension { X = location.Dimension?.X, Y = location.Dimension?.Y, Z = location.Dimension?.Z },
+                LocationRule = assignment.Rule,
+                StorageModuleName = location.StorageModule?.Name,
+                StorageDeviceId = location.StorageDevice.Id,
+                StorageDeviceName = location.StorageDevice.Name,
+                IsOpenStorageDevice = location.StorageDevice.DeviceType == DeviceType.OpenStorageDevice,
+                IsCoilStorageDevice = location.StorageDevice.DeviceType == DeviceType.Coil,
+                IsControlledStorageModule = location.StorageModule?.IsControlled == true,
+                StorageDeviceManufacturer = location.StorageDevice.Manufacturer,
+                StorageModuleOrder = location.StorageModule?.Order ?? 1,
+                Capabilities = (long)location.StorageDevice.Capabilities
+            };
         }
 
         public static ItemAvailableQuantity CreateQuantityFromItem(Item item, ILookup<string, string> itemBarCodes, string locale, string[] legacyCustomFields)

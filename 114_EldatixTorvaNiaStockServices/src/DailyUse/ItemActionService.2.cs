@@ -64,7 +64,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var itemActionQuantities = _quantitiesRepository.Get().ToArray();
 
             // An Id whose newest record is deleted is dropped entirely, even if older records are
-            // not. Each kept entry yields one row per quantity record whose BaseVersion matches
+            // not. Each kept entry yields one row per quantity record whose LinkedEntityVersion matches
             // its Version, or a single row when none match.
             return dailyUseLinks.Concat(itemActions)
                     .GroupBy(itemAction => itemAction.Id)
@@ -78,18 +78,17 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     .Where(itemAction => !itemAction.Current.IsDeleted)
                     .ToArray()
                     .GroupJoin(itemActionQuantities, pair => pair.Current.Id, quantity => quantity.ItemActionId, (pair, quantities) => new { pair, quantities })
-                    .SelectMany(a => a.quantities.Where(q => q.BaseVersion == a.pair.Current.Version).DefaultIfEmpty(),
+                    .SelectMany(a => a.quantities.Where(q => q.LinkedEntityVersion == a.pair.Current.Version).DefaultIfEmpty(),
                         (a, q) => new ItemActionPickView
                         {
                             Id = a.pair.Current.Id,
                             ItemActionListId = a.pair.Current.ItemActionListId,
                             TotalQuantity = a.pair.Current.TotalQuantity,
-                            AvailableQuantity = a.pair.Current.AvailableQuantity,
-                            RestockedQuantity = a.pair.Current.RestockedQuantity,
-                            NotReceivedQuantity = a.pair.Current.NotReceivedQuantity,
+                            AvailableQuantity = a.pair.Current.AvailableQuantity ?? 0,
+                            RestockedQuantity = a.pair.Current.RestockedQuantity ?? 0,
+                            NotReceivedQuantity = a.pair.Current.NotReceivedQuantity ?? 0,
                             DeviceId = a.pair.Current.DeviceId,
-                            ItemId = a.pair.Current.ItemId,
-                            Version = a.pair.Current.Version
+                            ItemId = a.pair.Current.ItemId
                         }).AsQueryable();
         }
     }

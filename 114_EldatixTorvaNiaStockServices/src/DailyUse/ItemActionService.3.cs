@@ -32,8 +32,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // Records from both sources are grouped by Id. The highest OrderVersion wins, and a
             // tie goes to the daily-use copy (Type 1). For example, a base Version 5 and an
             // override linked to 5 give the override, while a base Version 7 gives the base. If
-            // the winner is deleted, the Id is dropped. One row is produced per quantity created
-            // before LinkedEntityVersion, or a single row if there is none.
+            // the winner is deleted, the Id is dropped. One row is produced per quantity made
+            // against a version older than LinkedEntityVersion, or a single row if there is none.
             var result = dailyuserItemActions.Concat(itemActions)
                 .GroupBy(itemAction => itemAction.Id)
                 .Select(group => new
@@ -44,7 +44,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 .Where(itemAction => !itemAction.Current.IsDeleted)
                 .ToArray()
                 .GroupJoin(itemActionQuantities, pair => pair.Current.Id, quantity => quantity.ItemActionId, (pair, quantities) => new { pair, quantities })
-                .SelectMany(a => a.quantities.Where(x => x.CreatedAt < a.pair.LinkedEntityVersion).DefaultIfEmpty(), (a, quantity) => new ItemActionView()
+                .SelectMany(a => a.quantities.Where(x => x.LinkedEntityVersion < a.pair.LinkedEntityVersion).DefaultIfEmpty(), (a, quantity) => new ItemActionView()
             {
                 Id = a.pair.Current.Id,
                 ItemActionListId = a.pair.Current.ItemActionListId,
@@ -62,10 +62,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 Units = a.pair.Current.Units,
                 Rule = a.pair.Current.Rule,
                 Version = a.pair.Current.Version,
-                IsDeleted = a.pair.Current.IsDeleted,
-                LinkedEntityVersion = a.pair.LinkedEntityVersion,
-                Type = a.pair.Current.Type,
-                QuantityVersion = a.quantities.Any() ? a.quantities.Max(y => y.Version) : 0
+                IsDeleted = a.pair.Current.IsDeleted
             }).AsQueryable();
 
             // Filters applied to this result run in memory, not in the database.

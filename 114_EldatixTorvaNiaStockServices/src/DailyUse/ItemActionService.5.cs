@@ -14,7 +14,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         /// </summary>
         public ItemActionView GetView(string id)
         {
-            return Query(Ids: new[] { id }).SingleOrDefault();
+            return Query(ids: new[] { id }).SingleOrDefault();
         }
 
         public IQueryable<ItemActionView> GetViews(string itemActionListId, string itemId)
@@ -24,7 +24,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
         public IQueryable<ItemActionView> GetViews(string[] Ids)
         {
-            return Query(Ids: Ids);
+            return Query(ids: Ids);
         }
 
         public IQueryable<ItemActionView> Get()

@@ -19,7 +19,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         private IQueryable<ItemActionView> Query(string[] ids = null, string itemActionListId = null, string itemId = null)
         {
             var purchaseOrdersIds = new HashSet<string>(_itemActionListRepository.Get()
-                .Where(x => x.Type == ItemActionListType.Request).Select(x => x.Id));
+                .Where(x => x.Type == ItemActionType.Purchase).Select(x => x.Id));
 
             // Type 0 marks regular rows. Their OrderVersion is their own Version, so they can be
             // ranked against offline copies.
@@ -197,7 +197,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 .ToLookup(x => x.EntityId, x => x.Code);
 
             // These are vendor setting Ids, matched against each item's VendorId. Overstocking is
-            // allowed only on Request lists, for quoted items or items of these vendors.
+            // allowed only on purchase lists, for quoted items or items of these vendors.
             var vendorsWithAllowOverstockOfNonQuotedItems = new HashSet<string>(_vendorSettingsRepository.Get()
                 .Where(x => x.AllowOverstockOfNonQuotedItems).Select(x => x.Id));
 

@@ -13,9 +13,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         private readonly IItemLocationQuantityRepository _repo;
         private readonly IDailyUseItemLocationAssignmentRepository _dailyUseItemLocationAssignmentRepository;
         private readonly Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IDailyUseItemLocationAssignmentService _dailyUseItemLocationAssignmentService;
-        private readonly Stock.Infrastructure.Contracts.Repositories.IItemLocationAssignmentRepository _itemLocationAssignmentRepository;
+        private readonly Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.IItemLocationAssignmentRepository _itemLocationAssignmentRepository;
 
-        public ItemLocationQuantityService(IItemLocationQuantityRepository repo, IDailyUseItemLocationAssignmentRepository dailyUseItemLocationAssignmentRepository, Stock.Infrastructure.Contracts.Repositories.IItemLocationAssignmentRepository itemLocationAssignmentRepository, Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IDailyUseItemLocationAssignmentService dailyUseItemLocationAssignmentService)
+        public ItemLocationQuantityService(IItemLocationQuantityRepository repo, IDailyUseItemLocationAssignmentRepository dailyUseItemLocationAssignmentRepository, Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.IItemLocationAssignmentRepository itemLocationAssignmentRepository, Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services.IDailyUseItemLocationAssignmentService dailyUseItemLocationAssignmentService)
         {
             this._repo = repo;
             this._dailyUseItemLocationAssignmentRepository = dailyUseItemLocationAssignmentRepository;

@@ -52,7 +52,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                                 DeviceId = deviceId,
                                 SerialNumber = serialNumber
                             };
-                            this._withdrawService.AddWithdraw(withdraw);
+                            this._withdrawService.AddWithdraw(withdraw, null);
                         }
                     }
                     else
@@ -68,7 +68,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                             UserName = Thread.CurrentPrincipal.GetUserName(),
                             DeviceId = deviceId,
                         };
-                        this._withdrawService.AddWithdraw(withdraw);
+                        this._withdrawService.AddWithdraw(withdraw, null);
                     }
 
                     // The assignment is deleted only after its withdrawals have been added.

@@ -13,7 +13,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
     using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
     using Eldatix.TorvaNia.Events.Contracts;
-    using Stock;
+    using Eldatix.TorvaNia.Stock;
 
     /// <summary>
     /// Runs single-location (Micro) inventories grouped by a transaction id and sends their results

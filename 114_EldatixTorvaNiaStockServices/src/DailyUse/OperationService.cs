@@ -53,7 +53,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         /// Records a counted quantity equal to the expected quantity adjusted by quantityChange,
         /// under the current user.
         /// </summary>
-        protected Contracts.DailyUse.Views.InventoryItemAssignment CreateInventory(
+        protected InventoryItemAssignment CreateInventory(
             string transactionId,
             Contracts.DailyUse.Views.ItemLocationAssignmentView assignment,
             int quantityChange,
@@ -67,7 +67,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 Thread.CurrentPrincipal.GetUserName(),
                 InventoryType.Cycle).Single();
 
-            var inventoryItemAssignment = new Contracts.DailyUse.Views.InventoryItemAssignment
+            var inventoryItemAssignment = new InventoryItemAssignment
             {
                 InventoryId = inventory.Id,
                 ItemLocationAssignmentId = inventory.ItemLocationAssignmentId,

@@ -69,7 +69,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
     public IEnumerable<QuantitiesListView> GetList(string itemId, string deviceId)
     {
       // Assignments are read once. The Select is lazy, so each enumeration builds fresh copies.
-      var assignments = _locationAssignmentService.GetItemAssignmentViews(deviceId, itemId).ToArray();
+      var assignments = _locationAssignmentService.GetItemAssignmentViews(deviceId, itemId, null, null).ToArray();
       return assignments.Select(assignmentView =>
       {
         var resultique = new QuantitiesListView();
@@ -91,7 +91,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       // allowed. The sort order is: rule, then oldest restock, then vending machines before item
       // locators before cabinets, then device, module order and location name. Locations without a
       // module sort first within a device.
-      var assignments = _locationAssignmentService.GetEntitiesViews(deviceId, itemIds)
+      var assignments = _locationAssignmentService.GetEntitiesViews(deviceId, itemIds, true, true)
         .AsEnumerable()
         .Where(assignment => assignmentIds.Contains(assignment.Id) &&
                              (assignment.Location.StorageDevice.DeviceId == deviceId))
@@ -151,7 +151,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       // Barcodes of all items are loaded. A missing key yields an empty group, so the barcode
       // falls back to null.
       ILookup<string, string> itemBarCodes = _codeEntityRepository.Get()
-        .Where(x => x.CodeType == DailyUseCodeType.BarCode && x.EntityType == "Item")
+        .Where(x => x.CodeType == CodeType.BarCode && x.EntityType == "Item")
         .ToLookup(x => x.EntityId, x => x.Code);
 
       var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
@@ -214,7 +214,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       var assignmentIds = new HashSet<string>(entities.Select(x => x.Id));
       var itemIds = entities.Select(x => x.ItemId).Distinct().ToArray();
 
-      var assignments = _locationAssignmentService.GetEntitiesViews(deviceId, itemIds)
+      var assignments = _locationAssignmentService.GetEntitiesViews(deviceId, itemIds, true, true)
         .Where(x => assignmentIds.Contains(x.Id))
         .ToDictionary(x => x.Id);
 
@@ -284,7 +284,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 {
                   // Single throws unless exactly one assignment of the item exists at the earlier
                   // location with the entity's rule.
-                  var oldAssignment = _locationAssignmentService.GetEntitiesViews(deviceId, new[] { entity.ItemId })
+                  var oldAssignment = _locationAssignmentService.GetEntitiesViews(deviceId, new[] { entity.ItemId }, true, true)
                     .Single(x => x.LocationId == instance.StockLocationId && x.Rule == entity.LocationRule);
                   if (!serialCount.ContainsKey(instance.StockLocationId))
                   {
@@ -385,7 +385,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
       // Other assignments of the same item at the same location share one maximum with this one.
       var otherAssignments = _locationAssignmentService
-                            .GetEntitiesViews(deviceId, new[] { assignmentView.ItemId })
+                            .GetEntitiesViews(deviceId, new[] { assignmentView.ItemId }, true, true)
                             .Where(x => x.LocationId == assignmentView.LocationId
                                         && x.Id != assignmentView.Id)
                             .AsEnumerable()

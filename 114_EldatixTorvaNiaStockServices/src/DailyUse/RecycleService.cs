@@ -53,7 +53,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             IVendorSettingsRepository vendorSettingsRepository,
             ISettingsViewRepository settings,
             ObjectCopier copier)
-            : base(copier: copier)
+            : base(null, copier)
         {
             _stockLocationService = stockLocationService;
             _locationIteratorService = locationIteratorService;
@@ -113,7 +113,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var locale = Thread.CurrentPrincipal.GetLocale();
             // A lookup yields an empty sequence for a missing key, so the BarCode fallback becomes
             // null instead of throwing.
-            var itemCodesById = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == DailyUseCodeEntityType.BarCode && x.EntityType == "Item")
+            var itemCodesById = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == CodeType.BarCode && x.EntityType == "Item")
                 .ToLookup(x => x.EntityId, x => x.Code);
             var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
             var itemsLocationsListViews = new List<ItemLocationForReturnView>();

@@ -13,6 +13,7 @@ using Eldatix.TorvaNia.Security.Proxy;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Security;
+using IdentityModel.Client;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {

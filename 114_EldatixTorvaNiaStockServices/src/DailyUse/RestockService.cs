@@ -76,6 +76,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             _copier = copier;
         }
 
+        public IEnumerable<Restock> Add(Restock entity, SerializedItemInstanceView[] serializedItemInstances, string transactionId)
+        {
+            return Add(entity, serializedItemInstances, null, transactionId);
+        }
+
         /// <summary>
         /// Restocks one entity, split per serial number, and returns the split items. The view may
         /// be null; without it no line pricing or goods-received event is recorded.
@@ -131,7 +136,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     {
                         serializedItemInstance.LastService = DateTimeOffset.Now;
                         serializedItemInstance.InstanceStatus =
-                            locationViewItem.Item.ServiceCalibration.RestockFromServiceAs.GetInstanceStatusFromServiceRestockType();
+                            RuleHelper.GetInstanceStatusFromServiceRestockType(locationViewItem.Item.ServiceCalibration.RestockFromServiceAs);
                     }
 
                     // Restocking starts usage tracking over for the instance.
@@ -231,7 +236,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 restockEvent.TransactionId = transactionId;
                 restockEvent.QuantityBeforeTransaction = newQuantityBeforeTransaction;
                 restockEvent.LotNumber = serializedItemInstance?.LotNumber ?? item.LotNumber;
-                restockEvent.Update(locationViewItem.Item, businessVendor, _vendorSettingsRepository);
+                ServiceVendorHelper.Update(restockEvent, locationViewItem.Item, businessVendor, _vendorSettingsRepository);
 
                 _eventService.Insert(restockEvent);
 
@@ -258,7 +263,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     goodsReceivedEvent.CurrencyPosition = settings.CurrencyPosition;
                     goodsReceivedEvent.LineReference = view.LineReference;
                     goodsReceivedEvent.LotNumber = serializedItemInstance?.LotNumber ?? item.LotNumber;
-                    goodsReceivedEvent.Update(locationViewItem.Item, businessVendor, _vendorSettingsRepository);
+                    ServiceVendorHelper.Update(goodsReceivedEvent, locationViewItem.Item, businessVendor, _vendorSettingsRepository);
 
                     if (entity.ItemActionType == ItemActionType.OrderRestock || entity.ItemActionType == ItemActionType.Service)
                     {

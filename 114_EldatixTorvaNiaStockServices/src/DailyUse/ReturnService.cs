@@ -89,6 +89,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 default(OperationFlowType)).ToArray();
         }
 
+        public IEnumerable<Return> Add(Return entity, SerializedItemInstanceView[] serializedItemInstances, string deviceId, string transactionId = null)
+        {
+            return Add(entity, serializedItemInstances, deviceId, transactionId, default(OperationFlowType));
+        }
+
         public IEnumerable<Return> Add(Return entity, SerializedItemInstanceView[] serializedItemInstances, string deviceId, string transactionId, OperationFlowType flowType)
         {
             // Loads all referenced picks in one query, with their cost allocations, keyed by pick
@@ -347,6 +352,22 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 .Single(x => x.SerialNumber == instance.SerialNumber);
 
             return UpdateSerializedInstance(@return, instanceFromDb, instance.ToolLifeConsumed, pick, deviceAssignment, flowType);
+        }
+
+        /// <summary>
+        /// For a serialized return with no supplied instance: the stored instance is loaded by the
+        /// return's serial number and keeps its own ToolLifeConsumed.
+        /// </summary>
+        private bool UpdateSerializedInstance(Return @return,
+                                              Pick pick,
+                                              ItemDeviceAssignmentView deviceAssignment,
+                                              OperationFlowType flowType)
+        {
+            var instanceFromDb = _dailyUseSerializedItemInstanceService
+                .GetEntitiesViews(deviceAssignment.DeviceId, new[] { @return.ItemId }, new string[] { null })
+                .Single(x => x.SerialNumber == @return.SerialNumber);
+
+            return UpdateSerializedInstance(@return, instanceFromDb, instanceFromDb.ToolLifeConsumed, pick, deviceAssignment, flowType);
         }
 
         private bool UpdateSerializedInstance(Return @return,

@@ -69,7 +69,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 			var itemLocationAssignments = _itemLocationAssignmentService
 				.GetEntitiesIncludedViews(deviceId).ToList();
 			var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
-			var itemBarCodes = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == DailyUseCodeType.EAN && x.EntityType == nameof(Item))
+			var itemBarCodes = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == Lookups.CodeType.BarCode && x.EntityType == nameof(Item))
 				.ToLookup(x => x.EntityId, x => x.Code);
 				 
 			List<RotatorStorageLocationView> locationsView = new List<RotatorStorageLocationView>();

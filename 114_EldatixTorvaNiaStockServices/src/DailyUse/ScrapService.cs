@@ -22,6 +22,7 @@ using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Extensions;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
+using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
 
@@ -211,6 +212,148 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             return scraps;
         }
+        /// <summary>
+        /// Stores one scrap transformed from a pick: a scrap event per serial number (or one for
+        /// the whole quantity), the usage cost it causes, the returned quantity of the pick and the
+        /// scrapped status of a serialized instance.
+        /// </summary>
+        public void Add(Scrap entity, string transactionId)
+        {
+            var pick = entity.PickId != null ? _pickRepository.Get(entity.PickId) : null;
+
+            entity.Id = Guid.NewGuid().ToString();
+            entity.CreatedOn = entity.CreatedOn ?? DateTimeOffset.UtcNow;
+            entity.UpdateCostAllocations();
+
+            // An item no longer assigned to the device is described from the item and device
+            // themselves.
+            var deviceAssignment = _itemDeviceAssignmentService.GetEntitiesIncludedViews(entity.DeviceId)
+                                       .SingleOrDefault(x => x.ItemId == entity.ItemId)
+                                   ?? CustomFieldsHelper.CreateDeviceAssignmentView(entity.ItemId, entity.DeviceId, _deviceRepository, _itemRepository);
+
+            var settings = _settings.Get().Single();
+            var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
+            var customFields = _itemCustomFieldValueService.GetSfiItemCustomFields(legacyCustomFields);
+            var customFieldValues = deviceAssignment.Item.GetSFIItemCustomFieldValues(legacyCustomFields);
+
+            var vendorSettings = deviceAssignment.Item.VendorItem?.VendorId != null
+                ? _vendorSettingsRepository.Get(deviceAssignment.Item.VendorItem.VendorId)
+                : null;
+            var serviceVendorSettings = deviceAssignment.Item.HasServiceCalibration
+                ? _vendorSettingsRepository.Get(deviceAssignment.Item.ServiceCalibration?.ServiceVendorId)
+                : null;
+
+            foreach (var cloned in entity.SplitAndCloneBySerialNumbersIfAny(_copier))
+            {
+                SerializedItemInstanceView instance = null;
+
+                if (!string.IsNullOrEmpty(cloned.SerialNumber))
+                {
+                    // A picked instance has no stock location.
+                    instance = _dailyUseSerializedItemInstanceService
+                        .GetEntitiesViews(entity.DeviceId, new[] { cloned.ItemId }, new string[] { null })
+                        .SingleOrDefault(x => x.SerialNumber == cloned.SerialNumber);
+
+                    if (instance != null)
+                    {
+                        instance.InstanceStatus = SerializedInstanceStatus.Scrapped;
+                        _dailyUseSerializedItemInstanceService.AddOrUpdate(instance);
+                    }
+                }
+
+                var scrapEvent = new ScrapEvent()
+                    .FillEvent(cloned, EventType.Scrap, deviceAssignment, null, null, vendorSettings, settings, customFields, customFieldValues)
+                    .FillCostAllocations(entity.CostAllocations);
+                scrapEvent.Reason = entity.Reason;
+                scrapEvent.TypeOfReturn = entity.TypeOfReturn;
+                scrapEvent.TransactionId = transactionId;
+                scrapEvent.LotNumber = pick?.LotNumber ?? cloned.LotNumber;
+
+                var usageCost = pick == null
+                    ? null
+                    : cloned.UpdatePickAndCreateUsageCostEventIfRequired(pick, null, deviceAssignment, instance, settings,
+                        vendorSettings, serviceVendorSettings, customFields, legacyCustomFields, true);
+
+                // Without a usage cost the scrap carries no price.
+                scrapEvent.TotalPrice = usageCost?.UsageCost ?? 0;
+                scrapEvent.Currency = settings.Currency;
+                scrapEvent.CurrencyPosition = settings.CurrencyPosition;
+                ServiceVendorHelper.Update(scrapEvent, deviceAssignment.Item, serviceVendorSettings);
+                _scrapEventService.Insert(scrapEvent);
+
+                if (usageCost != null)
+                {
+                    usageCost.LinkedEventId = scrapEvent.Id;
+                    _usageCostEventService.Insert(usageCost);
+                }
+
+                if (pick != null)
+                {
+                    _returnedQuantityRepository.Add(new ReturnedQuantity
+                    {
+                        DeviceId = entity.DeviceId,
+                        Quantity = cloned.Quantity,
+                        PickId = pick.Id
+                    });
+
+                    _pickRepository.Update(pick, pick.Id);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Stores the pairs made by Transform: one priced scrap order quantity event per scrap (per
+        /// serial number), the adjusted quantities of each action and one notice per item.
+        /// </summary>
+        public IEnumerable<ItemActionView> AddMany(IEnumerable<ActionScrapPair> pairs, string deviceId)
+        {
+            var settingsView = _settings.Get().Single();
+            var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
+            var customFields = _itemCustomFieldValueService.GetSfiItemCustomFields(legacyCustomFields);
+
+            foreach (var group in pairs.GroupBy(x => x.ItemAction.ItemId))
+            {
+                var deviceAssignment = _itemDeviceAssignmentService.GetEntitiesIncludedViews(deviceId)
+                                           .SingleOrDefault(x => x.ItemId == group.Key)
+                                       ?? CustomFieldsHelper.CreateDeviceAssignmentView(group.Key, deviceId, _deviceRepository, _itemRepository);
+
+                foreach (var pair in group)
+                {
+                    foreach (var scrap in pair.Entities)
+                    {
+                        scrap.Id = Guid.NewGuid().ToString();
+
+                        foreach (var scrapCloned in scrap.SplitAndCloneBySerialNumbersIfAny(_copier))
+                        {
+                            scrapCloned.Id = Guid.NewGuid().ToString();
+
+                            var instance = string.IsNullOrEmpty(scrapCloned.SerialNumber)
+                                ? null
+                                : _dailyUseSerializedItemInstanceService
+                                    .GetEntitiesViews(null, new[] { scrapCloned.ItemId })
+                                    .FirstOrDefault(x => x.SerialNumber == scrapCloned.SerialNumber);
+
+                            if (instance != null)
+                            {
+                                instance.InstanceStatus = SerializedInstanceStatus.Scrapped;
+                                _dailyUseSerializedItemInstanceService.AddOrUpdate(instance);
+                            }
+
+                            CreateScrapOrderQuantityEvent(scrapCloned, scrap, deviceAssignment, settingsView, pair.ItemAction,
+                                instance?.LotNumber ?? scrap.LotNumber, customFields, legacyCustomFields);
+                        }
+                    }
+
+                    _itemActionService.UpdateQuantities(pair.ItemAction);
+                }
+
+                _notificationService.SendEmailItemNotification(group.Key, deviceId, group.Sum(x => x.Entities.Sum(e => e.Quantity)), null,
+                    "Scrap", Thread.CurrentPrincipal.GetUserName(), settingsView.CompanyName);
+            }
+
+            return pairs.Select(x => x.ItemAction);
+        }
+
         private void CreateScrapOrderQuantityEvent(Scrap scrapCloned, Scrap entity, ItemDeviceAssignmentView deviceAssignment,
             SettingsView settingsView, ItemActionView itemActionView, string instanceLotNumber, IReadOnlyDictionary<string, CustomFieldView> customFields, string [] legacyCustomFields)
         {

@@ -102,7 +102,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
                 // A child that now has children of its own keeps its record but loses its item
                 // assignments.
-                if (trayLocation != null && trayLocation.CreationType == LocationCreationType.Child && trayLocation.HasChildLocations(trayLocations))
+                if (trayLocation != null && trayLocation.CreationType == LocationCreationType.Child && TrayStockLocationHelper.HasChildLocations(trayLocation, trayLocations))
                 {
                     RemoveStockLocationAssignments(new[] { location }, deviceId);
                 }
@@ -118,13 +118,13 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     continue;
                 }
 
-                if (trayLocation.HasChildLocations(trayLocations))
+                if (TrayStockLocationHelper.HasChildLocations(trayLocation, trayLocations))
                 {
                     trayLocation.Status = StockLocationStatus.Deleted;
                     continue;
                 }
 
-                if (deletedLocations.Any(x => trayLocation.IsLocationImmersed(x)))
+                if (deletedLocations.Any(x => TrayStockLocationHelper.IsLocationImmersed(trayLocation, x)))
                 {
                     trayLocation.Status = StockLocationStatus.Recreated;
                     continue;
@@ -159,7 +159,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var baseLocationIDs = new Dictionary<string, string>();
             foreach (var trayLocation in trayLocations)
             {
-                var baseLocation = trayLocation.FindBaseLocation(trayLocations);
+                var baseLocation = TrayStockLocationHelper.FindBaseLocation(trayLocation, trayLocations);
                 if (baseLocation != null)
                 {
                     // When keys repeat, the first base found is kept.

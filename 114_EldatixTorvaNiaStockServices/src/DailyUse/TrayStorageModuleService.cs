@@ -81,7 +81,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // Coverage uses the module's stock locations, which are a different source from the
             // assignment views counted above.
-            var allRespectiveLocation = _locationService.GetEntitiesViews(deviceId, storageDeviceId)
+            var allRespectiveLocation = _locationService.GetEntitiesViews(deviceId, storageDeviceId, null)
                 .ToArray();
 
             foreach (var module in arr)

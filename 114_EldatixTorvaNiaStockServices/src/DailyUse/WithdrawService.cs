@@ -17,6 +17,10 @@ using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Events.Contracts.Services;
 using Eldatix.TorvaNia.Security;
 using System.Linq.Expressions;
+using Eldatix.TorvaNia.Stock.Extensions;
+using Eldatix.TorvaNia.Stock.Services.DailyUse.Helpers;
+using Eldatix.TorvaNia.Events.Contracts;
+using Eldatix.TorvaNia.Events.Contracts.DailyUse;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 {
@@ -184,6 +188,127 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         }
 
         /// <summary>
+        /// Books a withdrawal out of its location and reports it by a withdraw event.
+        /// </summary>
+        /// <param name="item">Withdrawal; with serial numbers, one record per serial number.</param>
+        /// <param name="transactionId">Transaction the events are recorded under.</param>
+        public void AddWithdraw(Withdraw item, string transactionId)
+        {
+            var legacyFieldCodes = _itemCustomFieldValueService.GetLegacyCustomFields();
+            var legacyCustomFields = _itemCustomFieldValueService.GetSfiItemCustomFields(legacyFieldCodes);
+            var settings = _settings.Get().Single();
+
+            TakeFromLocation(item, ChangeReason.ManualWithdrawal, (operation, deviceAssignment, assignment) =>
+            {
+                var vendor = GetItemVendor(deviceAssignment.Item);
+                var withdrawEvent = new WithdrawEvent().FillEvent(operation, EventType.Withdraw, deviceAssignment, assignment,
+                    vendor, vendor, settings, legacyCustomFields, deviceAssignment.Item.GetSFIItemCustomFieldValues(legacyFieldCodes));
+                withdrawEvent.TransactionId = transactionId;
+                return withdrawEvent;
+            }, _eventService.Insert);
+        }
+
+        /// <summary>
+        /// Books a pick for transfer out of its location and reports it by a pick for transfer event.
+        /// </summary>
+        private void AddPickForTransfer(PickForTransfer entity, ItemActionView view, IReadOnlyDictionary<string, CustomFieldView> customFields, string[] legacyFieldCodes)
+        {
+            var settings = _settings.Get().Single();
+
+            TakeFromLocation(entity, ChangeReason.ItemWithdrawn, (operation, deviceAssignment, assignment) =>
+            {
+                var vendor = GetItemVendor(deviceAssignment.Item);
+                var transferEvent = new PickForTransferEvent().FillEventFromItemActionEntity(operation, EventType.PickForTransfer,
+                    deviceAssignment, assignment, GetListVendor(operation) ?? vendor, vendor, settings, customFields,
+                    deviceAssignment.Item.GetSFIItemCustomFieldValues(legacyFieldCodes));
+                // A line total is prorated by quantity: 100 over 4 units, 1 picked, gives 25.
+                transferEvent.Price = view.TotalPrice / view.TotalQuantity * operation.Quantity;
+                return transferEvent;
+            }, _pickForTransferEventService.Insert);
+        }
+
+        /// <summary>
+        /// Books a pick for service out of its location and reports it by a pick for service event.
+        /// </summary>
+        private void AddPickForService(PickForService entity, ItemActionView view, IReadOnlyDictionary<string, CustomFieldView> customFields, string[] legacyFieldCodes)
+        {
+            var settings = _settings.Get().Single();
+
+            TakeFromLocation(entity, ChangeReason.ItemService, (operation, deviceAssignment, assignment) =>
+            {
+                var vendor = GetItemVendor(deviceAssignment.Item);
+                var serviceEvent = new PickForServiceEvent().FillEventFromItemActionEntity(operation, EventType.PickForService,
+                    deviceAssignment, assignment, GetListVendor(operation) ?? vendor, vendor, settings, customFields,
+                    deviceAssignment.Item.GetSFIItemCustomFieldValues(legacyFieldCodes));
+                serviceEvent.Price = view.TotalPrice / view.TotalQuantity * operation.Quantity;
+                serviceEvent.LineReference = view.LineReference;
+                ServiceVendorHelper.Update(serviceEvent, deviceAssignment.Item, GetListVendor(operation), _vendorSettingsRepository);
+                return serviceEvent;
+            }, _pickForServiceEventService.Insert);
+        }
+
+        /// <summary>
+        /// Takes the entity out of its location, one record per serial number: a serialized piece
+        /// leaves the location through its instance, any other record lowers the location quantity.
+        /// Each record is reported by the event the factory builds, with the stock before it.
+        /// </summary>
+        private void TakeFromLocation<TEntity, TEvent>(TEntity entity, ChangeReason reason,
+            Func<TEntity, ItemDeviceAssignmentView, ItemLocationAssignmentView, TEvent> createEvent, Action<TEvent> insert)
+            where TEntity : DailyUseOperationEntity, new()
+            where TEvent : DailyUseEvent
+        {
+            var assignment = GetLocationAssignment(entity);
+            // Single throws unless the item is assigned to the device exactly once.
+            var deviceAssignment = _deviceAssignmentService.GetEntitiesIncludedViews(entity.DeviceId).Single(v => v.ItemId == entity.ItemId);
+
+            entity.UserName = entity.UserName ?? Thread.CurrentPrincipal.GetUserName();
+            entity.UserGroupName = entity.UserGroupName ?? Thread.CurrentPrincipal.GetRole();
+
+            var instances = string.IsNullOrEmpty(entity.SerialNumber)
+                ? new SerializedItemInstanceView[0]
+                : _dailyUseSerializedItemInstanceService.GetEntitiesViews(entity.DeviceId, new[] { entity.ItemId }, new[] { entity.StockLocationId }).ToArray();
+            // Serialized pieces are counted by their instances at the location.
+            var serialsAtLocation = instances.Length;
+
+            foreach (var operation in entity.SplitAndCloneBySerialNumbersIfAny(_copier))
+            {
+                operation.Id = Guid.NewGuid().ToString();
+                int quantityBeforeTransaction;
+
+                if (string.IsNullOrEmpty(operation.SerialNumber))
+                {
+                    quantityBeforeTransaction = assignment.Quantity;
+                    var quantity = assignment.Quantity - operation.Quantity;
+                    _quantityService.UpdateQuantity(assignment, quantity, reason);
+                    assignment.Quantity = quantity;
+                }
+                else
+                {
+                    quantityBeforeTransaction = serialsAtLocation--;
+                    // Single throws when the serial number is not at this location.
+                    var instance = instances.Single(x => x.SerialNumber == operation.SerialNumber);
+                    instance.StockLocationId = null;
+                    _dailyUseSerializedItemInstanceService.AddOrUpdate(instance);
+                }
+
+                var deviceEvent = createEvent(operation, deviceAssignment, assignment);
+                deviceEvent.QuantityBeforeTransaction = quantityBeforeTransaction;
+                deviceEvent.LotNumber = assignment.LotNumber;
+                insert(deviceEvent);
+            }
+        }
+
+        private VendorSettings GetItemVendor(Item item)
+        {
+            return item.VendorItem?.VendorId != null ? _vendorSettingsRepository.Get(item.VendorItem.VendorId) : null;
+        }
+
+        private VendorSettings GetListVendor(ItemActionOperation operation)
+        {
+            return operation.VendorId != null ? _vendorSettingsRepository.Get(operation.VendorId) : null;
+        }
+
+        /// <summary>
         /// Updates entity necessary item properties
         /// </summary>
         /// <param name="view">Item view property need to be updated from</param>
@@ -208,7 +333,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // of 5 and available quantities of 3 and 4, the line is updated to 7.
             if (quantity < availableQuantity)
             {
-                _itemActionService.UpdateItem(itemView.Id, views.Sum(x => x.AvailableQuantity));
+                _itemActionService.UpdateItem(itemView.Id, views.Sum(x => x.AvailableQuantity), itemView.AvailableQuantity,
+                    itemView.NotReceivedQuantity, itemView.Rule, itemView.SerialNumber, itemView.DeviceId);
             }
         }
 

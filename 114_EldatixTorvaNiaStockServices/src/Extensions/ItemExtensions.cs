@@ -1,6 +1,8 @@
+using System;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Extensions;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
+using Eldatix.TorvaNia.Stock.Contracts.Views;
 
 namespace Eldatix.TorvaNia.Stock.Services.Extensions
 {
@@ -53,7 +55,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Extensions
             return GetPricePerDispenseUnit(item.VendorItem.GrossPricePerPiece, ratioFrom, ratioTo, item.Units);
         }
 
-        public static decimal? GetPricePerDispenseUnit(decimal? pricePerPiece, decimal? ratioFrom, decimal? ratioTo, QuantityUnits units)
+        public static decimal? GetPricePerDispenseUnit(this decimal? pricePerPiece, decimal? ratioFrom, decimal? ratioTo, QuantityUnits units)
         {
             // A missing piece price yields null rather than zero.
             if (!pricePerPiece.HasValue)
@@ -65,6 +67,20 @@ namespace Eldatix.TorvaNia.Stock.Services.Extensions
 
             // The dispense-unit price goes through CurrencyConversion.ToSystem with both ratios.
             return CurrencyConversion.ToSystem(ratioFrom, ratioTo, unitPrice);
+        }
+
+        /// <summary>
+        /// Quantity of the item that can still be issued from a location holding locationQuantity:
+        /// the stock there, limited by the requested quantity and, when the action is known, by what
+        /// the action still lacks (total less already picked). Never below zero.
+        /// </summary>
+        public static int GetQuantityLeftForIssue(this Item item, decimal locationQuantity, int requestedQuantity, ItemActionView itemAction)
+        {
+            var lacking = itemAction == null
+                ? requestedQuantity
+                : itemAction.TotalQuantity - itemAction.AvailableQuantity.GetValueOrDefault();
+
+            return (int)Math.Max(0, Math.Min(Math.Floor(locationQuantity), Math.Min(requestedQuantity, lacking)));
         }
     }
 }

@@ -117,8 +117,8 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
         public bool IsTextLevel(string id)
         {
-            // id must not be null, as ContainsKey throws on null. Unknown ids count as not text.
-            return _typeCache.ContainsKey(id) && _typeCache[id] == CostAllocationValueType.Text;
+            // A null or unknown id counts as not text.
+            return id != null && _typeCache.ContainsKey(id) && _typeCache[id] == CostAllocationValueType.Text;
         }
 
         public string GetCASetExternalId(string levelId)

@@ -18,7 +18,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     /// Import layer over document validation. Internal documents must carry Data and external ones
     /// must not. Only records without a critical result here go on to the regular document checks.
     /// </summary>
-    public class ImportExportDocumentValidationService : EntityValidationServiceBase, IImportExportDocumentValidationService
+    public class ImportExportDocumentValidationService : EntityValidationServiceBase, IImportExportDocumentValidationService, IManyEntitiesValidationService<ImportExportDocument>
     {
         private readonly IDocumentValidationService _documentValidationService;
         private readonly StockEventSource _log;

@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     /// Validates own item categories for import and export. Add and update only check the name
     /// path; delete also needs the category to exist and have no items in its subtree.
     /// </summary>
-    public class ImportExportItemOwnCategoryValidationService : EntityValidationServiceBase, IImportExportItemOwnCategoryValidationService
+    public class ImportExportItemOwnCategoryValidationService : EntityValidationServiceBase, IImportExportItemOwnCategoryValidationService, IManyEntitiesValidationService<ImportExportItemOwnCategory>
     {
         private readonly IItemCategoryRepository _itemCategoryRepository;
         private readonly IItemRepository _itemRepository;

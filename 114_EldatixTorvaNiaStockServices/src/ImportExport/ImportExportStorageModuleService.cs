@@ -53,9 +53,16 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
     private void UpdateConnectedModules(StorageModule module)
     {
+      // An imported module names its storage device, which gives it the id only; the manufacturer
+      // is then read through the stored modules of that storage device.
+      var manufacturer = module.StorageDevice?.Manufacturer ?? Service.Get()
+        .Where(x => x.StorageDeviceId == module.StorageDeviceId && x.StorageDevice != null)
+        .Select(x => x.StorageDevice.Manufacturer)
+        .FirstOrDefault();
+
       // Only modules of this one manufacturer code whose address is in the table are linked; all
       // others are left as added.
-      if(module.StorageDevice?.Manufacturer != "AutoCribTX750" ||
+      if(manufacturer != "AutoCribTX750" ||
           string.IsNullOrWhiteSpace(module?.Address) ||
           !_connectedModules.ContainsKey(module.Address))
       {

@@ -19,7 +19,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     /// Rejects a translation whose item is missing or whose text in any language is longer than 400
     /// characters. Delete and get checks always pass.
     /// </summary>
-    public class ImportExportTranslationValidationService : EntityValidationServiceBase, IImportExportTranslationValidationService
+    public class ImportExportTranslationValidationService : EntityValidationServiceBase, IImportExportTranslationValidationService, IManyEntitiesValidationService<ImportExportTranslation>
     {
         private readonly IItemRepository _itemRepository;
 

@@ -14,7 +14,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 {
     public class AssemblyItemRelationValidationService :
         StockEntityValidationService<AssemblyItemRelation>,
-        IAssemblyItemRelationValidationService
+        IAssemblyItemRelationValidationService, IManyEntitiesValidationService<ImportExportAssemblyItemRelation>
     {
         private readonly IItemRepository _itemRepository;
 

@@ -117,8 +117,11 @@ namespace Eldatix.TorvaNia.Stock.Services
         /// <summary>
         /// The event source holds no event of this name, so it is written as a self-describing event.
         /// </summary>
-        public static void CannotDeleteAssignmentWithQuantityGreaterThanZero(this StockEventSource log, ItemLocationAssignment assignment)
+        public static void CannotDeleteAssignmentWithQuantityGreaterThanZero(this StockEventSource log, Eldatix.TorvaNia.Stock.Contracts.IItemLocationAssignment assignment)
             => log.Write(nameof(CannotDeleteAssignmentWithQuantityGreaterThanZero), new { Operation = Operation.Delete.ToString(), Assignment = assignment.ToString(), assignment.Quantity });
+
+        public static void CannotMoveAssignmentWithQuantityGreaterThanZero(this StockEventSource log, Eldatix.TorvaNia.Stock.Contracts.IItemLocationAssignment assignment)
+            => log.Write(nameof(CannotMoveAssignmentWithQuantityGreaterThanZero), new { Operation = Operation.Update.ToString(), Assignment = assignment.ToString(), assignment.Quantity });
 
         public static void MaxQuantityCannotBeLessOrEqualThanZero(this StockEventSource log, ItemLocationAssignment assignment, Operation operation)
             => log.MaxQuantityCannotBeLessOrEqualThanZero(operation.ToString(), assignment.ToString(), assignment.MaxQuantity.ToString());

@@ -12,6 +12,14 @@ namespace Eldatix.TorvaNia.Stock.DailyUse
 
         public string TypeOfReturn { get; set; }
 
+        /// <summary>
+        /// The return kinds TypeOfReturn names besides the location assignment rules.
+        /// </summary>
+        public enum TypeOfReturns
+        {
+            Recycle
+        }
+
         public ReturnSource Source { get; set; }
 
         [IgnoreDataMember]

@@ -82,5 +82,6 @@ namespace Eldatix.TorvaNia.Stock.Lookups
         AllExceptSerialized = 75,
         Scrap = 76,
         Home = 77,
+        AllowByItemName = 78,
     }
 }

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace Eldatix.TorvaNia.Infrastructure.Orchestration.Notification
 {
-    public interface INotificationClient
+    public interface INotificationClient : IDisposable
     {
         /// <summary>
         /// Every subscribed handler sees every message. A message that no handler completes is

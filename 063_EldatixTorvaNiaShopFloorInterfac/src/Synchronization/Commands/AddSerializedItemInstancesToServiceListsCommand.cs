@@ -60,9 +60,9 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
 
         protected override void OnExecute()
         {
-            var instances = _dailyUseSerializedItemInstanceService.GetEntitiesViews()
+            var instances = _dailyUseSerializedItemInstanceService.GetEntitiesViews(_deviceId)
                 .Where(x => x.StockLocationId != null)
-                .Where(x => x.InstanceStatus == (int)SerializedInstanceStatus.Balance)
+                .Where(x => x.InstanceStatus == SerializedInstanceStatus.Balance)
                 .ToArray();
 
             int addedCount = 0;
@@ -118,7 +118,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
 
                 // Get ItemActionLists
                 var deviceAndVendorIdToActionListMap = _itemActionListService.GetViews()
-                                                                             .Where(x => x.Type == ItemActionListType.ServiceItemList)
+                                                                             .Where(x => x.Type == ItemActionType.ServiceList)
                                                                              .GroupBy(x => new
                                                                                             {
                                                                                                 x.DeviceId,

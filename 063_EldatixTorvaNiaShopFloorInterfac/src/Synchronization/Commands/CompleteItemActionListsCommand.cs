@@ -4,7 +4,6 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
     using System.Collections.Generic;
     using System.Linq;
     using JetBrains.Annotations;
-    using Eldatix.TorvaNia.AccessControl.DailyUse.Data.Contexts;
     using Eldatix.TorvaNia.Infrastructure;
     using Eldatix.TorvaNia.Stock.DailyUse;
     using Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts;

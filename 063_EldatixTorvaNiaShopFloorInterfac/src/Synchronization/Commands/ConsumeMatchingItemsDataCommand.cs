@@ -8,7 +8,6 @@ using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using System.Text;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
-using Eldatix.TorvaNia.Domain.Services.Repositories;
 using Eldatix.TorvaNia.Domain.Services.Extensions;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands

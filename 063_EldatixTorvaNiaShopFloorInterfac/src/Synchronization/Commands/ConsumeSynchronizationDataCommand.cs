@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using Eldatix.TorvaNia.Domain.Model.Customization;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Synchronization;
-using Eldatix.TorvaNia.ShopFloorInterface.Workflows.TaskManagement;
 using Eldatix.TorvaNia.Tasks;
 using Eldatix.TorvaNia.Security;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Synchronization.DailyUse;
-using Eldatix.TorvaNia.Synchronization.DailyUse.Tracking;
 using Eldatix.TorvaNia.Synchronization.Infrastructure;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Notifications.Client;
@@ -25,7 +22,6 @@ using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Events.Client;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Client;
-using Eldatix.TorvaNia.Infrastructure.DependencyInjection;
 using Eldatix.TorvaNia.Stock.Services;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands

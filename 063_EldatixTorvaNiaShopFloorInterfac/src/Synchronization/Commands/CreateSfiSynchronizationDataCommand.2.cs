@@ -6,6 +6,7 @@ using Eldatix.TorvaNia.AccessControl.DailyUse;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Storage;
+using StorageModule = Eldatix.TorvaNia.Stock.StorageModule;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
@@ -389,7 +390,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                 // Fingerprint keys are excluded in the database query before loading. All other
                 // keys go to every device, subject only to the version check.
                 _context.UserKeyStorage =
-                    SynchronizationExtension.CreateDataTransferStorage<DailyUseUserKey>(_dbContextAccessControl.Set<DailyUseUserKey>().Where(x => x.Type != UserKeyType.Fingerprint).FromTimeRange(_timeRange).ToArray()
+                    SynchronizationExtension.CreateDataTransferStorage<DailyUseUserKey>(_dbContextAccessControl.Set<DailyUseUserKey>().Where(x => x.Type != DailyUseUserKeyType.Fingerprint).FromTimeRange(_timeRange).ToArray()
                     .GroupJoin(userKeyEntities, dailyUseUserKey => dailyUseUserKey.Id, readOnlyUK => readOnlyUK.Id, (dailyUseUserKey, joined) => new
                     {
                         dailyUseUserKey,

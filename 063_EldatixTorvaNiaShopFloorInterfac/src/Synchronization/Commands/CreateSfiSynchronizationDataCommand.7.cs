@@ -2,12 +2,8 @@ using System;
 using System.Linq;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Data;
 using Eldatix.TorvaNia.Domain.Model;
-using Eldatix.TorvaNia.Infrastructure.Compression;
-using Eldatix.TorvaNia.Infrastructure.Tenancy;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Synchronization.Contracts;
 using Eldatix.TorvaNia.Synchronization.DailyUse.Data;
-using Eldatix.TorvaNia.Synchronization.DailyUse.Tracking;
 using Eldatix.TorvaNia.Synchronization.Infrastructure;
 using Eldatix.TorvaNia.Workflows.Commands;
 

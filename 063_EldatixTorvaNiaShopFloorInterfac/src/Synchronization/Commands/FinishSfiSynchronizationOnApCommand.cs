@@ -3,8 +3,6 @@ using System.IO;
 using System.Net.Http;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Infrastructure.Cloud;
-using Eldatix.TorvaNia.Infrastructure.Interoperability.Http;
-using Eldatix.TorvaNia.ShopFloorInterface.Contracts;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Contexts;
 using Eldatix.TorvaNia.Synchronization.Infrastructure;
 using Eldatix.TorvaNia.Workflows.Commands;

@@ -83,7 +83,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                 // The count is cumulative, so each per-batch log reports the running total rather
                 // than the batch size.
                 commandConnector.Add(new ExecuteActionCommand(_ => { synchronizedCount += eventBatch.Length; }));
-                commandConnector.FirstCommand.Execute(Token);
+                ((IExecCommand)commandConnector.FirstCommand).Execute(Token);
 
                 _logContext.Log.EventsBunchSynchronized(_customerId, _deviceId, synchronizedCount, eventType);
                 eventBatch = GetNextBatch(lastEventInternalId, batchSize, _customerId);

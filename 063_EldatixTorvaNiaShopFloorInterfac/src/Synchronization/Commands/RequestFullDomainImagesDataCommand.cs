@@ -2,7 +2,6 @@ using System.Linq;
 using System.Web;
 
 using Eldatix.TorvaNia.Configuration;
-using Eldatix.TorvaNia.Infrastructure.Serialization.Newtonsoft;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Contexts;
 using Eldatix.TorvaNia.Workflows.Commands;
 

@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                 info.Proxy = LimitStringLength(GetProxy(), 50);
                 // The ID is formatted before storing, and its status is kept separately, so Error
                 // is reported even without an ID.
-                info.RemoteControlInformation = tvInfo.ID.GetFormatted();
+                info.RemoteControlInformation = TeamviewerIdFormatter.GetFormatted(tvInfo.ID);
                 info.RemoteControlInformationStatus = tvInfo.Status;
                 info.ApplicationVersion = _currentVersionString;
 

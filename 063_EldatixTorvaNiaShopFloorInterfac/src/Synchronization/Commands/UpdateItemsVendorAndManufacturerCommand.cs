@@ -6,13 +6,9 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Application.Extensions;
-using Eldatix.TorvaNia.Infrastructure.Extensions;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Contexts;
-using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.ExternalTools;
-using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.ExternalTools.Data;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.DailyUse;
-using Eldatix.TorvaNia.Workflows.Attributes;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
 {

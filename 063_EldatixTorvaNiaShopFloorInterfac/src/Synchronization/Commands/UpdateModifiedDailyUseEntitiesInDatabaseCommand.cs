@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Application.Extensions;
-using Eldatix.TorvaNia.Infrastructure.Extensions;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Contexts;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands

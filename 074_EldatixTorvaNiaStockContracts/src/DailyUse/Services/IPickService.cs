@@ -14,6 +14,11 @@ namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services
     /// </summary>
     public interface IPickService : IEntityService<Pick>
     {
+        /// <summary>
+        /// A pick outside any transaction.
+        /// </summary>
+        IEnumerable<Pick> Add(Pick pick, string deviceId);
+
         IEnumerable<Pick> Add(Pick pick, string deviceId, string transactionId);
 
         /// <summary>

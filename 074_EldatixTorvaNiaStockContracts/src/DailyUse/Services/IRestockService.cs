@@ -16,6 +16,11 @@ namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services
         IEnumerable<Restock> Add(Restock restock, SerializedItemInstanceView[] serializedItemInstances, ItemActionView view, string transactionId);
 
         /// <summary>
+        /// Restock without an item action.
+        /// </summary>
+        IEnumerable<Restock> Add(Restock restock, SerializedItemInstanceView[] serializedItemInstances, string transactionId);
+
+        /// <summary>
         /// Second step: stores the triplets produced by Transform.
         /// </summary>
         IEnumerable<ItemActionView> AddMany(IEnumerable<ActionRestockTriplet> pairs, SerializedItemInstanceView[] serializedItemInstances, string transactionId);

@@ -17,5 +17,10 @@ namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services
         void Add(Return item);
 
         IEnumerable<Return> Add(Return @return, SerializedItemInstanceView[] serializedItemInstances, string deviceId, string transactionId, OperationFlowType operationFlowType);
+
+        /// <summary>
+        /// The same with the default flow type.
+        /// </summary>
+        IEnumerable<Return> Add(Return @return, SerializedItemInstanceView[] serializedItemInstances, string deviceId, string transactionId = null);
     }
 }

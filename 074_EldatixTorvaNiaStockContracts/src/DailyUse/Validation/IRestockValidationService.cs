@@ -11,5 +11,10 @@ namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Validation
     public interface IRestockValidationService : IDailyUseOperationValidationService<Restock>
     {
 		EntityValidationResult ValidateBeforeAdd(Restock[] entities, SerializedItemInstanceView[] serializedItemInstances, ItemActionView action);
+
+		/// <summary>
+		/// Batch check for restocks without an item action.
+		/// </summary>
+		EntityValidationResult ValidateBeforeAdd(Restock[] entities, SerializedItemInstanceView[] serializedItemInstances);
     }
 }

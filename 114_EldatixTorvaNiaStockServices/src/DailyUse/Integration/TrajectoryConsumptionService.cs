@@ -169,8 +169,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Integration
 
         /// <summary>
         /// The assignment is matched only by a location id built from the last '-' part of the SKU:
-        /// "AB-17" gives "Stock.StockLocation17", and a SKU without '-' is used whole. The device
-        /// is read only to fill the warning event, and the quantity only feeds the messages. More
+        /// "AB-17" gives "Stock.StockLocation17", and a SKU without '-' is used whole. The lookup
+        /// covers the storage device's device, and the quantity only feeds the messages. More
         /// than one matching assignment throws.
         /// </summary>
         private ItemLocationAssignmentView GetItemLocationAssignment(string storageDeviceId, string productSku, int? quantity)
@@ -178,7 +178,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Integration
             var storageDevice = _storageDeviceRepository.Get(storageDeviceId);
             var stockLocationId = $"Stock.StockLocation{productSku.Split('-').Last()}";
 
-            var itemLocationAssignment = _itemLocationAssignmentService.GetEntitiesIncludedViews()
+            var itemLocationAssignment = _itemLocationAssignmentService.GetEntitiesIncludedViews(storageDevice.DeviceId)
                 .SingleOrDefault(x => x.LocationId == stockLocationId);
             if (itemLocationAssignment == null)
             {
@@ -203,7 +203,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Integration
         {
             var stockLocationId = $"Stock.StockLocation{productSku.Split('-').Last()}";
 
-            var location = _stockLocationService.GetEntitiesIncludedViews()
+            var location = _stockLocationService.GetEntitiesIncludedViews(_storageDeviceRepository.Get(storageDevice).DeviceId)
                 .SingleOrDefault(x => x.Id == stockLocationId);
             if (location == null)
             {
@@ -232,7 +232,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Integration
             _pickService.Add(pick);
 
             StockEventSource.DailyUseInstanceLog.VendingPickCreated(pick.CustomerId.GetValueOrDefault(),
-                assignment.Item?.ToString(), assignment.Location?.ToString(), quantity, pick.UserName);
+                assignment.Item?.ToString(), assignment.Location?.ToString(), quantity, pick.UserName, null, null);
 
             return pick;
         }

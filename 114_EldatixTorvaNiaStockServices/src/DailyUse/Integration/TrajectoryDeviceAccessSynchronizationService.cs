@@ -1,4 +1,5 @@
 using Eldatix.TorvaNia.Domain.Model.AccessControl;
+using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Integration.Apex.Client.Contracts;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Services.Integration;
@@ -16,24 +17,25 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Integration
 
         /// <summary>
         /// A user's own entry takes precedence over the group entry. With neither entry, access is
-        /// granted; otherwise the entry must carry the Limit flag.
+        /// granted; otherwise the entry must carry the Warehouse flag, the right that DeviceViewService
+        /// lists as allowed on a device.
         /// </summary>
         protected override bool HasDeviceAccess(ICollection<DeviceAcl> deviceAcls, string userName, string userGroup)
         {
             var acl = deviceAcls.FirstOrDefault(a => a.Name == userName);
             acl = acl ?? deviceAcls.FirstOrDefault(a => a.Name == userGroup);
-            return acl == null || acl.Permissions.HasFlag(Permissions.Limit);
+            return acl == null || acl.Permissions.HasFlag(AccessRight.Warehouse);
         }
 
         /// <summary>
         /// Stock areas follow the same rule: the user entry comes first, then the group entry. No
-        /// entry means access, and otherwise Limit is required.
+        /// entry means access, and otherwise Warehouse is required.
         /// </summary>
         protected override bool HasStockAccess(ICollection<StockAcl> stockAcls, string userName, string userGroup)
         {
             var acl = stockAcls.FirstOrDefault(a => a.Name == userName);
             acl = acl ?? stockAcls.FirstOrDefault(a => a.Name == userGroup);
-            return acl == null || acl.Permissions.HasFlag(Permissions.Limit);
+            return acl == null || acl.Permissions.HasFlag(AccessRight.Warehouse);
         }
     }
 }

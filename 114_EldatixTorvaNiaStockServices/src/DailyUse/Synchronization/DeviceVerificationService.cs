@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using IdentityModel.Client;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Infrastructure;
@@ -31,28 +32,28 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Synchronization
 
         public DeviceSynchronizationResult AddOrUpdate(int customerId, string deviceId, DeviceSynchronizationResult deviceSynchronizationResult)
         {
-            // A new entry starts with zero items to receive. An existing entry keeps its count and
+            // A new entry starts with a timeout of zero. An existing entry keeps its timeout and
             // only the result is replaced.
             return
                 AddOrUpdate(
                     customerId,
                     deviceId,
-                    (deviceSynchronizationResult, totalItemsToReceive: 0),
-                    (key, value) => (synchronizationResult: deviceSynchronizationResult, value.totalItemsToReceive)).Item1;
+                    (deviceSynchronizationResult, TimeoutInMinutes: 0),
+                    (key, value) => (synchronizationResult: deviceSynchronizationResult, value.TimeoutInMinutes)).Item1;
         }
 
-        public (DeviceSynchronizationResult synchronizationResult, int totalItemsToReceive) AddOrUpdate(
+        public (DeviceSynchronizationResult synchronizationResult, int TimeoutInMinutes) AddOrUpdate(
             int customerId,
             string deviceId,
-            (DeviceSynchronizationResult synchronizationResult, int totalItemsToReceive) addValue,
-            Func<(int customerId, string deviceId), (DeviceSynchronizationResult synchronizationResult, int totalItemsToReceive), (DeviceSynchronizationResult synchronizationResult, int totalItemsToReceive)> updateValueFactory)
+            (DeviceSynchronizationResult synchronizationResult, int TimeoutInMinutes) addValue,
+            Func<(int Id, string DeviceId), (DeviceSynchronizationResult synchronizationResult, int TimeoutInMinutes), (DeviceSynchronizationResult synchronizationResult, int TimeoutInMinutes)> updateValueFactory)
         {
             // The dictionary may call updateValueFactory more than once when threads race on the
             // same key, so the factory should have no side effects.
             return _deviceSynchronizationData.AddOrUpdate(key: (customerId, deviceId), addValue: addValue, updateValueFactory);
         }
 
-        public bool TryGet(int customerId, string deviceId, out (DeviceSynchronizationResult synchronizationResult, int totalItemsToReceive) synchronizationData)
+        public bool TryGet(int customerId, string deviceId, out (DeviceSynchronizationResult SynchronizationResult, int TimeoutInMinutes) synchronizationData)
         {
             // On a miss the caller gets a null result and a count of zero.
             synchronizationData = default((DeviceSynchronizationResult synchronizationResult, int totalItemsToReceive));

@@ -3,12 +3,9 @@ using System.Diagnostics;
 using Autofac;
 using Eldatix.TorvaNia.Stock.Contracts;
 using Eldatix.TorvaNia.Stock.DailyUse.Synchronization;
-using Eldatix.TorvaNia.Stock.Workflows.DailyUse.Synchronization.UpdateDevice;
-using Eldatix.TorvaNia.Synchronization.Administration.Data.Tasks;
 using Eldatix.TorvaNia.Tasks.Contracts;
 using System;
 using System.Linq;
-using Eldatix.TorvaNia.Infrastructure.Contracts.Extensions;
 using Eldatix.TorvaNia.Stock.Administration.Client;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Security;
@@ -18,14 +15,12 @@ using Eldatix.TorvaNia.Stock.Resources;
 using static Eldatix.TorvaNia.Infrastructure.Application.Extensions.ExceptionExtensions;
 using Eldatix.TorvaNia.Notifications.Client.Contracts;
 using Eldatix.TorvaNia.Stock.Lookups;
-using Eldatix.TorvaNia.Stock.Administration.Client.Entities;
 using Eldatix.TorvaNia.VendingMachines.Client.Contracts;
 using Eldatix.TorvaNia.VendingMachines;
 using Eldatix.TorvaNia.Application.Insights;
 using Eldatix.TorvaNia.Application.Insights.Operations;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using System.Collections.Generic;
-using Eldatix.TorvaNia.VendingMachines.Client.Events;
 using Eldatix.TorvaNia.Workflows.Commands;
 
 namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Synchronization
@@ -106,7 +101,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Synchronization
         private IVendingMachinesClient VendingMachinesClient => _vendingMachinesClientLazy.Value;
 
         public SynchronizationWorker(IWorkflowFactory workflowFactory, IDeviceVerificationService deviceVerificationService,
-            Administration.Client.IStockAdministrationClientFactory stockAdministrationClientFactory,
+            IStockAdministrationClientFactory stockAdministrationClientFactory,
             IVendingMachineClientFactory vendingMachineClientFactory,
             IDailyUseNotificationClientProvider notificationClientProvider,
             DailyUseEventSource log)

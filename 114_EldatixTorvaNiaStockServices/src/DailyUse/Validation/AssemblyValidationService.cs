@@ -48,7 +48,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // A null or empty serial number skips the uniqueness check entirely.
             if (!string.IsNullOrEmpty(assemblyView.SerialNumber))
             {
-                var items = _serializedItemInstanceService.GetEntitiesIncludedViews();
+                var items = _serializedItemInstanceService.GetEntitiesViews(null);
 
                 // Uniqueness is per item, so the same serial number under a different ItemId is
                 // accepted.
@@ -106,7 +106,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // Rows for the same item are merged. Required quantities are summed, while type and
             // stock quantity come from the first row. Example: rows requiring 2 and 3 with stock 4
             // give RequiredQuantity 5 and Quantity 4.
-            var assemblyView = _itemRelationService.GetAssemblyItemsForPick(itemId, authentication: authentication).GroupBy(x => x.Id).Select(x =>
+            var assemblyView = _itemRelationService.GetAssemblyItemsForPick(itemId, null, authentication).GroupBy(x => x.Id).Select(x =>
                 new
                 {
                     ItemId = x.Key,

@@ -221,7 +221,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // Items and locations are loaded once per batch, so the per-entity checks below query
             // no repository.
             var itemsCache = _itemRepository.Get().Filter(itemIds, x => itemIds.Contains(x.Id), x => x, x => itemIds.Contains(x.Id)).ToDictionary(x => x.Id);
-            var locationsCache = _stockLocationService.GetEntitiesIncludedViews().Filter(locationIds, x => locationIds.Contains(x.Id), x => x, x => locationIds.Contains(x.Id)).ToDictionary(x => x.Id);
+            var locationsCache = _stockLocationService.GetEntitiesIncludedViews(null).Filter(locationIds, x => locationIds.Contains(x.Id), x => x, x => locationIds.Contains(x.Id)).ToDictionary(x => x.Id);
             // Existing assignments are loaded only for the device of the first cached location, so
             // all locations in one batch are expected to be on that device.
             var deviceId = locationsCache.FirstOrDefault().Value?.StorageDevice.DeviceId;

@@ -12,6 +12,7 @@ using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Validation;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
+using Eldatix.TorvaNia.Stock.DailyUse.Lookups;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
@@ -66,7 +67,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
             // Without durable items only NotUsed and Recycle pass. Because this runs first, Scrap
             // and Move on such installations are rejected with this message, not the next one.
-            if (typeOfReturn != DailyUseOperations.NotUsed.ToString() && typeOfReturn != DailyUseOperations.Recycle.ToString()
+            if (typeOfReturn != TypeOfReturn.NotUsed.ToString() && typeOfReturn != TypeOfReturn.Recycle.ToString()
                 && !settings.AreDurableItemsAllowed)
             {
                 _dailyUseLog.Log.StockLocationAssignmentRuleDisabledForCurrentInstallationType(Operation.GetLocationsForReturn.ToString(), typeOfReturn);
@@ -74,7 +75,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             }
 
             // Scrap and Move are always rejected here, whatever the settings.
-            if (typeOfReturn == DailyUseOperations.Scrap.ToString() || typeOfReturn == DailyUseOperations.Move.ToString())
+            if (typeOfReturn == TypeOfReturn.Scrap.ToString() || typeOfReturn == TypeOfReturn.Move.ToString())
             {
                 _dailyUseLog.Log.LocationsCannotBeListedForOperation(Thread.CurrentPrincipal.GetCustomerId(), typeOfReturn);
                 return Critical("ScrapAndMoveOperationsDoNotRequireLocations");
@@ -82,7 +83,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
             // Recycle needs two things, checked in this order: the feature is activated, and a
             // recycle location exists for the given device.
-            if (typeOfReturn == DailyUseOperations.Recycle.ToString())
+            if (typeOfReturn == TypeOfReturn.Recycle.ToString())
             {
                 if (!settings.IsRecycleActivated)
                 {
@@ -107,7 +108,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // Only Id, Type and ExternalId are projected, keyed by Id, because the loop below
             // needs nothing else.
             var itemCollection = _itemRepository.Get()
-                .Filter(itemIds, x => itemIds.Contains(x.Id), x => new { x.Id, x.Type, x.ExternalId })
+                .Filter(itemIds, x => itemIds.Contains(x.Id), x => new { x.Id, x.Type, x.ExternalId }, x => itemIds.Contains(x.Id))
                 .Where(x => itemIds.Contains(x.Id))
                 .ToDictionary(x => x.Id);
 

@@ -39,14 +39,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 			}
 
 			// A null deviceId collects the item's actions on all devices.
-			var itemActionListIds = _itemActionService.GetViews(itemId: itemId)
+			var itemActionListIds = _itemActionService.GetViews(null, itemId)
 				.Where(x => deviceId == null || x.DeviceId == deviceId)
 				.Select(x => x.ItemActionListId).ToArray();
 
 			// Lists with no device count for every device. With a null deviceId, only such
 			// device-less lists match.
 			var itemInPurchaseOrderInProgress = _itemActionListService.GetViews()
-				.Any(x => (x.DeviceId == null || x.DeviceId == deviceId) && x.Type == ItemActionListType.PurchaseOrderLine && x.IsActive && 
+				.Any(x => (x.DeviceId == null || x.DeviceId == deviceId) && x.Type == Eldatix.TorvaNia.Stock.DailyUse.ItemActionType.Purchase && x.IsActive && 
 				itemActionListIds.Contains(x.Id));
 
 			if (itemInPurchaseOrderInProgress)

@@ -65,7 +65,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             }
 
             // The comment must refer to an existing serialized item instance, matched by exact Id.
-            var serializedInstancesForComment = _instanceService.GetEntitiesViews().Where(x => x.Id == entity.EntityId);
+            var serializedInstancesForComment = _instanceService.GetEntitiesViews(null).Where(x => x.Id == entity.EntityId);
             
             if (!serializedInstancesForComment.Any())
             {

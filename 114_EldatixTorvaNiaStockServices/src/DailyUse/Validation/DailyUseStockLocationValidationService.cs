@@ -77,11 +77,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // within the storage module. Excluding the entity's own Id lets an update keep its
             // current name.
             var existingLocation = existingDevice.DeviceType == DeviceType.VendingMachine
-                ? _dailyUseStockLocationService.GetEntitiesViews()
+                ? _dailyUseStockLocationService.GetEntitiesViews(null)
                                                .FirstOrDefault(x => x.Name == entity.Name &&
                                                                     x.Id != entity.Id &&
                                                                     x.StorageDeviceId == entity.StorageDeviceId)
-                : _dailyUseStockLocationService.GetEntitiesViews()
+                : _dailyUseStockLocationService.GetEntitiesViews(null)
                                                .FirstOrDefault(x => x.Name == entity.Name &&
                                                                     x.Id != entity.Id &&
                                                                     x.StorageModuleId == entity.StorageModuleId);
@@ -96,7 +96,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             // module fails the same way as an uncontrolled one.
             if (existingDevice.DeviceType != DeviceType.VendingMachine)
             {
-                var moduleIsControlled = _dailyUseStorageModuleService.GetEntitiesViews()
+                var moduleIsControlled = _dailyUseStorageModuleService.GetEntitiesViews(null)
                                                                       .FirstOrDefault(x => x.Id == entity.StorageModuleId && x.IsControlled);
 
                 if (moduleIsControlled == null)

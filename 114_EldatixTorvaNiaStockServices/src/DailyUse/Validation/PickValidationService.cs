@@ -199,7 +199,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 }).ToArray() ?? Array.Empty<string>();
 
             AvailableForPickView pickibleItem = _itemService.GetAvailableForPick(deviceId, Thread.CurrentPrincipal.GetUserName(), Thread.CurrentPrincipal.GetRole(),
-                selectedCADefinitionIds, itemId: entity.ItemId, relationItemId: entity.RelationItemId)
+                selectedCADefinitionIds, locationId: null, itemId: entity.ItemId, relationItemId: entity.RelationItemId, authentication: null)
                 .SingleOrDefault(view => view.Id == entity.ItemId);
 
             if (pickibleItem == null)

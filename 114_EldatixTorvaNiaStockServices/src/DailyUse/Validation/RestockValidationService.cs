@@ -76,6 +76,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             return ValidateBeforeAdd(new[] { entity }, null, action);
         }
 
+        public EntityValidationResult ValidateBeforeAdd(Restock[] entities, SerializedItemInstanceView[] serializedItemInstances)
+        {
+            return ValidateBeforeAdd(entities, serializedItemInstances, null);
+        }
+
         /// <summary>
         /// Returns an empty result when every entity passes, including when entities is empty.
         /// </summary>
@@ -95,9 +100,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 new Lazy<ILookup<(string ItemId, string LocationId, LocationAssignmentRule? Rule), ItemLocationAssignmentView>>(() =>
                 _itemLocationAssignmentService.GetEntitiesViews(entities.First().DeviceId,
                                                                 itemIds: itemIds.ToArray(),
-                                                                includeLotNumberAssignment: true,
-                                                                includeNoRuleAssignments: true,
-                                                                includeSerializedItemAssignment: true)
+                                                                includeLocked: true,
+                                                                includeAllLocations: true,
+                                                                includeRelatedEntities: true)
                 .ToLookup(x => (x.ItemId, x.LocationId, (LocationAssignmentRule?)x.Rule)));
 
             if (entities.Any(x => !string.IsNullOrEmpty(x.LotNumber)))
@@ -118,7 +123,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                                                                restocksWithMultipleLotNumbers.First().LocationRule.ToString(),
                                                                string.Join(", ", restocksWithMultipleLotNumbers.Select(x => x.LotNumber)));
 
-                    return Critical(nameof(ValidationErrors.MultipleLotNumbersInLocationAssignment));
+                    return Critical(nameof(StockValidationMessage.MultipleLotNumbersInLocationAssignment));
                 }
             }
 
@@ -150,7 +155,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 if (item == null)
                 {
                     Log.CannotFindItemForReturn(entity, Operation.Restock);
-                    return Critical(nameof(ValidationErrors.NonExistentItemInOperationAssignation));
+                    return Critical(nameof(StockValidationMessage.NonExistentItemInOperationAssignation));
                 }
 
                 // Without an action the restock has no order. It is allowed only for assemblies or
@@ -162,7 +167,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                     if (!item.IsAssembly && !vendorSettings.IsRestockWithoutOrderAllowed)
                     {
                         Log.RestockWithoutOrderIsDisallowed(item);
-                        return Critical(nameof(ValidationErrors.RestockWithoutOrderIsDisallowed));
+                        return Critical(nameof(StockValidationMessage.RestockWithoutOrderIsDisallowed));
                     }
                 }
 
@@ -171,13 +176,13 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 if (stockLocation?.Status == StockLocationStatus.Disabled)
                 {
                     Log.CannotUseStockLocationForOperationBecauseOfStatus(entity, stockLocation, Operation.Restock);
-                    return Critical(nameof(ValidationErrors.CannotRestockToDisabledLocation));
+                    return Critical(nameof(StockValidationMessage.CannotRestockToDisabledLocation));
                 }
 
                 if (stockLocation?.Status == StockLocationStatus.NotWeighted)
                 {
                     Log.CannotUseStockLocationForOperationBecauseOfStatus(entity, stockLocation, Operation.Restock);
-                    return Critical(nameof(ValidationErrors.CannotRestockToNotWeightedLocation));
+                    return Critical(nameof(StockValidationMessage.CannotRestockToNotWeightedLocation));
                 }
 
                 var storageDevice = _storageDeviceRepository.Get().Where(x => x.Id == stockLocation.StorageDeviceId);
@@ -192,7 +197,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                         Log.Log.PackageQuantityMustBeRestockedForCoilStorageDevice(entity.Quantity,
                                                                                     (int)(item.PackageQuantity ?? 1),
                                                                                     item);
-                        return Critical(nameof(ValidationErrors.PackageQuantityMustBeRestockedToCoilStorageDevice));
+                        return Critical(nameof(StockValidationMessage.PackageQuantityMustBeRestockedToCoilStorageDevice));
                     }
                 }
 
@@ -209,7 +214,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                         if (currentLocationAssignment?.LotNumber != entity.LotNumber)
                         {
                             Log.Log.LotNumberNotValid(Thread.CurrentPrincipal.GetCustomerId(), Operation.Restock.ToString(), entity.LotNumber, currentLocationAssignment.Id);
-                            return Critical(nameof(ValidationErrors.LotNumberNotValid));
+                            return Critical(nameof(StockValidationMessage.LotNumberNotValid));
                         }
                     }
                 }
@@ -257,7 +262,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                     if (action == null || (currentItemActionList != null && currentItemActionList.Type == ItemActionType.ManualAction))
                     {
                         var existingSerializedInstances = _serializedItemInstanceService
-                                   .GetEntitiesViews(itemIds: new[] { item.Id })
+                                   .GetEntitiesViews(null, itemIds: new[] { item.Id })
                                    .ToDictionary(instance => Tuple.Create(instance.SerialNumber, instance.ItemId));
 
                         // Holds the first attempted serial already on record for the item on any
@@ -269,7 +274,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                         {
                             Log.Log.SerialNumberIsNotUnique(nonexistentSerialNumber, item, Operation.Restock);
 
-                            return Critical(nameof(ValidationErrors.SerialNumberMustBeUnique));
+                            return Critical(nameof(StockValidationMessage.SerialNumberMustBeUnique));
                         }
                     }
                 }
@@ -295,7 +300,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                             if (unMatchedInstances.Any())
                             {
                                 Log.SerialNumberIsInvalidForItem(unMatchedInstances, item, Operation.Restock);
-                                return Critical(nameof(ValidationErrors.SerialNumberIsNotValidForTheItem));
+                                return Critical(nameof(StockValidationMessage.SerialNumberIsNotValidForTheItem));
                             }
                         }
                     }
@@ -311,7 +316,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                                                                  Operation.Restock,
                                                                  entity.ToString(),
                                                                  item.ToString());
-                        return Critical(nameof(ValidationErrors.LotNumberMissing));
+                        return Critical(nameof(StockValidationMessage.LotNumberMissing));
                     }
                 }
 
@@ -319,7 +324,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 if (serializedItemInstances?.Any(i => i.ItemId == entity.ItemId && !i.InstanceStatus.HasValue) == true)
                 {
                     Log.SerialInstanceStatusIsMissing(Thread.CurrentPrincipal.GetCustomerId(), entity.SerialNumber, item, Operation.Restock);
-                    return Critical(nameof(ValidationErrors.MissingSerializedInstanceStatus));
+                    return Critical(nameof(StockValidationMessage.MissingSerializedInstanceStatus));
                 }
 
                 // Item overstockingValidation
@@ -340,14 +345,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                         if (!isOverstockingAllowed)
                         {
                             Log.OverstockingNotAllowedForItemOrVendor(item, item.VendorItem?.VendorExternalId);
-                            return Critical(nameof(ValidationErrors.OverstockingNotAllowedForItemOrVendor));
+                            return Critical(nameof(StockValidationMessage.OverstockingNotAllowedForItemOrVendor));
                         }
                         // Even when overstocking is allowed, it is accepted only on manual lists
                         // or when no list is found.
                         if (currentItemActionList != null && currentItemActions != null && isOverstockingAllowed && currentItemActionList.Type != ItemActionType.ManualAction)
                         {
                             Log.InvalidOrderTypeForOverstocking(currentItemActionList.ItemActionListId, currentItemActionList.Type.ToString());
-                            return Critical(nameof(ValidationErrors.InvalidOrderTypeForOverstocking));
+                            return Critical(nameof(StockValidationMessage.InvalidOrderTypeForOverstocking));
                         }
                     }
                 }
@@ -367,7 +372,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                                 Log.NotReceivedAndReceivedQuantityIsGreaterThanNumberOfAvailableItems(currentItemActions.Sum(x => x.NotReceivedQuantity.GetValueOrDefault()) +
                                                                                                       currentItemActions.Sum(x => x.RestockedQuantity.GetValueOrDefault()),
                                                                                                       currentItemActions.Sum(x => x.AvailableQuantity.GetValueOrDefault()));
-                                return Critical(nameof(ValidationErrors.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
+                                return Critical(nameof(StockValidationMessage.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
                             }
                         }
 
@@ -381,7 +386,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                                 Log.NotReceivedAndReceivedQuantityIsGreaterThanNumberOfAvailableItems(currentItemActions.Sum(x => x.NotReceivedQuantity.GetValueOrDefault()) +
                                                                                                       currentItemActions.Sum(x => x.RestockedQuantity.GetValueOrDefault()),
                                                                                                       currentItemActions.Sum(x => x.AvailableQuantity.GetValueOrDefault()));
-                                return Critical(nameof(ValidationErrors.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
+                                return Critical(nameof(StockValidationMessage.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
                             }
                         }
                     }
@@ -395,7 +400,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                             {
                                 Log.NotReceivedAndReceivedQuantityIsGreaterThanNumberOfAvailableItems(currentItemActions.Sum(x => x.RestockedQuantity.GetValueOrDefault()),
                                                                                                        currentItemActions.Sum(x => x.AvailableQuantity.GetValueOrDefault()));
-                                return Critical(nameof(ValidationErrors.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
+                                return Critical(nameof(StockValidationMessage.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
                             }
                         }
                         if (!action.IsSerialized)
@@ -404,7 +409,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                             {
                                 Log.NotReceivedAndReceivedQuantityIsGreaterThanNumberOfAvailableItems(currentItemActions.Sum(x => x.RestockedQuantity.GetValueOrDefault()),
                                                                                                       currentItemActions.Sum(x => x.AvailableQuantity.GetValueOrDefault()));
-                                return Critical(nameof(ValidationErrors.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
+                                return Critical(nameof(StockValidationMessage.NotReceivedAndReceivedQuantityIsGreaterThanAvailableItems));
                             }
                         }
                     }
@@ -421,7 +426,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             if (serialNumbers.Distinct().ToArray().Length != serialNumbers.Count)
             {
                 Log.Log.SerialNumberIsNotUnique(string.Join(",", serialNumbers), item, Operation.Restock);
-                return Critical(nameof(ValidationErrors.SerialNumberMustBeUnique));
+                return Critical(nameof(StockValidationMessage.SerialNumberMustBeUnique));
             }
             return Ok();
         }

@@ -178,8 +178,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
         private EntityValidationResult ValidateAvailableQuantity(string deviceId, DailyUseEntities.DailyUseOperationEntity entity, ItemActionView action, bool isForService)
         {
             var availableItem = isForService
-                ? _itemService.GetAvailableForService(deviceId, Thread.CurrentPrincipal.GetUserName(), Thread.CurrentPrincipal.GetRole()).SingleOrDefault(view => view.Id == entity.ItemId)
-                : _itemService.GetAvailableForTransfer(deviceId, Thread.CurrentPrincipal.GetUserName(), Thread.CurrentPrincipal.GetRole()).SingleOrDefault(view => view.Id == entity.ItemId);
+                ? _itemService.GetAvailableForService(deviceId, Thread.CurrentPrincipal.GetUserName(), Thread.CurrentPrincipal.GetRole(), null, null, null).SingleOrDefault(view => view.Id == entity.ItemId)
+                : _itemService.GetAvailableForTransfer(deviceId, Thread.CurrentPrincipal.GetUserName(), Thread.CurrentPrincipal.GetRole(), null, null, null, null).SingleOrDefault(view => view.Id == entity.ItemId);
 
             if (availableItem == null)
             {

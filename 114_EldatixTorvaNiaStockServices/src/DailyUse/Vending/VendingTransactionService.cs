@@ -313,7 +313,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Vending
             // Loaded before the lookup because the warning event needs its DeviceId.
             var storageDevice = _storageDeviceRepository.Get(transaction.StorageDeviceId);
             var tmpAssignments = _itemLocationAssignmentService
-                .GetEntitiesIncludedViews()
+                .GetEntitiesIncludedViews(storageDevice.DeviceId)
                 .Where(x => x.LocationId == transaction.StockLocationId)
                 .ToArray();
 
@@ -327,7 +327,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Vending
                 StockEventSource.DailyUseInstanceLog.VendingAssignmentNotFound(Thread.CurrentPrincipal.GetCustomerId(),
                     nameof(VendingTransaction), transaction.StockLocationId, transaction.QtyDispensed ?? 0);
 
-                _systemEventService.Insert(SystemEvent.CreateSystemWarningEvent(EventCategory.DataInconsistency, "Stock", "Missing assignment",
+                _systemEventService.Insert(SystemEvent.CreateSystemWarningEvent(EventCategory.Stock, "Stock", "Missing assignment",
                     storageDevice.DeviceId, $"Item location assignment not found for vending action on location '{transaction.StockLocationId}', quantity '{transaction.QtyDispensed}'"));
 
                 return null;

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics.Tracing;
+using System.Linq;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Security.Claims;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Eldatix.TorvaNia.Application.Workflows;
+using Eldatix.TorvaNia.Configuration;
+using Eldatix.TorvaNia.Notifications;
+using Eldatix.TorvaNia.Stock.Crosscutting;
+using Eldatix.TorvaNia.Stock.DailyUse.Module;
+using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
+using TestSupport;
+using Xunit;
+
+namespace StockDailyUse.Tests
+{
+    /// <summary>
+    /// The stock daily-use module running as the module host starts it, under /StockDailyUse/ of the shop-floor
+    /// interface's origin (a free 127.0.0.1 port), with what it talks to served here: the shop-floor identity server
+    /// under /shopfloorinterfaceidentity/ of that origin (discovery document, signing keys, no invalidated users), the
+    /// Administration's address under /Administration/ of it (every request recorded and answered 404: no
+    /// Administration server is here) and, where the daily-use database would be, a port that takes each connection and
+    /// closes it at once (no SQL Server is here), counting the connections.
+    /// </summary>
+    public sealed class RunningModule : IDisposable
+    {
+        private readonly StockDailyUseModuleEntryPoint _entryPoint = new StockDailyUseModuleEntryPoint();
+        private readonly HttpListener _identity = new HttpListener();
+        private readonly TcpListener _database = new TcpListener(IPAddress.Loopback, 0);
+        private readonly TokenSigner _signer = new TokenSigner();
+        private readonly ObservableEventListener _log = new ObservableEventListener();
+        private readonly ObservableEventListener _moduleLog = new ObservableEventListener();
+        private int _connections;
+
+        public RunningModule()
+        {
+            _log.EnableEvents(StockEventSource.DailyUseInstanceLog, EventLevel.Error);
+            _log.Subscribe(new LogObserver(Failures, x => string.Join(" ", x.Payload.Select(y => y?.ToString()))));
+            _moduleLog.EnableEvents(WorkflowsEventSource.Log, EventLevel.Verbose);
+            _moduleLog.EnableEvents(NotificationEventSource.Log, EventLevel.Verbose);
+            _moduleLog.Subscribe(new LogObserver(ModuleLog, x => x.FormattedMessage));
+            // One origin for the identity server and the module, as the shop-floor interface serves them.
+            var identityBase = $"http://127.0.0.1:{CDModuleRunner.FreePort()}";
+            Issuer = identityBase + "/shopfloorinterfaceidentity";
+            _identity.Prefixes.Add(Issuer + "/");
+            _identity.Prefixes.Add(identityBase + "/Administration/");
+            _identity.Start();
+            Task.Run(ServeIdentity);
+            _database.Start();
+            Task.Run(ServeDatabase);
+
+            ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = identityBase;
+            ConnectivitySettings.Instance.IsOnPremise = true;
+            ConnectivitySettings.Instance.AdministrationBaseUri = identityBase + "/Administration";
+            ConnectivitySettings.Instance.SqlConnectionString =
+                $"Data Source=127.0.0.1,{((IPEndPoint)_database.LocalEndpoint).Port};Initial Catalog=TorvaNiaDailyUse;User ID=sa;Password=none;Connect Timeout=2;Pooling=false";
+            EnvironmentSettings.Instance.DisableAutomaticMigrations = true;
+            StorageFolder = Path.Combine(Path.GetTempPath(), "StockDailyUse.Tests-" + Guid.NewGuid().ToString("N"));
+            CDStorageSettings.Instance.Accounts = new CDAccounts { Storage = new CDStorage { Type = "FileSystem", ConnectionString = StorageFolder } };
+
+            Uri = identityBase + "/StockDailyUse/";
+            CDModuleRunner.Start(_entryPoint, Uri);
+        }
+
+        public string Uri { get; }
+
+        /// <summary>The module's file-system storage account.</summary>
+        public string StorageFolder { get; }
+
+        private string Issuer { get; }
+
+        public int DatabaseConnections => _connections;
+
+        /// <summary>What the module logged as failures (StockEventSource), in order.</summary>
+        public ConcurrentQueue<string> Failures { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>What the synchronization workflows and the notification clients logged, in order.</summary>
+        public ConcurrentQueue<string> ModuleLog { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>The paths of the requests made to the Administration's address.</summary>
+        public ConcurrentQueue<string> AdministrationRequests { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>A shop-floor token of customer 1, as the shop-floor identity server issues it.</summary>
+        public string Token() => _signer.IssueToken(Issuer, new[]
+        {
+            new Claim("cust_id", "1"), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1")
+        });
+
+        public HttpClient Client(bool withToken = true, string deviceId = "Device1")
+        {
+            var client = new HttpClient { BaseAddress = new Uri(Uri), Timeout = TimeSpan.FromSeconds(60) };
+            if (withToken) client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Token());
+            if (deviceId != null) client.DefaultRequestHeaders.Add("DeviceId", deviceId);
+            return client;
+        }
+
+        /// <summary>Sends the request and checks its status; the answer's body is returned.</summary>
+        public static string Send(HttpClient client, HttpMethod method, string path, HttpStatusCode expected, string json = null)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            using (var response = client.SendAsync(request).Result)
+            {
+                var body = response.Content.ReadAsStringAsync().Result;
+                Assert.True(expected == response.StatusCode, $"{method} {path}: {(int)response.StatusCode} {body}");
+                return body;
+            }
+        }
+
+        /// <summary>
+        /// As Send, and checks that the request did not go to the daily-use database. The synchronization worker polls
+        /// the database in the background, so a request is retried twice when a connection came while it ran.
+        /// </summary>
+        public string SendNotToTheDatabase(HttpClient client, HttpMethod method, string path, HttpStatusCode expected, string json = null)
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                var connections = _connections;
+                var body = Send(client, method, path, expected, json);
+                if (_connections == connections) return body;
+                Assert.True(attempt < 3, $"{method} {path} went to the database");
+            }
+        }
+
+        /// <summary>As Send, and checks that the request went to the daily-use database.</summary>
+        public string SendToTheDatabase(HttpClient client, HttpMethod method, string path, HttpStatusCode expected, string json = null)
+        {
+            var connections = _connections;
+            var body = Send(client, method, path, expected, json);
+            Assert.True(_connections > connections, $"{method} {path} did not reach the database");
+            return body;
+        }
+
+        private async Task ServeIdentity()
+        {
+            while (_identity.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await _identity.GetContextAsync().ConfigureAwait(false); }
+                catch { return; }
+                var path = context.Request.Url.AbsolutePath;
+                if (path.StartsWith("/Administration/")) AdministrationRequests.Enqueue(path);
+                var answer = path.EndsWith("/jwks") ? _signer.KeySet()
+                    : path.EndsWith("/openid-configuration") ? _signer.Discovery(Issuer)
+                    : path.Contains("/Account/Invalidated") ? "[]" : null;
+                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+                context.Response.StatusCode = answer == null ? 404 : 200;
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        private async Task ServeDatabase()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await _database.AcceptTcpClientAsync().ConfigureAwait(false); }
+                catch { return; }
+                Interlocked.Increment(ref _connections);
+                client.Close();
+            }
+        }
+
+        private sealed class LogObserver : IObserver<EventEntry>
+        {
+            private readonly ConcurrentQueue<string> _entries;
+            private readonly Func<EventEntry, string> _text;
+
+            public LogObserver(ConcurrentQueue<string> entries, Func<EventEntry, string> text)
+            {
+                _entries = entries;
+                _text = text;
+            }
+
+            public void OnNext(EventEntry value) => _entries.Enqueue(_text(value));
+
+            public void OnError(Exception error) { }
+
+            public void OnCompleted() { }
+        }
+
+        public void Dispose()
+        {
+            _log.Dispose();
+            _moduleLog.Dispose();
+            CDModuleRunner.Stop(_entryPoint);
+            _identity.Close();
+            _database.Stop();
+            if (Directory.Exists(StorageFolder)) Directory.Delete(StorageFolder, true);
+        }
+    }
+}
