@@ -87,7 +87,8 @@ namespace VendingAdapters.Tests
             Assert.True(cabinet.CloseCompartment(2, 3), State());
             Assert.True(vending.WaitFor(EventType.LocationEmptiedEvent), State());
             Assert.True(cabinet.IsCompartmentLocked(2, 3), State());
-            Assert.Equal(0u, cabinet.DrawerLedColour(2));
+            // The drawer's light goes out after the emptied event is raised.
+            Assert.True(ServiceHarness.WaitUntil(() => cabinet.DrawerLedColour(2) == 0u), State());
             Assert.DoesNotContain(EventType.Failure, vending.Events);
         });
 
