@@ -1,8 +1,8 @@
 namespace Eldatix.TorvaNia.Synchronization.Infrastructure
 {
     /// <summary>
-    /// The wire format of a synchronization package. The package readers and writers of
-    /// SynchronizationExtension handle Json and Bson; for any other value they read and write nothing.
+    /// The wire format of a synchronization package. Diff is a package of the changes in a time
+    /// range (the images download reads it); it is written and read as Json.
     /// </summary>
     public enum SynchronizationDataFormat
     {

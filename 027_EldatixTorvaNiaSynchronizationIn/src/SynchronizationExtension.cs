@@ -232,6 +232,7 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
             switch (format)
             {
                 case SynchronizationDataFormat.Json:
+                case SynchronizationDataFormat.Diff:
                     outputStream2 = noCompression
                         ? new JsonTextWriter(new StreamWriter(outputStream, UTF8NoBOM, DefaultBufferSize, leaveOpen))
                         : new JsonTextWriter(new StreamWriter(new GZipStream(outputStream, CompressionMode.Compress, leaveOpen)));
@@ -254,6 +255,7 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
             switch (format)
             {
                 case SynchronizationDataFormat.Json:
+                case SynchronizationDataFormat.Diff:
                     inputStream2 = noCompression ? new JsonTextReader(new StreamReader(inputStream)) : new JsonTextReader(new StreamReader(new GZipStream(inputStream, CompressionMode.Decompress)));
                     break;
                 case SynchronizationDataFormat.Bson:

@@ -103,6 +103,29 @@ namespace Synchronization.Tests
         }
 
         [Fact]
+        public void ForcedSynchronizationsWithinTheWindowQueueOneForcedRunWithTheLastRequest()
+        {
+            Receive("ForceSynchronization", CustomerId, DeviceId, "admin", false);
+            Receive("ForceSynchronization", CustomerId, DeviceId, "ops", true);
+
+            Thread.Sleep(1000);
+            Assert.Empty(_tasks.Items);
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (_tasks.Items.Count < 3 && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(50);
+            }
+
+            Thread.Sleep(200);
+            Assert.Equal(
+                new[] { RunnableTasks.SynchronizeTask, RunnableTasks.SynchronizeMatchingItems, RunnableTasks.SynchronizePolicies }.Select(x => x.ToString()),
+                _tasks.Items.Select(x => x.Name));
+            var synchronize = _tasks.Items[0];
+            var parameters = JObject.Parse(synchronize.Parameter);
+            Assert.Equal(("ops", DeviceId, true, true), (synchronize.UserName, (string)parameters["DeviceId"], (bool)parameters["ChangesOnly"], (bool)parameters["Force"]));
+        }
+
+        [Fact]
         public void NotificationsForAnotherDeviceOrCustomerAreLoggedAndQueueNothing()
         {
             Receive("NotifySynchronizationChanges", CustomerId, "Stock.Device43", 1L, 2L);

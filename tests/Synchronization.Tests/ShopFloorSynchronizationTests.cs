@@ -121,6 +121,23 @@ namespace Synchronization.Tests
         }
 
         [Fact]
+        public void DownloadedImagesPackageFillsTheThumbnailsAndItemImages()
+        {
+            var thumbnails = new List<EntityThumbnail> { new EntityThumbnail { Id = "t1", InternalId = 1, EntityId = "i1", EntityType = "Item", MimeType = "image/png", Content = new byte[] { 1, 2, 3 } } };
+            var images = new List<ItemImage> { new ItemImage { Id = "m1", InternalId = 2, ItemId = "i1", MimeType = "image/jpeg", Content = new byte[] { 4, 5 } } };
+            var stream = new MemoryStream();
+            Context<ImagesDataTransferContext>(thumbnails, images).Serialize(DataTransferFilter.Empty, stream, null, leaveOpen: true, noCompression: true, format: SynchronizationDataFormat.Diff);
+            var client = new SynchronizationClient((uri, content) => Ok(stream.ToArray()));
+            var context = new DownloadImagesContext();
+
+            new ConsumeImagesDataCommand(context, 7, "D1", client, () => "sync-1", x => { }).Execute(CancellationToken.None);
+
+            Assert.Equal(new[] { DownloadAddress }, client.Requests);
+            Assert.Equal(("i1", "Item", "AQID"), context.EntityThumbnails.Select(x => (x.EntityId, x.EntityType, Convert.ToBase64String(x.Content))).Single());
+            Assert.Equal(("i1", "image/jpeg", "BAU="), context.ItemImages.Select(x => (x.ItemId, x.MimeType, Convert.ToBase64String(x.Content))).Single());
+        }
+
+        [Fact]
         public void DomainChangesAreUploadedAsOnePackageAndTheBlobRemoved()
         {
             var locations = new List<DailyUseStockLocation> { new DailyUseStockLocation { Id = "l1", InternalId = 5, Name = "A-01", LinkedEntityVersion = 3 } };
