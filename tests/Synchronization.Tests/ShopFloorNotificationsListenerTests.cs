@@ -105,10 +105,12 @@ namespace Synchronization.Tests
         [Fact]
         public void ForcedSynchronizationsWithinTheWindowQueueOneForcedRunWithTheLastRequest()
         {
+            // Each notice is handed on from a task of its own; the second follows once the first has reached the window.
             Receive("ForceSynchronization", CustomerId, DeviceId, "admin", false);
+            Thread.Sleep(1000);
             Receive("ForceSynchronization", CustomerId, DeviceId, "ops", true);
 
-            Thread.Sleep(1000);
+            Thread.Sleep(500);
             Assert.Empty(_tasks.Items);
             var deadline = DateTime.UtcNow.AddSeconds(30);
             while (_tasks.Items.Count < 3 && DateTime.UtcNow < deadline)

@@ -35,7 +35,7 @@ namespace Synchronization.Tests
     /// package downloaded from the Administration synchronization API, the upload of the terminal's
     /// changes, and the event upload in batches.
     /// </summary>
-    public class ShopFloorSynchronizationTests
+    public partial class ShopFloorSynchronizationTests
     {
         private const string DownloadAddress = "Synchronization/Download/?synchronizationId=sync-1";
 
