@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Web.Http;
 using System.Web.Http.ExceptionHandling;
 using System.Web.Http.Filters;
@@ -115,26 +114,6 @@ namespace Eldatix.TorvaNia.Settings.Controllers
             else
             {
                 databaseManagement.Migrate();
-            }
-        }
-
-        /// <summary>
-        /// Reads OData paths as the OData version the controllers were written for: keys in parentheses
-        /// only ("GridSettings('g1')"), and a path with a segment the model does not know is no OData path.
-        /// OData 7 would take "CustomerSettings/GetCustomerLogo" for a key or an unresolved segment of the
-        /// CustomerSettings set instead of leaving it to the Web API routes.
-        /// </summary>
-        private sealed class KnownSegmentsODataPathHandler : BackslashAndSlashEscapeODataPathHandler
-        {
-            public KnownSegmentsODataPathHandler()
-            {
-                UrlKeyDelimiter = ODataUrlKeyDelimiter.Parentheses;
-            }
-
-            public override Microsoft.AspNet.OData.Routing.ODataPath Parse(string serviceRoot, string odataPath, IServiceProvider requestContainer)
-            {
-                var path = base.Parse(serviceRoot, odataPath, requestContainer);
-                return path != null && path.Segments.OfType<UnresolvedPathSegment>().Any() ? null : path;
             }
         }
 

@@ -21,7 +21,6 @@ using Eldatix.TorvaNia.Stock.Crosscutting;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Cors;
@@ -170,25 +169,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             else
             {
                 databaseManagement.Migrate();
-            }
-        }
-
-        /// <summary>
-        /// Reads OData paths as the OData version the controllers were written for, as the settings start does: keys in
-        /// parentheses only, and a path with a segment the model does not know (such as "Items/ItemLocationCounts") is
-        /// no OData path and goes to the Web API routes.
-        /// </summary>
-        private sealed class KnownSegmentsODataPathHandler : BackslashAndSlashEscapeODataPathHandler
-        {
-            public KnownSegmentsODataPathHandler()
-            {
-                UrlKeyDelimiter = ODataUrlKeyDelimiter.Parentheses;
-            }
-
-            public override Microsoft.AspNet.OData.Routing.ODataPath Parse(string serviceRoot, string odataPath, IServiceProvider requestContainer)
-            {
-                var path = base.Parse(serviceRoot, odataPath, requestContainer);
-                return path != null && path.Segments.OfType<UnresolvedPathSegment>().Any() ? null : path;
             }
         }
 
