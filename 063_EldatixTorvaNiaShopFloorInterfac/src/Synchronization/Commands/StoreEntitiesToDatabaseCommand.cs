@@ -98,7 +98,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             }
         }
 
-        protected (int Added, int Updated, int Skipped) Store(T[] entities)
+        /// <summary>
+        /// Writes the entities in one save and counts them.
+        /// </summary>
+        protected virtual (int Added, int Updated, int Skipped) Store(T[] entities)
         {
             int added = 0, updated = 0, skipped = 0;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity.Validation;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
-using Eldatix.TorvaNia.Infrastructure.Application.Extensions;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Contexts;
 
 namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
@@ -25,36 +23,22 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             _parentInternalIdSelector = parentInternalIdSelector;
         }
 
-        protected override void OnExecute()
+        /// <summary>
+        /// Writes the entities a level at a time, each level in a save of its own, and counts them all.
+        /// </summary>
+        protected override (int Added, int Updated, int Skipped) Store(T[] entities)
         {
-            var entities = EntitiesProvider()?.ToList() ?? new List<T>();
-            if (entities.Count == 0)
+            int added = 0, updated = 0, skipped = 0;
+            foreach (var level in GetLevels(entities, _parentInternalIdSelector))
             {
-                return;
+                Token.ThrowIfCancellationRequested();
+                var result = base.Store(level);
+                added += result.Added;
+                updated += result.Updated;
+                skipped += result.Skipped;
             }
 
-            try
-            {
-                int added = 0, updated = 0, skipped = 0;
-                foreach (var level in GetLevels(entities, _parentInternalIdSelector))
-                {
-                    Token.ThrowIfCancellationRequested();
-                    var result = Store(level);
-                    added += result.Added;
-                    updated += result.Updated;
-                    skipped += result.Skipped;
-                }
-
-                _logContext.LogEntitySynchronizationResult(_customerId, _deviceId, typeof(T).Name, added, updated, skipped);
-            }
-            catch (DbEntityValidationException ex)
-            {
-                _logContext.LogFailureEvent(ex.GetMessage());
-            }
-            catch (Exception ex) when (!ex.IsOperationCanceledException())
-            {
-                _logContext.LogFailureEvent(ex);
-            }
+            return (added, updated, skipped);
         }
 
         /// <summary>
