@@ -12,7 +12,6 @@ using Eldatix.TorvaNia.Domain.Services.Validation;
 using Eldatix.TorvaNia.ImportExport.Contracts;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
@@ -705,20 +704,6 @@ namespace Stock.Tests
             public void UpdateGeneralSettingsGroup(GeneralSettingGroup group) => throw new NotSupportedException();
 
             public DayOfWeek FirstDayOfWeek() => throw new NotSupportedException();
-        }
-
-        // Without a database the unit of work has nothing to save.
-        private sealed class NoUnitOfWork : IUnitOfWorkConfigurator, IClearableDisposable
-        {
-            public string Id => null;
-
-            public IClearableDisposable BeginUnitOfWork(string name, params Type[] exceptions) => this;
-
-            public IDisposable BeginReadOnlyUnitOfWork(string name) => this;
-
-            public void Clear() { }
-
-            public void Dispose() { }
         }
     }
 }

@@ -11,7 +11,6 @@ using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.ImportExport.Contracts;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.MasterData.Client;
 using Eldatix.TorvaNia.MasterData.Client.Proxies;
 using Eldatix.TorvaNia.Purchase.Client;
@@ -610,20 +609,6 @@ namespace Stock.Tests
                 Task.FromResult<Stream>(Streams.TryGetValue(documentId, out var data) ? new MemoryStream(data) : null);
 
             public bool Delete(string documentId) => Streams.Remove(documentId);
-        }
-
-        // Without a database the unit of work has nothing to save.
-        private sealed class NoUnitOfWork : IUnitOfWorkConfigurator, IClearableDisposable
-        {
-            public string Id => null;
-
-            public IClearableDisposable BeginUnitOfWork(string name, params Type[] exceptions) => this;
-
-            public IDisposable BeginReadOnlyUnitOfWork(string name) => this;
-
-            public void Clear() { }
-
-            public void Dispose() { }
         }
     }
 }

@@ -11,7 +11,6 @@ using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.Events.Contracts.DailyUse;
 using Eldatix.TorvaNia.ImportExport.Contracts;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Purchase.Client;
 using Eldatix.TorvaNia.Settings.Contracts;
 using Eldatix.TorvaNia.Stock;
@@ -405,20 +404,6 @@ namespace Stock.Tests
             public Eldatix.TorvaNia.Domain.Model.TimeZoneInfoView CurrentTimeZone() => new Eldatix.TorvaNia.Domain.Model.TimeZoneInfoView { Id = TimeZoneInfo.Utc.Id };
             public DayOfWeek FirstDayOfWeek() => DayOfWeek.Monday;
             public void UpdateGeneralSettingsGroup(GeneralSettingGroup group) => throw new NotSupportedException();
-        }
-
-        // Without a database the unit of work has nothing to save.
-        private sealed class NoUnitOfWork : IUnitOfWorkConfigurator, IClearableDisposable
-        {
-            public string Id => null;
-
-            public IClearableDisposable BeginUnitOfWork(string name, params Type[] exceptions) => this;
-
-            public IDisposable BeginReadOnlyUnitOfWork(string name) => this;
-
-            public void Clear() { }
-
-            public void Dispose() { }
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Contracts.Administration.Views;
 using Eldatix.TorvaNia.Stock.Contracts.Views;
@@ -188,19 +187,6 @@ namespace Stock.Tests
 
         private sealed class InMemoryUserGroupRelationRepository : ServicesInMemoryRepository<CostAllocationInstanceUserGroupRelation>, ICostAllocationDefinitionUserGroupRelationRepository
         {
-        }
-
-        private sealed class NoUnitOfWork : IUnitOfWorkConfigurator, IClearableDisposable
-        {
-            public string Id => null;
-
-            public IClearableDisposable BeginUnitOfWork(string name, params Type[] exceptions) => this;
-
-            public IDisposable BeginReadOnlyUnitOfWork(string name) => this;
-
-            public void Clear() { }
-
-            public void Dispose() { }
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using Eldatix.TorvaNia.Domain.Services.Contracts;
 using Eldatix.TorvaNia.ImportExport.Contracts;
 using Eldatix.TorvaNia.Infrastructure.Data;
-using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Administration.ImportExport;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
@@ -71,20 +70,6 @@ namespace Stock.Tests
         private sealed class InMemorySparePartRelationRepository : ServicesInMemoryRepository<SparePartRelation>, ISparePartRelationRepository
         {
             public InMemorySparePartRelationRepository(params SparePartRelation[] items) : base(items) { }
-        }
-
-        // Without a database the unit of work has nothing to save.
-        private sealed class NoUnitOfWork : IUnitOfWorkConfigurator, IClearableDisposable
-        {
-            public string Id => null;
-
-            public IClearableDisposable BeginUnitOfWork(string name, params Type[] exceptions) => this;
-
-            public IDisposable BeginReadOnlyUnitOfWork(string name) => this;
-
-            public void Clear() { }
-
-            public void Dispose() { }
         }
     }
 }

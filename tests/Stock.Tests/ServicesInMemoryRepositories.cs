@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
+using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 
@@ -85,5 +86,19 @@ namespace Stock.Tests
     internal sealed class InMemoryCustomFieldListItemRepository : ServicesInMemoryRepository<CustomFieldListItem>, ICustomFieldListItemRepository
     {
         public InMemoryCustomFieldListItemRepository(params CustomFieldListItem[] items) : base(items) { }
+    }
+
+    // Without a database the unit of work has nothing to save.
+    internal sealed class NoUnitOfWork : IUnitOfWorkConfigurator, IClearableDisposable
+    {
+        public string Id => null;
+
+        public IClearableDisposable BeginUnitOfWork(string name, params Type[] exceptions) => this;
+
+        public IDisposable BeginReadOnlyUnitOfWork(string name) => this;
+
+        public void Clear() { }
+
+        public void Dispose() { }
     }
 }
