@@ -8,6 +8,8 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Security.Claims;
 using System.Security.Cryptography;
+using System.Threading;
+using System.Threading.Tasks;
 using Eldatix.CD.Module;
 using Eldatix.CD.Module.Context;
 using Microsoft.IdentityModel.Tokens;
@@ -81,5 +83,40 @@ namespace TestSupport
             return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) +
                    "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
         }
+    }
+
+    /// <summary>
+    /// Where the daily-use database would be: a port on 127.0.0.1 that takes each connection and closes it at
+    /// once, as no SQL Server is here. It counts the connections, so a test sees that a request went to the
+    /// database.
+    /// </summary>
+    public sealed class AbsentDatabase : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        private int _connections;
+
+        public AbsentDatabase()
+        {
+            _listener.Start();
+            Task.Run(Serve);
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        public int Connections => _connections;
+
+        private async Task Serve()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await _listener.AcceptTcpClientAsync().ConfigureAwait(false); }
+                catch { return; }
+                Interlocked.Increment(ref _connections);
+                client.Close();
+            }
+        }
+
+        public void Dispose() => _listener.Stop();
     }
 }

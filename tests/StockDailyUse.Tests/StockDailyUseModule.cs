@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Security.Claims;
 using System.Text;
 using System.Threading;
@@ -33,11 +32,10 @@ namespace StockDailyUse.Tests
     {
         private readonly StockDailyUseModuleEntryPoint _entryPoint = new StockDailyUseModuleEntryPoint();
         private readonly HttpListener _identity = new HttpListener();
-        private readonly TcpListener _database = new TcpListener(IPAddress.Loopback, 0);
+        private readonly AbsentDatabase _database = new AbsentDatabase();
         private readonly TokenSigner _signer = new TokenSigner();
         private readonly ObservableEventListener _log = new ObservableEventListener();
         private readonly ObservableEventListener _moduleLog = new ObservableEventListener();
-        private int _connections;
 
         public RunningModule()
         {
@@ -53,14 +51,12 @@ namespace StockDailyUse.Tests
             _identity.Prefixes.Add(identityBase + "/Administration/");
             _identity.Start();
             Task.Run(ServeIdentity);
-            _database.Start();
-            Task.Run(ServeDatabase);
 
             ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = identityBase;
             ConnectivitySettings.Instance.IsOnPremise = true;
             ConnectivitySettings.Instance.AdministrationBaseUri = identityBase + "/Administration";
             ConnectivitySettings.Instance.SqlConnectionString =
-                $"Data Source=127.0.0.1,{((IPEndPoint)_database.LocalEndpoint).Port};Initial Catalog=TorvaNiaDailyUse;User ID=sa;Password=none;Connect Timeout=2;Pooling=false";
+                $"Data Source=127.0.0.1,{_database.Port};Initial Catalog=TorvaNiaDailyUse;User ID=sa;Password=none;Connect Timeout=2;Pooling=false";
             EnvironmentSettings.Instance.DisableAutomaticMigrations = true;
             StorageFolder = Path.Combine(Path.GetTempPath(), "StockDailyUse.Tests-" + Guid.NewGuid().ToString("N"));
             CDStorageSettings.Instance.Accounts = new CDAccounts { Storage = new CDStorage { Type = "FileSystem", ConnectionString = StorageFolder } };
@@ -76,7 +72,7 @@ namespace StockDailyUse.Tests
 
         private string Issuer { get; }
 
-        public int DatabaseConnections => _connections;
+        public int DatabaseConnections => _database.Connections;
 
         /// <summary>What the module logged as failures (StockEventSource), in order.</summary>
         public ConcurrentQueue<string> Failures { get; } = new ConcurrentQueue<string>();
@@ -122,9 +118,9 @@ namespace StockDailyUse.Tests
         {
             for (var attempt = 1; ; attempt++)
             {
-                var connections = _connections;
+                var connections = _database.Connections;
                 var body = Send(client, method, path, expected, json);
-                if (_connections == connections) return body;
+                if (_database.Connections == connections) return body;
                 Assert.True(attempt < 3, $"{method} {path} went to the database");
             }
         }
@@ -132,9 +128,9 @@ namespace StockDailyUse.Tests
         /// <summary>As Send, and checks that the request went to the daily-use database.</summary>
         public string SendToTheDatabase(HttpClient client, HttpMethod method, string path, HttpStatusCode expected, string json = null)
         {
-            var connections = _connections;
+            var connections = _database.Connections;
             var body = Send(client, method, path, expected, json);
-            Assert.True(_connections > connections, $"{method} {path} did not reach the database");
+            Assert.True(_database.Connections > connections, $"{method} {path} did not reach the database");
             return body;
         }
 
@@ -155,18 +151,6 @@ namespace StockDailyUse.Tests
                 context.Response.ContentType = "application/json";
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
-            }
-        }
-
-        private async Task ServeDatabase()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = await _database.AcceptTcpClientAsync().ConfigureAwait(false); }
-                catch { return; }
-                Interlocked.Increment(ref _connections);
-                client.Close();
             }
         }
 
@@ -194,7 +178,7 @@ namespace StockDailyUse.Tests
             _moduleLog.Dispose();
             CDModuleRunner.Stop(_entryPoint);
             _identity.Close();
-            _database.Stop();
+            _database.Dispose();
             if (Directory.Exists(StorageFolder)) Directory.Delete(StorageFolder, true);
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using TestSupport;
 using Xunit;
 
 namespace TorvaNia.Services.Tests

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Security.Claims;
 using System.Text;
 using System.Threading;
@@ -117,41 +116,6 @@ namespace TorvaNia.Services.Tests
         private static string EmployeeId(string userJson) => Newtonsoft.Json.Linq.JObject.Parse(userJson)["deviceAccessAttrs"]["employeeId"].ToString();
 
         public void Dispose() => _listener.Close();
-    }
-
-    /// <summary>
-    /// Where the daily-use database would be: a port on 127.0.0.1 that takes each connection and closes it at
-    /// once, as no SQL Server is here. It counts the connections, so a test sees that a request went to the
-    /// database.
-    /// </summary>
-    internal sealed class AbsentDatabase : IDisposable
-    {
-        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-        private int _connections;
-
-        public AbsentDatabase()
-        {
-            _listener.Start();
-            Task.Run(Serve);
-        }
-
-        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
-
-        public int Connections => _connections;
-
-        private async Task Serve()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try { client = await _listener.AcceptTcpClientAsync().ConfigureAwait(false); }
-                catch { return; }
-                Interlocked.Increment(ref _connections);
-                client.Close();
-            }
-        }
-
-        public void Dispose() => _listener.Stop();
     }
 
     /// <summary>
