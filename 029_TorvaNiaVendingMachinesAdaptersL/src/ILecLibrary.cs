@@ -35,7 +35,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista
         /// </summary>
         public static ILecLibrary StandIn { get; set; }
 
-        internal static ILecLibrary Current => StandIn ?? Native.Instance;
+        public static ILecLibrary Current => StandIn ?? Native.Instance;
 
         private sealed class Native : ILecLibrary
         {

@@ -62,6 +62,9 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
 
             _config.Filters.Add(new AuthorizeAttribute());
 
+            // OData 7 allows no query option on a property unless enabled; OData 5 allowed them all.
+            _config.Count().Filter().OrderBy().Expand().Select().MaxTop(null);
+
             IEdmModel edmModel = DailyUseAccessControlModelBuilder.GetEdmModel();
             _config.MapODataServiceRoute("OData", "", builder => builder
                 .AddService(ServiceLifetime.Singleton, sp => edmModel)

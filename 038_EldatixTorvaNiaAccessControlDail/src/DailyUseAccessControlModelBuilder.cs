@@ -14,16 +14,19 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
 
             // The actions below are bound to the whole UserViews collection, not to a single user.
             var users = modelBuilder.EntitySet<UserView>("UserViews").EntityType.Collection;
-            // Required() makes each parameter required in the model.
-            users.Action("SendLockedEmail").Returns<System.Web.Http.IHttpActionResult>().Parameter<string>("userName").Required();
+            // Each parameter is required and not nullable (what OptionalParameter = false meant before
+            // OData 7), so the payload reader refuses a call without one with 400.
+            users.Action("SendLockedEmail").Returns<System.Web.Http.IHttpActionResult>().Parameter<string>("userName").Required().Nullable = false;
 
             var resetPassword = users.Action("ResetPassword").Returns<System.Web.Http.IHttpActionResult>();
-            resetPassword.Parameter<string>("userName").Required();
-            resetPassword.Parameter<string>("userEmail").Required();
+            resetPassword.Parameter<string>("userName").Required().Nullable = false;
+            resetPassword.Parameter<string>("userEmail").Required().Nullable = false;
 
             var changePassword = users.Action("ChangePassword").Returns<System.Web.Http.IHttpActionResult>();
-            changePassword.Parameter<string>("userId").Required();
-            changePassword.Parameter<string>("userPassword").Required();
+            changePassword.Parameter<string>("userId").Required().Nullable = false;
+            changePassword.Parameter<string>("userPassword").Required().Nullable = false;
+
+            modelBuilder.EntitySet<UserGroupView>("UserGroupViews");
 
             // The entity set name matches CustomerSettingsViewController, which OData convention
             // routing relies on.

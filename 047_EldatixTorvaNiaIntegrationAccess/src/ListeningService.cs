@@ -49,6 +49,22 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Services
         private readonly List<string> _preEnrollmentFmds = new List<string>();
 
         public ListeningMode ListeningMode { get; private set; }
+
+        /// <summary>
+        /// Card readers through the key window once it is ready, the Coges key reader once its adapter
+        /// is started, and the fingerprint reader while one is connected.
+        /// </summary>
+        public KeyType[] LoginMethods
+        {
+            get
+            {
+                var methods = new List<KeyType>();
+                if (_keyListenWindow.IsInitialized) methods.Add(KeyType.Barcode);
+                if (_cogesAdapter != null) methods.Add(KeyType.Coges);
+                if (FingerprintReader.IsReaderAvailable) methods.Add(KeyType.Fingerprint);
+                return methods.ToArray();
+            }
+        }
         private ISecurityKeyAdapter _cogesAdapter;
         private object _sync = new object();
 

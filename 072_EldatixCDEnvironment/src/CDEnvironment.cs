@@ -282,8 +282,10 @@ namespace Eldatix.CD.Environment
 
         private void DisposeStartedEvent()
         {
-            // Unregister before disposing the handle the wait is on.
-            _startedEventWait?.Unregister(_startedEvent);
+            // Unregister before disposing the handle the wait is on. No handle is passed to be set
+            // when the wait has ended: this one is disposed right here, and Mono would set it after
+            // this callback returns, an unhandled error that ends the process.
+            _startedEventWait?.Unregister(null);
             _startedEventWait = null;
             _startedEvent?.Dispose();
             _startedEvent = null;
@@ -291,7 +293,7 @@ namespace Eldatix.CD.Environment
 
         private void DisposeModulesStartedEvent()
         {
-            _modulesStartedEventWait?.Unregister(_modulesStartedEvent);
+            _modulesStartedEventWait?.Unregister(null);
             _modulesStartedEventWait = null;
             _modulesStartedEvent?.Dispose();
             _modulesStartedEvent = null;

@@ -21,7 +21,11 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
 
         public bool IsOpen => _port.IsOpen;
 
-        public void Open() => _port.Open();
+        public void Open()
+        {
+            _port.Open();
+            SerialDataReceivedWatch.Start(_port, _response.OnDataReceived);
+        }
 
         public void Close() => _port.Close();
 

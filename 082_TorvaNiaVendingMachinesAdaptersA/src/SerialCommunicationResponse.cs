@@ -50,7 +50,7 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
             }
         }
 
-        private void OnDataReceived(object sender, SerialDataReceivedEventArgs e)
+        internal void OnDataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             var count = _port.BytesToRead;
             if (count <= 0)

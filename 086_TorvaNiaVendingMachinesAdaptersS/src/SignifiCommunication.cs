@@ -11,11 +11,12 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
     internal class SignifiCommunication : Communication
     {
         private readonly SerialPort _port;
+        private readonly SerialDataReceivedEventHandler _dataReceived;
 
         public SignifiCommunication(short comPortNo)
         {
             _port = new SerialPort($"COM{comPortNo}", 9600, Parity.None, 8, StopBits.One) { Encoding = Encoding.ASCII };
-            _port.DataReceived += (s, e) =>
+            _port.DataReceived += _dataReceived = (s, e) =>
             {
                 try
                 {
@@ -29,7 +30,11 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 
         public override bool IsOpen => _port.IsOpen;
 
-        public override void Open() => _port.Open();
+        public override void Open()
+        {
+            _port.Open();
+            SerialDataReceivedWatch.Start(_port, _dataReceived);
+        }
 
         public override void Close() => _port.Close();
 

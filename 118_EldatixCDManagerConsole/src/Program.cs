@@ -104,7 +104,7 @@ namespace Eldatix.CD.Manager.Console
                 foreach (var error in planResult.Errors)
                     System.Console.Error.WriteLine($"{error.PackageId}: {string.Join(", ", error.Messages)}");
                 foreach (var error in planResult.Planner.Errors)
-                    System.Console.Error.WriteLine(error);
+                    System.Console.Error.WriteLine($"{error.PackageId}: {error.ErrorTypeMessage}");
                 if (planResult.Errors.Any() || !planResult.Planner.IsValid)
                     return ManagerApplication.ErrorExitCode;
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json;
 using Eldatix.TorvaNia.AccessControl.Contracts;
 
@@ -11,6 +12,20 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services
         private void StoreToBlob(string userName, string userId, UserSettings settings)
         {
             _blobClient.UploadText(GetBlobName(userName, userId), UserSettingsContainerName, JsonConvert.SerializeObject(settings));
+        }
+
+        /// <summary>
+        /// The user's stored settings; null when none are stored.
+        /// </summary>
+        private UserSettings ReadFromBlob(string userName, string userId)
+        {
+            var blobName = GetBlobName(userName, userId);
+            if (!_blobClient.ListAllBlobs(UserSettingsContainerName, blobName).Any())
+            {
+                return null;
+            }
+
+            return JsonConvert.DeserializeObject<UserSettings>(_blobClient.DownloadText(blobName, UserSettingsContainerName));
         }
     }
 }

@@ -27,6 +27,12 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services
             return settings;
         }
 
+        public UserSettings Get(string userName)
+        {
+            var user = GetCurrentUser(userName);
+            return ReadFromBlob(userName, user.Id) ?? GetDefault(user.Id);
+        }
+
         private UserView GetCurrentUser(string userName)
         {
             var name = string.IsNullOrEmpty(userName) ? Thread.CurrentPrincipal.GetUserName() : userName;

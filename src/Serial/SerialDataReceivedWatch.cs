@@ -5,7 +5,7 @@ using System.Threading;
 /// <summary>
 /// Mono's SerialPort never raises DataReceived. On Unix a background thread calls the driver's own handler whenever more
 /// bytes are waiting, as the event would, until the port is closed; on Windows the event is used as before. Linked into
-/// the serial drivers 032, 107 and 131.
+/// the serial drivers 032, 107 and 131 and the Ahno (082) and Signifi (086) adapters.
 /// </summary>
 internal static class SerialDataReceivedWatch
 {

@@ -2,6 +2,7 @@
 // LEC units of the cabinets on each COM port in memory instead of talking to them over the port.
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using TorvaNia.VendingMachines.Adapters.Lista;
 
 namespace Lista.Lec
@@ -27,6 +28,12 @@ namespace Lista.Lec
         /// Calls made, one entry per call ("Unlock 1/7/3").
         /// </summary>
         public List<string> Calls { get; } = new List<string>();
+
+        /// <summary>
+        /// Above 0, an operator opens each unit this many milliseconds after it is unlocked and pushes
+        /// it back as long after that (as the program uses it); 0 leaves both to the caller.
+        /// </summary>
+        public int OperatorMs { get; set; }
 
         public bool GetDllVersion(out uint major, out uint minor)
         {
@@ -58,7 +65,23 @@ namespace Lista.Lec
             }
         }
 
-        public bool Unlock(uint handle, uint address, byte id) => Command("Unlock", handle, address, id, state => state == Opened ? Opened : Unlocked);
+        public bool Unlock(uint handle, uint address, byte id)
+        {
+            var unlocked = Command("Unlock", handle, address, id, state => state == Opened ? Opened : Unlocked);
+            if (unlocked && OperatorMs > 0)
+            {
+                uint port;
+                lock (_sync) port = _handles[handle];
+                Task.Run(async () =>
+                {
+                    await Task.Delay(OperatorMs).ConfigureAwait(false);
+                    OpenUnit(port, address, id);
+                    await Task.Delay(OperatorMs).ConfigureAwait(false);
+                    CloseUnit(port, address, id);
+                });
+            }
+            return unlocked;
+        }
 
         public bool Lock(uint handle, uint address, byte id) => Command("Lock", handle, address, id, state => state == Opened ? Opened : Locked);
 

@@ -51,6 +51,22 @@ namespace Lista.LecLibrary
         }
 
         /// <summary>
+        /// The cabinet the program uses where the library is absent: on 127.0.0.1 at the adapter's
+        /// default port 11574, with drawer 1 (4 compartments) and drawer 2 (6 compartments).
+        /// </summary>
+        public LecCabinet() : this("127.0.0.1", 11574)
+        {
+            AddDrawer(1, 4).AddDrawer(2, 6);
+        }
+
+        /// <summary>
+        /// Above 0, an operator opens each drawer or compartment this many milliseconds after it is
+        /// unlocked, closes the compartment as long after that and then the drawer (as the program uses
+        /// it); 0 leaves it to the caller.
+        /// </summary>
+        public int OperatorMs { get; set; }
+
+        /// <summary>
         /// Calls made, one entry per call ("Unlock 2/3" for compartment 3 of drawer 2, "Unlock 2" for drawer 2).
         /// </summary>
         public List<string> Calls { get; } = new List<string>();
@@ -322,8 +338,32 @@ namespace Lista.LecLibrary
                     return (InvalidArg, 0);
                 }
                 unit.IsLocked = locked;
+                if (!locked && OperatorMs > 0)
+                {
+                    Task.Run(() => Operate(handle));
+                }
                 return (Ok, 0);
             }, (cb, code, _) => cb(context, code));
+        }
+
+        private async Task Operate(LECEntityHandle handle)
+        {
+            var compartment = handle.type == (uint)LECEntityType.LEC_COMPARTMENT;
+            var drawer = (byte)(compartment ? handle.lecIdentifier >> 7 : handle.lecIdentifier);
+            var position = (byte)(handle.lecIdentifier & 0x7F);
+            await Task.Delay(OperatorMs).ConfigureAwait(false);
+            if (compartment)
+            {
+                OpenCompartment(drawer, position);
+                await Task.Delay(OperatorMs).ConfigureAwait(false);
+                CloseCompartment(drawer, position);
+            }
+            else if (!OpenDrawer(drawer) || _drawers[drawer].Compartments.Count > 0)
+            {
+                return;
+            }
+            await Task.Delay(OperatorMs).ConfigureAwait(false);
+            CloseDrawer(drawer);
         }
 
         private Drawer FindDrawer(LECEntityHandle handle)

@@ -27,6 +27,7 @@ namespace VendingMachines.Simulators
         private int _state = 1000;
         private int _issueStep;
         private int _pendingCount;
+        private int _box;
 
         public AskControlSimulator(int port = DefaultPort, string locationFile = null)
             : base(port, ETX)
@@ -35,12 +36,17 @@ namespace VendingMachines.Simulators
         }
 
         /// <summary>
-        /// Storage positions by selection name ("0101": shelf 01, place 01).
+        /// The positions of a new cabinet.
         /// </summary>
-        public List<string> Positions { get; } = new List<string> { "0101", "0102", "0201" };
+        public static readonly string[] DefaultPositions = { "0101", "0102", "0201" };
 
         /// <summary>
-        /// File the program writes when a search of groups or positions ends.
+        /// Storage positions by selection name ("0101": shelf 01, place 01).
+        /// </summary>
+        public List<string> Positions { get; } = new List<string>(DefaultPositions);
+
+        /// <summary>
+        /// File the program writes when a search of groups or positions ends ({0}: the box).
         /// </summary>
         public string LocationFile { get; set; }
 
@@ -122,6 +128,7 @@ namespace VendingMachines.Simulators
                         break;
                     case "ACDFINDGROUP":
                     case "ACDFINDPOSITION":
+                        _box = N(5);
                         _stateSteps.Enqueue(7040);
                         _stateSteps.Enqueue(5041);
                         _stateSteps.Enqueue(1000);
@@ -145,7 +152,7 @@ namespace VendingMachines.Simulators
                 _state = _stateSteps.Dequeue();
                 if (_state == 1000 && LocationFile != null)
                 {
-                    File.WriteAllLines(LocationFile, Positions);
+                    File.WriteAllLines(string.Format(LocationFile, _box), Positions);
                 }
             }
             if (_issueSteps.Count > 0)

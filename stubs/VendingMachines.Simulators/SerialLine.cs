@@ -8,8 +8,8 @@ namespace VendingMachines.Simulators
     using System.Threading;
 
     /// <summary>
-    /// The device end of a serial line (9600 8N1): a reading thread gathers the bytes received in Pending, and the device
-    /// logic takes its frames from there.
+    /// The device end of a serial line (8N1, 9600 baud unless the device says otherwise): a reading thread gathers the bytes
+    /// received in Pending, and the device logic takes its frames from there.
     /// </summary>
     public abstract class SerialLine : IDisposable
     {
@@ -18,9 +18,9 @@ namespace VendingMachines.Simulators
         private Thread _reader;
         private volatile bool _stopped;
 
-        protected SerialLine(string devicePath, int readTimeout)
+        protected SerialLine(string devicePath, int readTimeout, int baudRate = 9600)
         {
-            _port = new SerialPort(devicePath, 9600, Parity.None, 8, StopBits.One) { ReadTimeout = readTimeout };
+            _port = new SerialPort(devicePath, baudRate, Parity.None, 8, StopBits.One) { ReadTimeout = readTimeout };
         }
 
         /// <summary>

@@ -58,6 +58,11 @@ namespace CD.Manager.Tests
         internal string Install { get; }
 
         /// <summary>
+        /// What the console wrote to its error output in the last run.
+        /// </summary>
+        internal string Error { get; private set; }
+
+        /// <summary>
         /// No install root is registered for the test process, so the program's folders are taken
         /// relative to the current directory: the run happens in the install root.
         /// </summary>
@@ -67,7 +72,9 @@ namespace CD.Manager.Tests
             Environment.CurrentDirectory = Install;
             try
             {
-                return _runner.Run(new[] { "--noselfupdate", "--installerdir", Packages.Root }.Concat(args).ToArray());
+                var exitCode = _runner.Run(new[] { "--noselfupdate", "--installerdir", Packages.Root }.Concat(args).ToArray(), out var error);
+                Error = error;
+                return exitCode;
             }
             finally
             {
@@ -103,9 +110,13 @@ namespace CD.Manager.Tests
                 _host = new Host();
             }
 
-            public int Run(string[] args)
+            public int Run(string[] args, out string error)
             {
-                return (int)_program.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { _host.Application, args });
+                var writer = new StringWriter();
+                System.Console.SetError(writer);
+                var exitCode = (int)_program.GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { _host.Application, args });
+                error = writer.ToString();
+                return exitCode;
             }
 
             public void Stop()
@@ -174,6 +185,20 @@ namespace CD.Manager.Tests
             Assert.Null(InstalledVersion(install, "App"));
         }
 
+        [Fact]
+        public void MissingPackage_IsNamedOnTheErrorOutput()
+        {
+            AddPackage(_console.Packages, "Broken", "1.0.0", _console.Key, new Dictionary<string, string>
+            {
+                ["content/packageroot/applicationmanifest.xml"] =
+                    "<Application><Id>Broken</Id><Version>1.0.0</Version><Name>Broken</Name><Scopes><Scope><Name>Full</Name>" +
+                    "<Packages><Package><Id>Missing.Package</Id><Version>1.0.0</Version></Package></Packages></Scope></Scopes></Application>"
+            });
+
+            Assert.Equal(1000, _console.Run("--install", "Broken"));
+            Assert.Contains("Missing.Package: ", _console.Error);
+        }
+
         private static void AddApplication(TestPackages packages, string id, string version, RSA key)
         {
             AddPackage(packages, id, version, key, new Dictionary<string, string>
@@ -189,7 +214,8 @@ namespace CD.Manager.Tests
             }
         }
 
-        internal static void AddPackage(TestPackages packages, string id, string version, RSA key, IDictionary<string, string> files, string dependencies = null)
+        internal static void AddPackage(TestPackages packages, string id, string version, RSA key, IDictionary<string, string> files, string dependencies = null,
+            IEnumerable<string> contentFiles = null)
         {
             var path = Path.Combine(packages.Source, $"{id}.{version}.nupkg");
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
@@ -201,6 +227,10 @@ namespace CD.Manager.Tests
                 foreach (var file in files)
                 {
                     TestPackages.Write(zip, file.Key, file.Value);
+                }
+                foreach (var file in contentFiles ?? Enumerable.Empty<string>())
+                {
+                    zip.CreateEntryFromFile(file, "content/" + Path.GetFileName(file));
                 }
             }
 

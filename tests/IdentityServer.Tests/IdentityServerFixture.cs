@@ -14,7 +14,8 @@ namespace IdentityServer.Tests;
 /// Starts the identity server's own program once (dotnet Eldatix.TorvaNia.IdentityServer.dll) with
 /// its three hosts on 127.0.0.1, on PostgreSQL, with a token-signing certificate made for the run
 /// in the current user's certificate store. The program creates its tables; the fixture adds one
-/// customer and user to the admin-portal and management tables.
+/// customer and user to the admin-portal and management tables, and that customer and a second one
+/// of the shipped settings' brand (1) to the shop-floor views.
 /// </summary>
 public sealed class IdentityServerFixture : IDisposable
 {
@@ -294,6 +295,8 @@ public sealed class IdentityServerFixture : IDisposable
             VALUES ('Management.User.1', 'operator', @password, 'operator@example.com', '', false, 1, 'test', @now);
             INSERT INTO "AccessControl"."CustomerSettingsView" ("Id", "CustomerId", "BrandId", "CustomerShortName", "CloudBaseUrl", "State", "IsTrial", "MessageToCustomer", "MimeType", "Content", "ApexClientId", "ApexSecret", "IsDeleted", "LegalDocumentsAccepted")
             VALUES ('Settings.CustomerSettings.1', 1, 0, 'acme', '', 2, false, '', '', ''::bytea, '', '', false, @now);
+            INSERT INTO "AccessControl"."CustomerSettingsView" ("Id", "CustomerId", "BrandId", "CustomerShortName", "CloudBaseUrl", "State", "IsTrial", "MessageToCustomer", "MimeType", "Content", "ApexClientId", "ApexSecret", "IsDeleted", "LegalDocumentsAccepted")
+            VALUES ('Settings.CustomerSettings.2', 2, 1, 'terminal', '', 2, false, '', '', ''::bytea, '', '', false, @now);
             INSERT INTO "AccessControl"."UserGroupView" ("Id", "CustomerId", "Name", "AccessPermissionsId", "HasAdministratorAccess", "HasShopFloorInterfaceAccess", "IsDeleted")
             VALUES ('AccessControl.UserGroup.2', 1, 'Operators', '', false, true, false);
             INSERT INTO "AccessControl"."UserView" ("Id", "CustomerId", "Name", "Password", "Email", "UserName", "UserSurname", "Language", "IsLicenceAccepted", "ResetPasswordDuringNextLogin", "IsLocked", "InvalidLoginAttempts", "UserGroupId", "AccessPermissionsId", "IsAclGenerated", "IsDeleted", "Version", "ModifiedBy", "LastModified")

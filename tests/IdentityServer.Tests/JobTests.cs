@@ -64,6 +64,40 @@ public sealed class JobTests
     }
 
     [Fact]
+    public async Task ShopFloorServiceToken_OnPremiseRequestWithTheShippedCustomerSecret_CarriesTheCustomersClaims()
+    {
+        // As the shop-floor services ask for it on premise: the customer secret as client secret and, with the
+        // customer and brand, in the query (the shipped settings' secret "local" and brand 1).
+        using var client = IdentityServerFixture.NewClient();
+        using var response = await client.PostAsync(_server.ShopFloor + "/connect/token?customerSecret=local&customerId=2&brandId=1", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "client_credentials",
+            ["client_id"] = "vending_machines_client",
+            ["client_secret"] = "local",
+            ["scope"] = "shop_floor_interface_api"
+        }));
+        var body = await response.Content.ReadAsStringAsync();
+        Assert.True(response.IsSuccessStatusCode, body + _server.Output);
+
+        var jwt = new JwtSecurityTokenHandler().ReadJwtToken(JsonDocument.Parse(body).RootElement.GetProperty("access_token").GetString());
+        Assert.Equal(new[] { "2", "1", "terminal" }, new[] { "cust_id", "brand_id", "cust_name" }.Select(x => jwt.Claims.Single(c => c.Type == x).Value));
+        Assert.Contains(jwt.Claims, x => x.Type == "scope" && x.Value == "shop_floor_interface_api");
+    }
+
+    [Fact]
+    public async Task ErrorPage_ShowsTheErrorOfARefusedAuthorizeRequest()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        using var refused = await client.GetAsync(_server.ShopFloor + Helpers.AuthorizeUrl(_server.ShopFloor, "shop_floor_interface", "shop_floor_interface_api", null, "https://elsewhere.example/signin-oidc").Replace("/callback", ""));
+        Assert.StartsWith(_server.ShopFloor + "/home/error?errorId=", refused.Headers.Location?.ToString());
+
+        using var page = await client.GetAsync(refused.Headers.Location);
+        var html = await page.Content.ReadAsStringAsync();
+        Assert.True(page.StatusCode == HttpStatusCode.OK, html + _server.Output);
+        Assert.Contains("data-token=\"unauthorized_client\"", html);
+    }
+
+    [Fact]
     public async Task LoginAndLogoutPages_SignInOnceWithAWrongPasswordThenSignInAndOut()
     {
         using var client = IdentityServerFixture.NewClient();

@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using CD.Installer.CustomActions;
 using Microsoft.Deployment.WindowsInstaller;
 using Newtonsoft.Json.Linq;
@@ -56,6 +58,18 @@ namespace Installer.Tests
         {
             Assert.Equal(ActionResult.Failure, CustomActions.UpdateApplicationStateFile(SessionWith("appDir=x;previousVesion=1.0;updateMode=Other")));
             Assert.Equal(ActionResult.Failure, CustomActions.UpdateApplicationStateFile(SessionWith("appDir=x")));
+        }
+
+        [Fact]
+        public void Runner_calls_the_named_action_with_the_data_given_and_exits_with_its_result()
+        {
+            var appDir = NewDir();
+            Directory.CreateDirectory(Path.Combine(appDir, "Packages"));
+            var runner = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CD.Installer.CustomActions.Runner.exe"));
+
+            Assert.Equal(0, runner.EntryPoint.Invoke(null, new object[] { new[] { "UpdateApplicationStateFile", $"appDir={appDir}", "previousVesion=1.0.0.200", "updateMode=CreateResourcesStateFile" } }));
+            Assert.True(File.Exists(Path.Combine(appDir, "Packages", "Resources.state")));
+            Assert.Equal(1, runner.EntryPoint.Invoke(null, new object[] { new[] { "UpdateApplicationStateFile", $"appDir={appDir};previousVesion=1.0.0.200;updateMode=Other" } }));
         }
 
         [Fact]

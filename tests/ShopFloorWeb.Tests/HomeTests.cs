@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.Security.Claims;
+using System.Text;
+using System.Text.RegularExpressions;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Core;
 using Eldatix.TorvaNia.ShopFloorInterface.Controllers;
@@ -12,9 +15,10 @@ using Xunit;
 namespace ShopFloorWeb.Tests;
 
 /// <summary>
-/// The home page's rules for a signed-in user (the identity server is not here, so the controller is called with the
-/// user's claims): the device it picks (cookie, only device, remembered device), the backend client's calls, and the
-/// device cookie that logout expires. The backend is the stand-in of the fixture, reached at BaseUri as in the app.
+/// The home page's rules for a signed-in user (the controller is called with the claims the identity server gives):
+/// the page it renders with the app's views, the device it picks (cookie, only device, remembered device), the backend
+/// client's calls, and the device cookie that logout expires. The backend is the stand-in of the fixture, reached at
+/// BaseUri as in the app.
 /// </summary>
 [Collection("ShopFloorWeb")]
 public class HomeTests : IDisposable
@@ -43,7 +47,9 @@ public class HomeTests : IDisposable
     private HomeController Controller(string customer, string action, string deviceCookie = null)
     {
         var services = new ServiceCollection().AddLogging().AddHttpClient();
-        services.AddControllersWithViews();
+        services.AddControllersWithViews().AddApplicationPart(typeof(HomeController).Assembly);
+        var diagnostics = new DiagnosticListener("ShopFloorWeb.Tests");
+        services.AddSingleton(diagnostics).AddSingleton<DiagnosticSource>(diagnostics);
         services.AddAuthentication().AddCookie("cookiesselectorscheme").AddCookie("oidcselectorscheme");
         var provider = services.BuildServiceProvider();
         var context = new DefaultHttpContext { RequestServices = provider };
@@ -57,11 +63,17 @@ public class HomeTests : IDisposable
         {
             new Claim("access_token", "token-1"), new Claim("cust_name", customer), new Claim("cust_id", "7"),
             new Claim("name", customer + "\\ann"), new Claim("user_id", "u1"), new Claim("full_name", "Ann Smith"),
+            new Claim("locale", "en-US"), new Claim("login_method", "UserNameAndPassword"),
         }, "test"));
 
         return new HomeController(new BackendClient(provider.GetRequiredService<IHttpClientFactory>()), Log)
         {
-            ControllerContext = new ControllerContext { HttpContext = context, RouteData = new Microsoft.AspNetCore.Routing.RouteData() }
+            ControllerContext = new ControllerContext
+            {
+                HttpContext = context,
+                RouteData = new Microsoft.AspNetCore.Routing.RouteData(new Microsoft.AspNetCore.Routing.RouteValueDictionary { ["controller"] = "Home", ["action"] = action }),
+                ActionDescriptor = new Microsoft.AspNetCore.Mvc.Controllers.ControllerActionDescriptor { RouteValues = { ["controller"] = "Home", ["action"] = action } }
+            }
         };
     }
 
@@ -93,6 +105,24 @@ public class HomeTests : IDisposable
         Assert.Contains("/StockDailyUse/DeviceViews?$filter=Id eq 'dev''7'&$expand=StorageDevices($expand=StorageModules)", Requests("GET"));
         var recycle = Assert.Single(_fixture.BackendRequests, x => x.Method == "POST");
         Assert.Equal(("/StockDailyUse/StockLocations/LocationsForRecycleList", "dev'7"), (recycle.PathAndQuery, recycle.DeviceId));
+    }
+
+    [Fact]
+    public async Task IndexRendersThePageWithItsTemplatesAndThePageData()
+    {
+        _fixture.Devices["dev1"] = "{\"Id\":\"dev1\",\"IsLocked\":false}";
+        var controller = Controller("c1", "Index");
+        var body = new MemoryStream();
+        controller.Response.Body = body;
+
+        await (await controller.Index()).ExecuteResultAsync(controller.ControllerContext);
+
+        var html = Encoding.UTF8.GetString(body.ToArray());
+        Assert.Contains("<title>ToolStation Shop Floor Interface</title>", html);
+        Assert.Contains(".constant('deviceInfoPayload', {\"Id\":\"dev1\",\"IsLocked\":false})", html);
+        var templates = Regex.Matches(html, "<script type=\"text/ng-template\" id=\"[^\"]+\">(.*?)</script>", RegexOptions.Singleline);
+        Assert.Equal(25, templates.Count);
+        Assert.All(templates, x => Assert.NotEmpty(x.Groups[1].Value.Trim()));
     }
 
     [Fact]

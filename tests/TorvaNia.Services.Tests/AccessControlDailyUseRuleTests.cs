@@ -1,18 +1,26 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Security.Claims;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using Eldatix.TorvaNia.AccessControl;
 using Eldatix.TorvaNia.AccessControl.Contracts.DailyUse;
 using Eldatix.TorvaNia.AccessControl.Contracts.Integration;
 using Eldatix.TorvaNia.AccessControl.DailyUse;
+using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts;
 using Eldatix.TorvaNia.AccessControl.Infrastructure.Contracts.DailyUse;
 using Eldatix.TorvaNia.AccessControl.Lookups;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
+using Eldatix.TorvaNia.Infrastructure.Emails;
+using Eldatix.TorvaNia.Integration.Accessories.Client;
 using Xunit;
 
 namespace TorvaNia.Services.Tests
@@ -48,10 +56,40 @@ namespace TorvaNia.Services.Tests
             public bool Patch(UserView user) => true;
         }
 
+        private sealed class Customers : Memory<CustomerSettingsView>, ICustomerSettingsViewRepository { }
+
+        private sealed class Emails : List<Email>, IEmailHandler
+        {
+            public bool HandleEmail(Email email) => HandleEmail(email, out _);
+
+            public bool HandleEmail(Email email, out string failReason)
+            {
+                Add(email);
+                failReason = null;
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// The accessories integration service: its login methods, or unreachable while there are none.
+        /// </summary>
+        private sealed class Accessories : IAccessoriesIntegrationClientFactory, IAccessoriesIntegrationClient
+        {
+            public DailyUseUserKeyType[] LoginMethods;
+            public IAccessoriesIntegrationClient Create() => this;
+            public Task ReceiveCardDataAsync(string data) => throw new NotSupportedException();
+            public Task<DailyUseUserKeyType[]> GetLoginMethodsAsync() =>
+                LoginMethods != null ? Task.FromResult(LoginMethods) : throw new HttpRequestException("No connection could be made");
+        }
+
         private readonly UserKeys _userKeys = new UserKeys();
         private readonly DailyUseUserKeys _dailyUseUserKeys = new DailyUseUserKeys();
         private readonly OneTimeCredentials _oneTimeCredentials = new OneTimeCredentials();
         private readonly Users _users = new Users();
+        private readonly Customers _customers = new Customers();
+        private readonly Emails _emails = new Emails();
+        private readonly Accessories _accessories = new Accessories();
+        private readonly string _storageFolder = Path.Combine(Path.GetTempPath(), "AccessControlDailyUse.RuleTests-" + Guid.NewGuid().ToString("N"));
         private readonly ShopFloorAndApexServer _server = new ShopFloorAndApexServer();
         private readonly IContainer _container;
         private readonly ILifetimeScope _scope;
@@ -62,6 +100,7 @@ namespace TorvaNia.Services.Tests
             // The login events and the Apex API go to the server of the test, on 127.0.0.1.
             ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = _server.BaseUri;
             ConnectivitySettings.Instance.ApexAPIBaseUri = _server.BaseUri + "/apex/";
+            CDStorageSettings.Instance.Accounts = new CDAccounts { Storage = new CDStorage { Type = "FileSystem", ConnectionString = _storageFolder } };
             Thread.CurrentPrincipal = new ClaimsPrincipal(new ClaimsIdentity(new[]
             {
                 new Claim(Eldatix.TorvaNia.Security.Claims.CustomerId, "1"),
@@ -77,6 +116,9 @@ namespace TorvaNia.Services.Tests
                 builder.RegisterInstance(_dailyUseUserKeys).As<IDailyUseUserKeyRepository>();
                 builder.RegisterInstance(_oneTimeCredentials).As<IOneTimeCredentialRepository>();
                 builder.RegisterInstance(_users).As<IReadOnlyUserRepository>();
+                builder.RegisterInstance(_customers).As<ICustomerSettingsViewRepository>();
+                builder.RegisterInstance(_emails).As<IEmailHandler>();
+                builder.RegisterInstance(_accessories).As<IAccessoriesIntegrationClientFactory>();
             });
         }
 
@@ -86,6 +128,7 @@ namespace TorvaNia.Services.Tests
             _container.Dispose();
             _server.Dispose();
             Thread.CurrentPrincipal = _previousPrincipal;
+            if (Directory.Exists(_storageFolder)) Directory.Delete(_storageFolder, true);
         }
 
         private static string Numbers(IDailyUseUserKeyService service) =>
@@ -153,6 +196,59 @@ namespace TorvaNia.Services.Tests
             Assert.Same(coges, service.ConsumeOneTimeAccess(coges.Id, coges.Password));
             Assert.Null(service.ConsumeOneTimeAccess(coges.Id, coges.Password));
             Assert.Equal(new[] { card.Id }, _oneTimeCredentials.Items.Select(x => x.Id));
+        }
+
+        [Fact]
+        public void Password_reset_mails_the_temporary_password_it_stores_and_a_change_stores_the_new_one()
+        {
+            _customers.Items.Add(new CustomerSettingsView { Id = "c1", CustomerId = 1, CustomerShortName = "acme" });
+            var user = new UserView { Id = "u1", CustomerId = 1, Name = @"acme\anna", Email = "anna@example.org", Password = "old" };
+            _users.Items.Add(user);
+            var service = _scope.Resolve<IDailyUseUserService>();
+
+            // The name is completed with the customer's short name; the user must change the mailed password at the next login.
+            Assert.True(service.ResetPassword("anna"));
+            var mail = _emails.Single();
+            Assert.Equal(new[] { "anna@example.org" }, mail.To);
+            var temporary = WebUtility.HtmlDecode(Regex.Match(mail.Body, "temporary password is: (.+?)</p>").Groups[1].Value);
+            Assert.Equal((Cryptography.ComputeSha1Hash(temporary), true), (user.Password, user.ResetPasswordDuringNextLogin));
+            Assert.False(service.ResetPassword("bob"));
+
+            Assert.True(service.ChangePassword("u1", "new secret"));
+            Assert.Equal((Cryptography.ComputeSha1Hash("new secret"), false), (user.Password, user.ResetPasswordDuringNextLogin));
+            Assert.False(service.ChangePassword("u9", "new secret"));
+            Assert.Single(_emails);
+        }
+
+        [Fact]
+        public void Authentication_methods_are_the_accessories_login_methods_marked_active_by_the_current_keys()
+        {
+            _userKeys.Items.Add(new UserKey { Id = "k1", Version = 1, Number = "R1", Type = DailyUseUserKeyType.Rfid, UserId = "u1" });
+            _userKeys.Items.Add(new UserKey { Id = "k2", Version = 1, Number = "C1", Type = DailyUseUserKeyType.Cardholder, UserId = "u2" });
+            _dailyUseUserKeys.Items.Add(new DailyUseUserKey { Id = "k2", LinkedEntityVersion = 1, Number = "C1", Type = DailyUseUserKeyType.Cardholder, UserId = "u2", IsDeleted = true });
+            _accessories.LoginMethods = new[] { DailyUseUserKeyType.Cardholder, DailyUseUserKeyType.Rfid, DailyUseUserKeyType.Biometric };
+            var service = _scope.Resolve<IDailyUseUserKeyService>();
+
+            string Methods(string userId) => string.Join(",", service.GetAuthenticationMethods("Device1", userId).Select(x => x.Type + "=" + x.IsActive));
+
+            // Any user's key makes its type active, or only the given user's; a key deleted on the device counts for none.
+            Assert.Equal("Cardholder=False,Rfid=True,Biometric=False", Methods(null));
+            Assert.Equal("Cardholder=False,Rfid=False,Biometric=False", Methods("u2"));
+
+            // Without the accessories service there is no method.
+            _accessories.LoginMethods = null;
+            Assert.Equal("", Methods(null));
+        }
+
+        [Fact]
+        public void User_settings_are_the_stored_ones_of_the_signed_in_user_else_the_defaults()
+        {
+            _users.Items.Add(new UserView { Id = "u1", Name = "tester" });
+            var service = _scope.Resolve<IUserSettingsService>();
+
+            Assert.False(service.Get(null).RememberLastDevice);
+            service.InsertOrUpdate(null, new UserSettings { RememberLastDevice = true });
+            Assert.True(service.Get(null).RememberLastDevice);
         }
 
         [Fact]

@@ -122,11 +122,13 @@ namespace TorvaNia.Services.Tests
     /// Starts the daily-use access-control module as the module host does: a module context holding the
     /// module's settings ("uri" on a free 127.0.0.1 port) and the runtime service, then the entry point's
     /// OnStart, which starts its web app. The module's settings point the shop-floor interface and the Apex API
-    /// at the given server, and the daily-use database at the given address, where no SQL Server answers.
+    /// at the given server, the daily-use database at the given address, where no SQL Server answers, and its
+    /// storage account at a new folder.
     /// </summary>
     internal sealed class AccessControlModule : IDisposable
     {
         private readonly AccessControlDailyUseModuleEntryPoint _entryPoint = new AccessControlDailyUseModuleEntryPoint();
+        private readonly string _storageFolder = Path.Combine(Path.GetTempPath(), "AccessControlDailyUse.Tests-" + Guid.NewGuid().ToString("N"));
 
         public AccessControlModule(ShopFloorAndApexServer server, AbsentDatabase database)
         {
@@ -135,6 +137,7 @@ namespace TorvaNia.Services.Tests
             ConnectivitySettings.Instance.ApexAPIBaseUri = server.BaseUri + "/apex/";
             ConnectivitySettings.Instance.IsOnPremise = true;
             ConnectivitySettings.Instance.SqlConnectionString = $"Data Source=127.0.0.1,{database.Port};Initial Catalog=TorvaNiaDailyUse;User ID=sa;Password=none;Connect Timeout=2;Pooling=false";
+            CDStorageSettings.Instance.Accounts = new CDAccounts { Storage = new CDStorage { Type = "FileSystem", ConnectionString = _storageFolder } };
 
             Uri = $"http://127.0.0.1:{CDModuleRunner.FreePort()}/";
             CDModuleRunner.Start(_entryPoint, Uri);
@@ -149,6 +152,10 @@ namespace TorvaNia.Services.Tests
             return client;
         }
 
-        public void Dispose() => CDModuleRunner.Stop(_entryPoint);
+        public void Dispose()
+        {
+            CDModuleRunner.Stop(_entryPoint);
+            if (Directory.Exists(_storageFolder)) Directory.Delete(_storageFolder, true);
+        }
     }
 }

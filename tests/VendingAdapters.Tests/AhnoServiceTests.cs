@@ -1,70 +1,69 @@
 using System;
-using System.Collections.Generic;
-using System.Threading;
+using System.Linq;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.VendingMachines;
-using TorvaNia.VendingMachines.Adapters;
 using TorvaNia.VendingMachines.Adapters.AhnoSmartLock;
+using VendingMachines.Simulators;
 using Xunit;
 
 namespace VendingAdapters.Tests
 {
     /// <summary>
-    /// An Ahno board with state at the adapter's communication interface: every latch (drawer
-    /// board, lock index) starts locked, ControlSingleLock releases it, the operator pushing the
-    /// lid or drawer back locks it again. Replies carry the lock's status (drawer, lock index, 0, locked).
+    /// The Ahno smart lock (AhnoSmartLockAdapter) through the vending service, its serial link on one end of a
+    /// pseudo-terminal pair and the lock boards (AhnoSmartLockSimulator) on the other.
     /// </summary>
-    internal sealed class AhnoBoard : ICommunication
-    {
-        private readonly HashSet<(byte board, byte index)> _unlocked = new HashSet<(byte, byte)>();
-
-        public bool IsOpen { get; private set; }
-        public string PortName => "SIM";
-        public void Open() => IsOpen = true;
-        public void Close() => IsOpen = false;
-
-        public bool IsUnlocked(byte board, byte index) { lock (_unlocked) return _unlocked.Contains((board, index)); }
-
-        public void PushBack(byte board, byte index) { lock (_unlocked) _unlocked.Remove((board, index)); }
-
-        public byte[] SendCommand(byte[] command, TimeSpan? maxResponseWaitTime = null, CommunicationRetryContext retryContext = null, CancellationToken cancellationToken = default)
-        {
-            var request = ProtocolHelper.ParseFrame(command);
-            bool locked;
-            lock (_unlocked)
-            {
-                if (request.Command == (byte)ProtocolConfig.Command.ControlSingleLock)
-                    _unlocked.Add((request.DataField[0], request.DataField[1]));
-                locked = !_unlocked.Contains((request.DataField[0], request.DataField[1]));
-            }
-            var data = new List<byte>(ProtocolConfig.StartBytes) { 0, request.BoardAddress, request.Command, request.DataField[0], request.DataField[1], 0x00, (byte)(locked ? 1 : 0) };
-            data[4] = (byte)(data.Count + 1);
-            data.Add(ProtocolHelper.CalculateChecksum(data.ToArray()));
-            return data.ToArray();
-        }
-    }
-
     public class AhnoServiceTests
     {
+        private static string State(ServiceHarness vending, AhnoSmartLockSimulator board) =>
+            string.Join(",", vending.Events) + " | " + vending.Last(EventType.Failure)?.EventContext + " | " + string.Join(", ", board.Frames);
+
+        private static Task Initialize(ServiceHarness vending, short comPort, params string[] drawers) =>
+            vending.Service.InitializeAsync(vending.Device, comPort, "", "SN1", 1, (int)AdapterType.AhnoSmartLock,
+                drawers.Select(x => new StorageModuleInfo { Id = x, IsControlled = true, LocationsCount = 6 }).ToArray(), InitializeReason.Unspecified);
+
+        private static void Pick(ServiceHarness vending, short comPort, string location) =>
+            vending.Service.PickMany(comPort, new[] { ServiceHarness.Location(location) }, (int)AdapterType.AhnoSmartLock, DeviceType.LocationControlled, vending.Device, true, "Pick");
+
         [Fact(Timeout = 30000)]
         public Task AhnoSmartLock_Pick_UnlocksDrawerAndCompartment_ReportsPickedWhenLidIsClosed() => Task.Run(async () =>
         {
-            var board = new AhnoBoard();
-            AhnoSmartLockAdapter._comms[7] = board;
-            var vending = new ServiceHarness("S-Ahno", "AhnoSmartLock", comPort: 7);
-            await vending.Service.InitializeAsync(vending.Device, 7, "", "SN1", 1, (int)AdapterType.AhnoSmartLock,
-                new[] { new StorageModuleInfo { Id = "2", IsControlled = true, LocationsCount = 6 } }, InitializeReason.Unspecified);
+            using (var line = new PtyPair(71))
+            using (var board = new AhnoSmartLockSimulator(line.DevicePath).AddDrawer(2, 1, 2, 3, 4, 5, 6))
+            {
+                var vending = new ServiceHarness("S-Ahno-Pick", "AhnoSmartLock", comPort: 71);
+                await Initialize(vending, 71, "2");
 
-            vending.Service.PickMany(7, new[] { ServiceHarness.Location("1-2-5") }, (int)AdapterType.AhnoSmartLock, DeviceType.LocationControlled, vending.Device, true, "Pick");
+                Pick(vending, 71, "1-2-5");
 
-            Assert.True(vending.WaitFor(EventType.PickSuccessful));
-            Assert.True(board.IsUnlocked(2, ProtocolConfig.LockIndexDrawer));
-            Assert.True(board.IsUnlocked(2, 5));
-            Assert.DoesNotContain(EventType.PickedWithCloseDoor, vending.Events);
-            board.PushBack(2, 5);
-            Assert.True(vending.WaitFor(EventType.PickedWithCloseDoor));
-            Assert.Equal("L1-2-5", vending.Last(EventType.PickedWithCloseDoor).LocationId);
-            Assert.DoesNotContain(EventType.Failure, vending.Events);
+                Assert.True(vending.WaitFor(EventType.PickSuccessful), State(vending, board));
+                Assert.True(board.IsUnlocked(2, AhnoSmartLockSimulator.DrawerLock));
+                Assert.True(board.IsUnlocked(2, 5));
+                Assert.DoesNotContain(EventType.PickedWithCloseDoor, vending.Events);
+                board.PushBack(2, 5);
+                Assert.True(vending.WaitFor(EventType.PickedWithCloseDoor), State(vending, board));
+                Assert.Equal("L1-2-5", vending.Last(EventType.PickedWithCloseDoor).LocationId);
+                Assert.DoesNotContain(EventType.Failure, vending.Events);
+            }
+        });
+
+        [Fact(Timeout = 30000)]
+        public Task AhnoSmartLock_PickInADrawerWithoutBoard_TriesTheDrawerLockThreeTimes_ReportsThePickFailed() => Task.Run(async () =>
+        {
+            using (var line = new PtyPair(72))
+            using (var board = new AhnoSmartLockSimulator(line.DevicePath).AddDrawer(2, 1, 2))
+            {
+                var vending = new ServiceHarness("S-Ahno-NoBoard", "AhnoSmartLock", comPort: 72);
+                await Initialize(vending, 72, "2", "9");
+
+                Pick(vending, 72, "1-9-1");
+
+                Assert.True(vending.WaitFor(EventType.Failure), State(vending, board));
+                Assert.Contains("PickMany error in adapter AhnoSmartLock on com port 72", vending.Last(EventType.Failure).EventContext.ToString());
+                var releaseDrawer = BitConverter.ToString(ProtocolConfig.BuildCommand(ProtocolConfig.Command.ControlSingleLock, 1, 9, 21)).Replace('-', ' ');
+                Assert.Equal(3, board.Frames.Count(x => x == releaseDrawer));
+                Assert.DoesNotContain(board.Frames, x => x.StartsWith("57 4B 4C 59 0A 01 F2 09 01"));
+                Assert.DoesNotContain(EventType.PickSuccessful, vending.Events);
+            }
         });
     }
 }

@@ -4,6 +4,7 @@ using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.VendingMachines;
 using Lista.Lec;
 using Lista.LecLibrary;
+using Microsoft.Extensions.Configuration;
 using TorvaNia.VendingMachines.Adapters.Lista;
 using TorvaNia.VendingMachines.Adapters.Lista2023;
 using Xunit;
@@ -58,6 +59,20 @@ namespace VendingAdapters.Tests
             Assert.Equal("Lock 4/9/5", lec.Calls.Last(x => x.StartsWith("Lock")));
             Assert.False(lec.OpenUnit(4, 9, 5));
             Assert.DoesNotContain(EventType.ClosedPickingLocation, vending.Events);
+        });
+
+        [Fact(Timeout = 30000)]
+        public Task Lista_Initialize_WithTheShippedModuleSettings_Succeeds() => Task.Run(async () =>
+        {
+            var shipped = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "environment", "Modules", "VendingMachines", "PackageRoot", "Config", "Settings.json");
+            VendingMachinesSettings.Instance.Lista = new ConfigurationBuilder().AddJsonFile(System.IO.Path.GetFullPath(shipped)).Build()
+                .GetSection("VendingMachinesSettings").Get<VendingMachinesSettings>().Lista;
+            LecLibrary.StandIn = new LecController();
+            var vending = new ServiceHarness("S-Lista-Shipped", "Lista", comPort: 6);
+
+            await vending.Service.InitializeAsync(vending.Device, 6, "", "SN1", 1, (int)AdapterType.Lista, null, InitializeReason.Unspecified);
+
+            Assert.DoesNotContain(EventType.Failure, vending.Events);
         });
 
         [Fact(Timeout = 60000)]

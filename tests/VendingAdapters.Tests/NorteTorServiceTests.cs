@@ -1,9 +1,9 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.VendingMachines;
+using Lantario.AskControl;
 using TorvaNia.VendingMachines.Adapters.NorteTor;
 using VendingMachines.Simulators;
 using Xunit;
@@ -20,17 +20,6 @@ namespace VendingAdapters.Tests
     {
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "ask-" + System.Guid.NewGuid().ToString("N"));
 
-        /// <summary>
-        /// The layout ASK_askcontrol.mdb holds for the simulator's positions: shelf = first two digits.
-        /// </summary>
-        private sealed class SimulatorLayout : IAskLayout
-        {
-            private readonly AskControlSimulator _control;
-            public SimulatorLayout(AskControlSimulator control) => _control = control;
-            public List<Ask200Location> GetLocations(short boxNo) => _control.Positions.Select(x => new Ask200Location { Name = x, PositionCode = "1", AxisX = 12.5, AxisY = 3, PositionWidth = 40, PositionDepth = 60 }).ToList();
-            public List<Ask200Shelf> GetShelfList(short boxNo) => _control.Positions.Select(x => x.Substring(0, 2)).Distinct().Select(x => new Ask200Shelf { Name = x }).ToList();
-        }
-
         private static async Task<(AskControlSimulator Control, ServiceHarness Vending)> Start(string storageDeviceId)
         {
             Directory.CreateDirectory(Path.Combine(Folder, "data"));
@@ -41,7 +30,7 @@ namespace VendingAdapters.Tests
             NorteTorSettings.Instance.LocationConfigPath = Path.Combine(Folder, "data", "location{0}.csv");
             var control = new AskControlSimulator(0, Path.Combine(Folder, "data", "location1.csv"));
             control.Start();
-            AccessDb.StandIn = new SimulatorLayout(control);
+            AccessDb.StandIn = new AskControlLayout(control.Positions);
             var address = "127.0.0.1:" + control.Port;
             var vending = new ServiceHarness(storageDeviceId, "Lantario", ipAddress: address);
             await vending.Service.InitializeAsync(vending.Device, 0, address, "SN1", 1, (int)AdapterType.NorteTor, null, InitializeReason.Unspecified);

@@ -1,74 +1,94 @@
-using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.VendingMachines;
-using TorvaNia.VendingMachines.Adapters.SignifiToolbox;
+using VendingMachines.Simulators;
 using Xunit;
 
 namespace VendingAdapters.Tests
 {
     /// <summary>
-    /// A Signifi toolbox with state at the adapter's communication interface: drawers start
-    /// closed (C); an open command releases the drawer, which springs fully open (O), and reports
-    /// its state; the operator pushes it back closed.
+    /// The Signifi toolbox (SignifiToolboxAdapter) through the vending service, its serial link on one end of a
+    /// pseudo-terminal pair and the toolbox controller (SignifiToolboxSimulator) on the other.
     /// </summary>
-    internal sealed class SignifiToolboxBoard : Communication
-    {
-        private readonly Dictionary<string, char> _drawers = new Dictionary<string, char>();
-        private bool _open;
-
-        public readonly List<string> Received = new List<string>();
-
-        public override bool IsOpen => _open;
-        public override void Open() => _open = true;
-        public override void Close() => _open = false;
-
-        public char Drawer(short cabinet, short address) { lock (_drawers) return _drawers.TryGetValue($"{cabinet},{address}", out var s) ? s : 'C'; }
-
-        public void PushBack(short cabinet, short address) { lock (_drawers) _drawers[$"{cabinet},{address}"] = 'C'; }
-
-        protected override void Write(string frame)
-        {
-            var command = frame.Trim('%', '\n');
-            lock (Received) Received.Add(command);
-            var name = command.Substring(0, 2);
-            var args = command.Substring(2);
-            string reply;
-            lock (_drawers)
-            {
-                if (name == "TI")
-                    reply = "%IRti00001A2B\n";
-                else if (name == "DO")
-                    reply = "%IRds" + args + "," + (_drawers[args] = 'O') + "\n";
-                else if (name == "DS")
-                    reply = "%IRds" + args + "," + (_drawers.TryGetValue(args, out var state) ? state : 'C') + "\n";
-                else
-                    reply = "%ERxx1\n";
-            }
-            Task.Delay(20).ContinueWith(_ => OnDataReceived(reply));
-        }
-    }
-
     public class SignifiServiceTests
     {
+        private static string State(ServiceHarness vending, SignifiToolboxSimulator toolbox) =>
+            string.Join(",", vending.Events) + " | " + vending.Last(EventType.Failure)?.EventContext + " | " + string.Join(" ", toolbox.Commands);
+
+        private static Task Initialize(ServiceHarness vending, short comPort, params string[] controlledDrawers) =>
+            vending.Service.InitializeAsync(vending.Device, comPort, "", "SN1", 1, (int)AdapterType.SignifiToolbox,
+                controlledDrawers.Select(x => new StorageModuleInfo { Id = x, IsControlled = true, LocationsCount = 1 }).ToArray(), InitializeReason.Unspecified);
+
+        private static void Pick(ServiceHarness vending, short comPort, string location) =>
+            vending.Service.PickMany(comPort, new[] { ServiceHarness.Location(location) }, (int)AdapterType.SignifiToolbox, DeviceType.LocationControlled, vending.Device, true, "Pick");
+
         [Fact(Timeout = 40000)]
         public Task SignifiToolbox_Pick_OpensDrawer_ReportsLockedWhenPushedBack() => Task.Run(async () =>
         {
-            var board = new SignifiToolboxBoard();
-            SignifiToolboxAdapter._comms[8] = board;
-            var vending = new ServiceHarness("S-Signifi", "SignifiToolbox", comPort: 8);
-            await vending.Service.InitializeAsync(vending.Device, 8, "", "SN1", 1, (int)AdapterType.SignifiToolbox,
-                new[] { new StorageModuleInfo { Id = "2", IsControlled = true, LocationsCount = 1 } }, InitializeReason.Unspecified);
+            using (var line = new PtyPair(81))
+            using (var toolbox = new SignifiToolboxSimulator(line.DevicePath).AddDrawer(1, 2))
+            {
+                var vending = new ServiceHarness("S-Signifi-Pick", "SignifiToolbox", comPort: 81);
+                await Initialize(vending, 81, "2");
 
-            vending.Service.PickMany(8, new[] { ServiceHarness.Location("2-1-1") }, (int)AdapterType.SignifiToolbox, DeviceType.LocationControlled, vending.Device, true, "Pick");
+                Pick(vending, 81, "2-1-1");
 
-            Assert.True(vending.WaitFor(EventType.Opened, 15000));
-            Assert.Equal('O', board.Drawer(1, 2));
-            Assert.Contains(EventType.Unlocked, vending.Events);
-            Assert.DoesNotContain(EventType.Locked, vending.Events);
-            board.PushBack(1, 2);
-            Assert.True(vending.WaitFor(EventType.Locked));
-            Assert.Equal("L2-1-1", vending.Last(EventType.Locked).LocationId);
-            Assert.DoesNotContain(EventType.Failure, vending.Events);
+                Assert.True(vending.WaitFor(EventType.Opened, 15000), State(vending, toolbox));
+                Assert.True(toolbox.IsDrawerOpen(1, 2));
+                Assert.Contains(EventType.Unlocked, vending.Events);
+                Assert.DoesNotContain(EventType.Locked, vending.Events);
+                toolbox.PushBack(1, 2);
+                Assert.True(vending.WaitFor(EventType.Locked), State(vending, toolbox));
+                Assert.Equal("L2-1-1", vending.Last(EventType.Locked).LocationId);
+                Assert.DoesNotContain(EventType.Failure, vending.Events);
+            }
+        });
+
+        [Fact(Timeout = 40000)]
+        public Task SignifiToolbox_RescanThenPick_DiscoversCompartments_OpensDrawerAndCompartment_ReportsLockedWhenTheLidIsShut() => Task.Run(async () =>
+        {
+            using (var line = new PtyPair(82))
+            using (var toolbox = new SignifiToolboxSimulator(line.DevicePath).AddDrawer(1, 3, "A1", "A2", "B3"))
+            {
+                var vending = new ServiceHarness("S-Signifi-Rescan", "SignifiToolbox", comPort: 82);
+                await Initialize(vending, 82);
+
+                vending.Service.RescanConfiguration((int)AdapterType.SignifiToolbox, null, vending.Device);
+
+                Assert.True(vending.WaitFor(EventType.DataFieldCreated, 15000), State(vending, toolbox));
+                var drawer = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(vending.Last(EventType.DataFieldCreated).Location))["_drawers"].Single();
+                Assert.Equal("3:3:1,2:3", $"{drawer["Position"]}:{drawer["TotalCompartments"]}:{string.Join(",", drawer["A"])}:{string.Join(",", drawer["B"])}");
+
+                Pick(vending, 82, "3-2-3");
+
+                Assert.True(vending.WaitFor(EventType.Opened, 15000), State(vending, toolbox));
+                Assert.True(toolbox.IsDrawerOpen(1, 3));
+                Assert.True(toolbox.IsCompartmentOpen(1, 3, "B3"));
+                toolbox.PushBack(1, 3, "B3");
+                Assert.True(vending.WaitFor(EventType.Locked), State(vending, toolbox));
+                Assert.Equal("L3-2-3", vending.Last(EventType.Locked).LocationId);
+                Assert.DoesNotContain(EventType.Failure, vending.Events);
+            }
+        });
+
+        [Fact(Timeout = 40000)]
+        public Task SignifiToolbox_PickInADrawerTheToolboxLacks_ReportsIncorrectMachineConfiguration() => Task.Run(async () =>
+        {
+            using (var line = new PtyPair(83))
+            using (var toolbox = new SignifiToolboxSimulator(line.DevicePath).AddDrawer(1, 2))
+            {
+                var vending = new ServiceHarness("S-Signifi-NoDrawer", "SignifiToolbox", comPort: 83);
+                await Initialize(vending, 83, "2", "9");
+
+                Pick(vending, 83, "9-1-1");
+
+                Assert.True(vending.WaitFor(EventType.Failure, 15000), State(vending, toolbox));
+                var failure = vending.Last(EventType.Failure).EventContext.ToString();
+                Assert.Contains("IncorrectMachineConfiguration", failure);
+                Assert.Contains("drawer 9 does not exist in cabinet 1", failure);
+                Assert.Contains("DO1,9", toolbox.Commands);
+                Assert.DoesNotContain(EventType.Opened, vending.Events);
+            }
         });
     }
 }

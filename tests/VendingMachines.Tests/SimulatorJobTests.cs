@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -6,6 +7,10 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
+using Lista.Lec;
+using Lista.LecLibrary;
+using TorvaNia.VendingMachines.Adapters.Lista;
+using TorvaNia.VendingMachines.Adapters.Lista2023;
 using VendingMachines.Simulators;
 using Xunit;
 using TestSupport;
@@ -39,6 +44,67 @@ namespace VendingMachines.Tests
         }
 
         private static bool Until(Func<bool> condition, int timeoutMs = 15000) => SpinWait.SpinUntil(condition, timeoutMs);
+
+        private void Location(string id, string storageDeviceId, string manufacturer, short comPort, string fields)
+            => _m.ShopFloor.Locations[id] = ShopFloorServer.Location(id, storageDeviceId, manufacturer, fields).Replace("\"CommunicationPort\":0", "\"CommunicationPort\":" + comPort);
+
+        // lec.dll, lec-library_x86.dll and the Jet OLEDB provider are not here: the module's start chose their stand-ins.
+        [Fact(Timeout = 40000)]
+        public async Task Lista_PickEndsWhenTheCompartmentIsClosed_ThenTheNextOneUnlocks()
+        {
+            if (VendingMachinesSettings.Instance.Lista == null)
+                VendingMachinesSettings.Instance.Lista = new VendingMachinesSettings.ListaSettings();
+            var lec = (LecController)LecLibrary.StandIn;
+            Device("LISTA", "Lista", 0, "\"Address\":\"7\",\"IsAddressControlled\":false,\"Z\":2");
+            Location("LISTA-L", "LISTA", "Lista", 3, "\"Address\":\"7\",\"IsAddressControlled\":false,\"Z\":2");
+            Location("LISTA-L2", "LISTA", "Lista", 3, "\"Address\":\"7\",\"IsAddressControlled\":false,\"Z\":3");
+            int Polls() => lec.Calls.ToArray().Count(x => x == "GetStatus 3/7/2");
+
+            Assert.Equal(HttpStatusCode.NoContent, await Pick("LISTA-L"));
+            Assert.True(Until(() => lec.Calls.Contains("Unlock 3/7/2")));
+            // The operator opens and closes it; once it is locked again the adapter stops watching it.
+            Assert.True(Until(() => { var polls = Polls(); Thread.Sleep(600); return polls > 2 && Polls() == polls; }));
+            Assert.Equal(HttpStatusCode.NoContent, await Pick("LISTA-L2"));
+            Assert.True(Until(() => lec.Calls.Contains("Unlock 3/7/3")));
+        }
+
+        [Fact(Timeout = 60000)]
+        public async Task Lista2023_PickBeforeTheRescanIsRefused_AfterItTheDrawerAndCompartmentOpenAndCloseAgain()
+        {
+            var cabinet = (LecCabinet)LECLibraryFacade.StandIn;
+            Device("LISTA2023", "Lista2023", 11574, "\"Address\":\"2\",\"IsAddressControlled\":false,\"Y\":3");
+
+            Assert.Equal(HttpStatusCode.NoContent, await Pick("LISTA2023-L"));
+            Assert.True(_m.ShopFloor.WaitFor(x => x.Contains("OperationFailedDiscoveryInProcess")));
+            Assert.Equal(HttpStatusCode.NoContent, (await _m.Api.PostAsync("RescanConfiguration", new StringContent("{\"StorageDeviceId\":\"LISTA2023\"}", Encoding.UTF8, "application/json"))).StatusCode);
+            // The adapter looks at the discovered cabinet after 3 s.
+            await Task.Delay(5000);
+            Assert.Equal(HttpStatusCode.NoContent, await Pick("LISTA2023-L"));
+            Assert.True(Until(() => cabinet.Calls.Contains("Unlock 2/3")));
+            Assert.True(Until(() => cabinet.Calls.Contains("Lock 2/3") && cabinet.DrawerLedColour(2) == 0 && !cabinet.IsDrawerOpen(2)));
+            Assert.True(cabinet.IsCompartmentLocked(2, 3));
+        }
+
+        [Fact(Timeout = 90000)]
+        public async Task NorteTor_Rescan_WritesTheLayoutOfTheCabinetTheControlProgramServes()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "ask-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "data"));
+            File.WriteAllText(Path.Combine(folder, "ASK_askcontrol.mdb"), string.Empty);
+            NorteTorSettings.Instance.IsTest = false;
+            NorteTorSettings.Instance.AskControlVersion = NorteTorSettings.Instance.AskGuardVersion = new[] { "3.1.1.0" };
+            NorteTorSettings.Instance.LocationConfigPath = Path.Combine(folder, "data", "location{0}.csv");
+            using (var control = new AskControlSimulator(0, NorteTorSettings.Instance.LocationConfigPath))
+            {
+                control.Start();
+                Device("NORTETOR", "NorteTor", control.Port, "\"X\":1,\"Z\":2", boxNumber: 1);
+
+                Assert.Equal(HttpStatusCode.NoContent, (await _m.Api.PostAsync("RescanConfiguration", new StringContent("{\"StorageDeviceId\":\"NORTETOR\"}", Encoding.UTF8, "application/json"))).StatusCode);
+                Assert.True(_m.ShopFloor.WaitFor(x => x.Contains("NotifyRescanConfigurationFinished"), 60000));
+                Assert.Equal(new[] { "1", "1;1;0101;   12.50;    3.00;2;   40.00;   60.00;1", "1;1;0102;   12.50;    3.00;2;   40.00;   60.00;1", "1;1;0201;   12.50;    3.00;2;   40.00;   60.00;1" },
+                    File.ReadAllLines(Path.Combine(folder, "data", "ssbox.csv")));
+            }
+        }
 
         [Fact(Timeout = 40000)]
         public async Task HanelLift_PickFetchesTheShelf_LockEndsIt_FinishStoresTheShelf()

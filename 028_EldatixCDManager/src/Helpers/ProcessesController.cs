@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Collections.Generic;
@@ -60,11 +61,12 @@ namespace Eldatix.CD.Manager.Helpers
 
 		public void StartHost()
 		{
-			if (_installer.InstallationPlanner.WillBeServerHostDeployedAsService)
+			// Services are Windows services; on Unix the host is started as the tray host is.
+			if (_installer.InstallationPlanner.WillBeServerHostDeployedAsService && Environment.OSVersion.Platform != PlatformID.Unix)
 			{
 				ServiceController.Start();
 			}
-			else if (_installer.InstallationPlanner.WillBeServerHostDeployedAsTrayApplication)
+			else if (_installer.InstallationPlanner.WillBeServerHostDeployed)
 			{
 				// An unset AutomaticStart counts as false, so the tray host is started only when
 				// it is explicitly enabled.
@@ -118,9 +120,11 @@ namespace Eldatix.CD.Manager.Helpers
 			if (File.Exists(exeFilename))
 			{
 				new ProcessExecuter()
-					.Start(exeFilename, true)
+					// Mono finds a relative file name from the working directory given, Windows from this one.
+					.Start(Path.GetFullPath(exeFilename), true)
 					.WithWorkingDirectory(Path.GetDirectoryName(exeFilename))
-					.WithElevationMode(ElevationMode.NotElevated, DirectoryHelper.GetTempDirectory())
+					// Unix has no shell to start it through unelevated: there it runs as the manager does.
+					.WithElevationMode(Environment.OSVersion.Platform == PlatformID.Unix ? ElevationMode.AsInvoker : ElevationMode.NotElevated, DirectoryHelper.GetTempDirectory())
 					.ExecuteNoWait();
 
 				ManagerEventSource.Log.InstallationStartHostFinish();

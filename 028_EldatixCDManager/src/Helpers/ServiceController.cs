@@ -106,6 +106,9 @@ namespace Eldatix.CD.Manager.Helpers
 
 		public bool IsChangeRequired()
 		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				return false;
+
 			if (_installer.InstallationPlanner.WillBeServerHostDeployedAsService)
 			{
 				if (_globalConfiguration.InstallerSettings.AutomaticStart ?? false)

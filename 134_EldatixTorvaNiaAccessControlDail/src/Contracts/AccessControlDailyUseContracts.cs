@@ -18,6 +18,8 @@ namespace Eldatix.TorvaNia.AccessControl
     public interface IUserSettingsService
     {
         UserSettings InsertOrUpdate(string userName, UserSettings settings);
+
+        UserSettings Get(string userName);
     }
 }
 

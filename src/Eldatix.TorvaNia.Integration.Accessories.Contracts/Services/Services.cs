@@ -10,6 +10,11 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Contracts.Services
     {
         ListeningMode ListeningMode { get; }
 
+        /// <summary>
+        /// The key types of the readers the service listens to.
+        /// </summary>
+        KeyType[] LoginMethods { get; }
+
         Task SetListeningModeAsync(ListeningMode mode, CancellationToken cancellationToken = default(CancellationToken));
 
         void ReceiveData(string data, KeyType keyType);

@@ -22,8 +22,9 @@ namespace Eldatix.CD.Manager.Installation.Steps
         {
             // Enabled whenever the host is deployed as a service, even if the service already
             // exists, so the logon account is applied again; also enabled to remove a service that
-            // is no longer wanted.
-            IsEnabled = NeedsToBeInstalled || NeedsToBeUninstalled || Context.InstallationPlanner.WillBeServerHostDeployedAsService;
+            // is no longer wanted. Windows services do not exist on Unix.
+            IsEnabled = (NeedsToBeInstalled || NeedsToBeUninstalled || Context.InstallationPlanner.WillBeServerHostDeployedAsService)
+                && System.Environment.OSVersion.Platform != System.PlatformID.Unix;
         }
 
         public override bool RequiresElevation() => true;

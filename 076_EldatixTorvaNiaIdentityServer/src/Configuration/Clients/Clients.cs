@@ -22,6 +22,7 @@ namespace Eldatix.TorvaNia.IdentityServer
             {
                 IdsClient.Get(), TasksClient.Get(), SynchronizationClient.Get(), NotificationClient.Get(),
                 IntegrationClient.Get(), GatewayClient.Get(), ErpClient.Get(), TestClient.Get(),
+                VendingMachinesClient.Get(), ShopFloorInterfaceServiceClient.Get(),
                 AdminPortalClient.Get(settings), ShopFloorInterfaceClient.Get(settings), ManagementPortalClient.Get(settings)
             };
         }
@@ -117,6 +118,22 @@ namespace Eldatix.TorvaNia.IdentityServer.Configuration.Clients
         public const string ClientId = "gateway_client";
 
         public static ClientExtended Get() => AllClients.Service(ClientId, Scopes.ManagementPortalApi);
+    }
+
+    /// <summary>Shop-floor services (vending machines, stock and access-control daily use) and their clients.</summary>
+    internal static class VendingMachinesClient
+    {
+        public const string ClientId = "vending_machines_client";
+
+        public static ClientExtended Get() => AllClients.Service(ClientId, Scopes.ShopFloorInterfaceApi);
+    }
+
+    /// <summary>Shop-floor services' calls to the administration API (e-mail, documents, item availability).</summary>
+    internal static class ShopFloorInterfaceServiceClient
+    {
+        public const string ClientId = "shop_floor_interface_client";
+
+        public static ClientExtended Get() => AllClients.Service(ClientId, Scopes.AdminPortalApi);
     }
 
     /// <summary>External ERP systems: user name and password, or a customer API key.</summary>

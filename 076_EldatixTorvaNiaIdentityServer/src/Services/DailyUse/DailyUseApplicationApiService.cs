@@ -78,7 +78,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
                     $"{_settings.Connectivity.BaseUri}/AccessControlDailyUse/UserViews/SendLockedEmail")
                 {
                     Content = new StringContent(
-                        JsonConvert.SerializeObject(new { name = user.Name }),
+                        JsonConvert.SerializeObject(new { userName = user.Name }),
                         Encoding.UTF8,
                         "application/json")
                 };
@@ -175,7 +175,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
                     $"{_settings.Connectivity.BaseUri}/AccessControlDailyUse/UserViews/ResetPassword")
                 {
                     Content = new StringContent(
-                        JsonConvert.SerializeObject(new { Username = userName, Email = userEmail }),
+                        JsonConvert.SerializeObject(new { userName, userEmail }),
                         Encoding.UTF8,
                         "application/json")
                 };
@@ -237,7 +237,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.DailyUse
                     $"{_settings.Connectivity.BaseUri}/AccessControlDailyUse/UserViews/ChangePassword")
                 {
                     Content = new StringContent(
-                        JsonConvert.SerializeObject(new { Id = user.Id, Password = password }),
+                        JsonConvert.SerializeObject(new { userId = user.Id, userPassword = password }),
                         Encoding.UTF8,
                         "application/json")
                 };
