@@ -52,6 +52,7 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Module
             config.DependencyResolver = new AutofacWebApiDependencyResolver(_container);
             config.Filters.Add(new AuthorizeAttribute());
             config.MapHttpAttributeRoutes();
+            config.Routes.MapHttpRoute("DefaultApi", "AccessoriesIntegration/{controller}/{action}");
         }
 
         protected override void OnStop()

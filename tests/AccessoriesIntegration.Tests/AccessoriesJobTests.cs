@@ -16,6 +16,7 @@ using Eldatix.TorvaNia.Integration.Accessories.Contracts;
 using Eldatix.TorvaNia.Stock.DailyUse.Client;
 using Eldatix.TorvaNia.VendingMachines;
 using Eldatix.TorvaNia.VendingMachines.Services;
+using TestSupport;
 using Xunit;
 
 namespace AccessoriesIntegration.Tests
@@ -69,11 +70,12 @@ namespace AccessoriesIntegration.Tests
             _running.Server.Requests.Any(x => x.StartsWith("POST /AccessControlDailyUse/UserKeys/CreateOneTimeAccess?key=" + key + "&type=1 "));
 
         [Fact]
-        public void Update_state_is_read_with_a_shop_floor_token()
+        public void Health_check_is_anonymous_and_the_update_state_is_read_with_a_shop_floor_token()
         {
             using (var anonymous = _running.Module.Client(null))
             using (var client = _running.Module.Client(_running.Server.IssueToken()))
             {
+                Send(anonymous, HttpMethod.Get, "AccessoriesIntegrationHealth/Check", HttpStatusCode.OK);
                 Send(anonymous, HttpMethod.Get, "Updates/UpdateAvailable", HttpStatusCode.Unauthorized);
 
                 // No update agent command is configured, so the checks never ran and no update is known.
@@ -140,30 +142,11 @@ namespace AccessoriesIntegration.Tests
             }
         }
 
-        private class Memory<T> : IEntityRepository<T>, ICustomerDeletable where T : EntityBase
-        {
-            public readonly List<T> Items = new List<T>();
-            public IQueryable<T> Get() => Items.AsQueryable();
-            public T Get(string id) => Items.SingleOrDefault(x => x.Id == id);
-            public void Add(T item) => Items.Add(item);
-            public bool Update(T item, string id) => true;
-            public bool Delete(string id) => Items.RemoveAll(x => x.Id == id) > 0;
-            public bool Delete(T item) => Items.Remove(item);
-            public string GetId() => Guid.NewGuid().ToString();
-            public IReadOnlyCollection<string> GetIds(int count) => Enumerable.Range(0, count).Select(x => GetId()).ToArray();
-            public int DeleteAll(string[] idsExcludeFilter = null) => 0;
-        }
+        private sealed class UserKeys : MemoryRepository<UserKey>, IUserKeyRepository { }
 
-        private sealed class UserKeys : Memory<UserKey>, IUserKeyRepository { }
+        private sealed class DailyUseUserKeys : MemoryRepository<DailyUseUserKey>, IDailyUseUserKeyRepository { }
 
-        private sealed class DailyUseUserKeys : Memory<DailyUseUserKey>, IDailyUseUserKeyRepository { }
-
-        private sealed class OneTimeCredentials : Memory<OneTimeCredential>, IOneTimeCredentialRepository { }
-
-        private sealed class Users : Memory<UserView>, IReadOnlyUserRepository
-        {
-            public bool Patch(UserView user) => true;
-        }
+        private sealed class OneTimeCredentials : MemoryRepository<OneTimeCredential>, IOneTimeCredentialRepository { }
 
         [Fact]
         public void Daily_use_authentication_methods_are_the_login_methods_of_the_module()

@@ -20,8 +20,8 @@ namespace AccessoriesIntegration.Tests
     /// <summary>
     /// The shop-floor interface the accessories module talks to, served on 127.0.0.1 for the tests: its identity
     /// server (discovery document, signing keys, tokens signed with a key made here) and the daily-use
-    /// notifications. The access-control daily-use module's one-time access route is in no part, so it answers
-    /// 404 as that module does here.
+    /// notifications. The access-control daily-use module's one-time access route answers 404 here, as for a key
+    /// that module does not know.
     /// </summary>
     internal sealed class ShopFloorServer : IDisposable
     {

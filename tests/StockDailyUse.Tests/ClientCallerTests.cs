@@ -28,6 +28,7 @@ using Eldatix.TorvaNia.VendingMachines.CrossCutting;
 using Eldatix.TorvaNia.VendingMachines.Services;
 using Eldatix.TorvaNia.VendingMachines.Services.Contracts;
 using Microsoft.Practices.EnterpriseLibrary.SemanticLogging;
+using TestSupport;
 using Xunit;
 
 namespace StockDailyUse.Tests
@@ -192,27 +193,8 @@ namespace StockDailyUse.Tests
             public void OnCompleted() { }
         }
 
-        private class Memory<T> : IEntityRepository<T>, ICustomerDeletable where T : EntityBase
-        {
-            public readonly List<T> Items = new List<T>();
-            public IQueryable<T> Get() => Items.AsQueryable();
-            public T Get(string id) => Items.SingleOrDefault(x => x.Id == id);
-            public void Add(T item) => Items.Add(item);
-            public bool Update(T item, string id) => true;
-            public bool Delete(string id) => Items.RemoveAll(x => x.Id == id) > 0;
-            public bool Delete(T item) => Items.Remove(item);
-            public string GetId() => Guid.NewGuid().ToString();
-            public IReadOnlyCollection<string> GetIds(int count) => Enumerable.Range(0, count).Select(x => GetId()).ToArray();
-            public int DeleteAll(string[] idsExcludeFilter = null) => 0;
-        }
+        private sealed class CustomerSettings : MemoryRepository<CustomerSettingsView>, ICustomerSettingsViewRepository { }
 
-        private sealed class Users : Memory<UserView>, IReadOnlyUserRepository
-        {
-            public bool Patch(UserView user) => true;
-        }
-
-        private sealed class CustomerSettings : Memory<CustomerSettingsView>, ICustomerSettingsViewRepository { }
-
-        private sealed class Settings : Memory<SettingsView>, ISettingsViewRepository { }
+        private sealed class Settings : MemoryRepository<SettingsView>, ISettingsViewRepository { }
     }
 }

@@ -21,6 +21,7 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.Emails;
 using Eldatix.TorvaNia.Integration.Accessories.Client;
+using TestSupport;
 using Xunit;
 
 namespace TorvaNia.Services.Tests
@@ -31,32 +32,13 @@ namespace TorvaNia.Services.Tests
     /// </summary>
     public class AccessControlDailyUseRuleTests : IDisposable
     {
-        private class Memory<T> : IEntityRepository<T>, ICustomerDeletable where T : EntityBase
-        {
-            public readonly List<T> Items = new List<T>();
-            public IQueryable<T> Get() => Items.AsQueryable();
-            public T Get(string id) => Items.SingleOrDefault(x => x.Id == id);
-            public void Add(T item) => Items.Add(item);
-            public bool Update(T item, string id) => true;
-            public bool Delete(string id) => Items.RemoveAll(x => x.Id == id) > 0;
-            public bool Delete(T item) => Items.Remove(item);
-            public string GetId() => Guid.NewGuid().ToString();
-            public IReadOnlyCollection<string> GetIds(int count) => Enumerable.Range(0, count).Select(x => GetId()).ToArray();
-            public int DeleteAll(string[] idsExcludeFilter = null) => 0;
-        }
+        private sealed class UserKeys : MemoryRepository<UserKey>, IUserKeyRepository { }
 
-        private sealed class UserKeys : Memory<UserKey>, IUserKeyRepository { }
+        private sealed class DailyUseUserKeys : MemoryRepository<DailyUseUserKey>, IDailyUseUserKeyRepository { }
 
-        private sealed class DailyUseUserKeys : Memory<DailyUseUserKey>, IDailyUseUserKeyRepository { }
+        private sealed class OneTimeCredentials : MemoryRepository<OneTimeCredential>, IOneTimeCredentialRepository { }
 
-        private sealed class OneTimeCredentials : Memory<OneTimeCredential>, IOneTimeCredentialRepository { }
-
-        private sealed class Users : Memory<UserView>, IReadOnlyUserRepository
-        {
-            public bool Patch(UserView user) => true;
-        }
-
-        private sealed class Customers : Memory<CustomerSettingsView>, ICustomerSettingsViewRepository { }
+        private sealed class Customers : MemoryRepository<CustomerSettingsView>, ICustomerSettingsViewRepository { }
 
         private sealed class Emails : List<Email>, IEmailHandler
         {
