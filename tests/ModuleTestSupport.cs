@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -8,6 +10,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Security.Claims;
 using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.CD.Module;
@@ -83,6 +86,74 @@ namespace TestSupport
             return "{\"keys\":[{\"kty\":\"RSA\",\"use\":\"sig\",\"alg\":\"RS256\",\"kid\":\"k1\",\"n\":\"" + Base64UrlEncoder.Encode(key.Modulus) +
                    "\",\"e\":\"" + Base64UrlEncoder.Encode(key.Exponent) + "\"}]}";
         }
+    }
+
+    /// <summary>
+    /// The shop-floor interface as a module test serves it on a free 127.0.0.1 port: its identity server's discovery
+    /// document and signing keys (tokens signed with a key made here), and what the derived stand-in answers (JSON;
+    /// null answers 404). Every request is recorded as "METHOD path body".
+    /// </summary>
+    public abstract class ShopFloorStandIn : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+
+        /// <param name="paths">The paths served, each ending in '/'; all when none is given.</param>
+        protected ShopFloorStandIn(params string[] paths)
+        {
+            Port = CDModuleRunner.FreePort();
+            foreach (var path in paths.Length == 0 ? new[] { "/" } : paths) _listener.Prefixes.Add(BaseUri + path);
+            _listener.Start();
+            Task.Run(Serve);
+        }
+
+        protected TokenSigner Signer { get; } = new TokenSigner();
+
+        public int Port { get; }
+
+        public string BaseUri => $"http://127.0.0.1:{Port}";
+
+        public string Issuer => BaseUri + "/shopfloorinterfaceidentity";
+
+        /// <summary>
+        /// "METHOD path body" of every request, in order.
+        /// </summary>
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>
+        /// The identity server's answer to a client-credentials token request.
+        /// </summary>
+        protected static string TokenAnswer(string token) => "{\"access_token\":\"" + token + "\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
+
+        /// <summary>
+        /// The answer to a request other than for the discovery document or the signing keys; path is unescaped, with its query.
+        /// </summary>
+        protected abstract string Answer(string method, string path, string body, HttpListenerRequest request);
+
+        protected virtual int Status(string answer) => answer == null ? 404 : 200;
+
+        private async Task Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
+                catch { return; }
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
+                Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
+                var answer = path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks") ? Signer.KeySet()
+                    : path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration") ? Signer.Discovery(Issuer, ",\"token_endpoint\":\"" + Issuer + "/connect/token\"")
+                    : Answer(context.Request.HttpMethod, path, body, context.Request);
+                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+                context.Response.StatusCode = Status(answer);
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+        }
+
+        public virtual void Dispose() => _listener.Close();
     }
 
     /// <summary>

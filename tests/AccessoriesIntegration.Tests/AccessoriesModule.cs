@@ -1,14 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Claims;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Autofac;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Integration.Accessories.Contracts.Services;
@@ -23,72 +20,24 @@ namespace AccessoriesIntegration.Tests
     /// notifications. The access-control daily-use module's one-time access route answers 404 here, as for a key
     /// that module does not know.
     /// </summary>
-    internal sealed class ShopFloorServer : IDisposable
+    internal sealed class ShopFloorServer : ShopFloorStandIn
     {
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly TokenSigner _signer = new TokenSigner();
-
-        public ShopFloorServer()
-        {
-            Port = CDModuleRunner.FreePort();
-            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
-            _listener.Start();
-            Task.Run(Serve);
-        }
-
-        public int Port { get; }
-
-        public string BaseUri => $"http://127.0.0.1:{Port}";
-
-        public string Issuer => BaseUri + "/shopfloorinterfaceidentity";
-
-        /// <summary>
-        /// "METHOD path body" of every request, in order.
-        /// </summary>
-        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
-
         public string IssueToken()
         {
             var claims = new[] { new Claim("cust_id", "1"), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1") };
-            return _signer.IssueToken(Issuer, claims);
+            return Signer.IssueToken(Issuer, claims);
         }
 
         public bool WaitFor(Func<string, bool> request) => SpinWait.SpinUntil(() => Requests.Any(request), 10000);
 
-        private async Task Serve()
+        protected override string Answer(string method, string path, string body, HttpListenerRequest request)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
-                catch { return; }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
-                Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
-                var answer = Answer(path);
-                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        private string Answer(string path)
-        {
-            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
-                return _signer.KeySet();
-            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
-                return _signer.Discovery(Issuer, ",\"token_endpoint\":\"" + Issuer + "/connect/token\"");
             if (path.StartsWith("/shopfloorinterfaceidentity/connect/token"))
-                return "{\"access_token\":\"" + IssueToken() + "\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
+                return TokenAnswer(IssueToken());
             if (path.StartsWith("/DailyUseNotification/"))
                 return "{}";
             return null;
         }
-
-        public void Dispose() => _listener.Close();
     }
 
     /// <summary>

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Claims;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Notifications.DailyUse;
 using Eldatix.TorvaNia.Notifications.DailyUse.Module;
@@ -21,20 +18,12 @@ namespace Notifications.Tests
     /// (discovery, signing keys, client-credentials tokens for the customer asked) and the vending machine API,
     /// served here, and the notification module under /DailyUseNotification/, started as the module host does.
     /// </summary>
-    internal sealed class ShopFloor : IDisposable
+    internal sealed class ShopFloor : ShopFloorStandIn
     {
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly TokenSigner _signer = new TokenSigner();
         private readonly DailyUseNotificationModuleEntryPoint _module = new DailyUseNotificationModuleEntryPoint();
 
-        public ShopFloor()
+        public ShopFloor() : base("/shopfloorinterfaceidentity/", "/VendingMachine/")
         {
-            Port = CDModuleRunner.FreePort();
-            _listener.Prefixes.Add(BaseUri + "/shopfloorinterfaceidentity/");
-            _listener.Prefixes.Add(BaseUri + "/VendingMachine/");
-            _listener.Start();
-            Task.Run(Serve);
-
             ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = BaseUri;
             ConnectivitySettings.Instance.IsOnPremise = true;
             ConnectivitySettings.Instance.DeviceId = "Device1";
@@ -44,13 +33,7 @@ namespace Notifications.Tests
             CDModuleRunner.Start(_module, BaseUri + "/DailyUseNotification/");
         }
 
-        public int Port { get; }
-
-        public string BaseUri => $"http://127.0.0.1:{Port}";
-
         public string HubUri => BaseUri + "/DailyUseNotification/DailyUseNotification";
-
-        private string Issuer => BaseUri + "/shopfloorinterfaceidentity";
 
         /// <summary>
         /// "METHOD path body" of every request to the vending machine API, in order.
@@ -63,7 +46,7 @@ namespace Notifications.Tests
         public string IssueToken(int customerId, string userName = null)
         {
             var claims = new[] { new Claim("cust_id", customerId.ToString()), new Claim("scope", "notification_api"), new Claim("sub", "u" + customerId) };
-            return _signer.IssueToken(Issuer, userName == null ? claims : claims.Concat(new[] { new Claim("name", userName) }));
+            return Signer.IssueToken(Issuer, userName == null ? claims : claims.Concat(new[] { new Claim("name", userName) }));
         }
 
         /// <summary>
@@ -71,42 +54,22 @@ namespace Notifications.Tests
         /// </summary>
         public HubClient Connect(int customerId, string userName) => new HubClient(HubUri, IssueToken(customerId, userName));
 
-        private async Task Serve()
+        protected override string Answer(string method, string path, string body, HttpListenerRequest request)
         {
-            while (_listener.IsListening)
+            if (path.StartsWith("/VendingMachine/"))
             {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
-                catch { return; }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                var path = context.Request.Url.AbsolutePath;
-                string answer = null;
-                if (path.StartsWith("/VendingMachine/"))
-                {
-                    VendingRequests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
-                    answer = string.Empty;
-                }
-                else if (path.EndsWith("/jwks"))
-                    answer = _signer.KeySet();
-                else if (path.EndsWith("/openid-configuration"))
-                    answer = _signer.Discovery(Issuer, ",\"token_endpoint\":\"" + Issuer + "/connect/token\"");
-                else if (path.EndsWith("/connect/token"))
-                    answer = "{\"access_token\":\"" + IssueToken(int.Parse(context.Request.QueryString["customerId"] ?? "0")) + "\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
-                else if (path.EndsWith("/Account/Invalidated"))
-                    answer = "[]";
-                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                VendingRequests.Enqueue(method + " " + request.Url.AbsolutePath + " " + body);
+                return string.Empty;
             }
+            if (path.StartsWith("/shopfloorinterfaceidentity/connect/token"))
+                return TokenAnswer(IssueToken(int.Parse(request.QueryString["customerId"] ?? "0")));
+            return path.StartsWith("/shopfloorinterfaceidentity/Account/Invalidated") ? "[]" : null;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             CDModuleRunner.Stop(_module);
-            _listener.Close();
+            base.Dispose();
         }
     }
 

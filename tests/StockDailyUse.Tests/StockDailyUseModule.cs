@@ -8,7 +8,6 @@ using System.Net.Http;
 using System.Security.Claims;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Eldatix.TorvaNia.Application.Workflows;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Notifications;
@@ -31,9 +30,8 @@ namespace StockDailyUse.Tests
     public sealed class RunningModule : IDisposable
     {
         private readonly StockDailyUseModuleEntryPoint _entryPoint = new StockDailyUseModuleEntryPoint();
-        private readonly HttpListener _identity = new HttpListener();
+        private readonly ShopFloor _identity = new ShopFloor();
         private readonly AbsentDatabase _database = new AbsentDatabase();
-        private readonly TokenSigner _signer = new TokenSigner();
         private readonly ObservableEventListener _log = new ObservableEventListener();
         private readonly ObservableEventListener _moduleLog = new ObservableEventListener();
 
@@ -45,12 +43,7 @@ namespace StockDailyUse.Tests
             _moduleLog.EnableEvents(NotificationEventSource.Log, EventLevel.Verbose);
             _moduleLog.Subscribe(new LogObserver(ModuleLog, x => x.FormattedMessage));
             // One origin for the identity server and the module, as the shop-floor interface serves them.
-            var identityBase = $"http://127.0.0.1:{CDModuleRunner.FreePort()}";
-            Issuer = identityBase + "/shopfloorinterfaceidentity";
-            _identity.Prefixes.Add(Issuer + "/");
-            _identity.Prefixes.Add(identityBase + "/Administration/");
-            _identity.Start();
-            Task.Run(ServeIdentity);
+            var identityBase = _identity.BaseUri;
 
             ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = identityBase;
             ConnectivitySettings.Instance.IsOnPremise = true;
@@ -70,8 +63,6 @@ namespace StockDailyUse.Tests
         /// <summary>The module's file-system storage account.</summary>
         public string StorageFolder { get; }
 
-        private string Issuer { get; }
-
         public int DatabaseConnections => _database.Connections;
 
         /// <summary>What the module logged as failures (StockEventSource), in order.</summary>
@@ -81,13 +72,10 @@ namespace StockDailyUse.Tests
         public ConcurrentQueue<string> ModuleLog { get; } = new ConcurrentQueue<string>();
 
         /// <summary>The paths of the requests made to the Administration's address.</summary>
-        public ConcurrentQueue<string> AdministrationRequests { get; } = new ConcurrentQueue<string>();
+        public ConcurrentQueue<string> AdministrationRequests => _identity.AdministrationRequests;
 
         /// <summary>A shop-floor token of customer 1, as the shop-floor identity server issues it.</summary>
-        public string Token() => _signer.IssueToken(Issuer, new[]
-        {
-            new Claim("cust_id", "1"), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1")
-        });
+        public string Token() => _identity.Token();
 
         public HttpClient Client(bool withToken = true, string deviceId = "Device1")
         {
@@ -134,23 +122,21 @@ namespace StockDailyUse.Tests
             return body;
         }
 
-        private async Task ServeIdentity()
+        private sealed class ShopFloor : ShopFloorStandIn
         {
-            while (_identity.IsListening)
+            public ShopFloor() : base("/shopfloorinterfaceidentity/", "/Administration/") { }
+
+            public ConcurrentQueue<string> AdministrationRequests { get; } = new ConcurrentQueue<string>();
+
+            public string Token() => Signer.IssueToken(Issuer, new[]
             {
-                HttpListenerContext context;
-                try { context = await _identity.GetContextAsync().ConfigureAwait(false); }
-                catch { return; }
-                var path = context.Request.Url.AbsolutePath;
-                if (path.StartsWith("/Administration/")) AdministrationRequests.Enqueue(path);
-                var answer = path.EndsWith("/jwks") ? _signer.KeySet()
-                    : path.EndsWith("/openid-configuration") ? _signer.Discovery(Issuer)
-                    : path.Contains("/Account/Invalidated") ? "[]" : null;
-                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                new Claim("cust_id", "1"), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1")
+            });
+
+            protected override string Answer(string method, string path, string body, HttpListenerRequest request)
+            {
+                if (path.StartsWith("/Administration/")) AdministrationRequests.Enqueue(request.Url.AbsolutePath);
+                return path.Contains("/Account/Invalidated") ? "[]" : null;
             }
         }
 
@@ -177,7 +163,7 @@ namespace StockDailyUse.Tests
             _log.Dispose();
             _moduleLog.Dispose();
             CDModuleRunner.Stop(_entryPoint);
-            _identity.Close();
+            _identity.Dispose();
             _database.Dispose();
             if (Directory.Exists(StorageFolder)) Directory.Delete(StorageFolder, true);
         }

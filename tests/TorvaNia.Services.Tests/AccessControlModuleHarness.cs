@@ -6,9 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Eldatix.TorvaNia.AccessControl.DailyUse.Module;
 using Eldatix.TorvaNia.Configuration;
 using TestSupport;
@@ -21,34 +19,12 @@ namespace TorvaNia.Services.Tests
     /// (Trajectory) API under /apex/ (client-credentials token, users; 401 without the token). Apex users are
     /// kept by employee id.
     /// </summary>
-    internal sealed class ShopFloorAndApexServer : IDisposable
+    internal sealed class ShopFloorAndApexServer : ShopFloorStandIn
     {
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly TokenSigner _signer = new TokenSigner();
-
-        public ShopFloorAndApexServer()
-        {
-            Port = CDModuleRunner.FreePort();
-            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
-            _listener.Start();
-            Task.Run(Serve);
-        }
-
-        public int Port { get; }
-
-        public string BaseUri => $"http://127.0.0.1:{Port}";
-
-        public string Issuer => BaseUri + "/shopfloorinterfaceidentity";
-
         /// <summary>
         /// Apex users by employee id: JSON of firstName, middleName, lastName and deviceAccessAttrs.
         /// </summary>
         public ConcurrentDictionary<string, string> ApexUsers { get; } = new ConcurrentDictionary<string, string>();
-
-        /// <summary>
-        /// "METHOD path body" of every request, in order.
-        /// </summary>
-        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
         /// <summary>
         /// A token as the shop-floor identity server issues it: signed with its key, for the shop-floor interface.
@@ -60,42 +36,20 @@ namespace TorvaNia.Services.Tests
                 new Claim("cust_id", customerId.ToString()), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1"),
                 new Claim("apex_client_id", "apex-client"), new Claim("apex_client_secret", "apex-secret")
             };
-            return _signer.IssueToken(Issuer, claims);
-        }
-
-        private async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
-                catch { return; }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
-                Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
-                var answer = Answer(context.Request.HttpMethod, path, body, context.Request.Headers["Authorization"]);
-                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-                context.Response.StatusCode = answer == null ? 404 : answer == Unauthorized ? 401 : 200;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
+            return Signer.IssueToken(Issuer, claims);
         }
 
         private const string Unauthorized = "{\"message\":\"Unauthorized\"}";
 
-        private string Answer(string method, string path, string body, string authorization)
+        protected override int Status(string answer) => answer == Unauthorized ? 401 : base.Status(answer);
+
+        protected override string Answer(string method, string path, string body, HttpListenerRequest request)
         {
-            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
-                return _signer.KeySet();
-            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
-                return _signer.Discovery(Issuer);
             if (path.StartsWith("/shopfloorinterfaceidentity/Account/Invalidated"))
                 return "[]";
             if (path.StartsWith("/apex/token"))
                 return body.Contains("client_secret=") ? "{\"access_token\":\"apex-token\"}" : null;
-            if (path.StartsWith("/apex/") && authorization != "Bearer apex-token")
+            if (path.StartsWith("/apex/") && request.Headers["Authorization"] != "Bearer apex-token")
                 return Unauthorized;
             if (path.StartsWith("/apex/users?") && method == "GET")
                 return "{\"users\":[" + string.Join(",", ApexUsers.Values.Where(x => x.Contains("\"ACTIVE\""))) + "]}";
@@ -114,8 +68,6 @@ namespace TorvaNia.Services.Tests
         }
 
         private static string EmployeeId(string userJson) => Newtonsoft.Json.Linq.JObject.Parse(userJson)["deviceAccessAttrs"]["employeeId"].ToString();
-
-        public void Dispose() => _listener.Close();
     }
 
     /// <summary>

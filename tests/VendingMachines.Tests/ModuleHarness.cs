@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Claims;
 using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.VendingMachines.Module;
 using TestSupport;
@@ -23,36 +20,18 @@ namespace VendingMachines.Tests
     /// OData views, logs, accessories and notifications. Storage devices and stock locations are JSON entries
     /// keyed by id; an unknown location id answers as a compartment (Z 3) of the emulated cabinet S1.
     /// </summary>
-    internal sealed class ShopFloorServer : IDisposable
+    internal sealed class ShopFloorServer : ShopFloorStandIn
     {
-        private readonly HttpListener _listener = new HttpListener();
-        private readonly TokenSigner _signer = new TokenSigner();
-
         public ShopFloorServer()
         {
-            Port = CDModuleRunner.FreePort();
-            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
-            _listener.Start();
             StorageDevices["S1"] = Device("S1", "MphAvc100", "127.0.0.1:1");
-            Task.Run(Serve);
         }
-
-        public int Port { get; }
-
-        public string BaseUri => $"http://127.0.0.1:{Port}";
-
-        public string Issuer => BaseUri + "/shopfloorinterfaceidentity";
 
         public ConcurrentDictionary<string, string> StorageDevices { get; } = new ConcurrentDictionary<string, string>();
 
         public ConcurrentDictionary<string, string> Locations { get; } = new ConcurrentDictionary<string, string>();
 
         public ConcurrentDictionary<string, string> StorageModules { get; } = new ConcurrentDictionary<string, string>();
-
-        /// <summary>
-        /// "METHOD path body" of every request, in order.
-        /// </summary>
-        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
         public static string Device(string id, string manufacturer, string address, string serialNumber = "SN1", int boxNumber = 0)
             => "{\"Id\":\"" + id + "\",\"Name\":\"" + id + "\",\"DeviceType\":\"LocationControlled\",\"Manufacturer\":\"" + manufacturer + "\",\"IPAddress\":\"" + address +
@@ -71,7 +50,7 @@ namespace VendingMachines.Tests
         public string IssueToken(int customerId = 1, RSA signingKey = null)
         {
             var claims = new[] { new Claim("cust_id", customerId.ToString()), new Claim("scope", "shop_floor_interface_api"), new Claim("name", "operator"), new Claim("sub", "u1") };
-            return _signer.IssueToken(Issuer, claims, signingKey);
+            return Signer.IssueToken(Issuer, claims, signingKey);
         }
 
         public bool WaitFor(Func<string, bool> request, int timeoutMs = 10000)
@@ -79,34 +58,10 @@ namespace VendingMachines.Tests
             return SpinWait.SpinUntil(() => Requests.Any(request), timeoutMs);
         }
 
-        private async Task Serve()
+        protected override string Answer(string method, string path, string body, HttpListenerRequest request)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync().ConfigureAwait(false); }
-                catch { return; }
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                var path = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
-                Requests.Enqueue(context.Request.HttpMethod + " " + path + " " + body);
-                var answer = Answer(path, context.Request.QueryString);
-                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        private string Answer(string path, System.Collections.Specialized.NameValueCollection query)
-        {
-            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks"))
-                return _signer.KeySet();
-            if (path.StartsWith("/shopfloorinterfaceidentity/.well-known/openid-configuration"))
-                return _signer.Discovery(Issuer, ",\"token_endpoint\":\"" + Issuer + "/connect/token\"");
             if (path.StartsWith("/shopfloorinterfaceidentity/connect/token"))
-                return "{\"access_token\":\"" + IssueToken(int.Parse(query["customerId"] ?? "1")) + "\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
+                return TokenAnswer(IssueToken(int.Parse(request.QueryString["customerId"] ?? "1")));
             if (path.Contains("ShopFloorPrivileges/Get")) return "{\"CanCancelPick\":true}";
             if (path.Contains("/StorageDeviceViews"))
                 return "{\"value\":[" + string.Join(",", StorageDevices.Where(x => !path.Contains(" and (Id eq ") || path.Contains("(Id eq '" + x.Key + "')")).Select(x => x.Value)) + "]}";
@@ -119,8 +74,6 @@ namespace VendingMachines.Tests
                 return "{\"value\":[" + string.Join(",", StorageModules.Where(x => path.Contains("Id eq '" + x.Key + "'")).Select(x => x.Value)) + "]}";
             return "{}";
         }
-
-        public void Dispose() => _listener.Close();
     }
 
     /// <summary>
