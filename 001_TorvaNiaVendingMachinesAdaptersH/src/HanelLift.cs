@@ -466,22 +466,23 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
         {
             // A null or empty RequestId accepts any telegram. WaitForAnyResponse relies on this
             // because it never sets an id.
-            if (_requestContext != null &&
-                (e.Data.RequestId == _requestContext.RequestId || string.IsNullOrEmpty(_requestContext.RequestId)))
+            var requestContext = _requestContext;
+            if (requestContext != null &&
+                (e.Data.RequestId == requestContext.RequestId || string.IsNullOrEmpty(requestContext.RequestId)))
             {
                 if (e.Data is TelegramStatus status)
                 {
-                    _requestContext.Status = status;
-                    _requestContext.StatusTokenSource.Cancel();
+                    requestContext.Status = status;
+                    requestContext.StatusTokenSource.Cancel();
                 }
                 else if (e.Data is TelegramResponse response)
                 {
-                    _requestContext.Response = response;
-                    _requestContext.ResponseTokenSource.Cancel();
+                    requestContext.Response = response;
+                    requestContext.ResponseTokenSource.Cancel();
                 }
                 else if (e.Data is TelegramInfo info)
                 {
-                    _requestContext.InfoHandler?.Invoke(info);
+                    requestContext.InfoHandler?.Invoke(info);
                 }
             }
             else
