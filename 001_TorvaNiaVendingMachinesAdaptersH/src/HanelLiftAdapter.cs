@@ -144,7 +144,7 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
                     for (int i = 0; i < table.Length; i++)
                     {
                         var data = Convert.ToInt32(table[i].ToString(), 16);
-                        while (data > 0)
+                        for (int bit = 0; bit < 4; bit++)
                         {
                             if ((data & 1) == 1)
                             {
