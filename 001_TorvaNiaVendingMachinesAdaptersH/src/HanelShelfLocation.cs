@@ -42,8 +42,8 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
             var shelfDepth = (short)Math.Floor(location.ShelfDepth * shelfScaleX);
             var x = (short)(Math.Round(location.X * shelfScaleX, MidpointRounding.AwayFromZero) + 1);
             var y = (short)(Math.Round(location.Y * shelfScaleX, MidpointRounding.AwayFromZero) + 1);
-            var width = (short)(Math.Min((short)Math.Round((location.X + location.DimensionX) * shelfScaleX, MidpointRounding.AwayFromZero), shelfWidth) - x + 1);
-            var depth = (short)(Math.Min((short)Math.Round((location.Y + location.DimensionY) * shelfScaleX, MidpointRounding.AwayFromZero), shelfDepth) - y + 1);
+            var width = (short)Math.Max(Math.Min((short)Math.Round((location.X + location.DimensionX) * shelfScaleX, MidpointRounding.AwayFromZero), shelfWidth) - x + 1, 1);
+            var depth = (short)Math.Max(Math.Min((short)Math.Round((location.Y + location.DimensionY) * shelfScaleX, MidpointRounding.AwayFromZero), shelfDepth) - y + 1, 1);
 
             return new HanelShelfLocation
                        {
