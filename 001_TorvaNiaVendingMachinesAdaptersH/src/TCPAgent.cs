@@ -55,11 +55,14 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
                 }
                 else
                 {
-                    var wait = this._clientSocket.BeginConnect(endPoint, null, null).AsyncWaitHandle.WaitOne(1500, true);
+                    var asyncResult = this._clientSocket.BeginConnect(endPoint, null, null);
+                    var wait = asyncResult.AsyncWaitHandle.WaitOne(connectTimeout.Value, true);
                     if (!wait)
                     {
                         return false;
                     }
+
+                    this._clientSocket.EndConnect(asyncResult);
                 }
             }
             catch (Exception ex)
@@ -182,6 +185,11 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
                 var response = this.DecompileFromDevice(buffer, size);
                 result += response;
                 VendingMachinesEventSource.Log.Info("Hanel: socket response: " + response.Trim() + " (overall result: " + result.Trim() + ")");
+                if (size == 0)
+                {
+                    break;
+                }
+
                 // Completion is tested on the accumulated text, so a telegram split across reads
                 // is checked as a whole.
                 if (this._ResponseChecker.IsComplete(result))
@@ -212,7 +220,7 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
 
             // Cancellation is checked only between chunks. A GetResponse already waiting runs
             // until its own timeout.
-            while (this._clientSocket.Connected && !token.IsCancellationRequested)
+            while (!token.IsCancellationRequested && this._clientSocket.Connected)
             {
                 // Idle check every 50 ms. Poll(0) returns at once and does not block.
                 if (this._clientSocket.Available == 0)
