@@ -18,7 +18,14 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift.Telegrams
         /// </summary>
         public bool IsComplete(string response)
         {
-            return Telegram.Parse(response) != null;
+            try
+            {
+                return Telegram.Parse(response) != null;
+            }
+            catch (ParserException)
+            {
+                return false;
+            }
         }
 
         public TelegramBuilder AppendAddress(string liftNo, short accessPointNo)
