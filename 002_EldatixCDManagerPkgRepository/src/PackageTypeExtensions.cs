@@ -56,7 +56,7 @@ namespace Eldatix.CD.Manager.Pkg.Repository
 
             if (version.Revision == -1 || version.Revision == 0)
             {
-                return new Version(version.Major, version.Minor, version.Build);
+                return new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
             }
 
             return version;
