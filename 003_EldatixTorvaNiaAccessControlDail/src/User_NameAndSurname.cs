@@ -11,7 +11,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Data
             AddColumn("AccessControl.UserView", "UserName", c => c.String(maxLength: 100));
             AddColumn("AccessControl.UserView", "UserSurname", c => c.String(nullable: false, maxLength: 100));
             // At most 100 characters are taken from Name, matching UserSurname's length limit.
-            Sql("UPDATE [AccessControl].[UserView] SET [UserSurname] = SUBSTRING([Name], CHARINDEX('', [Name]) + 1, 100) WHERE [UserSurname] IS NULL");
+            Sql("UPDATE [AccessControl].[UserView] SET [UserSurname] = SUBSTRING([Name], CHARINDEX('', [Name]) + 1, 100) WHERE [UserSurname] IS NULL OR [UserSurname] = ''");
         }
         
         public override void Down()
