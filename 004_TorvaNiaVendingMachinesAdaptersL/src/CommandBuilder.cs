@@ -256,7 +256,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
                 && string.Equals(response.Type.Value, "answer", StringComparison.Ordinal))
             {
                 var answer = response.Get<AnswerResponseContent>();
-                if (answer?.Answer != 0
+                if (answer != null && answer.Answer != 0
                     && answer.Errors.Any(x => (x.Id & errorId) == errorId))
                 {
                     return true;
