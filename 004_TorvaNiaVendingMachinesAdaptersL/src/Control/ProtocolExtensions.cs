@@ -89,15 +89,8 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Control
                     // whose Id matches the command.
                     TryDeserializeData(dataReceiver(), protocol, out var responses);
                     var response = responses?.FirstOrDefault(x => x.Content is AnswerResponseContent acr && acr.Id == commandContent.Id);
-                    // In case no response has been received, attempt to find any ANSWER response received, i.g. carrying flow-control or
-                    // cancel informations against the last command executed
-                    if (responses != null && response == null)
-                    {
-                        // Any ANSWER, even one with another Id, is non-null and ends the retries.
-                        // The Id check after Retry then turns a mismatch into null. Frames with no
-                        // ANSWER leave the result null, and the loop goes on.
-                        return responses?.LastOrDefault(x => x.Content is AnswerResponseContent);
-                    }
+                    // An ANSWER with another Id belongs to an earlier command and leaves the result
+                    // null, as do frames with no ANSWER, so the loop goes on.
 
                     // With a timeout, retries is null and only the deadline limits the attempts.
                     // Without one, retries 3 allows at most four attempts.
