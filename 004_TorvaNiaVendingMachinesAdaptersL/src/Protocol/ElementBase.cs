@@ -261,14 +261,14 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
         {
             if (property.IsAttribute)
             {
-                string sValue = value?.ToString();
+                string sValue = Convert.ToString(value, Culture);
 
                 if (!String.IsNullOrEmpty(sValue))
                     writer.WriteAttributeString(property.Name, sValue);
             }
             else if (property.IsText)
             {
-                string sValue = value?.ToString();
+                string sValue = Convert.ToString(value, Culture);
 
                 if (!String.IsNullOrEmpty(sValue))
                     writer.WriteString(sValue);
@@ -278,7 +278,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
                 if (value is DateTime)
                 {
                     var dValue = (DateTime)value;
-                    writer.WriteElementString(property.Name, dValue.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", Culture));
+                    writer.WriteElementString(property.Name, (dValue.Kind == DateTimeKind.Local ? dValue.ToUniversalTime() : dValue).ToString("yyyy-MM-ddTHH:mm:ss.fffZ", Culture));
                 }
                 else
                 {
