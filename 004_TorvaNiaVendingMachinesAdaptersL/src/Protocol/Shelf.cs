@@ -96,7 +96,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300.Protocol
 
         protected override void Initialize()
         {
-            _Dimensions = new Dimensions();
+            Dimensions = new Dimensions();
         }
 
         protected override PropertiesDictionary Properties
