@@ -59,9 +59,15 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
                 {
                     _clientSocket.Connect(serverEndPoint);
                 }
-                else if (!_clientSocket.BeginConnect(serverEndPoint, null, null).AsyncWaitHandle.WaitOne(1500, true))
+                else
                 {
-                    return false;
+                    var connectResult = _clientSocket.BeginConnect(serverEndPoint, null, null);
+                    if (!connectResult.AsyncWaitHandle.WaitOne(connectTimeout.Value, true))
+                    {
+                        return false;
+                    }
+
+                    _clientSocket.EndConnect(connectResult);
                 }
             }
             catch (Exception e)
@@ -155,7 +161,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
             // The linked source ends the loop on reconnect or dispose (_cts) as well as on the
             // caller's token.
             var cts = CancellationTokenSource.CreateLinkedTokenSource(_cts.Token, token);
-            while (_clientSocket.Connected && !cts.IsCancellationRequested)
+            while (!cts.IsCancellationRequested && _clientSocket.Connected)
             {
                 if (_clientSocket.Available == 0)
                 {
