@@ -139,11 +139,14 @@ namespace CD.Installer.CustomActions
                         ObsoleteInstalledApplicationOneSix adveonApp = EntitySerializer<List<ObsoleteInstalledApplicationOneSix>>.Deserialize(filecontent)
                             .FirstOrDefault(a => a.Name == "Adveon");
 
-                        // update app to have the full name
-                        adveonApp.Name = "Adveon.Installer.Application";
+                        if (adveonApp != null)
+                        {
+                            // update app to have the full name
+                            adveonApp.Name = "Adveon.Installer.Application";
 
-                        // add the app to the list
-                        installedApps.Add(adveonApp);
+                            // add the app to the list
+                            installedApps.Add(adveonApp);
+                        }
 
                         // serialize the list back to string
                         filecontent = EntitySerializer<List<ObsoleteInstalledApplicationOneSix>>.Serialize(installedApps);
@@ -341,7 +344,7 @@ namespace CD.Installer.CustomActions
                     DirectoryInfo tmpDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
                     tmpDirPaths.Add(tmpDir.FullName);
 
-                    using (FileStream managerArchive = File.Open(managerPkgPath, FileMode.Open))
+                    using (FileStream managerArchive = File.Open(managerPkgPath, FileMode.Open, FileAccess.Read))
                     {
                         UnpackStream(managerArchive, tmpDir.FullName);
                     }
