@@ -50,7 +50,7 @@ namespace CD.Installer.CustomActions.Models
             // A missing SystemComponent value reads as null, which converts to false, so the
             // product counts as shown. Any nonzero DWORD hides it.
             showInProgramsAndFeatures = !Convert.ToBoolean(key.GetValue("SystemComponent"));
-            productIconPath = (string)key.GetValue("DisplayName");
+            productIconPath = (string)key.GetValue("DisplayIcon");
 
             key.Close();
         }
