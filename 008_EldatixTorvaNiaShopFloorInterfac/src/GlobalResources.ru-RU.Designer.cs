@@ -29,7 +29,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Resources {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TorvaNia.ShopFloorInterface.Resources.GlobalResources.cs-RU", typeof(GlobalResources_ru_RU).GetTypeInfo().Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TorvaNia.ShopFloorInterface.Resources.GlobalResources.ru-RU", typeof(GlobalResources_ru_RU).GetTypeInfo().Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
