@@ -29,7 +29,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Resources {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TorvaNia.ShopFloorInterface.Resources.LookupsResource.cs-RU", typeof(LookupsResource_ru_RU).GetTypeInfo().Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TorvaNia.ShopFloorInterface.Resources.LookupsResource.ru-RU", typeof(LookupsResource_ru_RU).GetTypeInfo().Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
