@@ -271,6 +271,7 @@ namespace TorvaNia.VendingMachines.Adapters.Galrito
 			catch (Exception ex)
 			{
 				VendingMachinesEventSource.Log.Failure($"{Name}: updateTrays error: {ex}");
+				_trayConfiguration = new TrayConfiguration();
 				throw;
 			}
 		}
