@@ -62,12 +62,12 @@ internal sealed class ApplicationInsightsTelemetryOwinMiddleware : OwinMiddlewar
         }
         finally
         {
-            // Success comes from the status code: 2xx or 101 (switching protocols) counts as
-            // success. A missing response counts as failure.
+            // Unless an exception already marked a failure, success comes from the status code:
+            // 2xx or 101 (switching protocols) counts as success. A missing response counts as failure.
             if (context.Response != null)
             {
                 requestTelemetry.ResponseCode = context.Response.StatusCode.ToString();
-                requestTelemetry.Success = context.Response.StatusCode is >= 200 and <= 299 or 101;
+                requestTelemetry.Success = requestTelemetry.Success != false && context.Response.StatusCode is >= 200 and <= 299 or 101;
             }
             else
             {
