@@ -254,9 +254,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Shell
                 { // SEQ, reset keys and let the system deal with it.
                     IsLControlPressed = IsRControlPressed = IsLMenuPressed = IsRMenuPressed = false;
                 }
-                // Any other key pressed with left Ctrl or a tracked Alt is swallowed. Right Ctrl
-                // alone is not checked here.
-                if (_isDisableMode && (IsLControlPressed || IsRMenuPressed || IsLMenuPressed))
+                // Any other key pressed with a tracked Ctrl or a tracked Alt is swallowed.
+                if (_isDisableMode && (IsLControlPressed || IsRControlPressed || IsRMenuPressed || IsLMenuPressed))
                 {
                     ShellEventSource.Log.IgnoringKeyDown(objKeyInfo.key.ToString(), pressedKeys);
                     return (IntPtr)1;
