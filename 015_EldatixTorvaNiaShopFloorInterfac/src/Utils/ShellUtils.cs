@@ -40,7 +40,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Shell.Utils
             using (Graphics graph = Graphics.FromImage(ret))
             {
                 graph.CopyFromScreen(startX,
-                    startY, startX, startY,
+                    startY, 0, 0,
                     new System.Drawing.Size(destinationWidth, destinationHeight),
                     CopyPixelOperation.SourceCopy);
             }
