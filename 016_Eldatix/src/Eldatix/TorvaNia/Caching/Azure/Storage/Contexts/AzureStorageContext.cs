@@ -220,6 +220,7 @@ public class AzureStorageContext : StorageContext
     // The blob is saved before the row, so the row never names an unsaved blob. If the upload
     // throws, the row is unchanged.
     var blobName = GetBlobName(key);
+    var existing = await GetAsync(key).ConfigureAwait(false);
 
     // need to add the blob first, using the UUID as identifier
     await SaveBlobAsync(blobName, value, CacheContainer).ConfigureAwait(false);
@@ -237,6 +238,11 @@ public class AzureStorageContext : StorageContext
     };
 
     await AddOrUpdateAsync(item).ConfigureAwait(false);
+    if (existing != null)
+    {
+      // The row now names the new blob, so the previous blob is no longer referenced.
+      await DeleteBlobAsync(System.Text.Encoding.UTF8.GetString(existing.Data), CacheContainer).ConfigureAwait(false);
+    }
     return true;
   }
 
