@@ -176,15 +176,18 @@ namespace Galrito.CompactTalk.Framework.Logging
             // A multi-line message becomes one entry per CRLF-separated line, each with its own
             // timestamp. Empty lines are dropped, and a lone "\n" does not split.
             String[] outputRows = output.Split(new String[]{"\r\n"},StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < outputRows.Length; i++)
+            lock (m_Appenders)
             {
-                for (int j = 0; j < m_Appenders.Count; j++)
+                for (int i = 0; i < outputRows.Length; i++)
                 {
-                    // Appenders accept severities equal to their threshold, while the cache test
-                    // above uses strictly greater.
-                    if (severity >= m_Appenders[j].Threshold)
+                    for (int j = 0; j < m_Appenders.Count; j++)
                     {
-                        m_Appenders[j].writeLog(m_Appenders[j].formatString(severity, outputRows[i]));
+                        // Appenders accept severities equal to their threshold, while the cache test
+                        // above uses strictly greater.
+                        if (severity >= m_Appenders[j].Threshold)
+                        {
+                            m_Appenders[j].writeLog(m_Appenders[j].formatString(severity, outputRows[i]));
+                        }
                     }
                 }
             }
