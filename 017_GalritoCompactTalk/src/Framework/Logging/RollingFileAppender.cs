@@ -96,7 +96,7 @@ namespace Galrito.CompactTalk.Framework.Logging
 
             strDir = Path.GetDirectoryName(strFileName);
             strYear = Path.GetFileName(strFileName);
-            strYear = strYear.Substring(0, strYear.Length - strYear.LastIndexOf('.'));
+            strYear = Path.GetFileNameWithoutExtension(strYear);
             return true;
         }
     }
