@@ -56,7 +56,10 @@ namespace Eldatix.CD.Backup
                         Directory.CreateDirectory(dirName);
                     }
 
-                    entry.ExtractToFile(fileName);
+                    if (entry.Name.Length > 0)
+                    {
+                        entry.ExtractToFile(fileName);
+                    }
                 }
             }
         }
