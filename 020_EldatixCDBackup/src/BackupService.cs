@@ -240,6 +240,20 @@ namespace Eldatix.CD.Backup
             {
                 cn.Open();
 
+                var fileListRows = new List<string>();
+                using (var fileListCmd = new SqlCommand("RESTORE FILELISTONLY FROM DISK = @path", cn))
+                {
+                    fileListCmd.Parameters.AddWithValue("@path", backupFilePath);
+                    fileListCmd.CommandTimeout = 20 * 60;
+                    using (var reader = fileListCmd.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            fileListRows.Add($"INSERT INTO @Table (LogicalName, [Type]) VALUES (N'{Convert.ToString(reader["LogicalName"]).Replace("'", "''")}', '{Convert.ToString(reader["Type"]).Replace("'", "''")}')");
+                        }
+                    }
+                }
+
                 // Reads the logical file names from the backup. It stops async statistics jobs,
                 // ends sessions and drops an existing database, then restores to the old file
                 // paths if found, else to the instance default paths. Finally it renames the
@@ -273,7 +287,7 @@ DECLARE @Table TABLE (LogicalName varchar(128),[PhysicalName] varchar(128), [Typ
 DECLARE @Path varchar(1000)='{backupFilePath}'
 DECLARE @LogicalNameData varchar(128),@LogicalNameLog varchar(128)
 
-INSERT INTO @table EXEC('RESTORE FILELISTONLY FROM DISK=''' +@Path+ '''')
+{string.Join(Environment.NewLine, fileListRows)}
 
 SET @LogicalNameData=(SELECT LogicalName FROM @Table WHERE Type='D')
 SET @LogicalNameLog=(SELECT LogicalName FROM @Table WHERE Type='L')
