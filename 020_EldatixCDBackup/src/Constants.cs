@@ -269,11 +269,13 @@ INTO @objectid, @indexid, @partitionnum, @frag, @pagecount;
                     AND index_id = @indexid;
 
             SET @command = N'ALTER INDEX ' + @indexname + N' ON '
-                + @schemaname + N'.' + @objectname + N' REBUILD WITH (FILLFACTOR = 90) ';
+                + @schemaname + N'.' + @objectname + N' REBUILD';
 
             IF @partitioncount > 1
                 SET @command = @command + N' PARTITION='
                     + CAST(@partitionnum AS NVARCHAR(10));
+            ELSE
+                SET @command = @command + N' WITH (FILLFACTOR = 90) ';
 
             EXEC (@command);            
         END;
