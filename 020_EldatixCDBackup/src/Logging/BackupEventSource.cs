@@ -60,7 +60,7 @@ namespace Eldatix.CD.Backup.Logging
             ExceptionInfo debugEx = this.GetExceptionInfo(ex);
             // The exception details fill format slots {0}=type, {1}=message, {2}=stack trace and
             // {3}=formatted text.
-            this.Error(debugEx.Message, new object[] { debugEx.Type, debugEx.Message, debugEx.StackTrace, debugEx.Formatted });
+            this.Error("{1}", new object[] { debugEx.Type, debugEx.Message, debugEx.StackTrace, debugEx.Formatted });
         }
 
         [NonEvent]
