@@ -215,7 +215,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
 
         public override bool PickMany(PickOperationSettings operationSettings)
         {
-            ValidatePickLocations(operationSettings, false, false, GetName());
+            ValidatePickLocations(operationSettings, true, true, GetName());
 
             // The flag is reset at the start of every run, so a cancel requested before this call
             // has no effect on it.

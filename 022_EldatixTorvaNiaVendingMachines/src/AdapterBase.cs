@@ -89,7 +89,10 @@ namespace Eldatix.TorvaNia.VendingMachines
                 throw new Exception($"{source}: pick locations list is empty");
 
             if (!allowMoreLocations && operationSettings.PickLocations.Count() > 1)
+            {
                 VendingMachinesEventSource.Log.Failure($"{source}: pick locations list contains more than one item (items count = {operationSettings.PickLocations.Count()}).");
+                throw new Exception($"{source}: pick locations list contains more than one item (items count = {operationSettings.PickLocations.Count()}).");
+            }
 
             if (allowMoreLocations && !allowDifferentLocations && operationSettings.PickLocations.Count() > 1)
             {
