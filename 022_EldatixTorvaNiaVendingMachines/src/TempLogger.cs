@@ -74,10 +74,13 @@ namespace Eldatix.TorvaNia.VendingMachines
         /// </summary>
         private void WriteFile(string message)
         {
-            using (StreamWriter sw = File.AppendText(_logPath))
+            lock (lockObject)
             {
-                sw.WriteLine(message);
-                sw.Flush();
+                using (StreamWriter sw = File.AppendText(_logPath))
+                {
+                    sw.WriteLine(message);
+                    sw.Flush();
+                }
             }
         }
     }

@@ -79,10 +79,13 @@ namespace TorvaNia.Installer.Common
         {
             // The file is opened and closed for each line, so nothing stays open or buffered
             // between writes.
-            using (var sw = File.AppendText(_logPath))
+            lock (lockObject)
             {
-                sw.WriteLine(message);
-                sw.Flush();
+                using (var sw = File.AppendText(_logPath))
+                {
+                    sw.WriteLine(message);
+                    sw.Flush();
+                }
             }
         }
     }
