@@ -4,19 +4,20 @@ namespace Eldatix.TorvaNia.VendingMachines
 {
     public class TimeIntervalCheck
     {
-        private int _currentSec;
+        private long _lastUnixSec;
 
         /// <summary>
-        /// Returns true once per UTC second divisible by second, and zero throws. A first call at
-        /// :00 returns false because the field starts at 0.
+        /// Returns true once per UTC second divisible by second, and zero throws.
         /// </summary>
         public bool IsInSecond(int second)
         {
-            if (DateTimeOffset.UtcNow.Second % second == 0)
+            var now = DateTimeOffset.UtcNow;
+            if (now.Second % second == 0)
             {
-                if (_currentSec != DateTimeOffset.UtcNow.Second)
+                long unixSec = now.ToUnixTimeSeconds();
+                if (_lastUnixSec != unixSec)
                 {
-                    _currentSec = DateTimeOffset.UtcNow.Second;
+                    _lastUnixSec = unixSec;
                     return true;
                 }
             }
