@@ -126,7 +126,7 @@ namespace Eldatix.CD.Storage
 
         public static Task ToCDStorageException(this Task task)
         {
-            return task.ContinueWith(t => { TranslateException(t.Exception); });
+            return task.ContinueWith(t => { TranslateException(t.Exception); t.GetAwaiter().GetResult(); });
         }
     }
 }
