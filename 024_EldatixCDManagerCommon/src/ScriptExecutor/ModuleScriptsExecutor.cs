@@ -61,7 +61,7 @@ namespace Eldatix.CD.Manager.Common.ScriptExecutor
                     {
                         if(runInTempDir)
                         {
-                            // Calls MoveDirectory with overwrite off for
+                            // Calls CopyDirectory with overwrite off for
                             // <DeployPath>\<Name>\PackageRoot. Example: temp folder C:\Temp\<guid>
                             // and module A give run path C:\Temp\<guid>\A.
                             CopyModuleDataToTempFolder(module.Name, module.DeployPath);
@@ -191,7 +191,7 @@ namespace Eldatix.CD.Manager.Common.ScriptExecutor
             var sourcePath = Path.Combine(rootModulesFolder, module, PackageRoot);
             var targetPath = Path.Combine(_tempFolder, module, PackageRoot);
             CommonEventSource.Log.InstallPsCopingToTemp(sourcePath, targetPath);
-            DirectoryHelper.MoveDirectory(sourcePath, targetPath, false);
+            DirectoryHelper.CopyDirectory(sourcePath, targetPath);
             return targetPath;
         }
 
