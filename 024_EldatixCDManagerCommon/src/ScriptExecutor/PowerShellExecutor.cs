@@ -23,7 +23,7 @@ namespace Eldatix.CD.Manager.Common.ScriptExecutor
             var processStartInfo = new ProcessStartInfo
             {
                 FileName = "powershell.exe",
-                Arguments = string.Format("-ExecutionPolicy Bypass -file {0} {1}", path, parameters),                
+                Arguments = string.Format("-ExecutionPolicy Bypass -file \"{0}\" {1}", path, parameters),                
                 RedirectStandardError = true,
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
