@@ -11,6 +11,7 @@ namespace Eldatix.CD.Module
 	public abstract class CDModuleEntryPoint
     {
 		private readonly CancellationTokenSource _cts = new CancellationTokenSource();
+		private bool _ctsDisposed;
 	
 		public CDModuleContext Context { get { return CDModuleContext.Current; } }
 
@@ -27,14 +28,22 @@ namespace Eldatix.CD.Module
 			}
 			finally
 			{
-				// Once disposed, a later OnStop call throws on Cancel.
-				_cts.Dispose();
+				// Once disposed, a later OnStop call skips Cancel.
+				lock (_cts)
+				{
+					_cts.Dispose();
+					_ctsDisposed = true;
+				}
 			}
 		}
 
 		protected internal virtual void OnStop()
 		{
-			_cts.Cancel();
+			lock (_cts)
+			{
+				if (!_ctsDisposed)
+					_cts.Cancel();
+			}
 		}
 
 		protected virtual Task RunAsync(CancellationToken cancellationToken)
