@@ -109,11 +109,14 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
         {
             // Keyset paging on the pair (LastModified, InternalId). If the page left off at
             // (12:00, 57), then (12:00, 58) and (12:01, 3) pass and (12:00, 57) does not. With no
-            // cursor the defaults are the minimum DateTimeOffset and 0.
+            // cursor the defaults are the minimum DateTimeOffset and 0. Entities with no LastModified
+            // come first, so they pass only while the cursor has no LastModified.
             var pageLastInternalId = pageContext.LastInternalId.GetValueOrDefault();
             var pageLastModified = pageContext.LastModified.GetValueOrDefault();
             return collection.Where(
-                x => x.LastModified == null || (x.LastModified > pageLastModified || (x.LastModified == pageLastModified && x.InternalId > pageLastInternalId)));
+                x => x.LastModified == null
+                    ? !pageContext.LastModified.HasValue && x.InternalId > pageLastInternalId
+                    : (x.LastModified > pageLastModified || (x.LastModified == pageLastModified && x.InternalId > pageLastInternalId)));
         }
 
         public static void CompressSynchronizationData(this ModuleDataPackage package, Stream outputStream,

@@ -128,7 +128,7 @@ namespace Synchronization.Tests
                 items.AsQueryable().FromTimeRange(range, new[] { "old" }).Select(x => x.Id).OrderBy(x => x == "old").ToArray());
 
             var page = new SynchronizationEntityPageContext<Pick, object> { LastModified = Noon, LastInternalId = 3 };
-            Assert.Equal(new[] { "never", "b", "c" }, items.PageContextFilter(page).Select(x => x.Id));
+            Assert.Equal(new[] { "b", "c" }, items.PageContextFilter(page).Select(x => x.Id));
         }
     }
 }
