@@ -193,7 +193,7 @@ namespace Eldatix.CD.Manager.Applications
             // included, reads the new one.
             return InstallationState == ApplicationInstallationState.Installed 
                 ? _installedApplicationManifest?.Scopes 
-                : ApplicationManifest.Scopes;
+                : ApplicationManifest?.Scopes;
         }
 
         public IEnumerable<Package> GetAllAvailablePackages()
@@ -297,7 +297,7 @@ namespace Eldatix.CD.Manager.Applications
 
         private Assembly LoadAppAssembly(string relativeUri)
         {
-            if (!string.IsNullOrEmpty(relativeUri))
+            if (!string.IsNullOrEmpty(relativeUri) && _packageRepository.Exists(Id, Version))
             {
                 var directory = ExtractAppInstallerFiles();
                 // Manifest paths use '/' and may start with one. The leading separator is trimmed
