@@ -60,9 +60,10 @@ namespace Eldatix.CD.Manager.Configuration
             // "sa" is the default only for a managed database using SQL authentication.
             _dbUsername = sqlCsList?.FirstOrDefault()?.UserID ?? (IsDbManaged && !IsIntegratedAuth ? "sa" : null);
             // With DataSource "db01\bramenia" the server is "db01" and the instance "bramenia".
-            // Without a backslash, for example "db01", both server and instance become "db01".
+            // Without a backslash, for example "db01", the server is "db01" and the instance is empty (default instance).
             _dbServerName = sqlCsList?.FirstOrDefault()?.DataSource?.Split('\\').FirstOrDefault() ?? (IsDbManaged ? Localhost : null);
-            _dbInstanceName = sqlCsList?.FirstOrDefault()?.DataSource?.Split('\\').LastOrDefault() ?? DefaultInstanceName;
+            var dataSource = sqlCsList?.FirstOrDefault()?.DataSource;
+            _dbInstanceName = dataSource == null ? DefaultInstanceName : dataSource.Split('\\').Skip(1).LastOrDefault() ?? string.Empty;
         }
 
         public string GetConnectionString()
@@ -78,7 +79,7 @@ namespace Eldatix.CD.Manager.Configuration
                 // giving for example "localhost\bramenia".
                 var cs = new SqlConnectionStringBuilder
                 {
-                    DataSource = DbServerName + "\\" + DbInstanceName,
+                    DataSource = string.IsNullOrEmpty(DbInstanceName) ? DbServerName : DbServerName + "\\" + DbInstanceName,
                     IntegratedSecurity = IsIntegratedAuth
                 };
 

@@ -200,7 +200,7 @@ namespace Eldatix.CD.Manager.Installation.Steps {
 
 			ISqlResources sqlResources = new SqlResources(this.Context.InstallationPlanner.ResourcePlannerResult.GetRequested());
 
-			data = this.ReplacePlaceHolders(data, "[SqlServerInstance]", sqlResources.DbServerName + "\\" + sqlResources.DbInstanceName, escapeJson);
+			data = this.ReplacePlaceHolders(data, "[SqlServerInstance]", string.IsNullOrEmpty(sqlResources.DbInstanceName) ? sqlResources.DbServerName : sqlResources.DbServerName + "\\" + sqlResources.DbInstanceName, escapeJson);
 			data = this.ReplacePlaceHolders(data, "[SqlServerUser]", sqlResources.DbUsername, escapeJson);
 			data = this.ReplacePlaceHolders(data, "[SqlServerPasswd]", sqlResources.DbPassword, escapeJson);
 			data = this.ReplacePlaceHolders(data, "[DeleteTempFolder]", PlatformFoldersHelper.GetDataFolder(PlatformFolders.UtilityTemp), escapeJson);
