@@ -43,7 +43,7 @@ namespace Eldatix.CD.Manager.Helpers
 		public void Install()
 		{
 			// sc.exe expects the "=" attached to the option name and a space before the value.
-			ExecuteScExe("installing service", $"create \"{ServiceName}\" binPath= \"{_hostExePath}\"");
+			ExecuteScExe("installing service", $"create \"{ServiceName}\" binPath= \"\\\"{_hostExePath}\\\"\"");
 			SetStartMode(ServiceStartMode.Automatic);
 		}
 
