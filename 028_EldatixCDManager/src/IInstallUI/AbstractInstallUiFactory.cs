@@ -26,8 +26,8 @@ namespace Eldatix.CD.Manager.IInstallUI
             _installUiBuilders = new Dictionary<Type, Func<Type, ILatestInstallUi>>();
             _installUiTypes = new List<Type>();
 
-            // Registration order V1, V2, V3 is also the order in which GetInterfaceType tries the
-            // interfaces.
+            // Registration order is V1, V2, V3; GetInterfaceType tries the interfaces in the
+            // reverse order.
             AddInstallUiBuilder<global::Eldatix.CD.Deployment.Contract.IInstallUi>(installUi => new InstallUiV1Adapter(installUi));
             AddInstallUiBuilder<IInstallUiv2>(installUi => new InstallUiV2Adapter(installUi));
             AddInstallUiBuilder<IInstallUiv3>(installUi => new InstallUiV3Adapter(installUi));
@@ -56,7 +56,7 @@ namespace Eldatix.CD.Manager.IInstallUI
 
         private Type GetInterfaceType(Type implementationType)
         {
-            foreach (var latestInterfaceType in _installUiTypes)
+            foreach (var latestInterfaceType in _installUiTypes.AsEnumerable().Reverse())
             {
                 var interfaceType = FindInterfaceType(implementationType, latestInterfaceType);
                 if (interfaceType != null)
