@@ -264,7 +264,14 @@ namespace TorvaNia.VendingMachines.Adapters.Lista
 
                         foreach (var li in liCopy)
                         {
-                            CheckLockedState(li);
+                            try
+                            {
+                                CheckLockedState(li);
+                            }
+                            catch (Exception ex)
+                            {
+                                VendingMachinesEventSource.Log.Failure($"{GetName()}: Lista adapter failure: {ex}");
+                            }
                         }
                     }
 
