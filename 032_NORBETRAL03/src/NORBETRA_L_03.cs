@@ -143,7 +143,7 @@ namespace NORBETRA_L_03
 
             sendTwoSum(sendByte1, sendByte2);           
 
-            this.WaitMotorTimer.Enabled = false;
+            this.WaitMotorTimer.Enabled = true;
         }
 
         public void OpenGetToolDoor()
