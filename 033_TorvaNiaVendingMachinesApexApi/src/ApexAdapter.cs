@@ -106,14 +106,17 @@ namespace TorvaNia.VendingMachines.ApexApi
             // SKU without a hyphen is used whole.
             var stockLocationId = $"Stock.StockLocation{message.ProductSku.Split('-').Last()}";
 
-            operation.Transactions.Add(new OperationTransaction()
+            lock (this._syncRoot)
             {
-                Id = message.Id,
-                CustomerId = message.CustomerId,
-                StockLocationId = stockLocationId,
-                QtyDispensed = message.QtyDispensed,
-                StorageDeviceId = message.StorageDeviceId
-            });
+                operation.Transactions.Add(new OperationTransaction()
+                {
+                    Id = message.Id,
+                    CustomerId = message.CustomerId,
+                    StockLocationId = stockLocationId,
+                    QtyDispensed = message.QtyDispensed,
+                    StorageDeviceId = message.StorageDeviceId
+                });
+            }
 
             // Later notifications for the same operation skip removal, because RemoveUserAsync
             // remembers removed pairs.
@@ -127,14 +130,17 @@ namespace TorvaNia.VendingMachines.ApexApi
 
         private void ResetLocationTimer(OperationItem operation)
         {
-            if (operation == null || !this._operatoinTimers.ContainsKey(operation))
+            lock (this._syncRoot)
             {
-                return;
-            }
+                if (operation == null || !this._operatoinTimers.ContainsKey(operation))
+                {
+                    return;
+                }
 
-            // Each call moves the close to 1500 ms from now. A period of -1 makes the timer fire
-            // once.
-            this._operatoinTimers[operation].Change(1500, -1);
+                // Each call moves the close to 1500 ms from now. A period of -1 makes the timer fire
+                // once.
+                this._operatoinTimers[operation].Change(1500, -1);
+            }
         }
 
         /// <summary>
@@ -152,7 +158,7 @@ namespace TorvaNia.VendingMachines.ApexApi
                     return;
                 }
 
-                if (!operation.LocationCloseFired)
+                if (!operation.LocationCloseFired && this._operatoinTimers.ContainsKey(operation))
                 {
                     this.FireEvent(operation.BarCode, operation.Transactions.ToArray(), EventType.LocationClosed);
                     operation.LocationCloseFired = true;
@@ -194,7 +200,22 @@ namespace TorvaNia.VendingMachines.ApexApi
                     this.StorageDeviceId,
                     pickLocation.LocationId);
 
-                if (!this.Api.DispenseAsync(this.GetName(), allocationInstanceName, this.StorageDeviceId, barCode, lastName).Result)
+                bool dispensed = false;
+                try
+                {
+                    dispensed = this.Api.DispenseAsync(this.GetName(), allocationInstanceName, this.StorageDeviceId, barCode, lastName).Result;
+                }
+                finally
+                {
+                    if (!dispensed)
+                    {
+                        this._operatoinTimers[operation].Dispose();
+                        this._operatoinTimers.Remove(operation);
+                        this._pickSync.Remove(barCode);
+                    }
+                }
+
+                if (!dispensed)
                 {
                     return false;
                 }
@@ -279,6 +300,15 @@ namespace TorvaNia.VendingMachines.ApexApi
                 // Must come before _pickSync.Remove, since FireEvent looks the operation up by bar
                 // code.
                 this.FireEvent(operation.BarCode, null, EventType.UpdateAborted);
+                lock (this._syncRoot)
+                {
+                    if (this._operatoinTimers.ContainsKey(operation))
+                    {
+                        this._operatoinTimers[operation].Dispose();
+                        this._operatoinTimers.Remove(operation);
+                    }
+                }
+
                 this._pickSync.Remove(operation.BarCode);
 
                 VendingMachinesEventSource.Log.Info($"{GetName()}: User '{operation.BarCode}' removed on CancelPickMany");
