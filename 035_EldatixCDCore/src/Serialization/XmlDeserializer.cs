@@ -23,6 +23,7 @@ namespace Eldatix.CD.Core.Serialization
 		private object _deserializedObject;
 		private bool _newObjectNeeded;
 		private bool _skipElement;
+		private bool _attributeObjectPushed;
 		
 		#endregion
 
@@ -50,6 +51,7 @@ namespace Eldatix.CD.Core.Serialization
 			_deserializedObject = null;
 			_newObjectNeeded = false;
 			_skipElement = false;
+			_attributeObjectPushed = false;
 			
 			Read(stream);
 
@@ -133,6 +135,9 @@ namespace Eldatix.CD.Core.Serialization
 		}
 
 		protected override void OnAttribute(XName elementName, XName attributeName, string value) {
+			if (_newObjectNeeded) {
+				_attributeObjectPushed = true;
+			}
 			object currentObject = GetCurrentObject(elementName);
 			// The cast relies on Action contravariance: a setter taking object also accepts a
 			// string.
@@ -141,6 +146,13 @@ namespace Eldatix.CD.Core.Serialization
 		}
 
 		protected override void OnElement(XName name, string value) {
+			if (_attributeObjectPushed) {
+				_attributeObjectPushed = false;
+				// The attributes pushed an object for this element; a mapped one is complete here.
+				if (_deserializedObjects.Pop() != null || _deserializedObjects.Count == 0) {
+					return;
+				}
+			}
 			if (_deserializedObjects.Count == 0 && value == null) {
 				// ignore the empty stuff around the deserialized object
 				GetCurrentObject(name);
@@ -156,6 +168,7 @@ namespace Eldatix.CD.Core.Serialization
 
 		protected override void OnBeginElement(XName name) {
 			_skipElement = false;
+			_attributeObjectPushed = false;
 			GetCurrentObject(name);
 		}
 
