@@ -17,9 +17,11 @@ namespace Eldatix.TorvaNia.Core
             // authorization fails.
             if (isAuthenticated != true)
             {
-                // Resolved at runtime. A null Resource, or one with no HttpContext member, throws
-                // RuntimeBinderException.
-                var httpContext = ((dynamic)context.Resource).HttpContext as HttpContext;
+                // The Resource is either the HttpContext itself or an object exposing an HttpContext
+                // member; otherwise no status is set.
+                var resource = context?.Resource;
+                var httpContext = resource as HttpContext
+                    ?? resource?.GetType().GetProperty("HttpContext")?.GetValue(resource) as HttpContext;
                 if (httpContext != null)
                 {
                     httpContext.Response.StatusCode = 401;
