@@ -67,7 +67,7 @@ namespace TorvaNia.Installer.Common.Proxy
                             break;
                         }
 
-                        request.RequestUri = response.Headers.Location;
+                        request.RequestUri = response.Headers.Location.IsAbsoluteUri ? response.Headers.Location : new Uri(request.RequestUri, response.Headers.Location);
                         continue;
                     }
 

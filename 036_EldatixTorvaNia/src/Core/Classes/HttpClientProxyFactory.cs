@@ -39,7 +39,9 @@ public static class HttpClientProxyFactory
                     if (response?.Headers?.Location is not null && response?.Headers.Location != requestUri)
                     {
                         // The same request object is sent again with only its uri changed.
-                        request.RequestUri = response.Headers.Location;
+                        request.RequestUri = response.Headers.Location.IsAbsoluteUri
+                            ? response.Headers.Location
+                            : new Uri(request.RequestUri, response.Headers.Location);
 
                         continue;
                     }
