@@ -57,7 +57,7 @@ public class HybridRedisCacheTicketStore : DistributedCacheTicketStore
             // Runs whether or not Redis succeeded. Blob names come from ToSafeBlobName in all
             // three methods, so they must stay in step. An upload failure propagates.
             await _container.GetBlobClient(key.ToSafeBlobName())
-                            .UploadAsync(new BinaryData(SerializeToBytes(ticket)));
+                            .UploadAsync(new BinaryData(SerializeToBytes(ticket)), overwrite: true);
         }
     }
 
