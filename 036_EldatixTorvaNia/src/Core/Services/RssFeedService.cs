@@ -8,7 +8,7 @@ public class RssFeedService
 {
     /// <summary>
     /// feedUri goes straight to XmlReader.Create and the feed loads synchronously. A feed or item
-    /// without a title, description or summary throws NullReferenceException.
+    /// without a title, description or summary gets null for that value.
     /// </summary>
     public RssFeed GetRssFeed(string feedUri)
     {
@@ -17,13 +17,13 @@ public class RssFeedService
 
         return new RssFeed
         {
-            Title = items.Title.Text,
-            Description = items.Description.Text,
+            Title = items.Title?.Text,
+            Description = items.Description?.Text,
             LastUpdated = items.LastUpdatedTime,
             Items = items.Items.Select(x => new RssFeedItem
             {
-                Title = x.Title.Text,
-                Description = x.Summary.Text,
+                Title = x.Title?.Text,
+                Description = x.Summary?.Text,
                 PublicationDate = x.PublishDate,
                 Authors = x.Authors?.Select(author => new RssFeedAuthor
                 {
