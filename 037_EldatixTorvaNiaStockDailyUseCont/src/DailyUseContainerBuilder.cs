@@ -88,11 +88,14 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             RegisterDbRepositories(false);
             RegisterServices(false);
 
-            // Registered under its concrete type with one instance per lifetime scope. Resolving
+            // Registered under its concrete type and its interface, with one instance per lifetime
+            // scope shared by both. Resolving
             // it from the built container itself rather than a child scope yields a single context
             // kept for the container's whole life. As elsewhere, only a null setting falls back to
             // the name.
             _builder.Register(x => new DailyUseSynchronizationDbContext(ConnectivitySettings.Instance.SqlConnectionString ?? "TorvaNiaDailyUse"))
+                .As<DailyUseSynchronizationDbContext>()
+                .As<IDailyUseSynchronizationDbContext>()
                 .InstancePerLifetimeScope();
 
             // Replaces the DailyUseDbContext registration from RegisterServices. One registration
