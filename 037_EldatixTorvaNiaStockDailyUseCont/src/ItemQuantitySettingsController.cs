@@ -116,7 +116,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
                         var result = action();
 
-                        if (result is BadRequestErrorMessageResult || result is NotFoundResult)
+                        var statusCodeResult = result as StatusCodeResult;
+                        if (result is BadRequestErrorMessageResult || result is NotFoundResult ||
+                            (statusCodeResult != null && (int)statusCodeResult.StatusCode >= 400))
                         {
                             return result;
                         }
@@ -140,7 +142,12 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             {
                 return () =>
                 {
-                    _itemLocationAssignmentValidationService.ValidateBeforeDelete(Request.GetDeviceId(), key);
+                    var validationResult = _itemLocationAssignmentValidationService.ValidateBeforeDelete(Request.GetDeviceId(), key);
+
+                    if (validationResult.IsCritical)
+                    {
+                        return BadRequest(validationResult.ToString());
+                    }
 
                     if (!Service.Delete(key))
                     {
@@ -314,6 +321,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
         [HttpPost]
         public IHttpActionResult DeleteMany([FromBody] ODataActionParameters parameters)
         {
+            Request.ThrowIfAuthorizationRequired(PrivilegeCode.WriteStockSetting.ToString(), "ItemLocationAssignment");
             if (!ModelState.IsValid)
             {
                 return BadRequest(ModelState);
@@ -342,6 +350,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
         [HttpPost]
         public IHttpActionResult MoveSettings([FromBody] ODataActionParameters parameters)
         {
+            Request.ThrowIfAuthorizationRequired(PrivilegeCode.WriteStockSetting.ToString(), "ItemLocationAssignment");
             if (!ModelState.IsValid)
             {
                 return BadRequest(ModelState);
