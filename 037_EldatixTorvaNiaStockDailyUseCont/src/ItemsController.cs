@@ -351,7 +351,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                         "admin_portal_api").Result;
                     httpClient.SetBearerToken(accessToken);
                     httpClient.BaseAddress = new Uri(ConnectivitySettings.Instance.AdministrationBaseUri);
-                    var url = $"/StockAdministration/Items/GetAvailability?itemId={itemId}&deviceIdfilter={Request.GetDeviceId()}";
+                    var url = $"/StockAdministration/Items/GetAvailability?itemId={Uri.EscapeDataString(itemId ?? string.Empty)}&deviceIdfilter={Request.GetDeviceId()}";
                     var response = httpClient.GetAsync(url).Result;
                     // A failed status throws HttpRequestException. Only messages containing "Not
                     // Found" are mapped to the portal-unavailable response; other failures
@@ -398,7 +398,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                         "admin_portal_api").Result;
                     httpClient.SetBearerToken(accessToken);
                     httpClient.BaseAddress = new Uri(ConnectivitySettings.Instance.AdministrationBaseUri);
-                    var url = $"/Purchase/ItemPurchase/GetItemOrders?itemId={itemId}";
+                    var url = $"/Purchase/ItemPurchase/GetItemOrders?itemId={Uri.EscapeDataString(itemId ?? string.Empty)}";
                     var response = httpClient.GetAsync(url).Result;
                     response.EnsureSuccessStatusCode();
 
@@ -545,6 +545,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             var options = new TransactionOptions { IsolationLevel = IsolationLevel.Serializable };
 
             var isAssignmentUpdated = false;
+            var areCommentsAdded = false;
             var locationAssignmentViews = new List<ItemLocationAssignmentView>();
 
             foreach (var assignment in assignments)
@@ -593,7 +594,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                                 this._serializedItemInstanceService.AddOrUpdate(
                                     serializedItemInstance);
 
-                            if (serializedItemInstance.Comments != null)
+                            if (!areCommentsAdded && serializedItemInstance.Comments != null)
                             {
                                 foreach (var comment in serializedItemInstance.Comments)
                                 {
@@ -605,6 +606,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                             }
                         }
                     }
+
+                    areCommentsAdded = true;
 
                     //lot transaction feature: when serialized instances exist, we use the instance lot for Picks, there is no need for the assignment to hold a lot, so it is cleaned, otherwise, we keep existing one
                     assignment.LotNumber = serializedItemInstances?.Any() == true ? null : assignment.LotNumber;
