@@ -92,10 +92,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             systemEvent.Id = Guid.NewGuid().ToString();
 
-            if (!systemEvent.CustomerId.HasValue)
-                systemEvent.CustomerId = Thread.CurrentPrincipal.GetCustomerId();
+            systemEvent.CustomerId = Thread.CurrentPrincipal.GetCustomerId();
 
-            systemEvent.DeviceId = systemEvent.DeviceId ?? Request.GetDeviceId();
+            systemEvent.DeviceId = Request.GetDeviceId() ?? systemEvent.DeviceId;
 
             systemEvent.Username = systemEvent.Username ?? Thread.CurrentPrincipal.GetUserName();
             systemEvent.UserFullName = systemEvent.UserFullName ?? Thread.CurrentPrincipal.GetUserFullName();
@@ -115,10 +114,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             vendingEvent.Id = vendingEvent.Id ?? Guid.NewGuid().ToString();
 
-            if (!vendingEvent.CustomerId.HasValue)
-                vendingEvent.CustomerId = Thread.CurrentPrincipal.GetCustomerId();
+            vendingEvent.CustomerId = Thread.CurrentPrincipal.GetCustomerId();
 
-            vendingEvent.DeviceId = vendingEvent.DeviceId ?? Request.GetDeviceId();
+            vendingEvent.DeviceId = Request.GetDeviceId() ?? vendingEvent.DeviceId;
 
             vendingEvent.Username = vendingEvent.Username ?? Thread.CurrentPrincipal.GetUserName();
             vendingEvent.UserFullName = vendingEvent.UserFullName ?? Thread.CurrentPrincipal.GetUserFullName();
