@@ -87,8 +87,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
 
             var result = new List<RotatorStorageLocationView>();
 
-            // Entities are validated and added one at a time. When a critical result throws, the
-            // entities earlier in the list have already been passed to Add.
+            // Every entity is validated before any is added. When a critical result throws, no
+            // entity in the list has been passed to Add.
             foreach (var entity in entities)
             {
                 var validationResult = _validationService.OnValidateBeforeAddOrUpdate(entity, Operation.Add, Request.GetDeviceId());
@@ -100,7 +100,10 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                         Content = new StringContent(validationResult.ToString())
                     });
                 }
+            }
 
+            foreach (var entity in entities)
+            {
                 result.Add(_service.Add(entity, Request.GetDeviceId()));
             }
 
