@@ -43,7 +43,7 @@ namespace Eldatix.TorvaNia.Settings.Controllers
             appBuilder.ConfigureOwinHttpListener(Module);
 
             _config = new HttpConfiguration();
-            _config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
+            _config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.LocalOnly;
             _config.Services.Add(typeof(IExceptionLogger), new LogExceptionLogger(SettingsEventSource.Log));
 
             appBuilder.UseIdentityServerBearerTokenAuthentication(new IdentityServerBearerTokenAuthenticationOptions

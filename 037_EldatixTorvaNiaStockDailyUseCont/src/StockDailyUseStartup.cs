@@ -65,7 +65,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
             appBuilder.ConfigureOwinHttpListener(Module);
 
             _config = new HttpConfiguration();
-            _config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
+            _config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.LocalOnly;
 
             var corsAttr = new EnableCorsAttribute("*", "*", "*", "DataServiceVersion, MaxDataServiceVersion");
             _config.EnableCors(corsAttr);

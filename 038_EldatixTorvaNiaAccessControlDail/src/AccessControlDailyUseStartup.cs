@@ -42,7 +42,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse
             appBuilder.ConfigureOwinHttpListener(Module);
 
             _config = new HttpConfiguration();
-            _config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
+            _config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.LocalOnly;
             _config.Services.Add(typeof(IExceptionLogger), new LogExceptionLogger(AccessControlEventSource.Log));
 
             appBuilder.UseIdentityServerBearerTokenAuthentication(new IdentityServerBearerTokenAuthenticationOptions

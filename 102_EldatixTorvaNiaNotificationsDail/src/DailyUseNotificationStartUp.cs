@@ -64,7 +64,7 @@ namespace Eldatix.TorvaNia.Notifications.DailyUse
 
             var httpConfiguration = new System.Web.Http.HttpConfiguration
             {
-                IncludeErrorDetailPolicy = System.Web.Http.IncludeErrorDetailPolicy.Always
+                IncludeErrorDetailPolicy = System.Web.Http.IncludeErrorDetailPolicy.LocalOnly
             };
 
             var container = new DailyUseNotificationContainerBuilder().Build();

@@ -68,7 +68,7 @@ namespace Eldatix.AP.Store.Module
                 throw new ArgumentNullException(nameof(settings));
             }
 
-            config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
+            config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.LocalOnly;
             // The custom provider makes route attributes on base-class actions apply to the
             // controllers that inherit them.
             config.MapHttpAttributeRoutes(new CustomDirectRouteProvider());
