@@ -52,6 +52,12 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
         [EnableQuery]
         public IHttpActionResult PreviewConfiguration([FromBody] ODataActionParameters parameters)
         {
+            if (!Request.CheckAccess(PrivilegeCode.GetLocation.ToString(), new[] { typeof(ODataStockLocation).Name }))
+            {
+                throw new HttpResponseException(new HttpResponseMessage(HttpStatusCode.Forbidden)
+                { Content = new StringContent(HttpStatusCode.Forbidden.ToString()) });
+            }
+
             var storageDeviceId = (string)parameters[StorageDeviceIdParameterName];
             var filePath = (string)parameters[FilePathParameterName];
 
