@@ -75,6 +75,11 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                     data.DeviceId = data.DeviceId ?? deviceId;
                 }
 
+                if (data?.CustomerId == null)
+                {
+                    return BadRequest("SupportEmailMissingCustomerInformation");
+                }
+
                 Thread.CurrentPrincipal.EnsureCustomerIdClaimForService(data.CustomerId.Value);
 
                 var validationResult = await _supportValidationService.ValidateBeforeSendSupportEmailAsync(data, image, imageMediaType);
