@@ -72,7 +72,7 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
         public override bool IsInitialized(InitializeSettings request)
         {
             if (string.IsNullOrWhiteSpace(this.IPAddress) || // not initialized yet
-                !string.IsNullOrWhiteSpace(request.IPAddress) && this.IPAddress != request.IPAddress || // reconfigure is needed
+                !string.IsNullOrWhiteSpace(request.IPAddress) && (this.IPAddress != Eldatix.TorvaNia.Infrastructure.Url.NetHelper.GetIPAddress(request.IPAddress) || TCPPortNo != (Eldatix.TorvaNia.Infrastructure.Url.NetHelper.GetPortNo(request.IPAddress) ?? 10001)) || // reconfigure is needed
                 !_autoCrib.IsDSCProcessed) // discovering boxes process is unfinished
             {
                 return false;
@@ -193,9 +193,11 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
                 // box, before the source is replaced.
                 SetCancelRequired();
                 _tokenSource?.Dispose();
-                _tokenSource = new CancellationTokenSource();
+                var tokenSource = new CancellationTokenSource();
+                var token = tokenSource.Token;
+                _tokenSource = tokenSource;
 
-                if (_tokenSource.IsCancellationRequested)
+                if (tokenSource.IsCancellationRequested)
                 {
                     return true;
                 }
@@ -206,7 +208,7 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
                 FireEvent(@event, EventType.LocationStarted);
                 FireEvent(@event, EventType.LocationFinished);
                 var isDoorOpened = false;
-                _autoCrib.WaitForDoorStatus(address, "DO", 60, _tokenSource.Token, ref isDoorOpened);
+                _autoCrib.WaitForDoorStatus(address, "DO", 60, token, ref isDoorOpened);
                 if (!isDoorOpened)
                 {
                     VendingMachinesEventSource.Log.Info($"{GetName()}: Door was not opened during OpenLocation");
@@ -217,11 +219,14 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
                 // Set only during the close wait, so IsSameAddress matches only a box whose door
                 // is open.
                 _openedAddress = address;
-                _autoCrib.WaitForDoorStatus(address, "DC", 120, _tokenSource.Token, ref isDoorOpened);
-                _openedAddress = null;
+                _autoCrib.WaitForDoorStatus(address, "DC", 120, token, ref isDoorOpened);
+                if (_openedAddress == address)
+                {
+                    _openedAddress = null;
+                }
                 // A cancel during the close wait, from a lock, a cancel or a new open, reports
                 // Cancelled instead of Closed.
-                if (_tokenSource.IsCancellationRequested)
+                if (tokenSource.IsCancellationRequested)
                 {
                     FireEvent(@event, EventType.LocationCancelled);
                 }
