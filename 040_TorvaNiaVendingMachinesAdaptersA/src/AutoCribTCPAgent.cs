@@ -50,6 +50,8 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
                     {
                         return false;
                     }
+
+                    _clientSocket.EndConnect(result);
                 }
             }
             catch (Exception ex)
