@@ -556,6 +556,17 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
                 _autoCrib.FD(zeroMode: false);
                 var isOpen = false;
                 _autoCrib.WaitForDoorStatus("FDO", 60, _tokenSource.Token, ref isOpen);
+                if (_tokenSource.IsCancellationRequested || !isOpen)
+                {
+                    _autoCrib.FD(zeroMode: true);
+                    LockRotatorMotor();
+                    if (_tokenSource.IsCancellationRequested)
+                    {
+                        return true;
+                    }
+                    VendingMachinesEventSource.Log.Info($"{GetName()}: Door was not opened during OpenDoors");
+                    return false;
+                }
                 VendingMachinesEventSource.Log.Info($"{GetName()}: Door is opened");
                 // doors are opened: don not maintain opened door in zero-position for rotation
                 _autoCrib.FD(zeroMode: true);
