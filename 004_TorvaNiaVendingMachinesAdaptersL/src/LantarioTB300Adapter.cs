@@ -80,7 +80,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
             // An empty IP address or serial number in the request matches any value. A differing
             // one returns false, so the caller initializes again with the new settings.
             if (string.IsNullOrWhiteSpace(IPAddress) ||
-                !string.IsNullOrWhiteSpace(request.IPAddress) && !string.Equals(IPAddress, request.IPAddress, StringComparison.Ordinal) ||
+                !string.IsNullOrWhiteSpace(request.IPAddress) && (!string.Equals(IPAddress, NetHelper.GetIPAddress(request.IPAddress), StringComparison.Ordinal) || TCPPortNo != (request.ComPortNo > 0 ? (int)request.ComPortNo : NetHelper.GetPortNo(request.IPAddress) ?? LantarioTB300Settings.Instance.PortNo)) ||
                 !string.IsNullOrWhiteSpace(request.SerialNo) && !string.Equals(request.SerialNo, SerialNumber.ToString(), StringComparison.Ordinal))
             {
                 //if is not initialized with current params then reinitialize need run

@@ -62,7 +62,7 @@ namespace TorvaNia.VendingMachines.Adapters.AutoCrib
         {
             // Reports not initialized until an address is stored, or when the request names a
             // different non-empty address.
-            if (string.IsNullOrWhiteSpace(IPAddress) || (!string.IsNullOrWhiteSpace(request.IPAddress) && IPAddress != request.IPAddress))
+            if (string.IsNullOrWhiteSpace(IPAddress) || (!string.IsNullOrWhiteSpace(request.IPAddress) && (IPAddress != NetHelper.GetIPAddress(request.IPAddress) || TCPPortNo != (NetHelper.GetPortNo(request.IPAddress) ?? 10001))))
             {
                 return false;
             }
