@@ -24,14 +24,15 @@ namespace Eldatix.TorvaNia.Stock.Administration.Client.Extensions
             }
 
             var value = dictionary[key];
-            // With the flag set, any IFormattable value is written with the "o" format in
-            // invariant culture, so date values come out as round-trip ISO 8601 text whatever the
+            // With the flag set, any IFormattable value is written in invariant culture, and date
+            // values with the "o" format, so they come out as round-trip ISO 8601 text whatever the
             // current culture.
             if (isoFormatWhenFormattable)
             {
                 if (value is IFormattable formattableValue)
                 {
-                    return formattableValue.ToString("o", CultureInfo.InvariantCulture);
+                    var format = value is DateTime || value is DateTimeOffset ? "o" : null;
+                    return formattableValue.ToString(format, CultureInfo.InvariantCulture);
                 }
             }
 
