@@ -458,7 +458,7 @@ namespace Eldatix.TorvaNia.Stock.Administration.Client
            }
          })
          .ExecuteAsScalarAsync<string>();
-      return response.AsString("Id");
+      return response;
     }
 
     public async Task<string> CreateSparePartRelationAsync(SparePartRelationProxy sparePartRelation)
