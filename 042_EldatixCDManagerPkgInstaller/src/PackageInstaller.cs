@@ -137,7 +137,7 @@ namespace Eldatix.CD.Manager.Pkg.Installer
                         // Entry names are URL-decoded before the containment check. This way the
                         // check sees the same path that gets written, including any '..' that was
                         // encoded.
-                        var targetPath = Path.Combine(_destinationContentDirectory, System.Web.HttpUtility.UrlDecode(path));
+                        var targetPath = Path.Combine(_destinationContentDirectory, Uri.UnescapeDataString(path));
                         try
                         {
                             if (!IsInsideDirectory(_destinationContentDirectory, targetPath))

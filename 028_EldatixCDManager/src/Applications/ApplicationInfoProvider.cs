@@ -346,7 +346,7 @@ namespace Eldatix.CD.Manager.Applications
                 // Entry names are URL-decoded (for example "%20" becomes a space) before the
                 // containment check, so a decoded ".." segment is still caught. A single entry
                 // that escapes the root aborts the whole extraction.
-                var destination = Path.GetFullPath(Path.Combine(destinationDir, System.Web.HttpUtility.UrlDecode(relativePath)));
+                var destination = Path.GetFullPath(Path.Combine(destinationDir, Uri.UnescapeDataString(relativePath)));
                 if (!destination.StartsWith(destinationRoot, StringComparison.OrdinalIgnoreCase))
                 {
                     throw new InvalidDataException($"Package entry {entry.FullName} resolves to a path outside of {destinationDir}!");
