@@ -313,6 +313,7 @@ namespace Eldatix.TorvaNia.Application
                         catch
                         {
                             failedToDeleteIds.Add(key);
+                            entitiesToDelete.RemoveAll(x => x.Id == key);
                         }
                     }
                 }

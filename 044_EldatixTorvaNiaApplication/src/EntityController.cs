@@ -254,6 +254,7 @@ namespace Eldatix.TorvaNia.Application
 						{
 							TorvaNiaEventSource.Log.Failure(customerId, ex);
 							failedIds.Add(key);
+							entitiesToDelete.RemoveAll(x => x.Id == key);
 						}
 					}
 				}
