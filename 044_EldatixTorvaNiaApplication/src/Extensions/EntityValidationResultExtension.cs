@@ -30,7 +30,7 @@ namespace Eldatix.TorvaNia.Application.Extensions
                     {
                         foreach (var placeHolder in message.PlaceHolders)
                         {
-                            validationMessageDictionary.Add(placeHolder.Key, placeHolder.Value);
+                            validationMessageDictionary[placeHolder.Key] = placeHolder.Value;
                         }
                     }
                 }
