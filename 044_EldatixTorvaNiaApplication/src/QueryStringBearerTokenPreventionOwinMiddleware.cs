@@ -1,5 +1,6 @@
 namespace Eldatix.TorvaNia.Application
 {
+    using System;
     using System.Threading.Tasks;
     using Microsoft.Owin;
 
@@ -49,7 +50,7 @@ namespace Eldatix.TorvaNia.Application
             {
                 // Only paths containing "/negotiate" are blocked. With the key present, every
                 // other path still reaches the next middleware.
-                if (context.Request.Path.Value?.Contains("/negotiate") == true)
+                if (context.Request.Path.Value?.IndexOf("/negotiate", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     // Ends the request with 401 and does not call the next middleware, so nothing
                     // later in the pipeline runs for it.
