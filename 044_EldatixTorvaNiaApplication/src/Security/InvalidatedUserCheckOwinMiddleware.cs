@@ -88,9 +88,9 @@ namespace Eldatix.TorvaNia.Application.Security
                     Query = "from=" + System.Web.HttpUtility.UrlEncode(_checkBreakPoint.ToString("O"))
                 };
                 var cacheReloadUri = urlBuilder.ToString();
-                // The break point moves before the request is sent, so the next poll asks only for
-                // invalidations from this moment on.
-                _checkBreakPoint = DateTimeOffset.UtcNow;
+                // The new break point is taken before the request is sent and kept only once the
+                // reload succeeds, so the next poll asks only for invalidations from this moment on.
+                var nextBreakPoint = DateTimeOffset.UtcNow;
 
                 var response = await HttpClient.GetAsync(cacheReloadUri, cancellationToken);
 
@@ -105,6 +105,8 @@ namespace Eldatix.TorvaNia.Application.Security
                     // removed.
                     InvalidatedUsersCache.AddOrUpdate(invalid.Name, invalid.InvalidatedTime, (key, time) => invalid.InvalidatedTime);
                 }
+
+                _checkBreakPoint = nextBreakPoint;
             }
             catch (Exception exception)
             {
