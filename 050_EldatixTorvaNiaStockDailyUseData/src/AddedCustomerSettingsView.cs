@@ -28,7 +28,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                         SerialNumberPattern = c.String(nullable: false, maxLength: 50),
                         OriginalModifiedOn = c.DateTimeOffset(nullable: false, precision: 7),
                         CreatedLocalAppUser = c.String(nullable: false, maxLength: 50),
-                        OriginalModifiedLocalAppUser = c.DateTimeOffset(nullable: false, precision: 7),
+                        OriginalModifiedLocalAppUser = c.String(nullable: false, maxLength: 50),
                     },
                 annotations: new Dictionary<string, object>
                 {
