@@ -81,9 +81,10 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Events
 
         public bool Update(TEvent @event, string id)
         {
-            // Returns false when no row has this id; in that case nothing is saved and no change
-            // is tracked.
-            var existing = _dbContext.Set<DbEvent>().FirstOrDefault(e => e.Id == id);
+            // Returns false when no row of this event type has this id; in that case nothing is
+            // saved and no change is tracked.
+            var eventType = typeof(TEvent).Name;
+            var existing = _dbContext.Set<DbEvent>().FirstOrDefault(e => e.Id == id && e.Type == eventType);
             if (existing is null)
             {
                 return false;
@@ -138,7 +139,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Events
 
         public bool Delete(string id)
         {
-            var existing = _dbContext.Set<DbEvent>().FirstOrDefault(e => e.Id == id);
+            var eventType = typeof(TEvent).Name;
+            var existing = _dbContext.Set<DbEvent>().FirstOrDefault(e => e.Id == id && e.Type == eventType);
             if (existing is null)
             {
                 return false;
