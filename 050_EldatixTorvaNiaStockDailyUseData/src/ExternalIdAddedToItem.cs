@@ -17,6 +17,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         
         public override void Down()
         {
+            DropIndex("Stock.Item", "UQ_Item_ExternalId");
             DropColumn("Stock.Item", "ExternalId");
         }
     }
