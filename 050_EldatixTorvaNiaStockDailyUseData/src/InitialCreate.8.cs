@@ -61,7 +61,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                         CreatedBy = c.String(nullable: false, maxLength: 50),
                         CreatedAt = c.DateTimeOffset(nullable: false, precision: 7),
                         CreatedSystemId = c.Int(nullable: false),
-                    });
+                    })
+                .PrimaryKey(t => t.Id);
             
             // Every flag and format column is required, so an insert must set each one explicitly.
             // Only DefaultQuantity and CurrencyCode, at most 10 characters, may be null.
@@ -95,7 +96,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                         CreatedBy = c.String(nullable: false, maxLength: 50),
                         CreatedAt = c.DateTimeOffset(nullable: false, precision: 7),
                         CreatedSystemId = c.Int(nullable: false),
-                    });
+                    })
+                .PrimaryKey(t => t.Id);
             
         }
     }
