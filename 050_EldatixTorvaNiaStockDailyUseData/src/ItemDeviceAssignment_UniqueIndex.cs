@@ -8,8 +8,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         public override void Up()
         {
             // Soft-deletes every live row except the latest by LastModified in each customer, item
-            // and device group that has more than one live row. Rows that share the group's latest
-            // LastModified are all kept.
+            // and device group that has more than one live row. Where rows share the group's latest
+            // LastModified, only the one with the highest InternalId is kept.
             Sql(@"DECLARE @duplicates TABLE(counts INT, itemInternalId INT, deviceInternalId INT, customerId INT)
 
                 INSERT INTO @duplicates
@@ -28,12 +28,13 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                 UPDATE [Stock].[ItemDeviceAssignment] SET [IsDeleted] = 1
 	                WHERE [InternalId] IN (
 		                SELECT [InternalId] FROM ordered_assignment a
-		                WHERE a.[LastModified] NOT IN (SELECT MAX([LastModified]) FROM ordered_assignment 
-                                                       WHERE [ItemInternalId] = a.[ItemInternalId] AND [DeviceInternalId] = a.[DeviceInternalId] AND [CustomerId] = a.[CustomerId])
+		                WHERE a.[InternalId] NOT IN (SELECT TOP 1 [InternalId] FROM ordered_assignment 
+                                                       WHERE [ItemInternalId] = a.[ItemInternalId] AND [DeviceInternalId] = a.[DeviceInternalId] AND [CustomerId] = a.[CustomerId]
+                                                       ORDER BY [LastModified] DESC, [InternalId] DESC)
     	    )");
             
             // Runs after the cleanup above, so each customer, item and device combination has at
-            // most one live row, except where LastModified ties.
+            // most one live row.
             this.CreateEntityUniqueIndex("UQ_DeviceAssignmentItemDevice", "Stock", "ItemDeviceAssignment", new string[3] {
                 "CustomerId",
                 "ItemInternalId",
