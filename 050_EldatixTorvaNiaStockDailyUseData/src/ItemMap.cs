@@ -49,9 +49,6 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
 				.WithRequired(x => x.Item)
 				.HasForeignKey(x => x.ItemInternalId);
 
-			this.HasOptional(x => x.AlternativeItem)
-				.WithOptionalPrincipal().Map(x => x.MapKey("AlternativeItemInternalId"));
-
 			//Vendor properties
 			this.Property(x => x.VendorItem.VendorId)
 				.HasMaxLength(50)
