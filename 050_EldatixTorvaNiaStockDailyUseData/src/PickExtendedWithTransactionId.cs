@@ -32,6 +32,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         
         public override void Down()
         {
+            Sql(@"DROP INDEX [UQ_Pick_Transaction] ON [Stock].[Pick]");
             DropColumn("Stock.Pick", "TransactionId");
             DropColumn("Stock.Pick", "AsSinglePick");
         }
