@@ -24,6 +24,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         
         public override void Down()
         {
+            this.DropIndex("Stock.PickList", "UX_PickList_External_ID");
             this.DropColumn("Stock.PickList", "ExternalId");
         }
     }
