@@ -44,6 +44,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         
         public override void Down()
         {
+            AddColumn("Stock.PickCostAllocation", "PickInternalId", c => c.Int(nullable: false));
             AddColumn("Stock.PickCostAllocation", "InternalId", c => c.Int(nullable: false, identity: true));
             AddColumn("Stock.Pick", "InternalId", c => c.Int(nullable: false, identity: true));
             DropForeignKey("Stock.PickCostAllocation", "PickId", "Stock.Pick");
