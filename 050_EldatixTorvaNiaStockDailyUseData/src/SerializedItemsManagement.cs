@@ -147,6 +147,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             DropIndex("Stock.SerializedItemDocument", new[] { "SerializedItemInstanceInternalId" });
             DropIndex("Stock.SerializedItemInstanceComment", new[] { "EntityInternalId" });
             AlterColumn("Stock.DailyUseSerializedItemInstance", "SerialNumber", c => c.String(nullable: false));
+            Sql($@"
+                UPDATE [Stock].[ServiceCalibration] SET [Type] = {(int) ServiceType.Periodic}, [LastModified] = GETUTCDATE(), [Version] = [Version] + 1 WHERE [Type] IS NULL
+            ");
             AlterColumn("Stock.ServiceCalibration", "Type", c => c.Int(nullable: false));
             DropColumn("Stock.DailyUseSerializedItemInstance", "TargetServiceDate");
             DropColumn("Stock.SerializedItemInstance", "TargetServiceDate");
