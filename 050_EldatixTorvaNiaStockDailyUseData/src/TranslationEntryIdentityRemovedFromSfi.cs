@@ -51,9 +51,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                 })
                 .PrimaryKey(t => t.InternalId)
                 .ForeignKey("Stock.Item", t => t.ItemInternalId, cascadeDelete: true)
-                .Index(t => t.ItemInternalId)
-                .ForeignKey("Stock.TranslationEntry", t => t.TranslationEntryInternalId, cascadeDelete: true)
-                .Index(t => t.TranslationEntryInternalId);
+                .Index(t => t.ItemInternalId);
             
             // InternalId has no identity here, so every insert must supply its own key, and a
             // duplicate value fails the primary key.
@@ -68,6 +66,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                         CreatedDate = c.DateTimeOffset(nullable: false, precision: 7),
                     })
                 .PrimaryKey(t => t.InternalId);
+            
+            CreateIndex("Stock.ItemTranslation", "TranslationEntryInternalId");
+            AddForeignKey("Stock.ItemTranslation", "TranslationEntryInternalId", "Stock.TranslationEntry", "InternalId", cascadeDelete: true);
             
         }
         
@@ -111,9 +112,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                 })
                 .PrimaryKey(t => t.InternalId)
                 .ForeignKey("Stock.Item", t => t.ItemInternalId, cascadeDelete: true)
-                .Index(t => t.ItemInternalId)
-                .ForeignKey("Stock.TranslationEntry", t => t.TranslationEntryInternalId, cascadeDelete: true)
-                .Index(t => t.TranslationEntryInternalId);
+                .Index(t => t.ItemInternalId);
             
             // With identity: true the database assigns InternalId, so inserts must leave it out.
             CreateTable(
