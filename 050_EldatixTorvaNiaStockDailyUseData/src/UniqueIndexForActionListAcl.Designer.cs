@@ -20,12 +20,11 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         {
             Sql(
                     @"  delete from [Stock].[ItemActionListAcl]
-                    where InternalId in (
-	                    select min(InternalId)
+                    where IsDeleted = 0 and InternalId not in (
+	                    select max(InternalId)
 	                    from [Stock].[ItemActionListAcl]
 	                    where IsDeleted = 0
-	                    group by Id
-	                    having count(*) > 1
+	                    group by Id, CustomerId
                     );");
             this.CreateEntityUniqueIndex(name: "UQ_ItemActionListAcl_BusinessId", schemaName: "Stock", tableName: "ItemActionListAcl", ignoreDeletedEntities: true);
         }
