@@ -37,8 +37,8 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
             AddColumn("Stock.Item", "ManufacturerExternalId", c => c.String(maxLength: 100));
 
 
-            Sql(@"delete from [Stock].[VendorSettings] where InternalId in (select max(InternalId) from [Stock].[VendorSettings] where IsDeleted = 0 group by Id, CustomerId having count(Id) > 1)");
-            Sql(@"delete from [Stock].[ManufacturerSettings] where InternalId in (select max(InternalId) from [Stock].[ManufacturerSettings] where IsDeleted = 0 group by Id, CustomerId having count(Id) > 1)");
+            Sql(@"delete from [Stock].[VendorSettings] where IsDeleted = 0 and InternalId not in (select min(InternalId) from [Stock].[VendorSettings] where IsDeleted = 0 group by Id, CustomerId)");
+            Sql(@"delete from [Stock].[ManufacturerSettings] where IsDeleted = 0 and InternalId not in (select min(InternalId) from [Stock].[ManufacturerSettings] where IsDeleted = 0 group by Id, CustomerId)");
 
             this.CreateEntityUniqueIndex("UQ_VendorSettings_BusinessId", "Stock", "VendorSettings");
             this.CreateEntityUniqueIndex("UQ_ManufacturerSettings_BusinessId", "Stock", "ManufacturerSettings");
