@@ -23,7 +23,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.deviceacl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.deviceacl
 							where IsDeleted = 0
@@ -44,7 +44,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.CostAllocationDefinitionAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.CostAllocationDefinitionAcl
 							where IsDeleted = 0
@@ -65,7 +65,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.CostAllocationInstanceAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.CostAllocationInstanceAcl
 							where IsDeleted = 0
@@ -86,7 +86,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.CostAllocationLevelAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.CostAllocationLevelAcl
 							where IsDeleted = 0
@@ -107,7 +107,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.CostAllocationSetAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.CostAllocationSetAcl
 							where IsDeleted = 0
@@ -128,7 +128,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.itemacl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.itemacl
 							where IsDeleted = 0
@@ -149,7 +149,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.ItemActionListAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.ItemActionListAcl
 							where IsDeleted = 0
@@ -170,7 +170,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.StockAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.StockAcl
 							where IsDeleted = 0
@@ -191,7 +191,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
                     and internalid not in (
 	                    select max(internalid) 
 						from stock.StorageDeviceAcl
-						where id in (
+						where IsDeleted = 0 and id in (
 							select id
 							from stock.StorageDeviceAcl
 							where IsDeleted = 0
