@@ -359,7 +359,7 @@ namespace Eldatix.CD.PowerShell
                         var command = new Command(_scriptFile ?? _script, isScript: _scriptFile == null);
                         powerShell.Commands.AddCommand(command);
                         powerShell.AddParameters(_parameters);
-                        powerShell.AddParameters(_switches);
+                        foreach (var switchName in _switches) powerShell.AddParameter(switchName);
 
                         var result = powerShell.Invoke();
                         var messageHandler = hostUserInterface.MessageHandler;
@@ -576,11 +576,11 @@ namespace Eldatix.CD.PowerShell
 
             var scriptOutput = GetScriptStackTrace(record);
 
-            scriptCallStack = indentCallStack
+            scriptCallStack = indentCallStack && scriptOutput != null
                 ? Indent(scriptOutput, 4)
                 : scriptOutput;
 
-            scriptCallStack = scriptCallStack.Replace("at <ScriptBlock>, ", "at ");
+            scriptCallStack = scriptCallStack?.Replace("at <ScriptBlock>, ", "at ");
 
             return message;
         }
