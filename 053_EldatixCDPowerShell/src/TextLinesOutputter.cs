@@ -49,10 +49,11 @@ namespace Eldatix.CD.PowerShell
 
             // When the text ends in a newline, Split leaves an empty last element; it is dropped
             // so it is not sent as a blank line.
-            if (!_lineFinished && lines.LastOrDefault() == "")
+            var endsWithBreak = lines.Length > 1 && lines.Last() == "";
+            if ((!_lineFinished || endsWithBreak) && lines.LastOrDefault() == "")
                 lines = lines.Take(lines.Length - 1).ToArray();
 
-            if (finalize || IsLastLineCompleted(lines))
+            if (finalize || endsWithBreak || IsLastLineCompleted(lines))
             {
                 ProcessLines(lines);
                 ResetBuffer();
