@@ -20,6 +20,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
 		LECLibraryFacade.LECCompartmentStatusCallbackType _statusCallbackCompartment;
 		LECLibraryFacade.LECSetResponseCallbackType _lockCallback;
 		LECLibraryFacade.LECSetResponseCallbackType _unlockCallback;
+		LECLibraryFacade.LECSetResponseCallbackType _ledCallback;
 
 		/// <summary>
 		/// With compartment 0 the whole drawer is addressed (type 2). Otherwise the single
@@ -304,7 +305,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
 
 					var t = new TaskCompletionSource<bool>();
 
-					var r = LECLibraryFacade.LECSetLEDs(ref h, p, drawerInfo.Leds.Value, (LECLibraryFacade.Side)side, new LECLibraryFacade.ColourSpec(colour1), time1, new LECLibraryFacade.ColourSpec(colour2), time2, new IntPtr(5), new LECLibraryFacade.LECSetResponseCallbackType((context, code) =>
+					var r = LECLibraryFacade.LECSetLEDs(ref h, p, drawerInfo.Leds.Value, (LECLibraryFacade.Side)side, new LECLibraryFacade.ColourSpec(colour1), time1, new LECLibraryFacade.ColourSpec(colour2), time2, new IntPtr(5), _ledCallback = new LECLibraryFacade.LECSetResponseCallbackType((context, code) =>
 					{
 						if (code != 0)
 							LogError($"Set LED failed for drawer {drawerInfo.Id} with code '{code}'");
