@@ -257,7 +257,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
                     this.SetLeds(listaLocation.drawer, _colorGreen);
 
                     var drawerStatus = this._lista.GetDrawerStatusAsync(listaLocation.drawer).Result;
-                    if (!drawerStatus.IsOpen)
+                    if (drawerStatus == null || !drawerStatus.IsOpen)
                     {
                         this._lista.UnlockDrawerAsync(listaLocation.drawer).Wait();
                     }
@@ -345,7 +345,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
                     }
 
                     // The timeout is 60 per location, e.g. 3 locations give 180. The usage count
-                    // read here is stored and then refreshed on every check.
+                    // read here is stored, and a later count that differs means opened.
                     _locationInfoListToCheck.Add(new ListaItemLocationInfo
                     {
                         HardwareAddress = @event.HardwareAddress,
@@ -454,10 +454,17 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
                 {
                     lock (_sync)
                     {
-                        // Iterates over a copy because CheckLockedState removes entries.
-                        foreach (var locationInfo in _locationInfoListToCheck.ToList())
+                        try
                         {
-                            this.CheckLockedState(locationInfo);
+                            // Iterates over a copy because CheckLockedState removes entries.
+                            foreach (var locationInfo in _locationInfoListToCheck.ToList())
+                            {
+                                this.CheckLockedState(locationInfo);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            LogListaMessage($"Check round failed: {ex}", true);
                         }
                     }
                     // The delay is outside the lock so Unlock and Lock can get in between rounds.
@@ -527,7 +534,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
                     // Uses the token of the latest Unlock, so a cancel ends this wait.
                     this._lista.WaitForDrawerStatus(listaLocation.drawer, true, 60, this._cts.Token, ref isOpen);
                 }
-                else if (isOpen || this.IsCancelRequested)
+                if (isOpen || this.IsCancelRequested)
                 {
                     this._lista.LockDrawerAsync(listaLocation.drawer).Wait();
                 }
@@ -601,8 +608,6 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
                     this.SetLeds(listaLocation.drawer, 0x00000000);
                 }
             }
-            // Only reached by rounds that did not return early above.
-            locationInfo.UsageCounter = status.UsageCount;
         }
 
         /// <summary>

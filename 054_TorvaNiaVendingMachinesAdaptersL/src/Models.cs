@@ -3,7 +3,7 @@ using System;
 namespace TorvaNia.VendingMachines.Adapters.Lista2023
 {
     /// <summary>
-    /// UsageCounter holds the last compartment usage count read. IsLocationOpenedSent keeps
+    /// UsageCounter holds the compartment usage count read at unlock. IsLocationOpenedSent keeps
     /// LocationOpenedEvent to one per entry.
     /// </summary>
     internal class ListaItemLocationInfo : Eldatix.TorvaNia.VendingMachines.ItemLocationInfo
