@@ -43,7 +43,7 @@ namespace Eldatix.CD.Admin.Client.Helpers
         private static void CreateValueByXPath(XDocument document, string xPath, string value)
         {
             var parts = xPath.Split('/');
-            var nodeRegex = new Regex(@"^(?<NodePrefix>@?)(?<NodeName>\w+)(?<HasCondition>\[(?<ConditionNodePrefix>@?)(?<ConditionNodeName>\w+)\s?=\s?['""](?<ConditionValue>\w+)['""]\])?$");
+            var nodeRegex = new Regex(@"^(?<NodePrefix>@?)(?<NodeName>[\w.-]+)(?<HasCondition>\[(?<ConditionNodePrefix>@?)(?<ConditionNodeName>[\w.-]+)\s?=\s?['""](?<ConditionValue>[^'""]+)['""]\])?$");
             // The leading empty entry makes the joined lookup absolute. For
             // "/config/add[@key='Port']/@value", the first lookup is "/config".
             var pathParts = new List<string> { "" };
