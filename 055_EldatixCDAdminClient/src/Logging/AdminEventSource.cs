@@ -95,7 +95,7 @@ namespace Eldatix.CD.Admin.Client.Logging
         public void Error(Exception ex)
         {
             AdminEventSource.ExceptionInfo exceptionInfo = this.GetExceptionInfo(ex);
-            this.Error(exceptionInfo.Message, new object[]
+            this.Error("{1}", new object[]
             {
                 exceptionInfo.Type, 
                 exceptionInfo.Message, 
