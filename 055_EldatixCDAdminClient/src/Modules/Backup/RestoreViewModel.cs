@@ -201,10 +201,10 @@ namespace Eldatix.CD.Admin.Client.Modules.Backup
 
         private bool IsSupportedBackup()
         {
-            using (var zipFileStream = File.OpenRead(_backupPath))
-            using (var zipArchive = new ZipArchive(zipFileStream))
+            try
             {
-                try
+                using (var zipFileStream = File.OpenRead(_backupPath))
+                using (var zipArchive = new ZipArchive(zipFileStream))
                 {
                     var metaInfoEntry = GetMetainfoEntry(zipArchive);
                     if (metaInfoEntry != null && new Version(GetClientVersion(metaInfoEntry)) < new Version("1.6"))
@@ -214,11 +214,11 @@ namespace Eldatix.CD.Admin.Client.Modules.Backup
                     }
                     return true;
                 }
-                catch (Exception)
-                {
-                    RestoreErrorMessage = CultureResources.GetTranslatedString("Restore_BackupPackageError");
-                    return false;
-                }
+            }
+            catch (Exception)
+            {
+                RestoreErrorMessage = CultureResources.GetTranslatedString("Restore_BackupPackageError");
+                return false;
             }
         }
 
@@ -265,13 +265,19 @@ namespace Eldatix.CD.Admin.Client.Modules.Backup
                 // only if StopClient reported that it stopped it.
                 var clientWasStopped = _adveonServiceController.StopClient();
                 _adveonServiceController.StopServer();
-                // Must complete before DoRestore, which restores from ConvertedBackupPath.
-                await ConvertLegacyBackup();
-                await DoRestore();
-                _adveonServiceController.StartServer();
-                if (clientWasStopped)
+                try
                 {
-                    _adveonServiceController.StartClient();
+                    // Must complete before DoRestore, which restores from ConvertedBackupPath.
+                    await ConvertLegacyBackup();
+                    await DoRestore();
+                }
+                finally
+                {
+                    _adveonServiceController.StartServer();
+                    if (clientWasStopped)
+                    {
+                        _adveonServiceController.StartClient();
+                    }
                 }
             }
             catch (Exception)
