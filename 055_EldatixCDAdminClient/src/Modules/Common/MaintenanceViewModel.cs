@@ -58,6 +58,7 @@ namespace Eldatix.CD.Admin.Client.Modules.Common
             // scripts.
             Task.Run(() =>
             {
+                var result = false;
                 try
                 {
                     // Four progress steps: 1 stop server, 2 rebuild index, 3 start server, 4 start
@@ -65,7 +66,7 @@ namespace Eldatix.CD.Admin.Client.Modules.Common
                     _notificationService.NotifyOperationStarted(string.Format(CultureResources.GetTranslatedString("Stopping"),
                         CultureResources.GetTranslatedString("AdveonClient")), 4);
                     // The result decides whether the client is started again afterwards.
-                    var result = _adveonServiceController.StopClient();
+                    result = _adveonServiceController.StopClient();
                     _notificationService.NotifyOperationProgress(string.Format(
                         CultureResources.GetTranslatedString("Stopping"), CultureResources.GetTranslatedString("AdveonServer")), 1);
                     _adveonServiceController.StopServer();
@@ -89,8 +90,20 @@ namespace Eldatix.CD.Admin.Client.Modules.Common
                 }
                 catch (Exception ex)
                 {
-                    // Any exception skips all remaining steps, including the service starts.
+                    // Any exception skips the remaining steps; the services are still started again.
                     _notificationService.NotifyOperationError(ex.Message);
+                    try
+                    {
+                        _adveonServiceController.StartServer();
+                        if (result)
+                        {
+                            _adveonServiceController.StartClient();
+                        }
+                    }
+                    catch (Exception startEx)
+                    {
+                        _notificationService.NotifyOperationError(startEx.Message);
+                    }
                 }
                 finally
                 {
