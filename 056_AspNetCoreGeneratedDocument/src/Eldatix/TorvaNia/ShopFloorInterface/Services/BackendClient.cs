@@ -70,7 +70,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Services
             // $select=Id keeps the payload small, since only the number of rows is used.
             var deviceList = await GetODataQueryDataAsync<object>("StockDailyUse/DeviceViews?$select=Id").ConfigureAwait(false);
 
-            return deviceList.Count;
+            return deviceList?.Count ?? 0;
         }
 
         public async Task<UserSettings> GetUserSettings()
