@@ -206,7 +206,7 @@ public class Startup
                     OnRedirectToIdentityProviderForSignOut = async context =>
                     {
                         // Calculate the post logout redirect uri
-                        if (context.ProtocolMessage.RequestType == OpenIdConnectRequestType.Authentication && context.HttpContext.User.FindFirst("id_token") != null)
+                        if (context.ProtocolMessage.RequestType == OpenIdConnectRequestType.Logout && context.HttpContext.User.FindFirst("id_token") != null)
                         {
                             var hint = context.HttpContext.User.FindFirst("id_token").Value;
                             context.ProtocolMessage.IdTokenHint = hint;
