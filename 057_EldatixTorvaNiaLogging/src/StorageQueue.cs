@@ -18,6 +18,7 @@ public class StorageQueue
     private ConcurrentQueue<EventEntity> _eventQueue;
     private long _lastTicks;
     private long _keyIncrement = 0;
+    private readonly object _keyLock = new object();
 
     /// <summary>
     /// Intitatilizes a new instance of the <see cref="StorageQueue"/> class.
@@ -91,17 +92,20 @@ public class StorageQueue
     {
         var ticks = dateTimeOffset.Ticks;
         var key = ticks.ToString();
-        // A clock that goes backwards also takes this branch, so keys keep the last seen tick.
-        if (ticks <= _lastTicks)
+        lock (_keyLock)
         {
-            //Up to 10,000 events per second due to date-time accuracy
-            key = $"{_lastTicks}-{Interlocked.Increment(ref _keyIncrement)}";
-        }
-        else
-        {
-            // A later tick restarts the counter.
-            _keyIncrement = 0;
-            _lastTicks = ticks;
+            // A clock that goes backwards also takes this branch, so keys keep the last seen tick.
+            if (ticks <= _lastTicks)
+            {
+                //Up to 10,000 events per second due to date-time accuracy
+                key = $"{_lastTicks}-{Interlocked.Increment(ref _keyIncrement)}";
+            }
+            else
+            {
+                // A later tick restarts the counter.
+                _keyIncrement = 0;
+                _lastTicks = ticks;
+            }
         }
         return key;
     }
