@@ -24,8 +24,8 @@ namespace Eldatix.TorvaNia.Events.Data.Contexts
             c => new
                 {
                     InternalId = c.Int(nullable: false, identity: true),
-                    DeviceIdentification = c.String(nullable: false),
-                    ItemIdentification = c.String(nullable: false),
+                    DeviceId = c.String(nullable: false),
+                    ItemId = c.String(nullable: false),
                     CustomerId = c.Int(nullable: false),
                     SchemaVersion = c.String(nullable: false, maxLength: 50),
                     OperationIndex = c.Int(nullable: false),
