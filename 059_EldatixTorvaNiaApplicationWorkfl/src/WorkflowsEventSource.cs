@@ -1941,7 +1941,10 @@ namespace Eldatix.TorvaNia.Application.Workflows
                     // that equals the secret is replaced as well. With {"Id":7,"Secret":"abc"} the
                     // logged text becomes {"Id":7,"Secret":"<<Secret hashed>>"}. The marker is
                     // fixed text, and no hash is computed here.
-                    parameter = parameter.Replace(secret, "<<Secret hashed>>");
+                    if (secret.Length > 0)
+                    {
+                        parameter = parameter.Replace(secret, "<<Secret hashed>>");
+                    }
                 }
             }
 
