@@ -153,17 +153,17 @@ namespace TorvaNia.VendingMachines.Adapters.Kardex
 
         public string GetExpectedConfirmedResult(string hostID)
         {
-            return RESPONSECODE_NOERROR + string.Format("|{0}|{1}|{2}", hostID, ADDR, TRAY);
+            return RESPONSECODE_NOERROR + string.Format("|{0}|{1}|{2}|", hostID, ADDR, TRAY);
         }
 
         public string GetExpectedCanceledResult(string hostID)
         {
-            return RESPONSECODE_CANCEL + string.Format("|{0}|{1}|{2}", hostID, ADDR, TRAY);
+            return RESPONSECODE_CANCEL + string.Format("|{0}|{1}|{2}|", hostID, ADDR, TRAY);
         }
 
         public string GetExpectedTimeoutedResult(string hostID)
         {
-            return RESPONSECODE_TIMEOUT + string.Format("|{0}|{1}|{2}", hostID, ADDR, TRAY);
+            return RESPONSECODE_TIMEOUT + string.Format("|{0}|{1}|{2}|", hostID, ADDR, TRAY);
         }
 
         /// <summary>
