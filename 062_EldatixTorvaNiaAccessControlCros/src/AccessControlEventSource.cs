@@ -325,11 +325,11 @@ namespace Eldatix.TorvaNia.AccessControl.Crosscutting
             CannotModifyNonExistentEntity(operation.ToString(), null, entityId);
         }
 
-        [Event(1004, Message = "[{0}] The id of the {1} cannot be changed during update.",
+        [Event(1004, Message = "[Update] The id of the {0} cannot be changed during update.",
             Level = EventLevel.Warning, Task = (EventTask)1, Tags = (EventTags)2)]
         public void CannotModifyEntityIdDuringUpdate(string entity)
         {
-            WriteEvent(1004, Eldatix.TorvaNia.Domain.Model.EventSource.Operation.Update.ToString(), entity);
+            WriteEvent(1004, entity);
         }
 
         /// <summary>
@@ -712,7 +712,7 @@ namespace Eldatix.TorvaNia.AccessControl.Crosscutting
           Level = EventLevel.Warning, Task = (EventTask)1, Tags = (EventTags)8)]
         public void ConsignmentInvoicesAreNotAllowed(string operation, string entity)
         {
-            WriteEvent(1033, operation);
+            WriteEvent(1033, operation, entity);
         }
 
         /// <summary>
