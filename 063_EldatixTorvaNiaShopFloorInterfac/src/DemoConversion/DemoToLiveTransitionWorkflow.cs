@@ -141,9 +141,9 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.DemoConversion
 
             var blobClient = container.Resolve<IBlobClient>();
             var customerView = container.Resolve<ICustomerSettingsViewRepository>();
-            // First() throws InvalidOperationException when the view has no rows, before any blob
-            // is touched.
-            int brandId = customerView.Get().Select(x => x.BrandId).First();
+            // First() throws InvalidOperationException when the view has no rows for this customer,
+            // before any blob is touched.
+            int brandId = customerView.Get().Where(x => x.CustomerId == customerId).Select(x => x.BrandId).First();
 
             // With customerId 42 and brandId 7, the prefixes are "42.", "42-" and "7.42.". The
             // trailing separator keeps customer 420 from matching.
