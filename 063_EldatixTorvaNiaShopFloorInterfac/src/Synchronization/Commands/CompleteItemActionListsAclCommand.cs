@@ -32,8 +32,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
         {
             // Several downloaded entries may share one Id. The lookup keeps them together so each
             // group is matched as a whole against stored entries with that Id.
-            var downloadedAclLists = _aclLists.Invoke().ToLookup(x => x.Id);
-            var listsAclsIds = downloadedAclLists.Select(x => x.Key).ToHashSet(x => x);
+            var downloadedAclLists = _aclLists.Invoke().ToLookup(x => x.Id, StringComparer.OrdinalIgnoreCase);
+            var listsAclsIds = downloadedAclLists.SelectMany(x => x).Select(x => x.Id).ToHashSet(x => x);
             var listsIds = downloadedAclLists.SelectMany(x => x).Select(x => x.ItemActionListId).ToHashSet(x => x);
 
             using (var db = _context.Invoke())
