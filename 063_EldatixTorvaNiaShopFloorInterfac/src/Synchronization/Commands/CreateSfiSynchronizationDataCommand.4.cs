@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
     using Eldatix.TorvaNia.Workflows.Commands;
     using Stock.Administration.Contracts.Queries;
 
-    internal class CreateSfiSynchronizationDataCommand : RetrySuccessorHandlerCommand
+    internal partial class CreateSfiSynchronizationDataCommand : RetrySuccessorHandlerCommand
     {
         /// <summary>
         /// The lists here are only appended to, so running this instance again adds to the previous
@@ -92,8 +92,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                                                                          QueryCode = c.CodeId,
                                                                          IsDefault = c.IsDefault,
                                                                          SortingOrder =
-                                                                             int.Parse(c.Properties.FirstOrDefault(_ => _.Definition.MappedAs == "SortingOrder").Value),
-                                                                         NumericValue = int.Parse(c.Properties.FirstOrDefault(_ => _.Definition.MappedAs == "NumericValue").Value),
+                                                                             c.Properties.Where(_ => _.Definition.MappedAs == "SortingOrder").Select(_ => int.Parse(_.Value)).FirstOrDefault(),
+                                                                         NumericValue = c.Properties.Where(_ => _.Definition.MappedAs == "NumericValue").Select(_ => int.Parse(_.Value)).FirstOrDefault(),
                                                                      }));
 
             var itemAssignments = context.Resolve<QueryItemAssignments>();
@@ -142,7 +142,9 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             var stockUserIds = stockUsers.Select(_ => _.DeviceId).Distinct().ToList();
 
             this.syncData.StockUsers.AddRange(
-                users.Where(_ => stockUserIds.Contains(Int32.Parse(_.InformationFields[Resources.Constants.Users_DeviceId])))
+                users.Where(_ => _.InformationFields.ContainsKey(Resources.Constants.Users_DeviceId)
+                                 && !string.IsNullOrEmpty(_.InformationFields[Resources.Constants.Users_DeviceId])
+                                 && stockUserIds.Contains(Int32.Parse(_.InformationFields[Resources.Constants.Users_DeviceId])))
                     .Select(_ => new DailyUseUserKey
                     {
                         UserName = _.UserName,
