@@ -292,7 +292,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                     {
                         retryItems.Add((entity.ExternalId, entity.Version, entity));
                         entity.ExternalId += $".Id{retryItems.Count}";
-                        entity.Version = itemsCache[entity.InternalId].Version;
+                        entity.Version = itemsCache.TryGetValue(entity.InternalId, out var cachedEntry) ? cachedEntry.Version : entity.Version;
                     }
                     catch (Exception ex) when (ex.IsSqlException())
                     {
