@@ -36,10 +36,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                 try
                 {
                     // Links are captured before they are cleared. The second pass restores them
-                    // from this list, matched by Id.
+                    // from this list, matched by module instance.
                     var connectedModules = receivedModules
                         .Where(i => i.ConnectedModuleId != null)
-                        .Select(i => new {Id = i.Id, ConnectedModuleId = i.ConnectedModuleId, ConnectedModuleInternalId = i.ConnectedModuleInternalId})
+                        .Select(i => new {Module = i, Id = i.Id, ConnectedModuleId = i.ConnectedModuleId, ConnectedModuleInternalId = i.ConnectedModuleInternalId})
                         .ToList();
                     // Clearing every link lets each module be saved in the first pass, even when
                     // its connected module is not stored yet.
@@ -57,7 +57,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                     {
                         // Validate that thread has NOT been cancelled
                         Token.ThrowIfCancellationRequested();
-                        var connectedModule = connectedModules.FirstOrDefault(cm => cm.Id == m.Id);
+                        var connectedModule = connectedModules.FirstOrDefault(cm => ReferenceEquals(cm.Module, m));
                         m.ConnectedModuleId = connectedModule?.ConnectedModuleId;
                         m.ConnectedModuleInternalId = connectedModule?.ConnectedModuleInternalId;
                     });
