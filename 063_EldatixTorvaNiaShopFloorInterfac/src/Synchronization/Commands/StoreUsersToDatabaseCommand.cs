@@ -53,7 +53,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                         // Only the fields needed to detect changes and to keep local state are
                         // read.
                         var query = dbContext.Set<UserView>()
-                            .Select(x => new { x.InternalId, x.Version, x.LastModified, x.LastLoginAttempt, x.InvalidLoginAttempts, x.IsLocked, x.LockedUntil, x.LastPasswordChangedOn, x.ResetPasswordDuringNextLogin, x.Password });
+                            .Select(x => new { x.InternalId, x.Version, x.LastModified, x.IsDeleted, x.LastLoginAttempt, x.InvalidLoginAttempts, x.IsLocked, x.LockedUntil, x.LastPasswordChangedOn, x.ResetPasswordDuringNextLogin, x.Password });
 
                         // Below ContainsQueryLimit, the read is narrowed to the received ids. At
                         // or above it, all local users are loaded instead of building a Contains
@@ -71,6 +71,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                                 InternalId = x.InternalId,
                                 Version = x.Version,
                                 LastModified = x.LastModified,
+                                IsDeleted = x.IsDeleted,
                                 LastLoginAttempt = x.LastLoginAttempt,
                                 InvalidLoginAttempts = x.InvalidLoginAttempts,
                                 IsLocked = x.IsLocked,
