@@ -177,7 +177,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
 						AllStorageModules = (Func<IEnumerable<StorageModule>>)(() => context.StorageModules),
 						ItemCategories = (Func<IEnumerable<ItemCategory>>)(() => context.ItemCategories),
 						Items = (Func<ILifetimeScope, SuccessorHandlerCommand>)(lifetimeScope => new StoreItemsToDatabaseCommand(
-							() => _lifetimeScopeProvider().Resolve<IDailyUseSynchronizationDbContext>(),
+							() => lifetimeScope.Resolve<IDailyUseSynchronizationDbContext>(),
 							() => context.Items.DeletedFirst(),
 							loggingContext,
 							_customerId,
