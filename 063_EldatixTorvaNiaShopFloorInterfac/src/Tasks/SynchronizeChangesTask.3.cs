@@ -149,11 +149,11 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
                         var deviceInfo = dbContext.Set<DeviceInformation>().Single(x => x.DeviceId == _deviceId && !x.IsDeleted);
 
                         // After a push, the SFI checkpoint becomes sfiUpTo and the AP checkpoint
-                        // falls back to apFrom, because apUpTo is still null. After a pull,
-                        // sfiUpTo is null, so the SFI checkpoint is stored as sfiFrom, with the
-                        // overlap already subtracted.
-                        deviceInfo.SfiChangesLastSynchronizedOn = sfiUpTo ?? sfiFrom;
-                        deviceInfo.ApChangesLastSynchronizedOn = apUpTo ?? apFrom;
+                        // keeps its previous value, because apUpTo is still null. After a pull,
+                        // sfiUpTo is null, so the SFI checkpoint keeps its previous value. The
+                        // window start is stored only when there was no previous value.
+                        deviceInfo.SfiChangesLastSynchronizedOn = sfiUpTo ?? sfiLastSynchronizedOn ?? sfiFrom;
+                        deviceInfo.ApChangesLastSynchronizedOn = apUpTo ?? apLastSynchronizedOn ?? apFrom;
                         // Moves only when SFI changes were found, otherwise it keeps its previous
                         // value.
                         deviceInfo.LastSfiChangeOn = sfiUpTo ?? deviceInfo.LastSfiChangeOn;
