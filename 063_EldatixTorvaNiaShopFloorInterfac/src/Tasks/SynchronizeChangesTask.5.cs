@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
                 _resultBuilder.AppendLineWithTime($"Received pick lists: {pickListsSynchronizationDataTransferContext}");
                 _resultBuilder.AppendLineWithTime($"Received thumbnails and images: {imagesDataTransferContext}");
 
-                var utcNow = new DateTimeOffset(domainResponse.UtcNowUnixTimeMilliseconds, TimeSpan.Zero);
+                var utcNow = DateTimeOffset.FromUnixTimeMilliseconds(domainResponse.UtcNowUnixTimeMilliseconds);
                 // When none of the three sections has changes, the method returns before opening a
                 // scope or a database context. The server time is still returned, with a null
                 // device and no structure change.
