@@ -49,7 +49,7 @@ namespace Eldatix.CD.Manager.ModuleScripts
                         {
                             // Quotes at both ends are stripped after substitution. E.g. "'[Path]'"
                             // with Path = C:\x becomes C:\x.
-                            newValue = stringValue.Replace(replacement, newValue).TrimStart('\'', '"').TrimEnd('\'', '"');
+                            newValue = (arg.Value as string)?.Replace(replacement, newValue).TrimStart('\'', '"').TrimEnd('\'', '"');
                         }
 
                         arg.Value = Normalize(newValue);
