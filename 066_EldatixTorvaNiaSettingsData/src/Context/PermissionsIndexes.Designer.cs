@@ -23,7 +23,7 @@ namespace Eldatix.TorvaNia.Settings.Data.Context
 		                group by id, customerid
 		                having count(*) > 1
 	                ) t2
-	                on t1.InternalId <> t2.m and t1.id = t2.id)", false, null);
+	                on t1.InternalId <> t2.m and t1.id = t2.id and t1.customerid = t2.customerid)", false, null);
             this.CreateEntityUniqueIndex("UQ_Settings_AdminPortalPrivileges_BusinessId", "Settings", "AdminPortalPrivileges", null, true);
         }
         
