@@ -90,7 +90,8 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
                 foreach (var dependency in resource.Dependencies)
                 {
                     var applications = _dependencyCache.GetApplications(resource.Id);
-                    _dependencyCache.Update(dependency.Id, resource.DeployMode, applications);
+                    var deployMode = _dependencyCache.GetDeployMode(resource.Id) ?? resource.DeployMode;
+                    _dependencyCache.Update(dependency.Id, deployMode, applications);
                     yield return dependency;
                 }
             }
@@ -305,6 +306,14 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
                         yield return application;
                     }
                 }
+                /// <summary>
+                /// Func to get the deploy mode cached for the package, or null if it is not recorded.
+                /// </summary>
+                public DeployMode? GetDeployMode(string packageId)
+                {
+                    return FindEntry(packageId)?.DeployMode;
+                }
+
                 private DependencyCacheEntry FindEntry(string packageId)
                 {
                     DependencyCacheEntry entry;
