@@ -129,10 +129,11 @@ namespace CD.Manager.Tests
                 Directory.CreateDirectory(packages.PathOf("cache"));
                 var source = new InstallationSourceFactory("BrameNia", settings).CreateInstallationSource(new Uri(packages.Source), new DirectoryInfo(packages.PathOf("cache")), false);
 
-                var exception = Assert.ThrowsAny<Exception>(() => new PackageDownloader(source, settings, false)
+                var exception = Assert.Throws<Eldatix.CD.Manager.Pkg.Downloader.Exceptions.PackageDownloaderException>(() => new PackageDownloader(source, settings, false)
                     .Download(new[] { new Package("Unsigned", new Version(1, 0, 0)) }, CancellationToken.None));
 
-                var errors = exception is AggregateException aggregate ? aggregate.Flatten().InnerExceptions.ToArray() : new[] { exception };
+                Assert.Equal("Failed to download latest package of: Unsigned.", exception.Message);
+                var errors = ((AggregateException)exception.InnerException).Flatten().InnerExceptions;
                 Assert.Contains(errors, x => x is InvalidSignatureException);
             }
         }

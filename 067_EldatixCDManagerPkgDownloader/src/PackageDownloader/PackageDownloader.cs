@@ -58,10 +58,16 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.PackageDownloader
 					cancellationToken.ThrowIfCancellationRequested();
 
 					var downloadTask = DownloadPackageAsync(package, cancellationToken);
-					Task.WaitAll(new[] {downloadTask}, cancellationToken);
+					try
+					{
+						Task.WaitAll(new[] {downloadTask}, cancellationToken);
+					}
+					catch (AggregateException) when (downloadTask.IsFaulted)
+					{
+					}
 					if (downloadTask.IsFaulted)
 					{
-						throw new PackageDownloaderException("Failed to download latest package of: " + downloadTask.Result.Id + ".");
+						throw new PackageDownloaderException("Failed to download latest package of: " + package.Id + ".", downloadTask.Exception);
 					}
 				}
 			}
@@ -70,11 +76,17 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.PackageDownloader
 				// ToList starts every download now; a lazy Select would start a second set of
 				// tasks when FirstOrDefault enumerates it.
 				List<Task<IPackageMetadata>> tasks = packageSet.Select(i => DownloadPackageAsync(i, cancellationToken)).ToList();
-				Task.WaitAll(tasks.Cast<Task>().ToArray(), cancellationToken);
+				try
+				{
+					Task.WaitAll(tasks.Cast<Task>().ToArray(), cancellationToken);
+				}
+				catch (AggregateException) when (tasks.Any(x => x.IsFaulted))
+				{
+				}
 				Task<IPackageMetadata> taskWithException = tasks.FirstOrDefault(x => x.IsFaulted);
 				if (taskWithException != null)
 				{
-					throw new PackageDownloaderException("Failed to download latest package of: " + taskWithException.Result.Id + ".");
+					throw new PackageDownloaderException("Failed to download latest package of: " + packageSet.ElementAt(tasks.IndexOf(taskWithException)).Id + ".", taskWithException.Exception);
 				}
 			}
 
