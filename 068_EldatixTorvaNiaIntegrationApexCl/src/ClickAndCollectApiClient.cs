@@ -115,8 +115,9 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
             var result = (orders?.orders.SelectMany(order =>
                 {
                     // An empty PO means the order was not created by GenerateLockerCodesAsync. A
-                    // non-numeric PO makes int.Parse throw a FormatException.
-                    if (string.IsNullOrEmpty(order.extCustomerPO))
+                    // non-numeric PO is skipped the same way.
+                    int position;
+                    if (!int.TryParse(order.extCustomerPO, out position))
                     {
                         // order that was ordered outside of TorvaNia - do not add to locker codes
                         ApexClientEventSource.Log.FoundOrderOutsideOfTorvaNia(order.deliveryOrderNumber);
@@ -125,13 +126,14 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
                     }
                     return new[]
                     {
-                        new LockerCode { OrderId = order.deliveryOrderNumber, Code = order.deliveryCd, Position = int.Parse(order.extCustomerPO), Priority = DeliveryCodePriority},
-                        new LockerCode { OrderId = order.deliveryOrderNumber, Code = order.pickupCd, Position = int.Parse(order.extCustomerPO), Priority = PickupCodePriority}
+                        new LockerCode { OrderId = order.deliveryOrderNumber, Code = order.deliveryCd, Position = position, Priority = DeliveryCodePriority},
+                        new LockerCode { OrderId = order.deliveryOrderNumber, Code = order.pickupCd, Position = position, Priority = PickupCodePriority}
                     };
                 }) ?? Enumerable.Empty<LockerCode>())
                  .Concat(orders2?.orders.SelectMany(order =>
                  {
-                     if (string.IsNullOrEmpty(order.extCustomerPO))
+                     int position;
+                     if (!int.TryParse(order.extCustomerPO, out position))
                      {
                          // order that was ordered outside of TorvaNia - do not add to locker codes
                          ApexClientEventSource.Log.FoundOrderOutsideOfTorvaNia(order.deliveryOrderNumber);
@@ -140,7 +142,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
                      }
                      return new[]
                      {
-                        new LockerCode { OrderId = order.deliveryOrderNumber, Code = order.pickupCd, Position = int.Parse(order.extCustomerPO), Priority = PickupCodePriority}
+                        new LockerCode { OrderId = order.deliveryOrderNumber, Code = order.pickupCd, Position = position, Priority = PickupCodePriority}
                      };
                  }) ?? Enumerable.Empty<LockerCode>())
             .ToArray();
