@@ -240,8 +240,8 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
 					PositionGroups = x.accessiblePositionGrps?
 					.Select(y => new PositionGroup
 					{
-						Id = y.enclosureId,
-						EnclosureId = y.id,
+						Id = y.id,
+						EnclosureId = y.enclosureId,
 					})
 					.ToArray() ?? new PositionGroup[0],
 				})
