@@ -90,7 +90,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
                                     }
                           };
 
-      var method = $"rules?ruleName={name}&ruleType={RuleType.DISPENSE.ToString()}";
+      var method = $"rules?ruleName={Uri.EscapeDataString(name ?? string.Empty)}&ruleType={RuleType.DISPENSE.ToString()}";
 
       ApexClientEventSource.Log.CallingApiMethod("GET: " + method, null, Token);
 
@@ -192,7 +192,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
                                                                     }
                           };
 
-      var method = $"allocodes/{allocationCodeId}/alloinstances?name={name}";
+      var method = $"allocodes/{allocationCodeId}/alloinstances?name={Uri.EscapeDataString(name ?? string.Empty)}";
 
       ApexClientEventSource.Log.CallingApiMethod("GET: " + method, null, Token);
 
