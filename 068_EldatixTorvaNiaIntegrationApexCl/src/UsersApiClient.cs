@@ -133,7 +133,7 @@ namespace Eldatix.TorvaNia.Integration.Apex.Client
         public async Task RemoveUserFromAllocationInstanceAsync(string siteRuleId, string instanceMemberId)
         {
             var responseModel = new { message = string.Empty };
-            var method = $"/siterules/{siteRuleId}/instancemembers/{instanceMemberId}";
+            var method = $"siterules/{siteRuleId}/instancemembers/{instanceMemberId}";
             ApexClientEventSource.Log.CallingApiMethod($"DELETE: {method}", null, Token);
             var response = await ProcessApiRequestAsync(() => ApiHttpClient.DeleteAsync(method), responseModel).ConfigureAwait(false);
             ApexClientEventSource.Log.GettingResponse(method, response);
