@@ -45,33 +45,33 @@ namespace Eldatix.TorvaNia.Notifications.Client.Administration
             {
                 // The user name comes from the calling thread's principal at the moment of the
                 // call.
-                return GetNotificationAsync($"/ShopFloorNotifications/ForceSynchronization?deviceId={deviceId}&userName={System.Threading.Thread.CurrentPrincipal.GetUserName()}&changesOnly={changesOnly}");
+                return GetNotificationAsync($"/ShopFloorNotifications/ForceSynchronization?deviceId={System.Net.WebUtility.UrlEncode(deviceId)}&userName={System.Net.WebUtility.UrlEncode(System.Threading.Thread.CurrentPrincipal.GetUserName())}&changesOnly={changesOnly}");
             }
 
-            return GetNotificationAsync($"/ShopFloorNotifications/ForceSynchronization?deviceId={deviceId}&userName={System.Threading.Thread.CurrentPrincipal.GetUserName()}&changesOnly={changesOnly}&isCloud={isCloud}");
+            return GetNotificationAsync($"/ShopFloorNotifications/ForceSynchronization?deviceId={System.Net.WebUtility.UrlEncode(deviceId)}&userName={System.Net.WebUtility.UrlEncode(System.Threading.Thread.CurrentPrincipal.GetUserName())}&changesOnly={changesOnly}&isCloud={isCloud}");
         }
 
         public Task NotifySynchronizationChangesAsync(string deviceId, bool isCloud, long syncStart, long syncEnd)
         {
             // Unlike the other calls, this one sends no user name.
-            return GetNotificationAsync($"/ShopFloorNotifications/NotifySynchronizationChanges?deviceId={deviceId}&isCloud={isCloud}&syncStart={syncStart}&syncEnd={syncEnd}");
+            return GetNotificationAsync($"/ShopFloorNotifications/NotifySynchronizationChanges?deviceId={System.Net.WebUtility.UrlEncode(deviceId)}&isCloud={isCloud}&syncStart={syncStart}&syncEnd={syncEnd}");
         }
 
         public Task RequireOnlineConfirmationAsync(string deviceId)
         {
-            return GetNotificationAsync($"/ShopFloorNotifications/RequireOnlineConfirmation?deviceId={deviceId}&userName={System.Threading.Thread.CurrentPrincipal.GetUserName()}");
+            return GetNotificationAsync($"/ShopFloorNotifications/RequireOnlineConfirmation?deviceId={System.Net.WebUtility.UrlEncode(deviceId)}&userName={System.Net.WebUtility.UrlEncode(System.Threading.Thread.CurrentPrincipal.GetUserName())}");
         }
 
         public Task DemoToLiveTransationStartedAsync(object transitionType)
         {
             // transitionType is inserted through its ToString; a null value gives an empty
             // parameter.
-            return GetNotificationAsync($"/ShopFloorNotifications/DemoToLiveTransationStarted?transitionType={transitionType}&userName={System.Threading.Thread.CurrentPrincipal.GetUserName()}");
+            return GetNotificationAsync($"/ShopFloorNotifications/DemoToLiveTransationStarted?transitionType={transitionType}&userName={System.Net.WebUtility.UrlEncode(System.Threading.Thread.CurrentPrincipal.GetUserName())}");
         }
 
         public Task DeleteCustomerStartedAsync(int customerId)
         {
-            return GetNotificationAsync($"/ShopFloorNotifications/DeleteCustomerStarted?customerId={customerId}&userName={System.Threading.Thread.CurrentPrincipal.GetUserName()}");
+            return GetNotificationAsync($"/ShopFloorNotifications/DeleteCustomerStarted?customerId={customerId}&userName={System.Net.WebUtility.UrlEncode(System.Threading.Thread.CurrentPrincipal.GetUserName())}");
         }
     }
 }
