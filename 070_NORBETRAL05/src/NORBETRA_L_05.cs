@@ -213,7 +213,9 @@ namespace NORBETRA_L_05
         {
             // Any reply of four or more bytes stops polling, so the first complete reply is the
             // only one decoded.
+            bool reading = readTimer.Enabled;
             readTimer.Enabled = false;
+            if (!reading) return;
             if (recevedByte.Length > 0)
             {
                 myBool = new Dictionary<int, bool>();

@@ -60,7 +60,9 @@ namespace NORBETRA_L_05
         {
             // Any reply longer than 3 bytes stops polling before it is decoded, so one reply ends
             // one read.
+            bool reading = this.readTimer.Enabled;
             this.readTimer.Enabled = false;
+            if (!reading) return;
             if (recevedByte.Length != 0)
             {
                 this.myBool = new Dictionary<int, bool>();
