@@ -657,6 +657,10 @@ namespace TorvaNia.Installer
                     wasChanged |= ClearErrorMessage(Key_ProxyUser);
                 }
             }
+            else
+            {
+                wasChanged |= ClearErrorMessage(Key_ProxyUser);
+            }
 
             // Checking the portal address against the brand only makes sense once an address is
             // present. An empty address is already reported above under its own key.
@@ -689,7 +693,10 @@ namespace TorvaNia.Installer
                 {
                     // When ValidateCustomer is off, this branch also runs. The customer then
                     // counts as validated without any portal call.
-                    wasChanged |= ClearErrorMessage(Key_CustomerSecret);
+                    if (CommonValidation.IsValueSet(_customerSecret))
+                    {
+                        wasChanged |= ClearErrorMessage(Key_CustomerSecret);
+                    }
                     _isCustomerValidated = true;
                 }
             }
