@@ -115,7 +115,7 @@ namespace Eldatix.CD.Environment
 
                 // Completes on whichever comes first: the host signalling startup, or the host
                 // exiting.
-                return Task.WhenAny(_startedTcs.Task, _stoppedTcs.Task);
+                return Task.WhenAny(_startedTcs.Task, _stoppedTcs.Task).Unwrap();
             }
             catch
             {
@@ -240,7 +240,7 @@ namespace Eldatix.CD.Environment
             _moduleService = new CDEnvironmentOwnerModule(this);
             _moduleService.Register();
 
-            _startedTcs.SetResult(null);
+            _startedTcs.TrySetResult(null);
             Started?.Invoke(this, EventArgs.Empty);
         }
 
