@@ -14,7 +14,7 @@ namespace Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views
 
         public IEnumerable<AuthorizedViewInfo> GetAuthorizedViewInfo()
         {
-            yield return new AuthorizedViewInfo(Id, typeof(Item));
+            yield return new AuthorizedViewInfo(ItemId, typeof(Item));
         }
 
         public int? Version { get; set; }
