@@ -52,7 +52,7 @@ public sealed class ExternalController : Controller
     // the login page with an error token.
     if (!_interactionService.IsValidReturnUrl(data?.ReturnUrl))
     {
-      return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl = data?.ReturnUrl, errorMessage = "ExternalAuthenticationFailed" });
+      return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl = data?.ReturnUrl, errorMessageToken = "ExternalAuthenticationFailed" });
     }
 
     // The tenant and sign-in policy come from the authorization request behind the return address.
@@ -63,7 +63,7 @@ public sealed class ExternalController : Controller
     // Without a policy id there is no external scheme to challenge.
     if (string.IsNullOrEmpty(viewModel?.PolicyId))
     {
-      return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl = data?.ReturnUrl, errorMessage = "ExternalAuthenticationFailed" });
+      return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl = data?.ReturnUrl, errorMessageToken = "ExternalAuthenticationFailed" });
     }
 
     // Disabled service access shows the error page instead of redirecting to the provider.
@@ -99,7 +99,7 @@ public sealed class ExternalController : Controller
 
     if (!_interactionService.IsValidReturnUrl(returnUrl))
     {
-      return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl, errorMessage = "ExternalAuthenticationFailed" });
+      return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl, errorMessageToken = "ExternalAuthenticationFailed" });
     }
 
     string scheme = _identityServerSettings.AzureB2C.PasswordResetPolicyId.ToLower();
@@ -180,11 +180,11 @@ public sealed class ExternalController : Controller
     {
       return SignOut(new AuthenticationProperties()
       {
-        RedirectUri = Url.Action(nameof(AccountController.Login), "Account", new { returnUrl, errromMessage = authenticateResult.Failure.Message })
+        RedirectUri = Url.Action(nameof(AccountController.Login), "Account", new { returnUrl, errorMessageToken = authenticateResult.Failure.Message })
       }, signInPolicy.PolicyId.ToLower());
     }
 
-    return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl, errromMessage = authenticateResult.Failure.Message });
+    return RedirectToAction(nameof(AccountController.Login), "Account", new { returnUrl, errorMessageToken = authenticateResult.Failure.Message });
   }
 
   #region helpers
