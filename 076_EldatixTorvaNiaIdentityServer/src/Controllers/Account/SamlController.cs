@@ -96,7 +96,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Controllers.Account
 			if (customer == null)
 			{
 				_logger.LogWarning("Customer {ShortName} not found in database", ssAuthorizationContext?.Tenant);
-				return null;
+				return View("Error", _viewModelBuilder.GetErrorViewModel("ExternalLoginFailed"));
 			}
 
 			var samlSettings = await _profileService.GetSamlSettingsAsync(customer.ShortName, cancellationToken);
