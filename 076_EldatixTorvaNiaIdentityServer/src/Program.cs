@@ -178,7 +178,7 @@ public class Program
                     Eldatix.TorvaNia.Configuration.LoggingSettings.Instance.TableLogsConnectionString)
                 .CreateLogger("Global")));
 
-        // Show Private Identifiable information (PII)
-        Microsoft.IdentityModel.Logging.IdentityModelEventSource.ShowPII = true;
+        // Hide Private Identifiable information (PII)
+        Microsoft.IdentityModel.Logging.IdentityModelEventSource.ShowPII = false;
     }
 }
