@@ -41,19 +41,20 @@ internal sealed class AdministrationEnvironmentService : IEnvironmentService
 		}
 
 		IIdentitySettings? settings = await SettingsCache.AddOrUpdate(customer.Id,
-			_ => (DateTimeOffset.UtcNow, _applicationApiService.GetSettingsAsync(customer, cancellationToken)),
+			_ => (DateTimeOffset.UtcNow, _applicationApiService.GetSettingsAsync(customer, CancellationToken.None)),
 			(_, oldValue) =>
 			{
-				if (DateTimeOffset.UtcNow - oldValue.Item1 > SettingsCacheValidity)
+				if (DateTimeOffset.UtcNow - oldValue.Item1 > SettingsCacheValidity ||
+					oldValue.Item2.IsFaulted || oldValue.Item2.IsCanceled)
 				{
-					return (DateTimeOffset.UtcNow, _applicationApiService.GetSettingsAsync(customer, cancellationToken));
+					return (DateTimeOffset.UtcNow, _applicationApiService.GetSettingsAsync(customer, CancellationToken.None));
 				}
 
 				_logger.LogDebug("Using cached settings for customer '{ShortName}' valid from '{DateTime}'.",
 					shortName, oldValue.Item1);
 
 				return oldValue;
-			}).Item2;
+			}).Item2.WaitAsync(cancellationToken);
 
 		if (settings == null)
 		{
