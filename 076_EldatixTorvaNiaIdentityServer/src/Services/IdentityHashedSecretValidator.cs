@@ -56,10 +56,11 @@ internal sealed class IdentityHashedSecretValidator : ISecretValidator
             var credential = parsedSecret.Credential?.ToString();
             var form = await _httpContextAccessor.HttpContext.Request.ReadFormAsync();
 
-            // Takes the first acr_values entry containing "tenant:" in any case and splits it on
+            // Takes the first space-separated acr_values value containing "tenant:" in any case and splits it on
             // ':', e.g. "tenant:acme" gives ["tenant", "acme"].
             var requestedCustomerShortName = form.FirstOrDefault(x => x.Key == "acr_values").Value
-                .FirstOrDefault(x => x?.ToLower().Contains("tenant:") ?? false)?.Split(":");
+                .SelectMany(x => x?.Split(' ', StringSplitOptions.RemoveEmptyEntries) ?? Array.Empty<string>())
+                .FirstOrDefault(x => x.ToLower().Contains("tenant:"))?.Split(":");
 
             // With no tenant entry, only the standard check applies.
             if (requestedCustomerShortName != null)
