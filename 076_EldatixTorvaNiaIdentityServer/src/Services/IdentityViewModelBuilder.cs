@@ -154,10 +154,10 @@ abstract class IdentityViewModelBuilder
         viewModel.CustomerShortName = authorizationRequest.Tenant;
 
         var customer = DatabaseService.GetCustomerProfile(authorizationRequest.Tenant);
-        viewModel.CustomerImage = customer.ImageWebData;
-        viewModel.ReturnUrl = ContextService.GetApplicationUrl(Settings.ApplicationUrlPath, customer.ShortName, viewModel.Theme);
+        viewModel.CustomerImage = customer?.ImageWebData;
+        viewModel.ReturnUrl = customer == null ? null : ContextService.GetApplicationUrl(Settings.ApplicationUrlPath, customer.ShortName, viewModel.Theme);
 
-        var cultureInfo = await EnvironmentService.GetCultureInfoAsync(customer.ShortName, null, cancellationToken);
+        var cultureInfo = customer == null ? Constants.DefaultCultureInfo : await EnvironmentService.GetCultureInfoAsync(customer.ShortName, null, cancellationToken);
         viewModel.Translations = GetAllTranslations(cultureInfo);
 
         return viewModel;
