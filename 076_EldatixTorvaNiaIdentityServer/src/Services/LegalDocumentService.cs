@@ -38,10 +38,10 @@ internal sealed class LegalDocumentService : ILegalDocumentService
 
         var fileName = await _storageClient.List(ContainerName, cancellationToken);
 
-        // File names follow brand_region_country_language_publishdate_name. Only names with more
-        // than five underscores are taken. Split is limited to six parts, so any further
+        // File names follow brand_region_country_language_publishdate_name. Only names with at
+        // least five underscores are taken. Split is limited to six parts, so any further
         // underscores stay in the name.
-        var availableDocuments = fileName.Where(x => x.Count(a => a == '_') > 5).Select(x =>
+        var availableDocuments = fileName.Where(x => x.Count(a => a == '_') >= 5).Select(x =>
         {
             var info = x.Split('_', 6);
             return new LegalDocumentInfo
