@@ -66,7 +66,7 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
 
             if (profile != null)
             {
-                var isErpClient = context.Client.ClientId != ErpClient.ClientId;
+                var isErpClient = context.Client.ClientId == ErpClient.ClientId;
                 // Null profile claims start the list empty. The fixed claims below are added after
                 // the profile's own claims.
                 context.IssuedClaims = [.. (profile.Claims ?? [])];
