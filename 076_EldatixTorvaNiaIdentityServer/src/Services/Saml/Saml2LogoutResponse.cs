@@ -20,8 +20,8 @@ namespace Eldatix.TorvaNia.IdentityServer.Services.Saml
         // whether the SAMLResponse is succeded
         public bool IsSucceded()
         {
-            XmlNodeList statusNode = _xml.SelectNodes("//samlp:Status", _namespaceManager);
-            string statusCode = statusNode[0].FirstChild.Attributes["Value"].Value;
+            XmlNodeList statusNode = _xml.SelectNodes("//samlp:Status/samlp:StatusCode", _namespaceManager);
+            string statusCode = statusNode[0].Attributes["Value"].Value;
             return statusCode.ToLower().Contains("saml:2.0:status:success");
         }
 
