@@ -102,7 +102,7 @@ namespace Eldatix.CD.Manager.SelfUpdater
             DirectoryHelper.EnsureDirectoryExists(_newVersionFolder, true);              // where we extract new version
 
             SelfUpdaterEventSource.Logger.LogUpdateFolder($"Tmp install: {_tmpVersionFolder}");
-            DirectoryHelper.EnsureDirectoryExists(_newVersionFolder, true);              // where we install new version in order to preserve files/folders
+            DirectoryHelper.EnsureDirectoryExists(_tmpVersionFolder, true);              // where we install new version in order to preserve files/folders
 
             SelfUpdaterEventSource.Logger.DownloadingPackage($"Downloading {package.Id} v{package.Version} from {_source}");
             _installationSource.DownloadPackageAsync(package.FileName, package.FileSize, CancellationToken.None).Wait();
