@@ -29,10 +29,10 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
         public List<decimal> Speed { get; private set; }
 
         /// <summary>
-        /// Captured from the UI culture when the instance is created. TreetDecimal rewrites '.' or
+        /// Captured from the current culture when the instance is created. TreetDecimal rewrites '.' or
         /// ',' in the reply to this separator before decimal.Parse.
         /// </summary>
-        private string _decimalSep = CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+        private string _decimalSep = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
         public ASK200StatusRec()
         {
