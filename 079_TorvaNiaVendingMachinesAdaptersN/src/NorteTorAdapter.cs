@@ -33,7 +33,8 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
         private bool _cancelOpenDoorRequested = false;
         private bool _cancelOpenRoloRequested = false;
         /// <summary>
-        /// Serializes Lock, MassDispenseSimple, OpenDoorsInternal, RescanGroup and
+        /// Serializes Lock, MassDispenseSimple, OpenDoorsInternal, OpenRoloInternal,
+        /// LocationChangeLightStatus, GetCurrentState, RescanGroup and
         /// RescanConfiguration against each other.
         /// </summary>
         private object _syncRoot = new object();
@@ -109,7 +110,7 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
             // address or box. An empty address or a box number of zero or less in the request
             // matches anything.
             if (string.IsNullOrWhiteSpace(IPAddress) ||
-                ((!string.IsNullOrWhiteSpace(request.IPAddress) && (IPAddress != request.IPAddress))
+                ((!string.IsNullOrWhiteSpace(request.IPAddress) && (IPAddress != NetHelper.GetIPAddress(request.IPAddress) || TCPPortNo != (NetHelper.GetPortNo(request.IPAddress) ?? NorteTorSettings.Instance.PortNo)))
                     || ((request.BoxNumber > 0) && (request.BoxNumber != BoxNo))))
             {
                 return false;
@@ -706,6 +707,7 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
 
             #endregion
 
+            lock (_syncRoot)
             try
             {
                 if (TCPConnect())
@@ -808,6 +810,7 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
 
             #endregion
 
+            lock (_syncRoot)
             try
             {
                 if (TCPConnect())
@@ -1238,9 +1241,19 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
         {
             string response = string.Empty;
             // Returns an empty string when no address is set or the connection fails.
-            if (TCPConnect())
+            lock (_syncRoot)
             {
-                response = _tcp.Send(_commandBuilder.CommandSTATE());
+                try
+                {
+                    if (TCPConnect())
+                    {
+                        response = _tcp.Send(_commandBuilder.CommandSTATE());
+                    }
+                }
+                finally
+                {
+                    TCPDispose();
+                }
             }
 
             return response;
