@@ -23,7 +23,7 @@ namespace WELTEDEX.Presentation.UI.Utility
 			var iconFile = currentAssembly.GetManifestResourceNames().Single(x=>x.EndsWith(icon,System.StringComparison.InvariantCultureIgnoreCase));
 			using(var imageStream = currentAssembly.GetManifestResourceStream(iconFile))
 			{
-				return BitmapFrame.Create(imageStream);
+				return BitmapFrame.Create(imageStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 			}
 		}
 	}
