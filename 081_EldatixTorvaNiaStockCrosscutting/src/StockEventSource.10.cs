@@ -171,13 +171,13 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         }
 
         /// <summary>
-        /// The Operation argument is written as its ToString() text, so the payload holds the name
-        /// and not a numeric value.
+        /// The Operation argument is written as the enum itself, so the payload holds its numeric
+        /// value as declared in the manifest.
         /// </summary>
         [Event(1443, Message = "[{0}] Invalid quantity '{1}' getting item locations for restock", Level = EventLevel.Warning, Task = Tasks.StockOperations)]
         public void InvalidQuantityOnItemLocationsForRestock(Operation operation, int quantity)
         {
-            WriteEvent(1443, operation.ToString(), quantity);
+            WriteEvent(1443, operation, quantity);
         }
 
         /// <summary>
