@@ -72,8 +72,8 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
 
         public void RescanConfiguration(short cabinetId)
         {
-            // Drops the layout of every cabinet, then adds back only what is found in cabinetId.
-            _drawers.Clear();
+            // Drops the layout of cabinetId only, then adds back what is found in it.
+            _drawers.RemoveAll(x => x.CabinetId == cabinetId);
             _drawers.AddRange(DiscoverDrawers(cabinetId));
         }
 
