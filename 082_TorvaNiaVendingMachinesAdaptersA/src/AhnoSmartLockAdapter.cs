@@ -22,6 +22,7 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
         /// </summary>
         internal static readonly Dictionary<short, ICommunication> _comms = new Dictionary<short, ICommunication>();
         private CancellationTokenSource _cts;
+        private CancellationTokenSource _pollCts;
         private readonly object _generalSync = new object();
         /// <summary>
         /// Compartments that are unlocked and waiting to close. Shown code adds and removes entries
@@ -369,10 +370,13 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
 
         private void CheckMachineState()
         {
-            // Polls every 500 ms under the port lock, for as long as the process runs.
+            // Polls every 500 ms under the port lock, until the adapter is initialized again or disposed.
+            _pollCts?.Cancel();
+            _pollCts = new CancellationTokenSource();
+            var pollToken = _pollCts.Token;
             Task.Run(async () =>
             {
-                while (true)
+                while (!pollToken.IsCancellationRequested)
                 {
                     lock (Sync)
                     {
@@ -520,6 +524,7 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
 
         public override void Dispose()
         {
+            _pollCts?.Cancel();
             _cts?.Dispose();
         }
 

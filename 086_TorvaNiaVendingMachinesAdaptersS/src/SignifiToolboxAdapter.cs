@@ -27,6 +27,7 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 		private short _comPortNo = -1;
 		private ItemLocationInfoEx _locationInfo;
 		private CancellationTokenSource _cts;
+		private CancellationTokenSource _pollCts;
 		private SignifiToolbox _toolbox;
 
 		/// <summary>
@@ -849,11 +850,14 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 
 		private void CheckMachineState()
 		{
-			// Runs for the adapter's lifetime. Each 500 ms check takes Sync, so it waits while an
-			// unlock holds the lock.
+			// Runs until the adapter is initialized again or disposed. Each 500 ms check takes Sync,
+			// so it waits while an unlock holds the lock.
+			_pollCts?.Cancel();
+			_pollCts = new CancellationTokenSource();
+			var pollToken = _pollCts.Token;
 			Task.Run(async () =>
 			{
-				while (true)
+				while (!pollToken.IsCancellationRequested)
 				{
 					lock (Sync)
 					{
@@ -915,6 +919,7 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 
 		public override void Dispose()
 		{
+			_pollCts?.Cancel();
 			_cts?.Dispose();
 			_toolbox.Close();
 		}
