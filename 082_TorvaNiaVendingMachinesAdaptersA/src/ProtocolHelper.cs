@@ -32,6 +32,10 @@ namespace TorvaNia.VendingMachines.Adapters.AhnoSmartLock
             // Data length is length minus 8: a 9-byte frame carries one data byte, which starts at
             // offset 7.
             int dataFieldLength = length - ProtocolConfig.StartBytes.Length - 1 /* Length */ - 1 /* Position */ - 1 /* Check Sum */ - 1;
+            if (dataFieldLength < 0)
+            {
+                return new FrameParseResult { IsValid = false, ErrorMessage = "Frame length mismatch" };
+            }
             var dataField = new byte[dataFieldLength];
             Array.Copy(frame, 7, dataField, 0, dataFieldLength);
 
