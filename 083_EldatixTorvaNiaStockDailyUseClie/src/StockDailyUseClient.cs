@@ -354,7 +354,11 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
             {
                 boundClient = boundClient.Filter($"Address eq '{EscapeODataValue(location["Address"].ToString())}'");
             }
-            // Y and Z are written without quotes, as OData numeric literals.
+            // X, Y and Z are written without quotes, as OData numeric literals.
+            if (location.ContainsKey("X"))
+            {
+                boundClient = boundClient.Filter($"X eq {location["X"]}");
+            }
             if (location.ContainsKey("Y"))
             {
                 boundClient = boundClient.Filter($"Y eq {location["Y"]}");
@@ -425,7 +429,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
 
             var filter = new StringBuilder($"(DeviceId eq '{EscapeODataValue(deviceId)}') and (Id eq '{EscapeODataValue(storageDeviceId)}')");
 
-            return (await _sfiClient.Client.For("StorageDeviceViews").Filter(filter.ToString()).FindEntryAsync().ConfigureAwait(false))["Name"]?.ToString();
+            return (await _sfiClient.Client.For("StorageDeviceViews").Filter(filter.ToString()).FindEntryAsync().ConfigureAwait(false))?["Name"]?.ToString();
         }
 
         public async Task<IEnumerable<StorageDeviceInformation>> GetStorageDevicesAsync(string deviceId, int? adapterType = null, string storageDeviceId = null)
@@ -563,8 +567,9 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
 
                 case VendingAdapterType.NorteTor:
                 case VendingAdapterType.Lantario_TB300:
-                    result["Y"] = int.Parse(hardwareLocation.Substring(0, 2));
-                    result["Z"] = int.Parse(hardwareLocation.Substring(2, 2));
+                    // "05-12" gives X 5 and Z 12, the text written for these adapters.
+                    result["X"] = int.Parse(hardwareLocation.Substring(0, 2));
+                    result["Z"] = int.Parse(hardwareLocation.Substring(3, 2));
                     break;
 
                 case VendingAdapterType.Lantario:
@@ -669,6 +674,14 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
                     // writes as Address.
                     var ahnoParts = hardwareLocation.Split('-');
                     result["Address"] = int.Parse(ahnoParts[1]);
+                    break;
+
+                case VendingAdapterType.ModulaLift:
+                    // The lookup uses the Address from locationInformation.
+                    break;
+
+                case VendingAdapterType.MphAvc100:
+                    result["Z"] = int.Parse(hardwareLocation);
                     break;
 
                 default:
