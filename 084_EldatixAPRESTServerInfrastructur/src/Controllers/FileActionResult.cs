@@ -39,12 +39,13 @@ namespace Eldatix.AP.RESTServer.Infrastructure.CDStorage.Controllers
         {
             // A null stream from the callback becomes a bare 404 with no file name, version tag or
             // content type.
-            if (_getFile() == null)
+            var file = _getFile();
+            if (file == null)
             {
                 return Task.FromResult(new HttpResponseMessage(HttpStatusCode.NotFound));
             }
 
-            var response = new HttpResponseMessage { Content = new StreamContent(_getFile()) };
+            var response = new HttpResponseMessage { Content = new StreamContent(file) };
             response.Content.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment") { FileName = _fileName };
 
             // A null or empty tag leaves the ETag header off. Otherwise the value goes through
