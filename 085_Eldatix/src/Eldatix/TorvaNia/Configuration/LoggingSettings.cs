@@ -10,7 +10,13 @@ namespace Eldatix.TorvaNia.Configuration
 
         public static LoggingSettings Instance => _settings.Get();
 
-        public event EventHandler LoggingSettingsReloaded;
+        private static EventHandler _loggingSettingsReloaded;
+
+        public event EventHandler LoggingSettingsReloaded
+        {
+            add { _loggingSettingsReloaded += value; }
+            remove { _loggingSettingsReloaded -= value; }
+        }
 
         /// <summary>
         /// Binds from a SourceLevels name and stays Warning when absent.
@@ -27,12 +33,12 @@ namespace Eldatix.TorvaNia.Configuration
         public int? RemoveObsoleteFilesThresholdInDays { get; set; }
 
         /// <summary>
-        /// Runs on each freshly bound instance, before Reloaded fires. The event reaches only
-        /// handlers attached to that new instance, not to earlier ones.
+        /// Runs on each freshly bound instance, before Reloaded fires. The event reaches
+        /// handlers attached through any instance, including earlier ones.
         /// </summary>
         public override void Init()
         {
-            LoggingSettingsReloaded?.Invoke(this, EventArgs.Empty);
+            _loggingSettingsReloaded?.Invoke(this, EventArgs.Empty);
         }
     }
 }
