@@ -48,6 +48,28 @@ namespace CD.Manager.Tests
         }
 
         [Fact]
+        public void AdveonBackupWithDirectoryEntries_IsConverted()
+        {
+            using (var packages = new TestPackages())
+            {
+                var backup = packages.PathOf("adveon.zip");
+                using (var zip = ZipFile.Open(backup, ZipArchiveMode.Create))
+                {
+                    zip.CreateEntry("Adveon.Server.Role/");
+                    TestPackages.Write(zip, "Adveon.Server.Role/Adveon.bak", "tool library");
+                    TestPackages.Write(zip, "Adveon.Server.Role/Documents/part.txt", "document");
+                }
+
+                using (var zip = ZipFile.OpenRead(new BackupConverter().Convert(backup)))
+                {
+                    var names = zip.Entries.Select(x => x.FullName.Replace('\\', '/')).ToList();
+                    Assert.Contains("ToolLibrary.bak", names);
+                    Assert.Contains("Adveon.Server.Role/Documents/part.txt", names);
+                }
+            }
+        }
+
+        [Fact]
         public void BackupOfAnotherVersion_IsNotSupported()
         {
             using (var packages = new TestPackages())

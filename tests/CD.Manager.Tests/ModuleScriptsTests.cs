@@ -63,5 +63,34 @@ namespace CD.Manager.Tests
                 Assert.Equal("Prereq.ps1", manifest.EntryPoints.Single(x => x.Type == ScriptType.PrereqInstall).ExeHost.Program);
             }
         }
+
+        [Fact]
+        public void TextElementWithAttribute_IsReadIntoItsEntryPoint()
+        {
+            var manifest = ManifestFactory.FromStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(
+                Manifest.Replace("<Program>Install.ps1</Program>", "<Program Type=\"PowerShell\">Install.ps1</Program>"))));
+
+            var install = manifest.EntryPoints.Single(x => x.Type == ScriptType.Install);
+            Assert.Equal("Install.ps1", install.ExeHost.Program);
+            Assert.Equal(2, install.ExeHost.Arguments.Count);
+            Assert.Equal("Prereq.ps1", manifest.EntryPoints.Single(x => x.Type == ScriptType.PrereqInstall).ExeHost.Program);
+        }
+
+        [Fact]
+        public void UninstallExecutorInTempFolder_KeepsDeployedPackageRoot()
+        {
+            using (var packages = new TestPackages())
+            {
+                var packageRoot = Path.Combine(packages.PathOf("ModuleA"), "PackageRoot");
+                Directory.CreateDirectory(packageRoot);
+                File.WriteAllText(Path.Combine(packageRoot, "modulemanifest.xml"), Manifest);
+
+                var executor = new Eldatix.CD.Manager.Common.ScriptExecutor.ModuleScriptsExecutor(true, ScriptType.Uninstall, new IArgument[0],
+                    new Eldatix.CD.Manager.Common.ScriptExecutor.ModuleScriptsExecutor.ModuleEntry("ModuleA", packages.Root));
+
+                Assert.Equal(0, executor.Execute());
+                Assert.True(File.Exists(Path.Combine(packageRoot, "modulemanifest.xml")));
+            }
+        }
     }
 }

@@ -70,6 +70,26 @@ namespace CD.Manager.Tests
         }
 
         [Fact]
+        public void DependencyWalker_DeploysTheDependenciesOfAnAdditionalPackageAsModules_OnceAModuleNeedsIt()
+        {
+            using (var packages = new TestPackages())
+            {
+                packages.Add("App", "1.0.0", "<dependency id=\"Mid\" version=\"[1.0.0]\" />", "modulemanifest.xml");
+                packages.Add("Mid", "1.0.0", "<dependency id=\"Leaf\" version=\"[1.0,)\" />", "modulemanifest.xml");
+                packages.Add("Leaf", "1.0.0", manifest: "modulemanifest.xml");
+                Directory.CreateDirectory(packages.PathOf("installed"));
+                var source = new InstallationSourceFactory("BrameNia").CreateInstallationSource(new Uri(packages.Source), new DirectoryInfo(packages.PathOf("cache")), false);
+                var locator = PackageLocatorFactory.Default.Get(source, PackageRepository.FromLocalPath(packages.PathOf("installed")), false);
+
+                var result = new PackageDependencyWalker(locator, new ClientConfiguration())
+                    .Walk(new[] { PackageFactory.Default.Create("App", new Version(1, 0, 0)) }, new[] { PackageFactory.Default.Create("Mid", new Version(1, 0, 0)) }, false);
+
+                Assert.True(result.Success);
+                Assert.Equal(new[] { "App", "Leaf", "Mid" }, result.Resources.Select(x => x.Id).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
         public void Verificator_AcceptsOnlyUnalteredPackagesSignedWithItsKey()
         {
             using (var packages = new TestPackages())

@@ -98,6 +98,17 @@ public sealed class JobTests
     }
 
     [Fact]
+    public async Task SamlLoginCallback_ForATenantWithoutACustomer_ShowsTheErrorPage()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        var returnUrl = Helpers.AuthorizeUrl(_server.Admin, "admin_portal", "admin_portal_api", "adminportal").Replace("tenant%3Aacme", "tenant%3Anobody");
+        using var page = await client.GetAsync(_server.Admin + "/Saml/LoginCallback?returnUrl=" + Uri.EscapeDataString(returnUrl));
+        var html = await page.Content.ReadAsStringAsync();
+        Assert.True(page.StatusCode == HttpStatusCode.OK, html + _server.Output);
+        Assert.Contains("data-token=\"ExternalLoginFailed\"", html);
+    }
+
+    [Fact]
     public async Task LoginAndLogoutPages_SignInOnceWithAWrongPasswordThenSignInAndOut()
     {
         using var client = IdentityServerFixture.NewClient();

@@ -69,6 +69,16 @@ public class PagesTests
     }
 
     [Fact]
+    public async Task NewsFeedShowsAFeedWithoutDescriptions()
+    {
+        var address = Uri.EscapeDataString(_fixture.FakesUri + "/plain-feed.xml");
+        var html = await _fixture.Client.GetStringAsync($"{_fixture.AppUri}/c1/NewsFeed/Index?IsEnabled=true&Address={address}&DateTimeFormat=d");
+
+        Assert.Contains("<title>Plant notes</title>", html);
+        Assert.Contains(">Shift change</a>", html);
+    }
+
+    [Fact]
     public async Task NewsFeedTellsWhenTheFeedIsOffOrMissingAndRefusesIncompleteSettings()
     {
         async Task<string> Title(string query)

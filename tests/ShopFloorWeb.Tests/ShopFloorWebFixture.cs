@@ -47,6 +47,7 @@ public sealed class ShopFloorWebFixture : IAsyncLifetime
         }));
         _fakes.MapGet("/shopfloorinterfaceidentity/.well-known/openid-configuration/jwks", () => Results.Json(new { keys = Array.Empty<object>() }));
         _fakes.MapGet("/feed.xml", () => Results.Text(Feed, "application/rss+xml"));
+        _fakes.MapGet("/plain-feed.xml", () => Results.Text(PlainFeed, "application/rss+xml"));
         _fakes.Map("/{**path}", Backend);
         await _fakes.StartAsync();
 
@@ -131,6 +132,19 @@ public sealed class ShopFloorWebFixture : IAsyncLifetime
               <pubDate>Mon, 07 Dec 2026 08:00:00 GMT</pubDate>
               <author>ann@example.com</author>
               <link>http://127.0.0.1/news/1</link>
+            </item>
+          </channel>
+        </rss>
+        """;
+
+    private const string PlainFeed = """
+        <?xml version="1.0" encoding="utf-8"?>
+        <rss version="2.0">
+          <channel>
+            <title>Plant notes</title>
+            <item>
+              <title>Shift change</title>
+              <link>http://127.0.0.1/notes/1</link>
             </item>
           </channel>
         </rss>

@@ -98,6 +98,25 @@ namespace Stock.Tests
         }
 
         [Fact]
+        public void Migrations_create_a_table_or_column_before_what_needs_it_and_drop_an_index_before_its_column()
+        {
+            var cases = new (DbMigration Migration, bool Up, string First, string Then)[]
+            {
+                (new TranslationEntryIdentityRemovedFromSfi(), true, "CREATE TABLE [Stock].[TranslationEntry]", "REFERENCES [Stock].[TranslationEntry]"),
+                (new TranslationEntryIdentityRemovedFromSfi(), false, "CREATE TABLE [Stock].[TranslationEntry]", "REFERENCES [Stock].[TranslationEntry]"),
+                (new RemovedInternalIdsFromPicks_ChangedToBusiness(), false, "ADD [PickInternalId]", "([PickInternalId])"),
+                (new ExternalIdAddedToItem(), false, "DROP INDEX [UQ_Item_ExternalId]", "DROP COLUMN [ExternalId]"),
+            };
+            var generator = new NonClusteredPrimaryKeySqlMigrationSqlGenerator();
+            foreach (var c in cases)
+            {
+                var sql = generator.Generate(Operations(c.Migration, c.Up), "2008").Select(x => x.Sql).ToList();
+                var first = sql.FindIndex(x => x.Contains(c.First));
+                Assert.True(first >= 0 && first < sql.FindIndex(x => x.Contains(c.Then)), $"{c.Migration.GetType().Name} {(c.Up ? "Up" : "Down")}: {c.Then}");
+            }
+        }
+
+        [Fact]
         public void Model_of_the_maps_builds_for_sql_server_in_the_stock_schema()
         {
             var builder = new DbModelBuilder();

@@ -4,6 +4,7 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Administration;
+using Eldatix.TorvaNia.Stock.Administration.Client.Extensions;
 using Eldatix.TorvaNia.Stock.Contracts.Model;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
@@ -118,6 +119,22 @@ namespace Stock.Tests
             var line = Assert.Single(sheet.InventoryItems);
             Assert.Equal(("K", true, "N1", 4, "SD-Mod-Loc"), (sheet.Id, sheet.IsOpenStorageDevice, line.Id, line.ExpectedQuantity, line.StockLocation));
             Assert.Equal(4, open.ExpectedQuantity);
+        }
+
+        [Fact]
+        public void CustomFieldValuesOfTheAdministrationAreReadWhateverTheirType()
+        {
+            var item = new Dictionary<string, object>
+            {
+                ["CustomFieldValues"] = new List<object>
+                {
+                    new Dictionary<string, object> { ["Value"] = 12L },
+                    new Dictionary<string, object> { ["Value"] = 2.5m },
+                    new Dictionary<string, object> { ["Value"] = new System.DateTime(2026, 12, 7, 8, 0, 0, System.DateTimeKind.Utc) }
+                }
+            };
+
+            Assert.Equal(new[] { "12", "2.5", "2026-12-07T08:00:00.0000000Z" }, item.AsCustomFieldValues("CustomFieldValues").Select(x => x.Value));
         }
     }
 }

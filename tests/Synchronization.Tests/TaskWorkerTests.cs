@@ -72,6 +72,20 @@ namespace Synchronization.Tests
         }
 
         [Fact]
+        public async Task CustomerTaskWithAnEmptySecretRuns()
+        {
+            var cleanedUp = new TaskCompletionSource<bool>();
+            var id = _tasks.CreateTask("AddCustomer", "{\"Id\":7,\"Secret\":\"\"}", "anna", 7);
+            using (var stop = new CancellationTokenSource())
+            {
+                await Worker("AddCustomer", entry => new Job(entry, () => WorkflowTaskResult.Successful("added"), cleanedUp)).RunAsync(stop.Token);
+
+                Assert.Equal("added", WaitFor(id, x => x.Status == TaskStatus.Completed || x.Status == TaskStatus.Exception).Result);
+                stop.Cancel();
+            }
+        }
+
+        [Fact]
         public async Task FailedTaskIsMarkedAndStillCleanedUp()
         {
             var cleanedUp = new TaskCompletionSource<bool>();

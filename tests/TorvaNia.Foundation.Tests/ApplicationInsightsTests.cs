@@ -77,5 +77,27 @@ namespace TorvaNia.Foundation.Tests
             Assert.Equal("anna", ok.Properties["x-selvovel-user_name"]);
             Assert.False(requests.Single(x => x.ResponseCode == "404").Success);
         }
+
+        [Fact]
+        public void OwinMiddlewareRecordsARequestThatThrowsAsFailed()
+        {
+            TestSettings.Use("{ \"ApplicationInsights\": { \"Key\": \"00000000-0000-0000-0000-000000000001\", \"TrackIncomingRequests\": true } }");
+            var channel = new CapturingChannel();
+            TelemetryConfiguration.Active.TelemetryChannel = channel;
+
+            var url = $"http://127.0.0.1:{FreePort()}/";
+            using (WebApp.Start(url, app =>
+            {
+                app.UseApplicationInsights();
+                // Throws while the response status code is still the default 200.
+                app.Run(context => throw new InvalidOperationException("broken"));
+            }))
+            using (var client = new HttpClient())
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, client.GetAsync(url + "broken").Result.StatusCode);
+            }
+
+            Assert.False(channel.Items.OfType<RequestTelemetry>().Single().Success);
+        }
     }
 }

@@ -245,6 +245,27 @@ namespace VendingAdapters.Tests
         });
 
         [Fact(Timeout = 30000)]
+        public Task PickMany_ThatFailsToDispense_LeavesTheLocationFree() => Task.Run(() =>
+        {
+            var adapter = InitializedAdapter();
+            Assert.False(adapter.PickMany(Pick(43)));
+
+            _apex.AddAllocationInstance("code-1", "inst-43", "7_3-43");
+            Assert.True(adapter.PickMany(Pick(43)));
+        });
+
+        [Fact(Timeout = 30000)]
+        public Task PickMany_RefusesTwoLocations() => Task.Run(() =>
+        {
+            var adapter = InitializedAdapter();
+            var pick = Pick(42);
+            pick.PickLocations = pick.PickLocations.Concat(Pick(41).PickLocations).ToArray();
+
+            Assert.Throws<Exception>(() => adapter.PickMany(pick));
+            Assert.Empty(_apex.Users);
+        });
+
+        [Fact(Timeout = 30000)]
         public Task Initialize_FailsWithoutADispenseRuleForTemporaryUsers_AndIsTriedAgain() => Task.Run(() =>
         {
             _adapter = new ApexNonRoboticAdapter();

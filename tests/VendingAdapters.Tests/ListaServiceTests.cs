@@ -108,6 +108,29 @@ namespace VendingAdapters.Tests
         });
 
         [Fact(Timeout = 60000)]
+        public Task Lista2023_DrawerClosedBeforeTheCompartmentOpened_IsUnlockedAgainAndRelockedOnceOpen() => Task.Run(async () =>
+        {
+            var cabinet = new LecCabinet("127.0.0.1", 11576).AddDrawer(1, 4).AddDrawer(2, 6);
+            LECLibraryFacade.StandIn = cabinet;
+            var vending = new ServiceHarness("S-Lista2023-Reopen", "Lista2023", ipAddress: "127.0.0.1:11576");
+            var modules = new[] { new StorageModuleInfo { Id = "1", IsControlled = false, LocationsCount = 4 }, new StorageModuleInfo { Id = "2", IsControlled = false, LocationsCount = 6 } };
+            await vending.Service.InitializeAsync(vending.Device, 0, "127.0.0.1:11576", "SN1", 1, (int)AdapterType.Lista2023, modules, InitializeReason.Unspecified);
+            vending.Service.PickMany(0, new[] { ServiceHarness.Location("2-3") }, (int)AdapterType.Lista2023, DeviceType.LocationControlled, vending.Device, true, "Pick");
+            Assert.True(ServiceHarness.WaitUntil(() => !cabinet.IsDrawerLocked(2)));
+            Assert.True(cabinet.OpenDrawer(2));
+            Assert.True(vending.WaitFor(EventType.UnlockedEvent, 20000));
+
+            // Closed before the compartment was opened, the drawer is unlocked again and locked once open.
+            Assert.True(cabinet.CloseDrawer(2));
+            Assert.True(ServiceHarness.WaitUntil(() => !cabinet.IsDrawerLocked(2)));
+            Assert.True(cabinet.OpenDrawer(2));
+            Assert.True(ServiceHarness.WaitUntil(() => cabinet.IsDrawerLocked(2)));
+            Assert.True(cabinet.OpenCompartment(2, 3));
+            Assert.True(cabinet.CloseCompartment(2, 3));
+            Assert.True(vending.WaitFor(EventType.LocationEmptiedEvent));
+        });
+
+        [Fact(Timeout = 60000)]
         public Task Lista2023_Rescan_DiscoversDrawersAndReportsTheNewConfiguration() => Task.Run(async () =>
         {
             LECLibraryFacade.StandIn = new LecCabinet("127.0.0.1", 11575).AddDrawer(1, 4, led1: 1, leds: 8).AddDrawer(2, 0, led1: 9, leds: 8);

@@ -44,6 +44,10 @@ namespace VendingMachines.Tests
             Assert.Throws<InvalidOperationException>(() => Telegram.Parse("*G2301:0071$V XA$001$ER=0&L=8&E=1$"));
             Assert.Throws<ParserException>(() => Telegram.Parse("*G2301:0071$V XA$001$ER=0&L=7&E=1"));
             Assert.Throws<ParserException>(() => Telegram.Parse("*G9999:0071$V XA$001$ER=0&L=7&E=1$"));
+
+            // A reply read in parts is not complete yet, so the reader waits for the rest.
+            Assert.False(new TelegramBuilder().IsComplete("*G2301:0071$V XA$001$"));
+            Assert.True(new TelegramBuilder().IsComplete("*G2301:0071$V XA$001$ER=0&L=7&E=1$\r\n"));
         }
 
         [Fact]
@@ -60,6 +64,8 @@ namespace VendingMachines.Tests
             Assert.True(builder.IsCancelResponse(replies, builder.GetExpectedCanceledResult("0007")));
             Assert.True(builder.IsErrorResponse(replies));
             Assert.False(builder.IsErrorResponse(new[] { "203|0007|A1|4|" }));
+            // Tray 41's confirmation is not tray 4's.
+            Assert.False(builder.IsConfirmResponse(new[] { "0|0007|A1|41|0|" }, builder.GetExpectedConfirmedResult("0007")));
         }
 
         [Fact]
