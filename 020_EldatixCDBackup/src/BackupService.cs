@@ -241,6 +241,7 @@ namespace Eldatix.CD.Backup
                 cn.Open();
 
                 var fileListRows = new List<string>();
+                var fileListParameters = new List<SqlParameter>();
                 using (var fileListCmd = new SqlCommand("RESTORE FILELISTONLY FROM DISK = @path", cn))
                 {
                     fileListCmd.Parameters.AddWithValue("@path", backupFilePath);
@@ -249,7 +250,10 @@ namespace Eldatix.CD.Backup
                     {
                         while (reader.Read())
                         {
-                            fileListRows.Add($"INSERT INTO @Table (LogicalName, [Type]) VALUES (N'{Convert.ToString(reader["LogicalName"]).Replace("'", "''")}', '{Convert.ToString(reader["Type"]).Replace("'", "''")}')");
+                            var row = fileListRows.Count;
+                            fileListRows.Add($"INSERT INTO @Table (LogicalName, [Type]) VALUES (@logicalName{row}, @type{row})");
+                            fileListParameters.Add(new SqlParameter($"@logicalName{row}", Convert.ToString(reader["LogicalName"])));
+                            fileListParameters.Add(new SqlParameter($"@type{row}", Convert.ToString(reader["Type"])));
                         }
                     }
                 }
@@ -531,7 +535,7 @@ END CATCH
 ";
                 // Order matters: restore, grant, post-restore settings, then index rebuild. All
                 // run on one connection with the 20-minute timeout.
-                ExecuteSql(restoreDbScript, cn);
+                ExecuteSql(restoreDbScript, cn, fileListParameters.ToArray());
                 ExecuteSql(grantPermissionScript, cn);
                 ExecuteSql(postScript, cn);
                 ExecuteSql(indexesOptimizationScript, cn);
@@ -545,10 +549,11 @@ END CATCH
             return builder.ToString();
         }
 
-        private void ExecuteSql(string sqlCommand, SqlConnection connection)
+        private void ExecuteSql(string sqlCommand, SqlConnection connection, params SqlParameter[] parameters)
         {
             using (var command = new SqlCommand(sqlCommand, connection))
             {
+                command.Parameters.AddRange(parameters);
                 command.CommandTimeout = 20 * 60;
                 command.ExecuteNonQuery();
             }
