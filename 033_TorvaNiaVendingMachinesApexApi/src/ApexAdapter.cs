@@ -164,11 +164,19 @@ namespace TorvaNia.VendingMachines.ApexApi
                     operation.LocationCloseFired = true;
                 }
 
-                if (this._operatoinTimers.ContainsKey(operation))
-                {
-                    this._operatoinTimers[operation].Dispose();
-                    this._operatoinTimers.Remove(operation);
-                }
+                this.DisposeTimer(operation);
+            }
+        }
+
+        /// <summary>
+        /// Callers hold the lock. An operation without a timer is left as it is.
+        /// </summary>
+        private void DisposeTimer(OperationItem operation)
+        {
+            if (this._operatoinTimers.TryGetValue(operation, out var timer))
+            {
+                timer.Dispose();
+                this._operatoinTimers.Remove(operation);
             }
         }
 
@@ -209,8 +217,7 @@ namespace TorvaNia.VendingMachines.ApexApi
                 {
                     if (!dispensed)
                     {
-                        this._operatoinTimers[operation].Dispose();
-                        this._operatoinTimers.Remove(operation);
+                        this.DisposeTimer(operation);
                         this._pickSync.Remove(barCode);
                     }
                 }
@@ -302,11 +309,7 @@ namespace TorvaNia.VendingMachines.ApexApi
                 this.FireEvent(operation.BarCode, null, EventType.UpdateAborted);
                 lock (this._syncRoot)
                 {
-                    if (this._operatoinTimers.ContainsKey(operation))
-                    {
-                        this._operatoinTimers[operation].Dispose();
-                        this._operatoinTimers.Remove(operation);
-                    }
+                    this.DisposeTimer(operation);
                 }
 
                 this._pickSync.Remove(operation.BarCode);
