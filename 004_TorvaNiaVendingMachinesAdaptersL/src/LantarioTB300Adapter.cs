@@ -80,7 +80,7 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
             // An empty IP address or serial number in the request matches any value. A differing
             // one returns false, so the caller initializes again with the new settings.
             if (string.IsNullOrWhiteSpace(IPAddress) ||
-                !string.IsNullOrWhiteSpace(request.IPAddress) && (!string.Equals(IPAddress, NetHelper.GetIPAddress(request.IPAddress), StringComparison.Ordinal) || TCPPortNo != (request.ComPortNo > 0 ? (int)request.ComPortNo : NetHelper.GetPortNo(request.IPAddress) ?? LantarioTB300Settings.Instance.PortNo)) ||
+                !string.IsNullOrWhiteSpace(request.IPAddress) && (!string.Equals(IPAddress, NetHelper.GetIPAddress(request.IPAddress), StringComparison.Ordinal) || TCPPortNo != GetPortNo(request)) ||
                 !string.IsNullOrWhiteSpace(request.SerialNo) && !string.Equals(request.SerialNo, SerialNumber.ToString(), StringComparison.Ordinal))
             {
                 //if is not initialized with current params then reinitialize need run
@@ -125,18 +125,18 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
             // The port embedded in settings.IPAddress is used unless ComPortNo is greater than
             // zero, which overrides it. With neither set, the configured default port applies.
             ipAddress = NetHelper.GetIPAddress(settings.IPAddress);
-            var port1 = NetHelper.GetPortNo(settings.IPAddress);
-            if (settings.ComPortNo > 0)
-            {
-                port1 = (int)settings.ComPortNo;
-            }
-            port = port1.HasValue ? port1.GetValueOrDefault() : LantarioTB300Settings.Instance.PortNo;
+            port = GetPortNo(settings);
             serialNumber = _serialNumber;
             // The command builder takes the serial number on every successful validation,
             // including the one WakeUpDevice performs.
             _commandBuilder.SerialNumber = _serialNumber;
             validationMessage = null;
             return true;
+        }
+
+        private static int GetPortNo(InitializeSettings settings)
+        {
+            return settings.ComPortNo > 0 ? (int)settings.ComPortNo : NetHelper.GetPortNo(settings.IPAddress) ?? LantarioTB300Settings.Instance.PortNo;
         }
 
         private void ValidateSettings(OperationType operationType, PickOperationSettings operationSettings)
