@@ -50,14 +50,15 @@ namespace TorvaNia.VendingMachines.Adapters.SignifiToolbox
 		}
 
 		/// <summary>
-		/// Does nothing when the link is already open. Otherwise it opens the link and reads the
-		/// UID again, so every retried command may reinitialize the toolbox.
+		/// Does nothing when the link is already open and the UID is known. Otherwise it opens the
+		/// link if needed and reads the UID again, so every retried command may reinitialize the toolbox.
 		/// </summary>
 		private void Reopen()
 		{
-			if (_com != null && !_com.IsOpen)
+			if (_com != null && (!_com.IsOpen || UID == null))
 			{
-				_com.Open();
+				if (!_com.IsOpen)
+					_com.Open();
 				InitializeToolbox();
 			}
 		}
