@@ -48,7 +48,7 @@ namespace Eldatix.AP.Common.Compression
             {
                 throw new ArgumentException("Must specify a value for the expected file signature");
             }
-            if (sourceStream.Length < signatureSize)
+            if (sourceStream.CanSeek && sourceStream.Length < signatureSize)
             {
                 return false;
             }
