@@ -35,7 +35,7 @@ namespace Eldatix.AP.Common.Linq
             public bool Equals(T a, T b) => _equals(a, b);
 
             public int GetHashCode(T a)
-                => _getHashCode?.Invoke(a) ?? a.GetHashCode();
+                => _getHashCode?.Invoke(a) ?? 0;
         }
     }
 }
