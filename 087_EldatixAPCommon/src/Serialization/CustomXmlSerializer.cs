@@ -91,8 +91,8 @@ namespace Eldatix.AP.Common.Serialization
             {
                 XmlSerializer serializer = _fact.CreateSerializer(value.GetType());
                 serializer.Serialize(textWriter, value);
-                string xmloutput = textWriter.ToString();
                 textWriter.Close();
+                string xmloutput = File.ReadAllText(filePath);
 
                 return xmloutput;
             }
