@@ -90,7 +90,10 @@ namespace Eldatix.TorvaNia.Reporting.Client
             // An empty array is treated like null and adds no filter, so all items are returned.
             if (itemIds != null && itemIds.Any())
             {
-                parameters.filters.Add("ItemId", itemIds);
+                parameters.filters.Add("ItemId", itemIds.Select(itemId => JObject.FromObject(new
+                {
+                    key = itemId, value = itemId
+                })).ToArray());
             }
             // As with items, an empty array leaves devices unfiltered.
             if (deviceIds != null && deviceIds.Any())
