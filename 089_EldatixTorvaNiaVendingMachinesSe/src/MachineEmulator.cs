@@ -448,6 +448,10 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
             if (request.PickLocations == null || request.PickLocations.Count() == 0)
             {
                 VendingMachinesEventSource.Log.Failure("PickMany: Pick locations list is empty.");
+                if (request.PickLocations == null)
+                {
+                    return;
+                }
             }
 
             // Cleared at the start, so only a lock issued while this pick is running makes it time
