@@ -532,6 +532,17 @@ namespace Eldatix.CD.Installer.Bootstrapper.ViewModels
             {
                 this.Bootstrapper.Engine.Apply(IntPtr.Zero);
             }
+            else
+            {
+                if (this.InstallationResult != ActionResult.UserExit)
+                {
+                    this.InstallationResult = ActionResult.Failure;
+                }
+                IsThinking = false;
+                this.CloseEnabled = true;
+                this.DisplayResult = true;
+                this.InstallationResultDisplay = "update status message";
+            }
         }
 
         private void OnDetectComplete(object sender, DetectCompleteEventArgs e)
@@ -565,9 +576,10 @@ namespace Eldatix.CD.Installer.Bootstrapper.ViewModels
             }
             catch (Exception)
             {
-                // The user is told, then the exception is rethrown.
+                // The cursor and Close are restored, then the user is told.
+                Mouse.OverrideCursor = null;
+                this.CloseEnabled = true;
                 MessageBox.Show("Error occured when saving logs to file. Please try again.");
-                throw;
             }
         }
         #endregion
