@@ -382,7 +382,7 @@ namespace Eldatix.CD.Module.Runtime
 				// Either status releases Run's wait.
 				if (value == ModuleStatus.Stopped || value == ModuleStatus.Faulted)
 				{
-					_stoppedEvent.Set();
+					_stoppedEvent?.Set();
 				}
 			}
 		}
