@@ -98,9 +98,8 @@ namespace Eldatix.CD.Module.Runtime
             catch (Exception ex)
             {
                 Log.ErrorLoadingService(ModuleName, typeName, assembly.Location, ex.ToString());
-                // After logging, the exception reaches the enumerating caller and ends the
-                // sequence at the failing service.
-                throw;
+                // After logging, the failing service is skipped and the sequence continues.
+                return null;
             }
         }
     }
