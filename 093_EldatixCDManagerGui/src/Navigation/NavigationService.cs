@@ -220,7 +220,13 @@ namespace Eldatix.CD.Manager.Gui.Navigation
             Storyboard.SetTargetProperty(swipeRight, new PropertyPath(FrameworkElement.MarginProperty));
             _navigationStoryboard.Children.Add(swipeRight);
 
-            _navigationStoryboard.Completed += (s, e) => NavigationStoryboardOnCompleted(originalView);
+            _navigationStoryboard.Completed += (s, e) =>
+            {
+                // The held end value is kept as the local margin, so stopping the shared
+                // storyboard later leaves the page in place.
+                newView.Margin = new Thickness(0, 0, 0, 0);
+                NavigationStoryboardOnCompleted(originalView);
+            };
 
             _navigationStoryboard.Begin();
         }
