@@ -76,6 +76,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
                     // Agreement is stored on the application, not the page. The selection page's
                     // CanGoForwardAsync reads it after this page is left.
                     _application.HasAgreedWithTerms = value;
+                    OnPropertyChanged(() => IsChecked);
                     // Not awaited: the setter returns at once, and navigation is refreshed only
                     // after validation has finished.
                     ValidateAsync(CancellationToken.None).ContinueWith(t => RefreshNavigation());
