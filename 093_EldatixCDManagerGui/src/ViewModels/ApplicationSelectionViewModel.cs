@@ -590,13 +590,20 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
             IsBusy = true;
 
-            // Repair mode is set before the reload so the list reflects it. The wizard then
-            // proceeds straight to planning without the CanGoForwardAsync checks.
-            await _installer.SetRepairModeAsync(true);
+            try
+            {
+                // Repair mode is set before the reload so the list reflects it. The wizard then
+                // proceeds straight to planning without the CanGoForwardAsync checks.
+                await _installer.SetRepairModeAsync(true);
 
-            await UpdateInstallationSourceRoot();
+                await UpdateInstallationSourceRoot();
 
-            await GoForwardAsync(target, CancellationToken.None);
+                await GoForwardAsync(target, CancellationToken.None);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         /// <summary>
