@@ -199,7 +199,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
 
         public ApplicationInstallationState InstallationState => ApplicationInfoProvider.InstallationState;
 
-        public bool ApplicationDetailAlwaysRequired => ApplicationInfoProvider.ApplicationManifest.AlwaysRequireInstallerUi;
+        public bool ApplicationDetailAlwaysRequired => ApplicationInfoProvider.ApplicationManifest?.AlwaysRequireInstallerUi ?? false;
 
         public bool IsHighlited
         {
