@@ -127,7 +127,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
                 // instead.
                 return WasInstallationSuccessful ? LocalizedStrings.ProcessCompletedSuccesful : _instalationResultMessage;
             }
-            set { _instalationResultMessage = value; }
+            set { _instalationResultMessage = value; OnPropertyChanged(() => InstalationResultMessage); }
         }
 
         public ObservableCollection<ApplicationViewModel> ApplicationsReview
