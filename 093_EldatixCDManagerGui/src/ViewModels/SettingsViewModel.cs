@@ -418,12 +418,9 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
                 await Task.Run(async () =>
                 {
                     // This runs on a thread-pool thread, so the UI stays responsive while the new
-                    // repository loads; the rebinding below also runs on that thread.
+                    // repository loads.
                     this._globalConfiguration.ChangeSourceLocation(this.SourceLocation, persist, false);
                     await this._applicationSelectionViewModel.SetNewInstallationSourceRoot(this.SourceLocation);
-
-                    // restore validation events after getting new repository
-                    this._applicationSelectionViewModel.BindApplicationsValidationAndTermsConfirmationChange();
                 });
 
                 if (persist)
@@ -445,6 +442,9 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             }
             finally
             {
+                // restore validation events after getting new repository
+                this._applicationSelectionViewModel.BindApplicationsValidationAndTermsConfirmationChange();
+
                 this.IsBusy = false;
             }
         }
