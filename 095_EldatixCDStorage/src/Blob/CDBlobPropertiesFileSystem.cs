@@ -46,7 +46,7 @@ namespace Eldatix.CD.Storage.Blob
         /// Built from path plus last write time, not content, so a rewrite changes it even with
         /// identical bytes.
         /// </summary>
-        public string ETag => Convert.ToBase64String(Encoding.UTF8.GetBytes($"{_blobFile.FullName}{LastModified}"));
+        public string ETag => Convert.ToBase64String(Encoding.UTF8.GetBytes($"{_blobFile.FullName}{LastModified?.UtcTicks}"));
 
         public DateTimeOffset? LastModified => Refresh().LastWriteTimeUtc;
 

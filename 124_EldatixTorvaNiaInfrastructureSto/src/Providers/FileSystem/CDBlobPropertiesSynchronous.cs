@@ -33,7 +33,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem {
       get {
         // Built from the path and the last write time, so it changes whenever the file is
         // rewritten.
-        return Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}{1}", _blobFileReference.FullName, LastModified)));
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}{1}", _blobFileReference.FullName, LastModified?.UtcTicks)));
       }
     }
 
