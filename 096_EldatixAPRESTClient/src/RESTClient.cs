@@ -377,6 +377,15 @@ namespace Eldatix.AP.RESTClient
                 // instead.
                 sendTask = SendAsync(requestMessage, completionOption, cancellationToken); 
 
+                // A send that ends before the body callback runs releases the wait with its failure.
+                sendTask.ContinueWith(t =>
+                {
+                    if (t.IsFaulted)
+                        tcs.TrySetException(t.Exception.InnerExceptions);
+                    else if (t.IsCanceled)
+                        tcs.TrySetCanceled();
+                }, TaskContinuationOptions.ExecuteSynchronously);
+
                 //waiting for an actual request stream
                 return new ReportExceptionOnCloseStream(await tcs.Task, sendTask, cancellationToken);
             });
