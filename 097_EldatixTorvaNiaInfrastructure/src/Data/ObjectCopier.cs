@@ -109,7 +109,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Data
                         {
                             // Narrows the whitelist for the nested call: "Data.Id" becomes "Id".
                             // Null stays null, meaning copy everything.
-                            var properties2 = properties?.Where(x => x.StartsWith(sourceProp.Name + ".")).Select(x => x.Substring((sourceProp.Name + ".").Length)).ToArray();
+                            var properties2 = properties == null || properties.Contains(sourceProp.Name) ? null : properties.Where(x => x.StartsWith(sourceProp.Name + ".")).Select(x => x.Substring((sourceProp.Name + ".").Length)).ToArray();
                             var destValue = destProp.GetValue(dest, null);
                             // When the destination has no nested object yet, the source's instance
                             // is assigned by reference rather than copied.
