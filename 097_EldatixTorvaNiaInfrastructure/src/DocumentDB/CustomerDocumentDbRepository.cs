@@ -85,6 +85,7 @@ namespace Eldatix.TorvaNia.Infrastructure.DocumentDB
         public virtual bool Delete(string id)
         {
             var item = Get(id.SanitizeId());
+            if (item == null) return false;
             return Client.DeleteOne(item.Wrap());
         }
 
