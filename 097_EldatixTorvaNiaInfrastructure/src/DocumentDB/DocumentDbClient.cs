@@ -272,7 +272,7 @@ namespace Eldatix.TorvaNia.Infrastructure.DocumentDB
 
             // The stored procedure deletes one batch per call and signals continuation. The loop
             // runs until it stops, and the caller stays blocked meanwhile. A failed batch ends the
-            // loop, so the total may cover only part of the data.
+            // loop with an exception.
             Task.Run(async () =>
             {
                 var shouldContinue = false;
@@ -335,7 +335,7 @@ namespace Eldatix.TorvaNia.Infrastructure.DocumentDB
             {
                 InfrastructureEventSource.Log.ErrorWhenBulkDelete(customerId, _collection, ex.ToString());
                 shouldContinue = false;
-                return 0;
+                throw;
             }
         }
 
@@ -365,7 +365,7 @@ namespace Eldatix.TorvaNia.Infrastructure.DocumentDB
             {
                 InfrastructureEventSource.Log.ErrorWhenBulkDelete(customerId, _collection, ex.ToString());
                 shouldContinue = false;
-                return 0;
+                throw;
             }
         }
 
