@@ -32,9 +32,10 @@ namespace Eldatix.TorvaNia.Infrastructure
             {
                 // get first level child properties
                 var targetLevelExpando = source.GetExpando(key);
-                // Only dictionary items of a source list count. A list of scalars yields an empty
-                // array, so the target ends with an empty array.
-                var targetLevelArray = (source[key] as IList<object>)?.OfType<IDictionary<string, object>>().ToArray();
+                // A source list is merged item by item only when every item is a dictionary;
+                // any other list replaces the target value as a whole.
+                var sourceList = source[key] as IList<object>;
+                var targetLevelArray = sourceList != null && sourceList.All(x => x is IDictionary<string, object>) ? sourceList.Cast<IDictionary<string, object>>().ToArray() : null;
 
                 // Arrays are checked before objects, so a list under a key is never merged as an
                 // object.
