@@ -83,9 +83,9 @@ namespace Eldatix.TorvaNia.Infrastructure.MongoDB
             GetCollection<T>().InsertMany(data);
         }
 
-        public async void InsertAsync<T>(IEnumerable<T> data) where T : class
+        public void InsertAsync<T>(IEnumerable<T> data) where T : class
         {
-            await GetCollection<T>().InsertManyAsync(data);
+            GetCollection<T>().InsertManyAsync(data).GetAwaiter().GetResult();
         }
       
         /// <summary>
@@ -198,7 +198,7 @@ namespace Eldatix.TorvaNia.Infrastructure.MongoDB
 
         public void DropCollectionAsync<T>() where T : class
         {
-            _database.DropCollectionAsync(GetCollection<T>().CollectionNamespace.CollectionName);
+            _database.DropCollectionAsync(GetCollection<T>().CollectionNamespace.CollectionName).GetAwaiter().GetResult();
         }
     }
 }
