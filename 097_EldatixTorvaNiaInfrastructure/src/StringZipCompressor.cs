@@ -50,9 +50,13 @@ namespace Eldatix.TorvaNia.Infrastructure
                 memoryStream.Position = 0;
                 using (var gZipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
-                    // An empty original string has a zero-length buffer, so Read returns 0 and
+                    // An empty original string has a zero-length buffer, so nothing is read and
                     // this throws.
-                    if (gZipStream.Read(buffer, 0, buffer.Length) == 0)
+                    int totalRead = 0, read;
+                    while (totalRead < buffer.Length &&
+                           (read = gZipStream.Read(buffer, totalRead, buffer.Length - totalRead)) > 0)
+                        totalRead += read;
+                    if (totalRead == 0)
                         throw new InvalidOperationException();
                 }
 
