@@ -69,7 +69,7 @@ namespace Eldatix.TorvaNia.Synchronization.Tracking
                         // never holds two rows with one Id.
                         var latestChanges = changes
                             .GroupBy(x => new { CustomerId = x.CustomerId, DeviceId = x.DeviceId, EntityName = x.EntityName })
-                            .Select(x => x.OrderByDescending(y => y.LastModified).First()).ToArray();
+                            .Select(x => x.OrderByDescending(y => y.EntityLastModified).First()).ToArray();
 
                         using (var applicationScope = _lifetimeScopeFactory())
                         using (var db = applicationScope.Resolve<T>())
