@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Security.Claims;
 using System.Threading;
@@ -366,7 +367,7 @@ namespace Eldatix.TorvaNia.Notifications.DailyUse
         {
             if (!ModelState.IsValid)
             {
-                return BadRequest(ModelState);
+                throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, ModelState));
             }
 
             IHubContext<IDailyUseNotificationHub> hubContext = _connectionManager.GetHubContext<DailyUseNotificationHub, IDailyUseNotificationHub>();
@@ -387,7 +388,7 @@ namespace Eldatix.TorvaNia.Notifications.DailyUse
         {
             if (!ModelState.IsValid)
             {
-                return BadRequest(ModelState);
+                throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, ModelState));
             }
 
             IHubContext<IDailyUseNotificationHub> hubContext = _connectionManager.GetHubContext<DailyUseNotificationHub, IDailyUseNotificationHub>();
@@ -401,7 +402,7 @@ namespace Eldatix.TorvaNia.Notifications.DailyUse
         {
             if (!ModelState.IsValid)
             {
-                return BadRequest(ModelState);
+                throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, ModelState));
             }
 
             IHubContext<IDailyUseNotificationHub> hubContext = _connectionManager.GetHubContext<DailyUseNotificationHub, IDailyUseNotificationHub>();
