@@ -81,6 +81,7 @@ namespace Eldatix.CD.SystemTools
 
         private Process Execute(int? waitInMs = null)
         {
+            _tempShortcutFile = null;
             try
             {
                 var process = Process.Start(CreateProcessStartInfo());
