@@ -165,9 +165,9 @@ namespace Eldatix.CD.SystemTools
                 link.Path = this._targetPath;
                 link.Arguments = this._arguments;
                 link.Description = this._linkDescription;
-                // The icon index already travels inside IconLocation, so the separate index
-                // argument stays 0.
-                link.SetIconLocation(IconLocation, 0);
+                // The icon file and its index are passed separately; with no icon file the target
+                // itself is used, and with no index 0 is used.
+                link.SetIconLocation(this._iconFilename ?? this._targetPath, this._iconIndex ?? 0);
                 link.WorkingDirectory = this._workingDirectory;
                 // The enum's numeric value is written unchanged as the show command.
                 link.ShowCommand = (Int32)this._windowStyle;
