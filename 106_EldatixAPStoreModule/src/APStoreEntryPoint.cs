@@ -41,7 +41,7 @@ namespace Eldatix.AP.Store.Module
                 Authority = CDModuleContext.Current.Settings["ADSStsUri"],
                 RequiredScopes = new string[] { "write" },
                 ClientId = "write",
-                ClientSecret = "secret"
+                ClientSecret = CDModuleContext.Current.Settings.TryGetValue("ADSStsClientSecret", out var clientSecret) ? clientSecret : "secret"
             };
 
             app.UseIdentityServerBearerTokenAuthentication(options);
