@@ -91,6 +91,10 @@ namespace Eldatix.AP.Store.Module.Metadata.CDStorage
             }
 
             packageMetadata = await CreatePackageMetadataAsync(packageBlob, cancellationToken);
+            if (packageMetadata == null)
+            {
+                return;
+            }
             await GenerateManifestIfNotExistAsync(packageMetadata, packageBlob, cancellationToken);
             await GeneratePackageMetadataIfNotExistAsync(packageMetadata, false, cancellationToken);
 
