@@ -77,7 +77,7 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
             var operation = TableOperation.Retrieve<PackageMetadataTableEntity>(PackageMetadataTableEntity.GetPartitionKey(id), PackageMetadataTableEntity.GetRowKey(Version.Parse(version), false));
 
             var result = await table.ExecuteAsync(operation, cancellationToken);
-            return ((PackageMetadataTableEntity)result.Result).GetMetadata();
+            return ((PackageMetadataTableEntity)result.Result)?.GetMetadata();
         }
 
         public override async Task<IPackageMetadata> GetPackageMetadataByFileNameAsync(string fileName, CancellationToken cancellationToken)
@@ -134,6 +134,7 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
         {
             // Create and save metadata
             var packageMetadata = await CreatePackageMetadataAsync(packageBlob, cancellationToken);
+            if (packageMetadata == null) return;
 
             // Generate manifest is not existing
             await GenerateManifestIfNotExistAsync(packageMetadata, packageBlob, cancellationToken);
@@ -251,7 +252,7 @@ namespace Eldatix.AP.Store.Module.Metadata.TableStorage
             foreach (var entity in entities)
             {
                 // Update - or else the delete will fail
-                tasks.Add(table.ExecuteAsync(TableOperation.InsertOrReplace(entity), cancellationToken));
+                await table.ExecuteAsync(TableOperation.InsertOrReplace(entity), cancellationToken);
 
                 // Setting E-tag to "*" to overwrite if needed
                 entity.ETag = "*";
