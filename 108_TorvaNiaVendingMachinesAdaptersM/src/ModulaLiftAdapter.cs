@@ -394,7 +394,7 @@ namespace TorvaNia.VendingMachines.Adapters.ModulaLift
                 eventParams.TransactionId = _fetchCounter.Release(columnName, transactionId);
             }
 
-            base.FireEvent(EventType.Exception, eventParams);
+            base.FireEvent(EventType.ModuleShown, eventParams);
             return true;
         }
 
