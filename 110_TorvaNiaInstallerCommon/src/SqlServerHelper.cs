@@ -14,7 +14,8 @@ namespace TorvaNia.Installer.Common
             if (string.IsNullOrEmpty(address)
                 || (!string.IsNullOrEmpty(portNo) && !int.TryParse(portNo, out var _))) // User can leave port empty to use default sql port, otherwise we expect a valid number
             {
-                return true;
+                error = "Missing SQL Server address or invalid port number";
+                return false;
             }
 
             var connectionString = ComposeConnectionString(address, portNo, catalog, userName, password, encryptConnection, trustCertificate);
