@@ -9,17 +9,18 @@ namespace TorvaNia.Installer.Common.Time
     public class NtpClient
     {
         /// <summary>
-        /// Only the first resolved address is queried, on the standard NTP port 123.
+        /// Only the first resolved IPv4 address is queried, on the standard NTP port 123.
         /// </summary>
         public static DateTime GetNetworkTime(string ntpServer)
         {
             var ipAddresses = Dns.GetHostEntry(ntpServer).AddressList;
-            if (ipAddresses == null || ipAddresses.Length == 0)
+            var ipv4Address = ipAddresses?.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+            if (ipv4Address == null)
             {
                 throw new ArgumentException($"Could not resolve ip address from '{ntpServer}'.", nameof(ntpServer));
             }
 
-            return GetNetworkTime(new IPEndPoint(ipAddresses[0], 123));
+            return GetNetworkTime(new IPEndPoint(ipv4Address, 123));
         }
 
         public static DateTime GetNetworkTime(IPEndPoint ep)
