@@ -64,7 +64,7 @@ namespace Eldatix.CD.Manager.Pkg.Repository
 			return zipArchive
 				.GetEntriesInDirectoryInternal(directoryPath)
 				.Select(x => x.Split(Path.AltDirectorySeparatorChar))
-				.Where(x => x.Length == 1)
+				.Where(x => x.Length == 1 && x[0].Length > 0)
 				.Select(x => x.First())
 				.Distinct();
 		}

@@ -18,7 +18,7 @@ namespace Eldatix.CD.Manager.Pkg.Installer
             return
                 GetEntriesInDictionary(zipArchive, directoryPath)
                     .Select(x => x.Split(Path.AltDirectorySeparatorChar))
-                    .Where(x => x.Length == 1)
+                    .Where(x => x.Length == 1 && x[0].Length > 0)
                     .Select(x => x.First()).Distinct();
         }
 
