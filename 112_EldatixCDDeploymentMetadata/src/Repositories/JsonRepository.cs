@@ -224,15 +224,16 @@ namespace Eldatix.CD.Deployment.Metadata.Repositories
         }
 
         /// <summary>
-        /// Only assemblies already loaded into the AppDomain qualify, and only the entry assembly
-        /// or those it references directly. Referenced assemblies that are not yet loaded are
-        /// skipped.
+        /// Only assemblies already loaded into the AppDomain qualify, and only the entry assembly,
+        /// this library, or those the entry assembly references directly. Referenced assemblies
+        /// that are not yet loaded are skipped.
         /// </summary>
         private static IEnumerable<Assembly> GetAssemblies()
         {
             var entryAssembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
             var assemblyNames = entryAssembly.GetReferencedAssemblies().Select(x => x.FullName).ToList();
             assemblyNames.Add(entryAssembly.FullName);
+            assemblyNames.Add(Assembly.GetExecutingAssembly().FullName);
 
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
