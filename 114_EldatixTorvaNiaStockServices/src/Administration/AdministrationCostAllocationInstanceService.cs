@@ -62,6 +62,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 		public override bool Delete(string id)
 		{
 			var item = Repository.Get(id);
+			if (item == null) return false;
 
 			OnDeleteMany(new[] { item });
 
@@ -162,10 +163,10 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 			{
 				while (currentNestingLevel > -1)
 				{
-					// Only entries at the current depth that no collected entry names as their
-					// parent are taken, so children are always handled before the entries above
-					// them.
-					var instances = instancesToDelete.Where(x => Enumerable.All(instancesToDelete, y => y.Value.Item1.InternalParentId != x.Key) && x.Value.Item4 == currentNestingLevel).ToArray();
+					// Only entries at the current depth that no remaining collected entry names as
+					// their parent and that have no stored children left are taken, so children are
+					// always handled before the entries above them.
+					var instances = instancesToDelete.Where(x => Enumerable.All(instancesToDelete, y => y.Value.Item1.InternalParentId != x.Key) && !(instancesChildernCount[x.Key] > 0) && x.Value.Item4 == currentNestingLevel).ToArray();
 
 					if (instances.Any())
 					{
@@ -180,6 +181,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 						foreach (var toR in instances)
 						{
 							Repository.Delete(toR.Value.Item1);
+							instancesToDelete.Remove(toR.Key);
 							if (toR.Value.Item1.InternalParentId != null)
 							{
 								// This keeps a running count of the children each parent still has
