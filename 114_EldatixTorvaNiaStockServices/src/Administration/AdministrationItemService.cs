@@ -253,6 +253,11 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         public override bool Delete(string id)
         {
             var item = Repository.Get(id);
+            if (item == null)
+            {
+                return false;
+            }
+
             OnDeleteMany(new[] { item });
             return base.Delete(id);
         }
