@@ -256,7 +256,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             // Relations are loaded with the list so the CreateOrUpdate methods can match against
             // them. First throws if no list has the id.
             var existing = this.Get()
-                .Where(x => x.Id == item.Id)
+                .Where(x => x.Id == id)
                 .Include(x => x.UserRelations)
                 .Include(x => x.UserGroupRelations)
                 .Include(x => x.ItemRelations)
@@ -288,7 +288,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             // changes it.
             existing.Version = item.Version ?? existing.Version;
 
-            return base.Update(existing, item.Id);
+            return base.Update(existing, existing.Id);
         }
 
         /// <inheritdoc/>
