@@ -234,8 +234,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     ? ToVendorSettings(assignment.Item.VendorItem.VendorId, context)
                     : null;
 
-                var scrapEvent = new ScrapEvent().FillEvent(scrap, EventType.Scrap, deviceAssignment, null, null, vendorSettings, settings, context.CustomFields, null)
-                .FillCostAllocations(scrap.CostAllocations);
+                var scrapEvent = new ScrapEvent().FillEvent(cloned, EventType.Scrap, deviceAssignment, null, null, vendorSettings, settings, context.CustomFields, null)
+                .FillCostAllocations(cloned.CostAllocations);
                 scrapEvent.Reason = scrap.Reason;
 
                 if (!string.IsNullOrEmpty(cloned.SerialNumber))
@@ -255,7 +255,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 // An existing creation time is kept. Otherwise the current UTC time is used.
                 cloned.CreatedOn = scrap.CreatedOn ?? DateTimeOffset.UtcNow;
 
-                var usageCost = scrap.UpdatePickAndCreateUsageCostEventIfRequired(
+                var usageCost = cloned.UpdatePickAndCreateUsageCostEventIfRequired(
                     pick,
                     null,
                     deviceAssignment,
@@ -286,7 +286,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 _returnedQuantityRepository.Add(new ReturnedQuantity
                 {
                     DeviceId = pick.DeviceId,
-                    Quantity = scrap.Quantity,
+                    Quantity = cloned.Quantity,
                     PickId = pick.Id
                 });
 
