@@ -89,7 +89,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                         }
                         else
                         {
-                            _entityThumbnailService.Add(item.Item1.ItemId, "Item", thumbnail);
+                            _entityThumbnailService.AddOrUpdate(item.Item1.ItemId, "Item", thumbnail);
                         }
 
                         // Only the first image of an item is updated when the lookup holds
@@ -100,7 +100,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                         }
                         else
                         {
-                            _itemImageService.Add(item.Item1.ItemId, memoryStream);
+                            _itemImageService.AddOrUpdate(item.Item1.ItemId, memoryStream);
                         }
                     }
                 }
