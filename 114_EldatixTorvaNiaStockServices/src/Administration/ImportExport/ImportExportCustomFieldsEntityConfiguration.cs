@@ -55,7 +55,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.ImportExport
                     cf.Id,
                     cf.Type == CustomFieldType.Boolean ? typeof(bool) :
                         cf.Type == CustomFieldType.DateTime ? typeof(DateTimeOffset) :
-                        cf.Type == CustomFieldType.Lookup ? typeof(CustomFieldType) :
+                        cf.Type == CustomFieldType.Lookup ? typeof(string) :
                         typeof(string),
                         cf.InternalId)
                         .WithDisplayName(cf.Name + " [" + cf.Id + "]")
