@@ -407,7 +407,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 // external source, and if IsFromExternalSource is set it matches external ones.
                 overviews = overviews.Where(overview =>
                 {
-                    if (!filter.ItemStatuses.Contains(overview.ItemStatus))
+                    if (filter.ItemStatuses?.Contains(overview.ItemStatus) != true)
                     {
                         if (isDefined != true || overview.ItemStatus != ItemStatus.Undefined || overview.IsFromExternalSource)
                         {
@@ -503,7 +503,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     MaxQuantity = pair.Value.Sum(x => x.MaxQuantity),
                     OrderPoint = pair.Value.Sum(x => x.OrderPoint),
                     MissingToMax = pair.Value.Sum(x => x.MissingToMax),
-                    NumberOfActiveOrders = activeOrders.Where(x => x.Key.Item2 == pair.Key).SelectMany(x => x.Select(y => y.OrderId)).Distinct().Count(),
+                    NumberOfActiveOrders = activeOrders.Where(x => x.Key.Item2 == pair.Key && pair.Value.Any(v => v.DeviceId == x.Key.Item1)).SelectMany(x => x.Select(y => y.OrderId)).Distinct().Count(),
                     ExpectedDate = pair.Value.Min(x => x.ExpectedDate),
                     ItemQuantityState = pair.Value.Max(x => x.ItemQuantityState),
                     VendorId = firstValue.VendorId,
