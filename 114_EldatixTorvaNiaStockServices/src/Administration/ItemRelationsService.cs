@@ -356,6 +356,10 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             var translations = translationQuery.ToLookup(t => new { t.ItemId, CultureCode = t.CultureCode }, t => t.Translation);
 
             var itemCustomFields = GetCustomFields(itemIds);
+            if (!itemsDictionary.ContainsKey(alternativeItemId))
+            {
+                return new AlternativeItemView();
+            }
             var item = itemsDictionary[alternativeItemId];
             return new AlternativeItemView
             {
