@@ -44,7 +44,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     Direction = Domain.Model.Queries.SortDirection.Descending
                 },
                 Fields =
-                    new[] { "Quantity", "UserFullName", "User", "PhysicalCALevelId" }
+                    new[] { "TimeStamp", "Quantity", "UserFullName", "User", "PhysicalCALevelId" }
                     .Concat(
                         Enumerable.Range(0, 8)
                         .SelectMany(
