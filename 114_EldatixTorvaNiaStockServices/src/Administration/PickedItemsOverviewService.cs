@@ -79,8 +79,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         private IQueryable<Item> ApplyItemFilters(IQueryable<Item> itemsQuery, PickedItemsOverviewFilter filter)
         {
             // The category filter applies only when exactly one category id is given.
-            // SingleOrDefault throws if the array holds more than one element.
-            var singleCategoryId = filter?.Categories?.SingleOrDefault();
+            // With more than one element the category filter is left off.
+            var singleCategoryId = filter?.Categories?.Count() == 1 ? filter.Categories.Single() : null;
             var categoryIds = new HashSet<string>();
             if (!string.IsNullOrEmpty(singleCategoryId))
             {
@@ -152,8 +152,9 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             {
                 // A Defined item with Source below ImportedFromExternalSystem counts as Defined.
                 // One at or above it counts only when IsFromExternalSource is set.
+                var itemStatuses = filter.ItemStatuses ?? new ItemStatus[0];
                 itemsQuery = itemsQuery.Where(x =>
-                    filter.ItemStatuses.Contains(x.Status) ||
+                    itemStatuses.Contains(x.Status) ||
                     (isDefined == true && x.Status == ItemStatus.Defined && x.Source < ItemSource.ImportedFromExternalSystem) ||
                     (isDefinedImported == true && x.Status == ItemStatus.Defined && x.Source >= ItemSource.ImportedFromExternalSystem));
             }
@@ -197,11 +198,11 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
                 // Any operator other than Equal or GreaterThan is treated as less-than. The level
                 // is computed from the item's critical level and that device's order point.
-                overviews = overviews.Where(x => filter.ItemCriticalLevel.Operator == ComparisonOperator.Equal
+                overviews = overviews.Where(x => x.Level == 0 || (filter.ItemCriticalLevel.Operator == ComparisonOperator.Equal
                                                  ? ItemQuantityCalculator.CriticalLevel(x.CriticalLevel, deviceAssignments[(x.ItemId, x.DeviceId)]) == filter.ItemCriticalLevel.Value
                                                  : filter.ItemCriticalLevel.Operator == ComparisonOperator.GreaterThan
                                                  ? ItemQuantityCalculator.CriticalLevel(x.CriticalLevel, deviceAssignments[(x.ItemId, x.DeviceId)]) > filter.ItemCriticalLevel.Value
-                                                 : ItemQuantityCalculator.CriticalLevel(x.CriticalLevel, deviceAssignments[(x.ItemId, x.DeviceId)]) < filter.ItemCriticalLevel.Value);
+                                                 : ItemQuantityCalculator.CriticalLevel(x.CriticalLevel, deviceAssignments[(x.ItemId, x.DeviceId)]) < filter.ItemCriticalLevel.Value));
             }
 
             return overviews;
