@@ -96,7 +96,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
             var deviceIds = filter?.Devices?.ToArray() ?? Enumerable.Empty<string>();
 
-            var categoryId = filter?.Categories?.SingleOrDefault();
+            var categoryId = filter?.Categories?.Length == 1 ? filter.Categories[0] : null;
             HashSet<string> categoryIds = new HashSet<string>();
             if (!string.IsNullOrEmpty(categoryId))
             {
@@ -162,7 +162,10 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             var serializedItemOverviewDictionary = new Dictionary<string, List<SerializedItemOverview>>();
             foreach (var serializedInstance in serializedItemOverviewIntermediarys)
             {
-                var item = items[serializedInstance.Instance.ItemId];
+                if (!items.TryGetValue(serializedInstance.Instance.ItemId, out var item))
+                {
+                    continue;
+                }
                 if (!serializedItemOverviewDictionary.ContainsKey(item.Id))
                 {
                     serializedItemOverviewDictionary.Add(item.Id, new List<SerializedItemOverview>());
@@ -410,8 +413,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
             {
                 serializedItemOview.AvailabilityState = AvailabilityState.Restricted;
             }
-
-            if (itemInstance.InstanceStatus == SerializedInstanceStatus.ToBeScrapped)
+            else if (itemInstance.InstanceStatus == SerializedInstanceStatus.ToBeScrapped)
             {
                 serializedItemOview.AvailabilityState = AvailabilityState.Removed;
             }
