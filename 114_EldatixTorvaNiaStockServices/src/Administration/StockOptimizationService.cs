@@ -186,7 +186,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                 // Maps each (item external id, device id) pair back to the result Id so a loaded
                 // assignment can find the row that edits it. Two results with the same pair make
                 // this ToDictionary throw.
-                var itemDeviceToResultIdCache = resultsByIdCache.ToDictionary(x => (x.Value.ItemExternalId, x.Value.DeviceId), x => x.Key);
+                var itemDeviceToResultIdCache = resultsByIdCache.Where(x => updatingAssignmentIds.Contains(x.Key))
+                    .ToDictionary(x => (x.Value.ItemExternalId, x.Value.DeviceId), x => x.Key);
                 var externalIdHash = new HashSet<string>(itemDeviceToResultIdCache.Keys.Select(x => x.Item1));
 
                 deviceAssignments = _deviceAssignmentRepo.Get()
