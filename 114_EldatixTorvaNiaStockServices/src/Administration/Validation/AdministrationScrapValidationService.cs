@@ -77,7 +77,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 			return Ok();
 
 			// The single reason applies to every scrap in the call. Each scrap is checked against
-			// its own pick only, not against other scraps in the same call.
+			// its own pick, together with the other scraps for the same pick in this call.
 			EntityValidationResult ValidateIndividualScrap(Eldatix.TorvaNia.Stock.Administration.Scrap scrap)
 			{
 				if (!existingPicksCache.TryGetValue(scrap.PickId, out var pick))
@@ -127,7 +127,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 				}
 				// Example: Quantity 10, ReturnedQuantity 2 and ReturnedQuantities summing to 3
 				// leave 5 picked. A scrap of 5 passes and a scrap of 6 fails.
-				var remainingQuantity = scrap.Quantity;
+				var remainingQuantity = scraps.Where(x => x.PickId == scrap.PickId).Sum(x => x.Quantity);
 				var originalQuantity = pick.Quantity - pick.ReturnedQuantity;
 				var totalReturnedQuantitiesCount = pick.ReturnedQuantities.Sum(q => q.Quantity);
 				var newPickedQuantity = originalQuantity - totalReturnedQuantitiesCount;
