@@ -84,6 +84,8 @@ namespace Eldatix.TorvaNia.Stock.Services
                     .Filter(setIds, x => setIds.Contains(x.SetId), x => new { x.SetId, x.Order }, x => setIds.Contains(x.SetId))
                     .ToLookup(x => x.SetId);
 
+            var batchLevels = new List<CostAllocationLevel>();
+
             foreach (var item in entities)
             {
                 if (string.IsNullOrEmpty(item.Id))
@@ -97,8 +99,10 @@ namespace Eldatix.TorvaNia.Stock.Services
 
                 // A missing Order goes after the highest order already stored for the set. For
                 // example, stored orders 1, 2, 3 give 4, and an empty set gives 1. The lookup is
-                // read before this batch is saved.
-                item.Order = item.Order ?? (levelsCache[item.SetId].Select(x => x.Order).DefaultIfEmpty(0).Max() + 1);
+                // read before this batch is saved, so earlier levels of this batch for the same
+                // set are counted as well.
+                item.Order = item.Order ?? (levelsCache[item.SetId].Select(x => x.Order).Concat(batchLevels.Where(x => x.SetId == item.SetId).Select(x => x.Order)).DefaultIfEmpty(0).Max() + 1);
+                batchLevels.Add(item);
 
                 // Every new level's incoming IsPhysical is replaced. It becomes true only when the
                 // set has no stored levels and no other level in this batch for the same set is
@@ -188,7 +192,9 @@ namespace Eldatix.TorvaNia.Stock.Services
 
         public override bool Delete(string id)
         {
-            this.OnDeleteMany(new [] { this.Repository.Get(id) });
+            var item = this.Repository.Get(id);
+            if (item == null) return false;
+            this.OnDeleteMany(new [] { item });
 
             return true;
         }
