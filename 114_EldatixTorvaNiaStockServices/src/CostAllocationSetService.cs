@@ -79,6 +79,10 @@ namespace Eldatix.TorvaNia.Stock.Services
         public override bool Delete(string id)
         {
             var entity = Repository.Get(id);
+            if (entity == null)
+            {
+                return false;
+            }
 
             OnDeleteMany(entity.Yield()); 
 
