@@ -95,7 +95,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     from itemGroup in groups.DefaultIfEmpty()
                     join item in itemIdItemQueryItemQueryResult on assignment.ItemId equals item.Id into views
                     from item in views.DefaultIfEmpty()
-                    where item.Status == ItemStatus.Active || item.Status == ItemStatus.Approved || item.Status == ItemStatus.Discontinued || item.Status == ItemStatus.EndOfLife || item.Status == ItemStatus.Obsolete
+                    where item != null && (item.Status == ItemStatus.Active || item.Status == ItemStatus.Approved || item.Status == ItemStatus.Discontinued || item.Status == ItemStatus.EndOfLife || item.Status == ItemStatus.Obsolete)
                     join vendorSettings in vendorsSettings on item.VendorItem?.VendorId equals vendorSettings.Id into joinedVendorsSettings
                     from vendorSettings in joinedVendorsSettings.DefaultIfEmpty()
                     select new DeviceAssignmentView
