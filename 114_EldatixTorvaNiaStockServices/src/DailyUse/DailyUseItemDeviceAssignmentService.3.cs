@@ -167,8 +167,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     ItemId = instance.assignment.Current.ItemId,
                     ItemExternalId = instance.item.ExternalId,
                     Description = translationLookup[new { instance.assignment.Current.ItemId, CultureCode = locale }]?.FirstOrDefault() ?? translationLookup[new { instance.assignment.Current.ItemId, CultureCode = "Default" }]?.FirstOrDefault(),
-                    OrderCode = instance.item.VendorItem.OrderCode,
-                    BarCode = instance.item.VendorItem.BarCode ?? itemBarCodes[instance.item.Id].FirstOrDefault(),
+                    OrderCode = instance.item.VendorItem?.OrderCode,
+                    BarCode = instance.item.VendorItem?.BarCode ?? itemBarCodes[instance.item.Id].FirstOrDefault(),
                     DeviceId = instance.assignment.Current.DeviceId,
                 });
 
