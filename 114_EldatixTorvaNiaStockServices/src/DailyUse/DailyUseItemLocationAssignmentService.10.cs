@@ -46,9 +46,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
 				foreach (var item in items)
 				{
-					var assignment = assignments.First(a => a.ItemId == item.Id);
-
-					configurations.DetectProblemChanges(assignment, productProblemStock.Where(p => p.AssignmentId == assignment.Id));
+					foreach (var assignment in assignments.Where(a => a.ItemId == item.Id))
+						configurations.DetectProblemChanges(assignment, productProblemStock.Where(p => p.AssignmentId == assignment.Id));
 				}
 			}
 
@@ -393,7 +392,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 				from instance in instances.DefaultIfEmpty()
 				let quantity = assignment.Quantity + (instance?.Count ?? 0)
 				let lockedQuantity = instance?.LockedCount ?? 0
-				select new EligibleLocationForItem(location.Id, quantity, location.DefaultMaxQuantity))
+				select new EligibleLocationForItem(location.Id, quantity, assignment.MaxQuantity))
 				.ToList();
 
 			return locationResults;
