@@ -130,6 +130,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // assignment's LocationId. When several locations and several counts match, one row is
             // produced for each pair.
             return from assignment in currentAssignments
+                   where !assignment.Current.IsDeleted
                    join instance in serializedCounts
                        on new { assignment.Current.ItemId, assignment.Current.LocationId }
                        equals new { instance.ItemId, instance.LocationId }
