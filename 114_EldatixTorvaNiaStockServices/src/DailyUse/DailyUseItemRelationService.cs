@@ -629,8 +629,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
 
             var parentAlternative = alternativeItems.FirstOrDefault(x => x.AlternativeId == itemId);
+            var visitedIds = new HashSet<string> { itemId };
             
-            while (parentAlternative != null)
+            while (parentAlternative != null && visitedIds.Add(parentAlternative.Id))
             {
                 if (quantityLimits.ContainsKey(parentAlternative.Id) && quantityLimits[parentAlternative.Id] > 0)
                 {
