@@ -48,6 +48,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                              let assignment = pair.Item2
                              let item = itemsDictionary.GetValueOrDefault(pair.ItemId)
                              where item != null
+                             let description = (string)(translations.GetValueOrDefault(pair.ItemId)?.Text ?? item.Description)
+                             where string.IsNullOrEmpty(searchQuery) ||
+                                   (description != null && description.IndexOf(searchQuery, StringComparison.OrdinalIgnoreCase) >= 0)
                              where item.Status == ItemStatus.Available ||
                                    item.Status == ItemStatus.Discontinued ||
                                    item.Status == ItemStatus.OnAlternative ||
