@@ -540,7 +540,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
                     var hasEquipmentLocation = locationAssignments.Any(v => v.Item.Id == assignment.ItemId);
 
-                    var locationView = useEquipment?.LocationId == null ? useEquipment?.Location : returnEquipment?.LocationId == null ? returnEquipment.Location : repairEquipment?.LocationId == null ? repairEquipment.Location : null;
+                    var locationView = useEquipment?.LocationId != null ? useEquipment.Location : returnEquipment?.LocationId != null ? returnEquipment.Location : repairEquipment?.LocationId != null ? repairEquipment.Location : null;
                     if (locationView == null)
                     {
                         // MatchedPackageType needs an assignment at one of the equipment
@@ -569,9 +569,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         {
             var orderedLocations = this.ListAllActiveForDailyUse(query).ToArray();
 
-            int count = orderedLocations.Count();
-            // The page count rounds up and counts only the top-level views. For example, 25 views
-            // at 10 per page give 3 pages. A ResultsPerPage of zero throws DivideByZeroException.
+            int count = orderedLocations.Sum(x => 1 + x.EquipmentForUse.Count());
+            // The page count rounds up and counts each view with its EquipmentForUse entries. For
+            // example, 25 entries at 10 per page give 3 pages. A ResultsPerPage of zero throws DivideByZeroException.
             int pages = count / query.ResultsPerPage;
             if (count % query.ResultsPerPage != 0) pages++;
 
