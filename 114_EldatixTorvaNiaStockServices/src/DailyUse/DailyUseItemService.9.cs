@@ -133,7 +133,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
 
             // A null category id returns all items, and ids is never read in that case.
-            return Get().Where(item => itemCategoryId == null || ids.Contains(item.CategoryId));
+            return itemCategoryId == null ? Get() : Get().Where(item => ids.Contains(item.CategoryId));
         }
 
         private static IEnumerable<string> GetCategoryIds(ItemCategory category)
