@@ -194,6 +194,21 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var addedCodeEntities = new List<DailyUseCodeEntity>();
             var removedCodeEntityViews = new List<CodeEntityView>();
 
+            if (codes.Any())
+            {
+                var staleCodeEntityViews = _codeEntityService.GetEntitiesViews(deviceId)
+                    .Where(x => x.EntityType == LocationEntityType
+                            && x.CodeType == CodeType.Main
+                            && x.EntityId == location.Id)
+                    .ToArray();
+
+                removedCodeEntityViews.AddRange(staleCodeEntityViews);
+                foreach (var staleCodeEntityView in staleCodeEntityViews)
+                {
+                    _codeEntityService.Delete(staleCodeEntityView.Id);
+                }
+            }
+
             foreach (var code in codes)
             {
                 // Any existing location code equal to a generated one is deleted, whichever
