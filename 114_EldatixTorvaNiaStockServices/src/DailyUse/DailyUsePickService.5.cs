@@ -71,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var itemBarCodes = item.ExternalItemBarCodes.Where(e => e.TransactionEntry.IsDeleted == null).SelectMany(i => i.BarCodes.Select(b => new{Id=i.Id, BarCode=b})).ToLookup(x=>x.Id, x=>x.BarCode);
 
             var translations = item.Translations
-                .Where(t => t.TranslationEntry.CultureCode == locale)
+                .Where(t => t.TranslationEntry.CultureCode == locale || t.TranslationEntry.CultureCode == "Default")
                 .ToLookup(t => new { ItemId = item.Id, Locale = t.TranslationEntry.CultureCode }, t => t.TranslationEntry.Value);
 
             var legacyCustomFields = GetLegacyCustomFields();
