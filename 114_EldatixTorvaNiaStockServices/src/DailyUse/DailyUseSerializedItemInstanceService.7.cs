@@ -209,9 +209,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                                 }),
                                 x.hierarchyLevel.Alias,
                                 x.hierarchyLevel.HierarchyOrder,
-                                FunctionalId = x.workCenters.FirstOrDefault().FunctionalWorkCenterId,
-                                WorkCenterName = x.workCenters.FirstOrDefault().Name,
-                                WorkAreaName = x.workAreas.FirstOrDefault().Name
+                                FunctionalId = x.workCenters.Select(w => w.FunctionalWorkCenterId).FirstOrDefault(),
+                                WorkCenterName = x.workCenters.Select(w => w.Name).FirstOrDefault(),
+                                WorkAreaName = x.workAreas.Select(w => w.Name).FirstOrDefault()
                             }),
                     instance => instance.StockLocationId,
                     location => location.LocationId,
