@@ -84,6 +84,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         {
             // Updates go through Add, so they also become overlay records and are created when
             // none exists. Always returns true.
+            if (string.IsNullOrEmpty(item.Id))
+            {
+                item.Id = id;
+            }
             Add(item);
 
             return true;
@@ -132,8 +136,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // Returns null when the id is in neither source.
             return dailyUseStorageModules.Concat(storageModules)
-                                         .OrderBy(x => x.OrderVersion)
-                                         .ThenByDescending(x => x.Type)
+                                         .OrderByDescending(x => x.OrderVersion)
+                                         .ThenBy(x => x.Type)
                                          .FirstOrDefault()?.Name;
         }
 
