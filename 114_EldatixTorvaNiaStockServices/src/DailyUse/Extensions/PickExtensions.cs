@@ -195,7 +195,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions
 							LevelName = step.LevelName,
 							DefinitionId = step.DefinitionId,
 							DefinitionValue = step.DefinitionValue,
-							IsPhysical = (physicalIndex = step.IsPhysical ? index : physicalIndex) == index,
+							IsPhysical = (physicalIndex = step.IsPhysical ? index : (index == 0 ? Int32.MaxValue : physicalIndex)) == index,
 							Value = step.Value,
 							CostCarrier = step.CostCarrier
 						})
