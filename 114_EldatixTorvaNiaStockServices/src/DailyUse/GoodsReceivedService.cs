@@ -93,7 +93,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var priceForCalculation =
                 businessType != AcquisitionType.Purchase.ToString()
                     ? deviceAssignment.Item.ServiceCalibration?.Price ?? 0.0M
-                    : deviceAssignment.Item.VendorItem.PricePerPiece ?? 0.0M;
+                    : deviceAssignment.Item.VendorItem?.PricePerPiece ?? 0.0M;
             // This is a unit price in system currency, converted with the vendor's currency ratio.
             var currencyConversion = CurrencyConversion.ToSystem(itemVendorSettings?.CurrencyRationFrom,
                 itemVendorSettings?.CurrencyRationTo, priceForCalculation);
