@@ -96,7 +96,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             string lotNumberBefore = inventoryItemLocationAssignment.LotNumber;
             int quantityBefore = inventoryItemLocationAssignment.Quantity;
-            int qtyUsedChange = item.RealQuantity.Value;
+            int qtyUsedChange = item.RealQuantity.GetValueOrDefault();
             int expectedQuantity = inventory.ExpectedQuantity;
 
             SettingsView settings = _settings.Get().First();
