@@ -142,7 +142,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                            _repository.Get().Where(x => x.Id == itemAction.ItemId).First();
                 var add = ItemActionLocationService.CreateQuantityFromItem(item,
                     itemBarCodes, locale, legacyCustomFields);
-                add.Rule = itemAction.Rule;
+                add.Rule = rule;
                 add.Quantity = itemAction.Quantity;
                 add.AvailableQuantity = 0;
                 add.LotNumber = itemAction.LotNumber;

@@ -171,7 +171,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 // throws if it is missing.
                 var item = locationAssignments.FirstOrDefault()?.Item ?? _itemRepository.Get().First(x => x.Id == itemAction.ItemId);
                 var availableQuantity = CreateQuantityFromItem(item, itemBarCodes, locale, legacyCustomFields);
-                availableQuantity.Rule = itemAction.Rule;
+                availableQuantity.Rule = rule;
                 availableQuantity.Quantity = itemAction.Quantity;
                 // Zero available marks the entry as the item's default location rather than a
                 // found location.
