@@ -43,7 +43,7 @@ public partial class ItemActionLocationService : IItemActionLocationService
             rule = LocationAssignmentRule.RestockToServiceSmart;
 
         if (!itemsWithData.IsSerialized)
-            RuleHelper.GetRuleFromServiceRestockType(itemsWithData.RestockFromServiceAs);
+            rule = RuleHelper.GetRuleFromServiceRestockType(itemsWithData.RestockFromServiceAs);
 
         var assignedLocations = _dailyUseItemLocationAssignmentService
             .GetEntitiesViews(deviceId, new[] { itemAction.ItemId }, true, true, true).ToArray();
