@@ -149,9 +149,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     .ToListAsync()
                     .Measure($"{listType}Views", listType.GetLevel());
 
-            // Filters only by device id, with no Enabled or quantity check. The query is deferred,
+            // Filters by device id, enabled location and quantity above zero. The query is deferred,
             // so the selections below and the grouping each enumerate the list again.
-            var enabledViews = (await itemViews).Where(x => x.Location.StorageDevice.DeviceId == storageDeviceId);
+            var enabledViews = (await itemViews).Where(x => x.Location.StorageDevice.DeviceId == storageDeviceId && x.Location.Enabled && x.Quantity > 0);
 
             var itemBarCodesQueryAsync = FindItemBarCodesQueryAsync(itemIds, false);
 
