@@ -140,7 +140,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     // If 2 or more actions with the same device and item, create separately
                     foreach (var itemAction in itemGroup.Where(x => x.Id != mainTransferItem?.Id).GroupBy(x => x.Rule))
                     {
-                        var itemActionView = itemGroup.First();
+                        var itemActionView = itemAction.First();
 
                         items.TryGetValue(itemActionView.ItemId, out var item);
 
