@@ -40,7 +40,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         from item in pair.Current.SyncItem.DefaultIfEmpty(pair.Current.Item)
                         where item != null && !(itemIdsWithServiceCalibration.Contains(item.Id) && pair.ItemActionList.ListType == ItemActionListType.CustomOutbound)
                         join x in _itemActionQuantityRepo.FilterQueryable(
-                            x => x.Where(q => q.ItemActionListId == itemActionListId && q.LinkedEntityVersion == null))
+                            x => x.Where(q => q.ItemActionListId == itemActionListId))
                             on pair.Current.Id equals x.ItemActionId into quantities
                         from quantity in quantities.Where(x => x.LinkedEntityVersion == pair.Current.Version || x.PendingSynchronization).DefaultIfEmpty()
                         select new { pair, item, quantity };
@@ -300,7 +300,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             if (ratingTypeList.Length > 0)
             {
                 var unitsArray = result.Select(x => x.Units).ToArray();
-                var units = _itemActionRepo.LegacyFieldValues(ids, unitsArray, "Units");
+                var pagedIds = result.Select(x => x.Id).ToArray();
+                var units = _itemActionRepo.LegacyFieldValues(pagedIds, unitsArray, "Units");
                 for (var i = 0; i < result.Count; ++i)
                 {
                     if (ratingTypeList.Contains(units[i]))
