@@ -93,6 +93,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 .Where(itemAction => !itemAction.Current.IsDeleted)
                 .SingleOrDefault();
 
+            if (entry == null)
+            {
+                return (null, itemActionQuantity);
+            }
+
             // Pending quantities apply only if they were made against the winning row's version or
             // still await synchronization. For example, linked version 4 against current version
             // 5, not pending, is ignored.
