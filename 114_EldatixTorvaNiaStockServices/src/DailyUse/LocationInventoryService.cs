@@ -56,11 +56,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
         public ItemLocationInventory Create(string itemLocationAssignmentId, string deviceId, string userName, string transactionId)
         {
+            // A blank transaction id becomes a fresh GUID before the inventory is created.
+            transactionId = string.IsNullOrWhiteSpace(transactionId) ? Guid.NewGuid().ToString() : transactionId;
             // One assignment id is passed in, so only the first created inventory is used.
             var inventory = this._inventoryService.Create(new[] { itemLocationAssignmentId }, deviceId, userName, InventoryType.Micro, transactionId).First();
-            // The transaction id is set again on the returned object, so a blank id becomes a
-            // fresh GUID.
-            inventory.TransactionId = string.IsNullOrWhiteSpace(transactionId) ? Guid.NewGuid().ToString() : transactionId;
+            // The transaction id is set again on the returned object.
+            inventory.TransactionId = transactionId;
             return this.Get(inventory, deviceId, userName);
         }
 
@@ -138,6 +139,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 Reason = clientInventory.InventoryItems.First().Reason,
                 ExpectedQuantity = clientInventory.InventoryItems.First().ExpectedQuantity,
                 RealQuantity = clientInventory.InventoryItems.First().RealQuantity,
+                LotNumber = clientInventory.InventoryItems.First().LotNumber,
                 Version = clientInventory.InventoryItems.First().Version,
                 TransactionId = transactionId,
             };
