@@ -397,7 +397,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       // The shared maximum is only ever raised here, never lowered.
       if (assignmentView.MaxQuantity < totalQuantity)
       {
-        assignmentView.Quantity = adjustedQuantity;
+        assignmentView.Quantity = quantity;
         assignmentView.MaxQuantity = totalQuantity;
         _locationAssignmentService.AddOrUpdate(_locationAssignmentService.Transform(assignmentView));
         foreach (var x in otherAssignments)
