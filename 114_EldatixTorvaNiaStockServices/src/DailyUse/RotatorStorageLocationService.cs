@@ -159,7 +159,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 		{
 			string storageDeviceId = GetStorageDevice(entity.StorageModuleId, deviceId);
 
-			var overlappedLocations = GetOverlappedLocations(entity, deviceId);
+			var overlappedLocations = GetOverlappedLocations(entity, deviceId).Where(x => x.Id != entity.Id).ToArray();
 
 			if (overlappedLocations != null && overlappedLocations.Count() > 0)
 			{
