@@ -56,7 +56,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 .Select(x => new StorageDeviceView
                 {
                     Id = x.Id,
-                    DeviceId = x.Id,
+                    DeviceId = x.DeviceId,
                     Name = x.Name,
                     CommunicationPort = x.CommunicationPort != null ? (short)x.CommunicationPort.Value : (short)0,
                     IPAddress = x.IPAddress,
