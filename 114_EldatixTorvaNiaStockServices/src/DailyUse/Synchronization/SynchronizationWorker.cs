@@ -213,6 +213,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Synchronization
                     }
                 }
 
+                if (deviceSynchronizationResult is null)
+                {
+                    isFailed = true;
+                    _log.Log.DeviceSynchronizationFailed(customerId, DeviceId);
+                    _notificationClientProvider.Get().NotifySynchronizationFailedAsync(DeviceId, cancellation);
+                    return CreateSynchronizationResult(customerId, retryCounter, stopwatch.Elapsed, isCanceled, isFailed);
+                }
+
                 // Marks the device as in progress on the portal; finally clears it under the same
                 // condition.
                 if (!isDeviceDeletedStatusCode)
@@ -324,7 +332,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Synchronization
                 {
                     // Uses CancellationToken.None so the in-progress flag is still cleared after a
                     // cancelled run.
-                    ConfirmSynchronizationStatus(customerId, DeviceId, false, CancellationToken.None);
+                    try
+                    {
+                        ConfirmSynchronizationStatus(customerId, DeviceId, false, CancellationToken.None);
+                    }
+                    catch (Exception confirmException)
+                    {
+                        _log.Log.Failure(confirmException);
+                    }
                 }
 
                 stopwatch.Stop();
