@@ -145,7 +145,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     var trayArea = moduleView.TrayWidth * moduleView.TrayHeight;
 
                     // For example, 1200 covered on a 40×60 tray (2400) gives 50.
-                    trayCovarages.Add(coveredArea == 0
+                    trayCovarages.Add(coveredArea == 0 || trayArea == 0
                         ? 0
                         : (int)Math.Round(((decimal)coveredArea / trayArea) * 100, 0));
                 }
