@@ -87,7 +87,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 
                 var actionsOfOneItem = _itemActionService.GetViews(action.ItemActionListId, action.ItemId).ToArray();
 
-                int? neededQuantityOfOneItem = actionsOfOneItem.Sum(x => x.NotReceivedQuantity) + action.NotReceivedQuantity;
+                int? neededQuantityOfOneItem = actionsOfOneItem.Sum(x => x.NotReceivedQuantity) + (action.NotReceivedQuantity ?? 0);
                 // Null available quantities add nothing to the sum.
                 int availableQuantityOfOneItem = actionsOfOneItem.Sum(x => x.TotalQuantity) - (actionsOfOneItem.Sum(x => x.AvailableQuantity) ?? 0);
 
