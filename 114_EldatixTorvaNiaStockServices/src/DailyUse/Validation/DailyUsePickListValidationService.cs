@@ -194,12 +194,13 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
 					.Where(x => x.SetId == setId)
 					.ToDictionary(x => x.Id);
 
-			// The list's steps are compared in Order. A non-hierarchy level contributes null at
-			// its position, so requested ids must match both count and order.
+			// The list's steps are compared in Order. Non-hierarchy levels are skipped, so
+			// requested ids must match the hierarchy steps in both count and order.
 			var pickListDefinitions = pickList.CARelations
 				.OrderBy(x => x.Order)
 				.ToArray()
-				.Select(x => { return caLevels[x.CALevelId].Type == CostAllocationValueType.Hierarchy ? x.CADefinitionId : null; });
+				.Where(x => caLevels[x.CALevelId].Type == CostAllocationValueType.Hierarchy)
+				.Select(x => x.CADefinitionId);
 
 			// A list with no cost-allocation relations accepts any requested steps.
 			if (pickListDefinitions != null && pickListDefinitions.Any() && !pickListDefinitions.SequenceEqual(definitionIds))
