@@ -84,10 +84,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 return Critical("ReceivedQuantityCannotBeSetForTransferLists");
             }
 
-            // This is computed before action is tested for null, and it dereferences
-            // existingItem.VendorItem, so the item must have a vendor item.
+            // This is computed before action is tested for null. An item without a vendor item
+            // has no vendor settings.
             var overstockingIsAllowed = OverstockingValidationHelper.IsOverstockingAllowed(existingItem, 
-                _vendorSettingsRepository.Get(existingItem.VendorItem.VendorId));
+                existingItem.VendorItem == null ? null : _vendorSettingsRepository.Get(existingItem.VendorItem.VendorId));
 
             // Missing quantities count as zero. For example, 12 received against 10 available is
             // overstocking, and 10 against 10 is not.
