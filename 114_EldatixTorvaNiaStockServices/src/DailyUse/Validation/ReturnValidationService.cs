@@ -95,8 +95,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
             }).ToArray();
 
             // All linked picks must share one item. Picks for mixed items, or pick ids with no
-            // stored pick, make Single throw instead of returning a result.
-            var itemId = currentPicks.Select(x => x.ItemId).Distinct().Single();
+            // stored pick, fail because the return cannot be tied to one item.
+            var itemIds = currentPicks.Select(x => x.ItemId).Distinct().ToArray();
+            if (itemIds.Length != 1)
+            {
+                this._log.Log.ReturnNotAssocciatedWithPick(Thread.CurrentPrincipal.GetCustomerId(), entity?.ToString());
+                return Critical(nameof(ErrorReason.AllReturnsMustBeAssociatedWithPicks));
+            }
+            var itemId = itemIds[0];
             // Keeps only instances of the picks' item. A null array stays null and is resolved
             // from the entity's serial numbers later.
             serializedItemInstances = serializedItemInstances?.Where(x => x.ItemId == itemId).ToArray();
