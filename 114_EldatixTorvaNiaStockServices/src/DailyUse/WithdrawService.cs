@@ -445,7 +445,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     LocationRule = view.LocationRule,
                     Quantity = quantity,
                     SerialNumbers = serialNumbers,
-                    VendorId = list.VendorId
+                    VendorId = list?.VendorId
                 };
 
                 return entity;
