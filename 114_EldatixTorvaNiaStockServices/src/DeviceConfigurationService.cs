@@ -401,7 +401,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             // Modules whose address is below the lowest reported drawer position are kept. Only
             // modules at or above it that were not reported are removed, together with their
             // locations. Addresses must fit in a byte.
-            var modulesToRemove = existingModules.Where(e => Convert.ToInt32(e.Address) >= drawersToRemove.Min() && !drawersToRemove.Contains(Convert.ToByte(e.Address))).ToArray();
+            var modulesToRemove = existingModules.Where(e => drawersToRemove.Length > 0 && Convert.ToInt32(e.Address) >= drawersToRemove.Min() && !drawersToRemove.Contains(Convert.ToByte(e.Address))).ToArray();
             foreach (var module in modulesToRemove)
             {
                 var locationsToRemove = existingStockLocations.Where(sl => sl.StorageModuleId == module.Id).ToArray();
