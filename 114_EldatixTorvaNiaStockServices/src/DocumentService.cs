@@ -84,16 +84,16 @@ namespace Eldatix.TorvaNia.Stock.Services
 
 		public override void UpdateMany(IReadOnlyCollection<Document> entities)
 		{
-			// Runs before the base update so the cache holds the stored types, not the incoming
-			// ones.
+			// The cache of stored types is read before the base update, and item images are
+			// refreshed after it.
 			OnUpdateMany(entities);
-			base.UpdateMany(entities);
 		}
 
 		private void OnUpdateMany(IReadOnlyCollection<Document> entities)
 		{
 			if (entities?.Any() != true)
 			{
+				base.UpdateMany(entities);
 				return;
 			}
 
@@ -104,6 +104,8 @@ namespace Eldatix.TorvaNia.Stock.Services
 				x.Id,
 				x.DocumentType
 			}).ToDictionary(x => x.Id, x => x);
+
+			base.UpdateMany(entities);
 
 			foreach (var item in entities)
 			{
@@ -123,8 +125,8 @@ namespace Eldatix.TorvaNia.Stock.Services
 		public override bool Delete(string id)
 		{
 			var document = Repository.Get(id);
-			OnDeleteMany(new[] { document });
-			return true;
+			if (document == null) return false;
+			return OnDeleteMany(new[] { document });
 		}
 
 		public override void DeleteMany(IReadOnlyCollection<Document> entities)
@@ -132,27 +134,32 @@ namespace Eldatix.TorvaNia.Stock.Services
 			OnDeleteMany(entities);
 		}
 
-		private void OnDeleteMany(IReadOnlyCollection<Document> entities)
+		private bool OnDeleteMany(IReadOnlyCollection<Document> entities)
 		{
 			if (entities?.Any() != true)
 			{
-				return;
+				return true;
 			}
+
+			var result = true;
 
 			foreach (var document in entities)
 			{
-				DeleteDocument(document);
+				result = DeleteDocument(document) && result;
 			}
 
 			// Item ids may repeat when an item had several image documents.
 			_streamService.DeleteItemImagesMany(entities.Where(x => x.DocumentType == DocumentType.Image).Select(x => x.ItemId).ToArray());
+
+			return result;
 		}
 
-		private void DeleteDocument(Document document)
+		private bool DeleteDocument(Document document)
 		{
 			// The stream is deleted only if the row delete succeeded and the document has a
 			// reference type.
 			var result = base.Delete(document) && (document.ReferenceType == ReferenceType.None || _streamService.Delete(document.Id));
+			return result;
 		}
 	}
 }
