@@ -45,7 +45,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Extensions
 
             // This is a prefix match, so id "1" also matches a value of "CustomField12".
             return service.Get()
-                .Where(x => identificationFieldIds.Contains(x.Id) && x.Value.StartsWith(settingValue))
+                .Where(x => identificationFieldIds.Contains(x.Id) && x.Value != null && x.Value.StartsWith(settingValue))
                 .Select(x => x.Id)
                 .ToArray();
         }
