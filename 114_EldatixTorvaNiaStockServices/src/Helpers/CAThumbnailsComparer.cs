@@ -29,8 +29,10 @@ namespace Eldatix.TorvaNia.Stock.Services.Helpers
 
         private static byte[][] GetThumbnailsData(IEntityThumbnailRepository thumbnailRepository, string entityType, string[] ids)
         {
-            return thumbnailRepository.Get()
+            var rows = thumbnailRepository.Get()
                 .Where(x => x.EntityType == entityType && ids.Contains(x.EntityId))
+                .ToArray();
+            return ids.SelectMany(id => rows.Where(r => r.EntityId == id))
                 .Select(t => t.Content)
                 .ToArray();
         }
