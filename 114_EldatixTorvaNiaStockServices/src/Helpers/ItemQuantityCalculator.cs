@@ -53,8 +53,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Helpers
                                         : 0;
             }
 
-            // Sums the quantities of assignments with this rule; 0 when none match.
-            return assignments.Where(x => x.Item3 == rule).Select(x => x.Item4).DefaultIfEmpty().Sum();
+            // Sums the quantities of this item's assignments with this rule; 0 when none match.
+            return assignments.Where(x => x.Item2 == itemId && x.Item3 == rule).Select(x => x.Item4).DefaultIfEmpty().Sum();
         }
 
         public static int? GetPickedQuantity(string deviceId, string itemId, ItemType itemType, IReadOnlyCollection<(string, string, int)> pickedItems)
