@@ -82,7 +82,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                         }
                         
                         // Sets are compared by external id, not by key.
-                        if (existing.SetExternalId != entity.SetExternalId)
+                        if (existing?.SetExternalId != entity.SetExternalId)
                         {
                             StockLog.CannotMoveEntityToEntity(System.Threading.Thread.CurrentPrincipal.GetCustomerId(),
                                 nameof(CostAllocationDefinition), nameof(CostAllocationSet), existing?.SetExternalId,
