@@ -68,6 +68,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             // The entry is looked up in the hierarchy store that SetupManyInstances fills.
             var instance = (ImportExportCostAllocationGroupRestriction)_allocationHierarchyStore.GetById(id);
+            if ((object)instance == null)
+            {
+                return EntityValidationServiceBase.Critical("NotFound");
+            }
 
             return ValidateBeforeDeleteMany([instance]).Single().Value;
         }
