@@ -85,7 +85,13 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         /// <inheritdoc />
         public EntityValidationResult ValidateBeforeDelete(string id)
         {
-            return ValidateBeforeDeleteMany(new[] { _costAllocationHierarchyStore.GetById(id) as ImportExportCostAllocationHierarchy }).Single().Value;
+            var entity = _costAllocationHierarchyStore.GetById(id) as ImportExportCostAllocationHierarchy;
+            if (entity == null)
+            {
+                return EntityValidationServiceBase.Critical("NotFound");
+            }
+
+            return ValidateBeforeDeleteMany(new[] { entity }).Single().Value;
         }
 
         public IDictionary<ImportExportCostAllocationHierarchy, EntityValidationResult> ValidateBeforeDeleteMany(IReadOnlyCollection<ImportExportCostAllocationHierarchy> entities)
