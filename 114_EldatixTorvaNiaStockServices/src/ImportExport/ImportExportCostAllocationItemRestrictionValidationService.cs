@@ -77,10 +77,16 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     /// The id is resolved through the hierarchy store, where SetupManyInstances registers imported
     /// restrictions.
     /// </summary>
-    public EntityValidationResult ValidateBeforeDelete(string id) => this.ValidateBeforeDeleteMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+    public EntityValidationResult ValidateBeforeDelete(string id)
     {
-      (ImportExportCostAllocationItemRestriction) this._allocationHierarchyStore.GetById(id)
-    }).Single<KeyValuePair<ImportExportCostAllocationItemRestriction, EntityValidationResult>>().Value;
+      ImportExportCostAllocationItemRestriction existing = (ImportExportCostAllocationItemRestriction) this._allocationHierarchyStore.GetById(id);
+      if (existing == null)
+        return EntityValidationServiceBase.Critical("NotFound");
+      return this.ValidateBeforeDeleteMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+      {
+        existing
+      }).Single<KeyValuePair<ImportExportCostAllocationItemRestriction, EntityValidationResult>>().Value;
+    }
 
     public IDictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult> ValidateBeforeDeleteMany(
       IReadOnlyCollection<ImportExportCostAllocationItemRestriction> entities)
