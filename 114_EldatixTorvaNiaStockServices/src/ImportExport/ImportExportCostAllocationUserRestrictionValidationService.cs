@@ -61,7 +61,13 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         {
             // Resolves the id through the hierarchy store and validates it as a one-item delete
             // batch.
-            return ValidateBeforeDeleteMany(new[] {(ImportExportCostAllocationUserRestriction)(object)_allocationHierarchyStore.GetById(id)}).Single().Value;
+            var entity = (ImportExportCostAllocationUserRestriction)(object)_allocationHierarchyStore.GetById(id);
+            if (entity == null)
+            {
+                return Critical("NotFound");
+            }
+
+            return ValidateBeforeDeleteMany(new[] {entity}).Single().Value;
         }
 
         public IDictionary<ImportExportCostAllocationUserRestriction, EntityValidationResult> ValidateBeforeDeleteMany(IReadOnlyCollection<ImportExportCostAllocationUserRestriction> entities)
