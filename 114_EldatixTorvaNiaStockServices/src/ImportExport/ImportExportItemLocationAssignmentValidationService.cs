@@ -90,7 +90,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                     var existingQuantity = (entity.Id != null && existingLocationAssignmentQuantityCache.ContainsKey(entity.Id) ? (int?)existingLocationAssignmentQuantityCache[entity.Id] : null);
                     // A new assignment may not bring a stock level with it. For example, Quantity
                     // 5 is rejected and 0 passes.
-                    if (existingQuantity == null && entity.Quantity > 0)
+                    if (existingQuantity == null && entity.Quantity != 0)
                     {
                         StockLog.ItemLocationAssignmentQuantiyCannotBeChanged(Thread.CurrentPrincipal.GetCustomerId(), operation.ToString(), entity.ItemId, entity.LocationId);
                         return Critical("ItemLocationQuantityCannotBeChanged");
