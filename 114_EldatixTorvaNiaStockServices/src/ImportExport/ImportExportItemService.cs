@@ -364,11 +364,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
                 ).Copy<ImportExportItem>(item);
                 new ObjectCopier(copyNullValues: false, maximalRecursionDepth: 2)
                     .CopyProperties(instance, copy, importedProperties);
-                // The copier skips default values, so a false IsDeleted or a null InternalId in
-                // the row would otherwise be lost. Both are assigned directly so the row's value
-                // always replaces the stored one.
-                copy.InternalId = instance.InternalId;
-                copy.IsDeleted = instance.IsDeleted;
+                // Neither copier carries InternalId or IsDeleted, so both are assigned directly: the
+                // row's value when the row has the column, else the stored one.
+                copy.InternalId = importedProperties.Contains(nameof(ImportExportItem.InternalId)) ? instance.InternalId : item.InternalId;
+                copy.IsDeleted = importedProperties.Contains(nameof(ImportExportItem.IsDeleted)) ? instance.IsDeleted : item.IsDeleted;
 
                 // With no Description column, the stored Default translation is kept. Otherwise
                 // the copy would carry no description into the save.
