@@ -210,7 +210,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
         /// </summary>
         private ItemLocationAssignment GetAssignment(SerializedItemInstance instance)
         {
-            if (instance.StockLocationId == null)
+            if (instance?.StockLocationId == null)
             {
                 return null;
             }
