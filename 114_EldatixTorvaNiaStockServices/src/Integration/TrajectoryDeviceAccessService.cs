@@ -157,10 +157,10 @@ namespace Eldatix.TorvaNia.Stock.Services.Integration
 					? existingPositionGroups.Concat(devicePositionGroups).Distinct(PositionGroupEqualityComparer.Default).ToArray()
 					: existingPositionGroups.Except(devicePositionGroups, PositionGroupEqualityComparer.Default).ToArray();
 
-				// An update is sent only when the new list differs in count from the stored one
-				// and is not empty. Removing the last group sends no update, but the user is still
-				// deactivated below.
-				if (updatedPositionGroups.Any() && updatedPositionGroups.Length != existingPositionGroups.Count)
+				// An update is sent only when the new list differs in count from the stored one.
+				// Removing the last group sends an empty list, and the user is also deactivated
+				// below.
+				if (updatedPositionGroups.Length != existingPositionGroups.Count)
 				{
 					await DeviceAccessClient.UpdatePositionGroupAccessAsync(accessPositionGroup.Id, updatedPositionGroups).ConfigureAwait(false);
 				}
