@@ -71,6 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services
         public override bool Delete(string id)
         {
             var item = Repository.Get(id);
+            if (item == null) return false;
             // Linked instances are removed before the definition itself.
             OnDeleteMany(new[] { item });
             return base.Delete(item);

@@ -64,6 +64,11 @@ namespace Eldatix.TorvaNia.Stock.Services
 		public override bool Delete(string id)
 		{
 			var category = Repository.Get(id);
+			if (category == null)
+			{
+				return false;
+			}
+
 			OnDeleteMany(new[] { category });
 			// Descendants go first, then the category itself.
 			var result = base.Delete(category);

@@ -42,6 +42,7 @@ namespace Eldatix.TorvaNia.Stock.Services
         public override bool Delete(string id)
         {
             var item = Repository.Get(id);
+            if (item == null) return false;
             // Assignments are removed first so none are left pointing at a deleted location.
             OnDeleteMany(new List<StockLocation>(new[] { item }));
             return base.Delete(item);

@@ -50,6 +50,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         public override bool Delete(string id)
         {
             var entity = Repository.Get(id);
+            if (entity == null) return false;
             OnDeleteMany(new[] { entity });
             return base.Delete(entity);
         }
