@@ -111,6 +111,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             // The record is loaded first because its DeviceId and ItemId are needed to find the
             // linked location assignments.
             var assignmentToDelete = Repository.Get(id);
+            if (assignmentToDelete == null) return false;
             OnDeleteMany(new[] {assignmentToDelete});
             return base.Delete(assignmentToDelete);
         }
