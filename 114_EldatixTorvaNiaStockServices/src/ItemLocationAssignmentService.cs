@@ -76,8 +76,9 @@ namespace Eldatix.TorvaNia.Stock.Services
 
         public override bool Update(ItemLocationAssignment item, string id)
         {
-            OnUpdateMany(new [] { item }, _ => base.Update(item, id));
-            return true;
+            var result = false;
+            OnUpdateMany(new [] { item }, _ => result = base.Update(item, id));
+            return result;
         }
 
         private void OnUpdateMany(IReadOnlyCollection<ItemLocationAssignment> entities, Action<IReadOnlyCollection<ItemLocationAssignment>> updateAction)
