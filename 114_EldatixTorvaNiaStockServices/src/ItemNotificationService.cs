@@ -68,7 +68,7 @@ namespace Eldatix.TorvaNia.Stock.Services
             var dict = _repository.Get().Where(x => x.Purchase.IsEmail).ToDictionary(x => x.ItemId);
             foreach (var n in notifications)
             {
-                if (dict.ContainsKey(n.itemId))
+                if (dict.ContainsKey(n.itemId) && !string.IsNullOrEmpty(dict[n.itemId].RecipientsAddress))
                 {
                     // Resolves to the private overload taking the ItemNotification, so the type
                     // switch is skipped. The dictionary above has already filtered on
