@@ -493,6 +493,7 @@ namespace Eldatix.TorvaNia.Stock.Services
         public override bool Delete(string id)
         {
             var entity = Repository.Get(id);
+            if (entity == null) return false;
             OnDeleteMany(new[] { entity });
 
             base.Delete(entity);
@@ -588,9 +589,9 @@ namespace Eldatix.TorvaNia.Stock.Services
                 return Get();
             }
 
-            // SingleOrDefault throws when more than one category is given. No category means no
-            // category restriction; an empty string selects uncategorized items.
-            var itemCategoryId = filter.Categories?.SingleOrDefault();
+            // No category, or more than one, means no category restriction; an empty string
+            // selects uncategorized items.
+            var itemCategoryId = filter.Categories?.Length == 1 ? filter.Categories[0] : null;
             if (itemCategoryId == null)
             {
                 return ApplyFilters(Get(), filter);
@@ -669,7 +670,8 @@ namespace Eldatix.TorvaNia.Stock.Services
             // External or above) match only when IsFromExternalSource is set.
             if (filter?.ItemStatuses?.Any() == true || isDefined || isDefinedImported)
             {
-                items = items.Where(i => filter.ItemStatuses.Contains(i.Status) || /* Draft Workaround */
+                var itemStatuses = filter.ItemStatuses?.ToArray() ?? new ItemStatus[0];
+                items = items.Where(i => itemStatuses.Contains(i.Status) || /* Draft Workaround */
                 (isDefined && i.Status == ItemStatus.Draft && (i.Source == null || i.Source < ItemSource.External)) || /* Local created Draft Items */
                 (isDefinedImported && i.Status == ItemStatus.Draft && i.Source >= ItemSource.External)); /* Imported Draft Items */
             }
