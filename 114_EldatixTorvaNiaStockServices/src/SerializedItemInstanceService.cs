@@ -90,13 +90,13 @@ namespace Eldatix.TorvaNia.Stock.Services
         public override bool ShouldUpdateExistingFromDailyUseEntity(SerializedItemInstance entity, DailyUseSerializedItemInstance dailyUseEntity)
         {
             // A stored instance that was scrapped comes back unscrapped, with no last pick and no
-            // auto scrap date, for a per-pick costed item: book the counter usage cost. The base
+            // auto scrap date, for an hourly costed item: book the counter usage cost. The base
             // decision still applies afterwards.
             if (entity.InstanceStatus == SerializedInstanceStatus.Scrapped
                 && dailyUseEntity.InstanceStatus != SerializedInstanceStatus.Scrapped
                 && dailyUseEntity.LastPick == null
                 && dailyUseEntity.AutoScrapDate == null
-                && entity.Item.UsageCost?.Structure == UsageCostStructure.PerPick)
+                && entity.Item.UsageCost?.Structure == UsageCostStructure.Hourly)
             {
                 CancelScrapUsageCostEvent(entity);
                 StockEventSource.AdministrationLog.UsageCostsOfAutomaticallyScrappedItemHasBeenReverted(entity);
