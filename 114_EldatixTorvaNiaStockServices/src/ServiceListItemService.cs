@@ -245,9 +245,9 @@ namespace Eldatix.TorvaNia.Stock.Services
             }
 
             // Frees the serialized instance only when the one picked unit is still out: picked is
-            // 1 and restocked and scrapped are both 0. A null count never equals 0 or 1 here, so a
-            // null quantity leaves the instance unchanged.
-            if ((item.PickedQuantity == 1 && item.RestockedQuantity == 0 && item.ScrappedQuantity == 0))
+            // 1 and restocked and scrapped are both 0. A null restocked or scrapped count counts
+            // as 0.
+            if ((item.PickedQuantity == 1 && (item.RestockedQuantity ?? 0) == 0 && (item.ScrappedQuantity ?? 0) == 0))
             {
                 UpdateSerializedItemInstance(item, SerializedInstanceStatus.Available);
             }
