@@ -27,7 +27,7 @@ namespace Eldatix.TorvaNia.Stock.Services
 
             if (!int.TryParse(range.From, out dimension) && char.TryParse(range.From, out c))
             {
-                return ((char) (c + value - c).Value).ToString();
+                return ((char) (c + value - 1).Value).ToString();
             }
 
             return value == null ? null : value.Value.ToString().PadLeft(2, '0');
