@@ -85,8 +85,10 @@ namespace Eldatix.TorvaNia.Stock.Services
             var itemMain = allItems.Main;
 
             base.Add(Update(item));
-            // The sibling query ran before the add, so the new line is appended to be counted.
-            UpdateRequestedQuantity(itemMain, allItems.All.Concat(new[] { item }).ToArray());
+            // The sibling query ran before the add, so the new line is appended to be counted
+            // unless it is already among the lines.
+            var listItems = allItems.All.Any(x => x.Id == item.Id) ? allItems.All : allItems.All.Concat(new[] { item }).ToArray();
+            UpdateRequestedQuantity(itemMain, listItems);
 
             // An add has no previous quantity, so any positive request schedules a notification.
             if (item.RequestedQuantity > 0)
@@ -97,10 +99,8 @@ namespace Eldatix.TorvaNia.Stock.Services
             if (isFromSync)
             {
                 var quantity = itemMain.RequestedQuantity;
-                // Sum over int? skips nulls. The new line is added separately because it is not in
-                // All.
-                var all = allItems.All.Sum(x => x.RestockedQuantity) + allItems.All.Sum(x => x.CancelledQuantity);
-                var updated = all + (item.RestockedQuantity ?? 0) + (item.CancelledQuantity ?? 0);
+                // Sum over int? skips nulls. The lines include the new one, counted once.
+                var updated = listItems.Sum(x => x.RestockedQuantity) + listItems.Sum(x => x.CancelledQuantity);
 
                 // The main line and its siblings are removed once restocked plus cancelled reaches
                 // the request. For example, requested 10, restocked 6 and cancelled 4 means
