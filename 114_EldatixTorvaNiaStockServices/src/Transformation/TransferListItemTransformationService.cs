@@ -63,6 +63,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Transformation
                 trasnferListItem.RequestedQuantity = clientEntity.QuantityForTransfer +
                     allTransferListItemsOfTransferWithSameItem.Sum(x => (x.PickedQuantity.GetValueOrDefault() + x.CancelledQuantity.GetValueOrDefault()));
                 trasnferListItem.PickedQuantity = transferListItemFromDb.PickedQuantity;
+                trasnferListItem.CancelledQuantity = transferListItemFromDb.CancelledQuantity;
                 trasnferListItem.RestockedQuantity = transferListItemFromDb.RestockedQuantity;
 
 
