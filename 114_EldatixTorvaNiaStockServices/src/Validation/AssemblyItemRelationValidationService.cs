@@ -121,7 +121,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 
                 // Skipping the record's own Id lets an update keep its current position without
                 // clashing with its stored row.
-                if (relations.Any(x => x.Id != entity.Id && x.AssemblyId == entity.AssemblyId && x.Position == entity.Position))
+                if (relations.Any(x => x.Id != entity.Id && x.AssemblyId == entity.AssemblyId && x.Position == entity.Position) ||
+                    entities.Any(x => !ReferenceEquals(x, entity) && x.AssemblyId == entity.AssemblyId && x.Position == entity.Position))
                 {
                     StockLog.HasNonUniqueAssemblyItemPosition(operation, entity);
                     return Critical("HasNonUniqueAssemblyItemPosition");
