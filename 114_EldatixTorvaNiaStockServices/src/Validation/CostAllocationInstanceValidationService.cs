@@ -112,7 +112,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 
             // Only one unit per definition may exist under the same parent. Root units are
             // compared among those with a null ParentId.
-            if (Repository.Get().Any(x => x.ParentId == entity.ParentId && x.DefinitionId == entity.DefinitionId))
+            if (Repository.Get().Any(x => x.Id != entity.Id && x.ParentId == entity.ParentId && x.DefinitionId == entity.DefinitionId))
             {
                 var userId = Thread.CurrentPrincipal.GetCustomerId();
                 StockLog.CostAllocationInstanceAlreadyExistsAtThisLevel(userId, entity, operation);
