@@ -272,6 +272,16 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                                 }
                             }
 
+                            // idsToSetCache is looked up by Id alone, so it holds the stored SetId
+                            // and Type even when the entity names another set. An update therefore
+                            // needs an Id that is already stored.
+                            if (idsToSetCache[entity.Id].SetId != entity.SetId)
+                            {
+                                this.StockLog.CannotMoveEntityToEntity(Thread.CurrentPrincipal.GetCustomerId(), "CostAllocationLevel",
+                                    "CostAllocationSet", idsToSetCache[entity.Id].SetId, entity.SetId);
+                                return EntityValidationServiceBase.Critical("MovingCAStepToDifferentSetIsNotAllowed");
+                            }
+
                             var storedLevel = levelsCache[entity.SetId].First(x => x.Id == entity.Id);
 
                             // Order can only change through the order switch, which has its own
@@ -279,16 +289,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                             if (storedLevel.Order != entity.Order)
                             {
                                 return EntityValidationServiceBase.Critical("CannotChangeOrderDuringUpdate");
-                            }
-
-                            // idsToSetCache is looked up by Id alone, so it holds the stored SetId
-                            // and Type even when the entity names another set. An update therefore
-                            // needs an Id that is already stored.
-                            if (idsToSetCache[entity.Id].SetId != entity.SetId)
-                            {
-                                this.StockLog.CannotMoveEntityToEntity(Thread.CurrentPrincipal.GetCustomerId(), "CostAllocationLevel",
-                                    "CostAllocationSet", storedLevel.SetId, entity.SetId);
-                                return EntityValidationServiceBase.Critical("MovingCAStepToDifferentSetIsNotAllowed");
                             }
 
                             if (idsToSetCache[entity.Id].Type != entity.Type)
