@@ -154,9 +154,9 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 
             return entities.ToDictionary(x => x, entity =>
             {
-                // Each entity is checked alone against the stored sets. It passes if any stored
-                // set with a different id exists, so with sets A and B stored, deleting A passes.
-                if (!caSetsCache.Keys.Any(x => x != entity.Id))
+                // Each entity is checked against the stored sets. It passes if any stored set
+                // outside the deleted batch exists, so with sets A and B stored, deleting A passes.
+                if (!caSetsCache.Keys.Any(x => !ids.Contains(x)))
                 {
                     StockLog.CASetOneMustExist(Operation.Delete.ToString(), entity.Id);
                     return Critical("CASetOneMustExist");
