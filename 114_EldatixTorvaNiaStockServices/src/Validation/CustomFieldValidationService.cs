@@ -123,7 +123,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
           protected override IDictionary<CustomField, EntityValidationResult> OnValidateBeforeDeleteMany(IReadOnlyCollection<CustomField> entities)
           {
               return this.ValidateDeleteMany(entities)
-                  .AggregateCritical(x => base.OnValidateBeforeDeleteMany(entities));
+                  .AggregateCritical(x => base.OnValidateBeforeDeleteMany(x));
           }
 
           private IDictionary<CustomField, EntityValidationResult> ValidateMany(IReadOnlyCollection<CustomField> entities, Operation operation)
@@ -208,7 +208,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                       StockLog.BooleanCustomFieldMandatory(UserExtensions.GetCustomerId(Thread.CurrentPrincipal), operation.ToString(), entity.Id);
                       return EntityValidationServiceBase.Critical("CustomFieldBooleanCannotBeMandatory");
                   }
-                  else if (operation == Operation.Update && source.Type != entity.Type)
+                  else if (operation == Operation.Update && (source == null || source.Type != entity.Type))
                   {
                       StockLog.CustomFielTypeCannotBeChanged(UserExtensions.GetCustomerId(Thread.CurrentPrincipal), operation.ToString(), entity.Type.ToString(), entity.Id);
                       return EntityValidationServiceBase.Critical("CustomFieldTypeCannotBeChanged");
