@@ -178,7 +178,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 
         protected override IDictionary<CustomFieldListItem, EntityValidationResult> OnValidateBeforeDeleteMany(IReadOnlyCollection<CustomFieldListItem> entities)
         {
-            return this.ValidateDeleteMany(entities).AggregateCritical(x => base.OnValidateBeforeDeleteMany(entities));
+            return this.ValidateDeleteMany(entities).AggregateCritical(x => base.OnValidateBeforeDeleteMany(x));
         }
 
         private IDictionary<CustomFieldListItem, EntityValidationResult> ValidateDeleteMany(

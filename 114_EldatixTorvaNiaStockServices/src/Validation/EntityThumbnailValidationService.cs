@@ -99,7 +99,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
         }
 
         protected override IDictionary<EntityThumbnail, EntityValidationResult> OnValidateBeforeDeleteMany(IReadOnlyCollection<EntityThumbnail> entities) =>
-            ValidateMabyBeforeDelete(entities).AggregateCritical(x => base.OnValidateBeforeDeleteMany(entities));
+            ValidateMabyBeforeDelete(entities).AggregateCritical(x => base.OnValidateBeforeDeleteMany(x));
 
         private IDictionary<EntityThumbnail, EntityValidationResult> ValidateMabyBeforeDelete(IReadOnlyCollection<EntityThumbnail> entities)
         {

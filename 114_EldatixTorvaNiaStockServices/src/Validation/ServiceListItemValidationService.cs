@@ -145,7 +145,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 
         protected override IDictionary<ServiceListItem, EntityValidationResult> OnValidateBeforeDeleteMany(IReadOnlyCollection<ServiceListItem> entities)
         {
-            return ValidateDeleteMany(entities).AggregateCritical(x => base.OnValidateBeforeDeleteMany(entities));
+            return ValidateDeleteMany(entities).AggregateCritical(x => base.OnValidateBeforeDeleteMany(x));
         }
 
         /// <summary>
