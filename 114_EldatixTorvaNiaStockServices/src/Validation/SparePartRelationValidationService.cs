@@ -55,6 +55,8 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                     x => itemIds.Contains(x.ItemId) || spareIds.Contains(x.SparePartId))
                 .ToDictionary(x => x.ItemId + "_" + x.SparePartId);
 
+            var batchKeys = new HashSet<string>();
+
             return entities.ToDictionary(x => x, entity =>
             {
                 // Rules are checked in order and the first failure is returned, so each entity
@@ -106,6 +108,13 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                     StockLog.ItemSparePartPositionsTooLong(Thread.CurrentPrincipal.GetCustomerId(), operation.ToString(),
                         entity.ItemId, entity.SparePartId, entity.Positions);
                     return Critical("SparePartPositionsTooLong");
+                }
+
+                // Within one batch, only the first otherwise valid entity may claim a pair.
+                if (!batchKeys.Add(entity.ItemId + "_" + entity.SparePartId))
+                {
+                    StockLog.ItemSparePartAlreadyExist(Thread.CurrentPrincipal.GetCustomerId(), operation.ToString(), entity.SparePartId);
+                    return Critical("ItemSparePartAlreadyExists");
                 }
 
                 return Ok();
