@@ -560,9 +560,10 @@ namespace Eldatix.TorvaNia.VendingMachines.Adapters.MphAvc100
                 return false;
             }
 
-            // An empty URL or one that does not contain the requested address forces a
+            // An empty URL or one that does not end with the requested address forces a
             // reinitialization.
-            if (string.IsNullOrEmpty(_baseUrl) || !_baseUrl.Contains(request.IPAddress))
+            var expectedAddress = NetHelper.GetPortNo(request.IPAddress) != null ? request.IPAddress : $"{request.IPAddress}:{DefaultPort}";
+            if (string.IsNullOrEmpty(_baseUrl) || !_baseUrl.EndsWith("://" + expectedAddress, StringComparison.OrdinalIgnoreCase))
             {
                 VendingMachinesEventSource.Log.Info(GetName() + ": configuration changed from '" + _baseUrl + "' to '" + request.IPAddress + "', reinitializing.");
                 return false;
