@@ -120,9 +120,9 @@ namespace Eldatix.CD.Environment.HostApp
                 {
                     try
                     {
-                        // CreateNew throws if the log file already exists; like any copy failure,
-                        // this is only logged and the module keeps running.
-                        using (FileStream log = File.Open(logFilePath, FileMode.CreateNew, FileAccess.Write, FileShare.ReadWrite))
+                        // Append adds to a log file that already exists; any copy failure
+                        // is only logged and the module keeps running.
+                        using (FileStream log = File.Open(logFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                         {
                             await source.BaseStream.CopyToAsync(log);
                         }
