@@ -93,10 +93,16 @@ namespace Eldatix.CD.Environment.HostApp
                         // module left in Failed rejects a later Initialized as invalid.
                         this.Status = ModuleStatus.Faulted;
 
-                        // The delayed restart runs off the lock. StartHost is called without
-                        // re-checking IsShuttingDown.
+                        // The delayed restart runs off the lock. IsShuttingDown is checked again
+                        // before StartHost is called.
                         Task.Run( async () => {
                             await Task.Delay( this.DelayBetweenRestarts );
+
+                            lock ( this._syncRoot )
+                            {
+                                if ( this.IsShuttingDown )
+                                    return;
+                            }
 
                             this.StartHost();
                         } );
