@@ -27,7 +27,7 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
         /// <summary>
         /// Static variable initialized for Key Regex pattern
         /// </summary>
-        static readonly Regex _keyRegex = new Regex(@"\s*(?<Key>[^$3]+)\b\s*(?<Oper>eq|ne|le|ge|gt|lt)\s*(?<Value>.+)(\s*(eq|ne|le|ge|gt|lt))??", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline);
+        static readonly Regex _keyRegex = new Regex(@"\s*(?<Key>[^$]+)\b\s*(?<Oper>eq|ne|le|ge|gt|lt)\s*(?<Value>.+)(\s*(eq|ne|le|ge|gt|lt))??", RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Expression"/> class.
