@@ -294,7 +294,7 @@ namespace Eldatix.TorvaNia.Domain.Services.Tracking
                         }
                         else
                         {
-                            differences.Add(path + "." + ((JProperty)propertyValue2).Path);
+                            differences.Add(path + "." + propertyValue2.Path);
                         }
                     }
                 }
