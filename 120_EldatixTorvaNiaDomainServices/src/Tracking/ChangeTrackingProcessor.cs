@@ -290,7 +290,7 @@ namespace Eldatix.TorvaNia.Domain.Services.Tracking
                         }
                     }
                 }
-            }, TaskCreationOptions.LongRunning);
+            }, TaskCreationOptions.LongRunning).Unwrap();
         }
 
         private void TrackDroppedEntryToAppInsights(ChangeTrackingEntry entry, Exception exception)
