@@ -37,6 +37,7 @@ namespace TorvaNia.Infrastructure.Logging
         private Timer _timer;
         private StorageQueue _queue;
         private readonly object _sync = new object();
+        private readonly object _flushSync = new object();
         private List<LogsTableEntity> _tableEntities;
 
         /// <summary>
@@ -231,6 +232,7 @@ namespace TorvaNia.Infrastructure.Logging
         private void TimerCallback(object x)
         {
             EventEntity entity = null;
+            Monitor.Enter(_flushSync);
             try
             {
                 // Entities left over from a failed run are retried first; the queue is then read
@@ -281,8 +283,16 @@ namespace TorvaNia.Infrastructure.Logging
             }
             finally
             {
+                Monitor.Exit(_flushSync);
                 // Re-arms the one-shot timer even after failures.
-                _timer.Change(TimerDueTime, -1);
+                try
+                {
+                    _timer.Change(TimerDueTime, -1);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // The timer was disposed by Dispose; there is nothing to re-arm.
+                }
             }
         }
 
