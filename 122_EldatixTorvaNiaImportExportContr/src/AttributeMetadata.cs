@@ -72,9 +72,9 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
 
         public static AttributeMetadata FromString(string stringData)
         {
-            // RemoveEmptyEntries drops the trailing empty fragment left by a null
-            // StreamPathProperty. Fewer than four fragments makes the indexing below throw.
-            var fragments = stringData.Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty fragments are kept so fields stay in place; the trailing empty fragment left by a
+            // null StreamPathProperty is read back as null. Fewer than four fragments makes the indexing below throw.
+            var fragments = stringData.Split(new[] { Separator }, StringSplitOptions.None);
             var result = new AttributeMetadata
             {
                 Name = fragments[0],
@@ -89,7 +89,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
                 result.ContainsStream = Convert.ToBoolean(fragments[4]);
             }
 
-            if (fragments.Length > 5)
+            if (fragments.Length > 5 && fragments[5].Length > 0)
             {
                 result.StreamPathProperty = fragments[5];
             }
