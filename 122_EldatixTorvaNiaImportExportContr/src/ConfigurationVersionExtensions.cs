@@ -77,7 +77,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
                 // A null version or a missing value map accepts every value. With a map, a value
                 // that is not listed is never supplied. For example, with map {X: 3.0}, X is
                 // rejected at version 2.5 and accepted at 3.0.
-                return version == null || valueMap == null || (valueMap.ContainsKey(value) && version >= valueMap[value]);
+                return version == null || valueMap == null || (value != null && valueMap.ContainsKey(value) && version >= valueMap[value]);
             }
 
             return false;
