@@ -133,7 +133,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
                 return;
             }
 
-            importedInstance.Metadata[nameof(IIdentifyableType.Id)].Value = instance.Id = instance.Id ?? Guid.NewGuid().ToString();
+            importedInstance.Metadata[nameof(IIdentifyableType.Id)].Value = instance.Id = string.IsNullOrEmpty(instance.Id) ? Guid.NewGuid().ToString() : instance.Id;
             if (!result.ContainsKey(instance.Id))
             {
                 result.Add(instance.Id, validationResult);

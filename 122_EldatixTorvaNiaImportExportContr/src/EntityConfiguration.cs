@@ -517,7 +517,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
                     // entry. Only the first result per Id is kept.
                     if (validationResult.Messages?.Length > 0)
                     {
-                        importedInstance.Metadata[nameof(IIdentifyableType.Id)].Value = instance.Id = instance.Id ?? Guid.NewGuid().ToString();
+                        importedInstance.Metadata[nameof(IIdentifyableType.Id)].Value = instance.Id = string.IsNullOrEmpty(instance.Id) ? Guid.NewGuid().ToString() : instance.Id;
 
                         if (!result.ContainsKey(instance.Id))
                         {
@@ -531,7 +531,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
                     // principal and recorded as a critical "InvalidRow". The loop then moves on to
                     // the next row.
                     ImportExportEventSource.Log.ImportFailedDuringServiceAction(Thread.CurrentPrincipal.GetCustomerId(),string.Empty, ex);
-                    importedInstance.Metadata[nameof(IIdentifyableType.Id)].Value = instance.Id = instance.Id ?? Guid.NewGuid().ToString();
+                    importedInstance.Metadata[nameof(IIdentifyableType.Id)].Value = instance.Id = string.IsNullOrEmpty(instance.Id) ? Guid.NewGuid().ToString() : instance.Id;
                     if (!result.ContainsKey(instance.Id))
                     {
                         result.Add(instance.Id, new EntityValidationResult(new[] { new EntityValidationMessage()
