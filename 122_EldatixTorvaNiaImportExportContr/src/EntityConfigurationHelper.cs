@@ -83,11 +83,15 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
                         instance = FillInstance(Type.GetType(type, true), ReadInstance(reader, forVersion), true);
                         continue;
                     case Newtonsoft.Json.JsonToken.EndObject:
-                        if (instances == null || instance == null)
+                        if (instances == null)
                         {
                             throw new InvalidOperationException("Unexpected object end.");
                         }
-                        instances.Add(new ImportedInstance {Instance = instance});
+                        // An object that fills no property gives no instance and is skipped.
+                        if (instance != null)
+                        {
+                            instances.Add(new ImportedInstance {Instance = instance});
+                        }
                         instance = null;
                         break;
                     case Newtonsoft.Json.JsonToken.EndArray:
@@ -234,7 +238,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
 
                     // Types outside this list that are not Nullable<> are built as nested objects
                     // from prefixed keys.
-                    if (!(propertyType.IsPrimitive || propertyType == typeof(string) || propertyType == typeof(decimal) || propertyType.IsEnum || propertyType == typeof(byte[])) && nullableUnderlyingPropertyType == null)
+                    if (!(propertyType.IsPrimitive || propertyType == typeof(string) || propertyType == typeof(decimal) || propertyType.IsEnum || propertyType == typeof(byte[]) || propertyType == typeof(DateTimeOffset) || propertyType == typeof(DateTime) || propertyType == typeof(Guid)) && nullableUnderlyingPropertyType == null)
                     {
                         // If any key starts with "Name!.", the nested keys are looked up under
                         // "Name!". The nested object is then returned even when none of its values
