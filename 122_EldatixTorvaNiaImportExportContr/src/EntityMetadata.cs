@@ -66,7 +66,7 @@ namespace Eldatix.TorvaNia.ImportExport.Contracts
         /// </summary>
         private static EntityMetadata FromString(string serialized)
         {
-            var parts = serialized.Split(new[] { Separator }, StringSplitOptions.RemoveEmptyEntries);
+            var parts = serialized.Split(new[] { Separator }, StringSplitOptions.None);
             return new EntityMetadata
             {
                 ModuleName = parts[0],
