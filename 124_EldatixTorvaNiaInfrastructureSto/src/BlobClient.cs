@@ -88,8 +88,8 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage
 
         public void CleanBlobs(string containerName)
         {
-            // Deletes top-level items concurrently, so the deletion order is not defined.
-            Parallel.ForEach(GetContainer(containerName).ListBlobs(), x =>
+            // Deletes all blobs, including those in virtual folders, concurrently, so the deletion order is not defined.
+            Parallel.ForEach(GetContainer(containerName).ListBlobs(null, true), x =>
             {
                 ((CloudBlob)x).Delete();
             });
