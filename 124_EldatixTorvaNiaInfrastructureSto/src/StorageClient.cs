@@ -249,7 +249,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage
                 // LastModified compares false, so that blob is kept as well.
                 if (blob.LastModified < deleteOlderThan)
                 {
-                    DeleteBlob(blob.Name, containerName);
+                    GetContainer(containerName).GetBlobReference(blob.Name).DeleteIfExistsAsync().Wait();
                 }
             }
         }
