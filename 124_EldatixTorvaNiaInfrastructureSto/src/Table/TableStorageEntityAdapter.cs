@@ -63,7 +63,8 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Table
                         break;
                     default:
                         // A column absent from the row passes null to the setter.
-                        propertyInfo.SetValue(result, tableEntity[propertyInfo.Name]?.PropertyAsObject);
+                        EntityProperty column;
+                        propertyInfo.SetValue(result, tableEntity.Properties.TryGetValue(propertyInfo.Name, out column) ? column?.PropertyAsObject : null);
                         break;
                 }
             }
