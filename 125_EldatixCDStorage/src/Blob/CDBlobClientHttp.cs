@@ -106,9 +106,8 @@ namespace Eldatix.CD.Storage.Blob
             var items = enumerationResults.Containers.Select(
                 i => new HttpCDBlobContainer(new Uri(_uri, i.Name), _restClient));
 
-            // A null NextMarker marks the last page and gives a null token. An empty marker still
-            // yields a token.
-            var continuationToken = enumerationResults.NextMarker != null
+            // A null or empty NextMarker marks the last page and gives a null token.
+            var continuationToken = !string.IsNullOrEmpty(enumerationResults.NextMarker)
                 ? new CDStorageContinuationToken(enumerationResults.NextMarker)
                 : null;
 
