@@ -223,12 +223,29 @@ namespace Eldatix.CD.Storage.Blob
                 {
                     // The callback leaves the stream open. The body ends only when the caller
                     // closes the returned stream.
-                    tcs.SetResult(stream);
+                    tcs.TrySetResult(stream);
                 });
 
             // This is not awaited, because the send must already be in progress for the callback
             // to run and supply the stream.
             var sendTask = RestClient.SendAsync(request, cancellationToken);
+            sendTask.ContinueWith(
+                t =>
+                {
+                    if (t.IsFaulted)
+                    {
+                        tcs.TrySetException(t.Exception.InnerExceptions);
+                    }
+                    else if (t.IsCanceled)
+                    {
+                        tcs.TrySetCanceled();
+                    }
+                    else
+                    {
+                        tcs.TrySetException(new InvalidOperationException("The request completed before its body stream was opened."));
+                    }
+                },
+                TaskContinuationOptions.ExecuteSynchronously);
 
             var requestStream = await tcs.Task;
 
