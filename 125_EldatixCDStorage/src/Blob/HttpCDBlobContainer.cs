@@ -86,12 +86,23 @@ namespace Eldatix.CD.Storage.Blob
                 request.Headers.Add("x-ms-blob-public-access", "blob");
             }
 
-            var response = await RestClient.SendThrowUnsuccessfulAsync(request, cancellationToken);
+            var response = await RestClient.SendAsync(request, cancellationToken);
 
-            // Only 201 Created returns true. Any other status below 400 returns false, and 400 or
-            // above throws inside SendThrowUnsuccessfulAsync. So a server that answers an existing
-            // container with 409 makes this throw instead of returning false.
-            return response.StatusCode == HttpStatusCode.Created;
+            // Only 201 Created returns true. 409 Conflict means the container already exists and
+            // returns false. Any other status below 400 returns false, and 400 or above throws.
+            if (response.StatusCode == HttpStatusCode.Created)
+            {
+                return true;
+            }
+
+            if (response.StatusCode == HttpStatusCode.Conflict || (int)response.StatusCode < 400)
+            {
+                return false;
+            }
+
+            // Create and throw appropriate rethrow exception.
+            var exception = await RestClient.GetExceptionAsync(response, cancellationToken);
+            throw exception;
         }
 
         /// <summary>
@@ -215,7 +226,7 @@ namespace Eldatix.CD.Storage.Blob
             // by the listing.
             var blobs = enumerationResults.Blobs.Select(CreateBlobFromEnumerationResult);
 
-            var nextToken = enumerationResults.NextMarker == null
+            var nextToken = string.IsNullOrEmpty(enumerationResults.NextMarker)
                 ? null
                 : new CDStorageContinuationToken(enumerationResults.NextMarker);
 
