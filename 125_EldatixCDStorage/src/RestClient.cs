@@ -82,7 +82,15 @@ namespace Eldatix.CD.Storage
             }
 
             // The error body is parsed by the Web API client formatters into ErrorContract.
-            var error = await response.Content.ReadAsAsync<ErrorContract>(cancellationToken).ConfigureAwait(false);
+            ErrorContract error = null;
+            try
+            {
+                error = await response.Content.ReadAsAsync<ErrorContract>(cancellationToken).ConfigureAwait(false);
+            }
+            catch (Exception ex) when (!(ex is OperationCanceledException))
+            {
+                // A body that cannot be read as an error contract leaves only the reason phrase.
+            }
 
             var message = response.ReasonPhrase;
 
@@ -106,7 +114,7 @@ namespace Eldatix.CD.Storage
         private HttpClient CreateHttpClient()
         {
             // Pass null for the message handler to create a default one
-            var client = _messageHandler == null ? new HttpClient() : new HttpClient(_messageHandler);
+            var client = _messageHandler == null ? new HttpClient() : new HttpClient(_messageHandler, false);
 
             // Specify that we are using JSON Accept header by default.
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
