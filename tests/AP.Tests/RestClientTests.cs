@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -35,6 +36,17 @@ namespace AP.Tests
                 Assert.False(await client.IfExistsAsync("package/Missing.1.0.0.nupkg", HttpMethod.Head));
                 var error = await Assert.ThrowsAsync<RESTException>(() => client.SendThrowUnsuccessfulAsync("packagemetadata/publish/Missing.1.0.0.nupkg", new HttpMethod("PATCH"), content: null));
                 Assert.Equal(HttpStatusCode.NotFound, error.HttpStatusCode);
+            }
+        }
+
+        [Fact]
+        public async Task Writing_a_stream_to_an_unreachable_store_reports_the_failure()
+        {
+            using (var client = new RESTClient(new Uri("http://127.0.0.1:1/")))
+            {
+                var write = client.WriteStreamThrowUnsuccessfulAsync("package/RestApp.2.0.0.nupkg", HttpMethod.Put);
+                Assert.Same(write, await Task.WhenAny(write, Task.Delay(TimeSpan.FromSeconds(30))));
+                await Assert.ThrowsAsync<HttpRequestException>(() => write);
             }
         }
     }

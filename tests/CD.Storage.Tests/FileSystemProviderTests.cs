@@ -83,6 +83,11 @@ namespace CD.Storage.Tests
 
                 Assert.Equal("v1", await blob.ReadTextAsync(new CDAccessCondition { IfMatchETag = etag }));
 
+                // A rewrite within the same second still makes the earlier ETag stale.
+                await blob.WriteTextAsync("v2");
+                var stale = await Assert.ThrowsAsync<CDStorageException>(() => blob.WriteTextAsync("v3", new CDAccessCondition { IfMatchETag = etag }));
+                Assert.Equal("ConditionNotMetForWrite", stale.ErrorCode);
+
                 var missing = await Assert.ThrowsAsync<CDStorageException>(() => container.GetBlobReference("none.txt").ReadTextAsync());
                 Assert.Equal("BlobNotFound", missing.ErrorCode);
                 await Assert.ThrowsAsync<CDStorageException>(() => container.CreateAsync());

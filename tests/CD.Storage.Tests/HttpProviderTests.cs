@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Eldatix.CD.Storage;
@@ -41,5 +42,46 @@ namespace CD.Storage.Tests
                 Assert.False(await blob.DeleteIfExistsAsync(cancellationToken: timeout.Token));
             }
         });
+
+        /// <summary>
+        /// Through one account (one message handler), as the storage client does before each call: the container is
+        /// created the first time and reported as existing afterwards.
+        /// </summary>
+        [Fact]
+        public async Task ContainerIsCreatedOnceAndThenReportedAsExisting()
+        {
+            var container = new CDStorageAccountHttp("http://127.0.0.1/blobs", new ContainerService()).CreateBlobClient().GetContainerReference("box");
+
+            Assert.True(await container.CreateIfNotExistsAsync());
+            Assert.False(await container.CreateIfNotExistsAsync());
+        }
+
+        /// <summary>
+        /// Answers a container create as the storage service does (201, then 409 once it exists); like HttpClientHandler,
+        /// it refuses requests once disposed.
+        /// </summary>
+        private sealed class ContainerService : HttpMessageHandler
+        {
+            private bool _exists;
+            private bool _disposed;
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                if (_disposed)
+                {
+                    throw new ObjectDisposedException(nameof(ContainerService));
+                }
+
+                var status = _exists ? HttpStatusCode.Conflict : HttpStatusCode.Created;
+                _exists = true;
+                return Task.FromResult(new HttpResponseMessage(status));
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                _disposed = true;
+                base.Dispose(disposing);
+            }
+        }
     }
 }

@@ -146,7 +146,8 @@ namespace Stock.Tests
                 return typeof(T).GetMethod("Execute", new[] { typeof(CancellationToken) })?.ReturnType == typeof(void) ? null : result();
             }).Object;
 
-        private SynchronizationWorker CreateWorker(LastSynchronizedInfo lastSynchronized, DeviceSynchronizationResult verification, Device device)
+        private SynchronizationWorker CreateWorker(LastSynchronizedInfo lastSynchronized, DeviceSynchronizationResult verification, Device device,
+            InterfaceFake<IStockAdministrationClient> administration = null)
         {
             var factory = new InterfaceFake<IWorkflowFactory>((name, args) =>
             {
@@ -174,7 +175,7 @@ namespace Stock.Tests
             });
 
             return new SynchronizationWorker(factory.Object, verificationService.Object,
-                new InterfaceFake<IStockAdministrationClientFactory>((name, args) => _administration.Object).Object,
+                new InterfaceFake<IStockAdministrationClientFactory>((name, args) => (administration ?? _administration).Object).Object,
                 new InterfaceFake<IVendingMachineClientFactory>((name, args) => new InterfaceFake<IVendingMachinesClient>().Object).Object,
                 new InterfaceFake<IDailyUseNotificationClientProvider>((name, args) => _notifications.Object).Object,
                 new DailyUseEventSource());
@@ -231,6 +232,22 @@ namespace Stock.Tests
             Assert.Equal(new[] { "LastSynchronizedTime" }, _steps);
             Assert.Empty(_administration.Calls);
             Assert.False(result.IsFailed);
+        }
+
+        [Fact]
+        public void AnUnreachablePortalFailsTheRunWithoutBlockingTheNextOne()
+        {
+            var unreachable = new InterfaceFake<IStockAdministrationClient>((name, args) => Task.FromException(new InvalidOperationException("unreachable")));
+            var worker = CreateWorker(new LastSynchronizedInfo { IsDeleted = false }, DeviceSynchronizationResult.CreateSuccess(), null, unreachable);
+            using (SignedIn.As(5, "sync"))
+            {
+                Assert.True(worker.RunImmediatelly("dev1", DateTimeOffset.UtcNow.AddMinutes(-30)).IsFailed);
+                _steps.Clear();
+                Assert.True(worker.RunImmediatelly("dev1", DateTimeOffset.UtcNow.AddMinutes(-30)).IsFailed);
+            }
+
+            // The second run starts again instead of being skipped as overlapping.
+            Assert.Equal(new[] { "LastSynchronizedTime" }, _steps);
         }
     }
 

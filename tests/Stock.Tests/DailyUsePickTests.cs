@@ -7,6 +7,7 @@ using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Services.DailyUse;
+using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Validation;
 using Xunit;
 
@@ -40,6 +41,23 @@ namespace Stock.Tests
             Assert.Equal("M-7", views[0].DefinitionValue);
             Assert.Equal("Machine", views[0].LevelName);
             Assert.Null(views[1].LevelId);
+        }
+
+        [Fact]
+        public void CostAllocationPathsMarkOnlyTheirOwnPhysicalStep()
+        {
+            var machine = NewPick("P1", "D1", 1, DateTimeOffset.UtcNow);
+            machine.CostAllocations.Add(new PickCostAllocation { Order = 0, LevelId = "L0", Value = "Plant" });
+            machine.CostAllocations.Add(new PickCostAllocation { Order = 1, LevelId = "L1", Value = "M-7", IsPhysical = true });
+            var order = NewPick("P2", "D1", 1, DateTimeOffset.UtcNow);
+            order.CostAllocations.Add(new PickCostAllocation { Order = 0, LevelId = "L0", Value = "Plant" });
+            order.CostAllocations.Add(new PickCostAllocation { Order = 1, LevelId = "L2", Value = "O-1" });
+
+            var paths = new[] { machine, order }.GroupBy(x => x.CostAllocations.GetKey()).CreateCostAllocationsPaths()
+                .ToDictionary(x => x.Id, x => x.Steps.Select(step => step.IsPhysical).ToArray());
+
+            Assert.Equal(new[] { false, true }, paths[machine.CostAllocations.GetKey()]);
+            Assert.Equal(new[] { false, false }, paths[order.CostAllocations.GetKey()]);
         }
 
         [Fact]

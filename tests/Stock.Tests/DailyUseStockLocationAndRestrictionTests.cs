@@ -117,6 +117,19 @@ namespace Stock.Tests
         }
 
         [Fact]
+        public void StockLocationWithoutNameIsNamedFromTheLetterAndNumberRangesOfItsDevice()
+        {
+            var (service, edits, _, devices) = StockLocations();
+            var other = devices.Get("S3");
+            other.FirstDimension = new Range { From = "A", To = "C" };
+            other.SecondDimension = new Range { From = "1", To = "9" };
+            other.ThirdDimension = new Range { From = "1", To = "9" };
+
+            service.Add(new DailyUseStockLocation { StorageDeviceId = "S3", X = 2, Y = 1, Z = 3 });
+            Assert.Equal("B-01-03", edits.Items.Single().Name);
+        }
+
+        [Fact]
         public void StockLocationValidationChecksDeviceRecycleNameAndModule()
         {
             var (service, _, modules, devices) = StockLocations();

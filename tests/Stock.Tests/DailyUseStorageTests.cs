@@ -3,6 +3,7 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Lookups;
 using Eldatix.TorvaNia.Infrastructure.Data;
 using Eldatix.TorvaNia.Stock;
+using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
 using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
@@ -42,6 +43,18 @@ namespace Stock.Tests
         }
 
         [Fact]
+        public void ModuleNameIsTakenFromTheEditThatTheMergeShows()
+        {
+            var drawer = new StorageModule { Id = "M1", Name = "Drawer", StorageDeviceId = "SD", Order = 1, Address = "1", Version = 3 };
+            var service = new DailyUseStorageModuleService(new InMemoryDailyUseStorageModuleRepository(),
+                new InMemoryStorageDeviceRepository(new StorageDevice { Id = "SD", DeviceId = "D" }), new InMemoryStorageModuleRepository(drawer), new ObjectCopier());
+
+            service.Add(new DailyUseStorageModule { Name = "Renamed", StorageDeviceId = "SD", Order = 1, Address = "1" });
+
+            Assert.Equal("Renamed", service.GetStorageModuleName("M1"));
+        }
+
+        [Fact]
         public void TrayLocationsAreNumberedPerLevelAndNestedOnesAfterTheirBase()
         {
             var locations = new[]
@@ -52,6 +65,23 @@ namespace Stock.Tests
             new TrayStockLocationService(null, null, null).UpdateTrayLocationNames(locations);
 
             Assert.Equal(new[] { "0-2", "0-1", "0-1-1", "0-1-2", "1-1" }, locations.Select(x => x.Name));
+        }
+
+        [Fact]
+        public void ARotatorLocationUpdatedWithinItsOwnRangeIsUpdatedNotDeleted()
+        {
+            // Stored at position 10 with 5 positions (127 mm); the update keeps the position and grows it to 6.
+            var stored = new StockLocationView { Id = "L1", StorageModuleId = "M", Z = 10, Dimension = new Dimension { Y = 127 } };
+            var locations = new InterfaceFake<IDailyUseStockLocationService>((name, args) => name == "GetEntitiesViews" ? new[] { stored }.AsQueryable() : null);
+            var modules = new InterfaceFake<IDailyUseStorageModuleService>((name, args) =>
+                name == "GetEntitiesViews" ? new[] { new StorageModuleView { Id = "M", StorageDeviceId = "SD" } }.AsQueryable() : null);
+            var assignments = new InterfaceFake<IDailyUseItemLocationAssignmentService>((name, args) => new ItemLocationAssignmentView[0].AsQueryable());
+            var service = new RotatorStorageLocationService(locations.Object, modules.Object, assignments.Object, null, null, null, null);
+
+            service.Update(new RotatorStorageLocationView { Id = "L1", StorageModuleId = "M", Index = 10, Height = 6 }, "D");
+
+            Assert.DoesNotContain(locations.Calls, c => c.StartsWith("Delete("));
+            Assert.Contains(locations.Calls, c => c.StartsWith("Update(") && c.EndsWith(",L1)"));
         }
 
         [Fact]

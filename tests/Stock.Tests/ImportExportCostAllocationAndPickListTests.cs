@@ -296,6 +296,20 @@ namespace Stock.Tests
         }
 
         [Fact]
+        public void RestrictionRowsDeletingAnIdTheFileDidNotSetUpAreRefusedAsNotFound()
+        {
+            var (instances, _) = Tree();
+            var client = new AccessControlFromMemory { Users = new[] { new UserProxy { Id = "U1", Name = "ACME\\jdoe", CustomerShortName = "ACME" } } };
+            var validation = new ImportExportCostAllocationUserRestrictionValidationService(_sets, instances, new AccessControlUserIdStore(client),
+                new CostAllocationHierarchyStore(_levels), StockEventSource.AdministrationLog);
+
+            using (new Principal(1))
+            {
+                Assert.Equal("NotFound", Key(validation.ValidateBeforeDelete("R9")));
+            }
+        }
+
+        [Fact]
         public void GroupRestrictionsImportTheGroupNameAsItsIdOnTheNamedInstance()
         {
             var (instances, leaf) = Tree();

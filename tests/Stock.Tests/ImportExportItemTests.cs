@@ -420,6 +420,19 @@ namespace Stock.Tests
             Assert.Equal((stored["BIT-2"].Id, null), (stored["BIT"].AlternativeItemId, stored["BIT-2"].AlternativeItemId));
         }
 
+        [Fact]
+        public void ItemsUpdatedByIdLinkANewDescriptionToTheStoredItem()
+        {
+            var import = new ItemImport(new Item { Id = "I1", InternalId = 11, ExternalId = "DRILL", Name = "Drill", Type = ItemType.Consumable, Status = ItemStatus.Released });
+
+            var updated = import.Service.SetupInstance(Imported(new ImportExportItem { Id = "I1", Name = "Drill", Description = "Cordless drill" }, import.Configuration,
+                "Id", "Name", "Description"));
+            import.Service.UpdateMany(new[] { updated });
+
+            var description = import.Translations.Items.Single();
+            Assert.Equal(("I1", 11, "Cordless drill"), (description.ItemId, description.ItemInternalId, import.Entries.Find(description.TranslationEntryInternalId).Translation));
+        }
+
         // The item import as the program joins it, on in-memory repositories and the master data answered from memory.
         private sealed class ItemImport
         {

@@ -4,10 +4,14 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Domain.Model.Validation;
 using Eldatix.TorvaNia.Events.Contracts;
 using Eldatix.TorvaNia.Stock;
+using Eldatix.TorvaNia.Stock.Contracts.DailyUse.Services;
+using Eldatix.TorvaNia.Stock.Contracts.Services;
+using Eldatix.TorvaNia.Stock.Contracts.Views;
 using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
 using Eldatix.TorvaNia.Stock.Crosscutting;
+using Eldatix.TorvaNia.Stock.Services.DailyUse;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Extensions;
 using Eldatix.TorvaNia.Stock.Services.DailyUse.Validation;
 using TorvaNia.Services.Tests;
@@ -66,6 +70,28 @@ namespace Stock.Tests
 
             Assert.Equal("CannotCreateInventoryForNonExistentAssignment", Key(service.ValidateBeforeCreate("D1", new string[0])));
             Assert.Equal("CannotCreateInventoryForDuplicatedAssignment", Key(service.ValidateBeforeCreate("D1", new[] { "A1", "A2", "A1" })));
+        }
+
+        [Fact]
+        public void ALocationInventoryWithoutTransactionIdIsStoredUnderTheIdItReturns()
+        {
+            string storedTransactionId = null;
+            var inventories = new InterfaceFake<IInventoryService>((name, args) =>
+            {
+                if (name != "Create") return null;
+                storedTransactionId = (string)args[4];
+                return new[] { new Inventory { Id = "I1", TransactionId = storedTransactionId } };
+            });
+            var transformation = new InterfaceFake<IInventoryTransformationService>((name, args) =>
+                new[] { new ClientInventory { Id = "I1", InventoryItems = new[] { new ClientInventoryItem { ItemId = "X" } } } }.AsQueryable());
+            var service = new LocationInventoryService(inventories.Object, transformation.Object, new InterfaceFake<IDailyUseItemLocationAssignmentService>().Object,
+                new InterfaceFake<IDailyUseSerializedItemInstanceService>().Object, null, null, null, null);
+
+            var created = service.Create("A1", "D1", "ann", "");
+
+            // Finish looks the inventory up by the returned id, so the stored one must be the same.
+            Assert.False(string.IsNullOrWhiteSpace(created.TransactionId));
+            Assert.Equal(created.TransactionId, storedTransactionId);
         }
 
         private static string Key(EntityValidationResult result) =>

@@ -42,6 +42,10 @@ namespace Stock.Tests
         }
 
         private sealed class InMemoryItemTranslationRepository : ServicesInMemoryRepository<ItemTranslation>, IItemTranslationRepository { }
+        private sealed class InMemoryTransferListItemRepository : ServicesInMemoryRepository<TransferListItem>, ITransferListItemRepository
+        {
+            public InMemoryTransferListItemRepository(params TransferListItem[] items) : base(items) { }
+        }
 
         [Fact]
         public void DeviceSettingsOfACloudDeviceLoseSessionFieldsAndSynchronizeManually()
@@ -117,6 +121,18 @@ namespace Stock.Tests
                 Assert.Null(Key(service.ValidateBeforeTransform(new ClientItemTranslation { ItemId = "I1", CultureCode = "de-DE", Translation = new string('a', 400) })));
                 Assert.Equal("ItemTranslationTooLong", Key(service.ValidateBeforeTransform(new ClientItemTranslation { ItemId = "I1", CultureCode = "de-DE", Translation = new string('a', 401) })));
             }
+        }
+
+        [Fact]
+        public void TransferListRowFromTheClientKeepsTheStoredPickedAndCancelledQuantities()
+        {
+            var stored = new TransferListItem { Id = "R1", TransferListId = "T1", ItemId = "I1", RequestedQuantity = 10, PickedQuantity = 3, CancelledQuantity = 2 };
+            var service = new Eldatix.TorvaNia.Stock.Services.Transformation.TransferListItemTransformationService(
+                new InMemoryTransferListItemRepository(stored), null, null, null, null);
+
+            // 5 still open on the client, with 3 picked and 2 cancelled stored, is a request of 10.
+            var row = service.Transform(new ClientTransferListItem { Id = "R1", TransferListId = "T1", ItemId = "I1", QuantityForTransfer = 5 });
+            Assert.Equal((10, 3, 2), (row.RequestedQuantity, row.PickedQuantity, row.CancelledQuantity));
         }
 
         private sealed class CapturingEmailHandler : IEmailHandler

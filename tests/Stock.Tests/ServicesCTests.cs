@@ -13,6 +13,7 @@ using Eldatix.TorvaNia.Stock.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 using TorvaNia.Services.Tests;
 using Xunit;
+using StockEntity = Eldatix.TorvaNia.Stock.Stock;
 
 namespace Stock.Tests
 {
@@ -36,6 +37,18 @@ namespace Stock.Tests
         {
             public InMemoryCostAllocationLevelRepository(params CostAllocationLevel[] items) : base(items) { }
         }
+
+        private sealed class InMemoryCostAllocationInstanceRepository : ServicesInMemoryRepository<CostAllocationInstance>, ICostAllocationInstanceRepository
+        {
+            public InMemoryCostAllocationInstanceRepository(params CostAllocationInstance[] items) : base(items) { }
+        }
+
+        private sealed class InMemoryCostAllocationSetRepository : ServicesInMemoryRepository<CostAllocationSet>, ICostAllocationSetRepository
+        {
+            public InMemoryCostAllocationSetRepository(params CostAllocationSet[] items) : base(items) { }
+        }
+
+        private sealed class InMemoryStockRepository : ServicesInMemoryRepository<StockEntity>, IStockRepository { }
 
         private sealed class AccessControlClientFromMemory : IAccessControlClientFactory, IAccessControlClient
         {
@@ -100,6 +113,37 @@ namespace Stock.Tests
             Assert.Equal("ExistingAllowCustomValueFound", Key(Add("L1", "P-200", true)));
             Assert.Equal("InvalidLevelTypeForAllowCustomValue", Key(Add("L2", "S-1", true)));
             Assert.False(Add("L1", "P-200").IsCritical);
+        }
+
+        [Fact]
+        public void CostAllocationUnitIsUniquePerDefinitionUnderItsParentAndCanBeUpdatedInPlace()
+        {
+            var site = new CostAllocationLevel { Id = "L1", SetId = "S1", Order = 1, Type = CostAllocationValueType.HierarchyStep };
+            var service = new CostAllocationInstanceValidationService(
+                new InMemoryCostAllocationInstanceRepository(new CostAllocationInstance { Id = "U1", DefinitionId = "A1" }),
+                new InMemoryCostAllocationDefinitionRepository(new CostAllocationDefinition { Id = "A1", LevelId = "L1", Level = site }),
+                new InMemoryCostAllocationLevelRepository(site), StockEventSource.AdministrationLog);
+
+            using (new Principal(1))
+            {
+                Assert.Equal("CostAllocationUnitAlreadyExistsAtThisLevel", Key(service.ValidateBeforeAdd(new CostAllocationInstance { Id = "U2", DefinitionId = "A1" })));
+                Assert.False(service.ValidateBeforeUpdate("U1", new CostAllocationInstance { Id = "U1", DefinitionId = "A1" }).IsCritical);
+            }
+        }
+
+        [Fact]
+        public void OneCostAllocationSetStaysWhenABatchDeletesEveryStoredSet()
+        {
+            var service = new CostAllocationSetValidationService(
+                new InMemoryCostAllocationSetRepository(new CostAllocationSet { Id = "S1" }, new CostAllocationSet { Id = "S2" }),
+                new InMemoryDeviceRepository(), new InMemoryStockRepository(), StockEventSource.AdministrationLog);
+
+            using (new Principal(1))
+            {
+                var results = service.ValidateBeforeDeleteMany(new[] { new CostAllocationSet { Id = "S1" }, new CostAllocationSet { Id = "S2" } });
+                Assert.Equal(new[] { "CASetOneMustExist", "CASetOneMustExist" }, results.Values.Select(Key));
+                Assert.False(service.ValidateBeforeDelete("S1").IsCritical);
+            }
         }
 
         [Fact]

@@ -127,6 +127,31 @@ namespace Stock.Tests
             Assert.Equal(b.Id, Assert.Single(_itemRelations.Items).CostAllocationInstanceId);
         }
 
+        [Fact]
+        public void DeleteHierarchyRemovesTheNamedEntryWithItsStoredChildrenAndKeepsAParentWithOtherChildren()
+        {
+            var p1 = Instance("P1", "L1", null);
+            var a = Instance("A", "L2", p1);
+            Instance("Cell", "L3", a);
+            var b = Instance("B", "L2", p1);
+
+            var lines = JsonConvert.DeserializeObject<string[]>(_service.DeleteHierarchy(new[] { Node("Plant", "P1", Node("Line", "A")) }, "SET"));
+
+            Assert.Equal(2, lines.Length);
+            Assert.Equal(new[] { p1, b }, _instances.Items);
+        }
+
+        [Fact]
+        public void NewLevelsWithoutOrderInOneBatchGetConsecutiveOrders()
+        {
+            var levels = new InMemoryLevelRepository(_levels.ToArray());
+            var service = new CostAllocationLevelService(levels, new InMemorySetRepository(_set), new InMemoryLevelTypeRepository(), null, null, new ObjectCopier(), null);
+
+            service.AddMany(new[] { new CostAllocationLevel { SetId = "S" }, new CostAllocationLevel { SetId = "S" } });
+
+            Assert.Equal(new int?[] { 5, 6 }, levels.Items.Skip(4).Select(x => x.Order));
+        }
+
         private void Level(string id, string stepName, int order, CostAllocationValueType type = CostAllocationValueType.Hierarchy)
         {
             var level = new CostAllocationLevel { Id = id, SetId = _set.Id, Set = _set, Order = order, Type = type, LevelType = new CostAllocationLevelType { Name = stepName } };
@@ -175,6 +200,15 @@ namespace Stock.Tests
         private sealed class InMemoryLevelRepository : ServicesInMemoryRepository<CostAllocationLevel>, ICostAllocationLevelRepository
         {
             public InMemoryLevelRepository(params CostAllocationLevel[] items) : base(items) { }
+        }
+
+        private sealed class InMemorySetRepository : ServicesInMemoryRepository<CostAllocationSet>, ICostAllocationSetRepository
+        {
+            public InMemorySetRepository(params CostAllocationSet[] items) : base(items) { }
+        }
+
+        private sealed class InMemoryLevelTypeRepository : ServicesInMemoryRepository<CostAllocationLevelType>, ICostAllocationLevelTypeRepository
+        {
         }
 
         private sealed class InMemoryUserRelationRepository : ServicesInMemoryRepository<CostAllocationInstanceUserRelation>, ICostAllocationDefinitionUserRelationRepository

@@ -46,6 +46,12 @@ namespace TorvaNia.Foundation.Tests
             table.DeleteAsync("c7", "theme").Wait();
             Assert.Single(table.GetAllAsync<StoredSetting>().Result);
 
+            // A row written with a null property reads back with that property null.
+            table.InsertAsync("c7", "empty", new StoredSetting { Value = null, Count = 3 }).Wait();
+            var empty = table.GetAsync<StoredSetting>("c7", "empty").Result;
+            Assert.Null(empty.Value);
+            Assert.Equal(3, empty.Count);
+
             var builder = new ContainerBuilder();
             builder.RegisterModule(new AzureQueueModule(_azurite.ConnectionString));
             using (var container = builder.Build())
@@ -80,6 +86,10 @@ namespace TorvaNia.Foundation.Tests
                 Assert.Equal(new[] { "2026/summary.csv", "export.csv" }, blobs.ListAllBlobs("reports", null).Select(x => x.Name).OrderBy(x => x).ToArray());
                 blobs.DeleteBlob("export.csv", "reports");
                 Assert.Equal(new[] { "2026/summary.csv" }, blobs.ListAllBlobs("reports", null).Select(x => x.Name).ToArray());
+
+                // Cleaning also deletes the blobs in a folder.
+                blobs.CleanBlobs("reports");
+                Assert.Empty(blobs.ListAllBlobs("reports", null));
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Eldatix.TorvaNia.VendingMachines;
 using TorvaNia.VendingMachines.Adapters.Kardex;
+using TorvaNia.VendingMachines.Adapters.ModulaLift;
 using VendingMachines.Simulators;
 using Xunit;
 
@@ -8,7 +9,8 @@ namespace VendingMachines.Tests
 {
     /// <summary>
     /// Kardex adapter paths against its simulator on 127.0.0.1 that the module's Kardex job (pick, then lock while waiting;
-    /// SimulatorJobTests) doesn't take: the operator's confirmation and the operator timeout.
+    /// SimulatorJobTests) doesn't take: the operator's confirmation and the operator timeout; and the Modula lift's
+    /// ShowModule.
     /// </summary>
     public class AdapterJobTests
     {
@@ -38,6 +40,22 @@ namespace VendingMachines.Tests
 
                 Assert.Contains(EventType.OpenLocationRequestFailed, harness.Events);
                 Assert.DoesNotContain(EventType.SetMachineTrayLocked, harness.Events);
+            }
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task ModulaLift_ShowModule_BringsTheTray_AndReportsItShown()
+        {
+            using (var modula = (ModulaLiftSimulator)new ModulaLiftSimulator(0).Start())
+            using (var harness = new AdapterHarness(new ModulaLiftAdapter(), modula.Port))
+            {
+                Assert.True(harness.Initialized);
+
+                Assert.True(AdapterHarness.Within(Task.Run(() => harness.Adapter.PerformOperation(OperationType.ShowModule, AdapterHarness.Pick(null, columnId: "1;5")))));
+
+                Assert.Equal(1005, modula.TrayAtPosition);
+                Assert.Contains(EventType.ModuleShown, harness.Events);
+                Assert.DoesNotContain(EventType.Exception, harness.Events);
             }
         }
     }
