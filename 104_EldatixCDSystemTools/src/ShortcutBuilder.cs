@@ -70,19 +70,6 @@ namespace Eldatix.CD.SystemTools
             }
         }
 
-        private string IconLocation
-        {
-            get
-            {
-                string filename = this._iconFilename ?? this._targetPath;
-                // The index is appended after a comma, e.g. "C:\apps\tool.exe,2". With no index
-                // the bare file name is used, and with no icon file the target itself is used.
-                string index = this._iconIndex.HasValue ? "," + this._iconIndex.ToString() : "";
-
-                return filename + index;
-            }
-        }
-
         public IShortcutBuilder CreateLinkFor(string targetPath)
         {
             this._targetPath = targetPath;

@@ -158,8 +158,7 @@ namespace Eldatix.TorvaNia.Stock.Services
 		{
 			// The stream is deleted only if the row delete succeeded and the document has a
 			// reference type.
-			var result = base.Delete(document) && (document.ReferenceType == ReferenceType.None || _streamService.Delete(document.Id));
-			return result;
+			return base.Delete(document) && (document.ReferenceType == ReferenceType.None || _streamService.Delete(document.Id));
 		}
 	}
 }

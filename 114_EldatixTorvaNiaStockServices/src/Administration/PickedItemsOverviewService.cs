@@ -80,7 +80,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         {
             // The category filter applies only when exactly one category id is given.
             // With more than one element the category filter is left off.
-            var singleCategoryId = filter?.Categories?.Count() == 1 ? filter.Categories.Single() : null;
+            var singleCategoryId = filter?.Categories?.Length == 1 ? filter.Categories[0] : null;
             var categoryIds = new HashSet<string>();
             if (!string.IsNullOrEmpty(singleCategoryId))
             {
