@@ -17,7 +17,7 @@ namespace Eldatix.TorvaNia.Notifications
 		{
 			var name = user?.Identity.Name;
 			if(string.IsNullOrWhiteSpace(name) || name.Contains(@"\"))
-				return name;
+				return string.IsNullOrWhiteSpace(name) ? null : name;
 			var shortName = user.GetCustomerShortName();
 			return string.IsNullOrWhiteSpace(shortName) ? name : shortName + @"\" + name;
 		}
