@@ -54,7 +54,11 @@ namespace Eldatix.CD.ConsoleApplication
             using (var cts = new CancellationTokenSource())
             {
                 Console.WriteLine("Press Ctrl+C to exit  . . .");
-                Console.CancelKeyPress += (s, e) => cts.Cancel();
+                Console.CancelKeyPress += (s, e) =>
+                {
+                    e.Cancel = true;
+                    cts.Cancel();
+                };
                 try
                 {
                     if (action == null)
