@@ -83,11 +83,18 @@ namespace Eldatix.CD.Storage.Client.Extensions
 
             // IfMatch
             string ifMatchETag = Unquote(accessConditions.IfMatchETag);
-            // An empty tag counts as no condition; a set tag against a blob with no ETag never
-            // matches and fails.
+            // An empty tag counts as no condition; "*" matches any existing blob, and any other
+            // set tag against a blob with no ETag never matches and fails.
             if (!string.IsNullOrEmpty(ifMatchETag))
             {
-                if (ifMatchETag != blobEtag)
+                if (ifMatchETag == "*")
+                {
+                    if (!await blob.ExistsAsync(cancellationToken))
+                    {
+                        return false;
+                    }
+                }
+                else if (ifMatchETag != blobEtag)
                 {
                     return false;
                 }

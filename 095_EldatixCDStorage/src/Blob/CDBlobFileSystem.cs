@@ -157,7 +157,7 @@ namespace Eldatix.CD.Storage.Blob
             if (accessCondition == null) return true;
             if(accessCondition.IfModifiedSinceTime >= _blob.LastWriteTimeUtc) return false;
             if (accessCondition.IfNotModifiedSinceTime < _blob.LastWriteTimeUtc) return false;
-            if (!string.IsNullOrEmpty(accessCondition.IfMatchETag) && accessCondition.IfMatchETag != Properties.ETag) return false;
+            if (!string.IsNullOrEmpty(accessCondition.IfMatchETag) && (accessCondition.IfMatchETag == "*" ? !_blob.Exists : accessCondition.IfMatchETag != Properties.ETag)) return false;
             if (!string.IsNullOrEmpty(accessCondition.IfNoneMatchETag))
             {
                 // '*' fails only when the file exists, making the write create-only.

@@ -150,7 +150,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Providers.FileSystem {
         return false;
       }
       if (!string.IsNullOrEmpty(accessCondition.IfMatchETag)
-        && accessCondition.IfMatchETag != Properties.ETag) {
+        && (accessCondition.IfMatchETag == "*" ? !_blob.Exists : accessCondition.IfMatchETag != Properties.ETag)) {
         return false;
       }
       if (!string.IsNullOrEmpty(accessCondition.IfNoneMatchETag)) {
