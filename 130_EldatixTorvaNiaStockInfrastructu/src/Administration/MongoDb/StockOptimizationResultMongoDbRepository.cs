@@ -108,7 +108,15 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Administration.MongoDb
                     ? item.Version 
                     : item.Version + 1;
 
-                Update(item, dbEntity.Id);
+                if (dbEntity == null)
+                {
+                    item.TaskId = taskId;
+                    Add(item);
+                }
+                else
+                {
+                    Update(item, dbEntity.Id);
+                }
             }
         }
     }
