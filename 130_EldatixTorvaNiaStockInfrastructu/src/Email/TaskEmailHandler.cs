@@ -81,7 +81,7 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Email
                     attachment.Stream.Position = 0;
                     
                     messageDto.Attachments.Add(new EmailAttachmentDto { FileName = attachment.FileName, ContentType = attachment.Type.ToString() });
-                    _blobClient.UploadStreamAsync(GetAttachmentBlobName(id, attachment.FileName), EmailsContainerName, attachment.Stream);
+                    _blobClient.UploadStreamAsync(GetAttachmentBlobName(id, attachment.FileName), EmailsContainerName, attachment.Stream).GetAwaiter().GetResult();
                 }
             }
 
