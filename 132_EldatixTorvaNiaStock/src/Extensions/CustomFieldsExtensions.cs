@@ -65,11 +65,11 @@ namespace Eldatix.TorvaNia.Stock.Extensions
 		{
 			// A null input passes null on, and the overload below treats it as empty, so the
 			// legacy columns are used.
-			return customFieldValues?.Select(x => new CustomFieldValueView
+			return (customFieldValues?.Select(x => new CustomFieldValueView
 			{
 				CustomFieldId = x.CustomFieldId,
 				Value = x.Value
-			}).ToSFIViews(legacyCustomFields, itemCustomField1, itemCustomField2, itemCustomField3);
+			})).ToSFIViews(legacyCustomFields, itemCustomField1, itemCustomField2, itemCustomField3);
 		}
 
 		public static ICollection<CustomFieldValueView> ToSFIViews(
