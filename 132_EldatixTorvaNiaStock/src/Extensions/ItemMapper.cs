@@ -247,13 +247,13 @@ namespace Eldatix.TorvaNia.Stock.Extensions
                 // The match is exact and case-sensitive. With duplicate ids only the first entry
                 // is updated.
                 var customField = item.CustomFieldValues.FirstOrDefault(x => x.CustomFieldId == fieldPair.Key);
+                // DateTime values are stored as date text. A DateTime of unspecified kind
+                // takes the local offset in DateTimeOffset.
+                var value = fieldPair.Value != null && fieldPair.Value is DateTime dateTimeValue
+                    ? new DateTimeOffset(dateTimeValue).GetDateValueText()
+                    : fieldPair.Value?.ToString();
                 if (customField != null)
                 {
-                    // DateTime values are stored as date text. A DateTime of unspecified kind
-                    // takes the local offset in DateTimeOffset.
-                    var value = fieldPair.Value != null && fieldPair.Value is DateTime dateTimeValue
-                        ? new DateTimeOffset(dateTimeValue).GetDateValueText()
-                        : fieldPair.Value?.ToString();
                     // Skips the write when the text is equal, leaving unchanged entries untouched.
                     if (customField.Value != value)
                     {
@@ -262,7 +262,7 @@ namespace Eldatix.TorvaNia.Stock.Extensions
                 }
                 else
                 {
-                    item.CustomFieldValues.Add(new ItemCustomFieldValue { CustomFieldId = fieldPair.Key, Value = fieldPair.Value?.ToString() });
+                    item.CustomFieldValues.Add(new ItemCustomFieldValue { CustomFieldId = fieldPair.Key, Value = value });
                 }
             }
         }
