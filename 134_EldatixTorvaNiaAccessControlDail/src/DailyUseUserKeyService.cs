@@ -172,7 +172,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services
                         throw new OneTimeAccessException("UserKeyNoMatchFound");
                     }
 
-                    var fingerprintUserKeys = this.Repository.Get().Where(x => x.Type == UserKeyType.Biometric && !x.IsDeleted).Select(x => new
+                    var fingerprintUserKeys = this.GetEntitiesIncludedViews(null).Where(x => x.Type == UserKeyType.Biometric).Select(x => new
                     {
                         x.UserId,
                         x.Number
