@@ -302,7 +302,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services
         public void SendIsLockedNotificationEmail(UserView user)
         {
 
-            var settings = _settingsViewRepository.Get().SingleOrDefault();
+            var settings = _settingsViewRepository.Get().Where(x => x.CustomerId == user.CustomerId).FirstOrDefault();
 
             if (settings?.LockedAccountsNotificationRecipients == null || settings.LockedAccountsNotificationRecipients.Count() == 0)
             {
