@@ -77,6 +77,11 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services.Validation
                 return Critical("MissingPassword");
             }
 
+            if (user == null)
+            {
+                return Critical("NonExistingUser");
+            }
+
             var settings = _settingsViewRepository.Get().Where(x => x.CustomerId == user.CustomerId)
                 .FirstOrDefault();
 
