@@ -38,6 +38,10 @@ namespace CD.Storage.Tests
                 Assert.Equal(HttpStatusCode.PreconditionFailed, refused.HttpStatusCode);
                 Assert.Equal("over http", await blob.ReadTextAsync(cancellationToken: timeout.Token));
 
+                // The wildcard matches any existing blob, in the server's check and in its file-system store.
+                await blob.WriteTextAsync("matched", new CDAccessCondition { IfMatchETag = "*" }, timeout.Token);
+                Assert.Equal("matched", await blob.ReadTextAsync(cancellationToken: timeout.Token));
+
                 Assert.True(await blob.DeleteIfExistsAsync(cancellationToken: timeout.Token));
                 Assert.False(await blob.DeleteIfExistsAsync(cancellationToken: timeout.Token));
             }

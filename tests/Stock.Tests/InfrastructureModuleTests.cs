@@ -101,6 +101,10 @@ namespace Stock.Tests
                 results.UpdateSimulationResults("sim", results.GetSimulationResult("sim"), "opt", results.GetResult("opt"));
                 Assert.Equal(2, results.GetSimulationResult("sim").Single().Version);
                 Assert.Equal(2, results.GetResult("opt").Single().Version);
+
+                // A result with no stored match for its item and device is added to the task.
+                results.UpdateResults("opt", new[] { new StockOptimizationResult { Id = "r3", ItemExternalId = "A", DeviceId = "d2", Version = 1 } });
+                Assert.Equal(new[] { "d1", "d2" }, results.GetResult("opt").Select(x => x.DeviceId).OrderBy(x => x));
             }
 
             using (new Principal(6))

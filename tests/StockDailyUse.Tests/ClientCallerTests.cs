@@ -103,7 +103,12 @@ namespace StockDailyUse.Tests
             var customers = new CustomerSettings { Items = { new CustomerSettingsView { Id = "c1", CustomerId = 1, CustomerShortName = "ACME" } } };
             var settings = new Settings
             {
-                Items = { new SettingsView { Id = "s1", CustomerId = 1, RetryPolicyForLogin = true, MaxNumberOfLoginAttempts = 1, LockedAccountsNotificationRecipients = new[] { "admin@acme.test" } } }
+                // Another customer's settings row: the notification reads the locked user's own.
+                Items =
+                {
+                    new SettingsView { Id = "s1", CustomerId = 1, RetryPolicyForLogin = true, MaxNumberOfLoginAttempts = 1, LockedAccountsNotificationRecipients = new[] { "admin@acme.test" } },
+                    new SettingsView { Id = "s2", CustomerId = 2 }
+                }
             };
             using (var container = new DailyUseAccessControlContainerBuilder().CreateContainer(false))
             using (var scope = container.BeginLifetimeScope(builder =>

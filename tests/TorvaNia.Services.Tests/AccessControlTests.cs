@@ -77,6 +77,7 @@ namespace TorvaNia.Services.Tests
                 Assert.Equal("PasswordTooShort", validation.OnPasswordChangeValidate("u1", "short").Messages.Single().MessageKey);
                 Assert.Equal("MissingPassword", validation.OnPasswordChangeValidate("u1", "").Messages.Single().MessageKey);
                 Assert.False(validation.OnPasswordChangeValidate("u1", "long enough").IsCritical);
+                Assert.Equal("NonExistingUser", validation.OnPasswordChangeValidate("u9", "long enough").Messages.Single().MessageKey);
             }
         }
     }
