@@ -243,13 +243,14 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage
         {
             // Lists the whole container first, then deletes the blobs one at a time.
             var allBlobs = ListAllBlobs(containerName, null);
+            var container = GetContainer(containerName, false);
             foreach (var blob in allBlobs)
             {
                 // The bound is strict: a blob modified exactly at the cut-off is kept. A null
                 // LastModified compares false, so that blob is kept as well.
                 if (blob.LastModified < deleteOlderThan)
                 {
-                    GetContainer(containerName).GetBlobReference(blob.Name).DeleteIfExistsAsync().Wait();
+                    container.GetBlobReference(blob.Name).DeleteIfExistsAsync().Wait();
                 }
             }
         }

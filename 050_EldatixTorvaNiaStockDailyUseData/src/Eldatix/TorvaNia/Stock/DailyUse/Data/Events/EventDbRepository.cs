@@ -83,8 +83,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Events
         {
             // Returns false when no row of this event type has this id; in that case nothing is
             // saved and no change is tracked.
-            var eventType = typeof(TEvent).Name;
-            var existing = _dbContext.Set<DbEvent>().FirstOrDefault(e => e.Id == id && e.Type == eventType);
+            var existing = GetDbEvents().FirstOrDefault(e => e.Id == id);
             if (existing is null)
             {
                 return false;
@@ -139,8 +138,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Events
 
         public bool Delete(string id)
         {
-            var eventType = typeof(TEvent).Name;
-            var existing = _dbContext.Set<DbEvent>().FirstOrDefault(e => e.Id == id && e.Type == eventType);
+            var existing = GetDbEvents().FirstOrDefault(e => e.Id == id);
             if (existing is null)
             {
                 return false;
