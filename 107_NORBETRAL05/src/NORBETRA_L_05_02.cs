@@ -52,8 +52,8 @@ namespace NORBETRA_L_05
             this.readTimer = new Timer();
             this.readTimer.Elapsed += new ElapsedEventHandler(this.ReadTimer_Elapsed);
             this.readTimer.Interval = 500.0;
-            NORBETRA_L_05_02_Class class2 = new NORBETRA_L_05_02_Class(MachineName);
-            this.DrawerList = class2.allPositionInformation();
+            NORBETRA_L_05_02_Class layout = new NORBETRA_L_05_02_Class(MachineName);
+            this.DrawerList = layout.allPositionInformation();
         }
 
         private void ReadHandle(byte[] recevedByte)
@@ -66,15 +66,15 @@ namespace NORBETRA_L_05
             if (recevedByte.Length != 0)
             {
                 this.myBool = new Dictionary<int, bool>();
-                foreach (byte num in recevedByte)
+                foreach (byte received in recevedByte)
                 {
-                    string str = Convert.ToString(int.Parse(num.ToString()), 2).PadLeft(8, '0');
+                    string bits = Convert.ToString(int.Parse(received.ToString()), 2).PadLeft(8, '0');
                     for (int i = 0; i < 8; i++)
                     {
                         string s;
                         if (this.myBool.Count < 50)
                         {
-                            s = str.Substring((8 - i) - 1, 1);
+                            s = bits.Substring((8 - i) - 1, 1);
                             // Bits go in low bit first and each is stored inverted; the cap of 50
                             // drops the rest. Example: a first byte 0x01 gives key 1 false and
                             // keys 2 to 8 true.
@@ -213,19 +213,19 @@ namespace NORBETRA_L_05
         public void OpenDrawer(string PositionNo)
         {
             this.nowState = string.Empty;
-            NORBETRA_L_05_02_Object obj2 = new NORBETRA_L_05_02_Object();
-            foreach (NORBETRA_L_05_02_Object obj3 in this.DrawerList)
+            NORBETRA_L_05_02_Object drawer = new NORBETRA_L_05_02_Object();
+            foreach (NORBETRA_L_05_02_Object candidate in this.DrawerList)
             {
-                if (obj3.PositionNo == PositionNo)
+                if (candidate.PositionNo == PositionNo)
                 {
-                    obj2 = obj3;
+                    drawer = candidate;
                     break;
                 }
             }
             // Nothing is sent when no entry with a PositionNo was matched.
-            if ((obj2 != null) && ((obj2.PositionNo != null) && (obj2.PositionNo != string.Empty)))
+            if ((drawer != null) && ((drawer.PositionNo != null) && (drawer.PositionNo != string.Empty)))
             {
-                this.sendMotor(obj2.SendOpenByte);
+                this.sendMotor(drawer.SendOpenByte);
             }
         }
 
@@ -253,11 +253,11 @@ namespace NORBETRA_L_05
         {
             this.nowState = string.Empty;
             this.myObject = new NORBETRA_L_05_02_Object();
-            foreach (NORBETRA_L_05_02_Object obj2 in this.DrawerList)
+            foreach (NORBETRA_L_05_02_Object drawer in this.DrawerList)
             {
-                if (obj2.PositionNo == PositionNo)
+                if (drawer.PositionNo == PositionNo)
                 {
-                    this.myObject = obj2;
+                    this.myObject = drawer;
                     break;
                 }
             }
