@@ -69,10 +69,10 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       // id, which the validator later resolves back with GetItemId.
       foreach (ImportExportCostAllocationItemRestriction itemRestriction in itemsRestriction)
         itemRestriction.ItemId = this._itemIdStore.GetItemExternalId(itemRestriction.ItemId);
-      return ((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) itemsRestriction);
+      return itemsRestriction;
     }
 
-    public ImportExportCostAllocationItemRestriction SetupInstance(IImportedInstance importedInstance) => this.SetupManyInstances((IReadOnlyCollection<IImportedInstance>) new IImportedInstance[1]
+    public ImportExportCostAllocationItemRestriction SetupInstance(IImportedInstance importedInstance) => this.SetupManyInstances(new IImportedInstance[1]
     {
       importedInstance
     }).Single<KeyValuePair<IImportedInstance, ImportExportCostAllocationItemRestriction>>().Value;
@@ -101,7 +101,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       });
     }
 
-    public void Add(ImportExportCostAllocationItemRestriction item) => this.AddMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+    public void Add(ImportExportCostAllocationItemRestriction item) => this.AddMany(new ImportExportCostAllocationItemRestriction[1]
     {
       item
     });
@@ -116,7 +116,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     /// </summary>
     public bool Update(ImportExportCostAllocationItemRestriction item, string id)
     {
-      this.UpdateMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+      this.UpdateMany(new ImportExportCostAllocationItemRestriction[1]
       {
         item
       });
@@ -132,13 +132,13 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       if (entities == null || !entities.Any<ImportExportCostAllocationItemRestriction>())
         return;
       // Makes one UpdateRestrictions call per allocation set, keyed by SetExternalId.
-      var array = entities.GroupBy<ImportExportCostAllocationItemRestriction, string>((Func<ImportExportCostAllocationItemRestriction, string>) (x => x.SetExternalId)).ToArray();
+      var array = entities.GroupBy<ImportExportCostAllocationItemRestriction, string>(x => x.SetExternalId).ToArray();
       // Cost-allocation materialization stays disabled until every set has been written, when the
       // disabler is disposed.
       using (this._materializeCostAllocationsHandler.GetDisabler(false))
       {
         foreach (var group in array)
-          this._caInstanceService.UpdateRestrictions((IEnumerable<ClientCostAllocationInstance>) group.SelectMany<ImportExportCostAllocationItemRestriction, ClientCostAllocationInstance>((Func<ImportExportCostAllocationItemRestriction, IEnumerable<ClientCostAllocationInstance>>) (x => CAHierarchyConverter.ExportToClientInstances(x, this._caHierarchyStore, x.ItemId, null, null)))
+          this._caInstanceService.UpdateRestrictions(group.SelectMany<ImportExportCostAllocationItemRestriction, ClientCostAllocationInstance>(x => CAHierarchyConverter.ExportToClientInstances(x, this._caHierarchyStore, x.ItemId, null, null))
             .ToArray<ClientCostAllocationInstance>(), group.Key, mode);
       }
     }
@@ -150,7 +150,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
 
     public bool Delete(ImportExportCostAllocationItemRestriction instance)
     {
-      this.DeleteMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+      this.DeleteMany(new ImportExportCostAllocationItemRestriction[1]
       {
         instance
       });

@@ -45,7 +45,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       ImportExportCostAllocationItemRestriction entity)
     {
       // Single holds because one entity yields exactly one result.
-      return this.ValidateBeforeAddMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+      return this.ValidateBeforeAddMany(new ImportExportCostAllocationItemRestriction[1]
       {
         entity
       }).Single<KeyValuePair<ImportExportCostAllocationItemRestriction, EntityValidationResult>>().Value;
@@ -61,7 +61,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       string id,
       ImportExportCostAllocationItemRestriction entity)
     {
-      return this.ValidateBeforeUpdateMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+      return this.ValidateBeforeUpdateMany(new ImportExportCostAllocationItemRestriction[1]
       {
         entity
       }).Single<KeyValuePair<ImportExportCostAllocationItemRestriction, EntityValidationResult>>().Value;
@@ -82,7 +82,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       ImportExportCostAllocationItemRestriction existing = (ImportExportCostAllocationItemRestriction) this._allocationHierarchyStore.GetById(id);
       if (existing == null)
         return EntityValidationServiceBase.Critical("NotFound");
-      return this.ValidateBeforeDeleteMany((IReadOnlyCollection<ImportExportCostAllocationItemRestriction>) new ImportExportCostAllocationItemRestriction[1]
+      return this.ValidateBeforeDeleteMany(new ImportExportCostAllocationItemRestriction[1]
       {
         existing
       }).Single<KeyValuePair<ImportExportCostAllocationItemRestriction, EntityValidationResult>>().Value;
@@ -92,7 +92,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       IReadOnlyCollection<ImportExportCostAllocationItemRestriction> entities)
     {
       if (entities == null || !entities.Any<ImportExportCostAllocationItemRestriction>())
-        return (IDictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>) new Dictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>();
+        return new Dictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>();
       // Existence in the hierarchy store is checked first and fails as Critical "NotFound".
       // ValidateMany with the Delete operation is handed to AggregateCritical as the further
       // check.
@@ -104,7 +104,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
           return EntityValidationServiceBase.Critical("NotFound");
         }
         return EntityValidationServiceBase.Ok();
-      }).AggregateCritical<ImportExportCostAllocationItemRestriction>((Func<IReadOnlyCollection<ImportExportCostAllocationItemRestriction>, IDictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>>) (x => this.ValidateMany(x, Eldatix.TorvaNia.Domain.Model.EventSource.Operation.Delete)));
+      }).AggregateCritical<ImportExportCostAllocationItemRestriction>(x => this.ValidateMany(x, Eldatix.TorvaNia.Domain.Model.EventSource.Operation.Delete));
     }
 
     private IDictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult> ValidateMany(
@@ -113,7 +113,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     {
       // Null or empty input yields an empty result and logs nothing.
       if (entities == null || !entities.Any<ImportExportCostAllocationItemRestriction>())
-        return (IDictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>) new Dictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>();
+        return new Dictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>();
       // ToDictionary throws on a repeated entity reference.
       return entities.ToDictionary<ImportExportCostAllocationItemRestriction, ImportExportCostAllocationItemRestriction, EntityValidationResult>(x => x, entity =>
       {
@@ -125,7 +125,7 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
           return EntityValidationServiceBase.Critical("NonExistentItem");
         }
         return EntityValidationServiceBase.Ok();
-      }).AggregateCritical<ImportExportCostAllocationItemRestriction>((Func<IReadOnlyCollection<ImportExportCostAllocationItemRestriction>, IDictionary<ImportExportCostAllocationItemRestriction, EntityValidationResult>>) (x => this.ValidateManyHierarchies<ImportExportCostAllocationItemRestriction>(x, operation)));
+      }).AggregateCritical<ImportExportCostAllocationItemRestriction>(x => this.ValidateManyHierarchies<ImportExportCostAllocationItemRestriction>(x, operation));
     }
   }
 }

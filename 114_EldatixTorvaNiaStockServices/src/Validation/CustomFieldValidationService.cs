@@ -385,7 +385,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
               {
                   Id = id,
                   Name = string.Format("{0} ({1})", forbiddenEntity.Name, forbiddenEntity.Entity),
-                  Sections = (ICollection<ReportSection>)new List<ReportSection>()
+                  Sections = new List<ReportSection>()
                   {
                       this.PurchaseClient.GetScheduledScriptsWithCustomField(new[]
                             {
