@@ -473,21 +473,21 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       {
         // Every component must still exist as an item, and its Units and DispenseUnit must be set;
         // otherwise this throws.
-        var item1 = items.Where(x => x.Id == relation.AssemblyItemId).First();
-        var currentTranslation = item1.Translations?.FirstOrDefault(x => x.TranslationEntry.CultureCode == locale)
-          ?? item1.Translations?.FirstOrDefault(t => t.TranslationEntry.CultureCode == "Default");
+        var assemblyItem = items.Where(x => x.Id == relation.AssemblyItemId).First();
+        var currentTranslation = assemblyItem.Translations?.FirstOrDefault(x => x.TranslationEntry.CultureCode == locale)
+          ?? assemblyItem.Translations?.FirstOrDefault(t => t.TranslationEntry.CultureCode == "Default");
 
         relationItems.Add(new PickedAssemblyItem
         {
           ItemId = relation.AssemblyItemId,
-          ItemType = (int)item1.Type,
-          ItemName = item1.Name,
-          ItemExternalId = item1.ExternalId,
+          ItemType = (int)assemblyItem.Type,
+          ItemName = assemblyItem.Name,
+          ItemExternalId = assemblyItem.ExternalId,
           ItemDescription = currentTranslation?.TranslationEntry.Translation,
-          GLAccount = item1.GLAccount,
+          GLAccount = assemblyItem.GLAccount,
           Positions = relation.Position,
           Quantity = relation.Quantity,
-          UnitOfMeasure = item1.Units.DispenseUnit.ToString()
+          UnitOfMeasure = assemblyItem.Units.DispenseUnit.ToString()
         });
       }
 

@@ -54,13 +54,13 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
     {
       // Only Id and ExternalId are needed, and ToArray ends the repository query before the
       // per-set GetHierarchy calls.
-      var array = this._caSetRepository.Get().Select(x => new
+      var sets = this._caSetRepository.Get().Select(x => new
       {
         Id = x.Id,
         ExternalId = x.ExternalId
       }).ToArray();
       List<ImportExportCostAllocationItemRestriction> itemsRestriction = new List<ImportExportCostAllocationItemRestriction>();
-      foreach (var data in array)
+      foreach (var data in sets)
       {
         var clientInstances = this._caInstanceService.GetHierarchy(data.ExternalId);
         itemsRestriction.AddRange(CAHierarchyConverter.ClienInstancesToItemRestrictionExport(clientInstances, data.ExternalId));
@@ -132,12 +132,12 @@ namespace Eldatix.TorvaNia.Stock.Services.ImportExport
       if (entities == null || !entities.Any<ImportExportCostAllocationItemRestriction>())
         return;
       // Makes one UpdateRestrictions call per allocation set, keyed by SetExternalId.
-      var array = entities.GroupBy<ImportExportCostAllocationItemRestriction, string>(x => x.SetExternalId).ToArray();
+      var setGroups = entities.GroupBy<ImportExportCostAllocationItemRestriction, string>(x => x.SetExternalId).ToArray();
       // Cost-allocation materialization stays disabled until every set has been written, when the
       // disabler is disposed.
       using (this._materializeCostAllocationsHandler.GetDisabler(false))
       {
-        foreach (var group in array)
+        foreach (var group in setGroups)
           this._caInstanceService.UpdateRestrictions(group.SelectMany<ImportExportCostAllocationItemRestriction, ClientCostAllocationInstance>(x => CAHierarchyConverter.ExportToClientInstances(x, this._caHierarchyStore, x.ItemId, null, null))
             .ToArray<ClientCostAllocationInstance>(), group.Key, mode);
       }
