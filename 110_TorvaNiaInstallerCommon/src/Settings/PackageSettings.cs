@@ -18,22 +18,22 @@ namespace TorvaNia.Installer.Common.Settings
                 return;
             }
 
-            var obj = new PackagesSemaphore();
+            var semaphore = new PackagesSemaphore();
             var fullPath = Path.Combine(root, "package-settings.json");
             if (File.Exists(fullPath))
             {
                 // An empty file deserializes to null, which the next line replaces with a new
                 // object.
-                obj = JsonConvert.DeserializeObject<PackagesSemaphore>(File.ReadAllText(fullPath));
+                semaphore = JsonConvert.DeserializeObject<PackagesSemaphore>(File.ReadAllText(fullPath));
             }
 
-            obj = obj ?? new PackagesSemaphore();
+            semaphore = semaphore ?? new PackagesSemaphore();
             // Flags are stored as "True" or "False" text.
-            obj.AllowSqlPackage = allowSqlProcessing.ToString();
-            obj.AllowMongoDbPackage = allowMongoDbProcessing.ToString();
+            semaphore.AllowSqlPackage = allowSqlProcessing.ToString();
+            semaphore.AllowMongoDbPackage = allowMongoDbProcessing.ToString();
             // Only the two properties below are written back, so other keys in the file are
             // dropped.
-            File.WriteAllText(fullPath, JsonConvert.SerializeObject(obj));
+            File.WriteAllText(fullPath, JsonConvert.SerializeObject(semaphore));
             TempLogger.Instance.Write($"PackageSettings: successfully updated in {fullPath} (sqlProcessing={allowSqlProcessing}, mongoProcessing={allowMongoDbProcessing}).", LogRecType.Info);
         }
 
