@@ -248,12 +248,12 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services
 
         public OneTimeCredential ConsumeOneTimeAccess(string id, string password)
         {
-            var tmp = _oneTimeCredentialRepository.Get(id);
+            var credential = _oneTimeCredentialRepository.Get(id);
             // The credential is returned only when the password matches and Delete returns true. A
             // wrong password leaves it stored for another try.
-            if (tmp != null && tmp.Password == password && _oneTimeCredentialRepository.Delete(id))
+            if (credential != null && credential.Password == password && _oneTimeCredentialRepository.Delete(id))
             {
-                return tmp;
+                return credential;
             }
 
             return null;
