@@ -25,9 +25,7 @@ namespace Eldatix.TorvaNia.Infrastructure
 
         public virtual TEntity Find(string id)
         {
-            var local = FindLocal(id) ?? Get(id);
-
-            return local;
+            return FindLocal(id) ?? Get(id);
         }
     }
 }
