@@ -76,7 +76,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Services
             {
                 if (user.LockedUntil != null)
                 {
-                    return (bool)(user.LockedUntil > DateTimeOffset.UtcNow);
+                    return user.LockedUntil > DateTimeOffset.UtcNow;
                 }
                 return true;
             }
