@@ -340,7 +340,7 @@ namespace TorvaNia.Infrastructure.Logging
         {
             // 64 KiB is the size limit of a table string property. Each piece gets its own row key
             // but shares the timestamp and partition.
-            var messages = StringSplitter.Split(message, 65536);
+            var messages = StringSplitter.Split(message, TableFieldMaxSize);
 
             // For example, "TorvaNia-ModuleHost" is stored as "ModuleHost".
             string source = eventSourceName.Replace("TorvaNia-", string.Empty);
