@@ -285,8 +285,6 @@ namespace Eldatix.TorvaNia.Stock.Services
         /// </summary>
         private bool RescanAhnoSmartLock(string storageDeviceId, string configuration, bool previewChanges)
         {
-            var storageDeviceId2 = storageDeviceId;
-
             // An empty or whitespace configuration returns true without reading anything, in
             // preview mode as well.
             if (string.IsNullOrWhiteSpace(configuration))
@@ -299,10 +297,10 @@ namespace Eldatix.TorvaNia.Stock.Services
                 Log.AhnoSmartLockDrawersDiscovery(Thread.CurrentPrincipal.GetCustomerId(), configuration);
             }
 
-            var storageDevice = this.StorageDeviceService.Get().Where(x => x.Id == storageDeviceId2).FirstOrDefault();
+            var storageDevice = this.StorageDeviceService.Get().Where(x => x.Id == storageDeviceId).FirstOrDefault();
 
-            var existingModules = GetStorageModules().Where(x => x.StorageDeviceId == storageDeviceId2).ToArray();
-            var existingStockLocations = GetStockLocations().Where(x => x.StorageDeviceId == storageDeviceId2).ToArray();
+            var existingModules = GetStorageModules().Where(x => x.StorageDeviceId == storageDeviceId).ToArray();
+            var existingStockLocations = GetStockLocations().Where(x => x.StorageDeviceId == storageDeviceId).ToArray();
 
             var ahnoDrawers = AhnoSmartLockConfiguration.Deserialize(configuration);
 
@@ -370,7 +368,7 @@ namespace Eldatix.TorvaNia.Stock.Services
                         var newStockLocation = new TStockLocation
                         {
                             Name = latch.ToString().PadLeft(2, '0'),
-                            StorageDeviceId = storageDeviceId2,
+                            StorageDeviceId = storageDeviceId,
                             StorageModuleId = existingModule.Id,
                             Z = null,
                             Y = null,
@@ -442,8 +440,6 @@ namespace Eldatix.TorvaNia.Stock.Services
         /// </summary>
         private bool RescanSignifiToolbox(string storageDeviceId, string configuration, bool previewChanges)
         {
-            var storageDeviceId2 = storageDeviceId;
-
             if (string.IsNullOrWhiteSpace(configuration))
             {
                 return true;
@@ -455,9 +451,9 @@ namespace Eldatix.TorvaNia.Stock.Services
             }
 
             var configurations = SignifiToolboxConfiguration.Deserialize(configuration);
-            var storageDevice = this.StorageDeviceService.Get().Where(x => x.Id == storageDeviceId2).FirstOrDefault();
-            var existingModules = GetStorageModules().Where(x => x.StorageDeviceId == storageDeviceId2).ToArray();
-            var existingStockLocations = GetStockLocations().Where(x => x.StorageDeviceId == storageDeviceId2).ToArray();
+            var storageDevice = this.StorageDeviceService.Get().Where(x => x.Id == storageDeviceId).FirstOrDefault();
+            var existingModules = GetStorageModules().Where(x => x.StorageDeviceId == storageDeviceId).ToArray();
+            var existingStockLocations = GetStockLocations().Where(x => x.StorageDeviceId == storageDeviceId).ToArray();
 
             var cache = PrepareCacheContext();
 
@@ -573,7 +569,7 @@ namespace Eldatix.TorvaNia.Stock.Services
                         var newStockLocation = new TStockLocation
                         {
                             Name = hwloc.GetDefaultName(),
-                            StorageDeviceId = storageDeviceId2,
+                            StorageDeviceId = storageDeviceId,
                             StorageModuleId = existingModule.Id,
                             X = drawer.Position,
                             Y = hwloc.Row,
@@ -745,8 +741,6 @@ namespace Eldatix.TorvaNia.Stock.Services
         /// </summary>
         private bool RescanLista2023(string storageDeviceId, string configuration, bool previewChanges)
         {
-            var storageDeviceId2 = storageDeviceId;
-
             if (string.IsNullOrWhiteSpace(configuration))
             {
                 return true;
@@ -759,9 +753,9 @@ namespace Eldatix.TorvaNia.Stock.Services
 
             var drawers = Lista2023Drawer.Deserialize(configuration);
 
-            var storageDevice = this.StorageDeviceService.Get().Where(x => x.Id == storageDeviceId2).FirstOrDefault();
-            var existingModules = GetStorageModules().Where(x => x.StorageDeviceId == storageDeviceId2).ToArray();
-            var existingStockLocations = GetStockLocations().Where(x => x.StorageDeviceId == storageDeviceId2).ToArray();
+            var storageDevice = this.StorageDeviceService.Get().Where(x => x.Id == storageDeviceId).FirstOrDefault();
+            var existingModules = GetStorageModules().Where(x => x.StorageDeviceId == storageDeviceId).ToArray();
+            var existingStockLocations = GetStockLocations().Where(x => x.StorageDeviceId == storageDeviceId).ToArray();
 
             var cache = PrepareCacheContext();
 
@@ -832,7 +826,7 @@ namespace Eldatix.TorvaNia.Stock.Services
                             var newStockLocation = new TStockLocation
                             {
                                 Name = i.ToString().PadLeft(2, '0'),
-                                StorageDeviceId = storageDeviceId2,
+                                StorageDeviceId = storageDeviceId,
                                 StorageModuleId = existingModule.Id,
                                 Z = null,
                                 Y = i,
@@ -879,7 +873,7 @@ namespace Eldatix.TorvaNia.Stock.Services
                     var newLocation = new TStockLocation
                     {
                         Name = "01",
-                        StorageDeviceId = storageDeviceId2,
+                        StorageDeviceId = storageDeviceId,
                         StorageModuleId = existingModule.Id,
                         Z = null,
                         Y = null,

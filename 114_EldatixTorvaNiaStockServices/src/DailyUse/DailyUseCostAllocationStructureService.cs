@@ -226,9 +226,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 return structures;
             }
 
-            var role1 = role;
-
-            return structures.Where(s => (s.Name == userName && s.AclType == AclType.User) || ((s.Name == role1 || s.Name == null) && s.AclType == AclType.Role));
+            return structures.Where(s => (s.Name == userName && s.AclType == AclType.User) || ((s.Name == role || s.Name == null) && s.AclType == AclType.Role));
         }
 
         /// <summary>
@@ -241,9 +239,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 return structures;
             }
 
-            var role1 = role;
-
-            return structures.Where(s => (s.Name == userName && s.AclType == AclType.User) || ((s.Name == role1 || s.Name == null) && s.AclType == AclType.Role));
+            return structures.Where(s => (s.Name == userName && s.AclType == AclType.User) || ((s.Name == role || s.Name == null) && s.AclType == AclType.Role));
         }
 
         /// <summary>
