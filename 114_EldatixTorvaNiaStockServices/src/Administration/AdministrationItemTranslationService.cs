@@ -154,20 +154,20 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
                     if (!existing.Any(x => translationEntries.Any(y => y.InternalId == x.TranslationEntryInternalId)))
                     {
                         // Only the first row is repointed; any other rows for this culture stay.
-                        var itemTranslation1 = existingItemTranslations[itemId].First();
+                        var storedTranslation = existingItemTranslations[itemId].First();
                         var translationEntry = translationEntries.First();
                         // Carries the stored row's Id and Version so the update targets that row.
                         var item = new ItemTranslation
                         {
-                            Id = itemTranslation1.Id,
-                            Version = itemTranslation1.Version,
-                            ItemId = itemTranslation1.ItemId,
-                            ItemInternalId = itemTranslation1.ItemInternalId,
+                            Id = storedTranslation.Id,
+                            Version = storedTranslation.Version,
+                            ItemId = storedTranslation.ItemId,
+                            ItemInternalId = storedTranslation.ItemInternalId,
                             TranslationEntryInternalId = translationEntry.InternalId,
                             TranslationEntry = translationEntry
                         };
-                        Update(item, itemTranslation1.Id);
-                        itemTranslationsToUpdate.Add((itemTranslation1.ItemId, translation, cultureCode));
+                        Update(item, storedTranslation.Id);
+                        itemTranslationsToUpdate.Add((storedTranslation.ItemId, translation, cultureCode));
                     }
                 }
                 else

@@ -84,11 +84,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 {
                     // User restrictions replace role restrictions. With several, the smallest
                     // remainder wins. The remainder goes negative when picks exceed the limit.
-                    var readOnlys1 = group.ToLookup(x => x.Restriction.Type);
-                    if (readOnlys1.Contains(AclType.User))
-                        return readOnlys1[AclType.User].Select(pair => pair.Restriction.NumberOfPieces - picks.Where(p => p.ItemId == group.Key && p.CreatedOn > pair.Breakpoint).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
-                    if (readOnlys1.Contains(AclType.Role))
-                        return readOnlys1[AclType.Role].Select(pair => pair.Restriction.NumberOfPieces - picks.Where(p => p.ItemId == group.Key && p.CreatedOn > pair.Breakpoint).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
+                    var restrictionsByAclType = group.ToLookup(x => x.Restriction.Type);
+                    if (restrictionsByAclType.Contains(AclType.User))
+                        return restrictionsByAclType[AclType.User].Select(pair => pair.Restriction.NumberOfPieces - picks.Where(p => p.ItemId == group.Key && p.CreatedOn > pair.Breakpoint).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
+                    if (restrictionsByAclType.Contains(AclType.Role))
+                        return restrictionsByAclType[AclType.Role].Select(pair => pair.Restriction.NumberOfPieces - picks.Where(p => p.ItemId == group.Key && p.CreatedOn > pair.Breakpoint).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
                     return int.MaxValue;
                 });
         }
@@ -115,13 +115,13 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             return r2.GroupBy(r => r.ItemId).ToArray()
                 .ToDictionary(group => group.Key, group =>
                 {
-                    var readOnlys1 = group.ToLookup(x => x.Type);
+                    var restrictionsByAclType = group.ToLookup(x => x.Type);
                     // Same user-over-role rule as the shift limit, with a rolling window ending at
                     // utcNow.
-                    if (readOnlys1.Contains(AclType.User))
-                        return readOnlys1[AclType.User].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
-                    if (readOnlys1.Contains(AclType.Role))
-                        return readOnlys1[AclType.Role].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
+                    if (restrictionsByAclType.Contains(AclType.User))
+                        return restrictionsByAclType[AclType.User].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
+                    if (restrictionsByAclType.Contains(AclType.Role))
+                        return restrictionsByAclType[AclType.Role].Select(r => r.NumberOfPieces - picks.Where(p => (p.CreatedOn > utcNow - r.TimePeriod) && (p.ItemId == group.Key)).Select(p => p.Quantity).DefaultIfEmpty(0).Sum()).DefaultIfEmpty(int.MaxValue).Min();
                     return int.MaxValue;
                 });
         }
@@ -140,11 +140,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // The per-pick limit caps a single withdrawal and does not subtract earlier picks.
             return restrictions.Select(r => new { ItemId = r.ItemId, Type = r.Type, NumberOfPieces = r.NumberOfPieces }).GroupBy(r => r.ItemId).ToDictionary(g => g.Key, g =>
             {
-                var readOnlys1 = g.ToLookup(x => x.Type);
-                if (readOnlys1.Contains(AclType.User))
-                    return readOnlys1[AclType.User].Min(r => r.NumberOfPieces);
-                if (readOnlys1.Contains(AclType.Role))
-                    return readOnlys1[AclType.Role].Min(r => r.NumberOfPieces);
+                var restrictionsByAclType = g.ToLookup(x => x.Type);
+                if (restrictionsByAclType.Contains(AclType.User))
+                    return restrictionsByAclType[AclType.User].Min(r => r.NumberOfPieces);
+                if (restrictionsByAclType.Contains(AclType.Role))
+                    return restrictionsByAclType[AclType.Role].Min(r => r.NumberOfPieces);
                 return int.MaxValue;
             });
         }

@@ -79,7 +79,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // they are and new ones count up from 1.
             var lineNo = 1;
 
-            List<ItemActionQuantityView> items2 = new List<ItemActionQuantityView>();
+            List<ItemActionQuantityView> quantityViews = new List<ItemActionQuantityView>();
 
             foreach (var itemGroup in itemGroups)
             {
@@ -93,7 +93,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         // Receive lines never carry serial numbers. Serialized items always get
                         // the SerializedToLocation rule; otherwise the stored rule is used, or the
                         // default for the list type.
-                        items2.Add(new ItemActionQuantityView
+                        quantityViews.Add(new ItemActionQuantityView
                         {
                             Id = x.Id,
                             ItemActionListId = listId,
@@ -149,7 +149,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         // (no rule, total 5), B (rule X, total 3) and C (rule X, total 2) give one
                         // line for X with total 3 + 2 + 5 = 10. Only actions that pass the
                         // predicate add serial numbers.
-                        items2.Add(new ItemActionQuantityView
+                        quantityViews.Add(new ItemActionQuantityView
                         {
                             Id = itemActionView.Id,
                             ItemActionListId = listId,
@@ -187,7 +187,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // The lines are built in memory, so further query operators on the result run in
             // memory and not in the database.
-            return items2.AsQueryable();
+            return quantityViews.AsQueryable();
         }
 
         /// <summary>
