@@ -113,10 +113,10 @@ namespace Eldatix.TorvaNia.VendingMachines.Services
                     // Direct cast: MessageContext must be an int[] or null, and any other type
                     // throws InvalidCastException. Sorting only affects the log line: {5, 2, 9} is
                     // logged as "2, 5, 9", and null logs an empty list.
-                    var ledsToHighlight1 = (int[])request.MessageContext;
-                    ledsToHighlight1 = ledsToHighlight1 == null ? null : ledsToHighlight1.OrderBy(x => x).ToArray();
+                    var ledsToHighlight = (int[])request.MessageContext;
+                    ledsToHighlight = ledsToHighlight == null ? null : ledsToHighlight.OrderBy(x => x).ToArray();
 
-                    VendingMachinesEventSource.Log.Info($"Emulating PositionLightOn for machine {request.AdapterType} - positions: {string.Join(", ", ledsToHighlight1 ?? new int[0])}");
+                    VendingMachinesEventSource.Log.Info($"Emulating PositionLightOn for machine {request.AdapterType} - positions: {string.Join(", ", ledsToHighlight ?? new int[0])}");
                     break;
 
                 case OperationType.ActionRequired:
