@@ -103,7 +103,7 @@ namespace Eldatix.TorvaNia.Domain.Services.RateLimiting
             if (currentEntity == null)
             {
                 // First request for this client - create the entity.
-                var currentEntity1 = new RateLimitEntity()
+                var newEntity = new RateLimitEntity()
                 {
                     PartitionKey = module,
                     RowKey = key,
@@ -116,7 +116,7 @@ namespace Eldatix.TorvaNia.Domain.Services.RateLimiting
                 try
                 {
                     // Attempt to create the entity. If the entity already exists (conflict), we will get a TableEntityConflictException.
-                    await _tableClient.InsertAsync(TableName, module, key, currentEntity1);
+                    await _tableClient.InsertAsync(TableName, module, key, newEntity);
 
                     // Success, it is the first request for this client, return with was allowed true and retry after zero.
                     return new RateLimitResult()
