@@ -67,7 +67,7 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Views
 		{
 			foreach (var child in instance.Instances)
 			{
-				ClientCostAllocationParentTrackingInstance instance1 = new ClientCostAllocationParentTrackingInstance()
+				ClientCostAllocationParentTrackingInstance trackedChild = new ClientCostAllocationParentTrackingInstance()
 				{
 					Value = child.Value,
 					StepType = child.StepType,
@@ -76,10 +76,10 @@ namespace Eldatix.TorvaNia.Stock.Contracts.Views
 
 				if (child.Instances == null || child.Instances.Count() == 0)
 				{
-					leafs.Add(instance1);
+					leafs.Add(trackedChild);
 					continue;
 				}
-				GetLeafNodes(child, instance1, leafs);
+				GetLeafNodes(child, trackedChild, leafs);
 			}
 		}
 	}
