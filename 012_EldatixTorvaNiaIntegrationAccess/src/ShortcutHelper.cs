@@ -24,18 +24,18 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       // Set only once the plain shortcut exists and elevation was requested. The catch therefore
       // deletes the file only when the elevation pass fails; a failure in the first pass leaves
       // whatever was written.
-      bool flag = false;
+      bool isElevationPass = false;
       try
       {
         ShortcutHelper.CreateShortcutInternal(linkFilename, targetPath, arguments, workingDirectory, iconFilename, iconIndex, description);
         if (!runTargetAsAdministrator)
           return;
-        flag = true;
+        isElevationPass = true;
         ShortcutHelper.UpdateShortcutToRunTargetInElevatedMode(targetPath, linkFilename);
       }
       catch (Exception ex)
       {
-        if (flag)
+        if (isElevationPass)
           ShortcutHelper.DeleteTemporaryShortcutFilename(linkFilename);
         // Every failure, including a null argument, surfaces as an IOException with the original
         // as the inner exception.
@@ -60,27 +60,27 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       try
       {
         shellAutomationType = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")));
-        dynamic obj = (object) null;
+        dynamic shortcut = (object) null;
         try
         {
-          obj = shellAutomationType.CreateShortcut(linkFilename);
+          shortcut = shellAutomationType.CreateShortcut(linkFilename);
           // The link's folder has to exist before Save writes the file.
           Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(linkFilename)));
-          obj.TargetPath = targetPath;
-          obj.Arguments = arguments;
+          shortcut.TargetPath = targetPath;
+          shortcut.Arguments = arguments;
           // With no icon file the target's own icon is used. Index 3 yields e.g.
           // "C:\App\app.exe,3".
-          obj.IconLocation = (iconFilename == null ? targetPath : iconFilename) + (!iconIndex.HasValue ? "" : "," + iconIndex.ToString());
-          obj.WorkingDirectory = workingDirectory;
-          obj.Description = description;
-          obj.Save();
+          shortcut.IconLocation = (iconFilename == null ? targetPath : iconFilename) + (!iconIndex.HasValue ? "" : "," + iconIndex.ToString());
+          shortcut.WorkingDirectory = workingDirectory;
+          shortcut.Description = description;
+          shortcut.Save();
         }
         finally
         {
           // Released in finally so the COM objects are freed even when a property set or Save
           // throws.
-          if (obj != null)
-            Marshal.FinalReleaseComObject(obj);
+          if (shortcut != null)
+            Marshal.FinalReleaseComObject(shortcut);
         }
       }
       finally

@@ -116,20 +116,20 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       out bool isElevationRequired,
       out DateTimeOffset? autoUpdateFrom)
     {
-      int num = UpdateAgent.Execute(this._checkForUpdatesCmd.Filename, this._checkForUpdatesCmd.Arguments, false);
+      int exitCode = UpdateAgent.Execute(this._checkForUpdatesCmd.Filename, this._checkForUpdatesCmd.Arguments, false);
       // Low two bits of the absolute code: 1 = necessary update, 2 = optional update, 0 or 3 =
       // none. A negative sign means elevation is required, and the remaining bits are minutes
       // since the Unix epoch. Example: -112000001 gives bits 1, elevation required, and 28000000
       // minutes, i.e. FromUnixTimeSeconds(1680000000). int.MinValue makes Math.Abs throw
       // OverflowException.
-      int num1 = Math.Abs(num) & 3;
-      bool flag = num1 == 1 || num1 == 2;
-      areUpdatesNecessary = flag && num1 != 2;
-      isElevationRequired = flag && num < 0;
-      int num2 = Math.Abs(num) >> 2;
+      int updateKind = Math.Abs(exitCode) & 3;
+      bool areUpdatesAvailable = updateKind == 1 || updateKind == 2;
+      areUpdatesNecessary = areUpdatesAvailable && updateKind != 2;
+      isElevationRequired = areUpdatesAvailable && exitCode < 0;
+      int autoUpdateMinutes = Math.Abs(exitCode) >> 2;
       // Zero minutes means no auto-update time, giving null.
-      autoUpdateFrom = num2 > 0 ? new DateTimeOffset?(DateTimeOffset.FromUnixTimeSeconds((long) num2 * 60L)) : new DateTimeOffset?();
-      return flag;
+      autoUpdateFrom = autoUpdateMinutes > 0 ? new DateTimeOffset?(DateTimeOffset.FromUnixTimeSeconds((long) autoUpdateMinutes * 60L)) : new DateTimeOffset?();
+      return areUpdatesAvailable;
     }
 
     public void ExecuteAutoUpdate(bool runAsAdministrator = false)
@@ -233,7 +233,7 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       if (string.IsNullOrWhiteSpace(exeFilename))
         return 0;
       AccessoriesIntegrationEventSource.Log.StartExternalProcess("Starting process " + exeFilename + " " + arguments);
-      int num;
+      int exitCode;
       using (Process process = Process.Start(new ProcessStartInfo()
       {
         FileName = exeFilename,
@@ -249,13 +249,13 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
           if (!waitForExit)
             return 0;
           process.WaitForExit();
-          num = process.ExitCode;
-          AccessoriesIntegrationEventSource.Log.FinishedExternalProcess(string.Format("Process finished (exit code:{0} - {1})", (object) num, (object) UpdateAgent.GetExitCodeText(num)));
+          exitCode = process.ExitCode;
+          AccessoriesIntegrationEventSource.Log.FinishedExternalProcess(string.Format("Process finished (exit code:{0} - {1})", (object) exitCode, (object) UpdateAgent.GetExitCodeText(exitCode)));
         }
         else
-          num = 1000;
+          exitCode = 1000;
       }
-      return num;
+      return exitCode;
     }
 
     private static string GetExitCodeText(int exitCode)
