@@ -32,8 +32,8 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
     /// </summary>
     private static bool IsTransientExitCode(int code)
     {
-      if (code != 99 && code != 88)
-        return code == 77;
+      if (code != UpdateAgent.OtherInstanceRuningExitCode && code != UpdateAgent.ManagerUpgradedExitCode)
+        return code == UpdateAgent.RestartInElevatedModeExitCode;
       return true;
     }
 
@@ -122,9 +122,9 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       // since the Unix epoch. Example: -112000001 gives bits 1, elevation required, and 28000000
       // minutes, i.e. FromUnixTimeSeconds(1680000000). int.MinValue makes Math.Abs throw
       // OverflowException.
-      int updateKind = Math.Abs(exitCode) & 3;
-      bool areUpdatesAvailable = updateKind == 1 || updateKind == 2;
-      areUpdatesNecessary = areUpdatesAvailable && updateKind != 2;
+      int updateKind = Math.Abs(exitCode) & UpdateAgent.UpdateAvailableBitMask;
+      bool areUpdatesAvailable = updateKind == UpdateAgent.UpdateAvailableExitCode || updateKind == UpdateAgent.UpdateNotNecessaryExitCode;
+      areUpdatesNecessary = areUpdatesAvailable && updateKind != UpdateAgent.UpdateNotNecessaryExitCode;
       isElevationRequired = areUpdatesAvailable && exitCode < 0;
       int autoUpdateMinutes = Math.Abs(exitCode) >> 2;
       // Zero minutes means no auto-update time, giving null.
@@ -253,7 +253,7 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
           AccessoriesIntegrationEventSource.Log.FinishedExternalProcess(string.Format("Process finished (exit code:{0} - {1})", (object) exitCode, (object) UpdateAgent.GetExitCodeText(exitCode)));
         }
         else
-          exitCode = 1000;
+          exitCode = UpdateAgent.InternalErrorExitCode;
       }
       return exitCode;
     }
@@ -268,13 +268,13 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       {
         case 0:
           return "finished";
-        case 1:
+        case UpdateAgent.UpdateAvailableExitCode:
           return "update available";
-        case 77:
+        case UpdateAgent.RestartInElevatedModeExitCode:
           return "CD.Manager restarted in elevated mode";
-        case 88:
+        case UpdateAgent.ManagerUpgradedExitCode:
           return "CD.Manager upgraded";
-        case 99:
+        case UpdateAgent.OtherInstanceRuningExitCode:
           return "other instance runing";
         default:
           return "";
