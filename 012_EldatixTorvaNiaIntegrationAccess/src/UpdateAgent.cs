@@ -286,12 +286,12 @@ namespace Eldatix.TorvaNia.Integration.Accessories.Infrastructure.UpdateAgent
       // "updater.exe|/check" splits into filename and arguments. With no '|' or more than one, the
       // whole string is the filename and arguments are null. A null command throws
       // NullReferenceException here.
-      string[] strArray = command.Split('|');
-      if (strArray.Length == 2)
+      string[] commandParts = command.Split('|');
+      if (commandParts.Length == 2)
         return new UpdateAgent.CommandEntry()
         {
-          Filename = strArray[0],
-          Arguments = strArray[1]
+          Filename = commandParts[0],
+          Arguments = commandParts[1]
         };
       return new UpdateAgent.CommandEntry()
       {
