@@ -70,24 +70,24 @@ namespace TorvaNia.VendingMachines.Adapters.LantarioTB300
 
                 var versionFields = supportedVersion.Split('.');
 
-                if (versionFields.Length > 0 && versionFields[0] != "*" && int.TryParse(versionFields[0], out int tmp))
+                if (versionFields.Length > 0 && versionFields[0] != "*" && int.TryParse(versionFields[0], out int fieldValue))
                 {
-                    major = tmp;
+                    major = fieldValue;
                 }
 
-                if (versionFields.Length > 1 && versionFields[1] != "*" && int.TryParse(versionFields[1], out tmp))
+                if (versionFields.Length > 1 && versionFields[1] != "*" && int.TryParse(versionFields[1], out fieldValue))
                 {
-                    minor = tmp;
+                    minor = fieldValue;
                 }
 
-                if (versionFields.Length > 2 && versionFields[2] != "*" && int.TryParse(versionFields[2], out tmp))
+                if (versionFields.Length > 2 && versionFields[2] != "*" && int.TryParse(versionFields[2], out fieldValue))
                 {
-                    build = tmp;
+                    build = fieldValue;
                 }
 
-                if (versionFields.Length > 3 && versionFields[3] != "*" && int.TryParse(versionFields[3], out tmp))
+                if (versionFields.Length > 3 && versionFields[3] != "*" && int.TryParse(versionFields[3], out fieldValue))
                 {
-                    revision = tmp;
+                    revision = fieldValue;
                 }
 
                 if ((major.HasValue && major != controlVersion.Major) ||
