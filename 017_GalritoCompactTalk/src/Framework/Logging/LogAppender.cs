@@ -64,13 +64,13 @@ namespace Galrito.CompactTalk.Framework.Logging
             String format = this.Format;
             // DateTime.Now is already local, so ToLocalTime returns it unchanged.
             DateTime dt = DateTime.Now.ToLocalTime();
-            String tmp = format.Replace("@DATE", dt.ToString("yyyy-MM-dd")).Replace("@TIME", dt.ToString("HH:mm:ss.fff"));
+            String line = format.Replace("@DATE", dt.ToString("yyyy-MM-dd")).Replace("@TIME", dt.ToString("HH:mm:ss.fff"));
             String sev = Logger.GetThresholdAsString(severity); 
             // Padding to 7, the length of "WARNING" and "UNKNOWN", keeps the message column
             // aligned.
             sev = sev.PadRight(7,' ');
-            tmp = tmp.Replace("@SEVERITY", sev).Replace("@MESSAGE", text);
-            return tmp;
+            line = line.Replace("@SEVERITY", sev).Replace("@MESSAGE", text);
+            return line;
         }
 
     } 
