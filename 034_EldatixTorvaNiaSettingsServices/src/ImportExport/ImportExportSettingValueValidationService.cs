@@ -95,25 +95,25 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
                   return EntityValidationServiceBase.Critical("InvalidSettingValue", entity.Id);
               if (entity.Id == "ReasonCodeForScrap" && string.IsNullOrWhiteSpace(entity.Value))
                   return EntityValidationServiceBase.Critical("InvalidSettingValue", entity.Id);
-              bool result1;
+              bool isRetryEnabled;
               if (entity.Id == "MaxNumberOfLoginAttempts")
               {
-                  int result2;
+                  int maxAttempts;
                   // With retry enabled, the attempt count must parse as an integer. With retry
                   // "true", "" or "abc" is rejected here and "0" fails the next check.
-                  if (settingsCache.ContainsKey("RetryPolicyForLogin") && bool.TryParse(settingsCache["RetryPolicyForLogin"]?.Value, out result1) && result1 && (string.IsNullOrEmpty(entity.Value) || !int.TryParse(entity.Value, out result2)))
+                  if (settingsCache.ContainsKey("RetryPolicyForLogin") && bool.TryParse(settingsCache["RetryPolicyForLogin"]?.Value, out isRetryEnabled) && isRetryEnabled && (string.IsNullOrEmpty(entity.Value) || !int.TryParse(entity.Value, out maxAttempts)))
                       return EntityValidationServiceBase.Critical("InvalidSettingValue", entity.Id);
                   // Even with retry off or unreadable, a parsable count must be positive; an empty
                   // count is accepted then.
-                  if (int.TryParse(entity.Value, out result2) && result2 <= 0)
+                  if (int.TryParse(entity.Value, out maxAttempts) && maxAttempts <= 0)
                       return EntityValidationServiceBase.Critical("InvalidMaxNoOfLoginAttempts", entity.Id);
               }
               // Enabling retry checks the count from the batch or the stored value, so turning
               // retry on cannot leave a missing or non-positive count.
-              if (entity.Id == "RetryPolicyForLogin" && bool.TryParse(entity.Value, out result1) && (result1 && settingsCache.ContainsKey("MaxNumberOfLoginAttempts")))
+              if (entity.Id == "RetryPolicyForLogin" && bool.TryParse(entity.Value, out isRetryEnabled) && (isRetryEnabled && settingsCache.ContainsKey("MaxNumberOfLoginAttempts")))
               {
-                  int result2;
-                  if (!int.TryParse(settingsCache["MaxNumberOfLoginAttempts"]?.Value, out result2) || result2 <= 0)
+                  int maxAttempts;
+                  if (!int.TryParse(settingsCache["MaxNumberOfLoginAttempts"]?.Value, out maxAttempts) || maxAttempts <= 0)
                       return EntityValidationServiceBase.Critical("InvalidMaxNoOfLoginAttempts", entity.Id);
               }
               if (entity.Id == "Email" || entity.Id == "SmsEmail")
@@ -126,12 +126,12 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
               {
                   if (!string.IsNullOrWhiteSpace(entity.Value))
                   {
-                      string[] strArray = entity.Value.Split('|');
-                      if (((IEnumerable<string>)strArray).Any<string>())
+                      string[] recipients = entity.Value.Split('|');
+                      if (((IEnumerable<string>)recipients).Any<string>())
                       {
-                          foreach (string str in strArray)
+                          foreach (string recipient in recipients)
                           {
-                              if (string.IsNullOrWhiteSpace(str) || !this.IsEmailValid(str))
+                              if (string.IsNullOrWhiteSpace(recipient) || !this.IsEmailValid(recipient))
                                   return EntityValidationServiceBase.Critical("InvalidSettingValue", entity.Id);
                           }
                       }
@@ -142,9 +142,9 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
                   return EntityValidationServiceBase.Critical("CustomOrderIdCurrentValueCannotBeSet", entity.Id);
               if (entity.Id == "TimePeriodForReturnConsumableItems")
               {
-                  int result2;
+                  int returnPeriod;
                   // Must be a whole number of zero or more. "0" passes, "-1" and "1.5" fail.
-                  if (!int.TryParse(entity.Value, out result2) || int.Parse(entity.Value) < 0)
+                  if (!int.TryParse(entity.Value, out returnPeriod) || int.Parse(entity.Value) < 0)
                       return EntityValidationServiceBase.Critical("InvalidSettingValue", entity.Id);
               }
               if (entity.DataType == "String" && !string.IsNullOrEmpty(entity.AllowedValues))
@@ -154,10 +154,10 @@ namespace Eldatix.TorvaNia.Settings.Services.ImportExport
                   string[] reqularAllowedValues = entity.AllowedValues.Split('|');
                   if (ImportExportSettingValueService.ItemIdentificationEntities.Any<string>((Func<string, bool>)(x => string.Equals(entity.Id, x, StringComparison.Ordinal))))
                   {
-                      List<string> list = new List<string>();
-                      list.AddRange((IEnumerable<string>)reqularAllowedValues);
-                      list.AddRange(customFields.Where<CustomFieldView>((Func<CustomFieldView, bool>)(x => x.Type != CustomFieldType.Boolean)).Select<CustomFieldView, string>((Func<CustomFieldView, string>)(c => c.Id)));
-                      reqularAllowedValues = list.ToArray();
+                      List<string> allowedValues = new List<string>();
+                      allowedValues.AddRange((IEnumerable<string>)reqularAllowedValues);
+                      allowedValues.AddRange(customFields.Where<CustomFieldView>((Func<CustomFieldView, bool>)(x => x.Type != CustomFieldType.Boolean)).Select<CustomFieldView, string>((Func<CustomFieldView, string>)(c => c.Id)));
+                      reqularAllowedValues = allowedValues.ToArray();
                   }
                   if (string.IsNullOrEmpty(entity.Value))
                       return EntityValidationServiceBase.Critical("InvalidSettingValueValidValues", entity.Id, (IDictionary<string, string>)new Dictionary<string, string>()
