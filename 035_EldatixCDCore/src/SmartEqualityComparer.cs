@@ -61,13 +61,13 @@ namespace Eldatix.CD.Core
 		/// </summary>
 		public void ByValue(Func<T, string> property, bool ignoreCase, bool processEmptyStringAsNull) {
 			Func<T, string> getValue = x => {
-				string str = property(x);
+				string value = property(x);
 				// With this flag, "" and null compare equal and both hash to 0.
-				if (processEmptyStringAsNull && string.IsNullOrEmpty(str)) {
-					str = null;
+				if (processEmptyStringAsNull && string.IsNullOrEmpty(value)) {
+					value = null;
 				}
 
-				return str;
+				return value;
 			};
 
 			_hashCodeFunctions.Add(x => {
