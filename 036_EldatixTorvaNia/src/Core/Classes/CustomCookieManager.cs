@@ -73,11 +73,11 @@ public class CustomCookieManager : ICookieManager
                     {
                         // acr_values "x:1 tenant:t1" gives the token "tenant:t1" and the last part
                         // "t1"; "tenant:a:b" gives "b".
-                        var str = ((string)refererParams["acr_values"]).Split(new string[] { " " }, StringSplitOptions.None)
+                        var tenantTokenParts = ((string)refererParams["acr_values"]).Split(new string[] { " " }, StringSplitOptions.None)
                                                                        .First(value => value.Contains("tenant:"))
                                                                        .Split(new string[] { ":" }, StringSplitOptions.None);
 
-                        var name = str.Last();
+                        var name = tenantTokenParts.Last();
 
                         if (!string.IsNullOrEmpty(name))
                         {
