@@ -74,12 +74,12 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Controllers
                 });
             if (!this.ModelState.IsValid)
                 return (IHttpActionResult) this.BadRequest(this.ModelState);
-            TDailyUseEntity entity1 = this.Service.Transform(entity);
-            var entityValidationResult = this.ValidationService.ValidateBeforeAdd(entity1);
+            TDailyUseEntity dailyUseEntity = this.Service.Transform(entity);
+            var entityValidationResult = this.ValidationService.ValidateBeforeAdd(dailyUseEntity);
             if (entityValidationResult.IsCritical)
                 return this.BadRequest(entityValidationResult.ToString());
-            this.Service.Add(entity1);
-            return (IHttpActionResult) this.Created<TEntityView>(this.Service.Transform(entity1));
+            this.Service.Add(dailyUseEntity);
+            return (IHttpActionResult) this.Created<TEntityView>(this.Service.Transform(dailyUseEntity));
         }
 
         [HttpPut]
