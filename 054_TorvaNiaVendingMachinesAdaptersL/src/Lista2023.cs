@@ -176,12 +176,12 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
             foreach (var item in storageModules)
             {
                 // Throws on an id that is not a number in 0..255.
-                var num = byte.Parse(item.Id);
-                var drawer = FingDrawer(num);
+                var drawerId = byte.Parse(item.Id);
+                var drawer = FingDrawer(drawerId);
 
                 if (drawer == null)
                 {
-                    _drawers.Add(new DrawerInfo { Id = num, IsControlled = item.IsControlled, Compartments = item.LocationsCount });
+                    _drawers.Add(new DrawerInfo { Id = drawerId, IsControlled = item.IsControlled, Compartments = item.LocationsCount });
                     continue;
                 }
 
@@ -704,8 +704,8 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
 
             foreach (var item in storageModules)
             {
-                var num = byte.Parse(item.Id);
-                var drawer = FingDrawer(num);
+                var drawerId = byte.Parse(item.Id);
+                var drawer = FingDrawer(drawerId);
 
                 // Each module must match a known drawer on both controlled state and compartment
                 // count. For example, drawer 3 with 8 compartments against LocationsCount 6 gives
