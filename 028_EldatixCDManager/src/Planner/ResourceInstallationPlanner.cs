@@ -111,14 +111,14 @@ namespace Eldatix.CD.Manager.Planner
     /// </summary>
     private Resource FillDefaults(Resource resource)
     {
-      var r = this._installedResourcesRepository
+      var installedResource = this._installedResourcesRepository
           .Get(x => x.Alias == resource.Alias);
 
-      if (r != null)
+      if (installedResource != null)
       {
-        resource.Name = r.Name;
-        resource.ConnectionString = r.ConnectionString;
-        resource.IsManaged = r.IsManaged;
+        resource.Name = installedResource.Name;
+        resource.ConnectionString = installedResource.ConnectionString;
+        resource.IsManaged = installedResource.IsManaged;
       }
       else
       {
