@@ -511,11 +511,10 @@ namespace Eldatix.CD.Manager.Logging
         }
 
         /// <summary>
-        /// The attribute uses the literal 2012 while WriteEvent uses ID_NotInstalledSkippingBackup,
-        /// and the two must stay equal. The ID given to WriteEvent selects which event's metadata
-        /// the payload is recorded under.
+        /// The attribute and WriteEvent both use ID_NotInstalledSkippingBackup. The ID given to
+        /// WriteEvent selects which event's metadata the payload is recorded under.
         /// </summary>
-        [Event(2012, Level = EventLevel.Verbose)]
+        [Event(ID_NotInstalledSkippingBackup, Level = EventLevel.Verbose)]
         public void NotInstalledSkippingBackup()
         {
             WriteEvent(ID_NotInstalledSkippingBackup);
