@@ -144,7 +144,7 @@ namespace Eldatix.TorvaNia.Application.Security
             var query = aclRepository.Get();
             if (ReadAccessRight == AccessRight.AllTeams)
             {
-                query = query.Where(x => x.Type == AclType.Role && (int)x.Permissions != 47 && (int)x.Permissions != 15 || x.Type == AclType.User);
+                query = query.Where(x => x.Type == AclType.Role && (int)x.Permissions != (int)AccessRight.AllCrud && (int)x.Permissions != 15 || x.Type == AclType.User);
             }
             else if (ReadAccessRight == AccessRight.LimitedToTeam)
             {
@@ -172,7 +172,7 @@ namespace Eldatix.TorvaNia.Application.Security
             if (ReadAccessRight == AccessRight.AllTeams)
             {
                 query = query
-                    .Where(x => x.Type == AclType.Role && (int)x.Permissions != 47 && (int)x.Permissions != 15 || x.Type == AclType.User);
+                    .Where(x => x.Type == AclType.Role && (int)x.Permissions != (int)AccessRight.AllCrud && (int)x.Permissions != 15 || x.Type == AclType.User);
             }
             else if (ReadAccessRight == AccessRight.LimitedToTeam)
             {
