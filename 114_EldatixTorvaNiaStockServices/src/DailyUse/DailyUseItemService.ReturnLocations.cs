@@ -35,7 +35,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
       string itemId,
       LocationAssignmentRule requestedRule,
       string lotNumber,
-      IReadOnlyCollection<(string DevicePickId, string LocationId, int Quantity)> returnedPicks,
+      IReadOnlyCollection<(string PickId, string SerialNumber, int Quantity)> returnedPicks,
       bool reflectSpecialHandling,
       List<ItemLocationForReturnView> takenQuantities,
       string[] legacyCustomFields)
