@@ -67,7 +67,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             AvailableStockEntry entity,
             VendorCurrencySettings currentvendorSettings,
             int orderCount,
-            Dictionary<string, List<(string PriceListId, string Name, int? Quantity)>> itemAlternatives,
+            Dictionary<string, List<(string InitialItemId, string ItemId, int? Quantity)>> itemAlternatives,
             ILookup<string, string> serviceCodes,
             ILookup<string, string> itemBarCodes,
             IDictionary<string, int> quantityLimits,
