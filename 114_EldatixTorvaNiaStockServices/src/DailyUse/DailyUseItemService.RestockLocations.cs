@@ -271,7 +271,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // Only Default codes of entity type "Item" are considered. A missing key in the lookup
             // gives an empty sequence, so the fallback barcode is null.
-            var barcodes = ((IReadOnlyRepository<DailyUseCodeEntity>)_dailyUseCodeEntityRepository).Get()
+            var barcodes = _dailyUseCodeEntityRepository.Get()
                 .Where(x => x.CodeType == DailyUseCodeType.Default && x.EntityType == "Item")
                 .ToLookup(x => x.EntityId, x => x.Code);
 
