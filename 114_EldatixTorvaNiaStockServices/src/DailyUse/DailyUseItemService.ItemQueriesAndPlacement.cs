@@ -43,10 +43,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             {
                 if (isCoilStorageDevice)
                 {
-                    var remainderPercent = (totalQuantity ?? int.MaxValue) + quantity;
+                    var remainingQuantity = (totalQuantity ?? int.MaxValue) + quantity;
                     // Integer division rounds down to whole packages, for example (10 + -3) / 4 *
                     // 4 = 4. PackageQuantity must be nonzero on this path.
-                    return remainderPercent / packageQuantity * packageQuantity;
+                    return remainingQuantity / packageQuantity * packageQuantity;
                 }
                 else
                 {
