@@ -117,11 +117,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         public IQueryable<ItemLocationForRestockView> GetItemLocationsForRestock(string deviceId, ItemRestockQuantity[] views)
         {
                 var legacyCustomFields = _itemCustomFieldValueService.GetLegacyCustomFields();
-                var itemLocationsForRestockCreateList = views
+                var locations = views
                     .Aggregate(Enumerable.Empty<ItemLocationForRestockView>(),
                         (sequence, item) => sequence.Concat(GetItemLocationsForRestock(deviceId, item, false, sequence, legacyCustomFields)))
                     .ToArray();
-                return GroupAndOrderItemLocationsForRestock(deviceId, itemLocationsForRestockCreateList);
+                return GroupAndOrderItemLocationsForRestock(deviceId, locations);
         }
     }
 }
