@@ -148,12 +148,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         private Eldatix.TorvaNia.Stock.Lookups.ManipulationSortType GetRestockSortType(string deviceId)
         {
             // Yields the enum default when no device matches; throws on duplicate ids.
-            Eldatix.TorvaNia.Stock.Lookups.ManipulationSortType sortType = _deviceRepository.Get()
+            return _deviceRepository.Get()
                                                                            .Where(x => x.Id == deviceId)
                                                                            .Select(x => x.DeviceSettings.RestockSortType)
                                                                            .SingleOrDefault();
-
-            return sortType;
         }
     }
 }
