@@ -152,14 +152,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         // quantity is null, the sum is null.
                         openStorageView.Quantity += x.Quantity;
                         // Union drops serial numbers that appear in both rows.
-                        string[] SerialNumber = (openStorageView.SerialNumbers ?? Array.Empty<string>())
+                        string[] serialNumbers = (openStorageView.SerialNumbers ?? Array.Empty<string>())
                         .Union(x.SerialNumbers ?? Array.Empty<string>()).ToArray();
 
                         // The serial numbers are replaced only when the union is non-empty, so a
                         // null list stays null rather than becoming empty.
-                        if (SerialNumber.Any())
+                        if (serialNumbers.Any())
                         {
-                            openStorageView.SerialNumbers = SerialNumber;
+                            openStorageView.SerialNumbers = serialNumbers;
                         }
                     }
 
