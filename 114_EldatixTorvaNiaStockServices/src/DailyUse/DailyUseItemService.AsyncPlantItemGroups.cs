@@ -268,7 +268,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var groupedItems = itemsInLocation.GroupBy(x => x.Id).Select(g => g.First());
             // A coupling-size key is only built for insert items and only under CouplingSize
             // grouping; otherwise the sequence is empty.
-            var items2 = groupByType == ItemIntegrationGropingType.CouplingSize ? groupedItems.Where(x => x.Type.Equals((int)ItemType.Insert)).Select(i => new
+            var couplingSizeGroups = groupByType == ItemIntegrationGropingType.CouplingSize ? groupedItems.Where(x => x.Type.Equals((int)ItemType.Insert)).Select(i => new
             {
                 Id = i.Id,
                 GroupBy = BuildCouplingSizeIdentifier(i.Length, i.Height)
@@ -282,7 +282,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                        translation != null ? translation.Name : i.Name,
                        i.Status,
                        (ItemType)i.Type,
-                       groupByType == ItemIntegrationGropingType.ItemConfiguration ? i.Config : ((items2.FirstOrDefault(ie => ie.Id == itemId)?.GroupBy) ?? string.Empty),
+                       groupByType == ItemIntegrationGropingType.ItemConfiguration ? i.Config : ((couplingSizeGroups.FirstOrDefault(ie => ie.Id == itemId)?.GroupBy) ?? string.Empty),
                        i.CategoryId,
                        copyrighted: i.Copyrighted,
                        frequentlyUsed: i.FrequentlyUsed,
