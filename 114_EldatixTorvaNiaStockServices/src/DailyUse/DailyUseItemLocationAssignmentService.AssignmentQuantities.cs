@@ -19,7 +19,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse {
             IEnumerable<StockLocationView> stockLocations) {
             // DefaultIfEmpty keeps assignments with no quantity records, falling back to the
             // assignment's own quantity and dates. Each quantity record adds one row.
-            var changesPayload = assignmentQuantities.SelectMany(
+            var assignmentRows = assignmentQuantities.SelectMany(
                 a => a.quantities.DefaultIfEmpty(),
                 (a, quantity) => new {
                     Id = a.assignment.Id,
@@ -42,7 +42,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse {
             // One row per assignment Id. PendingSynchronization and Type are constant here, so the
             // highest Version wins, and ties keep input order. With no Type 1 row, Version comes
             // from the group's first row.
-            var existingAdvancedQuery = changesPayload.GroupBy(item => item.Id)
+            var currentAssignments = assignmentRows.GroupBy(item => item.Id)
                 .Select(
                     group => new {
                         Current = group.OrderByDescending(item => item.PendingSynchronization)
@@ -55,7 +55,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse {
             // Group joins keep the outer row per match: an assignment whose LocationId has no
             // stock location is dropped, and one with several serialized counts yields one row per
             // count. With no count the quantity is unchanged, e.g. stored 5 plus count 3 gives 8.
-            var viewState = from assignment in existingAdvancedQuery.Where(instance => !instance.Current.IsDeleted)
+            var locationQuantities = from assignment in currentAssignments.Where(instance => !instance.Current.IsDeleted)
                             join instance in serializedCounts
                                 on new { assignment.Current.ItemId, assignment.Current.LocationId }
                                 equals new { instance.ItemId, instance.LocationId }
@@ -71,7 +71,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse {
 
             // The query is deferred, so the inputs are enumerated again each time the result is
             // enumerated.
-            return viewState;
+            return locationQuantities;
         }
 
     }
