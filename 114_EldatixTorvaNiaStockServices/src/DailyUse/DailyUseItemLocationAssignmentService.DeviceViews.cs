@@ -87,23 +87,23 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var assignmentsViewsWithSerialsQuantity =
                 from assignment in assignmentViews.Concat(itemLocationAssignments)
                 group assignment by assignment.Id
-                into group1
+                into assignmentGroup
                 select new
                 {
                     // A record pending synchronization wins, then the higher order version, then
                     // the higher Type. EditVersion comes from the first Type 1 record if there is
                     // one.
-                    Current = group1.OrderByDescending(item => item.PendingSynchronization)
+                    Current = assignmentGroup.OrderByDescending(item => item.PendingSynchronization)
                         .ThenByDescending(item => item.OrderVersion)
                         .ThenByDescending(item => item.Type)
                         .FirstOrDefault(),
-                    EditVersion = (group1.FirstOrDefault(item => item.Type == 1) ?? group1.First()).Version
+                    EditVersion = (assignmentGroup.FirstOrDefault(item => item.Type == 1) ?? assignmentGroup.First()).Version
                 }
                 into current
                 where !current.Current.IsDeleted
                 join instance in serializedItemCounts
-                    on new {assignment = current.Current.ItemId, current.Current.LocationId} equals
-                    new {assignment = instance.ItemId, instance.LocationId} into instances
+                    on new {current.Current.ItemId, current.Current.LocationId} equals
+                    new {instance.ItemId, instance.LocationId} into instances
                 join location in locationViews on current.Current.LocationId equals location.Id into locations
                 select new { assignment = current, instances, locations };
 
