@@ -83,7 +83,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // This is a left join on both Id and Version, so a synchronized row takes its quantity
             // only from a location quantity recorded for that exact version.
-            var synchornizedAssignments = itemLocationAssignments
+            var synchronizedAssignments = itemLocationAssignments
                 .ToArray()
                 .GroupJoin(dailyUseLocationQuantities, assignment => new { assignment.Id, assignment.Version }, quantity => new { Id = quantity.ItemLocationAssignmentId, Version = quantity.LinkedEntityVersion }, (assignment, quantities) => new { assignment, quantities })
                 .SelectMany(a => a.quantities.DefaultIfEmpty(), (a, quantity) => new
@@ -108,7 +108,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 .ToArray();
 
             // One Id can have a local row and one or more synchronized rows.
-            var assignments = dailyUseAssignmentsWithQuantity.Concat(synchornizedAssignments).GroupBy(x => x.Id).ToArray();
+            var assignments = dailyUseAssignmentsWithQuantity.Concat(synchronizedAssignments).GroupBy(x => x.Id).ToArray();
 
             // With no item filter and fewer than 1000 groups, the item ids are taken from the
             // assignments to narrow the serialized counts and item lookup. Otherwise itemIds stays
