@@ -14,7 +14,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         /// ones. The result is deferred, so each enumeration reruns the grouping and joins over the
         /// inputs.
         /// </summary>
-        private static IEnumerable<ItemLocationAssignmentView> currentVersions(
+        private static IEnumerable<ItemLocationAssignmentView> CurrentVersions(
             IEnumerable<DailyUseItemLocationAssignment> assignments,
             IEnumerable<SerializedItemCount> serializedCounts)
         {
@@ -85,10 +85,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         }
 
         /// <summary>
-        /// Uses the same merge as currentVersions and also attaches the stock location and the lot
+        /// Uses the same merge as CurrentVersions and also attaches the stock location and the lot
         /// number of the chosen version.
         /// </summary>
-        private static IEnumerable<ItemLocationAssignmentView> currentVersionsAtLocations(
+        private static IEnumerable<ItemLocationAssignmentView> CurrentVersionsAtLocations(
             IEnumerable<DailyUseItemLocationAssignment> assignments,
             IEnumerable<SerializedItemCount> serializedCounts,
             IEnumerable<StockLocationView> stockLocations)
@@ -112,7 +112,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                                                                 Type = 1
                                                             });
 
-            // Picks the version the same way as currentVersions: PendingSynchronization first,
+            // Picks the version the same way as CurrentVersions: PendingSynchronization first,
             // then linked entity version. EditVersion again comes from the first version in input
             // order.
             var currentAssignments = versions
