@@ -46,7 +46,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var assignmentItemIds = assignments.SelectMany(x => x.Select(y => y.ItemId)).Distinct().ToArray();
 
             var translationsQuery = _itemTranslationRepository.Get().AsNoTracking().Where(t => t.TranslationEntry.CultureCode == userLocale || t.TranslationEntry.CultureCode == "Default");
-            IQueryable<Item> itemIdItemQuery = _itemRepository.Get();
+            IQueryable<Item> itemQuery = _itemRepository.Get();
             // Possible but finally unlikely issue under very rare circumstances:
             // If user is not allowed to take certain items SSO decides to build assignments just for selected few.
             // Finally number of items will be bigger than 1000 (Oracle limits "in" part with 1000 choices).
@@ -57,7 +57,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 // and "Default" is loaded. The later joins still limit the output to assigned
                 // items.
                 translationsQuery = translationsQuery.Where(t => assignmentItemIds.Contains(t.ItemId));
-                itemIdItemQuery = itemIdItemQuery.Where(x => assignmentItemIds.Contains(x.Id)); // in SQL translates to "where ... and Id in (...)"
+                itemQuery = itemQuery.Where(x => assignmentItemIds.Contains(x.Id)); // in SQL translates to "where ... and Id in (...)"
             }
 
             // The anonymous key compares by value, so lookups by ItemId and CultureCode match. A
@@ -68,8 +68,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
 
             // The items are materialized once and reused for the calibration ids and the join.
-            var itemIdItemQueryItemQueryResult = itemIdItemQuery.ToArray();
-            var itemIdsWithServiceCalibration = itemIdItemQueryItemQueryResult.Where(x => x.HasServiceCalibration).Select(x => x.Id).Distinct().ToArray();
+            var items = itemQuery.ToArray();
+            var itemIdsWithServiceCalibration = items.Where(x => x.HasServiceCalibration).Select(x => x.Id).Distinct().ToArray();
             // This stays null when no item has service calibration, so ServiceCode comes out null.
             ILookup<string, string> serviceCodes = null;
             if (itemIdsWithServiceCalibration.Any())
@@ -93,7 +93,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             return (from assignment in assignments.Select(x => x.OrderByDescending(y => y.PendingSynchronization).ThenByDescending(y => y.OrderVersion).ThenByDescending(y => y.Type).FirstOrDefault()).Where(instance => !instance.IsDeleted)
                     join itemGroup in assignmentViews on assignment.ItemId equals itemGroup.Key into groups
                     from itemGroup in groups.DefaultIfEmpty()
-                    join item in itemIdItemQueryItemQueryResult on assignment.ItemId equals item.Id into views
+                    join item in items on assignment.ItemId equals item.Id into views
                     from item in views.DefaultIfEmpty()
                     where item != null && (item.Status == ItemStatus.Active || item.Status == ItemStatus.Approved || item.Status == ItemStatus.Discontinued || item.Status == ItemStatus.EndOfLife || item.Status == ItemStatus.Obsolete)
                     join vendorSettings in vendorsSettings on item.VendorItem?.VendorId equals vendorSettings.Id into joinedVendorsSettings
