@@ -61,7 +61,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             
             // Main records never count as pending, and their own Version is used as the ordering
             // version.
-            var anotherItemDeviceAssignmentViews = itemDeviceAssignments.ToArray().Select(assignment => new
+            var itemDeviceAssignmentViews = itemDeviceAssignments.ToArray().Select(assignment => new
             {
                 Id = assignment.Id,
                 Version = assignment.Version,
@@ -78,10 +78,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 Type = 0,
             }).ToArray();
             
-            var allViews = dailyUseViews.Concat(anotherItemDeviceAssignmentViews);
+            var allViews = dailyUseViews.Concat(itemDeviceAssignmentViews);
             // A daily-use record and a main record with the same Id describe one assignment.
             var groupedAssignments = allViews.GroupBy(a => a.Id).ToArray();
-            var assignmentIds = groupedAssignments
+            var itemIds = groupedAssignments
                 .SelectMany(x => x.Select(y => y.ItemId)).Distinct().ToArray();
             
             // This stays null when translations are not requested, which leaves Description null.
@@ -98,9 +98,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                          t.Item.Status == ItemStatus.NotAvailable);
                 // Fewer than 1000 ids are sent to SQL as an IN list. At 1000 or more, every
                 // translation matching the locale and item status is loaded instead.
-                if (assignmentIds?.Length < 1000)
+                if (itemIds?.Length < 1000)
                 {
-                    itemTranslations = itemTranslations.Where(t => assignmentIds.Contains(t.ItemId));
+                    itemTranslations = itemTranslations.Where(t => itemIds.Contains(t.ItemId));
                 }
 
                 var queryResult = itemTranslations
@@ -116,7 +116,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // Items and devices are loaded in full and joined in memory. These are inner joins, so
             // an assignment whose item or device is missing is left out.
-            var itemsDictionary = _itemRepository.Get()
+            var items = _itemRepository.Get()
                 .AsNoTracking()
                 .AsEnumerable();
 
@@ -138,7 +138,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     })
                     .Where(instance => !instance.Current.IsDeleted)
                     .Join(
-                itemsDictionary,
+                items,
                 assignment => assignment.Current.ItemId,
                 item => item.Id,
                 (assignment, item) => new
