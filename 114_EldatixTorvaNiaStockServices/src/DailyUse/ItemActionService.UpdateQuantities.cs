@@ -36,9 +36,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 var syncState = itemModel.LinkedEntityVersion == itemView.Version
                                 || itemModel.PendingSynchronization;
 
-                // The cast gives both branches the type int?. If this total is null, the lifted
-                // comparison below is false, so nothing is refused.
-                var totalQuantity = syncState ? (int?)itemModel.TotalQuantity : itemView.TotalQuantity;
+                // If this total is null, the lifted comparison below is false, so nothing is refused.
+                var totalQuantity = syncState ? itemModel.TotalQuantity : itemView.TotalQuantity;
 
                 if (totalQuantity > view.TotalQuantity) throw new InvalidOperationException("Total quantity cannot be lowered.");
 
