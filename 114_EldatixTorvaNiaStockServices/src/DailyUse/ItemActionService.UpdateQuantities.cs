@@ -78,7 +78,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 if (itemView.TotalQuantity > view.TotalQuantity) throw new InvalidOperationException("Total quantity cannot be lowered.");
                 
                 // The new record is keyed by the item action's Id, the same key Get looks up.
-                var qm = new ItemActionQuantity
+                var newQuantity = new ItemActionQuantity
                 {
                     Id = view.Id,
                     LinkedEntityVersion = itemView.Version ?? 0,
@@ -96,13 +96,13 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
                 // This applies the same rule as for an existing record: with restocked 5 and
                 // received 3 or null, received becomes 5.
-                if (qm.RestockedQuantity.HasValue && (!qm.ReceivedQuantity.HasValue || qm.RestockedQuantity > qm.ReceivedQuantity))
+                if (newQuantity.RestockedQuantity.HasValue && (!newQuantity.ReceivedQuantity.HasValue || newQuantity.RestockedQuantity > newQuantity.ReceivedQuantity))
                 {
-                    qm.ReceivedQuantity = qm.RestockedQuantity;
+                    newQuantity.ReceivedQuantity = newQuantity.RestockedQuantity;
                 }
 
-                _quantitiesRepository.Add(qm);
-                quantity = qm;
+                _quantitiesRepository.Add(newQuantity);
+                quantity = newQuantity;
             }
             return quantity;
         }
