@@ -19,7 +19,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // Daily-use copies are ordered by the version they link to, not their own Version. The
             // projection matches the base shape so Concat compiles.
-            var dailyuserItemActions = _dailyUseItemActionRepository.Get().Where(x => x.SerialNumber != null)
+            var dailyUseItemActions = _dailyUseItemActionRepository.Get().Where(x => x.SerialNumber != null)
                 .Select(x => new
                 {
                     x.Id, x.ItemActionListId, x.ItemId, x.SerialNumber, x.TotalQuantity, x.AvailableQuantity, x.ReceivedQuantity, x.NotReceivedQuantity, x.RestockedQuantity,
@@ -34,7 +34,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // override linked to 5 give the override, while a base Version 7 gives the base. If
             // the winner is deleted, the Id is dropped. One row is produced per quantity made
             // against a version older than LinkedEntityVersion, or a single row if there is none.
-            var result = dailyuserItemActions.Concat(itemActions)
+            var result = dailyUseItemActions.Concat(itemActions)
                 .GroupBy(itemAction => itemAction.Id)
                 .Select(group => new
                 {
