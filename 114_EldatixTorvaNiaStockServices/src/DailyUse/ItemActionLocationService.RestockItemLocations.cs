@@ -31,7 +31,7 @@ public partial class ItemActionLocationService : IItemActionLocationService
         // The item description uses this locale and falls back to the "Default" translation.
         var locale = Thread.CurrentPrincipal.GetLocale();
         var quantity = itemAction.Quantity;
-        var itemsWithData = _itemRepository.Get().Where(x => x.Id == itemAction.ItemId)
+        var itemData = _itemRepository.Get().Where(x => x.Id == itemAction.ItemId)
             .Select(x => new
             {
                 x.Id, x.HasSpecialHandling, x.IsSerialized, x.ServiceCalibration.RestockFromServiceAs
@@ -39,11 +39,11 @@ public partial class ItemActionLocationService : IItemActionLocationService
 
         var rule = itemAction.Rule;
         // Serialized items always use RestockToServiceSmart, whatever rule was requested.
-        if (itemsWithData.IsSerialized)
+        if (itemData.IsSerialized)
             rule = LocationAssignmentRule.RestockToServiceSmart;
 
-        if (!itemsWithData.IsSerialized)
-            rule = RuleHelper.GetRuleFromServiceRestockType(itemsWithData.RestockFromServiceAs);
+        if (!itemData.IsSerialized)
+            rule = RuleHelper.GetRuleFromServiceRestockType(itemData.RestockFromServiceAs);
 
         var assignedLocations = _dailyUseItemLocationAssignmentService
             .GetEntitiesViews(deviceId, new[] { itemAction.ItemId }, true, true, true).ToArray();
