@@ -19,9 +19,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
         /// </summary>
         public IQueryable<SerializedItemInstanceView> GetEntitiesIncludedViews(string deviceId)
         {
-            // The cast binds null to the overload taking a SerializedItemInstanceFilter; passing
-            // no filter leaves the device's views unfiltered.
-            return GetEntitiesIncludedViews(deviceId, (SerializedItemInstanceFilter)null);
+            // Passing no filter leaves the device's views unfiltered.
+            return GetEntitiesIncludedViews(deviceId, null);
         }
     }
 }
