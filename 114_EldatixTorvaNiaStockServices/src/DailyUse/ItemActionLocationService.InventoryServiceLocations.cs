@@ -148,7 +148,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     select new
                     {
                         // quantity is the stock currently held by this assignment and becomes
-                        // AvailableQuantity. quantity2 is the free capacity, floored to whole
+                        // AvailableQuantity. freeCapacity is the free capacity, floored to whole
                         // packages on coils, and drives the Where and CalculateQuantity. Coils are
                         // also flagged as open storage.
                         listId = itemAction.ItemActionListId,
@@ -174,7 +174,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         quantity = assignment.Quantity,
                         rule = assignment.Rule,
                         serialNumbers = itemAction.SerialNumbers,
-                        quantity2 = storageDeviceType != DeviceType.Coil
+                        freeCapacity = storageDeviceType != DeviceType.Coil
                             ? assignment.MaxQuantity - itemLocationQuantity //coil devices only take whole packages
                             : (assignment.MaxQuantity - itemLocationQuantity) / packageQuantity * packageQuantity,
                         storageModuleName = assignment.Location.StorageModule?.Name,
@@ -188,7 +188,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         assignment.Location.StorageDevice.Capabilities,
                         packageQuantity
                     })
-                .Where(view => (quantity -= view.quantity2.GetValueOrDefault(int.MaxValue)) + view.quantity2.GetValueOrDefault(int.MaxValue) > 0) // some items may be available in more than one location, we need to take out the quantity corresponding to previous locations
+                .Where(view => (quantity -= view.freeCapacity.GetValueOrDefault(int.MaxValue)) + view.freeCapacity.GetValueOrDefault(int.MaxValue) > 0) // some items may be available in more than one location, we need to take out the quantity corresponding to previous locations
                 .Select(view => new ItemLocationForItemActionView
                 {
                     ItemActionListId = view.listId,
@@ -222,7 +222,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     StorageDeviceManufacturer = view.storageDeviceManufacturer,
                     StorageModuleOrder = view.storageModuleOrder,
                     Capabilities = (long)view.Capabilities,
-                    Quantity = CalculateQuantity(quantity, view.quantity2, view.packageQuantity, view.isCoilStorageDevice),
+                    Quantity = CalculateQuantity(quantity, view.freeCapacity, view.packageQuantity, view.isCoilStorageDevice),
                     AvailableQuantity = view.quantity,
                     UnitOfMeasure = view.item.Units?.DispenseUnit,
                     HasLotNumbersTracking = view.item.HasLotNumbersTracking,
