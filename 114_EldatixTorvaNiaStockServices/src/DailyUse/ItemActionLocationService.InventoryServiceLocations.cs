@@ -266,10 +266,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     openStorageView.Quantity += x.Quantity;
                     // Union drops duplicate serial numbers. The result is assigned only when
                     // non-empty, so a null list stays null if neither side has serials.
-                    string[] sz = (openStorageView.SerialNumbers ?? Array.Empty<string>()).Union(x.SerialNumbers ?? Array.Empty<string>()).ToArray();
-                    if (sz.Any())
+                    string[] serialNumbers = (openStorageView.SerialNumbers ?? Array.Empty<string>()).Union(x.SerialNumbers ?? Array.Empty<string>()).ToArray();
+                    if (serialNumbers.Any())
                     {
-                        openStorageView.SerialNumbers = sz;
+                        openStorageView.SerialNumbers = serialNumbers;
                     }
                 }
             };
