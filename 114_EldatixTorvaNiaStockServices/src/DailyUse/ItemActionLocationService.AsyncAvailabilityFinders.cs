@@ -346,9 +346,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     {
                         view = views.FirstOrDefault(),
                         views = await views
-                            .Select(location19 => item.AssignedForWithdrawalAtQuantity(location19.Quantity)
-                                ? new ItemRestockDetailsView(item, location19, location19.Quantity, type) as ItemRestockDetailsView
-                                : new ItemPendingRestockDetailsView(item, location19,  location19.Quantity, type))
+                            .Select(location => item.AssignedForWithdrawalAtQuantity(location.Quantity)
+                                ? new ItemRestockDetailsView(item, location, location.Quantity, type) as ItemRestockDetailsView
+                                : new ItemPendingRestockDetailsView(item, location,  location.Quantity, type))
                             .ToListAsync()
                     })))
                 .Where(p => p.view != null)
