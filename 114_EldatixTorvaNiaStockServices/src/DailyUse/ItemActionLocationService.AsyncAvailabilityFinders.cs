@@ -334,13 +334,13 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var binLocation = locationBinService.GetBinsLocationForRestockingAsync(quantityToRestock, purchaseOrderNumber, type);
             var itemAtLocations = itemAtLocation;
             var locationBins = binLocation;
-            var trolleyLocations1 = trolleyLocationService.GetTrolleysForRestockingAsync(quantityToRestock, purchaseOrderNumber, type);
-            await Task.WhenAll(itemAtLocations, locationBins, trolleyLocations1);
+            var trolleyLocations = trolleyLocationService.GetTrolleysForRestockingAsync(quantityToRestock, purchaseOrderNumber, type);
+            await Task.WhenAll(itemAtLocations, locationBins, trolleyLocations);
             // Each non-empty group becomes one dictionary entry keyed by the region of its first
             // view. Empty groups are dropped, and ToDictionary throws if two groups share a
             // region.
             var dictionary = (await Task.WhenAll((await itemAtLocation)
-                    .Next((await binLocation).UnionWithComputed(await trolleyLocations1))
+                    .Next((await binLocation).UnionWithComputed(await trolleyLocations))
                     .EmptyIterable()
                     .Select(async views => new
                     {
