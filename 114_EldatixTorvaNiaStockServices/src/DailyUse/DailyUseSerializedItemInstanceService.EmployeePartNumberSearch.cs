@@ -144,11 +144,11 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                             this.Context.StockRooms.ToList(),
                             x => new
                             {
-                                stockRooomId = x.storageLocations.Count() == 1
+                                stockRoomId = x.storageLocations.Count() == 1
                                     ? x.storageLocations.FirstOrDefault().StockRoomId
                                     : x.location.StockRoomId
                             },
-                            stockRoom => new { stockRooomId = stockRoom.Id },
+                            stockRoom => new { stockRoomId = stockRoom.Id },
                             (x, stockRooms) => new { x.location, x.hierarchyLevels, x.storageLocations, stockRooms })
                         .SelectMany(
                             x => x.hierarchyLevels,
