@@ -84,12 +84,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // picked quantity is shown instead. Any result that is still negative is then clamped
             // to zero.
             var result = (from pick in items
-                let dis = _disValueCalculator.Calculate(pick).QuantityAvailableForReturn < 0
+                let quantityAvailableForReturn = _disValueCalculator.Calculate(pick).QuantityAvailableForReturn < 0
                     ? pick.Quantity
                     : _disValueCalculator.Calculate(pick).QuantityAvailableForReturn
                 let toolLife = new ToolLifeView(pick, _settings.Get().Single().AttentionLevel)
                 let currentVendorSettings = _currentVendorSettings.Get(pick.ProjectId)
-                let pickQuantity = dis < 0 ? 0 : dis
+                let pickQuantity = quantityAvailableForReturn < 0 ? 0 : quantityAvailableForReturn
                 select new AvailablePickForReturnView()
                     {
                         // PickedOn reads CreatedOn.Value, so every returned pick must have a
