@@ -148,7 +148,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                     select new
                     {
                         // quantity is the stock currently held by this assignment and becomes
-                        // AvailableQuantity. freeCapacity is the free capacity, floored to whole
+                        // AvailableQuantity. freeCapacity is floored to whole
                         // packages on coils, and drives the Where and CalculateQuantity. Coils are
                         // also flagged as open storage.
                         listId = itemAction.ItemActionListId,
