@@ -28,9 +28,6 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration {
 			string key,
 			bool summary) {
 
-			var stockKey = key;
-			var clientInventories = inventories;
-			var includeSummaryOnly = summary;
 			// The current principal's locale picks which translations are loaded, alongside the
 			// "Default" culture.
 			var locale = Thread.CurrentPrincipal.GetLocale();
@@ -149,7 +146,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration {
 
 			// The inventories are materialized once so that the grouping and the expected-quantity
 			// update work on the same records and the query runs only once.
-			var materializedInventories = clientInventories.ToArray();
+			var materializedInventories = inventories.ToArray();
 
 			// A line is counted while it has no recorded real quantity; a summary shows every line.
 			bool IsIncluded(Inventory inventory, ItemLocationAssignment locationAssignment) =>
@@ -239,7 +236,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration {
 
 			// When only a summary is requested, expected quantities are left as TransformAggregate
 			// produced them.
-			if (!includeSummaryOnly) {
+			if (!summary) {
 				// ... apply expected quantities.
 				this.UpdateExpectedQuantities(normalized, materializedInventories, serialNumbers);
 			}
