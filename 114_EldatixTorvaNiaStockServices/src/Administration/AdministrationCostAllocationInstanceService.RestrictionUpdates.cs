@@ -29,7 +29,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
         /// stored parent. It then recurses into the children, so the recursion is as deep as the
         /// client nesting.
         /// </summary>
-        private void InnnerUpdateRestrictions(IReadOnlyCollection<(ClientCostAllocationInstance, int?)> instancePairs, List<string> updated, string caSetId, RestrictionUpdateMode mode)
+        private void InnerUpdateRestrictions(IReadOnlyCollection<(ClientCostAllocationInstance, int?)> instancePairs, List<string> updated, string caSetId, RestrictionUpdateMode mode)
         {
             // A null or empty level ends the recursion.
             if (instancePairs == null || !instancePairs.Any())
@@ -168,7 +168,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 
             // Children are paired with the matched stored parent's InternalId, so the next level
             // matches under that parent.
-            InnnerUpdateRestrictions(instancePairs
+            InnerUpdateRestrictions(instancePairs
                 .SelectMany(x => (x.Item1.Instances ?? Array.Empty<ClientCostAllocationInstance>())
                     .Select(y => (y, (int?)existingInstances[(x.Item1.StepType, x.Item1.Value, x.Item2)].InternalId)))
                 .ToArray(), updated, caSetId, mode);

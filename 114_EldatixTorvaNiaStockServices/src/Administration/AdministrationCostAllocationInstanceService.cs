@@ -135,7 +135,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 			using (_unitOfWorkConfigurator.BeginUnitOfWork($"{nameof(AdministrationCostAllocationInstanceService)}.{nameof(UpdateRestrictions)}(mode: {mode}).{caSetId}"))
 			{
 				// Top-level client entries are passed with no parent id.
-				InnnerUpdateRestrictions(clientInstances.Select(x => (x, (int?)null)).ToArray(), updated, caSetId, mode);
+				InnerUpdateRestrictions(clientInstances.Select(x => (x, (int?)null)).ToArray(), updated, caSetId, mode);
 			}
 
 			return JsonConvert.SerializeObject(updated.ToArray());
