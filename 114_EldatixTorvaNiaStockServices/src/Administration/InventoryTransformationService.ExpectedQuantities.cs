@@ -29,13 +29,13 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 				// Inventories without a submitted count keep their quantity.
 				if (clientQuantities.ContainsKey(inventory.Id))
 				{
-					var serverInventory = clientQuantities[inventory.Id];
-					if (serverInventory.isSerialized)
+					var clientItem = clientQuantities[inventory.Id];
+					if (clientItem.isSerialized)
 					{
 						// An item id with no serial numbers yields an empty group, so the quantity
 						// becomes zero. If three serial numbers exist but only two are at this
 						// location, the result is 2.
-						var serverQuantity = serializedItems[serverInventory.itemId].Where(x => x.stockLocationId == serverInventory.stockLocationId).Count();
+						var serverQuantity = serializedItems[clientItem.itemId].Where(x => x.stockLocationId == clientItem.stockLocationId).Count();
 						// Only changed counts are saved.
 						if (inventory.ExpectedQuantity != serverQuantity)
 						{
@@ -43,9 +43,9 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration
 							_inventoryRepository.Update(inventory, inventory.Id);
 						}
 					}
-					else if (inventory.ExpectedQuantity != serverInventory.clientQuantity)
+					else if (inventory.ExpectedQuantity != clientItem.clientQuantity)
 					{
-						inventory.ExpectedQuantity = serverInventory.clientQuantity;
+						inventory.ExpectedQuantity = clientItem.clientQuantity;
 						_inventoryRepository.Update(inventory, inventory.Id);
 					}
 				}
