@@ -12,7 +12,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         private static readonly Lazy<StockEventSource> DailyUseInstance = new Lazy<StockEventSource>(() => new StockEventSource("DailyUse"), true);
 
         /// <summary>
-        /// Tasks of this source's events. Task numbers 1 and 3 are written as numbers by some events, so these start above them.
+        /// Tasks of this source's events. Task 1 is ValidationTask and task 3 is written as a number by the synchronization events, so these leave both out.
         /// </summary>
         public static class Tasks
         {
@@ -36,7 +36,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         }
 
         /// <summary>
-        /// Tags of this source's events, one bit each. Bits 1, 2 and 8 are written as numbers by some events, so these use the others.
+        /// Tags of this source's events, one bit each. Bits 1, 2 and 8 are TagOne, TagTwo and TagEight, so these use the others.
         /// </summary>
         public static class Tags
         {

@@ -262,7 +262,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         /// This event uses task 1 and tag 8 instead of task 3, and it carries no customer or device
         /// fields. Filters keyed on task 3 or on the customer/device prefix will not see it.
         /// </summary>
-        [Event(2098, Message = "Email address must be specified.", Level = EventLevel.Warning, Task = (EventTask)1, Tags = (EventTags)8)]
+        [Event(2098, Message = "Email address must be specified.", Level = EventLevel.Warning, Task = ValidationTask, Tags = TagEight)]
         public void ItemNotificationEmailMustBeSpecified()
         {
             WriteEvent(2098);
@@ -272,7 +272,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         /// The message text is identical to event 2098, so in rendered logs only the event id tells
         /// the two apart.
         /// </summary>
-        [Event(2099, Message = "Email address must be specified.", Level = EventLevel.Warning, Task = (EventTask)1, Tags = (EventTags)8)]
+        [Event(2099, Message = "Email address must be specified.", Level = EventLevel.Warning, Task = ValidationTask, Tags = TagEight)]
         public void ItemNotificationInvalidEmailFormat()
         {
             WriteEvent(2099);
@@ -290,14 +290,14 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
             WriteEvent(2101, customerId, device);
         }
 
-        [Event(2103, Message = "Item must be specified for ItemNotification ({0}).", Level = EventLevel.Warning, Task = (EventTask)1, Tags = (EventTags)8)]
+        [Event(2103, Message = "Item must be specified for ItemNotification ({0}).", Level = EventLevel.Warning, Task = ValidationTask, Tags = TagEight)]
         public void ItemMustBeSpecifiedForItemNotification(string itemNotification)
         {
             // A single string payload maps to the typed WriteEvent(int, string) overload.
             WriteEvent(2103, itemNotification);
         }
 
-        [Event(2104, Message = "Item notification for specific item ({0}) already exist.", Level = EventLevel.Warning, Task = (EventTask)1, Tags = (EventTags)8)]
+        [Event(2104, Message = "Item notification for specific item ({0}) already exist.", Level = EventLevel.Warning, Task = ValidationTask, Tags = TagEight)]
         public void ItemNotificationForSpecificItemAlreadyExist(string item)
         {
             WriteEvent(2104, item);

@@ -108,7 +108,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
                 Level = EventLevel.Warning,
                 Task = Tasks.Stock,
                 Message = "{0}/[{1}] Storage device manufacturer {2} not allowed by customer features.",
-                Tags = (EventTags)1)]
+                Tags = TagOne)]
         public void StorageDeviceManufacturerNotAllowed(
             int customerId,
             string operation,
@@ -387,7 +387,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
                Level = EventLevel.Warning,
                Task = Tasks.Stock,
                Message = "{0}[{1}] Spare part relation with item id = {2} already exists.",
-               Tags = (EventTags)1)]
+               Tags = TagOne)]
         public void ItemSparePartAlreadyExist(
             int customerId,
             string operation,
@@ -889,7 +889,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
                 Level = EventLevel.Warning,
                 Task = Tasks.Stock,
                 Message = "{0}[{1}] TX750 location '{3}' in storage module '{2}' cannot have IsThrough flag",
-                Tags = (EventTags)1)]
+                Tags = TagOne)]
         public void InvalidTX750ThroughLocations(
             int customerId,
             string operation,
@@ -907,7 +907,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
                 Level = EventLevel.Warning,
                 Task = Tasks.Stock,
                 Message = "{0}[{1}] Cannot set IsThrough flag for device {2} (location {3})",
-                Tags = (EventTags)1)]
+                Tags = TagOne)]
         public void InvalidThroughFlagDeviceCombination(
             int customerId,
             string operation,
