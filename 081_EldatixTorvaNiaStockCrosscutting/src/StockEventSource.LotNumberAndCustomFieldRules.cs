@@ -8,7 +8,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
 {
     public partial class StockEventSource : EventSource, IEventSource, IFailureEventSource, ISignalrEventSource
     {
-        #region IEventSource Members
+        #region Lot number and custom field events
 
         /// <summary>
         /// Each event ID here must be unique within this source and must equal the first argument
@@ -344,9 +344,9 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         {
             WriteEvent(1700, customerId, operation, levelId, definitionId, pickListId);
         }
-        #endregion IEventSource Members
+        #endregion Lot number and custom field events
 
-        #region IFailureEventSource implementation
+        #region Domain object overloads
 
         /// <summary>
         /// [NonEvent] is required on these overloads. EventSource treats every public void method
@@ -490,7 +490,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
             CannotProcessItemWithEmptyCategoryId(customerId, operation.ToString(), item.ToString());
         }
 
-        #endregion IFailureEventSource implementation
+        #endregion Domain object overloads
 
         /// <summary>
         /// This overload follows the same pattern as those in the region above: [NonEvent],

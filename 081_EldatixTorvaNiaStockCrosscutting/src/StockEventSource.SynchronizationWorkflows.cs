@@ -568,7 +568,7 @@ namespace Eldatix.TorvaNia.Stock.Crosscutting
         #endregion
 
 
-        #region [ Implementation Of IEventSource ]
+        #region [ Missing reference events ]
         /// <summary>
         /// These events all use Tasks.DomainLogicExceptions and Tags.SkipOnSync, and they differ
         /// only by id and text. The bracketed {0} leads with the operation name instead of a
