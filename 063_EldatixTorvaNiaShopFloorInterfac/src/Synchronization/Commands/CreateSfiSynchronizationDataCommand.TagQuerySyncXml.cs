@@ -42,10 +42,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             var queryAssignedLocationsAndItems = context.Resolve<QueryItemDeviceAssignedLocationsGroupedByItem>();
             // Rows sharing a GroupKey collapse to the first one, so item locations and device ids
             // on later rows of the same group never reach the tags or device lists.
-            var sfiLocationLocationLocationGroups = (await queryAssignedLocationsAndItems.Run()).GroupBy(_ => _.GroupKey).Select(_ => _.FirstOrDefault());
+            var assignedLocationGroups = (await queryAssignedLocationsAndItems.Run()).GroupBy(_ => _.GroupKey).Select(_ => _.FirstOrDefault());
             // Materialized once and passed to every tag-filtered query below, so they all see the
             // same tag set; a tag at several locations appears more than once.
-            var tagsList = sfiLocationLocationLocationGroups.SelectMany(_ => _.ItemLocations).Select(_ => _.ItemTag).ToList();
+            var tagsList = assignedLocationGroups.SelectMany(_ => _.ItemLocations).Select(_ => _.ItemTag).ToList();
 
             var queryBundleInfo = context.Resolve<QueryBundleInfo>();
             var bundles = await queryBundleInfo.Run(new QueryBundleInfoRequest { ItemTags = tagsList });
@@ -133,18 +133,18 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
 
             var allUsers = context.Resolve<QueryAllUsers>();
             var users = await allUsers.Run();
-            var devicesList = sfiLocationLocationLocationGroups.Select(_ => _.DeviceId).ToList();
+            var devicesList = assignedLocationGroups.Select(_ => _.DeviceId).ToList();
 
             var queryStockUsers = context.Resolve<QuerySfiStockUsers>();
             var stockUsers = await queryStockUsers.Run(new QuerySfiStockUsersRequest { DeviceIds = devicesList });
             // Holds distinct device ids, not user ids; only devices that have stock users are
             // kept.
-            var stockUserIds = stockUsers.Select(_ => _.DeviceId).Distinct().ToList();
+            var stockUserDeviceIds = stockUsers.Select(_ => _.DeviceId).Distinct().ToList();
 
             this.syncData.StockUsers.AddRange(
                 users.Where(_ => _.InformationFields.ContainsKey(Resources.Constants.Users_DeviceId)
                                  && !string.IsNullOrEmpty(_.InformationFields[Resources.Constants.Users_DeviceId])
-                                 && stockUserIds.Contains(Int32.Parse(_.InformationFields[Resources.Constants.Users_DeviceId])))
+                                 && stockUserDeviceIds.Contains(Int32.Parse(_.InformationFields[Resources.Constants.Users_DeviceId])))
                     .Select(_ => new DailyUseUserKey
                     {
                         UserName = _.UserName,
@@ -152,7 +152,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                     }));
 
             var syncManager = new DailyUseSynchronizationManager();
-            var xml = syncManager.SerializeSyncXml(this.syncData, devicesList);
+            syncManager.SerializeSyncXml(this.syncData, devicesList);
         }
     }
 }
