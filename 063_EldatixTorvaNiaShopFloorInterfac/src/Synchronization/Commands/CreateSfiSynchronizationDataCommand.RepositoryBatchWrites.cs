@@ -24,7 +24,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             using (var uow = uowService.OpenCompensatedUnitOfWork(null))
             {
                 // Resolve the device of each stock location
-                var unageTrackedStockLocations =
+                var allStockLocations =
                     await StockDataProvider.GetAllStockLocations();
 
                 var allStorageDevices =
@@ -34,7 +34,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                 // location whose StorageDeviceId matches no device is left out. GroupBy keeps one
                 // entry per location Id even when several devices share that Id.
                 var locations =
-                    (from stockLocation in unageTrackedStockLocations
+                    (from stockLocation in allStockLocations
                      join storageDevice in allStorageDevices
                      on stockLocation.StorageDeviceId equals storageDevice.Id
                          into storageDevices
