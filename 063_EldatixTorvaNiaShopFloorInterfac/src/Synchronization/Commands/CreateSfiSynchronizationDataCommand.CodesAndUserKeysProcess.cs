@@ -21,11 +21,11 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             // Loaded into memory once because the joins below run in LINQ to Objects after the
             // time-range query is materialised.
             var allStorageModules = _dbContext.Set<StorageModule>()
-                .Select(stockLocation => new
+                .Select(storageModule => new
                 {
-                    Id = stockLocation.Id,
-                    Version = (int?)stockLocation.Version,
-                    DeviceId = stockLocation.DeviceId,
+                    Id = storageModule.Id,
+                    Version = (int?)storageModule.Version,
+                    DeviceId = storageModule.DeviceId,
                 })
                 .ToArray();
 
