@@ -370,7 +370,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
             }
         }
 
-        private async Task PostDomainAsync(string lastSynchornizedVersion, ISet<string> changes, DateTimeOffset fromTime, DateTimeOffset a, CancellationToken cancellationToken)
+        private async Task PostDomainAsync(string lastSynchornizedVersion, ISet<string> changes, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken cancellationToken)
         {
             string json = JsonConvert.SerializeObject(changes);
 
@@ -436,7 +436,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Tasks
             }
         }
 
-        private async Task PostEventsAsync(string lastSynchronizedVersion, ISet<string> changes, DateTimeOffset fromTime, DateTimeOffset a, CancellationToken cancellationToken)
+        private async Task PostEventsAsync(string lastSynchronizedVersion, ISet<string> changes, DateTimeOffset fromTime, DateTimeOffset toTime, CancellationToken cancellationToken)
         {
             // This is an ordinal, case-sensitive substring match, so "Event" and any name
             // containing it qualify.
