@@ -92,8 +92,8 @@ namespace AP.Tests
         /// <summary>The EnvironmentHost with its module hosts, and the storage service that Services.xml names.</summary>
         private static string CopyPlatform(string target)
         {
-            CopyFiles(Path.Combine(RepositoryRoot, "119_EldatixCDEnvironmentHostApp", "bin", "Debug"), target);
-            CopyFiles(Path.Combine(RepositoryRoot, "115_EldatixCDStorageRuntime", "bin", "Debug"), target);
+            CopyFiles(Path.Combine(RepositoryRoot, "src/Eldatix.CD.Environment.HostApp", "bin", "Debug"), target);
+            CopyFiles(Path.Combine(RepositoryRoot, "src/Eldatix.CD.Storage.Runtime", "bin", "Debug"), target);
             if (!File.Exists(Path.Combine(target, "Services.xml")))
             {
                 File.WriteAllText(Path.Combine(target, "Services.xml"), "<assemblies><add path=\"Eldatix.CD.Storage.Runtime.dll\" /></assemblies>");

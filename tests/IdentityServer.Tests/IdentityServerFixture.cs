@@ -102,7 +102,7 @@ public sealed class IdentityServerFixture : IDisposable
     /// </summary>
     private Process StartServer(Dictionary<string, string> environment, (string Section, string Uri)[] portals, string storage, string identityUri = null)
     {
-        var bin = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../076_EldatixTorvaNiaIdentityServer/bin/Debug"));
+        var bin = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src/Eldatix.TorvaNia.IdentityServer/bin/Debug"));
         var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(bin, "Eldatix.TorvaNia.IdentityServer.dll")}\"")
         {
             WorkingDirectory = bin,
