@@ -139,17 +139,17 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
         public static void SerializeSynchronizationData<T>(this T data, Stream outputStream, TimeRange timeRange, string synchronizationId, bool leaveOpen = false, bool noCompression = false, SynchronizationDataFormat format = SynchronizationDataFormat.Json,
             JsonSerializerSettings settings = null)
         {
-            var outputStream2 = GetWriter(outputStream, leaveOpen, noCompression, format);
+            var writer = GetWriter(outputStream, leaveOpen, noCompression, format);
             // A null writer means an unknown format. Nothing is written and the stream is not
             // disposed.
-            if (outputStream2 == null) return;
-            using (outputStream2)
+            if (writer == null) return;
+            using (writer)
             {
                 // Explicit settings win, then the global JsonConvert defaults, then the serializer
                 // defaults.
                 var jsonSettings = settings ?? JsonConvert.DefaultSettings?.Invoke();
                 var serializer = JsonSerializer.Create(jsonSettings);
-                serializer.Serialize(outputStream2, new SynchronizationData<T>
+                serializer.Serialize(writer, new SynchronizationData<T>
                 {
                     From = timeRange.From,
                     To = timeRange.To,
@@ -162,16 +162,16 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
 
         public static T DeserializeSynchronizationData<T>(this Stream inputStream, bool noCompression = false, SynchronizationDataFormat format = SynchronizationDataFormat.Json)
         {
-            var inputStream2 = GetReader(inputStream, noCompression, format);
-            if (inputStream2 == null)
+            var reader = GetReader(inputStream, noCompression, format);
+            if (reader == null)
                 return default(T);
 
             SynchronizationData<T> transferData;
 
-            using (inputStream2)
+            using (reader)
             {
                 var serializer = JsonSerializer.Create();
-                transferData = serializer.Deserialize<SynchronizationData<T>>(inputStream2);
+                transferData = serializer.Deserialize<SynchronizationData<T>>(reader);
                 if (transferData == null)
                 {
                     throw new InvalidOperationException("Wrong synchronization data.");
@@ -190,18 +190,18 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
 
         public static void SerializeData(Stream outputStream, Action<JsonWriter> writerFunc, bool leaveOpen = false, bool noCompression = false, SynchronizationDataFormat format = SynchronizationDataFormat.Json)
         {
-            var outputStream2 = GetWriter(outputStream, leaveOpen, noCompression, format);
-            if (outputStream2 == null) return;
-            using (outputStream2)
+            var writer = GetWriter(outputStream, leaveOpen, noCompression, format);
+            if (writer == null) return;
+            using (writer)
             {
                 // The envelope holds a single Data property, so writerFunc must write exactly one
                 // value.
-                outputStream2.WriteStartObject();
-                outputStream2.WritePropertyName("Data");
+                writer.WriteStartObject();
+                writer.WritePropertyName("Data");
                 
-                writerFunc(outputStream2);
+                writerFunc(writer);
 
-                outputStream2.WriteEndObject();
+                writer.WriteEndObject();
             }
         }
 
@@ -210,16 +210,16 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
         /// </summary>
         public static T DeserializeData<T>(this Stream inputStream, bool noCompression = false, SynchronizationDataFormat format = SynchronizationDataFormat.Json)
         {
-            var inputStream2 = GetReader(inputStream, noCompression, format);
-            if (inputStream2 == null)
+            var reader = GetReader(inputStream, noCompression, format);
+            if (reader == null)
                 return default(T);
 
             SynchronizationData<T> transferData;
 
-            using (inputStream2)
+            using (reader)
             {
                 var serializer = JsonSerializer.Create();
-                transferData = serializer.Deserialize<SynchronizationData<T>>(inputStream2);
+                transferData = serializer.Deserialize<SynchronizationData<T>>(reader);
                 if (transferData == null)
                 {
                     throw new InvalidOperationException("Wrong synchronization data.");
@@ -231,22 +231,22 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
 
         private static JsonWriter GetWriter(Stream outputStream, bool leaveOpen, bool noCompression, SynchronizationDataFormat format)
         {
-            JsonWriter outputStream2 = null;
+            JsonWriter writer = null;
             switch (format)
             {
                 case SynchronizationDataFormat.Json:
                 case SynchronizationDataFormat.Diff:
-                    outputStream2 = noCompression
+                    writer = noCompression
                         ? new JsonTextWriter(new StreamWriter(outputStream, UTF8NoBOM, DefaultBufferSize, leaveOpen))
                         : new JsonTextWriter(new StreamWriter(new GZipStream(outputStream, CompressionMode.Compress, leaveOpen)));
                     break;
                 case SynchronizationDataFormat.Bson:
-                    outputStream2 = noCompression
+                    writer = noCompression
                         ? new BsonDataWriter(outputStream) { CloseOutput = !leaveOpen } as JsonWriter
                         : new BsonDataWriter(new GZipStream(outputStream, CompressionMode.Compress, leaveOpen));
                     break;
             }
-            return outputStream2;
+            return writer;
         }
 
         /// <summary>
@@ -254,19 +254,19 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
         /// </summary>
         private static JsonReader GetReader(Stream inputStream, bool noCompression, SynchronizationDataFormat format, bool bsonRootValueArray = false)
         {
-            JsonReader inputStream2 = null;
+            JsonReader reader = null;
             switch (format)
             {
                 case SynchronizationDataFormat.Json:
                 case SynchronizationDataFormat.Diff:
-                    inputStream2 = noCompression ? new JsonTextReader(new StreamReader(inputStream)) : new JsonTextReader(new StreamReader(new GZipStream(inputStream, CompressionMode.Decompress)));
+                    reader = noCompression ? new JsonTextReader(new StreamReader(inputStream)) : new JsonTextReader(new StreamReader(new GZipStream(inputStream, CompressionMode.Decompress)));
                     break;
                 case SynchronizationDataFormat.Bson:
                     // BSON dates are returned as local time.
-                    inputStream2 = noCompression ? new BsonDataReader(inputStream, bsonRootValueArray, DateTimeKind.Local) : new BsonDataReader(new GZipStream(inputStream, CompressionMode.Decompress), bsonRootValueArray, DateTimeKind.Local);
+                    reader = noCompression ? new BsonDataReader(inputStream, bsonRootValueArray, DateTimeKind.Local) : new BsonDataReader(new GZipStream(inputStream, CompressionMode.Decompress), bsonRootValueArray, DateTimeKind.Local);
                     break;
             }
-            return inputStream2;
+            return reader;
         }
 
         public static void Serialize(
@@ -278,14 +278,14 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
             bool noCompression = false,
             SynchronizationDataFormat format = SynchronizationDataFormat.Json)
         {
-            var outputStream2 = GetWriter(outputStream, leaveOpen, noCompression, format);
-            if (outputStream2 == null) return;
-            using (outputStream2)
+            var writer = GetWriter(outputStream, leaveOpen, noCompression, format);
+            if (writer == null) return;
+            using (writer)
             {
                 dataContext.WriteDataPackage(
                     filter,
                     forVersion,
-                    outputStream2);
+                    writer);
             }
         }
 
@@ -296,12 +296,12 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
             bool noCompression = false,
             SynchronizationDataFormat format = SynchronizationDataFormat.Json)
         {
-            var inputStream2 = GetReader(inputStream, noCompression, format, true);
-            if(inputStream2 == null) return;
-            using (inputStream2)
+            var reader = GetReader(inputStream, noCompression, format, true);
+            if(reader == null) return;
+            using (reader)
             {
                 dataContext.ReadDataPackage(
-                    inputStream2,
+                    reader,
                     forVersion);
             }
         }
@@ -316,36 +316,36 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
             SynchronizationDataFormat format = SynchronizationDataFormat.Json,
             Action<JsonWriter> noDataContextPropertyVisitor = null)
         {
-            var outputStream2 = GetWriter(outputStream, leaveOpen, noCompression, format);
-            if (outputStream2 == null) return;
-            using (outputStream2)
+            var writer = GetWriter(outputStream, leaveOpen, noCompression, format);
+            if (writer == null) return;
+            using (writer)
             {
                 // The BSON root is written as an array holding the object, matching the root-array
                 // read mode that Deserialize asks of GetReader. Both sides must change together.
                 if (format == SynchronizationDataFormat.Bson)
                 {
-                    outputStream2.WriteStartArray();
+                    writer.WriteStartArray();
                 }
 
-                outputStream2.WriteStartObject();
+                writer.WriteStartObject();
 
                 // The dictionary keys become property names, and Deserialize looks contexts up by
                 // those same keys, so both sides need the same key set.
                 foreach (var context in dataContexts)
                 {
-                    outputStream2.WritePropertyName(context.Key);
+                    writer.WritePropertyName(context.Key);
 
-                    context.Value.WriteDataPackage(filter, forVersion, outputStream2);
+                    context.Value.WriteDataPackage(filter, forVersion, writer);
                 }
                 
                 // Extra properties go inside the same root object, after every context. The
                 // visitor must write complete name and value pairs.
-                noDataContextPropertyVisitor?.Invoke(outputStream2);
+                noDataContextPropertyVisitor?.Invoke(writer);
 
-                outputStream2.WriteEndObject();
+                writer.WriteEndObject();
                 if (format == SynchronizationDataFormat.Bson)
                 {
-                    outputStream2.WriteEndArray();
+                    writer.WriteEndArray();
                 }
             }
         }
@@ -358,9 +358,9 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
             SynchronizationDataFormat format = SynchronizationDataFormat.Json,
             Func<string, JsonReader, bool> noDataContextPropertyVisitor = null)
         {
-            var inputStream2 = GetReader(inputStream, noCompression, format, true);
-            if(inputStream2 == null) return;
-            using (inputStream2)
+            var reader = GetReader(inputStream, noCompression, format, true);
+            if(reader == null) return;
+            using (reader)
             {
                 var objectStart = false;
                 var nextToken = true;
@@ -370,7 +370,7 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
                 // passed over.
                 while (nextToken)
                 {
-                    switch (inputStream2.TokenType)
+                    switch (reader.TokenType)
                     {
                         case JsonToken.StartObject:
                             if (objectStart)
@@ -389,12 +389,12 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
                             objectStart = false;
                             break;
                         case JsonToken.PropertyName:
-                            var propName = inputStream2.Value as string;
+                            var propName = reader.Value as string;
 
                             if (dataContexts.TryGetValue(propName, out var dataContext))
                             {
                                 dataContext.ReadDataPackage(
-                                    inputStream2,
+                                    reader,
                                     forVersion);
                                 // This skips the Read below, so ReadDataPackage must leave the
                                 // reader on the next token still to be handled, not on the last
@@ -403,7 +403,7 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
                             }
                             else
                             {
-                                if (noDataContextPropertyVisitor?.Invoke(propName, inputStream2) == true)
+                                if (noDataContextPropertyVisitor?.Invoke(propName, reader) == true)
                                 {
                                     // Same rule as for data contexts: a visitor that returns true
                                     // must leave the reader on the next unhandled token.
@@ -413,11 +413,11 @@ namespace Eldatix.TorvaNia.Synchronization.Infrastructure
                                 // Skip moves to the last token of this property's value, and the
                                 // Read below steps past it, so unknown properties are ignored
                                 // whole.
-                                inputStream2.Skip();
+                                reader.Skip();
                             }
                             break;
                     }
-                    nextToken = inputStream2.Read();
+                    nextToken = reader.Read();
                 }
             }
         }
