@@ -105,14 +105,14 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             }
             // Only stored columns are selected in the query; the restriction objects are built in
             // memory afterwards.
-            var r2 = restrictions
+            var loadedRestrictions = restrictions
                 .Select(r => new { ItemId = r.ItemId, Type = r.Type, NumberOfPieces = r.NumberOfPieces, TimePeriodInTicks = r.TimePeriodInTicks }).AsEnumerable().Select(x => new TimePeriodQuantityRestriction { ItemId = x.ItemId, Type = x.Type, NumberOfPieces = x.NumberOfPieces, TimePeriodInTicks = x.TimePeriodInTicks }).ToArray();
-            if (!r2.Any())
+            if (!loadedRestrictions.Any())
                 return new Dictionary<string, int>();
             // Earliest window start across all restrictions, so one pick query covers them all.
-            var minimalBreakPoint = r2.Min(x => utcNow - x.TimePeriod);
+            var minimalBreakPoint = loadedRestrictions.Min(x => utcNow - x.TimePeriod);
             var picks = _pickRepository.Get().Where(p => p.UserName == name && itemIds.Contains(p.ItemId) && p.CreatedOn > minimalBreakPoint).Select(x => new { x.CreatedOn, x.ItemId, x.Quantity }).ToArray();
-            return r2.GroupBy(r => r.ItemId).ToArray()
+            return loadedRestrictions.GroupBy(r => r.ItemId).ToArray()
                 .ToDictionary(group => group.Key, group =>
                 {
                     var restrictionsByAclType = group.ToLookup(x => x.Type);
@@ -133,7 +133,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                             || ((r.Type == AclType.Role) && (r.Name == role)));
             if (itemIds?.Length < 1000)
             {
-                query = query.Where(r2 => itemIds.Contains(r2.ItemId));
+                query = query.Where(r => itemIds.Contains(r.ItemId));
             }
             var restrictions = query;
 

@@ -186,9 +186,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             await itemTree;
             // The cast lets LINQ Contains test membership in the category tree. Matching uses the
             // equality of CategoryItem.
-            var view1 = allItemItems.Where(view => ((IEnumerable<CategoryItem>)itemTree.Result).Contains(view.CategoryItem)).ToList();
-            view1.Measure(str);
-            return view1.AsEnumerable();
+            var viewsInTree = allItemItems.Where(view => ((IEnumerable<CategoryItem>)itemTree.Result).Contains(view.CategoryItem)).ToList();
+            viewsInTree.Measure(str);
+            return viewsInTree.AsEnumerable();
         }
 
         async Task<IEnumerable<ItemCategoryAssignmentView>> GetCategoryLocationAssingmentViewsAsync(string categoryLocationId, IEnumerable<ItemLocationAssignmentView> locationAssignments)
@@ -200,9 +200,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             await categoryTreeAsync;
             // Same tree filtering as for items, applied to the category of each assignment's
             // location.
-            var view1 = locationAssignmentsView.Where(view => ((IEnumerable<CategoryLocation>)categoryTreeAsync.Result).Contains(view.CategoryLocation)).ToList();
-            view1.Measure(str);
-            return view1.AsEnumerable();
+            var viewsInTree = locationAssignmentsView.Where(view => ((IEnumerable<CategoryLocation>)categoryTreeAsync.Result).Contains(view.CategoryLocation)).ToList();
+            viewsInTree.Measure(str);
+            return viewsInTree.AsEnumerable();
         }
 
         public async Task<IEnumerable<DailyUseCodeEntity>> GetBarCodesByEntityIdAsync(IEnumerable<string> entityIds, EntityType entityType)

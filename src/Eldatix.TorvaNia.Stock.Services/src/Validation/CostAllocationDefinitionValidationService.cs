@@ -162,14 +162,14 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
                 if (entity.AllowCustomValue)
                 {
                     // Block adding of more than one CA definition with AllowCustomValue=true for a single CA level in the same CA validation request.
-                    var hasCriticalResultOnAdd2 = inputByAllowCustomValue[entity.LevelId]?.Count() > 1;
+                    var hasCriticalCustomValueResultOnAdd = inputByAllowCustomValue[entity.LevelId]?.Count() > 1;
 
                     // Block update/add operation that would result in more than one CA definitions with AllowCustomValue=true for a single CA level.
-                    var hasCriticalResultOnUpdateOrInsertValidate2 = existingByAllowCustomValue.Contains(entity.LevelId)
+                    var hasCriticalCustomValueResultOnUpdateOrInsertValidate = existingByAllowCustomValue.Contains(entity.LevelId)
                         && inputByAllowCustomValue.Contains(entity.LevelId)
                         && existingByAllowCustomValue[entity.LevelId].First().Id != inputByAllowCustomValue[entity.LevelId].First();
 
-                    if (hasCriticalResultOnAdd2 || hasCriticalResultOnUpdateOrInsertValidate2)
+                    if (hasCriticalCustomValueResultOnAdd || hasCriticalCustomValueResultOnUpdateOrInsertValidate)
                     {
                         var existingCustomValue = existingByAllowCustomValue[entity.LevelId].FirstOrDefault();
                         StockLog.ExistingAllowCustomValueFound(Thread.CurrentPrincipal.GetCustomerId(), operation.ToString(), existingCustomValue.Value, entity.Value);

@@ -46,7 +46,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Validation
 
             // Deletion is blocked if the category or any category below it has items. A null Items
             // list counts as none.
-            if (GetDescendantsAndSelf(itemCategory).Any(itemCategory1 => itemCategory1.Items?.Any() == true))
+            if (GetDescendantsAndSelf(itemCategory).Any(category => category.Items?.Any() == true))
             {
                 StockLog.CannotDeleteItemCategoryWithItemsAssigned(itemCategory);
                 return EntityValidationServiceBase.Critical("CannotDeleteCategoryWithItemsAssigned");
