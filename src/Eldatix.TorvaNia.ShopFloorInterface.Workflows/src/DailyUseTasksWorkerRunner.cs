@@ -73,7 +73,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
             var stockAdministrationClientFactory = container.Resolve<IStockAdministrationClientFactory>();
             var administrationAccessControlClientFactory = container.Resolve<IAccessControlClientFactory>();
 
-            var tasksToScheduleType1 = new[]
+            var generalTasksToSchedule = new[]
                                        {
                                            RunnableTasks.SynchronizeTask.ToString(),
                                            RunnableTasks.SynchronizeMatchingItems.ToString(),
@@ -81,7 +81,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                                            RunnableTasks.SynchronizePolicies.ToString()
                                        };
 
-            var tasksToScheduleType2 = new[] { RunnableTasks.SynchronizeChanges.ToString() };
+            var changeTasksToSchedule = new[] { RunnableTasks.SynchronizeChanges.ToString() };
 
             var workersCount = ConnectivitySettings.Instance.IsOnPremise
                                    ? ScalabilitySettings.Instance.ConcurrentSynchronizationCount
@@ -131,7 +131,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                 executeOnEventService: ExecuteOnEventService,
                 getBrandIdAndShortName: GetCustomer,
                 createWorkflowTask: task => CreateWorkflowTask(task, dateTimeService, synchronizationWorkerFactory, deviceVerificationService, workflowFactory, stockAdministrationClientFactory),
-                tasksToRun: tasksToScheduleType1.ToArray(),
+                tasksToRun: generalTasksToSchedule.ToArray(),
                 new TaskWorkerOptions()
                 {
                     BatchSize = batchSize,
@@ -150,7 +150,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                 executeOnEventService: ExecuteOnEventService,
                 getBrandIdAndShortName: GetCustomer,
                 createWorkflowTask: task => CreateWorkflowTask(task, dateTimeService, synchronizationWorkerFactory, deviceVerificationService, workflowFactory, stockAdministrationClientFactory),
-                tasksToRun: tasksToScheduleType2.ToArray(),
+                tasksToRun: changeTasksToSchedule.ToArray(),
                 new TaskWorkerOptions()
                 {
                     BatchSize = batchSize,

@@ -59,7 +59,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                     var downloaded = downloadedActions.OrderBy(x => x.IsDeleted).ThenByDescending(x => x.LastModified).ToArray();
 
                     // Ids are compared case-insensitively here.
-                    var db1 = dbAclLists.Where(dbAction => string.Equals(dbAction.Id, downloadedActions.Key, StringComparison.OrdinalIgnoreCase))
+                    var stored = dbAclLists.Where(dbAction => string.Equals(dbAction.Id, downloadedActions.Key, StringComparison.OrdinalIgnoreCase))
                                         .OrderBy(x => x.IsDeleted)
                                         .ThenByDescending(x => x.LastModified)
                                         .ToArray();
@@ -69,10 +69,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                         Token.ThrowIfCancellationRequested();
 
                         // Stored entries beyond the downloaded count are left untouched.
-                        if (i < db1.Length)
+                        if (i < stored.Length)
                         {
-                            downloaded[i].InternalId = db1[i].InternalId;
-                            downloaded[i].InternalItemActionListId = db1[i].InternalItemActionListId;
+                            downloaded[i].InternalId = stored[i].InternalId;
+                            downloaded[i].InternalItemActionListId = stored[i].InternalItemActionListId;
                         }
                         else
                         {

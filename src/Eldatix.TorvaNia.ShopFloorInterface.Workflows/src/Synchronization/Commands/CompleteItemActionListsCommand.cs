@@ -49,7 +49,7 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                     var downloaded = downloadedList.OrderBy(x => x.IsDeleted).ThenByDescending(x => x.LastModified).ToArray();
 
                     // Ids here match with case-sensitive ordinal equality.
-                    var db1 = dbLists.Where(dbList => dbList.Id == downloadedList.Key)
+                    var stored = dbLists.Where(dbList => dbList.Id == downloadedList.Key)
                                        .OrderBy(x => x.IsDeleted)
                                        .ThenByDescending(x => x.LastModified)
                                        .ToArray();
@@ -58,9 +58,9 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                     {
                         // Downloaded lists beyond the stored count keep their InternalId
                         // unchanged, and no parent is looked up for them.
-                        if (i < db1.Length)
+                        if (i < stored.Length)
                         {
-                            downloaded[i].InternalId = db1[i].InternalId;
+                            downloaded[i].InternalId = stored[i].InternalId;
                         }
                     }
                 }

@@ -183,10 +183,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                 .GroupJoin(allLocationsArray, x => x.LocationId, x => x.Id, (serializedItem, joinedLocations) => new { serializedItem, joinedLocations })
                 .SelectMany(x => x.joinedLocations.DefaultIfEmpty(), (a, location) => new { a, location })
                 .Where(x => x.location != null)
-                .GroupJoin(serializedItems, x => x.a.serializedItem.Id, x => x.Id, (left1, joinedSerializedItemInstances) => new { left1, joinedSerializedItemInstances = joinedSerializedItemInstances.DefaultIfEmpty() })
+                .GroupJoin(serializedItems, x => x.a.serializedItem.Id, x => x.Id, (itemWithLocation, joinedSerializedItemInstances) => new { itemWithLocation, joinedSerializedItemInstances = joinedSerializedItemInstances.DefaultIfEmpty() })
                 .SelectMany(x => x.joinedSerializedItemInstances, (a, serializedItem) => new { a, serializedItem })
-                .Where(a => a.serializedItem == null || a.serializedItem.Version == a.a.left1.a.serializedItem.LinkedEntityVersion)
-                .Select(x => x.a.left1.a.serializedItem)
+                .Where(a => a.serializedItem == null || a.serializedItem.Version == a.a.itemWithLocation.a.serializedItem.LinkedEntityVersion)
+                .Select(x => x.a.itemWithLocation.a.serializedItem)
                 .CreateDataTransferStorage();
 
             // Comments are not narrowed by location or device. Every comment from the time range
@@ -194,10 +194,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
             _context.SerializedItemInstanceComments = _dbContext.Set<DailyUseSerializedItemInstanceComment>()
                 .FromTimeRange(_timeRange)
                 .ToArray()
-                .GroupJoin(serializedItemInstanceComments, x => x.Id, x => x.Id, (left1, joinedSerializedItemInstanceComments) => new { left1, joinedSerializedItemInstanceComments = joinedSerializedItemInstanceComments.DefaultIfEmpty() })
+                .GroupJoin(serializedItemInstanceComments, x => x.Id, x => x.Id, (comment, joinedSerializedItemInstanceComments) => new { comment, joinedSerializedItemInstanceComments = joinedSerializedItemInstanceComments.DefaultIfEmpty() })
                 .SelectMany(x => x.joinedSerializedItemInstanceComments, (a, serializedItemInstanceComment) => new { a, serializedItemInstanceComment })
-                .Where(a => a.serializedItemInstanceComment == null || a.serializedItemInstanceComment.Version == a.a.left1.LinkedEntityVersion)
-                .Select(x => x.a.left1)
+                .Where(a => a.serializedItemInstanceComment == null || a.serializedItemInstanceComment.Version == a.a.comment.LinkedEntityVersion)
+                .Select(x => x.a.comment)
                 .CreateDataTransferStorage();
 
             // A code entity passes when its StorageLocation.Key names a location id or a storage

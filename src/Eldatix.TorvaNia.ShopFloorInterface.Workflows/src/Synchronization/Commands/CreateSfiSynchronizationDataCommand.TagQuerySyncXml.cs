@@ -70,12 +70,12 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                                                                      AssignedLocation = s.AssignedLocation,
                                                                      ItemActions =
                                                                          s.Actions.Select(
-                                                                             s1 => new DailyUseItemAction
+                                                                             action => new DailyUseItemAction
                                                                                        {
-                                                                                           ActionType = s1.Action,
-                                                                                           LocationName = s1.DestinationLocation,
-                                                                                           Tag = s1.ItemTag,
-                                                                                           RegisteredOn = s1.RegisteredOn,
+                                                                                           ActionType = action.Action,
+                                                                                           LocationName = action.DestinationLocation,
+                                                                                           Tag = action.ItemTag,
+                                                                                           RegisteredOn = action.RegisteredOn,
                                                                                            AssignedLocation = s.AssignedLocation,
                                                                                            StockUser = s.StockUser,
                                                                                        }).ToList(),
