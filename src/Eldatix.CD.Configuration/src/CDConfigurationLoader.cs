@@ -101,10 +101,10 @@ namespace Eldatix.CD.Configuration
 
             if (development)
             {
-                var development2 = TryLoadJObject(skeleton.DevelopmentFile, MandatoryLevel.Warning);
+                var developmentSettings = TryLoadJObject(skeleton.DevelopmentFile, MandatoryLevel.Warning);
                 // settings is the same object as moduleInfo.Settings, so the merge shows there.
                 // Arrays are unioned, and null values overwrite.
-                settings.Merge(development2, new JsonMergeSettings
+                settings.Merge(developmentSettings, new JsonMergeSettings
                 {
                     MergeArrayHandling = MergeArrayHandling.Union,
                     MergeNullValueHandling = MergeNullValueHandling.Merge,
