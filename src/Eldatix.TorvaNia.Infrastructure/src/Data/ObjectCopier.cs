@@ -109,14 +109,14 @@ namespace Eldatix.TorvaNia.Infrastructure.Data
                         {
                             // Narrows the whitelist for the nested call: "Data.Id" becomes "Id".
                             // Null stays null, meaning copy everything.
-                            var properties2 = properties == null || properties.Contains(sourceProp.Name) ? null : properties.Where(x => x.StartsWith(sourceProp.Name + ".")).Select(x => x.Substring((sourceProp.Name + ".").Length)).ToArray();
+                            var nestedProperties = properties == null || properties.Contains(sourceProp.Name) ? null : properties.Where(x => x.StartsWith(sourceProp.Name + ".")).Select(x => x.Substring((sourceProp.Name + ".").Length)).ToArray();
                             var destValue = destProp.GetValue(dest, null);
                             // When the destination has no nested object yet, the source's instance
                             // is assigned by reference rather than copied.
                             if (destValue == null)
                                 destProp.SetValue(dest, sourceValue, null);
                             else
-                                CopyProperties(sourceValue, destValue, depth + 1, properties2);
+                                CopyProperties(sourceValue, destValue, depth + 1, nestedProperties);
                         }
                     }
                 }
