@@ -53,7 +53,7 @@ namespace Eldatix.AP.Common.Threading
 
         private KeyHole GetKeyHoleForKey(T key)
         {
-            return fileAccessLockerDict.GetOrAdd(key, key2 => new KeyHole());
+            return fileAccessLockerDict.GetOrAdd(key, _ => new KeyHole());
         }
 
         private List<T> SortKeys(List<T> keys)
