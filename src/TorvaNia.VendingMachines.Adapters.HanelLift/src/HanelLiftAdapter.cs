@@ -177,22 +177,22 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
 
         public override bool PerformOperation(OperationType operationType, PickOperationSettings operationSettings)
         {
-            MachineEventParams event1 = null;
+            MachineEventParams @event = null;
             // FINISH and SHOWMODULE skip pick-location validation because they work from ColumnId
             // and TransactionId.
             if ((operationType == OperationType.OPEN) || (operationType == OperationType.LOCK)
                 || (operationType == OperationType.CANCELPICK) || (operationType == OperationType.SHOWLOCATION))
             {
                 ValidatePickLocations(operationSettings);
-                event1 = GetEvent(operationSettings);
+                @event = GetEvent(operationSettings);
             }
 
             switch (operationType)
             {
-                case OperationType.LOCK: return LockLocation(event1);
-                case OperationType.OPEN: return OpenLocation(event1);
-                case OperationType.CANCELPICK: return CancelPickMany(event1);
-                case OperationType.SHOWLOCATION: return ShowLocation(event1);
+                case OperationType.LOCK: return LockLocation(@event);
+                case OperationType.OPEN: return OpenLocation(@event);
+                case OperationType.CANCELPICK: return CancelPickMany(@event);
+                case OperationType.SHOWLOCATION: return ShowLocation(@event);
                 // The dispose reason is matched case-insensitively, and a null reason counts as no
                 // dispose.
                 case OperationType.FINISH: return Finish(new MachineEventParams() { TransactionId = operationSettings.TransactionId }, operationSettings.ColumnId, operationSettings.Reason?.ToLower() == "dispose");                
@@ -232,7 +232,7 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
             }
             _machine.CancelAnyWaitForResponse();
             CancellationTokenSource token;
-            TelegramResponse response1;
+            TelegramResponse shelfResponse;
             lock (ControlSocketHandler.Instance.RetrieveLock(_machine.SocketId))
             {
 
@@ -282,7 +282,7 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
                     Location = @event.PickLocations.First()
                 };
 
-                response1 = GetShelfByPickLocation(_currentLocationOperation.Location, @event, _tokenSource);
+                shelfResponse = GetShelfByPickLocation(_currentLocationOperation.Location, @event, _tokenSource);
             }
             if (token.IsCancellationRequested)
             {
@@ -293,7 +293,7 @@ namespace TorvaNia.VendingMachines.Adapters.HanelLift
 
             // When the device interrupts the macro, the location is reported as locked rather than
             // opening.
-            if (response1?.MacroExecutionInterrupted == true)
+            if (shelfResponse?.MacroExecutionInterrupted == true)
             {
                 FireEvent(EventType.LOCATION_LOCKED, @event);
                 _currentLocationOperation = null;
