@@ -1012,10 +1012,10 @@ namespace TorvaNia.VendingMachines.Adapters.NorteTor
 
                                 VendingMachinesEventSource.Log.Info($"{GetName()}: ACDFINDPOSITION for shelf {shelvesGroup.Start} - {shelvesGroup.End}");
 
-                                var response2 = _tcp.Send(_commandBuilder.CommandACDFINDPOSITION(start, end));
-                                if (!ASK200CommandBuilder.IsResponseSuccess(response2))
+                                var response = _tcp.Send(_commandBuilder.CommandACDFINDPOSITION(start, end));
+                                if (!ASK200CommandBuilder.IsResponseSuccess(response))
                                 {
-                                    VendingMachinesEventSource.Log.Failure($"{GetName()}: error processing ACDFINDPOSITION '{response2}'.");
+                                    VendingMachinesEventSource.Log.Failure($"{GetName()}: error processing ACDFINDPOSITION '{response}'.");
                                     return false;
                                 }
 
