@@ -300,8 +300,8 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
 						leds[x] = (byte)((drawerInfo.Led1 + x) % 256);
 					// The array is pinned so its address stays fixed while LECSetLEDs reads it. It
 					// is freed right after that call returns.
-					var p1 = System.Runtime.InteropServices.GCHandle.Alloc(leds, System.Runtime.InteropServices.GCHandleType.Pinned);
-					var p = p1.AddrOfPinnedObject();
+					var ledsHandle = System.Runtime.InteropServices.GCHandle.Alloc(leds, System.Runtime.InteropServices.GCHandleType.Pinned);
+					var p = ledsHandle.AddrOfPinnedObject();
 
 					var t = new TaskCompletionSource<bool>();
 
@@ -311,7 +311,7 @@ namespace TorvaNia.VendingMachines.Adapters.Lista2023
 							LogError($"Set LED failed for drawer {drawerInfo.Id} with code '{code}'");
 						t.TrySetResult(code == 0);
 					}));
-					p1.Free();
+					ledsHandle.Free();
 					if (r != 0)
 					{
 						LogError($"Set LED failed for drawer {drawerInfo.Id} with result {r}");
