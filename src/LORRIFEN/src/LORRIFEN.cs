@@ -534,20 +534,20 @@ namespace LORRIFEN
                 impulse = 4294967296 - Math.Abs(impulse);
             }
 
-            byte[] sendbyte1 = new byte[7];
-            sendbyte1[0] = 0x01;
-            sendbyte1[1] = 0x27;
-            sendbyte1[2] = 0x04;
+            byte[] sendByte = new byte[7];
+            sendByte[0] = 0x01;
+            sendByte[1] = 0x27;
+            sendByte[2] = 0x04;
 
             // Big-endian split: 80000 = 0x00013880 gives 00 01 38 80.
-            sendbyte1[3] = (byte)(impulse / (256 * 256 * 256));
-            sendbyte1[4] = (byte)((impulse / (256 * 256)) % 256);
-            sendbyte1[5] = (byte)((impulse / 256) % 256);
-            sendbyte1[6] = (byte)(impulse % 256);
+            sendByte[3] = (byte)(impulse / (256 * 256 * 256));
+            sendByte[4] = (byte)((impulse / (256 * 256)) % 256);
+            sendByte[5] = (byte)((impulse / 256) % 256);
+            sendByte[6] = (byte)(impulse % 256);
 
             // The delay before a motor frame keeps it apart from a just-sent frame.
             Thread.Sleep(100);
-            this.sendDoubleSum(sendbyte1);
+            this.sendDoubleSum(sendByte);
         }
 
         /// <summary>
