@@ -46,12 +46,12 @@ namespace TorvaNia.Infrastructure.Logging
 
         private static TableQuery<LogsTableEntity> BuildQuery(DateTimeOffset from, DateTimeOffset to, string module)
         {
-            string f1 = TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.GreaterThanOrEqual, ConvertDateTimeToRowKey(from));
-            string f2 = TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.LessThanOrEqual, ConvertDateTimeToRowKey(to));
+            string fromFilter = TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.GreaterThanOrEqual, ConvertDateTimeToRowKey(from));
+            string toFilter = TableQuery.GenerateFilterCondition("RowKey", QueryComparisons.LessThanOrEqual, ConvertDateTimeToRowKey(to));
             // Matches the "<partition>-HH" key written by StorageEventListener.GetPartitionKey, so
             // module is the listener's Partition value.
-            string f3 = TableQuery.GenerateFilterCondition("PartitionKey", QueryComparisons.Equal, $"{module}-{from:HH}");
-            return new TableQuery<LogsTableEntity>().Where(TableQuery.CombineFilters(f1, TableOperators.And, f2) + " and " + f3);
+            string partitionFilter = TableQuery.GenerateFilterCondition("PartitionKey", QueryComparisons.Equal, $"{module}-{from:HH}");
+            return new TableQuery<LogsTableEntity>().Where(TableQuery.CombineFilters(fromFilter, TableOperators.And, toFilter) + " and " + partitionFilter);
         }
 
         public static string ConvertDateTimeToRowKey(DateTimeOffset dateTime)
