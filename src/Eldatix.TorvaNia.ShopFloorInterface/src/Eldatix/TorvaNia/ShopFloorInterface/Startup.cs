@@ -194,7 +194,7 @@ public class Startup
                             }
 
                             // this is used to add prompt=login query parameter to bypass silent login when default correlation error is occured
-                            if (context.Request.Query.TryGetValue("x-selvovel-login-retry", out var retry1) && int.TryParse(retry1, out var retry2) && retry2 > 1)
+                            if (context.Request.Query.TryGetValue("x-selvovel-login-retry", out var retryValue) && int.TryParse(retryValue, out var retryCount) && retryCount > 1)
                             {
                                 context.ProtocolMessage.Prompt = "login";
                             }
@@ -262,7 +262,7 @@ public class Startup
                                 return;
                             }
                             var error = context.Failure?.Message == "Correlation failed." ? (FrontEndApplicationConfiguration.Instance.IsOnPremise ? "CorrelationError" : "CloudCorrelationError") : context.Failure?.Message;
-                            var retry = (QueryHelpers.ParseQuery(new Uri(uri).Query).TryGetValue("x-selvovel-login-retry", out var retry1) && int.TryParse(retry1, out var retry2) && retry2 < 2 ? ++retry2 : 1).ToString();
+                            var retry = (QueryHelpers.ParseQuery(new Uri(uri).Query).TryGetValue("x-selvovel-login-retry", out var retryValue) && int.TryParse(retryValue, out var retryCount) && retryCount < 2 ? ++retryCount : 1).ToString();
 
                             var u = UriHelper.CreateRedirectUri(uri, address, null,
                                 ("x-selvovel-error", error),
