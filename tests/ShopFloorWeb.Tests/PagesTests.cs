@@ -96,6 +96,23 @@ public class PagesTests
     }
 
     [Fact]
+    public async Task NewsFeedReadsOnlyAWebAddress()
+    {
+        var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        File.WriteAllText(path, await _fixture.Client.GetStringAsync(_fixture.FakesUri + "/feed.xml"));
+        try
+        {
+            var response = await _fixture.Client.GetAsync($"{_fixture.AppUri}/c1/NewsFeed/Index?IsEnabled=true&Address={Uri.EscapeDataString(path)}&DateTimeFormat=d");
+
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public async Task HealthCheckAnswersWithoutSignIn()
     {
         Assert.Equal("Healthy", await _fixture.Client.GetStringAsync(_fixture.AppUri + "/health/check"));

@@ -35,6 +35,12 @@ public class NewsFeedController : Controller
         {
             if (settings.IsEnabled && !string.IsNullOrEmpty(settings.Address))
             {
+                // Only an http or https address is read, as the news feed setting takes no other; a file
+                // path or share is never opened.
+                if (!Uri.TryCreate(settings.Address, UriKind.Absolute, out var address) || (address.Scheme != Uri.UriSchemeHttp && address.Scheme != Uri.UriSchemeHttps))
+                {
+                    return BadRequest();
+                }
                 feed = _service.GetRssFeed(settings.Address);
             }
             ViewData["Title"] = feed?.Title ?? ServerResources.NewsFeedDisabledInSettings;
