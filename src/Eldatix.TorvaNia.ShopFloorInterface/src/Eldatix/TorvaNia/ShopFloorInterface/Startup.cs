@@ -150,7 +150,7 @@ public class Startup
             authenticationBuilder.AddOpenIdConnect("oidc-" + uri.Host, options =>
             {
                 options.Authority = $"{address}/shopfloorinterfaceidentity/";
-                options.RequireHttpsMetadata = false; //for production; turn on ssl between identity server and sfi: true/ for test environment between identity server and sfi: false
+                options.RequireHttpsMetadata = uri.Scheme != Uri.UriSchemeHttp; // metadata and keys over https, unless the identity server itself is set at an http address
                 options.SignedOutRedirectUri = $"{address}/ShopFloorInterface/";
                 options.SignedOutCallbackPath = "/";
                 options.CallbackPath = $"/{uri.Host}-signin-oidc";
