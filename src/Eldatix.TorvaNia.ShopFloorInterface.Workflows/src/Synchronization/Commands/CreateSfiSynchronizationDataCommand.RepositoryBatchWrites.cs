@@ -312,9 +312,9 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization.Commands
                      where location != null || storageModule != null
                      select new CodeMapping
                      {
-                         // External and internal code are both the entity Id, so a StockLocation
-                         // entity with Id 42 maps 42 to 42.
-                         ExternalCode = dailyUseCodeEntity.EntityId,
+                         // The entity's code maps to its Id, so a StockLocation entity with Id 42
+                         // and code "A-01" maps "A-01" to 42.
+                         ExternalCode = dailyUseCodeEntity.Code,
                          InternalCode = dailyUseCodeEntity.EntityId,
                          MappingType =
                              CodeMappingTypeConstants.DailyUse
