@@ -115,6 +115,25 @@ namespace TorvaNia.Foundation.Tests
         }
 
         [Fact]
+        public void UnitOfWorkWhosePostSaveActionThrowsEndsSoTheNextUnitCanBegin()
+        {
+            SignIn();
+            using (var context = new ThingContext())
+            {
+                var unitOfWork = new UnitOfWorkConfigurator(context);
+                var unit = unitOfWork.BeginUnitOfWork("failing");
+                unitOfWork.RegisterPostSaveAction<TrackedThing>(() => throw new InvalidOperationException("post-save"));
+                Assert.Equal("post-save", Assert.Throws<InvalidOperationException>(() => unit.Dispose()).Message);
+
+                Assert.Null(unitOfWork.Id);
+                using (unitOfWork.BeginUnitOfWork("next"))
+                {
+                    Assert.StartsWith("next_", unitOfWork.Id);
+                }
+            }
+        }
+
+        [Fact]
         public void BlobClientOnFileSystemStorageStoresListsReplacesAndDeletes()
         {
             var root = Path.Combine(Path.GetTempPath(), "tn-blobs-" + Guid.NewGuid().ToString("N"));

@@ -165,17 +165,18 @@ namespace Eldatix.TorvaNia.Infrastructure.UnitsOfWork
 
             public void Dispose()
             {
-                // Detection was off during the unit, so property edits on tracked entities must be
-                // detected explicitly or they would not be saved.
-                _configurator.DbContext.ChangeTracker.DetectChanges();
-                _configurator.DbContext.Configuration.AutoDetectChangesEnabled = _autoDetectChangesEnabled;
-                // The save runs before any post-save action. If it throws, no queued action runs.
-                _configurator.DbContext.SaveChangesWithWrappedExceptions();
-
-                // no changes should be made to entities after this point
-                _configurator.DbContext.Configuration.AutoDetectChangesEnabled = false;
                 try
                 {
+                    // Detection was off during the unit, so property edits on tracked entities must be
+                    // detected explicitly or they would not be saved.
+                    _configurator.DbContext.ChangeTracker.DetectChanges();
+                    _configurator.DbContext.Configuration.AutoDetectChangesEnabled = _autoDetectChangesEnabled;
+                    // The save runs before any post-save action. If it throws, no queued action runs.
+                    _configurator.DbContext.SaveChangesWithWrappedExceptions();
+
+                    // no changes should be made to entities after this point
+                    _configurator.DbContext.Configuration.AutoDetectChangesEnabled = false;
+
                     // Actions run in registration order. An action that registers another during
                     // this loop adds it to the same queue, and it runs too. If one throws, the
                     // remaining actions do not run.
@@ -186,11 +187,12 @@ namespace Eldatix.TorvaNia.Infrastructure.UnitsOfWork
                 }
                 finally
                 {
-                    // Restores the caller's setting even when an action throws.
+                    // Restores the caller's setting and ends the unit even when the save or an
+                    // action throws, so a later unit can begin.
                     _configurator.DbContext.Configuration.AutoDetectChangesEnabled = _autoDetectChangesEnabled;
+                    _configurator.CurrentSingleSaveUnitOfWorkReleaser = null;
                 }
 
-                _configurator.CurrentSingleSaveUnitOfWorkReleaser = null;
                 InfrastructureEventSource.Log.SingleSaveUnitOfWorkCompleted(_customerId, Name);
             }
         }
