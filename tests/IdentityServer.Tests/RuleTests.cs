@@ -42,6 +42,19 @@ public sealed class RuleTests
     }
 
     [Fact]
+    public async Task LoginPage_TakesOnlyTheUsersPassword_WhateverTheReturnUrlCarries()
+    {
+        using var client = IdentityServerFixture.NewClient();
+        var returnUrl = Helpers.AuthorizeUrl(_server.Management, "management_portal", "management_portal_api", "managementportal") + "&SAMLUserAuthenticated=1";
+        using var page = await client.GetAsync(_server.Management + "/Account/Login?returnUrl=" + Uri.EscapeDataString(returnUrl));
+        var html = await page.Content.ReadAsStringAsync();
+        Assert.True(page.StatusCode == HttpStatusCode.OK, html + _server.Output);
+
+        using var wrong = await Helpers.PostLoginAsync(client, _server.Management, page, html, returnUrl, "operator", "wrong password");
+        Assert.Contains("data-token=\"WrongUserNameOrPassword\"", await wrong.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task Licence_OnPremiseAdminPortalWithoutALicence_RefusesEverySignInOfItsCustomer()
     {
         using var client = IdentityServerFixture.NewClient();

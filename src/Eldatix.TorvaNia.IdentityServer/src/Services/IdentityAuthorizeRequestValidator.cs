@@ -19,6 +19,9 @@ namespace Eldatix.TorvaNia.IdentityServer.Services
         public Task ValidateAsync(CustomAuthorizeRequestValidationContext context)
         {
             var validatedRequest = context.Result.ValidatedRequest;
+            // Only the SAML login callback marks a request as SAML-authenticated, after it checked the
+            // identity provider's response; a client cannot bring that mark in its own parameters.
+            validatedRequest.Raw.Remove("SAMLUserAuthenticated");
             var expectedCustomer = validatedRequest.AuthenticationContextReferenceClasses.FirstOrDefault(x => x.Contains("tenant:"))?.Replace("tenant:", "");
             var actualCustomer = validatedRequest.Subject.FindFirst("cust_name")?.Value ?? validatedRequest.Subject.FindFirst("customerShortName")?.Value;
             _logger.LogDebug("Validation authorization request with expected customer '{ExpectedCustomer}' (acr values) to detected customer '{DetectedCustomer}' (claims).", expectedCustomer, actualCustomer);
