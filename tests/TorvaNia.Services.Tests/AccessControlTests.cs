@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Data.Entity.Migrations;
+using System.Data.Entity.Migrations.Model;
 using System.Linq;
+using System.Reflection;
 using Autofac;
 using Eldatix.TorvaNia.AccessControl;
 using Eldatix.TorvaNia.AccessControl.Contracts.DailyUse;
@@ -79,6 +82,18 @@ namespace TorvaNia.Services.Tests
                 Assert.False(validation.OnPasswordChangeValidate("u1", "long enough").IsCritical);
                 Assert.Equal("NonExistingUser", validation.OnPasswordChangeValidate("u9", "long enough").Messages.Single().MessageKey);
             }
+        }
+
+        [Fact]
+        public void One_time_credential_table_has_the_columns_its_filters_read()
+        {
+            var migration = new Eldatix.TorvaNia.AccessControl.DailyUse.Data.OneTimeCredentialAddedToSfiDb();
+            migration.Up();
+            var table = ((IEnumerable<MigrationOperation>)typeof(DbMigration).GetProperty("Operations", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(migration)).OfType<CreateTableOperation>().Single();
+
+            // "DynamicFilter_OneTimeCredential_CustomerId" filters on the CustomerId column.
+            Assert.All(table.Annotations.Keys, key => Assert.Contains(key.Split('_').Last(), table.Columns.Select(x => x.Name)));
         }
     }
 }

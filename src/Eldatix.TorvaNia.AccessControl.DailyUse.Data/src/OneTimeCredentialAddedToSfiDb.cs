@@ -16,6 +16,7 @@ namespace Eldatix.TorvaNia.AccessControl.DailyUse.Data
                 c => new
                     {
                         InternalId = c.Int(nullable: false, identity: true),
+                        CustomerId = c.Int(nullable: false),
                         OneTimeCredentialId = c.String(nullable: false, maxLength: 100),
                         UserKeyId = c.String(nullable: false, maxLength: 100),
                         RoleName = c.String(nullable: false, maxLength: 50),
