@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Data.Entity.Migrations;
+using System.Data.Entity.Migrations.Model;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Web.Http.Results;
 using Autofac;
 using Eldatix.TorvaNia.Infrastructure.Data;
@@ -78,6 +81,18 @@ namespace TorvaNia.Services.Tests
                 Assert.False(validation.ValidateBeforeAdd(new GridSettings { Id = "n", Name = "Theirs", GridName = "Items" }).IsCritical);
                 Assert.False(validation.ValidateBeforeUpdate("g1", new GridSettings { Id = "g1", Name = "Mine", GridName = "Items" }).IsCritical);
             }
+        }
+
+        [Fact]
+        public void Admin_portal_privileges_table_has_the_columns_its_filters_read()
+        {
+            var migration = new Eldatix.TorvaNia.Settings.Data.Context.settings_adminPortalPrivileges();
+            migration.Up();
+            var table = ((IEnumerable<MigrationOperation>)typeof(DbMigration).GetProperty("Operations", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(migration)).OfType<CreateTableOperation>().Single();
+
+            // "DynamicFilter_AdminPortalPrivileges_IsDeleted" filters on the IsDeleted column.
+            Assert.All(table.Annotations.Keys, key => Assert.Contains(key.Split('_').Last(), table.Columns.Select(x => x.Name)));
         }
     }
 }

@@ -19,6 +19,8 @@ namespace Eldatix.TorvaNia.Settings.Data.Context
 				"Settings.AdminPortalPrivileges",
 				c => new {
 						InternalId = c.Int(nullable: false, identity: true),
+						CustomerId = c.Int(nullable: false),
+						IsDeleted = c.Boolean(nullable: false),
 						CanListTenants = c.Boolean(nullable: false),
 						CanListAccounts = c.Boolean(nullable: false),
 						CanEditAccounts = c.Boolean(nullable: false),
