@@ -56,7 +56,7 @@ namespace Eldatix.CD.Manager.Installation.Steps
             var exists = false;
             if (!File.Exists(dataPath)) 
             {
-                File.Copy(GetEnvironmentDataPath(PlatformFolders.Environment), dataPath, true);
+                File.Copy(GetEnvironmentDataPath(PlatformFolders.ApplicationData), dataPath, true);
                 exists = true;
             }
 
