@@ -57,6 +57,11 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
         private string _testConnectionResult;
         private string _installationFolder;
         private bool _isTesting;
+        /// <summary>
+        /// The port configured on arrival at this page; only a port changed from it is checked
+        /// for availability.
+        /// </summary>
+        private int _configuredServerPort;
         private const string ForbiddenSpecialChars = " \\,:;'&@";
         #endregion
 
@@ -521,7 +526,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             {
                 errors.Add(LocalizedStrings.ServiceInvalidPort);
             }
-            else if (_globalConfiguration.InstallerSettings.ServerUrl.Port != this.ServerPort && !_portChecker.IsPortAvailable(this.ServerPort, _globalConfiguration.InstallerSettings.ServerUrl.ToString(), tryToListen: true))
+            else if (_configuredServerPort != this.ServerPort && !_portChecker.IsPortAvailable(this.ServerPort, _globalConfiguration.InstallerSettings.ServerUrl.ToString(), tryToListen: true))
             {
                 errors.Add(LocalizedStrings.ServiceAllreadyOccupiedPort);
             }
@@ -761,6 +766,7 @@ namespace Eldatix.CD.Manager.Gui.ViewModels
             Plan();
             this.OnPropertyChanged(() => IsEnabled);
 
+            _configuredServerPort = ServerPort;
             Validate();
             SaveState();
 
