@@ -71,6 +71,18 @@ namespace Installer.Tests
         }
 
         [Fact]
+        public async Task GetNetworkTime_throws_when_the_server_does_not_answer()
+        {
+            using (var server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                var call = Task.Run(() => NtpClient.GetNetworkTime((IPEndPoint)server.Client.LocalEndPoint));
+
+                Assert.Same(call, await Task.WhenAny(call, Task.Delay(TimeSpan.FromSeconds(20))));
+                await Assert.ThrowsAsync<SocketException>(() => call);
+            }
+        }
+
+        [Fact]
         public void UpdateSemaphore_writes_both_flags_into_package_settings_of_install_root()
         {
             // The install root comes from HKLM\SOFTWARE\BrameNia\1.0 (Mono keeps HKLM under MONO_REGISTRY_PATH).

@@ -29,6 +29,8 @@ namespace TorvaNia.Installer.Common.Time
             using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {
                 socket.Connect(ep);                
+                // Without a reply Receive throws a SocketException after 3 s instead of waiting forever.
+                socket.ReceiveTimeout = 3000;
                 var ntpData = new byte[48]; // RFC 2030
                 ntpData[0] = 0x1B; //LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
                 for (var i = 1; i < 48; i++)
