@@ -233,6 +233,26 @@ namespace VendingAdapters.Tests
         });
 
         [Fact(Timeout = 30000)]
+        public Task PickAndCancel_InEmulatorMode_CallNoCabinet() => Task.Run(() =>
+        {
+            VendingMachinesSettings.Instance.IsEmulatorEnabled = true;
+            try
+            {
+                var adapter = InitializedAdapter();
+
+                Assert.True(adapter.PickMany(Pick()));
+                Assert.NotNull(WaitForEvent(EventType.UpdateStarted));
+                Assert.True(adapter.PerformOperation(OperationType.Cancel, Pick()));
+                Assert.NotNull(WaitForEvent(EventType.UpdateAborted));
+                Assert.Empty(_apex.Users);
+            }
+            finally
+            {
+                VendingMachinesSettings.Instance.IsEmulatorEnabled = false;
+            }
+        });
+
+        [Fact(Timeout = 30000)]
         public Task PickMany_RefusesABusyLocationButNotAnother() => Task.Run(() =>
         {
             var adapter = InitializedAdapter();

@@ -134,13 +134,19 @@ namespace TorvaNia.VendingMachines.ApexApi
         /// <summary>
         /// Creates the temporary user, assigns it to the rule and the allocation instance, then
         /// promotes the device. Returns false, creating no user, when the instance lookup fails or
-        /// the users client is absent. Exceptions from the user calls propagate.
+        /// the users client is absent. Exceptions from the user calls propagate. In emulator mode it
+        /// returns true without any call, as Initialize created no clients.
         /// </summary>
         public async Task<bool> DispenseAsync(string source, string allocationInstanceName, string storageDeviceId, string barCode, string lastName)
         {
             if (!this.IsInitialized)
             {
                 throw new Exception($"'{source}' adapter is not initialized");
+            }
+
+            if (VendingMachinesSettings.Instance.IsEmulatorEnabled)
+            {
+                return true;
             }
 
             // Only the first matching instance is used below.
@@ -195,6 +201,12 @@ namespace TorvaNia.VendingMachines.ApexApi
             // Recorded before the remote calls, so if they fail, a later call with the same pair
             // does not retry.
             this._removedUsers.Add(userKey);
+
+            // In emulator mode there is no users client to update.
+            if (VendingMachinesSettings.Instance.IsEmulatorEnabled)
+            {
+                return;
+            }
 
             // TimeSpan.Zero selects the demote branch.
             await this.SetCheckTimeout(storageDeviceId, TimeSpan.Zero);
