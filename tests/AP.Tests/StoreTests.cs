@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading.Tasks;
+using Eldatix.CD.Module.Context;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -71,5 +75,37 @@ namespace AP.Tests
         }
 
         private static Task<HttpResponseMessage> Patch(HttpClient http, string uri) => http.SendAsync(new HttpRequestMessage(new HttpMethod("PATCH"), uri));
+    }
+
+    /// <summary>
+    /// Turns on the module's requireToken setting for the shared store, so it runs alone.
+    /// </summary>
+    [CollectionDefinition(nameof(StoreRequiringTokenTests), DisableParallelization = true)]
+    [Collection(nameof(StoreRequiringTokenTests))]
+    public class StoreRequiringTokenTests
+    {
+        [Fact]
+        public async Task Publish_and_unpublish_without_a_token_are_refused_like_put()
+        {
+            var context = Activator.CreateInstance(typeof(CDModuleContext), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { new Dictionary<string, string> { ["requireToken"] = "true" }, "<ModuleManifest />" }, null);
+            var current = typeof(CDModuleContext).GetProperty(nameof(CDModuleContext.Current));
+            current.SetValue(null, context);
+            try
+            {
+                using (var http = new HttpClient { BaseAddress = StoreServer.Shared.Uri })
+                {
+                    Assert.Equal(HttpStatusCode.Unauthorized, (await http.PutAsync("package/TokenApp.1.0.0.nupkg", new ByteArrayContent(TestPackages.Application("TokenApp", "1.0.0")))).StatusCode);
+                    foreach (var uri in new[] { "packagemetadata/publish/TokenApp.1.0.0.nupkg", "packagemetadata/unpublish/TokenApp/1.0.0" })
+                    {
+                        Assert.Equal(HttpStatusCode.Unauthorized, (await http.SendAsync(new HttpRequestMessage(new HttpMethod("PATCH"), uri))).StatusCode);
+                    }
+                }
+            }
+            finally
+            {
+                current.SetValue(null, null);
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Description;
 using Eldatix.AP.Store.Module.Attributes;
+using Eldatix.AP.Store.Module.Filters;
 using Eldatix.AP.Store.Module.Metadata;
 using Eldatix.CD.Manager.Pkg.Repository.Contracts;
 
@@ -87,6 +88,7 @@ namespace Eldatix.AP.Store.Module.Controllers
         }
 
         [UsedByADS]
+        [CustomAuthorize]
         [HttpPatch]
         [Route("publish/{fileName}")]
         public async Task<IHttpActionResult> PublishPackageByFileNameAsync(string fileName, CancellationToken cancellationToken)
@@ -104,6 +106,7 @@ namespace Eldatix.AP.Store.Module.Controllers
         }
 
         [UsedByADS]
+        [CustomAuthorize]
         [HttpPatch]
         [Route("unpublish/{fileName}")]
         public async Task<IHttpActionResult> UnPublishPackageByFileNameAsync(string fileName, CancellationToken cancellationToken)
@@ -121,6 +124,7 @@ namespace Eldatix.AP.Store.Module.Controllers
         }
 
         [UsedByADS]
+        [CustomAuthorize]
         [HttpPatch]
         [Route("publish/{id}/{version}")]
         public async Task<IHttpActionResult> PublishPackageAsync(string id, string version, CancellationToken cancellationToken)
@@ -138,6 +142,7 @@ namespace Eldatix.AP.Store.Module.Controllers
         }
 
         [UsedByADS]
+        [CustomAuthorize]
         [HttpPatch]
         [Route("unpublish/{id}/{version}")]
         public async Task<IHttpActionResult> UnPublishPackageAsync(string id, string version, CancellationToken cancellationToken)
