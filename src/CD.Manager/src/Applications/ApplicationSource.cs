@@ -500,12 +500,12 @@ namespace Eldatix.CD.Manager.Applications
         /// </summary>
         private static PackageState GetPackageState(Task task)
         {
-            if (task.Exception?.InnerExceptions?.Any(x => x is SignatureValidationException) == true)
+            if (task.Exception?.InnerExceptions?.Any(x => x is InvalidSignatureException) == true)
             {
                 return PackageState.InvalidSignature;
             }
 
-            if (task.Exception?.InnerExceptions?.Any(x => x is InvalidSignatureException) == true)
+            if (task.Exception?.InnerExceptions?.Any(x => x is SignatureValidationException) == true)
             {
                 return PackageState.SignatureValidationError;
             }
