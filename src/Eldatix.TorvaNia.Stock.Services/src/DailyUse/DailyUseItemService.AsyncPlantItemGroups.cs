@@ -337,7 +337,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             var masterItems = await ItemRepository.GetMasterItems(integrationCenterIds);
 
             // Anti-join: only items whose id has no match among the integration-center master
-            // items reach the grouping.
+            // items reach the grouping, so every match count is 0 and discontinued items are kept.
             var its = from item in jti
 
                       join ics in masterItems on item.Id equals ics.Id into assignedInPlantItems
@@ -347,7 +347,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                       group new { item, MatchCount = assignedInPlantItems.Count() } by new { Discontinued = item.Status == ItemStatus.Discontinued || item.Status == ItemStatus.SchedDiscontinued, item.Id } into grouped
 
                       let matchCounted = grouped.Sum(x => x.MatchCount)
-                      let keepable = grouped.Key.Discontinued == false || (grouped.Key.Discontinued && matchCounted == 1)
+                      let keepable = grouped.Key.Discontinued == false || (grouped.Key.Discontinued && matchCounted == 0)
                       where keepable
                       select grouped.Select(x => x.item).OrderByDescending(x => x.Id).First();
 
