@@ -82,6 +82,7 @@ namespace Stock.Tests
         private readonly InMemoryPickRepository _picks = new InMemoryPickRepository();
         private readonly AssignmentViews _assignments = new AssignmentViews();
         private readonly QuantityLimits _limits = new QuantityLimits();
+        private readonly InMemoryDailyUseCodeEntityRepository _codes = new InMemoryDailyUseCodeEntityRepository();
         private readonly DailyUseItemService _service;
 
         public DailyUseItemServiceTests()
@@ -93,7 +94,7 @@ namespace Stock.Tests
             _service = new DailyUseItemService(_items, _picks, devices, null, _assignments, null, _limits, null, null,
                 new ItemLocationIteratorService(), null, new InMemoryItemTranslationRepository(), new InMemoryItemCategoryRepository(),
                 new InMemoryServiceCalibrationRepository(), settings, new InMemoryVendorSettingsRepository(),
-                new InMemoryDailyUseCodeEntityRepository(), null, new NoCustomFields(), null, null);
+                _codes, null, new NoCustomFields(), null, null);
         }
 
         private Item AddItem(string id, ItemStatus status = ItemStatus.Active, int? packageQuantity = null)
@@ -179,6 +180,19 @@ namespace Stock.Tests
                 .ToDictionary(x => x.LocationId, x => x.Quantity);
 
             Assert.Equal(new Dictionary<string, int> { ["L1"] = 3, ["L2"] = 2 }, locations);
+        }
+
+        [Fact]
+        public void PickLocationsOfAnItemWithoutVendorBarcodeCarryItsBarcodeCode()
+        {
+            var drill = AddItem("drill");
+            Assign(drill, "L1", 3);
+            _codes.Add(new DailyUseCodeEntity { Id = "C1", EntityType = "Item", EntityId = "drill", CodeType = CodeType.Main, Code = "D-100" });
+            _codes.Add(new DailyUseCodeEntity { Id = "C2", EntityType = "Item", EntityId = "drill", CodeType = CodeType.Barcode, Code = "4711" });
+
+            var location = _service.GetItemLocationsForPick("D1", new[] { new AvailableForPickView { Id = "drill", Quantity = 1 } }).Single();
+
+            Assert.Equal("4711", location.BarCode);
         }
 
         [Fact]

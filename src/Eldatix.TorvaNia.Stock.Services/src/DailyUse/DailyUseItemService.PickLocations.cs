@@ -94,7 +94,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             // A missing item key gives an empty sequence from the lookup, so BarCode ends up null
             // when there is no vendor barcode either.
-            var itemBarCodes = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == CodeType.Default && x.EntityType == "Item")
+            var itemBarCodes = _dailyUseCodeEntityRepository.Get().Where(x => x.CodeType == CodeType.BarCode && x.EntityType == "Item")
                 .ToLookup(x => x.EntityId, x => x.Code);
 
             // The predicate also counts down the captured quantity, so it keeps a location only
