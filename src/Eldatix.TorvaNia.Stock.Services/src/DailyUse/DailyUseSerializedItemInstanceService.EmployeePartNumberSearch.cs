@@ -282,9 +282,8 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
                 });
 
-            // An instance is kept only when the first row of its location group has the Alias
-            // "BU". That group holds one row per hierarchy level of the location, in the order the
-            // hierarchy levels were loaded, so only that first level decides.
+            // An instance is kept only when a row of its location group has the Alias "BU". That
+            // group holds one row per hierarchy level of the location, in no set order.
             return new ServiceResult<IEnumerable<SerializedItemInstanceView>>(
                 result.GroupJoin(
                     this.Context.Items.Where(item => !(item.IsCore.HasValue && item.IsCore.Value)).ToList(),
@@ -302,7 +301,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         joinResult.instance.locations
                     }
                 })
-                .Where(joinResult => !string.IsNullOrEmpty(joinResult.instance.locations.First().Alias) && joinResult.instance.locations.First().Alias == "BU")
+                .Where(joinResult => joinResult.instance.locations.Any(location => location.Alias == "BU"))
                 .Select(joinResult => joinResult.instance.instance)
                 .ToList());
         }
