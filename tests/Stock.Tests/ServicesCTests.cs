@@ -9,6 +9,7 @@ using Eldatix.TorvaNia.Stock;
 using Eldatix.TorvaNia.Stock.Crosscutting;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
 using Eldatix.TorvaNia.Stock.Lookups;
+using Eldatix.TorvaNia.Stock.Services.Administration.Validation;
 using Eldatix.TorvaNia.Stock.Services.ImportExport;
 using Eldatix.TorvaNia.Stock.Services.Validation;
 using TorvaNia.Services.Tests;
@@ -128,6 +129,21 @@ namespace Stock.Tests
             {
                 Assert.Equal("CostAllocationUnitAlreadyExistsAtThisLevel", Key(service.ValidateBeforeAdd(new CostAllocationInstance { Id = "U2", DefinitionId = "A1" })));
                 Assert.False(service.ValidateBeforeUpdate("U1", new CostAllocationInstance { Id = "U1", DefinitionId = "A1" }).IsCritical);
+            }
+        }
+
+        [Fact]
+        public void CostAllocationUnitsAreCreatedManyFromStoredDefinitions()
+        {
+            var service = new AdministrationCostAllocationInstanceValidationService(
+                new InMemoryCostAllocationInstanceRepository(new CostAllocationInstance { Id = "U1", DefinitionId = "A1" }),
+                new InMemoryCostAllocationDefinitionRepository(new CostAllocationDefinition { Id = "A1" }, new CostAllocationDefinition { Id = "A2" }),
+                new InMemoryCostAllocationLevelRepository(), StockEventSource.AdministrationLog);
+
+            using (new Principal(1))
+            {
+                Assert.Null(Key(service.ValidateBeforeCreateMany("U1", new[] { "A2" })));
+                Assert.Equal("NotFound", Key(service.ValidateBeforeCreateMany("U1", new[] { "A9" })));
             }
         }
 

@@ -27,19 +27,20 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
 
         public EntityValidationResult ValidateBeforeCopy(string parentId, string[] instanceIds)
         {
-            return ValidateBeforeManyOperation(parentId, instanceIds);
+            return ValidateBeforeManyOperation(parentId, instanceIds, id => Repository.Get(id));
         }
 
         public EntityValidationResult ValidateBeforeCreateMany(string parentId, string[] definitionIds)
         {
-            return ValidateBeforeManyOperation(parentId, definitionIds);
+            return ValidateBeforeManyOperation(parentId, definitionIds, id => _definitionRepository.Get(id));
         }
 
         /// <summary>
         /// Order matters. An existing parent is checked first (a null parent means root), then null
-        /// IDs, then each ID exists. Only the first missing ID is reported.
+        /// IDs, then each ID exists (through getEntity: instances for a copy, definitions for a
+        /// create). Only the first missing ID is reported.
         /// </summary>
-        private EntityValidationResult ValidateBeforeManyOperation(string parentId, string[] entityIds)
+        private EntityValidationResult ValidateBeforeManyOperation(string parentId, string[] entityIds, Func<string, object> getEntity)
         {
             if (parentId != null && Repository.Get(parentId) == null)
             {
@@ -54,7 +55,7 @@ namespace Eldatix.TorvaNia.Stock.Services.Administration.Validation
             }
 
             // This makes one repository lookup per ID, stopping at the first that does not exist.
-            var invalidEntityId = entityIds.FirstOrDefault(id => Repository.Get(id) == null);
+            var invalidEntityId = entityIds.FirstOrDefault(id => getEntity(id) == null);
             if (invalidEntityId != null)
             {
                 Log.CannotModifyNonExistentEntity(invalidEntityId, Operation.CreateMany);
