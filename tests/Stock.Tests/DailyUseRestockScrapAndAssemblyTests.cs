@@ -101,6 +101,20 @@ namespace Stock.Tests
             }
         }
 
+        [Fact]
+        public void StoredBarcodeOfAnItemCanBeUpdatedButNotAddedTwice()
+        {
+            var stored = new DailyUseCodeEntity { Id = "C1", EntityId = "I1", Code = "4001", CodeType = CodeType.Barcode };
+            var service = new DailyUseCodeEntityValidationService(new InMemoryDailyUseCodeEntityRepository(stored),
+                new InMemoryItemRepository(new Item { Id = "I1" }), new DailyUseEventSource());
+
+            using (new Principal(1))
+            {
+                Assert.Null(Key(service.ValidateBeforeUpdate("C1", new DailyUseCodeEntity { Id = "C1", EntityId = "I1", Code = "4002", CodeType = CodeType.Barcode })));
+                Assert.Equal("ItemBarCodeExists", Key(service.ValidateBeforeAdd(new DailyUseCodeEntity { Id = "C2", EntityId = "I1", Code = "4003", CodeType = CodeType.Barcode })));
+            }
+        }
+
         private static DailyUseItemValidationService ItemValidation(SettingsView settings, params Item[] items) =>
             new DailyUseItemValidationService(new InMemoryItemRepository(items), null, null, null, null, null, null, null,
                 new ReadOnlySettingsService(new InMemorySettingsViewRepository(settings)), new DailyUseEventSource());
@@ -116,6 +130,13 @@ namespace Stock.Tests
         private sealed class InMemorySettingsViewRepository : ServicesInMemoryRepository<SettingsView>, ISettingsViewRepository
         {
             public InMemorySettingsViewRepository(params SettingsView[] items) : base(items) { }
+        }
+
+        private sealed class InMemoryDailyUseCodeEntityRepository : ServicesInMemoryRepository<DailyUseCodeEntity>, IDailyUseCodeEntityRepository
+        {
+            public InMemoryDailyUseCodeEntityRepository(params DailyUseCodeEntity[] items) : base(items) { }
+
+            public bool Undelete(string id) => false;
         }
 
         private sealed class InMemoryAssemblyItemRelationRepository : ServicesInMemoryRepository<AssemblyItemRelation>, IAssemblyItemRelationRepository

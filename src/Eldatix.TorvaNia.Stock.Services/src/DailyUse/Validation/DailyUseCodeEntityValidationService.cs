@@ -40,9 +40,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse.Validation
                 return Critical("ItemBarCodeTooLong");
             }
 
-            // Any stored Barcode-type code for the same entity id blocks the save, whatever the
-            // operation.
-            var item = this.Repository.Get().FirstOrDefault(x => x.CodeType == DailyUseCodeType.Barcode && x.EntityId == entity.EntityId);
+            // Any other stored Barcode-type code for the same entity id blocks the save, whatever
+            // the operation; the code being updated does not count against itself.
+            var item = this.Repository.Get().FirstOrDefault(x => x.CodeType == DailyUseCodeType.Barcode && x.EntityId == entity.EntityId && x.Id != entity.Id);
 
             if (item != null)
             {
