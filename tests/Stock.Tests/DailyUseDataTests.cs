@@ -117,6 +117,14 @@ namespace Stock.Tests
         }
 
         [Fact]
+        public void Picks_already_there_get_no_pick_list_when_the_pick_list_key_is_added()
+        {
+            var sql = new NonClusteredPrimaryKeySqlMigrationSqlGenerator().Generate(Operations(new PicksToAdminPortal(), true), "2008").Select(x => x.Sql).ToList();
+
+            Assert.Contains("ALTER TABLE [Stock].[Pick] ADD [PickListInternalId] [int]", sql);
+        }
+
+        [Fact]
         public void Model_of_the_maps_builds_for_sql_server_in_the_stock_schema()
         {
             var builder = new DbModelBuilder();

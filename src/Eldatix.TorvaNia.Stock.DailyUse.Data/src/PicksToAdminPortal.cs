@@ -14,7 +14,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts
         public override void Up()
         {
             AddColumn("Stock.Pick", "PickListId", c => c.String());
-            AddColumn("Stock.Pick", "PickListInternalId", c => c.Int(nullable: false));
+            AddColumn("Stock.Pick", "PickListInternalId", c => c.Int());
             CreateIndex("Stock.Pick", "PickListInternalId");
             AddForeignKey("Stock.Pick", "PickListInternalId", "Stock.PickList", "InternalId");
         }
