@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Migrations;
 using System.Data.Entity.Migrations.Model;
@@ -122,6 +123,15 @@ namespace Stock.Tests
             var sql = new NonClusteredPrimaryKeySqlMigrationSqlGenerator().Generate(Operations(new PicksToAdminPortal(), true), "2008").Select(x => x.Sql).ToList();
 
             Assert.Contains("ALTER TABLE [Stock].[Pick] ADD [PickListInternalId] [int]", sql);
+        }
+
+        [Fact]
+        public void Custom_field_tables_have_the_bit_IsDeleted_column_their_soft_delete_filter_reads()
+        {
+            var created = Operations(new Stock_CustomField_CustomFieldValues(), true).OfType<CreateTableOperation>().ToList();
+
+            Assert.Contains(created, x => x.Name == "Stock.CustomField");
+            Assert.All(created, x => Assert.Equal(PrimitiveTypeKind.Boolean, x.Columns.SingleOrDefault(c => c.Name == "IsDeleted")?.Type));
         }
 
         [Fact]
