@@ -666,7 +666,7 @@ namespace Eldatix.TorvaNia.Stock.DailyUse.Client
 
                 case VendingAdapterType.HanelLift:
                     var hanelParts = hardwareLocation.Split(':');
-                    result["Address"] = int.Parse(hanelParts[1]);
+                    result["Address"] = int.Parse(hanelParts[0].Split('-')[1]);
                     break;
                 case VendingAdapterType.AhnoSmartLock:
                 case VendingAdapterType.AhnoToolAssembly:
