@@ -48,6 +48,28 @@ namespace CD.Storage.Tests
         });
 
         /// <summary>
+        /// The HEAD answer has no body; the attributes come from its headers.
+        /// </summary>
+        [Fact]
+        public Task FetchAttributesFillsThePropertiesFromTheHeadResponse() => Task.Run(async () =>
+        {
+            using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
+            using (var root = new TempFolder())
+            using (var server = new BlobServer(root.Path))
+            {
+                var blob = new CDStorageAccountHttp(server.BaseAddress + "blobs").CreateBlobClient().GetContainerReference("box").GetBlobReference("a.txt");
+                await blob.WriteTextAsync("attributes", cancellationToken: timeout.Token);
+
+                await blob.FetchAttributesAsync(cancellationToken: timeout.Token);
+
+                var stored = BlobServer.Account.CreateBlobClient().GetContainerReference("box").GetBlobReference("a.txt").Properties;
+                Assert.Equal("\"" + stored.ETag + "\"", blob.Properties.ETag);
+                Assert.Equal("text/plain", blob.Properties.ContentType);
+                Assert.NotNull(blob.Properties.LastModified);
+            }
+        });
+
+        /// <summary>
         /// Through one account (one message handler), as the storage client does before each call: the container is
         /// created the first time and reported as existing afterwards.
         /// </summary>

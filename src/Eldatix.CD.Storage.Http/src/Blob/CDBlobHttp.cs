@@ -89,11 +89,20 @@ namespace Eldatix.CD.Storage.Blob
                 throw exception;
             }
 
-            var contract = await response.Content.ReadAsAsync<BlobContract>(cancellationToken).ConfigureAwait(false);
+            // A HEAD response has no body: the blob's attributes come in its headers.
+            var contract = new BlobPropertiesContract
+            {
+                Etag = response.Headers.ETag?.Tag,
+                ContentLength = response.Content.Headers.ContentLength?.ToString(),
+                ContentType = response.Content.Headers.ContentType?.ToString(),
+                ContentEncoding = string.Join(", ", response.Content.Headers.ContentEncoding),
+                ContentLanguage = string.Join(", ", response.Content.Headers.ContentLanguage),
+                CacheControl = response.Headers.CacheControl?.ToString()
+            };
 
             // Properties are replaced only after a successful status. A failure leaves the
             // previous value in place.
-            Properties = PropertiesMapper.Map<ICDBlobProperties>(contract.Properties);
+            Properties = PropertiesMapper.Map(contract, new BlobProperties { LastModified = response.Content.Headers.LastModified });
         }
 
         private async Task<HttpResponseMessage> FetchAttributesCore(
@@ -263,6 +272,23 @@ namespace Eldatix.CD.Storage.Blob
         ///     Go from <see cref="BlobPropertiesContract" /> to <see cref="ICDBlobProperties" />.
         /// </summary>
         private static readonly IMapper PropertiesMapper = new MapperConfiguration(
-            cfg => { cfg.CreateMap<BlobPropertiesContract, ICDBlobProperties>(); }).CreateMapper();
+            cfg =>
+            {
+                // The interface's properties have no setters, so the mapper fills BlobProperties in its place.
+                cfg.CreateMap<BlobPropertiesContract, ICDBlobProperties>().As<BlobProperties>();
+                cfg.CreateMap<BlobPropertiesContract, BlobProperties>();
+            }).CreateMapper();
+
+        private sealed class BlobProperties : ICDBlobProperties
+        {
+            public string CacheControl { get; set; }
+            public string ContentDisposition { get; set; }
+            public string ContentEncoding { get; set; }
+            public string ContentLanguage { get; set; }
+            public string ContentType { get; set; }
+            public string ETag { get; set; }
+            public DateTimeOffset? LastModified { get; set; }
+            public long ContentLength { get; set; }
+        }
     }
 }
