@@ -26,7 +26,8 @@ namespace Eldatix.CD.Core.Tests
                     "{ 'port': '[db.port]', 'connection': 'Host=[db.host];Port=[db.port]', 'nested': { 'host': '[db.host]' }, 'missing': '[db.user]' }");
                 temp.Write(@"Modules/Other/PackageRoot/Config/Profiles/Default.json", "{ 'host': '[db.host]' }");
 
-                Assert.Equal(0, RunApplySettings(setup));
+                // '[db.user]' is not in the setup data: an error, so the exit code is 1; the settings are written all the same.
+                Assert.Equal(1, RunApplySettings(setup));
 
                 var store = JObject.Parse(File.ReadAllText(Path.Combine(temp.Path, "Modules/Store/PackageRoot/Config/Settings.json")));
                 Assert.Equal(JTokenType.Integer, store["port"].Type);

@@ -20,8 +20,8 @@ namespace Eldatix.CD.Configuration.ApplySettings
     public DirectoryInfo ModuleFolder { get; set; }
 
     /// <summary>
-    /// Errors are printed before warnings, both to standard error. The exit code comes from the
-    /// base class, not from the collected result.
+    /// Errors are printed before warnings, both to standard error. Any error gives exit code 1;
+    /// otherwise the exit code comes from the base class.
     /// </summary>
     protected override Task<int> MainAsync()
     {
@@ -40,7 +40,7 @@ namespace Eldatix.CD.Configuration.ApplySettings
         Console.Error.WriteLine(warning);
       }
 
-      return base.MainAsync();
+      return result.Success ? base.MainAsync() : Task.FromResult(1);
     }
 
     private static int Main(string[] args)
