@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Eldatix.CD.Deployment.Contract.Module;
+using Eldatix.CD.Deployment.Metadata;
 using Eldatix.CD.Deployment.Metadata.Entities;
 using Eldatix.CD.Deployment.Metadata.Repositories;
 using Eldatix.CD.Manager.Common.Helpers;
@@ -58,6 +59,39 @@ namespace CD.Manager.Tests
             // Applications.state is written under Packages and removed again through AppData.
             Assert.Equal(PlatformFoldersHelper.GetDataFolder(PlatformFolders.Packages), PlatformFoldersHelper.GetDataFolder(PlatformFolders.AppData));
             Assert.Equal("Packages", Path.GetFileName(PlatformFoldersHelper.GetDataFolder(PlatformFolders.Packages)));
+        }
+
+        [Fact]
+        public void InstallerVersion_IsTheVersionOfTheBundleEntryWithTheInstallerUpgradeCode()
+        {
+            // Mono keeps HKLM under MONO_REGISTRY_PATH and reads that once per domain, so a new domain
+            // gets a registry of its own.
+            var registry = Path.Combine(Path.GetTempPath(), "reg-" + Path.GetRandomFileName());
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+            var domain = AppDomain.CreateDomain("registry", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(RegisterInstallerBundleAndReadInstallerVersion);
+                Assert.Equal("3.1.7", domain.GetData("InstallerVersion"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", null);
+                Directory.Delete(registry, true);
+            }
+        }
+
+        private static void RegisterInstallerBundleAndReadInstallerVersion()
+        {
+            // The bundle registers its upgrade code with braces, here in lower case.
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0d1d5e4c-4a4e-4b43-9b9e-0e7d1c2f3a4b}"))
+            {
+                key.SetValue("BundleUpgradeCode", new[] { "{18367735-a00d-4695-9356-42492dd87f9e}" });
+                key.SetValue("DisplayVersion", "3.1.7");
+            }
+
+            AppDomain.CurrentDomain.SetData("InstallerVersion", DeploymentEnvironment.InstallerVersion);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
@@ -33,10 +34,10 @@ namespace Eldatix.CD.Deployment.Metadata
                         if (bundleUpgradeCode == null)
                             continue;
 
-                        // The match is exact and case-sensitive, and the first matching entry in
-                        // enumeration order wins. Returns null when DisplayVersion is absent or
-                        // not a string.
-                        if (bundleUpgradeCode.Contains(productUpgradeCode))
+                        // The registered codes carry braces, so the match ignores them and case;
+                        // the first matching entry in enumeration order wins. Returns null when
+                        // DisplayVersion is absent or not a string.
+                        if (bundleUpgradeCode.Any(c => c.Trim('{', '}').Equals(productUpgradeCode, StringComparison.OrdinalIgnoreCase)))
                             return productKey.GetValue(InstallerDisplayVersionRegValueName) as string;
                     }
                 }
