@@ -2,15 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Infrastructure.DependencyResolution;
 using System.Data.SqlClient;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Infrastructure.EntityFramework;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Infrastructure.Tracking;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
@@ -156,6 +159,26 @@ namespace TorvaNia.Foundation.Tests
 
                 blobs.DeleteBlob("a/report.json", "tasks");
                 Assert.Equal(new[] { "b/image.png" }, blobs.ListAllBlobs("tasks", null).Select(x => x.Name).ToArray());
+            }
+        }
+
+        [Fact]
+        public void SqlExecutionStrategyDoesNotRetryWhileSuspended()
+        {
+            // The configuration's own resolvers, read without making it the app domain's configuration.
+            var internalConfiguration = typeof(DbConfiguration).GetProperty("InternalConfiguration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(new EFCustomConfiguration());
+            var resolver = (IDbDependencyResolver)internalConfiguration.GetType().GetProperty("DependencyResolver").GetValue(internalConfiguration);
+            var strategy = resolver.GetService<Func<IDbExecutionStrategy>>(new ExecutionStrategyKey("System.Data.SqlClient", "server"));
+            Assert.True(strategy().RetriesOnFailure);
+
+            SuspendableSqlAzureExecutionStrategy.Suspend = true;
+            try
+            {
+                Assert.False(strategy().RetriesOnFailure);
+            }
+            finally
+            {
+                SuspendableSqlAzureExecutionStrategy.Suspend = false;
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
 using Eldatix.TorvaNia.Configuration;
 
 namespace Eldatix.TorvaNia.Infrastructure.EntityFramework
@@ -12,8 +13,12 @@ namespace Eldatix.TorvaNia.Infrastructure.EntityFramework
             SetMigrationSqlGenerator("System.Data.SqlClient",
                                      () => new NonClusteredPrimaryKeySqlMigrationSqlGenerator());
 
+            // While SuspendableSqlAzureExecutionStrategy.Suspend is set (inside its own retrying run,
+            // or around a user-initiated transaction), operations run once without retrying.
             SetExecutionStrategy(
-                "System.Data.SqlClient", () => new SelvovelSqlAzureExecutionStrategy());
+                "System.Data.SqlClient", () => SuspendableSqlAzureExecutionStrategy.Suspend
+                    ? (IDbExecutionStrategy)new DefaultExecutionStrategy()
+                    : new SelvovelSqlAzureExecutionStrategy());
 
             // The interceptor is registered only when Application Insights settings are present.
             if (ApplicationInsightsSettings.Instance.IsConfigured)
