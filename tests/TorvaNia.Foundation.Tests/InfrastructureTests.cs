@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using Autofac;
 using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure.EntityFramework;
+using Eldatix.TorvaNia.Infrastructure.MongoDB;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Infrastructure.Tracking;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
@@ -179,6 +180,20 @@ namespace TorvaNia.Foundation.Tests
             finally
             {
                 SuspendableSqlAzureExecutionStrategy.Suspend = false;
+            }
+        }
+
+        [Fact]
+        public void MongoClientFromTheFactoryUsesTheCollectionItIsGiven()
+        {
+            TestSettings.Use("{ \"MongoDb\": { \"ConnectionString\": \"mongodb://127.0.0.1:1\", \"Database\": \"tn\" } }");
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new MongoDbModule());
+            using (var container = builder.Build())
+            {
+                var query = container.Resolve<IMongoDbClientFactory>().Create("events").Get<TrackedThing>();
+
+                Assert.StartsWith("tn.events.", query.ToString());
             }
         }
     }
