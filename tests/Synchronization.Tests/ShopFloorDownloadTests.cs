@@ -9,6 +9,7 @@ using System.Threading;
 using Autofac;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.Domain.Model;
+using Eldatix.TorvaNia.Events.Contracts;
 using Eldatix.TorvaNia.Events.Contracts.Services;
 using Eldatix.TorvaNia.ImportExport.Contracts;
 using Eldatix.TorvaNia.Infrastructure;
@@ -105,6 +106,32 @@ namespace Synchronization.Tests
                 Assert.EndsWith("&applicationVersion=1.2.3", client.Requests.Single());
                 Assert.Equal(new[] { "p1", "p2" }, blobs.ListAllBlobs("sspolicies", null).Select(x => x.Name).OrderBy(x => x));
                 Assert.Equal(("allow picks", "deny returns"), (blobs.DownloadText("p1", "sspolicies"), blobs.DownloadText("p2", "sspolicies")));
+            }
+            finally
+            {
+                CDStorageSettings.Instance.Accounts = accounts;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void AFailedPolicyDownloadFailsTheWorkflowAndKeepsTheStoredPolicies()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "policies-" + Guid.NewGuid().ToString("N"));
+            var accounts = CDStorageSettings.Instance.Accounts;
+            CDStorageSettings.Instance.Accounts = new CDAccounts { Storage = new CDStorage { Type = "FileSystem", ConnectionString = folder } };
+            try
+            {
+                var blobs = DomainContainerBuilder.CreateContainer().Resolve<IBlobClient>();
+                blobs.UploadText("p1", "sspolicies", "allow picks");
+                var client = new SynchronizationClient((uri, content) => new HttpResponseMessage(HttpStatusCode.InternalServerError));
+                var builder = new ContainerBuilder();
+                builder.RegisterInstance(blobs).As<IBlobClient>();
+                builder.RegisterInstance(new SystemEvents { Inserted = new List<SystemEvent>() }).As<ISystemEventService>();
+
+                Assert.ThrowsAny<Exception>(() => new DownloadPoliciesWorkflow(client, 7, "D1", "1.2.3", builder.Build()).GetWorkflow().Execute(CancellationToken.None));
+
+                Assert.Equal("allow picks", blobs.DownloadText("p1", "sspolicies"));
             }
             finally
             {

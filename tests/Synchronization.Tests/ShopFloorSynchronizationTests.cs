@@ -429,11 +429,14 @@ namespace Synchronization.Tests
 
         private sealed class SystemEvents : ISystemEventService
         {
+            // Events are refused unless a list is given to take them.
+            public List<SystemEvent> Inserted { get; set; }
+
             public IQueryable<SystemEvent> Get() => throw new NotSupportedException();
 
             public SystemEvent Get(string id) => throw new NotSupportedException();
 
-            public void Insert(SystemEvent @event) => throw new NotSupportedException();
+            public void Insert(SystemEvent @event) => (Inserted ?? throw new NotSupportedException()).Add(@event);
 
             public void Update(SystemEvent @event) => throw new NotSupportedException();
 

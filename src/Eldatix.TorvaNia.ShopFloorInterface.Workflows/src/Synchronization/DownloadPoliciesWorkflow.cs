@@ -101,9 +101,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 
 
 		/// <summary>
-		/// Never throws: any failure, cancellation included, is logged and yields an empty array.
-		/// An empty result makes StorePolicies delete every stored policy unless the token stops it
-		/// first.
+		/// Any failure, cancellation included, is logged and thrown on, so the workflow fails and
+		/// StorePolicies never runs: the stored policies stay as they are.
 		/// </summary>
 		private async Task<IReadOnlyCollection<Policy>> DownloadPoliciesAsync(CancellationToken token)
 		{
@@ -125,9 +124,8 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.Synchronization
 			{
 				LoggingContext.Log.PoliciesDownloadedFailed(_customerId, _deviceId, e.ToString());
 				LoggingContext.LogFailureEvent(e);
+				throw;
 			}
-
-			return new Policy[0];
 		}
 
 
