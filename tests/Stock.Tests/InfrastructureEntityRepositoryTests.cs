@@ -11,8 +11,10 @@ using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.DailyUse.Data.Contexts;
 using Eldatix.TorvaNia.Stock.Infrastructure.Database;
 using Eldatix.TorvaNia.Stock.Infrastructure.Database.DailyUse;
+using Eldatix.TorvaNia.Stock.Lookups;
 using TorvaNia.Services.Tests;
 using Xunit;
+using StockEntity = Eldatix.TorvaNia.Stock.Stock;
 
 namespace Stock.Tests
 {
@@ -93,6 +95,26 @@ namespace Stock.Tests
 
             Assert.Null(unknown.PickListInternalId);
             Assert.Equal(5, none.PickListInternalId);
+        }
+
+        [Fact]
+        public void A_satellite_stock_takes_its_central_stock_key_and_a_central_stock_has_none()
+        {
+            var context = Context();
+            var unitOfWork = new UnitOfWork();
+            unitOfWork.Rows.Add(new StockEntity { Id = "C1", InternalId = 3, Type = StockType.Central });
+            var stocks = new StockDbRepository(context, new CostAllocationSetDbRepository(context) { RepositoryDecorator = unitOfWork }) { RepositoryDecorator = unitOfWork };
+            var satellite = new StockEntity { Id = "S1", Type = StockType.Satellite, CentralId = "C1" };
+            var central = new StockEntity { Id = "C2", Type = StockType.Central, CentralStockInternalId = 3 };
+
+            using (new Principal(9))
+            {
+                stocks.Add(satellite);
+                stocks.Add(central);
+            }
+
+            Assert.Equal(3, satellite.CentralStockInternalId);
+            Assert.Null(central.CentralStockInternalId);
         }
 
         [Fact]

@@ -18,9 +18,9 @@ namespace Eldatix.TorvaNia.Stock.Infrastructure.Database
 
         protected override void UpdateInternalIds(Stock item)
         {
-            // Only central stocks carry CentralStockInternalId. Any other type clears it, so
-            // changing the type drops a stale link.
-            if (item.Type == StockType.Central)
+            // Central stocks carry no CentralStockInternalId. Any other type takes it from its
+            // CentralId, so a stock without one, or one changed to central, drops a stale link.
+            if (item.Type != StockType.Central)
             {
                 item.CentralStockInternalId = Get(item.CentralId)?.InternalId;
             }
