@@ -41,6 +41,19 @@ namespace TorvaNia.Foundation.Tests
         }
 
         [Fact]
+        public void FilterParserSplitsOnlyOnWholeWordOperators()
+        {
+            var tree = ExpressionParser.Parse("Order eq 5 and Brand eq 'Sandvik'").ExpressionTree;
+
+            Assert.Equal(3, tree.Count);
+            var order = Assert.IsType<Expression>(tree[0]);
+            Assert.Equal(("Order", "eq", "5"), (order.Key, order.Operand, order.Value));
+            Assert.True(tree[1] == Operand.And);
+            var brand = Assert.IsType<Expression>(tree[2]);
+            Assert.Equal(("Brand", "eq", "Sandvik"), (brand.Key, brand.Operand, brand.Value));
+        }
+
+        [Fact]
         public void OrderbyParserReadsFieldsAndDirections()
         {
             var sorts = OrderbyParser.Parse("Name desc, Created");

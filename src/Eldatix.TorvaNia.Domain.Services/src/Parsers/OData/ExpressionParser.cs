@@ -116,17 +116,20 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
 
             while (index < length)
             {
-                // Matching is on the characters read so far, ignoring case, with no word-boundary
-                // check. The first "or" or "and" ends the read.
+                // Matching is on the characters read so far, ignoring case. The first "or" or "and"
+                // that is a whole word (whitespace before it, whitespace or the end of input after
+                // it) ends the read, so names and values such as Order or Brand stay whole.
                 sb.Append(expression[index++]);
 
-                if (sb.Length >= 2 && char.ToLower(sb[sb.Length - 2]) == 'o' && char.ToLower(sb[sb.Length - 1]) == 'r')
+                var wordEnds = index >= length || char.IsWhiteSpace(expression[index]);
+
+                if (wordEnds && sb.Length >= 3 && char.IsWhiteSpace(sb[sb.Length - 3]) && char.ToLower(sb[sb.Length - 2]) == 'o' && char.ToLower(sb[sb.Length - 1]) == 'r')
                 {
                     hasOr = true;
                     break;
                 }
 
-                if (sb.Length >= 3 && char.ToLower(sb[sb.Length - 3]) == 'a' && char.ToLower(sb[sb.Length - 2]) == 'n' && char.ToLower(sb[sb.Length - 1]) == 'd')
+                if (wordEnds && sb.Length >= 4 && char.IsWhiteSpace(sb[sb.Length - 4]) && char.ToLower(sb[sb.Length - 3]) == 'a' && char.ToLower(sb[sb.Length - 2]) == 'n' && char.ToLower(sb[sb.Length - 1]) == 'd')
                 {
                     hasAnd = true;
                     break;
