@@ -54,6 +54,21 @@ namespace TorvaNia.Foundation.Tests
         }
 
         [Fact]
+        public void FilterParserKeepsACallFollowedByAnOperatorAsOneComparison()
+        {
+            var parser = ExpressionParser.Parse("tolower(Name) eq 'drill' and Quantity gt 3");
+
+            Assert.Null(parser.ParsingError);
+            var tree = parser.ExpressionTree;
+            Assert.Equal(3, tree.Count);
+            var name = Assert.IsType<Expression>(tree[0]);
+            Assert.Equal(("tolower(Name)", "eq", "drill"), (name.Key, name.Operand, name.Value));
+            Assert.True(tree[1] == Operand.And);
+            var quantity = Assert.IsType<Expression>(tree[2]);
+            Assert.Equal(("Quantity", "gt", "3"), (quantity.Key, quantity.Operand, quantity.Value));
+        }
+
+        [Fact]
         public void OrderbyParserReadsFieldsAndDirections()
         {
             var sorts = OrderbyParser.Parse("Name desc, Created");

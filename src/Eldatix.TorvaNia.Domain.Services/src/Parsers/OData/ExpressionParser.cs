@@ -203,8 +203,6 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
 
                 var createAsOneExp = false;
 
-                list.Add(partList);
-
                 var endBrace = ReadToBrace(expression, ref index, exp, operand?.Name);
 
                 var insideBraceIndex = 0;
@@ -235,9 +233,10 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
 
                     if (!createAsOneExp)
                     {
-                        // The brace read added nothing here, e.g. a value such as 'a(b)' at the
-                        // end of the input with no operator, so the text becomes one Expression.
-                        if (exp.Trim() == endBrace.Trim())
+                        // The brace read added nothing here, e.g. a value such as 'a(b)' or a call
+                        // such as tolower(Name), with or without an operator after it, so the text
+                        // becomes one Expression followed by that operator.
+                        if ((exp + operand?.Name).Trim() == endBrace.Trim())
                         {
                             exp = exp.Trim();
                             Create(exp, operand, list);
@@ -248,6 +247,9 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
 
                 if (!createAsOneExp)
                 {
+                    // Only a group gets the nested list; text created as one Expression adds none.
+                    list.Add(partList);
+
                     Process(endBrace, ref insideBraceIndex, partList);
 
                     (exp, operand) = ReadToOperand(expression, ref index);
