@@ -69,6 +69,15 @@ namespace TorvaNia.Foundation.Tests
         }
 
         [Fact]
+        public void FilterParserReportsAnOperatorInsideParenthesesThatAreNotAGroup()
+        {
+            var parser = ExpressionParser.Parse("Name eq 'Drill (red or blue)'");
+
+            Assert.IsType<FormatException>(parser.ParsingError);
+            Assert.Empty(parser.ExpressionTree);
+        }
+
+        [Fact]
         public void OrderbyParserReadsFieldsAndDirections()
         {
             var sorts = OrderbyParser.Parse("Name desc, Created");

@@ -242,6 +242,13 @@ namespace Eldatix.TorvaNia.Domain.Services.Parsers.OData
                             Create(exp, operand, list);
                             createAsOneExp = true;
                         }
+                        else
+                        {
+                            // "and" or "or" inside parentheses that are not one whole group, e.g. an
+                            // unclosed "(" or the value 'Drill (red or blue)'. Parsing this text
+                            // again would read the same part each time until the stack overflows.
+                            throw new FormatException("Cannot parse the parentheses in: " + endBrace);
+                        }
                     }
                 }
 
