@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.Tracing;
 using System.IO;
@@ -6,7 +7,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
+using Eldatix.TorvaNia.Domain.Services.RateLimiting;
 using Eldatix.TorvaNia.Infrastructure.Storage;
 using Eldatix.TorvaNia.Infrastructure.Storage.Queue;
 using Eldatix.TorvaNia.Infrastructure.Storage.Table;
@@ -67,6 +70,65 @@ namespace TorvaNia.Foundation.Tests
                     queue.Remove(message);
                 }
                 Assert.Empty(queue.DequeueMany(10));
+            }
+        }
+
+        public class RateLimitRow
+        {
+            public DateTime LastRequestUtc { get; set; }
+        }
+
+        /// <summary>
+        /// Passes every call to the table; right after the first read it stores a request of its
+        /// own, as a concurrent caller with the same key would.
+        /// </summary>
+        private sealed class RacingTableClient : ITableClient
+        {
+            private readonly ITableClient _inner;
+            private bool _raced;
+
+            public RacingTableClient(ITableClient inner) => _inner = inner;
+
+            public async Task<T> GetAsync<T>(string table, string partitionKey, string rowKey) where T : new()
+            {
+                var entity = await _inner.GetAsync<T>(table, partitionKey, rowKey);
+                if (!_raced)
+                {
+                    _raced = true;
+                    await _inner.InsertOrReplaceAsync(table, partitionKey, rowKey, new RateLimitRow { LastRequestUtc = DateTime.UtcNow });
+                }
+                return entity;
+            }
+
+            public Task<IEnumerable<T>> GetAllAsync<T>(string table) where T : new() => _inner.GetAllAsync<T>(table);
+            public Task InsertAsync<T>(string table, string partitionKey, string rowKey, T entity) => _inner.InsertAsync(table, partitionKey, rowKey, entity);
+            public Task InsertOrReplaceAsync<T>(string table, string partitionKey, string rowKey, T entity) => _inner.InsertOrReplaceAsync(table, partitionKey, rowKey, entity);
+            public Task ReplaceAsync<T>(string table, string partitionKey, string rowKey, T entity, string eTag) => _inner.ReplaceAsync(table, partitionKey, rowKey, entity, eTag);
+            public Task InsertOrMergeAsync<T>(string table, string partitionKey, string rowKey, T entity) => _inner.InsertOrMergeAsync(table, partitionKey, rowKey, entity);
+            public Task DeleteAsync(string table, string partitionKey, string rowKey) => _inner.DeleteAsync(table, partitionKey, rowKey);
+            public Task<IEnumerable<T>> GetAllAsync<T>() where T : new() => _inner.GetAllAsync<T>();
+            public Task<T> GetAsync<T>(string partitionKey, string rowKey) where T : new() => _inner.GetAsync<T>(partitionKey, rowKey);
+            public Task InsertAsync<T>(string partitionKey, string rowKey, T entity) => _inner.InsertAsync(partitionKey, rowKey, entity);
+            public Task InsertOrReplaceAsync<T>(string partitionKey, string rowKey, T entity) => _inner.InsertOrReplaceAsync(partitionKey, rowKey, entity);
+            public Task InsertOrMergeAsync<T>(string partitionKey, string rowKey, T entity) => _inner.InsertOrMergeAsync(partitionKey, rowKey, entity);
+            public Task DeleteAsync(string partitionKey, string rowKey) => _inner.DeleteAsync(partitionKey, rowKey);
+        }
+
+        [Fact]
+        public async Task TableRateLimitingRejectsARequestWhenAnotherTookTheExpiredWindowFirst()
+        {
+            TestSettings.Use("{ \"Scalability\": { \"SupportScalling\": true, \"BlobStorageConnectionString\": \"" + _azurite.ConnectionString + "\" } }");
+            var table = new TableClient(_azurite.ConnectionString);
+            await table.InsertAsync("ratelimits", "Settings", "_login", new RateLimitRow { LastRequestUtc = DateTime.UtcNow.AddMinutes(-5) });
+
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new RateLimitingModule());
+            builder.RegisterInstance(new RacingTableClient(table)).As<ITableClient>();
+            using (var container = builder.Build())
+            {
+                var result = await container.Resolve<IRateLimitingService>().CheckSlidingWindowAsync("Settings", "/login", 60);
+
+                Assert.False(result.IsAllowed);
             }
         }
 

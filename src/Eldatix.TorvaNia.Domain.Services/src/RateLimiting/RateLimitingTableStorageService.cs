@@ -166,7 +166,7 @@ namespace Eldatix.TorvaNia.Domain.Services.RateLimiting
             try
             {
                 // Attempt to update the entity. If another thread has updated it in the meantime, we will get a StorageException with 412 Precondition Failed.
-                await _tableClient.InsertOrReplaceAsync(TableName, currentEntity.PartitionKey, currentEntity.RowKey, currentEntity);
+                await _tableClient.ReplaceAsync(TableName, currentEntity.PartitionKey, currentEntity.RowKey, currentEntity, currentEntity.ETag);
 
                 // Success! Return the result.
                 return new RateLimitResult()

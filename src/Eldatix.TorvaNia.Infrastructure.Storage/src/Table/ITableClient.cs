@@ -17,6 +17,12 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Table
 
         Task InsertOrReplaceAsync<T>(string table, string partitionKey, string rowKey, T entity);
 
+        /// <summary>
+        /// Replaces the stored row only while its ETag still equals eTag; otherwise a
+        /// StorageException with HTTP status 412 (Precondition Failed) is thrown.
+        /// </summary>
+        Task ReplaceAsync<T>(string table, string partitionKey, string rowKey, T entity, string eTag);
+
         Task InsertOrMergeAsync<T>(string table, string partitionKey, string rowKey, T entity);
 
         Task DeleteAsync(string table, string partitionKey, string rowKey);

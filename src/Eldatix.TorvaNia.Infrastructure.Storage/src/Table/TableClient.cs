@@ -97,6 +97,17 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Table
             await cloudTable.ExecuteAsync(operation).ConfigureAwait(false);
         }
 
+        public async Task ReplaceAsync<T>(string table, string partitionKey, string rowKey, T entity, string eTag)
+        {
+            var cloudTable = await GetCloudTableAsync(table).ConfigureAwait(false);
+
+            var dynamicTableEntity = TableStorageEntityAdapter.GetDynamicTableEntity(partitionKey, rowKey, entity);
+            // Sent as If-Match, so a row changed since it was read is not overwritten.
+            dynamicTableEntity.ETag = eTag;
+
+            await cloudTable.ExecuteAsync(TableOperation.Replace(dynamicTableEntity)).ConfigureAwait(false);
+        }
+
         public async Task InsertOrMergeAsync<T>(string table, string partitionKey, string rowKey, T entity)
         {
             var cloudTable = await GetCloudTableAsync(table).ConfigureAwait(false);

@@ -21,7 +21,8 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Table
         {
             nameof(DynamicTableEntity.PartitionKey),
             nameof(DynamicTableEntity.RowKey),
-            nameof(DynamicTableEntity.Timestamp)
+            nameof(DynamicTableEntity.Timestamp),
+            nameof(DynamicTableEntity.ETag)
         };
 
         public static DynamicTableEntity GetDynamicTableEntity<T>(string partitionKey, string rowKey, T entity)
@@ -60,6 +61,9 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage.Table
                         break;
                     case nameof(DynamicTableEntity.Timestamp):
                         propertyInfo.SetValue(result, tableEntity.Timestamp);
+                        break;
+                    case nameof(DynamicTableEntity.ETag):
+                        propertyInfo.SetValue(result, tableEntity.ETag);
                         break;
                     default:
                         // A column absent from the row passes null to the setter.
