@@ -29,11 +29,6 @@ namespace Stock.Tests
         private sealed class InMemoryItemActionQuantitiesRepository : ServicesInMemoryRepository<ItemActionQuantity>, IItemActionQuantitiesRepository { }
         private sealed class InMemoryVendorSettingsRepository : ServicesInMemoryRepository<VendorSettings>, IVendorSettingsRepository { }
 
-        private sealed class InMemoryDailyUseCodeEntityRepository : ServicesInMemoryRepository<DailyUseCodeEntity>, IDailyUseCodeEntityRepository
-        {
-            public bool Undelete(string id) => false;
-        }
-
         private sealed class NoLegacyCustomFields : IDailyUseItemCustomFieldValueService
         {
             public ICollection<CustomField> GetNewOrLegacy() => new List<CustomField>();

@@ -26,11 +26,6 @@ namespace Stock.Tests
         private sealed class InMemoryVendorSettingsRepository : ServicesInMemoryRepository<VendorSettings>, IVendorSettingsRepository { }
         private sealed class InMemorySettingsViewRepository : ServicesInMemoryRepository<SettingsView>, ISettingsViewRepository { }
 
-        private sealed class InMemoryDailyUseCodeEntityRepository : ServicesInMemoryRepository<DailyUseCodeEntity>, IDailyUseCodeEntityRepository
-        {
-            public bool Undelete(string id) => false;
-        }
-
         private sealed class NoCustomFields : IDailyUseItemCustomFieldValueService
         {
             public ICollection<CustomField> GetNewOrLegacy() => new CustomField[0];

@@ -132,13 +132,6 @@ namespace Stock.Tests
             public InMemorySettingsViewRepository(params SettingsView[] items) : base(items) { }
         }
 
-        private sealed class InMemoryDailyUseCodeEntityRepository : ServicesInMemoryRepository<DailyUseCodeEntity>, IDailyUseCodeEntityRepository
-        {
-            public InMemoryDailyUseCodeEntityRepository(params DailyUseCodeEntity[] items) : base(items) { }
-
-            public bool Undelete(string id) => false;
-        }
-
         private sealed class InMemoryAssemblyItemRelationRepository : ServicesInMemoryRepository<AssemblyItemRelation>, IAssemblyItemRelationRepository
         {
         }

@@ -5,7 +5,9 @@ using Eldatix.TorvaNia.Domain.Model;
 using Eldatix.TorvaNia.Infrastructure;
 using Eldatix.TorvaNia.Infrastructure.UnitsOfWork;
 using Eldatix.TorvaNia.Stock;
+using Eldatix.TorvaNia.Stock.DailyUse;
 using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories;
+using Eldatix.TorvaNia.Stock.Infrastructure.Contracts.Repositories.DailyUse;
 
 namespace Stock.Tests
 {
@@ -86,6 +88,13 @@ namespace Stock.Tests
     internal sealed class InMemoryCustomFieldListItemRepository : ServicesInMemoryRepository<CustomFieldListItem>, ICustomFieldListItemRepository
     {
         public InMemoryCustomFieldListItemRepository(params CustomFieldListItem[] items) : base(items) { }
+    }
+
+    internal sealed class InMemoryDailyUseCodeEntityRepository : ServicesInMemoryRepository<DailyUseCodeEntity>, IDailyUseCodeEntityRepository
+    {
+        public InMemoryDailyUseCodeEntityRepository(params DailyUseCodeEntity[] items) : base(items) { }
+
+        public bool Undelete(string id) => false;
     }
 
     // Without a database the unit of work has nothing to save.
