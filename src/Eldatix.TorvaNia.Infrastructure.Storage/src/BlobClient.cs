@@ -197,6 +197,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage
             var stream = new MemoryStream();
             // The whole blob is buffered in memory before this method returns.
             await blockBlob.DownloadToStreamAsync(stream, cancelToken);
+            stream.Position = 0;
 
             // get file name
             var fileNameIndex = blockBlob.Name.LastIndexOf('/');
@@ -204,7 +205,7 @@ namespace Eldatix.TorvaNia.Infrastructure.Storage
             // the index is -1 and the whole name is kept.
             var fileName = blockBlob.Name.Substring(fileNameIndex + 1, blockBlob.Name.Length - fileNameIndex - 1);
 
-            // BlobStream's position is left at the end of the downloaded data.
+            // BlobStream is rewound, so the caller reads it from the start.
             return new BlobDownloadModel
             {
                 BlobStream = stream,
