@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Eldatix.AP.SingleInstanceApplication;
 using Xunit;
 
@@ -12,6 +14,27 @@ namespace AP.Tests
         public void Second_start_forwards_its_arguments_to_the_first_and_exits()
         {
             AssertSecondStartForwards("AP.Tests-" + Guid.NewGuid().ToString("N"), "alpha", "beta");
+        }
+
+        [Fact]
+        public void Restart_hands_an_argument_with_a_space_on_whole()
+        {
+            var name = "AP.Tests-" + Guid.NewGuid().ToString("N");
+            var output = Path.Combine(Path.GetTempPath(), name + ".txt");
+            using (var first = Process.Start(new ProcessStartInfo(new Uri(typeof(SecondInstanceProgram).Assembly.CodeBase).LocalPath, name + " --restart") { UseShellExecute = false }))
+            {
+                Assert.True(first.WaitForExit(30000));
+            }
+
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!File.Exists(output) && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(100);
+            }
+
+            Thread.Sleep(200);
+            Assert.Equal(new[] { "C:\\Program Files\\CD", "a\"b" }, File.ReadAllLines(output));
+            File.Delete(output);
         }
 
         /// <summary>
@@ -55,7 +78,18 @@ namespace AP.Tests
     {
         public static void Main(string[] args)
         {
+            if (args.Length > 1 && args[1] == "--restarted")
+            {
+                File.WriteAllLines(Path.Combine(Path.GetTempPath(), args[0] + ".txt"), args.Skip(2));
+                return;
+            }
+
             var app = new App(args[0]);
+            if (args.Length > 1 && args[1] == "--restart")
+            {
+                app.Singleton.Restart(new[] { args[0], "--restarted", "C:\\Program Files\\CD", "a\"b" }, 0);
+            }
+
             Console.WriteLine("ready");
             Console.ReadLine();
             Console.WriteLine(string.Join(" ", app.Received ?? new string[0]));

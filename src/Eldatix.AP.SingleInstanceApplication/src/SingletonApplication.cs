@@ -11,6 +11,7 @@ using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Reflection;
 
@@ -89,7 +90,7 @@ namespace Eldatix.AP.SingleInstanceApplication
             var startInfo = new ProcessStartInfo
             {
                 FileName = ExeFilename,
-                Arguments = string.Join(" ", arguments),
+                Arguments = string.Join(" ", arguments.Select(QuoteArgument)),
                 UseShellExecute = true,
                 CreateNoWindow = true,
             };
@@ -182,6 +183,16 @@ namespace Eldatix.AP.SingleInstanceApplication
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Windows argument quoting, so that an argument with spaces reaches the new process whole.
+        /// Backslashes before a quote are doubled and the quote escaped, and trailing backslashes
+        /// are doubled so they don't escape the closing quote.
+        /// </summary>
+        private static string QuoteArgument(string value)
+        {
+            return "\"" + Regex.Replace(Regex.Replace(value, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
         }
 
         private static string[] GetCommandLineArgs()

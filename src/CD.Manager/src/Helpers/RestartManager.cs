@@ -73,9 +73,9 @@ namespace Eldatix.CD.Manager.Helpers
 			// The short path has no spaces, so it can sit inside the single-quoted script
 			// argument.
 			string path = DirectoryHelper.GetShortPath(entryAssembly.Location);
-			// Double quotes are escaped for the single-quoted -argumentList. For example, "C:\T"
-			// becomes \"C:\T\".
-			string args = string.Join(" ", restartArguments.Arguments.Select(x => x.Replace("\"", "\\\"")));
+			// Each argument is put in escaped double quotes for the single-quoted -argumentList. For
+			// example, C:\T becomes \"C:\T\".
+			string args = string.Join(" ", restartArguments.Arguments.Select(x => "\\\"" + x + "\\\""));
 
 			string powerShellScript = Path.Combine(restartArguments.TemporaryDataFolder, "StartProcess.ps1");
 
@@ -173,7 +173,7 @@ namespace Eldatix.CD.Manager.Helpers
 			{
 				ManagerApplication.GetCmdLineOptionName(opt => opt.NoSelfUpdate),
 				ManagerApplication.GetCmdLineOptionName(opt => opt.RunFrom),
-				"\"" + temporaryDataFolder + "\""
+				temporaryDataFolder
 			});
 
 			if (_installer.Options.StartClient)
