@@ -8,7 +8,7 @@ namespace Eldatix.CD.Manager.Pkg.Downloader.DependencyWalker
     public class DependencyWalkerResult : DependencyWalkerResult<AdvancedPackageMetadata, Dependency, string>
     {
         public DependencyWalkerResult(bool success, AdvancedPackageMetadata[] resources, ResolveError[] errors) 
-            : base(success, resources, errors)
+            : base(resources, errors)
         {
         }
 
