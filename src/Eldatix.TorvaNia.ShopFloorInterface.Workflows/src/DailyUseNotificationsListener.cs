@@ -279,10 +279,10 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows
                 Thread.CurrentPrincipal.EnsureCustomerIdClaimForService(e.CustomerId); 
                 DailyUseNotificationClient.Instance.NotifyDemoToLiveTransitionStarted(e.CustomerId, e.UserName);
 
-                // If TransitionType is null or not numeric, int.Parse throws inside the task. The
-                // workflow then does not run, but the notification above has already been sent.
+                // A missing or non-numeric TransitionType reads as 0, a type that deletes nothing.
+                int.TryParse(e.TransitionType?.ToString(), out var transitionType);
                 _workflowFactory
-                    .GetDemoToLiveTransitionWorkflow(e.CustomerId, e.UserName, int.Parse(e.TransitionType?.ToString()))
+                    .GetDemoToLiveTransitionWorkflow(e.CustomerId, e.UserName, transitionType)
                     .Execute(CancellationToken.None);
             });
         }
