@@ -157,15 +157,17 @@ namespace Eldatix.TorvaNia.ShopFloorInterface.Workflows.DeleteCustomer
             }
 
             var blobClient = _container.Resolve<IBlobClient>();
-            // With customerId 42 and brandId 7, the prefixes are "42-" and "7.42.".
+            // With customerId 42 and brandId 7, the prefixes are "42-", "7.42." and "42.".
             var tokensPrefix = $"{_customerId}-";
             var eventsPrefix = $"{_brandId}.{_customerId}.";
+            var emailsPrefix = $"{_customerId}.";
 
             var containersNamePrefixes = new Dictionary<string, string>
             {
                 { "sssfiusersettings", tokensPrefix},
                 { "ssupdate", null},
-                { "ssvendingmachineevent", eventsPrefix}
+                { "ssvendingmachineevent", eventsPrefix},
+                { "sssfiemails", emailsPrefix}
             };
 
             foreach (var containerPrefix in containersNamePrefixes)
