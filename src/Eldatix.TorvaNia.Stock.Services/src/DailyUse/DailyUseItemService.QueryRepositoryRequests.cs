@@ -84,6 +84,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             string[] itemIds = allAssignmentsForRequestedUser.Select(assignment => assignment.ItemId).ToArray();
 
+            // The information of each assigned item, once per item; itemCache only fills while the
+            // views are built below.
+            Dictionary<string, ItemInfo> assignedItems = allAssignmentsForRequestedUser.GroupBy(assignment => assignment.ItemId).ToDictionary(g => g.Key, g => g.First().Item.ItemInfo);
+
             string locationId = query.LocationId;
             // A null ItemIds applies no item filter. A HashSet keeps the membership test constant
             // time.
@@ -112,9 +116,9 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             ItemLocationAssignmentView[] filteredAssignments = assignmentViews.Select(a => a.entry.assignment).ToArray();
 
-            string[] remainingIds = itemCache
-                .Where(x => !string.IsNullOrEmpty(x.Value.ItemInfo.AlternativeItemId) && !itemCache.ContainsKey(x.Value.ItemInfo.AlternativeItemId))
-                .Select(x => x.Value.ItemInfo.AlternativeItemId)
+            string[] remainingIds = assignedItems
+                .Where(x => !string.IsNullOrEmpty(x.Value.AlternativeItemId) && !assignedItems.ContainsKey(x.Value.AlternativeItemId))
+                .Select(x => x.Value.AlternativeItemId)
                 .ToArray();
 
             Dictionary<string, Item> alternativesCache = (this.ItemQueryRepository.Pipe(x => x.Find(from item in x.Query() where remainingIds.Contains(item.Id) select item)) ?? Enumerable.Empty<Item>())
@@ -127,7 +131,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
 
             string locale = query.Locale;
 
-            ItemInfo[] allAccessendItems = itemCache.Values.Select(x => x.ItemInfo).Concat(alternativesCache.Values.Select(x => x.ItemInfo)).Where(x => acceptableStatuses.Contains(x.Status)).ToArray();
+            ItemInfo[] allAccessendItems = assignedItems.Values.Concat(alternativesCache.Values.Select(x => x.ItemInfo)).Where(x => acceptableStatuses.Contains(x.Status)).ToArray();
             string[] allItemIds = allAccessendItems.Select(i => i.ItemId).ToArray();
 
             var packageItems = this.ItemQueryRepository.Pipe(x => x.Find(from item in x.Query()
