@@ -175,6 +175,12 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                 big = big.Where(filter);
             }
 
+            // A sort expression is applied to the query the same way.
+            if (!string.IsNullOrEmpty(sort))
+            {
+                big = big.OrderBy(sort);
+            }
+
             var ids = big.Select(x => x.Id).ToArray();
 
             // Names are taken only in the requested locale. A category without one gives null.
@@ -201,9 +207,10 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
             // Overstocking uses the first purchase order of the entry's list. It needs no Apex
             // order number, not created from daily use, and a status of at most 200 or Rejected.
             // The item must also be quoted, or its vendor must allow overstock of non-quoted
-            // items. Every matching row is loaded before ordering by Id and paging in memory. When
-            // the list has notes, they replace the line reference, joined with "; ", so "A" and
-            // "B" give "A; B".
+            // items. Every matching row is loaded before paging in memory: with a sort expression
+            // the rows keep the query's order (OrderBy is stable and every key is then null),
+            // without one they are ordered by Id. When the list has notes, they replace the line
+            // reference, joined with "; ", so "A" and "B" give "A; B".
             var result = big.Select(a => new
             {
                 a.Id,
@@ -291,7 +298,7 @@ namespace Eldatix.TorvaNia.Stock.Services.DailyUse
                         RequestedDeliveryDate = o.RequestedDeliveryDate
                     }
                 )
-               .OrderBy(n => n.Id).Skip(start).Take(max)
+               .OrderBy(n => string.IsNullOrEmpty(sort) ? n.Id : null).Skip(start).Take(max)
                .ToList();
 
 
