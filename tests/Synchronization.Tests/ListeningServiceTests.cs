@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
@@ -26,25 +22,14 @@ namespace Synchronization.Tests
     /// </summary>
     public sealed class ListeningServiceTests : IDisposable
     {
-        private static readonly HttpListener Listener = new HttpListener();
-        private static readonly BlockingCollection<(string Method, JObject Body)> Posted = new BlockingCollection<(string, JObject)>();
         private static readonly IContainer Container;
         private static readonly FakeClient Client = new FakeClient();
 
         static ListeningServiceTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var baseUri = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
-            probe.Stop();
-            Listener.Prefixes.Add(baseUri + "/");
-            Listener.Start();
-            Task.Run(Serve);
-            ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = baseUri;
+            ShopFloorServer.Start();
             ConnectivitySettings.Instance.IsOnPremise = true;
             SecuritySettings.Instance.CustomerId = 1;
-            SecuritySettings.Instance.CustomerSecret = "local";
-            SecuritySettings.Instance.BrandId = 1;
 
             var builder = new ContainerBuilder();
             builder.RegisterModule(new AccessoriesIntegrationServicesModule());
@@ -52,29 +37,9 @@ namespace Synchronization.Tests
             Container = builder.Build();
         }
 
-        private static async Task Serve()
-        {
-            while (Listener.IsListening)
-            {
-                var context = await Listener.GetContextAsync().ConfigureAwait(false);
-                string body;
-                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                var path = context.Request.Url.AbsolutePath;
-                var answer = "{}";
-                if (path.EndsWith("/connect/token"))
-                    answer = "{\"access_token\":\"t\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
-                else
-                    Posted.Add((path.Substring(path.LastIndexOf('/') + 1), JObject.Parse(body)));
-                var bytes = Encoding.UTF8.GetBytes(answer);
-                context.Response.ContentType = "application/json";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
         public void Dispose()
         {
-            while (Posted.TryTake(out _))
+            while (ShopFloorServer.Posted.TryTake(out _))
             {
             }
             while (Client.Requests.TryDequeue(out _))
@@ -91,7 +56,7 @@ namespace Synchronization.Tests
 
         private static (string Method, JObject Body) NextPost()
         {
-            Assert.True(Posted.TryTake(out var post, TimeSpan.FromSeconds(20)), "no notification posted");
+            Assert.True(ShopFloorServer.Posted.TryTake(out var post, TimeSpan.FromSeconds(20)), "no notification posted");
             return post;
         }
 
@@ -133,7 +98,7 @@ namespace Synchronization.Tests
 
             await service.SetListeningModeAsync(ListeningMode.Off);
             service.ReceiveData("4711", KeyType.Barcode);
-            Assert.False(Posted.TryTake(out _, TimeSpan.FromMilliseconds(500)));
+            Assert.False(ShopFloorServer.Posted.TryTake(out _, TimeSpan.FromMilliseconds(500)));
         }
 
         private static (string, string) Message((string Method, JObject Body) post) => (post.Method, (string)post.Body["Message"]);

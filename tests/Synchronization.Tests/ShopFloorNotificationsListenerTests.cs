@@ -2,12 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics.Tracing;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Autofac;
 using Eldatix.TorvaNia.Configuration;
 using Eldatix.TorvaNia.ShopFloorInterface.Workflows;
@@ -36,42 +32,14 @@ namespace Synchronization.Tests
         private const int CustomerId = 1;
         private const string DeviceId = "Stock.Device42";
 
-        private static readonly HttpListener NotificationApi = new HttpListener();
-
         private readonly InMemoryTasksRepository _tasks = new InMemoryTasksRepository();
         private readonly Log _log = new Log();
         private readonly DailyUseNotificationsListener _listener;
         private readonly HubProxy _hubProxy;
 
-        /// <summary>
-        /// The terminal's notification API on 127.0.0.1, which also hands out the service token, answers every post.
-        /// </summary>
-        static ShopFloorNotificationsListenerTests()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var baseUri = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
-            probe.Stop();
-            NotificationApi.Prefixes.Add(baseUri + "/");
-            NotificationApi.Start();
-            Task.Run(async () =>
-            {
-                while (NotificationApi.IsListening)
-                {
-                    var context = await NotificationApi.GetContextAsync().ConfigureAwait(false);
-                    var answer = Encoding.UTF8.GetBytes("{\"access_token\":\"t\",\"token_type\":\"Bearer\",\"expires_in\":3600}");
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
-                    context.Response.Close();
-                }
-            });
-            ConnectivitySettings.Instance.ShopFloorInterfaceBaseUri = baseUri;
-            SecuritySettings.Instance.CustomerSecret = "local";
-            SecuritySettings.Instance.BrandId = 1;
-        }
-
         public ShopFloorNotificationsListenerTests()
         {
+            ShopFloorServer.Start();
             ConnectivitySettings.Instance.IsOnPremise = true;
             ConnectivitySettings.Instance.DeviceId = DeviceId;
             ConnectivitySettings.Instance.AdministrationBaseUri = "http://127.0.0.1:1";
